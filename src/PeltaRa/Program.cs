@@ -1,0 +1,18 @@
+using System;
+using main;
+
+namespace PeltaRa
+{
+	/// <summary>
+	/// The main class.
+	/// </summary>
+	public static class Program
+	{
+		/// <summary>
+		/// The main entry point for the application.
+		/// </summary>
+		[STAThread]
+		static void Main()
+		{ new CCanvas().Run(); }
+	}
+}

@@ -1,0 +1,106 @@
+using Auth;
+using Library;
+using Game3;
+
+namespace model
+{
+public sealed class TextDialog : Dialog
+{
+  public TextDialog()
+  {
+    if (CCanvas.ScreenWidth <= 176)
+    {
+      this.margin = 10;
+    }
+  }
+
+  public void ShowDialog()
+  {
+    this.SetContent(CString.t, (Command) null, (Command) null, (Command) null);
+    CCanvas.ActiveDialog = this;
+  }
+
+  public void SetContent(string var1, Command var2, Command var3, Command var4)
+  {
+    this.lines = mFont.Tahoma8BBold.WrapToArray(var1, CCanvas.ScreenWidth - ((this.margin << 1) + 40));
+    this.b = var2;
+    this.c = var3;
+    this.d = var4;
+    if (var3 != null)
+    {
+      this.c.X = CCanvas.ScreenWidth / 2 - 35;
+      this.c.Y = CCanvas.ScreenHeight - 26;
+      if (var2 != null)
+      {
+        this.b.X = CCanvas.ScreenWidth / 2 - 115;
+        this.b.Y = CCanvas.ScreenHeight - 26;
+      }
+      if (var4 != null)
+      {
+        this.d.X = CCanvas.ScreenWidth / 2 + 45;
+        this.d.Y = CCanvas.ScreenHeight - 26;
+      }
+    }
+    else
+    {
+      if (var2 != null)
+      {
+        this.b.X = CCanvas.ScreenWidth / 2 - 80;
+        this.b.Y = CCanvas.ScreenHeight - 26;
+      }
+      if (var4 != null)
+      {
+        this.d.X = CCanvas.ScreenWidth / 2 + 10;
+        this.d.Y = CCanvas.ScreenHeight - 26;
+      }
+    }
+    this.a_Renamed_Field = false;
+    this.height = 80;
+    if (this.lines.Length >= 5)
+    {
+      this.height = this.lines.Length * mFont.Tahoma8BBold.Height + 20;
+    }
+  }
+
+  public override void a(mGraphics var1)
+  {
+    int var2 = CCanvas.ScreenHeight - this.height - 38;
+    Auth.UiPainter.DrawFrame(this.margin, var2, CCanvas.ScreenWidth - (this.margin << 1), this.height, var1);
+    var2 += (this.height - this.lines.Length * mFont.Tahoma8BBold.Height) / 2 - 2;
+    if (this.a_Renamed_Field)
+    {
+      var2 += 8;
+      CCanvas.a(CCanvas.HalfWidth, var2 - 12, var1, false);
+    }
+    int var3 = 0;
+    while (var3 < this.lines.Length)
+    {
+      mFont.Tahoma8BBold.drawString(var1, this.lines[var3], CCanvas.HalfWidth, var2, 2);
+      var3++;
+      var2 += mFont.Tahoma8BBold.Height;
+    }
+    base.a(var1);
+  }
+
+  public override void a()
+  {
+    if (this.CloseCountdown > 0)
+    {
+      this.CloseCountdown--;
+      if (this.CloseCountdown == 1)
+      {
+        CCanvas.ResetDialogInput();
+        this.CloseCountdown = 0;
+      }
+    }
+    base.a();
+  }
+
+  private string[] lines;
+    public bool a_Renamed_Field;
+    public int CloseCountdown;
+  private int height;
+  private int margin = 30;
+}
+
+}

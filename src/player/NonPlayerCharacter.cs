@@ -1,0 +1,189 @@
+using System;
+using System.Runtime.CompilerServices;
+using Library;
+using Game3;
+using Maps;
+using model;
+using screen;
+
+namespace player
+{
+	/// <summary>
+	/// NPC whose art and label come from the shared npcs table; type must be a valid index into it.
+	/// </summary>
+	public sealed class NonPlayerCharacter : Char
+	{
+		public NonPlayerCharacter(int cx, int status, int x, int y, int type)
+		{
+			this.x = x;
+			this.y = y;
+			this.state = status;
+			this.myInfo = NonPlayerCharacter.npcs[type];
+		}
+
+		/// <summary>
+		/// Clearing the icon forces update to recompute it, and -1 keeps paint from drawing it
+		/// until then.
+		/// </summary>
+		public static void ResetNpcTargets()
+		{
+			for (int i = 0; i < GameScr.npcVector.size(); i++)
+			{
+				NonPlayerCharacter npc = GameScr.npcVector.elementAt(i);
+				npc.bv2 = null;
+				npc.bu2 = -1;
+			}
+		}
+
+		public override void update()
+		{
+			// The icon is chosen only while none is set, so it persists until ResetNpcTargets
+			// runs.
+			if (this.bv2 == null)
+			{
+				sbyte[] array = new sbyte[]
+				{
+					-1,
+					9,
+					9,
+					10,
+					10,
+					11,
+					11
+				};
+				// clazzId must stay within 1..6 to index the seven-entry table; slot 0 is never
+				// used.
+				if (Char.myChar().s >= 9 && (int)Char.myChar().s <= 10 && Char.myChar().mInfo.clazzId > 0 && (int)array[Char.myChar().mInfo.clazzId] == this.myInfo.id)
+				{
+					if (Char.myChar().mainNV == null)
+					{
+						this.bv2 = GameScr.ItemImages[57];
+						this.bu2 = 0;
+					}
+					else if ((int)Char.myChar().mainNV.nvStep + 1 == Char.myChar().mainNV.nvSteps.Length)
+					{
+						this.bv2 = GameScr.ItemImages[62];
+						this.bu2 = 0;
+					}
+				}
+				else
+				{
+					GameScr.gI();
+					sbyte b = GameScr.GetNextStepCodeSafe();
+					// The second image marks the final step of the active quest; otherwise the
+					// first image is shown.
+					if ((int)b == this.myInfo.id)
+					{
+						if (Char.myChar().mainNV != null && (int)Char.myChar().mainNV.nvStep + 1 == Char.myChar().mainNV.nvSteps.Length)
+						{
+							this.bv2 = GameScr.ItemImages[62];
+						}
+						else
+						{
+							this.bv2 = GameScr.ItemImages[57];
+						}
+						this.bu2 = 0;
+					}
+				}
+			}
+			base.update();
+		}
+
+		public override void paint(mGraphics g)
+		{
+			if (!this.m2())
+			{
+				return;
+			}
+			// State 15 hides the NPC entirely.
+			if ((int)this.state == 15)
+			{
+				return;
+			}
+			if (this.aU2 != 0)
+			{
+				base.paint(g);
+				return;
+			}
+			if (this.myInfo != null)
+			{
+				// NPCs 13, 31 and 27 are single images rather than assembled parts, so they skip
+				// the icon and name.
+				if (this.myInfo.id == 13)
+				{
+					if (Char.myChar().actNPC != null && Char.myChar().actNPC.Equals(this))
+					{
+						BigImage.Draw(g, 988, this.x, this.y - (int)this.aG2 - 1, 0, 33);
+					}
+					BigImage.Draw(g, 1060, this.x, this.y, 0, 33);
+					// The byte cast wraps the counter into 0..255, e.g. 300 shows as 44.
+					mFont.Tahoma7White.drawString(g, Convert.ToString((byte)TileMap.SignedCounter), this.x, this.y - 10 - 2 - (int)mFont.Tahoma7.Height, 2);
+					return;
+				}
+				if (this.myInfo.id == 31)
+				{
+					if (Char.myChar().actNPC != null && Char.myChar().actNPC.Equals(this))
+					{
+						BigImage.Draw(g, 988, this.x, this.y - (int)this.aG2 - 1, 0, 33);
+					}
+					BigImage.Draw(g, 1291, this.x, this.y, 0, 33);
+					return;
+				}
+				if (this.myInfo.id == 27)
+				{
+					if (Char.myChar().actNPC != null && Char.myChar().actNPC.Equals(this))
+					{
+						BigImage.Draw(g, 988, this.x, this.y - (int)this.aG2 - 1, 0, 33);
+					}
+					BigImage.Draw(g, 1224, this.x, this.y, 0, 33);
+					return;
+				}
+				// Body, then leg, then head, so the head is drawn over the others.
+				BodyPart body = GameScr.BodyParts[(int)this.myInfo.BodySetId];
+				BodyPart leg = GameScr.BodyParts[(int)this.myInfo.LegSetId];
+				BodyPart head = GameScr.BodyParts[(int)this.myInfo.HeadSetId];
+				// For each part, the row's first value picks the frame, the second shifts x and
+				// the third lifts y; the other facing subtracts the horizontal offsets.
+				if (this.moveLR == 1)
+				{
+					BigImage.Draw(g, (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].a2, this.x + (int)Char.t2[(int)this.aM2][0][1] + (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].b2, this.y - (int)Char.t2[(int)this.aM2][0][2] + (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].c2, 0, 0);
+					BigImage.Draw(g, (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].a2, this.x + (int)Char.t2[(int)this.aM2][1][1] + (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].b2, this.y - (int)Char.t2[(int)this.aM2][1][2] + (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].c2, 0, 0);
+					BigImage.Draw(g, (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].a2, this.x + (int)Char.t2[(int)this.aM2][2][1] + (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].b2, this.y - (int)Char.t2[(int)this.aM2][2][2] + (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].c2, 0, 0);
+				}
+				else
+				{
+					BigImage.Draw(g, (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].a2, this.x - (int)Char.t2[(int)this.aM2][0][1] - (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].b2, this.y - (int)Char.t2[(int)this.aM2][0][2] + (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].c2, 2, 24);
+					BigImage.Draw(g, (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].a2, this.x - (int)Char.t2[(int)this.aM2][1][1] - (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].b2, this.y - (int)Char.t2[(int)this.aM2][1][2] + (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].c2, 2, 24);
+					BigImage.Draw(g, (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].a2, this.x - (int)Char.t2[(int)this.aM2][2][1] - (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].b2, this.y - (int)Char.t2[(int)this.aM2][2][2] + (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].c2, 2, 24);
+				}
+				if ((int)this.bu2 >= 0 && this.bv2 != null && this.aU2 == 0)
+				{
+					BigImage.Draw(g, this.bv2.b2[(int)this.bu2].c2, this.x + this.bv2.b2[(int)this.bu2].a2, this.y + this.bv2.b2[(int)this.bu2].b2, 0, 3);
+					// The icon frame advances on every other tick and wraps to 0 after the last
+					// frame.
+					if (CCanvas.nRun % 2 == 0)
+					{
+						this.bu2 += 1;
+						if ((int)this.bu2 >= this.bv2.b2.Length)
+						{
+							this.bu2 = 0;
+						}
+					}
+				}
+				// The selected NPC gets a higher name and the marker, and returns before the plain
+				// name is drawn.
+				if (Char.myChar().actNPC != null && Char.myChar().actNPC.Equals(this))
+				{
+					mFont.Tahoma7Yellow.drawString(g, this.myInfo.name, this.x, this.y - (int)this.aG2 - (int)mFont.Tahoma7.Height - 7, 2, mFont.Tahoma7Grey);
+					BigImage.Draw(g, 988, this.x, this.y - (int)this.aG2 - 2, 0, 33);
+					return;
+				}
+				mFont.Tahoma7Yellow.drawString(g, this.myInfo.name, this.x, this.y - (int)this.aG2 - 3 - (int)mFont.Tahoma7.Height, 2, mFont.Tahoma7Grey);
+			}
+		}
+
+		public NPCInfo myInfo;
+
+		public static NPCInfo[] npcs;
+	}
+}

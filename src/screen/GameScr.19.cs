@@ -1,0 +1,1008 @@
+using System;
+using model;
+using player;
+using screen;
+using Game3;
+using Library;
+using Auth;
+using Char = player.Char;
+namespace screen
+{
+	public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+	{
+		private void TryStoreBagItem()
+		{
+			try
+			{
+				if (Char.myChar().bagItems[GameScr.select].info.index == 454)
+				{
+					if (GameScr.aA_Renamed_Field == null)
+					{
+						GameScr.aA_Renamed_Field = new Item[24];
+					}
+					int i = 0;
+					while (i < GameScr.aA_Renamed_Field.Length)
+					{
+						if (i == 20)
+						{
+							CCanvas.ShowMessage(CString.ej);
+							break;
+						}
+						// Only slots 0 to 19 are used even though 24 exist; finding no free one
+						// among them shows ej.
+						if (GameScr.aA_Renamed_Field[i] == null)
+						{
+							GameScr.aA_Renamed_Field[i] = Char.myChar().bagItems[GameScr.select];
+							Char.myChar().bagItems[GameScr.select] = null;
+							this.left = (this.center = null);
+							this.BuildSoftKeys();
+							break;
+						}
+						i++;
+					}
+				}
+				else if (Char.myChar().bagItems[GameScr.select].level > 11)
+				{
+					if (GameScr.aI_Renamed_Field == null)
+					{
+						GameScr.aI_Renamed_Field = Char.myChar().bagItems[GameScr.select];
+						Char.myChar().bagItems[GameScr.select] = null;
+					}
+					else
+					{
+						Item item = Char.myChar().bagItems[GameScr.select];
+						Char.myChar().bagItems[GameScr.select] = null;
+						// The item already in the upgrade slot returns to the bag position stored
+						// in its own index, which was cleared when it was taken out.
+						Char.myChar().bagItems[GameScr.aI_Renamed_Field.index] = GameScr.aI_Renamed_Field;
+						GameScr.aI_Renamed_Field = item;
+					}
+					// The server is told about whatever now sits in the slot, whether it was just
+					// placed or swapped in.
+					network.GameService.GetInstance().SendByteAndByteOp42(GameScr.aI_Renamed_Field.n_Renamed_Field, GameScr.aI_Renamed_Field.index);
+				}
+				else
+				{
+					CCanvas.ShowMessage(CString.in_Renamed);
+				}
+			}
+			catch (Exception ex)
+			{
+				// Any exception, such as an empty selected bag slot, is only logged, and the bag
+				// is left as it was at that point.
+				SupportClass.WriteStackTrace(ex);
+			}
+		}
+
+		private void RetrieveStoredItem()
+		{
+			// The item is read before its slot is cleared; swapping these two lines would lose it.
+			Item item = this.GetItemByTab(44);
+			GameScr.aA_Renamed_Field[GameScr.select] = null;
+			Char.myChar().bagItems[item.index] = item;
+			this.left = (this.center = null);
+			this.BuildSoftKeys();
+		}
+
+		private static void ToggleOption()
+		{
+			switch (GameScr.CursorRow)
+			{
+			case 0:
+				Char.tuDungHP = !Char.tuDungHP;
+				// Rows 0 to 2 cannot stay on while TradeRole is 1; they are switched back off and
+				// the hZ banner is shown.
+				if (GameScr.TradeRole == 1)
+				{
+					Char.tuDungHP = false;
+					ScrollBanner.ShowWithFont(CString.hZ, 20, mFont.Tahoma7Yellow);
+				}
+				return;
+			case 1:
+				Char.tuDungMP = !Char.tuDungMP;
+				if (GameScr.TradeRole == 1)
+				{
+					Char.tuDungMP = false;
+					ScrollBanner.ShowWithFont(CString.hZ, 20, mFont.Tahoma7Yellow);
+				}
+				return;
+			case 2:
+				Char.tuAn = !Char.tuAn;
+				if (GameScr.TradeRole == 1)
+				{
+					Char.tuAn = false;
+					ScrollBanner.ShowWithFont(CString.hZ, 20, mFont.Tahoma7Yellow);
+				}
+				return;
+			case 3:
+				Char.dungChieuHoTro = !Char.dungChieuHoTro;
+				return;
+			case 4:
+				Char.dungPhanThan = !Char.dungPhanThan;
+				return;
+			case 5:
+				// The assignment inside the condition tests the new value. Turning any of the five
+				// pick-up flags on clears koNhat.
+				if ((Char.nhatYen = !Char.nhatYen))
+				{
+					Char.koNhat = false;
+				}
+				return;
+			case 6:
+				if ((Char.nhatHPMP = !Char.nhatHPMP))
+				{
+					Char.koNhat = false;
+				}
+				return;
+			case 7:
+				if ((Char.nhatDa = !Char.nhatDa))
+				{
+					Char.koNhat = false;
+				}
+				return;
+			case 8:
+				Char.luyenDa = !Char.luyenDa;
+				return;
+			case 9:
+				if ((Char.nhatTB = !Char.nhatTB))
+				{
+					Char.koNhat = false;
+				}
+				return;
+			case 10:
+				if ((Char.nhatVPNV = !Char.nhatVPNV))
+				{
+					Char.koNhat = false;
+				}
+				return;
+			case 11:
+				// Turning koNhat on clears all five pick-up flags, so the two groups never stay on
+				// together.
+				if ((Char.koNhat = !Char.koNhat))
+				{
+					Char.nhatDa = false;
+					Char.nhatHPMP = false;
+					Char.nhatYen = false;
+					Char.nhatTB = false;
+					Char.nhatVPNV = false;
+				}
+				return;
+			case 12:
+				Char.hoisinh = !Char.hoisinh;
+				return;
+			case 13:
+				Char.tsMapTrong = !Char.tsMapTrong;
+				return;
+			case 14:
+				Char.autoMuaThucAn = !Char.autoMuaThucAn;
+				return;
+			case 15:
+				Char.tuSatHetMP = !Char.tuSatHetMP;
+				return;
+			case 16:
+				Char.autoReconnect = !Char.autoReconnect;
+				return;
+			case 17:
+				Char.nextBossNull = !Char.nextBossNull;
+				return;
+			case 18:
+				Char.tinhAnh = !Char.tinhAnh;
+				return;
+			case 19:
+				Char.thuLinh = !Char.thuLinh;
+				return;
+			case 20:
+				Char.tiemNang = !Char.tiemNang;
+				return;
+			case 21:
+				Char.kiNang = !Char.kiNang;
+				return;
+			default:
+				return;
+			}
+		}
+
+		private void PreviewShopItem()
+		{
+			if (GameScr.ItemCodes != null)
+			{
+				Item item = new Item();
+				item.info = ItemManager.a(GameScr.ItemCodes[GameScr.select]);
+				this.SelectItem(38, item);
+			}
+		}
+
+		private void SortStandItems()
+		{
+			// With every key at 0, the listing order is left untouched.
+			if (this.SortByLevel == 0 && this.SortByValue == 0 && this.SortByName == 0)
+			{
+				return;
+			}
+			// Exchange sort over every pair. Each active key is applied in turn to the same pair,
+			// so a later key can undo an earlier swap. Mode 1 gives descending order for value and
+			// level and ascending for name; mode 2 reverses each. Every entry and its a.info.name
+			// must be non-null.
+			for (int i = 0; i < GameScr.aE_Renamed_Field.Length - 1; i++)
+			{
+				for (int j = i + 1; j < GameScr.aE_Renamed_Field.Length; j++)
+				{
+					if (this.SortByValue == 1)
+					{
+						if (GameScr.aE_Renamed_Field[i].b < GameScr.aE_Renamed_Field[j].b)
+						{
+							ItemStand itemStand = GameScr.aE_Renamed_Field[i];
+							GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
+							GameScr.aE_Renamed_Field[j] = itemStand;
+						}
+					}
+					else if (this.SortByValue == 2)
+					{
+						if (GameScr.aE_Renamed_Field[i].b > GameScr.aE_Renamed_Field[j].b)
+						{
+							ItemStand itemStand = GameScr.aE_Renamed_Field[i];
+							GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
+							GameScr.aE_Renamed_Field[j] = itemStand;
+						}
+					}
+					if (this.SortByName == 1)
+					{
+						if (!GameScr.aE_Renamed_Field[i].a.info.name.Equals(GameScr.aE_Renamed_Field[j].a.info.name))
+						{
+							if (string.CompareOrdinal(GameScr.aE_Renamed_Field[i].a.info.name, GameScr.aE_Renamed_Field[j].a.info.name) > 0)
+							{
+								ItemStand itemStand = GameScr.aE_Renamed_Field[i];
+								GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
+								GameScr.aE_Renamed_Field[j] = itemStand;
+							}
+						}
+					}
+					else if (this.SortByName == 2 && !GameScr.aE_Renamed_Field[i].a.info.name.Equals(GameScr.aE_Renamed_Field[j].a.info.name) && string.CompareOrdinal(GameScr.aE_Renamed_Field[i].a.info.name, GameScr.aE_Renamed_Field[j].a.info.name) < 0)
+					{
+						ItemStand itemStand = GameScr.aE_Renamed_Field[i];
+						GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
+						GameScr.aE_Renamed_Field[j] = itemStand;
+					}
+					if (this.SortByLevel == 1)
+					{
+						if (GameScr.aE_Renamed_Field[i].a.info.lvRequire < GameScr.aE_Renamed_Field[j].a.info.lvRequire)
+						{
+							ItemStand itemStand = GameScr.aE_Renamed_Field[i];
+							GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
+							GameScr.aE_Renamed_Field[j] = itemStand;
+						}
+					}
+					else if (this.SortByLevel == 2 && GameScr.aE_Renamed_Field[i].a.info.lvRequire > GameScr.aE_Renamed_Field[j].a.info.lvRequire)
+					{
+						ItemStand itemStand = GameScr.aE_Renamed_Field[i];
+						GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
+						GameScr.aE_Renamed_Field[j] = itemStand;
+					}
+				}
+			}
+		}
+
+		private static void ShowPartyMenu()
+		{
+			ElementVector<Command> v = new ElementVector<Command>();
+			v.addElement(new Command(CString.hv, 150411));
+			v.addElement(new Command(CString.hx, 150412));
+			v.addElement(new Command(CString.hw, 150413));
+			CCanvas.MenuScreen.a(v);
+		}
+
+		private static void ShowConfirmMenu()
+		{
+			ElementVector<Command> v = new ElementVector<Command>();
+			v.addElement(new Command(CString.aa, 15041));
+			v.addElement(new Command(CString.ap, 15042));
+			CCanvas.MenuScreen.a(v);
+		}
+
+		private void ReturnMovingItem()
+		{
+			// CraftItem must be non-null; it goes back to the bag slot stored in its index.
+			Char.myChar().bagItems[GameScr.CraftItem.index] = GameScr.CraftItem;
+			GameScr.CraftItem = null;
+			this.left = (this.center = null);
+		}
+
+		private static void PickMovingItem()
+		{
+			Item item = Char.myChar().bagItems[GameScr.select];
+			if (item != null)
+			{
+				// Items with either the g or the o flag set are refused with eb.
+				if (!item.g_Renamed_Field && !item.o_Renamed_Field)
+				{
+					if (GameScr.CraftItem == null)
+					{
+						GameScr.CraftItem = Char.myChar().bagItems[GameScr.select];
+						Char.myChar().bagItems[GameScr.select] = null;
+						return;
+					}
+					item = Char.myChar().bagItems[GameScr.select];
+					Char.myChar().bagItems[GameScr.select] = null;
+					Char.myChar().bagItems[GameScr.CraftItem.index] = GameScr.CraftItem;
+					GameScr.CraftItem = item;
+					return;
+				}
+				else
+				{
+					CCanvas.ShowMessage(CString.eb);
+				}
+			}
+		}
+
+		private static void ShowYesNoMenu()
+		{
+			ElementVector<Command> v = new ElementVector<Command>();
+			v.addElement(new Command(CString.ap, 140191));
+			v.addElement(new Command(CString.aq, 140192));
+			CCanvas.MenuScreen.a(v);
+		}
+
+		private static void ShowOkCancelMenu()
+		{
+			ElementVector<Command> v = new ElementVector<Command>();
+			v.addElement(new Command(CString.W, null, 120081, null));
+			v.addElement(new Command(CString.X, null, 12007, null));
+			CCanvas.MenuScreen.a(v);
+		}
+
+		private void ShowMapChangeDialog()
+		{
+			if (this.MapMode == 1)
+			{
+				CCanvas.TextDialog.a(CString.hh, CString.hg);
+				CCanvas.TextDialog.a(CString.hd, new Command(CString.D, CCanvas.GetInstance(), 8882, null), new Command(CString.Y, null, 120071, null), 0, 0);
+				return;
+			}
+			CCanvas.TextDialog.a(CString.hi, CString.hj);
+			CCanvas.TextDialog.a(CString.he, new Command(CString.D, CCanvas.GetInstance(), 8882, null), new Command(CString.au, null, 120072, null), 0, 0);
+		}
+
+		public static void RemoveEntryByName(string text)
+		{
+			for (int i = 0; i < GameScr.PendingInvites.size(); i++)
+			{
+				NamedCode entry = GameScr.PendingInvites.elementAt(i);
+				// Invites match only when Code is 4, while requests match on name alone. Only the
+				// first match in each list is removed, and the break avoids the shifted indices.
+				if (entry.Name.Equals(text) && entry.Code == 4)
+				{
+					GameScr.PendingInvites.removeElementAt(i);
+					break;
+				}
+			}
+			for (int j = 0; j < GameScr.PendingRequests.size(); j++)
+			{
+				NamedCode entry2 = GameScr.PendingRequests.elementAt(j);
+				if (entry2.Name.Equals(text))
+				{
+					GameScr.PendingRequests.removeElementAt(j);
+					break;
+				}
+			}
+		}
+
+		private static void ShowAutoPickMenu()
+		{
+			ElementVector<Command> v = new ElementVector<Command>();
+			v.addElement(new Command(CString.gp[0] + ": " + (GameScr.cM_Renamed_Field ? CString.N : CString.M), 140071));
+			v.addElement(new Command(CString.gq, 140072));
+			CCanvas.MenuScreen.a(v);
+		}
+
+		private static void ShowAutoPickToggle()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.gp[0] + ": " + (GameScr.cM_Renamed_Field ? CString.N : CString.M), 140071));
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private static void ShowSettingsMenu()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.gv, 110441));
+			myVT.addElement(new Command(CString.gp[0] + ": " + (GameScr.cM_Renamed_Field ? CString.N : CString.M), 140071));
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private static void ShowTradeRoleMenu()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			// Roles 1 and 2 also get the last two entries; any other role opens an empty menu.
+			if (GameScr.TradeRole == 0)
+			{
+				myVT.addElement(new Command(CString.Q, 11000671));
+			}
+			else if (GameScr.TradeRole == 1)
+			{
+				myVT.addElement(new Command(CString.J, 11000672));
+			}
+			if (GameScr.TradeRole == 1 || GameScr.TradeRole == 2)
+			{
+				myVT.addElement(new Command(CString.gW, 11000674));
+				myVT.addElement(new Command(CString.gV, 11000673));
+			}
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private static void ShowConfirmPair()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.ga, 110471));
+			myVT.addElement(new Command(CString.gl[4], 1100061));
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private static void SendCraftRequest()
+		{
+			CCanvas.ResetDialogInput();
+			// All three ingredient slots must be filled, or this dereference throws.
+			network.GameService.GetInstance().SendThreeBytesOpMinus88(GameScr.CraftIngredients[0].index, GameScr.CraftIngredients[1].index, GameScr.CraftIngredients[2].index);
+		}
+
+		private static void ShowGuildMenu()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			// Only ae 3 or 4 get entries, and gp[4] is for ae 4 alone; any other value opens an
+			// empty menu.
+			if (Char.myChar().ae == 3 || Char.myChar().ae == 4)
+			{
+				if (GameScr.cG_Renamed_Field == 1)
+				{
+					myVT.addElement(new Command(CString.gp[8], 140044));
+				}
+				myVT.addElement(new Command(CString.gp[2], 140041));
+				myVT.addElement(new Command(CString.gp[5], 140042));
+				if (Char.myChar().ae == 4)
+				{
+					myVT.addElement(new Command(CString.gp[4], 140043));
+				}
+				myVT.addElement(new Command(CString.fV[10] + ": " + (GameScr.AutoSellOn ? CString.N : CString.M), 11000665));
+			}
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private static void ShowNearbyPlayerMenu()
+		{
+			PartyMember member = GameScr.NearbyPlayers.elementAt(GameScr.CursorRow);
+			// The player's own name gets no menu.
+			if (member != null && !Char.myChar().name.Equals(member.d))
+			{
+				ElementVector<Command> myVT = new ElementVector<Command>();
+				myVT.addElement(new Command(CString.fV[6], 1108041, member.d));
+				myVT.addElement(new Command(CString.at, 12002, member.d));
+				myVT.addElement(new Command(CString.gr[2], 110803, member.d));
+				CCanvas.MenuScreen.a(myVT);
+			}
+		}
+
+		private static void ShowNearbyMenu()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.gg, 110452));
+			// The second entry appears only when someone is nearby.
+			if (GameScr.NearbyPlayers.size() > 0)
+			{
+				myVT.addElement(new Command(CString.gf, 110451));
+			}
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private static void ShowFriendMenu()
+		{
+			FriendEntry friend = GameScr.FriendList.elementAt(GameScr.CursorRow);
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.gn[1], 140091, friend.d));
+			myVT.addElement(new Command(CString.gn[2], 140092, friend.d));
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private void SendFriendRequest()
+		{
+			// The cursor must point inside FriendList, and blank names are not sent.
+			if (GameScr.CursorRow < 0 || GameScr.CursorRow >= GameScr.FriendList.size())
+			{
+				return;
+			}
+			FriendEntry friend = this.GetSelectedItem();
+			if (friend == null || friend.d.Equals(""))
+			{
+				return;
+			}
+			network.GameService.GetInstance().SendStringAndByteOp93(friend.d, 0);
+			GameScr.IsStepActive = false;
+			GameScr.gI().ClearState();
+		}
+
+		private void ShowPlayerMenu()
+		{
+			FriendEntry friend = this.GetSelectedItem();
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			SupportClass.WriteLine("TileMap.mapID: " + Maps.TileMap.mapID);
+			if (Char.myChar().ae == 4)
+			{
+				// No member actions are added for entries whose c is 4.
+				if (friend.c != 4)
+				{
+					if (friend.c == 3 || friend.c == 2)
+					{
+						myVT.addElement(new Command(CString.gJ, 140093, friend.d));
+					}
+					else
+					{
+						myVT.addElement(new Command(CString.gI, 14009, friend.d));
+					}
+					// On maps 98 and 104, gp[7] with 140096 replaces gp[6] with 140095.
+					if (Maps.TileMap.mapID == 98 || Maps.TileMap.mapID == 104)
+					{
+						myVT.addElement(new Command(CString.gp[7], 140096, friend.d));
+					}
+					else
+					{
+						myVT.addElement(new Command(CString.gp[6], 140095, friend.d));
+					}
+					myVT.addElement(new Command(CString.gK, 140094, friend.d));
+				}
+				myVT.addElement(new Command(CString.R, 14007));
+			}
+			else if (Char.myChar().ae == 3)
+			{
+				if (friend.c != 4 && !friend.d.Equals(Char.myChar().name))
+				{
+					myVT.addElement(new Command(CString.gK, 140094, friend.d));
+					if (Maps.TileMap.mapID == 98 || Maps.TileMap.mapID == 104)
+					{
+						myVT.addElement(new Command(CString.gp[7], 140096, friend.d));
+					}
+					else
+					{
+						myVT.addElement(new Command(CString.gp[6], 140095, friend.d));
+					}
+				}
+				myVT.addElement(new Command(CString.R, 14007));
+				myVT.addElement(new Command(CString.gp[1], 14008, friend.d));
+			}
+			else
+			{
+				myVT.addElement(new Command(CString.R, 14007));
+				myVT.addElement(new Command(CString.gp[1], 14008, friend.d));
+			}
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private static bool HasTeleportScroll()
+		{
+			for (int i = 0; i < Char.myChar().bagItems.Length; i++)
+			{
+				Item item = Char.myChar().bagItems[i];
+				// Counts an item only if the character's level meets its requirement.
+				if (item != null && item.info.index == 279 && item.info.lvRequire <= Char.myChar().level)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private static void ShowCharacterMenu(string name)
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.fV[6], 110805));
+			myVT.addElement(new Command(CString.at, 12002, name));
+			myVT.addElement(new Command(CString.gu, 110791, name));
+			myVT.addElement(new Command(CString.x, 14020, name));
+			myVT.addElement(new Command(CString.gr[2], 110803, name));
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private void StartTrade()
+		{
+			GameScr.IsStepActive = true;
+			GameScr.IsBusy = true;
+			GameScr.cN_Renamed_Field = false;
+			this.PromptLines = (this.PromptOptions = null);
+			this.SetPopupBounds(175, 200);
+			this.BuildSoftKeys();
+			// Assigned after BuildSoftKeys, so this value is the one left in place.
+			this.right = this.ReturnCommand;
+			// The flags and popup are set before the request is sent.
+			network.GameService.GetInstance().SendEmptyOpMinus113();
+		}
+
+		private static void ShowTradeOptions()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.fC[0], 11000661));
+			myVT.addElement(new Command(CString.fC[1], 11000662));
+			myVT.addElement(new Command(CString.fC[2], 11000663));
+			myVT.addElement(new Command(CString.fC[3], 11000664));
+			myVT.addElement(new Command(CString.fC[4], 11000666));
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private void ClearTarget()
+		{
+			Char.myChar().actChar = null;
+			Char.x2 = false;
+			this.ActiveCharIndex = -1;
+			GameScr.HasTarget = false;
+			this.ClearState();
+		}
+
+		private void SelectCharacter()
+		{
+			Char @char = GameScr.charVector.elementAt(GameScr.CursorRow);
+			// If v2() is true the target is left unchanged, but the state is cleared either way.
+			if (!@char.v2())
+			{
+				this.ActiveCharIndex = @char.cc2;
+				Char.myChar().actBossTD = null;
+				Char.myChar().q2();
+				Char.myChar().actItemRoi = null;
+				Char.x2 = true;
+				GameScr.HasTarget = false;
+				Char.myChar().actChar = @char;
+			}
+			this.ClearState();
+		}
+
+		private void ToggleTabIndex()
+		{
+			if (GameScr.TabIndex == 0)
+			{
+				GameScr.TabIndex = 1;
+			}
+			else
+			{
+				GameScr.TabIndex = 0;
+			}
+			// Reset so the cursor cannot point past the end of the other tab's list.
+			GameScr.CursorRow = 0;
+			this.cC_Renamed_Field = GameScr.TabIndex;
+		}
+
+		private static void InviteMember()
+		{
+			PartyMember member = GameScr.BagItems.elementAt(GameScr.CursorRow);
+			// Skips empty entries and the player's own character, compared by reference.
+			if (member.f == null || (object)member.f == (object)Char.myChar())
+			{
+				return;
+			}
+			network.GameService.GetInstance().SendStringAndByteOp93(member.f.name, 0);
+			GameScr.cR_Renamed_Field = false;
+			GameScr.gI().ClearState();
+		}
+
+		private static void ShowAcceptMenu()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.aa, 110221));
+			myVT.addElement(new Command(CString.ai, 11050));
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private static void ShowDeclineMenu()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.aa, 11048));
+			myVT.addElement(new Command(CString.ah, 11049));
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private void PutItemInChest()
+		{
+			if (Char.myChar().bagItems[GameScr.select].info.id != 26 && Char.myChar().bagItems[GameScr.select].info.index != 455 && Char.myChar().bagItems[GameScr.select].info.index != 456)
+			{
+				string text;
+				if (Char.myChar().bagItems[GameScr.select].info.index == 457)
+				{
+					text = CString.id;
+				}
+				else
+				{
+					text = CString.ie;
+				}
+				CCanvas.DialogBox.a(text, null, new Command(CString.D, 2), null);
+			}
+			else
+			{
+				if (Char.myChar().bagItems[GameScr.select].info.id == 26 && Char.myChar().bagItems[GameScr.select].info.index < 10)
+				{
+					CCanvas.ShowMessage(CString.ih);
+					return;
+				}
+				short num = 0;
+				int num2 = 0;
+				// Read before any change, so the limit check counts the chest as it was when the
+				// method started.
+				bool flag = GameScr.ay_Renamed_Field[12] != null;
+				// id 26 items are left out of both the template match and the count.
+				for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+				{
+					if (GameScr.ay_Renamed_Field[i] != null && GameScr.ay_Renamed_Field[i].info.id != 26)
+					{
+						num = GameScr.ay_Renamed_Field[i].info.index;
+						num2++;
+					}
+				}
+				for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+				{
+					if (GameScr.ay_Renamed_Field[i] == null)
+					{
+						// Items with id 26 always go to slot 12, whichever empty slot was found.
+						// An item already there goes back to the bag slot given by its own index.
+						if (Char.myChar().bagItems[GameScr.select].info.id == 26)
+						{
+							if (GameScr.ay_Renamed_Field[12] == null)
+							{
+								GameScr.ay_Renamed_Field[12] = Char.myChar().bagItems[GameScr.select];
+								Char.myChar().bagItems[GameScr.select] = null;
+							}
+							else
+							{
+								Item item = Char.myChar().bagItems[GameScr.select];
+								Char.myChar().bagItems[GameScr.select] = null;
+								Char.myChar().bagItems[GameScr.ay_Renamed_Field[12].index] = GameScr.ay_Renamed_Field[12];
+								GameScr.ay_Renamed_Field[12] = item;
+							}
+						}
+						else if (num > 0 && Char.myChar().bagItems[GameScr.select].info.index != num)
+						{
+							CCanvas.ShowMessage(CString.ii);
+						}
+						else if (flag && num2 >= 3 || num2 >= 9)
+						{
+							CCanvas.ShowMessage(CString.ik);
+						}
+						else
+						{
+							GameScr.ay_Renamed_Field[i] = Char.myChar().bagItems[GameScr.select];
+							Char.myChar().bagItems[GameScr.select] = null;
+						}
+						this.left = (this.center = null);
+						this.BuildSoftKeys();
+						return;
+					}
+				}
+				CCanvas.DialogBox.a(CString.ej, null, new Command(CString.D, 2), null);
+			}
+			// Reached only after line 676 or 733 filled the dialog; the successful paths return
+			// earlier.
+			CCanvas.ActiveDialog = CCanvas.DialogBox;
+		}
+
+		private void PutScrollInChest()
+		{
+			// Only id 26 items are accepted here. They take the first empty slot, without the
+			// slot-12 rule of PutItemInChest.
+			if (Char.myChar().bagItems[GameScr.select].info.id != 26)
+			{
+				CCanvas.DialogBox.a(CString.ec, null, new Command(CString.D, 2), null);
+				CCanvas.ActiveDialog = CCanvas.DialogBox;
+				return;
+			}
+			for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+			{
+				if (GameScr.ay_Renamed_Field[i] == null)
+				{
+					GameScr.ay_Renamed_Field[i] = Char.myChar().bagItems[GameScr.select];
+					Char.myChar().bagItems[GameScr.select] = null;
+					this.left = (this.center = null);
+					this.BuildSoftKeys();
+					return;
+				}
+			}
+			CCanvas.DialogBox.a(CString.ej, null, new Command(CString.D, 2), null);
+			CCanvas.ActiveDialog = CCanvas.DialogBox;
+		}
+
+		private void TakeItemFromChest()
+		{
+			// Same order as RetrieveStoredItem: read first, then clear the chest slot, then
+			// restore the item to its own bag index.
+			Item item = this.GetItemByTab(11);
+			GameScr.ay_Renamed_Field[GameScr.select] = null;
+			Char.myChar().bagItems[item.index] = item;
+			this.left = (this.center = null);
+			this.BuildSoftKeys();
+		}
+
+		private static void ShowChestMenu()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.ag, 111071));
+			for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+			{
+				if (GameScr.ay_Renamed_Field[i] != null)
+				{
+					// The second entry is added only when at least one chest slot holds an item;
+					// the break keeps it to one entry.
+					myVT.addElement(new Command(CString.bZ, 1600));
+					break;
+				}
+			}
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private static void ShowChestMenuSecond()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(new Command(CString.ag, 111071));
+			for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+			{
+				if (GameScr.ay_Renamed_Field[i] != null)
+				{
+					myVT.addElement(new Command(CString.bZ, 11062));
+					break;
+				}
+			}
+			CCanvas.MenuScreen.a(myVT);
+		}
+
+		private void UseBagItem()
+		{
+			try
+			{
+				if (GameScr.IsMenuOpen)
+				{
+					if (!Char.myChar().bagItems[GameScr.select].Eqiup && !Char.myChar().bagItems[GameScr.select].c() && Char.myChar().bagItems[GameScr.select].info.index != 455 && Char.myChar().bagItems[GameScr.select].info.index != 456 && Char.myChar().bagItems[GameScr.select].info.index != 457)
+					{
+						CCanvas.DialogBox.a(CString.il, null, new Command(CString.D, 2), null);
+						CCanvas.ActiveDialog = CCanvas.DialogBox;
+					}
+					else if (Char.myChar().bagItems[GameScr.select].info.index != 455 && Char.myChar().bagItems[GameScr.select].info.index != 456 && Char.myChar().bagItems[GameScr.select].info.index != 457)
+					{
+						HitLabel itemOption = null;
+						int num = 0;
+						// Finds the option whose index is 85. If none matches, itemOption ends up
+						// null and the item is accepted.
+						while (num < Char.myChar().bagItems[GameScr.select].b2.size() && (itemOption = Char.myChar().bagItems[GameScr.select].b2.elementAt(num)).Value.index != 85)
+						{
+							itemOption = null;
+							num++;
+						}
+						// Items whose option 85 has 9 or more hits are refused.
+						if (itemOption != null && itemOption.Hits >= 9)
+						{
+							CCanvas.ShowMessage(CString.iu);
+						}
+						else
+						{
+							if (GameScr.aI_Renamed_Field == null)
+							{
+								GameScr.aI_Renamed_Field = Char.myChar().bagItems[GameScr.select];
+								Char.myChar().bagItems[GameScr.select] = null;
+							}
+							else
+							{
+								Item item = Char.myChar().bagItems[GameScr.select];
+								Char.myChar().bagItems[GameScr.select] = null;
+								Char.myChar().bagItems[GameScr.aI_Renamed_Field.index] = GameScr.aI_Renamed_Field;
+								GameScr.aI_Renamed_Field = item;
+							}
+							network.GameService.GetInstance().SendByteAndByteOp42(GameScr.aI_Renamed_Field.n_Renamed_Field, GameScr.aI_Renamed_Field.index);
+						}
+					}
+					else
+					{
+						if (GameScr.aA_Renamed_Field == null)
+						{
+							GameScr.aA_Renamed_Field = new Item[24];
+						}
+						for (int i = 0; i < GameScr.aA_Renamed_Field.Length; i++)
+						{
+							if (GameScr.aA_Renamed_Field[i] == null)
+							{
+								GameScr.aA_Renamed_Field[i] = Char.myChar().bagItems[GameScr.select];
+								Char.myChar().bagItems[GameScr.select] = null;
+								this.left = (this.center = null);
+								this.BuildSoftKeys();
+								break;
+							}
+							// This path uses all 24 slots and reports ej only when the last one is
+							// also taken.
+							if (i == GameScr.aA_Renamed_Field.Length - 1)
+							{
+								CCanvas.ShowMessage(CString.ej);
+							}
+						}
+					}
+				}
+				else if (Char.myChar().bagItems[GameScr.select].Eqiup && Char.myChar().bagItems[GameScr.select].level > 0)
+				{
+					if (GameScr.aI_Renamed_Field == null)
+					{
+						GameScr.aI_Renamed_Field = Char.myChar().bagItems[GameScr.select];
+						Char.myChar().bagItems[GameScr.select] = null;
+					}
+					else
+					{
+						Item item = Char.myChar().bagItems[GameScr.select];
+						Char.myChar().bagItems[GameScr.select] = null;
+						Char.myChar().bagItems[GameScr.aI_Renamed_Field.index] = GameScr.aI_Renamed_Field;
+						GameScr.aI_Renamed_Field = item;
+					}
+					if (GameScr.aI_Renamed_Field != null)
+					{
+						int num = 0;
+						if (GameScr.aI_Renamed_Field.q())
+						{
+							// Sums the first `level` entries of the table that matches the item
+							// kind, so level 3 adds entries 0, 1 and 2. A level above the table
+							// length throws and ends in the il dialog.
+							for (int j = 0; j < GameScr.aI_Renamed_Field.level; j++)
+							{
+								num += GameScr.aX_Renamed_Field[j];
+							}
+						}
+						else if (GameScr.aI_Renamed_Field.r())
+						{
+							for (int k = 0; k < GameScr.aI_Renamed_Field.level; k++)
+							{
+								num += GameScr.aY_Renamed_Field[k];
+							}
+						}
+						else if (GameScr.aI_Renamed_Field.s())
+						{
+							for (int l = 0; l < GameScr.aI_Renamed_Field.level; l++)
+							{
+								num += GameScr.aZ_Renamed_Field[l];
+							}
+						}
+						// The summed cost is halved before it is split into pieces, so a total of
+						// 94 becomes 47.
+						num /= 2;
+						int num2 = 0;
+						// A fresh array replaces aA, so it holds only the pieces computed below.
+						GameScr.aA_Renamed_Field = new Item[24];
+						for (int num3 = GameScr.aW_Renamed_Field.Length - 1; num3 >= 0; num3--)
+						{
+							if (num >= GameScr.aW_Renamed_Field[num3])
+							{
+								// Only 24 pieces fit; a value needing more makes this write throw,
+								// and the catch below shows the il dialog.
+								GameScr.aA_Renamed_Field[num2] = new Item();
+								GameScr.aA_Renamed_Field[num2].n_Renamed_Field = 3;
+								GameScr.aA_Renamed_Field[num2].info = ItemManager.a((short)num3);
+								GameScr.aA_Renamed_Field[num2].g_Renamed_Field = GameScr.aI_Renamed_Field.g_Renamed_Field;
+								GameScr.aA_Renamed_Field[num2].hanSD = -1L;
+								num -= GameScr.aW_Renamed_Field[num3];
+								num3++;
+								num2++;
+							}
+						}
+					}
+					this.left = (this.center = null);
+					this.BuildSoftKeys();
+				}
+				else
+				{
+					CCanvas.DialogBox.a(CString.eh, null, new Command(CString.D, 2), null);
+					CCanvas.ActiveDialog = CCanvas.DialogBox;
+				}
+			}
+			catch (Exception)
+			{
+				CCanvas.DialogBox.a(CString.il, null, new Command(CString.D, 2), null);
+				CCanvas.ActiveDialog = CCanvas.DialogBox;
+			}
+		}
+
+		private void ShowInventoryMenu()
+		{
+			ElementVector<Command> myVT = new ElementVector<Command>();
+			myVT.addElement(this.CloseCommand);
+			if (GameScr.aI_Renamed_Field != null)
+			{
+				myVT.addElement(new Command(CString.bZ, 111031));
+			}
+			CCanvas.MenuScreen.a(myVT);
+		}
+	}
+}
