@@ -1,6 +1,6 @@
 namespace Auth
 {
-	using lib;
+	using Library;
 
 	public sealed class ListItem
 	{

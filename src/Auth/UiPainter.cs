@@ -4,7 +4,7 @@ namespace Auth
 	using model;
 	using screen;
 	using javax.microedition.lcdui;
-	using lib;
+	using Library;
 
 	public sealed class UiPainter
 	{

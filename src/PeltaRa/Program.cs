@@ -1,5 +1,5 @@
 using System;
-using main;
+using Game3;
 
 namespace PeltaRa
 {

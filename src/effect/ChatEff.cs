@@ -5,7 +5,7 @@ using Library;
 using model;
 using player;
 using Game3;
-using map;
+using Maps;
 
 /// <summary>
 /// Speech bubble that follows its owner. Multi-line text is shown one part at a time, advanced by

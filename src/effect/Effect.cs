@@ -1,4 +1,4 @@
-using lib;
+using Library;
 
 namespace effect
 {

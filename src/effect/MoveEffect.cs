@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
-using lib;
-using main;
+using Library;
+using Game3;
 using model;
 using player;
 using screen;

@@ -5,7 +5,7 @@ using model;
 using player;
 using screen;
 using Game3;
-using map;
+using Maps;
 using javax.microedition.lcdui;
 
 /// <summary>

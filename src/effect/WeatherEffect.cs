@@ -3,7 +3,7 @@ using System;
 using Auth;
 using javax.microedition.lcdui;
 using Library;
-using map;
+using Maps;
 using model;
 using Game3;
 using screen;

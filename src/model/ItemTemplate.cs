@@ -1,4 +1,5 @@
 using player;
+using Char = player.Char;
 using System;
 using Library;
 using Game3;

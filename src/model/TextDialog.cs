@@ -23,35 +23,35 @@ public sealed class TextDialog : Dialog
   public void SetContent(string var1, Command var2, Command var3, Command var4)
   {
     this.lines = mFont.Tahoma8BBold.WrapToArray(var1, CCanvas.ScreenWidth - ((this.margin << 1) + 40));
-    this.b = var2;
-    this.c = var3;
-    this.d = var4;
+    this.LeftCommand = var2;
+    this.CenterCommand = var3;
+    this.RightCommand = var4;
     if (var3 != null)
     {
-      this.c.X = CCanvas.ScreenWidth / 2 - 35;
-      this.c.Y = CCanvas.ScreenHeight - 26;
+      this.CenterCommand.X = CCanvas.ScreenWidth / 2 - 35;
+      this.CenterCommand.Y = CCanvas.ScreenHeight - 26;
       if (var2 != null)
       {
-        this.b.X = CCanvas.ScreenWidth / 2 - 115;
-        this.b.Y = CCanvas.ScreenHeight - 26;
+        this.LeftCommand.X = CCanvas.ScreenWidth / 2 - 115;
+        this.LeftCommand.Y = CCanvas.ScreenHeight - 26;
       }
       if (var4 != null)
       {
-        this.d.X = CCanvas.ScreenWidth / 2 + 45;
-        this.d.Y = CCanvas.ScreenHeight - 26;
+        this.RightCommand.X = CCanvas.ScreenWidth / 2 + 45;
+        this.RightCommand.Y = CCanvas.ScreenHeight - 26;
       }
     }
     else
     {
       if (var2 != null)
       {
-        this.b.X = CCanvas.ScreenWidth / 2 - 80;
-        this.b.Y = CCanvas.ScreenHeight - 26;
+        this.LeftCommand.X = CCanvas.ScreenWidth / 2 - 80;
+        this.LeftCommand.Y = CCanvas.ScreenHeight - 26;
       }
       if (var4 != null)
       {
-        this.d.X = CCanvas.ScreenWidth / 2 + 10;
-        this.d.Y = CCanvas.ScreenHeight - 26;
+        this.RightCommand.X = CCanvas.ScreenWidth / 2 + 10;
+        this.RightCommand.Y = CCanvas.ScreenHeight - 26;
       }
     }
     this.a_Renamed_Field = false;
@@ -62,7 +62,7 @@ public sealed class TextDialog : Dialog
     }
   }
 
-  public override void a(mGraphics var1)
+  public override void Paint(mGraphics var1)
   {
     int var2 = CCanvas.ScreenHeight - this.height - 38;
     Auth.UiPainter.DrawFrame(this.margin, var2, CCanvas.ScreenWidth - (this.margin << 1), this.height, var1);
@@ -79,10 +79,10 @@ public sealed class TextDialog : Dialog
       var3++;
       var2 += mFont.Tahoma8BBold.Height;
     }
-    base.a(var1);
+    base.Paint(var1);
   }
 
-  public override void a()
+  public override void Update()
   {
     if (this.CloseCountdown > 0)
     {
@@ -93,7 +93,7 @@ public sealed class TextDialog : Dialog
         this.CloseCountdown = 0;
       }
     }
-    base.a();
+    base.Update();
   }
 
   private string[] lines;

@@ -1,5 +1,5 @@
 using System;
-using Jars;
+// using Jars;
 using Auth;
 using Library;
 using Maps;
@@ -186,7 +186,7 @@ namespace network
                         }
                         catch (Exception e)
                         {
-                            Jars.SupportClass.WriteStackTrace(e);
+                            SupportClass.WriteStackTrace(e);
                         }
                         Char.myChar().c_Renamed_Field = message.reader().readBoolean();
                         Char.myChar().bP2 = message.reader().readBoolean();
@@ -277,11 +277,11 @@ namespace network
                                 GameScr.CursorRow = (sbyte)-1;
                                 GameScr.gI().UpdateSoftKeys();
                             }
-                            Jars.SupportClass.WriteLine("LOAD XONG ME LOAD SKILL " + Char.myChar().mySkills.size());
+                            SupportClass.WriteLine("LOAD XONG ME LOAD SKILL " + Char.myChar().mySkills.size());
                         }
                         catch (Exception e2)
                         {
-                            Jars.SupportClass.WriteStackTrace(e2);
+                            SupportClass.WriteStackTrace(e2);
                         }
                         
                         AutoMNG.notifyWaitSkill();
@@ -321,7 +321,7 @@ namespace network
                         Char.myChar().mp = message.reader().readInt();
                         return;
                     case -120:
-                        Jars.SupportClass.WriteLine("PLAYER LOAD ALL");
+                        SupportClass.WriteLine("PLAYER LOAD ALL");
                         Char fullChar;
                         if ((fullChar = GameScr.GetCharById(message.reader().readInt())) != null)
                         {
@@ -1158,7 +1158,7 @@ namespace network
                         }
                         break;
                     case 115:
-                        Jars.SupportClass.WriteLine("UPDATE INFO ME");
+                        SupportClass.WriteLine("UPDATE INFO ME");
                         GameScr.CurrentPlayer = Char.myChar();
                         Char.myChar().bM2 = null;
                         Char.myChar().cc2 = message.reader().readInt();

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
-using lib;
+using Library;
 using javax.microedition.lcdui;
 using model;
 using player;
@@ -19,8 +19,8 @@ namespace screen
         /// </summary>
         public static void  loadImage()
         {
-            btnl = main.CCanvas.loadImage("/hd/btnlBig0.png");
-            btnlF = main.CCanvas.loadImage("/hd/btnlBig1.png");
+            btnl = Game3.CCanvas.loadImage("/hd/btnlBig0.png");
+            btnlF = Game3.CCanvas.loadImage("/hd/btnlBig1.png");
         }
 
         public bool IsActive;
@@ -50,7 +50,7 @@ namespace screen
         {
             cmdMsg1 = new model.Command(CString.CHOOSE, 0);
             // Exists only without pointer input, placed at the bottom right above the command bar.
-            cmdMsg2 = main.CCanvas.HasPointerEvents ? null : new model.Command(CString.HELP, 0, main.CCanvas.ScreenWidth - 71, main.CCanvas.ScreenHeight - screen.CScreen.CmdHeight + 1);
+            cmdMsg2 = Game3.CCanvas.HasPointerEvents ? null : new model.Command(CString.HELP, 0, Game3.CCanvas.ScreenWidth - 71, Game3.CCanvas.ScreenHeight - screen.CScreen.CmdHeight + 1);
             cmdLoad = null;
             cmRun = new int[3];
         }
@@ -73,20 +73,20 @@ namespace screen
                     model.Command cmd = (model.Command)listcmd.elementAt(i);
                     // Captions wider than the button minus 8 px padding are wrapped into Options,
                     // one 14 px line each.
-                    if (lib.mFont.Tahoma7Yellow.getWidth(cmd.caption) > this.WCmd - 8)
+                    if (Library.mFont.Tahoma7Yellow.getWidth(cmd.caption) > this.WCmd - 8)
                     {
-                        cmd.Options = lib.mFont.Tahoma7Yellow.WrapToArray(cmd.caption, this.WCmd - 8);
+                        cmd.Options = Library.mFont.Tahoma7Yellow.WrapToArray(cmd.caption, this.WCmd - 8);
                     }
                 }
                 // Centres the strip. With a width of 320 and 3 commands: (320-180)/2 = 70. A strip
                 // wider than the screen is pinned at x 1.
-                xF = (main.CCanvas.ScreenWidth - listcmd.size() * this.WCmd) / 2;
+                xF = (Game3.CCanvas.ScreenWidth - listcmd.size() * this.WCmd) / 2;
                 if (xF <= 0)
                 {
                     xF = 1;
                 }
-                yF = main.CCanvas.ScreenHeight - HCmd - (Auth.UiPainter.BarHeight + 1);
-                if (main.CCanvas.HasPointerEvents)
+                yF = Game3.CCanvas.ScreenHeight - HCmd - (Auth.UiPainter.BarHeight + 1);
+                if (Game3.CCanvas.HasPointerEvents)
                 {
                     yF -= 3;
                 }
@@ -94,7 +94,7 @@ namespace screen
                 IsActive = true;
                 indexRow = 0;
                 // xTo is the largest scroll offset: 8 commands on 320 px give 480-320 = 160.
-                if ((xTo = (this.listcmd.size() * this.WCmd - main.CCanvas.ScreenWidth)) < 0)
+                if ((xTo = (this.listcmd.size() * this.WCmd - Game3.CCanvas.ScreenWidth)) < 0)
                 {
                     xTo = 0;
                 }
@@ -103,13 +103,13 @@ namespace screen
                 maxw = 50;
                 // curW is the touch area's width, capped at the screen width minus 2.
                 curW = listcmd.size() * this.WCmd - 1;
-                if (curW > main.CCanvas.ScreenWidth - 2)
+                if (curW > Game3.CCanvas.ScreenWidth - 2)
                 {
-                    curW = main.CCanvas.ScreenWidth - 2;
+                    curW = Game3.CCanvas.ScreenWidth - 2;
                 }
                 // -1 means nothing is selected; on touch screens nothing is highlighted until a
                 // tap.
-                if (main.CCanvas.HasPointerEvents) indexRow = -1;
+                if (Game3.CCanvas.HasPointerEvents) indexRow = -1;
             }
         }
         public void  UpdateInput()
@@ -118,11 +118,11 @@ namespace screen
             {
                 bool changeComItem = false;
                 // Keys 2 or 4 step back and 6 or 8 step forward, both wrapping around the list.
-                if ((!main.CCanvas.keyHold[2] && !main.CCanvas.keyHold[4]))
+                if ((!Game3.CCanvas.keyHold[2] && !Game3.CCanvas.keyHold[4]))
                 {
-                    if (!(main.CCanvas.keyHold[8] || main.CCanvas.keyHold[6]))
+                    if (!(Game3.CCanvas.keyHold[8] || Game3.CCanvas.keyHold[6]))
                     {
-                        if (main.CCanvas.keyHold[5])
+                        if (Game3.CCanvas.keyHold[5])
                         {
                             // cmdLoad was built in the previous call (it is cleared further down),
                             // so fire acts on the entry highlighted last frame.
@@ -147,7 +147,7 @@ namespace screen
                                 cmyLim = 2;
                             }
                         }
-                        else if (main.CCanvas.keyHold[12])
+                        else if (Game3.CCanvas.keyHold[12])
                         {
                             if (cmdMsg1.ActionId > 0)
                             {
@@ -158,7 +158,7 @@ namespace screen
                                 cmyLim = 2;
                             }
                         }
-                        else if (!isInputLocked && (main.CCanvas.keyHold[13] || CScreen.IsCommandPressed(cmdMsg2)))
+                        else if (!isInputLocked && (Game3.CCanvas.keyHold[13] || CScreen.IsCommandPressed(cmdMsg2)))
                         {
                             IsActive = false;
                             Notice.Reset();
@@ -185,7 +185,7 @@ namespace screen
                 }
                 cmdLoad = null;
                 // Only in keypad mode with an item selected.
-                if (GameScr.isKhiEnd && !main.CCanvas.HasPointerEvents && indexRow != -1)
+                if (GameScr.isKhiEnd && !Game3.CCanvas.HasPointerEvents && indexRow != -1)
                 {
                     model.Command ct = (model.Command)listcmd.elementAt(indexRow);
                     model.ChatLog entry = model.MenuController.GetInstance().FindEntry(ct.caption);
@@ -199,7 +199,7 @@ namespace screen
                 {
                     // Centres the selected button. With indexRow 5 on 320 px: 5*60+60-160 = 200,
                     // then clamped to [0, xTo].
-                    if ((x = (indexRow * this.WCmd + this.WCmd - main.CCanvas.ScreenWidth / 2)) > xTo)
+                    if ((x = (indexRow * this.WCmd + this.WCmd - Game3.CCanvas.ScreenWidth / 2)) > xTo)
                     {
                         x = xTo;
                     }
@@ -216,24 +216,24 @@ namespace screen
                 }
                 // A release outside the strip while no drag is running closes the menu and
                 // consumes the release.
-                if (!isInputLocked && (main.CCanvas.isPointerJustRelease && !main.CCanvas.IsPointerInArea(xF, yF, curW, HCmd) && !isDownload))
+                if (!isInputLocked && (Game3.CCanvas.isPointerJustRelease && !Game3.CCanvas.IsPointerInArea(xF, yF, curW, HCmd) && !isDownload))
                 {
                     cmtoX = cmdx = 0;
                     isDownload = false;
                     IsActive = false;
-                    main.CCanvas.isPointerJustRelease = false;
+                    Game3.CCanvas.isPointerJustRelease = false;
                     return;
                 }
-                if (main.CCanvas.IsPointerDown)
+                if (Game3.CCanvas.IsPointerDown)
                 {
-                    if (!isDownload && main.CCanvas.IsPointerInArea(xF, yF, curW, HCmd))
+                    if (!isDownload && Game3.CCanvas.IsPointerInArea(xF, yF, curW, HCmd))
                     {
                         // Fills the history with the press X so the first deltas are 0.
                         for (int i = 0; i < cmRun.Length; i++)
                         {
-                            cmRun[i] = main.CCanvas.PointerX;
+                            cmRun[i] = Game3.CCanvas.PointerX;
                         }
-                        cmdx = main.CCanvas.PointerX;
+                        cmdx = Game3.CCanvas.PointerX;
                         isDownload = true;
                         // isUp records that a fling was still running; this press then only stops
                         // it and cannot choose an item.
@@ -246,14 +246,14 @@ namespace screen
                         // Holding still for more than 5 updates selects the button under the
                         // pointer. cmdx = -1000 stops this from firing again. With x 120, pointer
                         // 100 and xF 1: 219/60 = 3.
-                        if (cmtoX > 5 && cmdx == main.CCanvas.PointerX && !isUp)
+                        if (cmtoX > 5 && cmdx == Game3.CCanvas.PointerX && !isUp)
                         {
                             cmdx = -1000;
-                            indexRow = (x + main.CCanvas.PointerX - xF) / this.WCmd;
+                            indexRow = (x + Game3.CCanvas.PointerX - xF) / this.WCmd;
                         }
                         int deltama;
                         // Any movement clears the selection, so a drag never picks an item.
-                        if ((deltama = main.CCanvas.PointerX - cmRun[0]) != 0 && indexRow != -1)
+                        if ((deltama = Game3.CCanvas.PointerX - cmRun[0]) != 0 && indexRow != -1)
                         {
                             indexRow = -1;
                         }
@@ -262,7 +262,7 @@ namespace screen
                         {
                             cmRun[i] = cmRun[i - 1];
                         }
-                        cmRun[0] = main.CCanvas.PointerX;
+                        cmRun[0] = Game3.CCanvas.PointerX;
                         if ((x -= deltama) < 0)
                         {
                             x = 0;
@@ -280,22 +280,22 @@ namespace screen
                         x0 -= deltama;
                     }
                 }
-                if (main.CCanvas.isPointerJustRelease && isDownload)
+                if (Game3.CCanvas.isPointerJustRelease && isDownload)
                 {
                     int deltama;
-                    if ((deltama = (main.CCanvas.PointerX - cmRun[0])) < 0)
+                    if ((deltama = (Game3.CCanvas.PointerX - cmRun[0])) < 0)
                     {
                         deltama = -deltama;
                     }
-                    main.CCanvas.isPointerJustRelease = false;
+                    Game3.CCanvas.isPointerJustRelease = false;
                     // A tap moved under 20 px both in the last step and from the press point. It
                     // selects from the drawn offset x0 and performs 10 updates later.
-                    if (deltama < 20 && CRes.abs(main.CCanvas.PointerX - cmdx) < 20 && !isUp)
+                    if (deltama < 20 && CRes.abs(Game3.CCanvas.PointerX - cmdx) < 20 && !isUp)
                     {
                         cmvx = 0;
                         x = x0;
                         cmdx = -1000;
-                        indexRow = (x + main.CCanvas.PointerX - xF) / this.WCmd;
+                        indexRow = (x + Game3.CCanvas.PointerX - xF) / this.WCmd;
                         cmtoX = 0;
                         cmyLim = 10;
                     }
@@ -320,7 +320,7 @@ namespace screen
                             sbyte addx;
                             // The sum telescopes to PointerX - cmRun[2], the movement over the
                             // last three samples.
-                            if ((deltama = (main.CCanvas.PointerX - cmRun[0]) + (cmRun[0] - cmRun[1]) + (cmRun[1] - cmRun[2])) > 10)
+                            if ((deltama = (Game3.CCanvas.PointerX - cmRun[0]) + (cmRun[0] - cmRun[1]) + (cmRun[1] - cmRun[2])) > 10)
                             {
                                 addx = 10;
                             }
@@ -339,11 +339,11 @@ namespace screen
                     }
                     isDownload = false;
                     cmtoX = 0;
-                    main.CCanvas.isPointerJustRelease = false;
+                    Game3.CCanvas.isPointerJustRelease = false;
                 }
                 // Clears the keys so the screen below does not act on them again.
-                main.CCanvas.ClearKeyHold();
-                main.CCanvas.ClearKeyPressed();
+                Game3.CCanvas.ClearKeyHold();
+                Game3.CCanvas.ClearKeyPressed();
             }
         }
         public void  Draw(mGraphics g)
@@ -355,7 +355,7 @@ namespace screen
                 g.translate(-g.TranslateX, -g.TranslateY);
                 g.translate(-x0, 0);
                 int i;
-                if (main.CCanvas.HasPointerEvents)
+                if (Game3.CCanvas.HasPointerEvents)
                 {
                     for (i = 0; i < listcmd.size(); i++)
                     {
@@ -383,7 +383,7 @@ namespace screen
                                 {
                                     // Blinks: red when nRun mod 10 is 6–9, that is 4 frames in
                                     // every 10.
-                                    if (main.CCanvas.nRun % 10 > 5)
+                                    if (Game3.CCanvas.nRun % 10 > 5)
                                     {
                                         mFont.Tahoma7Red.drawString(g, content[j], xF + i * this.WCmd + this.WCmd / 2 - 2, yS + j * 14, 2);
                                     }
@@ -430,7 +430,7 @@ namespace screen
                             {
                                 if (model.MenuController.GetInstance().HasLabel(content[j]))
                                 {
-                                    if (main.CCanvas.nRun % 10 > 5)
+                                    if (Game3.CCanvas.nRun % 10 > 5)
                                     {
                                         mFont.Tahoma7Red.drawString(g, content[j], xF + i * this.WCmd + this.WCmd / 2 - 2, yS + j * 14, 2);
                                     }
@@ -559,18 +559,18 @@ namespace screen
                 for (idAction = 0; idAction < listcmd.size(); idAction++)
                 {
                     model.Command cm = (model.Command)listcmd.elementAt(idAction);
-                    if (lib.mFont.Tahoma7Yellow.getWidth(cm.caption) > this.WCmd - 8)
+                    if (Library.mFont.Tahoma7Yellow.getWidth(cm.caption) > this.WCmd - 8)
                     {
-                        cm.Options = lib.mFont.Tahoma7Yellow.WrapToArray(cm.caption, this.WCmd - 8);
+                        cm.Options = Library.mFont.Tahoma7Yellow.WrapToArray(cm.caption, this.WCmd - 8);
                     }
                 }
                 // Recomputes the scroll limit and recentres for the new list length, as in Open
                 // and UpdateInput.
-                if ((xTo = (listcmd.size() * this.WCmd - main.CCanvas.ScreenWidth)) < 0)
+                if ((xTo = (listcmd.size() * this.WCmd - Game3.CCanvas.ScreenWidth)) < 0)
                 {
                     xTo = 0;
                 }
-                if ((x = (indexRow * this.WCmd + this.WCmd - main.CCanvas.ScreenWidth / 2)) > xTo)
+                if ((x = (indexRow * this.WCmd + this.WCmd - Game3.CCanvas.ScreenWidth / 2)) > xTo)
                 {
                     x = xTo;
                 }

@@ -1,12 +1,12 @@
 namespace screen
 {
-    using lib;
+    using Library;
     using Auth;
     using System;
 
     public sealed partial class GameScr : CScreen, IAccountClient, model.IActionListener
     {
-        private void DrawSkillDetail(lib.mGraphics g)
+        private void DrawSkillDetail(Library.mGraphics g)
         {
             // Only tab 1 draws the skill list; other tabs draw nothing here.
             if (TabIndex == 1)
@@ -133,7 +133,7 @@ namespace screen
             }
         }
 
-        private void DrawBagPanel(lib.mGraphics g, string[] tabs)
+        private void DrawBagPanel(Library.mGraphics g, string[] tabs)
         {
             try
             {
@@ -150,7 +150,7 @@ namespace screen
             }
         }
 
-        private void DrawItemGrid(lib.mGraphics g, model.Item[] items)
+        private void DrawItemGrid(Library.mGraphics g, model.Item[] items)
         {
             // Integer division: a trailing partial row gets no cell backgrounds, though its items
             // are still drawn at their item.index cell.
@@ -192,7 +192,7 @@ namespace screen
             }
         }
 
-        private void DrawItemIdGrid(lib.mGraphics g, short[] itemIds)
+        private void DrawItemIdGrid(Library.mGraphics g, short[] itemIds)
         {
             Rows = itemIds.Length / Columns;
             Scroller.a(Rows, CellSize, ContentX, ContentY, Columns * CellSize, 5 * CellSize, true, 6);
@@ -233,7 +233,7 @@ namespace screen
             }
         }
 
-        private static void DrawSelector(int x, int y, lib.mGraphics g)
+        private static void DrawSelector(int x, int y, Library.mGraphics g)
         {
             g.drawImage(SelectorImage, x - 5, y - 5, 0);
         }
@@ -291,7 +291,7 @@ namespace screen
             return 0;
         }
 
-        private void DrawShopPanel(lib.mGraphics g, string[] tabs, model.Item[] items)
+        private void DrawShopPanel(Library.mGraphics g, string[] tabs, model.Item[] items)
         {
             try
             {
@@ -299,7 +299,7 @@ namespace screen
                 DrawFramePanel(g, tabs, true);
                 if (items == null)
                 {
-                    main.CCanvas.a((cd_Renamed_Field + 90), (cc_Renamed_Field + 75), g, false);
+                    Game3.CCanvas.a((cd_Renamed_Field + 90), (cc_Renamed_Field + 75), g, false);
                     mFont.Tahoma7BWhite.drawString(g, model.CString.t, cd_Renamed_Field + 90, cc_Renamed_Field + 90, 2);
                 }
                 else
@@ -365,7 +365,7 @@ namespace screen
             }
         }
 
-        private void DrawFramePanel(lib.mGraphics g, string[] tabs, bool showMoney)
+        private void DrawFramePanel(Library.mGraphics g, string[] tabs, bool showMoney)
         {
             UiPainter.DrawFrame(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, cf_Renamed_Field, g);
             if (showMoney)
@@ -377,21 +377,21 @@ namespace screen
                 if (aR_Renamed_Field)
                 {
                     // Blinks: drawn on 5 of every 10 frames, when nRun % 10 is 5 to 9.
-                    if ((main.CCanvas.nRun % 10) > 4)
+                    if ((Game3.CCanvas.nRun % 10) > 4)
                     {
                         mFont.Tahoma7Yellow.drawString(g, model.CString.cc, (int) (cd_Renamed_Field + (ce_Renamed_Field / 2)), (int) ((cc_Renamed_Field + cf_Renamed_Field) - 14), 2);
                     }
                 }
                 else if (IsListOpen)
                 {
-                    if ((main.CCanvas.nRun % 10) > 4)
+                    if ((Game3.CCanvas.nRun % 10) > 4)
                     {
                         mFont.Tahoma7Yellow.drawString(g, model.CString.ca, (int) (cd_Renamed_Field + (ce_Renamed_Field / 2)), (int) ((cc_Renamed_Field + cf_Renamed_Field) - 14), 2);
                     }
                 }
                 else if (IsBagOpen)
                 {
-                    if ((main.CCanvas.nRun % 10) > 4)
+                    if ((Game3.CCanvas.nRun % 10) > 4)
                     {
                         mFont.Tahoma7Yellow.drawString(g, model.CString.cb, (int) (cd_Renamed_Field + (ce_Renamed_Field / 2)), (int) ((cc_Renamed_Field + cf_Renamed_Field) - 14), 2);
                     }
@@ -410,12 +410,12 @@ namespace screen
             g.fillRect(ContentX - 1, ContentY - 1, (Columns * CellSize) + 3, (5 * CellSize) + 3);
         }
 
-        private void DrawItemSlot(lib.mGraphics g, model.Item item, int x, int y)
+        private void DrawItemSlot(Library.mGraphics g, model.Item item, int x, int y)
         {
             this.DrawItemSlotLevel(g, item, x, y, 0, 0);
         }
 
-        private void DrawItemSlotLevel(lib.mGraphics g, model.Item item, int x, int y, int level, int inset)
+        private void DrawItemSlotLevel(Library.mGraphics g, model.Item item, int x, int y, int level, int inset)
         {
             // When item.c() is true, the background and glow are skipped and only the icon is
             // drawn.
@@ -454,8 +454,8 @@ namespace screen
                         // level from 1 up draws it.
                         for (int i = 0; i < this.BandSizes.Length; i++)
                         {
-                            int px = (centerX - (span / 2)) + WobbleX(main.CCanvas.nRun - (i << 2));
-                            int py = (centerY - (span / 2)) + WobbleY(main.CCanvas.nRun - (i << 2));
+                            int px = (centerX - (span / 2)) + WobbleX(Game3.CCanvas.nRun - (i << 2));
+                            int py = (centerY - (span / 2)) + WobbleY(Game3.CCanvas.nRun - (i << 2));
                             g.setColor(this.ActionTexts[index][i]);
                             g.fillRect(px - (this.BandSizes[i] / 2), py - (this.BandSizes[i] / 2), this.BandSizes[i], this.BandSizes[i]);
                         }
@@ -466,8 +466,8 @@ namespace screen
                         {
                             for (int j = 0; j < this.BandSizes.Length; j++)
                             {
-                                int px = (centerX - (span / 2)) + WobbleX(main.CCanvas.nRun - (span << 1) - (j << 2));
-                                int py = (centerY - (span / 2)) + WobbleY(main.CCanvas.nRun - (span << 1) - (j << 2));
+                                int px = (centerX - (span / 2)) + WobbleX(Game3.CCanvas.nRun - (span << 1) - (j << 2));
+                                int py = (centerY - (span / 2)) + WobbleY(Game3.CCanvas.nRun - (span << 1) - (j << 2));
                                 g.setColor(this.ActionTexts[index - 1][j]);
                                 g.fillRect(px - (this.BandSizes[j] / 2), py - (this.BandSizes[j] / 2), this.BandSizes[j], this.BandSizes[j]);
                             }
@@ -487,8 +487,8 @@ namespace screen
                             default:
                                 for (int k = 0; k < this.BandSizes.Length; k++)
                                 {
-                                    int px = (centerX - (span / 2)) + WobbleX(main.CCanvas.nRun - (span << 1) - (k << 2));
-                                    int py = (centerY - (span / 2)) + WobbleY(main.CCanvas.nRun - (span << 1) - (k << 2));
+                                    int px = (centerX - (span / 2)) + WobbleX(Game3.CCanvas.nRun - (span << 1) - (k << 2));
+                                    int py = (centerY - (span / 2)) + WobbleY(Game3.CCanvas.nRun - (span << 1) - (k << 2));
                                     g.setColor(this.ActionTexts[index][k]);
                                     g.fillRect(px - (this.BandSizes[k] / 2), py - (this.BandSizes[k] / 2), this.BandSizes[k], this.BandSizes[k]);
                                 }
@@ -508,8 +508,8 @@ namespace screen
                             default:
                                 for (int m = 0; m < this.BandSizes.Length; m++)
                                 {
-                                    int px = (centerX - (span / 2)) + WobbleX(main.CCanvas.nRun - span - (m << 2));
-                                    int py = (centerY - (span / 2)) + WobbleY(main.CCanvas.nRun - span - (m << 2));
+                                    int px = (centerX - (span / 2)) + WobbleX(Game3.CCanvas.nRun - span - (m << 2));
+                                    int py = (centerY - (span / 2)) + WobbleY(Game3.CCanvas.nRun - span - (m << 2));
                                     g.setColor(this.ActionTexts[index][m]);
                                     g.fillRect(px - (this.BandSizes[m] / 2), py - (this.BandSizes[m] / 2), this.BandSizes[m], this.BandSizes[m]);
                                 }
@@ -534,8 +534,8 @@ namespace screen
                             default:
                                 for (int n = 0; n < this.BandSizes.Length; n++)
                                 {
-                                    int px = (centerX - (span / 2)) + WobbleX(main.CCanvas.nRun - (span * 3) - (n << 2));
-                                    int py = (centerY - (span / 2)) + WobbleY(main.CCanvas.nRun - (span * 3) - (n << 2));
+                                    int px = (centerX - (span / 2)) + WobbleX(Game3.CCanvas.nRun - (span * 3) - (n << 2));
+                                    int py = (centerY - (span / 2)) + WobbleY(Game3.CCanvas.nRun - (span * 3) - (n << 2));
                                     g.setColor(this.ActionTexts[index][n]);
                                     g.fillRect(px - (this.BandSizes[n] / 2), py - (this.BandSizes[n] / 2), this.BandSizes[n], this.BandSizes[n]);
                                 }
@@ -555,7 +555,7 @@ namespace screen
         /// Fills inside the border, with inset shrinking the fill on every side. The color is
         /// 0x2f33 when g_Renamed_Field is false, else 0x1919.
         /// </summary>
-        private static void DrawItemSlotBackground(lib.mGraphics g, model.Item item, int x, int y, int inset)
+        private static void DrawItemSlotBackground(Library.mGraphics g, model.Item item, int x, int y, int inset)
         {
             if (!item.g_Renamed_Field)
             {
@@ -569,7 +569,7 @@ namespace screen
             model.BigImage.Draw(g, 0x9a, x + (CellSize / 2), y + (CellSize / 2), 0, 3);
         }
 
-        private void DrawUpgradePanel(lib.mGraphics g, string[] tabs)
+        private void DrawUpgradePanel(Library.mGraphics g, string[] tabs)
         {
             try
             {
@@ -642,7 +642,7 @@ namespace screen
                     model.BigImage.Draw(g, Animation.Items[cg_Renamed_Field].c2, (slotX + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].a2, (slotY + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].b2, 0, 3);
                     // Advances one frame every second tick. After the last frame the index resets
                     // to 0 and Animation is cleared, which ends the effect.
-                    if (main.CCanvas.nRun % 2 == 0)
+                    if (Game3.CCanvas.nRun % 2 == 0)
                     {
                         cg_Renamed_Field++;
                         if (cg_Renamed_Field >= Animation.Items.Length)
@@ -690,7 +690,7 @@ namespace screen
             }
         }
 
-        private void DrawSellPanel(lib.mGraphics g, string[] tabs)
+        private void DrawSellPanel(Library.mGraphics g, string[] tabs)
         {
             try
             {
@@ -837,7 +837,7 @@ namespace screen
                 if (Animation != null)
                 {
                     model.BigImage.Draw(g, Animation.Items[cg_Renamed_Field].c2, ((ContentX + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].a2) + 1, ((ContentY + (CellSize / 2)) + 9) + Animation.Items[cg_Renamed_Field].b2, 0, 3);
-                    if (main.CCanvas.nRun % 2 == 0)
+                    if (Game3.CCanvas.nRun % 2 == 0)
                     {
                         cg_Renamed_Field++;
                         if (cg_Renamed_Field >= Animation.Items.Length)

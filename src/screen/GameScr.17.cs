@@ -3,8 +3,8 @@
 using System;
 using Library;
 using Game3;
-using state;
-using menu;
+// using state;
+// using menu;
 
 using Auth;
 using model;
@@ -19,37 +19,20 @@ namespace screen
     {
         public static int ScreenWidth;
         public static int ScreenHeight;
-        public static ElementVector<Object> Entries;
-        public static ElementVector<NamedCode> PendingRequests;
-        public static ElementVector<NamedCode> Records;
         public static ClazzInfo[] clazzInfos;
-        private static int CellSize;
         private static int FocusMode;
-        public static int select;
-        public static int CursorRow;
         /// <summary>
         /// Row count of the item panel, passed to SkillPanel.a after the last row. Each row drawn
         /// must bump it once, and wrapped lines are added inside DrawWrappedText.
         /// </summary>
         private static int LineCount;
-        public static int TabIndex;
         Item SelectedItem;
-        private static PanelDrawer SkillPanel;
-        public static PanelDrawer Scroller;
         public static Item[] CraftIngredients;
         private static bool ShowNextLevel;
         private static bool BlinkOn;
         public static bool ShowItemInfo;
         public static bool AltLayout;
-        private static bool HasPetData;
-        private static bool HasMountData;
-        private static bool HasTitleData;
-        private static bool HasFoodData;
-        private static bool IsAddingItems;
-        private static bool IsFilterOpen;
         public static bool IsWidePanel;
-        private static bool IsStepActive;
-        private static bool IsFetchingFirst;
         public static Char CurrentPlayer;
         public String[] AmountTexts;
         private static int layoutIndex;

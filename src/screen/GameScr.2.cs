@@ -6,19 +6,19 @@ namespace screen
 	{
 		public override void input()
 		{
-			if (!main.CCanvas.MenuScreen.c2 && !screen.Notice.IsCountingDown)
+			if (!Game3.CCanvas.MenuScreen.c2 && !screen.Notice.IsCountingDown)
 			{
 				int i;
-				if (main.CCanvas.HasPointerEvents && !screen.ChatScreen.GetInstance().IsOpen && !main.CCanvas.MenuScreen.c2)
+				if (Game3.CCanvas.HasPointerEvents && !screen.ChatScreen.GetInstance().IsOpen && !Game3.CCanvas.MenuScreen.c2)
 				{
 					int clickedIndex = -1;
-					if (main.CCanvas.IsPointerClick)
+					if (Game3.CCanvas.IsPointerClick)
 					{
 						for (i = 0; i < fX2.Length; i++)
 						{
 							// Alert buttons are fixed 100x12 boxes at fX2/fY2 and act only on
 							// release.
-							if (main.CCanvas.IsPointerInRectStrict(fX2[i], fY2[i], 100, 12) && main.CCanvas.isPointerJustRelease)
+							if (Game3.CCanvas.IsPointerInRectStrict(fX2[i], fY2[i], 100, 12) && Game3.CCanvas.isPointerJustRelease)
 							{
 								clickedIndex = i;
 								break;
@@ -82,22 +82,22 @@ namespace screen
 					// Focus is cleared every frame and set again by whichever button the pointer
 					// is over, so the highlight follows the finger.
 					CScreen.SoftKeyFocus = -1;
-					if (main.CCanvas.IsPointerInRectStrict(map.TileMap.c2_Renamed_Field, map.TileMap.MiniMapY, map.TileMap.a2_Renamed_Field, map.TileMap.b2_Renamed_Field))
+					if (Game3.CCanvas.IsPointerInRectStrict(Maps.TileMap.c2_Renamed_Field, Maps.TileMap.MiniMapY, Maps.TileMap.a2_Renamed_Field, Maps.TileMap.b2_Renamed_Field))
 					{
-						if (main.CCanvas.IsPointerClick && main.CCanvas.isPointerJustRelease)
+						if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
 						{
 							ShowMapIfNeeded();
 							handled = true;
 						}
 					}
-					if (main.CCanvas.HasPointerEvents && (!main.CCanvas.MenuScreen.c2 || !main.CCanvas.i_Renamed_Field) && main.CCanvas.ActiveDialog == null && effect.ChatEff.instance == null && !main.CCanvas.MenuScreen.c2 && !HasActivePanel())
+					if (Game3.CCanvas.HasPointerEvents && (!Game3.CCanvas.MenuScreen.c2 || !Game3.CCanvas.i_Renamed_Field) && Game3.CCanvas.ActiveDialog == null && effect.ChatEff.instance == null && !Game3.CCanvas.MenuScreen.c2 && !HasActivePanel())
 					{
-						if (main.CCanvas.IsPointerInRectStrict(sidePanelX, sidePanelY, 34, 34))
+						if (Game3.CCanvas.IsPointerInRectStrict(sidePanelX, sidePanelY, 34, 34))
 						{
 							CScreen.SoftKeyFocus = 15;
-							if (main.CCanvas.IsPointerClick && main.CCanvas.isPointerJustRelease)
+							if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
 							{
-								lib.Music.play(1, 10f);
+								Library.Music.play(1, 10f);
 								screen.ChatScreen.GetInstance().Open(model.CString.gC[0]);
 								handled = true;
 							}
@@ -121,70 +121,70 @@ namespace screen
 									// pressed while the pointer is over it; a pointer-down
 									// anywhere else releases it. Every movement button also calls
 									// ResetTarget.
-									if (main.CCanvas.IsPointerInRectStrict(layoutIndex, eH, 34, 34))
+									if (Game3.CCanvas.IsPointerInRectStrict(layoutIndex, eH, 34, 34))
 									{
 										CScreen.SoftKeyFocus = 3;
-										main.CCanvas.keyPressed[2] = true;
+										Game3.CCanvas.keyPressed[2] = true;
 										ResetTarget();
 										handled = true;
 									}
-									else if (main.CCanvas.IsPointerDown)
+									else if (Game3.CCanvas.IsPointerDown)
 									{
-										main.CCanvas.keyPressed[2] = false;
+										Game3.CCanvas.keyPressed[2] = false;
 									}
-									if (main.CCanvas.IsPointerInRectStrict(layoutIndex - 30, eH, 30, 34))
+									if (Game3.CCanvas.IsPointerInRectStrict(layoutIndex - 30, eH, 30, 34))
 									{
-										main.CCanvas.keyPressed[1] = true;
+										Game3.CCanvas.keyPressed[1] = true;
 										ResetTarget();
 										handled = true;
 									}
-									else if (main.CCanvas.IsPointerDown)
+									else if (Game3.CCanvas.IsPointerDown)
 									{
-										main.CCanvas.keyPressed[1] = false;
+										Game3.CCanvas.keyPressed[1] = false;
 									}
-									if (main.CCanvas.IsPointerInRectStrict(layoutIndex + 34, eH, 30, 34))
+									if (Game3.CCanvas.IsPointerInRectStrict(layoutIndex + 34, eH, 30, 34))
 									{
-										main.CCanvas.keyPressed[3] = true;
+										Game3.CCanvas.keyPressed[3] = true;
 										ResetTarget();
 										handled = true;
 									}
-									else if (main.CCanvas.IsPointerDown)
+									else if (Game3.CCanvas.IsPointerDown)
 									{
-										main.CCanvas.keyPressed[3] = false;
+										Game3.CCanvas.keyPressed[3] = false;
 									}
-									if (main.CCanvas.IsPointerInRectStrict(ey, ez, 34, 34))
+									if (Game3.CCanvas.IsPointerInRectStrict(ey, ez, 34, 34))
 									{
 										CScreen.SoftKeyFocus = 4;
-										main.CCanvas.keyPressed[4] = true;
+										Game3.CCanvas.keyPressed[4] = true;
 										ResetTarget();
 										handled = true;
 									}
-									else if (main.CCanvas.IsPointerDown)
+									else if (Game3.CCanvas.IsPointerDown)
 									{
-										main.CCanvas.keyPressed[4] = false;
+										Game3.CCanvas.keyPressed[4] = false;
 									}
 									// The right button's box reaches 5 px further left and is 40
 									// wide instead of 34.
-									if (main.CCanvas.IsPointerInRectStrict(eC - 5, PendingDelay, 40, 34))
+									if (Game3.CCanvas.IsPointerInRectStrict(eC - 5, PendingDelay, 40, 34))
 									{
 										CScreen.SoftKeyFocus = 6;
-										main.CCanvas.keyPressed[6] = true;
+										Game3.CCanvas.keyPressed[6] = true;
 										ResetTarget();
 										handled = true;
 									}
-									else if (main.CCanvas.IsPointerDown)
+									else if (Game3.CCanvas.IsPointerDown)
 									{
-										main.CCanvas.keyPressed[6] = false;
+										Game3.CCanvas.keyPressed[6] = false;
 									}
 									// The fire button is larger (54x54). It is pressed while
 									// touched and becomes a one-shot keyHold[5] only on release.
-									if (main.CCanvas.IsPointerInRectStrict(eE, eF, 54, 54))
+									if (Game3.CCanvas.IsPointerInRectStrict(eE, eF, 54, 54))
 									{
-										main.CCanvas.keyPressed[5] = true;
+										Game3.CCanvas.keyPressed[5] = true;
 										CScreen.SoftKeyFocus = 5;
-										if (main.CCanvas.isPointerJustRelease)
+										if (Game3.CCanvas.isPointerJustRelease)
 										{
-											main.CCanvas.keyHold[5] = true;
+											Game3.CCanvas.keyHold[5] = true;
 											handled = true;
 										}
 									}
@@ -192,52 +192,52 @@ namespace screen
 							}
 							else
 							{
-								if (main.CCanvas.IsPointerInArea(ey, ez, 34, 34) && main.CCanvas.isPointerJustRelease)
+								if (Game3.CCanvas.IsPointerInArea(ey, ez, 34, 34) && Game3.CCanvas.isPointerJustRelease)
 								{
 									sendMa(0);
-									main.CCanvas.ClearKeyPressed();
+									Game3.CCanvas.ClearKeyPressed();
 								}
-								if (main.CCanvas.IsPointerInArea(layoutIndex, eH, 34, 34) && main.CCanvas.isPointerJustRelease)
+								if (Game3.CCanvas.IsPointerInArea(layoutIndex, eH, 34, 34) && Game3.CCanvas.isPointerJustRelease)
 								{
 									sendMa(1);
-									main.CCanvas.ClearKeyPressed();
+									Game3.CCanvas.ClearKeyPressed();
 								}
-								if (main.CCanvas.IsPointerInArea(eC - 5, PendingDelay, 40, 34) && main.CCanvas.isPointerJustRelease)
+								if (Game3.CCanvas.IsPointerInArea(eC - 5, PendingDelay, 40, 34) && Game3.CCanvas.isPointerJustRelease)
 								{
 									sendMa(2);
-									main.CCanvas.ClearKeyPressed();
+									Game3.CCanvas.ClearKeyPressed();
 								}
 							}
 							if (player.Char.myChar().s > 1)
 							{
-								if (main.CCanvas.IsPointerInRectStrict(eK, eL, 34, 34))
+								if (Game3.CCanvas.IsPointerInRectStrict(eK, eL, 34, 34))
 								{
 									CScreen.SoftKeyFocus = 11;
-									if (main.CCanvas.IsPointerClick && main.CCanvas.isPointerJustRelease)
+									if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
 									{
-										main.CCanvas.keyHold[11] = true;
+										Game3.CCanvas.keyHold[11] = true;
 										handled = true;
 									}
 								}
-								if (main.CCanvas.IsPointerInRectStrict(eI, RetryCount, 34, 34))
+								if (Game3.CCanvas.IsPointerInRectStrict(eI, RetryCount, 34, 34))
 								{
 									CScreen.SoftKeyFocus = 10;
-									if (main.CCanvas.IsPointerClick && main.CCanvas.isPointerJustRelease)
+									if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
 									{
-										lib.Music.play(1, 10f);
-										main.CCanvas.keyHold[10] = true;
+										Library.Music.play(1, 10f);
+										Game3.CCanvas.keyHold[10] = true;
 										handled = true;
 									}
 								}
 								// A tap here calls u(). Holding the same box past the press
 								// timeout opens the item screen further down instead.
-								if (main.CCanvas.IsPointerInRectStrict(eM, eN, 34, 34))
+								if (Game3.CCanvas.IsPointerInRectStrict(eM, eN, 34, 34))
 								{
 									CScreen.SoftKeyFocus = 13;
-									if (main.CCanvas.IsPointerClick && main.CCanvas.isPointerJustRelease)
+									if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().u();
-										lib.Music.play(1, 10f);
+										Library.Music.play(1, 10f);
 										handled = true;
 									}
 								}
@@ -245,21 +245,21 @@ namespace screen
 							// The skill bar needs at least two skills. It is a horizontal strip of
 							// 30 px slots, or, when h_Renamed_Field is false, also a vertical
 							// column of 25 px slots.
-							if (player.Char.myChar().mySkills.size() >= 2 && (main.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], SkillList.Length * 30, 30) || (!main.CCanvas.h_Renamed_Field && main.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], 30, SkillList.Length * 25))))
+							if (player.Char.myChar().mySkills.size() >= 2 && (Game3.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], SkillList.Length * 30, 30) || (!Game3.CCanvas.h_Renamed_Field && Game3.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], 30, SkillList.Length * 25))))
 							{
-								if (main.CCanvas.IsPointerClick && main.CCanvas.isPointerJustRelease)
+								if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
 								{
-									if (!main.CCanvas.h_Renamed_Field)
+									if (!Game3.CCanvas.h_Renamed_Field)
 									{
 										// The slot comes from the press offset. Example:
 										// horizontal bar, PressX 95 with the bar starting at 35
 										// gives (95-35)/30 = 2, the third slot. Vertical slots are
 										// 25 px tall. The index is clamped to the last slot.
-										clickedIndex = (main.CCanvas.PressY - (eR + SlotOffsetsY[0])) / 25;
+										clickedIndex = (Game3.CCanvas.PressY - (eR + SlotOffsetsY[0])) / 25;
 									}
 									else
 									{
-										clickedIndex = (main.CCanvas.PressX - (slotBaseX + SlotOffsetsX[0])) / 30;
+										clickedIndex = (Game3.CCanvas.PressX - (slotBaseX + SlotOffsetsX[0])) / 30;
 									}
 									cycleIndex = clickedIndex;
 									if (select < 0)
@@ -277,13 +277,13 @@ namespace screen
 							}
 							// On release all movement buttons drop, so the character stops when
 							// the finger lifts.
-							if (main.CCanvas.isPointerJustRelease)
+							if (Game3.CCanvas.isPointerJustRelease)
 							{
-								main.CCanvas.keyPressed[1] = false;
-								main.CCanvas.keyPressed[2] = false;
-								main.CCanvas.keyPressed[3] = false;
-								main.CCanvas.keyPressed[4] = false;
-								main.CCanvas.keyPressed[6] = false;
+								Game3.CCanvas.keyPressed[1] = false;
+								Game3.CCanvas.keyPressed[2] = false;
+								Game3.CCanvas.keyPressed[3] = false;
+								Game3.CCanvas.keyPressed[4] = false;
+								Game3.CCanvas.keyPressed[6] = false;
 							}
 							// World picking runs only on a click that no on-screen control claimed
 							// and with no panel, dialog or overlay open. Bosses, NPCs, players and
@@ -292,16 +292,16 @@ namespace screen
 							// item targets an earlier one set in the same tap. So a dropped item
 							// under the finger wins over a player, a player over an NPC, and an
 							// NPC over a boss.
-							if (!handled && !HasActivePanel() && !HasBlockingDialog() && !HasBlockingOverlay() && main.CCanvas.IsPointerClick)
+							if (!handled && !HasActivePanel() && !HasBlockingDialog() && !HasBlockingOverlay() && Game3.CCanvas.IsPointerClick)
 							{
 								for (i = 0; i < bosses.size(); i++)
 								{
-									map.Boss boss = bosses.elementAt(i);
+									Maps.Boss boss = bosses.elementAt(i);
 									// Hit boxes sit on the feet: centred on x and extending upward
 									// from y. For example, a boss at x 200 with width 40 and
 									// height 60 is hit between x 180 and 220, and between y-60 and
 									// y.
-									if (boss.IsOnScreen() && main.CCanvas.a(boss.x - boss.width / 2, boss.y - boss.h_Renamed_Field, boss.width, boss.h_Renamed_Field) && main.CCanvas.isPointerJustRelease)
+									if (boss.IsOnScreen() && Game3.CCanvas.a(boss.x - boss.width / 2, boss.y - boss.h_Renamed_Field, boss.width, boss.h_Renamed_Field) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = boss;
 										player.Char.myChar().q2();
@@ -315,7 +315,7 @@ namespace screen
 								while (i < npcVector.size())
 								{
 									player.NonPlayerCharacter npc = npcVector.elementAt(i);
-									if (npc.m2() && main.CCanvas.a(npc.x - npc.ag / 2, npc.y - npc.aG2, npc.ag, npc.aG2) && main.CCanvas.isPointerJustRelease)
+									if (npc.m2() && Game3.CCanvas.a(npc.x - npc.ag / 2, npc.y - npc.aG2, npc.ag, npc.aG2) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = null;
 										player.Char.myChar().q2();
@@ -331,7 +331,7 @@ namespace screen
 								while (i < charVector.size())
 								{
 									player.Char character = charVector.elementAt(i);
-									if (character.m2() && !character.v2() && main.CCanvas.a(character.x - character.ag / 2, character.y - character.aG2, character.ag, character.aG2) && main.CCanvas.isPointerJustRelease)
+									if (character.m2() && !character.v2() && Game3.CCanvas.a(character.x - character.ag / 2, character.y - character.aG2, character.ag, character.aG2) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = null;
 										player.Char.myChar().q2();
@@ -349,7 +349,7 @@ namespace screen
 									// Dropped items have no size of their own, so they use a fixed
 									// 24x24 box centred over the item and extending above its
 									// position.
-									if (main.CCanvas.a(itemRoi.x - 12, itemRoi.y - 24, 24, 24) && main.CCanvas.isPointerJustRelease)
+									if (Game3.CCanvas.a(itemRoi.x - 12, itemRoi.y - 24, 24, 24) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = null;
 										player.Char.myChar().q2();
@@ -364,7 +364,7 @@ namespace screen
 						}
 					}
 				}
-				if (map.TileMap.mapID != 130 && !IsBossSkillReady())
+				if (Maps.TileMap.mapID != 130 && !IsBossSkillReady())
 				{
 					// This is milliseconds since the Unix epoch. DateTime ticks are 100 ns, the
 					// constant is the tick count at the epoch, and dividing by 10000 turns ticks
@@ -374,7 +374,7 @@ namespace screen
 					bool autoToggled = false;
 					// Any direction key held this frame disarms the pickup state and stops
 					// auto-attack, so manual movement always takes over.
-					if (main.CCanvas.keyHold[2] || main.CCanvas.keyHold[4] || main.CCanvas.keyHold[6] || main.CCanvas.keyHold[1] || main.CCanvas.keyHold[3])
+					if (Game3.CCanvas.keyHold[2] || Game3.CCanvas.keyHold[4] || Game3.CCanvas.keyHold[6] || Game3.CCanvas.keyHold[1] || Game3.CCanvas.keyHold[3])
 					{
 						itemPickupState = 0;
 						if (isAutoAttacking)
@@ -389,7 +389,7 @@ namespace screen
 					// itemBodys[1] present. Once it is armed, a fire press switches auto-attack on
 					// (unless it is already on or state is 14); any other fire press resets
 					// everything and drops the left/right holds.
-					if (main.CCanvas.keyHold[5] && !HasActivePanel())
+					if (Game3.CCanvas.keyHold[5] && !HasActivePanel())
 					{
 						if (itemPickupState == 0)
 						{
@@ -398,7 +398,7 @@ namespace screen
 								if ((player.Char.myChar().actSkill == null || player.Char.myChar().mp >= player.Char.myChar().actSkill.mpUse) && (player.Char.myChar().actSkill != null && (player.Char.myChar().actSkill.info.lvMax <= 0 || player.Char.myChar().actSkill.level != 0) && player.Char.myChar().itemBodys[1] != null) && player.Char.myChar().actBossTD != null)
 								{
 									itemPickupState = 10;
-									main.CCanvas.keyHold[5] = false;
+									Game3.CCanvas.keyHold[5] = false;
 								}
 							}
 						}
@@ -416,8 +416,8 @@ namespace screen
 								player.Char.myChar().bD2 = false;
 								isAutoAttacking = false;
 							}
-							main.CCanvas.keyHold[6] = false;
-							main.CCanvas.keyHold[4] = false;
+							Game3.CCanvas.keyHold[6] = false;
+							Game3.CCanvas.keyHold[4] = false;
 						}
 						// The time is stored on every fire press, so the 800 ms window is always
 						// measured between two consecutive presses.
@@ -429,7 +429,7 @@ namespace screen
 					// by itself, only through a direction key or the reset branch.
 					if (!autoToggled)
 					{
-						if (main.CCanvas.nRun % 10 == 0 && itemPickupState > 0 && (player.Char.myChar().actBossTD != null || player.Char.myChar().actItemRoi != null))
+						if (Game3.CCanvas.nRun % 10 == 0 && itemPickupState > 0 && (player.Char.myChar().actBossTD != null || player.Char.myChar().actItemRoi != null))
 						{
 							RunAutoAttack(true);
 						}
@@ -439,16 +439,16 @@ namespace screen
 						}
 					}
 				}
-				if (main.CCanvas.HasPointerEvents)
+				if (Game3.CCanvas.HasPointerEvents)
 				{
 					// A long press on the eM/eN box, or a held right soft key without a pointer,
 					// opens the item screen, but only when no character list is shown.
-					if (main.CCanvas.IsPointerDown && !main.CCanvas.isPointerJustRelease && main.CCanvas.IsPointerInRectStrict(eM, eN, 34, 34) && !HasTarget && main.CCanvas.IsPointerClick && main.CCanvas.IsPressTimedOut())
+					if (Game3.CCanvas.IsPointerDown && !Game3.CCanvas.isPointerJustRelease && Game3.CCanvas.IsPointerInRectStrict(eM, eN, 34, 34) && !HasTarget && Game3.CCanvas.IsPointerClick && Game3.CCanvas.IsPressTimedOut())
 					{
 						ShowItemScreen();
 					}
 				}
-				else if (main.CCanvas.keyPressed[13] && !HasTarget && main.CCanvas.IsPressTimedOut())
+				else if (Game3.CCanvas.keyPressed[13] && !HasTarget && Game3.CCanvas.IsPressTimedOut())
 				{
 					ShowItemScreen();
 				}
@@ -457,12 +457,12 @@ namespace screen
 					model.Command instance = effect.ChatEff.instance.ActionCommand;
 					// A ChatEff popup takes the fire key first. While it is shown, the screen's
 					// own left, right and center soft keys are not processed.
-					if ((main.CCanvas.keyHold[5] || CScreen.IsCommandPressed(instance)) && instance != null)
+					if ((Game3.CCanvas.keyHold[5] || CScreen.IsCommandPressed(instance)) && instance != null)
 					{
 						// Clearing the release flag stops later checks in this frame from seeing
 						// the same release again.
-						main.CCanvas.isPointerJustRelease = false;
-						main.CCanvas.keyHold[5] = false;
+						Game3.CCanvas.isPointerJustRelease = false;
+						Game3.CCanvas.keyHold[5] = false;
 						CScreen.SoftKeyFocus = -1;
 						if (instance != null)
 						{
@@ -474,44 +474,44 @@ namespace screen
 				{
 					// Soft key 12 is left, 13 right and 5 center. Each one consumes its hold flag
 					// and the pointer click before Perform, so a single touch triggers it once.
-					if (main.CCanvas.keyHold[12] || CScreen.IsCommandPressed(main.CCanvas.curScr.left))
+					if (Game3.CCanvas.keyHold[12] || CScreen.IsCommandPressed(Game3.CCanvas.curScr.left))
 					{
 						if (left != null)
 						{
-							main.CCanvas.isPointerJustRelease = false;
-							main.CCanvas.IsPointerClick = false;
-							main.CCanvas.keyHold[12] = false;
+							Game3.CCanvas.isPointerJustRelease = false;
+							Game3.CCanvas.IsPointerClick = false;
+							Game3.CCanvas.keyHold[12] = false;
 							CScreen.SoftKeyFocus = -1;
 							if (left != null)
 							{
-								lib.Music.play(1, 10f);
+								Library.Music.play(1, 10f);
 								left.Perform();
 							}
 						}
 					}
-					if (main.CCanvas.keyHold[13] || CScreen.IsCommandPressed(main.CCanvas.curScr.right))
+					if (Game3.CCanvas.keyHold[13] || CScreen.IsCommandPressed(Game3.CCanvas.curScr.right))
 					{
 						if (right != null)
 						{
-							main.CCanvas.isPointerJustRelease = false;
-							main.CCanvas.IsPointerClick = false;
-							main.CCanvas.keyHold[13] = false;
+							Game3.CCanvas.isPointerJustRelease = false;
+							Game3.CCanvas.IsPointerClick = false;
+							Game3.CCanvas.keyHold[13] = false;
 							CScreen.SoftKeyFocus = -1;
 							if (right != null)
 							{
-								lib.Music.play(1, 10f);
+								Library.Music.play(1, 10f);
 								right.Perform();
 							}
 						}
 					}
-					if ((main.CCanvas.keyHold[5] || CScreen.IsCommandPressed(main.CCanvas.curScr.center)) && center != null)
+					if ((Game3.CCanvas.keyHold[5] || CScreen.IsCommandPressed(Game3.CCanvas.curScr.center)) && center != null)
 					{
-						main.CCanvas.isPointerJustRelease = false;
-						main.CCanvas.keyHold[5] = false;
+						Game3.CCanvas.isPointerJustRelease = false;
+						Game3.CCanvas.keyHold[5] = false;
 						CScreen.SoftKeyFocus = -1;
 						if (center != null)
 						{
-							lib.Music.play(1, 10f);
+							Library.Music.play(1, 10f);
 							center.Perform();
 						}
 					}
@@ -520,29 +520,29 @@ namespace screen
 				{
 					// With the chat box open, the same three keys drive its Send, Back and Menu
 					// commands instead.
-					if (screen.ChatScreen.GetInstance().SendCommand != null && (main.CCanvas.keyHold[12] || CScreen.IsCommandPressed(screen.ChatScreen.GetInstance().SendCommand)) && screen.ChatScreen.GetInstance().SendCommand != null)
+					if (screen.ChatScreen.GetInstance().SendCommand != null && (Game3.CCanvas.keyHold[12] || CScreen.IsCommandPressed(screen.ChatScreen.GetInstance().SendCommand)) && screen.ChatScreen.GetInstance().SendCommand != null)
 					{
-						lib.Music.play(1, 10f);
+						Library.Music.play(1, 10f);
 						screen.ChatScreen.GetInstance().SendCommand.Perform();
 					}
-					if (screen.ChatScreen.GetInstance().BackCommand != null && (main.CCanvas.keyHold[13] || CScreen.IsCommandPressed(screen.ChatScreen.GetInstance().BackCommand)) && screen.ChatScreen.GetInstance().BackCommand != null)
+					if (screen.ChatScreen.GetInstance().BackCommand != null && (Game3.CCanvas.keyHold[13] || CScreen.IsCommandPressed(screen.ChatScreen.GetInstance().BackCommand)) && screen.ChatScreen.GetInstance().BackCommand != null)
 					{
-						lib.Music.play(1, 10f);
+						Library.Music.play(1, 10f);
 						screen.ChatScreen.GetInstance().BackCommand.Perform();
 					}
-					if (screen.ChatScreen.GetInstance().MenuCommand != null && (main.CCanvas.keyHold[5] || CScreen.IsCommandPressed(screen.ChatScreen.GetInstance().MenuCommand)) && screen.ChatScreen.GetInstance().MenuCommand != null)
+					if (screen.ChatScreen.GetInstance().MenuCommand != null && (Game3.CCanvas.keyHold[5] || CScreen.IsCommandPressed(screen.ChatScreen.GetInstance().MenuCommand)) && screen.ChatScreen.GetInstance().MenuCommand != null)
 					{
-						lib.Music.play(1, 10f);
+						Library.Music.play(1, 10f);
 						screen.ChatScreen.GetInstance().MenuCommand.Perform();
 					}
 				}
 				// Grid over ReceivedValues. Left/right wrap around. Up/down move by dH and stay
 				// put at the edges. The scroll target is the row, select / Columns. For example,
 				// select 12 with 5 columns scrolls to row 2.
-				if (IsAwaitingReply && main.CCanvas.ActiveDialog == null)
+				if (IsAwaitingReply && Game3.CCanvas.ActiveDialog == null)
 				{
 					bool moved = false;
-					if (main.CCanvas.keyHold[4])
+					if (Game3.CCanvas.keyHold[4])
 					{
 						if (--select < 0)
 						{
@@ -550,7 +550,7 @@ namespace screen
 						}
 						moved = true;
 					}
-					else if (main.CCanvas.keyHold[6])
+					else if (Game3.CCanvas.keyHold[6])
 					{
 						if (++select >= ReceivedValues.Length)
 						{
@@ -558,7 +558,7 @@ namespace screen
 						}
 						moved = true;
 					}
-					else if (main.CCanvas.keyHold[8])
+					else if (Game3.CCanvas.keyHold[8])
 					{
 						if (select + dH <= ReceivedValues.Length - 1)
 						{
@@ -566,7 +566,7 @@ namespace screen
 						}
 						moved = true;
 					}
-					else if (main.CCanvas.keyHold[2])
+					else if (Game3.CCanvas.keyHold[2])
 					{
 						if (select - dH >= 0)
 						{
@@ -577,10 +577,10 @@ namespace screen
 					if (moved)
 					{
 						Scroller.a(select / Columns * Scroller.h);
-						main.CCanvas.ClearKeyPressed();
-						main.CCanvas.ClearKeyHold();
+						Game3.CCanvas.ClearKeyPressed();
+						Game3.CCanvas.ClearKeyHold();
 					}
-					if (main.CCanvas.HasPointerEvents)
+					if (Game3.CCanvas.HasPointerEvents)
 					{
 						Auth.Selection selection = Scroller.b();
 						if (selection.IsEnabled || selection.IsVisible)
@@ -588,7 +588,7 @@ namespace screen
 							select = selection.SelectedIndex;
 							if (selection.IsVisible)
 							{
-								lib.Music.play(1, 10f);
+								Library.Music.play(1, 10f);
 							}
 						}
 					}
@@ -626,7 +626,7 @@ namespace screen
 						{
 							// The bag, nearby-player, character and entry lists stop at their
 							// ends. The aO and cU lists (length cH_Renamed_Field) wrap around.
-							if (main.CCanvas.keyHold[8])
+							if (Game3.CCanvas.keyHold[8])
 							{
 								if (++CursorRow >= BagItems.size())
 								{
@@ -634,7 +634,7 @@ namespace screen
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
-							else if (main.CCanvas.keyHold[2])
+							else if (Game3.CCanvas.keyHold[2])
 							{
 								if (--CursorRow < 0)
 								{
@@ -646,7 +646,7 @@ namespace screen
 						}
 						else if (cS_Renamed_Field)
 						{
-							if (main.CCanvas.keyHold[8])
+							if (Game3.CCanvas.keyHold[8])
 							{
 								if (++CursorRow >= NearbyPlayers.size())
 								{
@@ -654,7 +654,7 @@ namespace screen
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
-							else if (main.CCanvas.keyHold[2])
+							else if (Game3.CCanvas.keyHold[2])
 							{
 								if (--CursorRow < 0)
 								{
@@ -666,7 +666,7 @@ namespace screen
 						}
 						else if (aO_Renamed_Field)
 						{
-							if (main.CCanvas.keyHold[8])
+							if (Game3.CCanvas.keyHold[8])
 							{
 								if (++CursorRow >= cH_Renamed_Field)
 								{
@@ -674,7 +674,7 @@ namespace screen
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
-							else if (main.CCanvas.keyHold[2])
+							else if (Game3.CCanvas.keyHold[2])
 							{
 								if (--CursorRow < 0)
 								{
@@ -686,7 +686,7 @@ namespace screen
 						}
 						else if (cU_Renamed_Field)
 						{
-							if (main.CCanvas.keyHold[8])
+							if (Game3.CCanvas.keyHold[8])
 							{
 								if (++CursorRow >= cH_Renamed_Field)
 								{
@@ -694,7 +694,7 @@ namespace screen
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
-							else if (main.CCanvas.keyHold[2])
+							else if (Game3.CCanvas.keyHold[2])
 							{
 								if (--CursorRow < 0)
 								{
@@ -706,7 +706,7 @@ namespace screen
 						}
 						else if (HasTarget)
 						{
-							if (main.CCanvas.keyHold[8])
+							if (Game3.CCanvas.keyHold[8])
 							{
 								if (++CursorRow >= charVector.size())
 								{
@@ -714,7 +714,7 @@ namespace screen
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
-							else if (main.CCanvas.keyHold[2])
+							else if (Game3.CCanvas.keyHold[2])
 							{
 								if (--CursorRow < 0)
 								{
@@ -722,7 +722,7 @@ namespace screen
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
-							if (ActiveCharIndex > 0 && !main.CCanvas.HasPointerEvents)
+							if (ActiveCharIndex > 0 && !Game3.CCanvas.HasPointerEvents)
 							{
 								Scroller.a(CursorRow * Scroller.h);
 							}
@@ -730,7 +730,7 @@ namespace screen
 						}
 						else if (cT_Renamed_Field)
 						{
-							if (main.CCanvas.keyHold[8])
+							if (Game3.CCanvas.keyHold[8])
 							{
 								if (++CursorRow >= Entries.size())
 								{
@@ -738,7 +738,7 @@ namespace screen
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
-							else if (main.CCanvas.keyHold[2])
+							else if (Game3.CCanvas.keyHold[2])
 							{
 								if (--CursorRow < 0)
 								{
@@ -750,7 +750,7 @@ namespace screen
 						}
 						else if (IsTransitioning)
 						{
-							if (main.CCanvas.keyHold[8])
+							if (Game3.CCanvas.keyHold[8])
 							{
 								if (++CursorRow >= Entries.size())
 								{
@@ -758,7 +758,7 @@ namespace screen
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
-							else if (main.CCanvas.keyHold[2])
+							else if (Game3.CCanvas.keyHold[2])
 							{
 								if (--CursorRow < 0)
 								{
@@ -768,7 +768,7 @@ namespace screen
 							}
 							RefreshItemCommands();
 						}
-						if (main.CCanvas.HasPointerEvents && main.CCanvas.ActiveDialog == null && !main.CCanvas.MenuScreen.c2)
+						if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.ActiveDialog == null && !Game3.CCanvas.MenuScreen.c2)
 						{
 							int itemCount = 0;
 							if (cR_Renamed_Field)
@@ -811,7 +811,7 @@ namespace screen
 								}
 								if (CursorRow >= 0 && selection.IsVisible)
 								{
-									lib.Music.play(1, 10f);
+									Library.Music.play(1, 10f);
 								}
 								if (cR_Renamed_Field)
 								{
@@ -841,8 +841,8 @@ namespace screen
 						}
 						// Keys are cleared while a list panel is open so the movement code below
 						// does not also act on them.
-						main.CCanvas.ClearKeyPressed();
-						main.CCanvas.ClearKeyHold();
+						Game3.CCanvas.ClearKeyPressed();
+						Game3.CCanvas.ClearKeyHold();
 					}
 				}
 				HandleInput();
@@ -851,7 +851,7 @@ namespace screen
 				// character (cc2 differs), only tabs 3 to 5 are reachable and they wrap among
 				// themselves. Example: left from 3 goes to 5. For our own character, all tabs in
 				// CString.ck wrap.
-				if (aQ_Renamed_Field && TabIndex != -1 && main.CCanvas.ActiveDialog == null)
+				if (aQ_Renamed_Field && TabIndex != -1 && Game3.CCanvas.ActiveDialog == null)
 				{
 					if (cG_Renamed_Field == 0)
 					{
@@ -861,7 +861,7 @@ namespace screen
 						{
 							left = new model.Command(model.CString.aa, 110221);
 						}
-						if (main.CCanvas.keyHold[8])
+						if (Game3.CCanvas.keyHold[8])
 						{
 							cG_Renamed_Field = 1;
 							select = 0;
@@ -869,7 +869,7 @@ namespace screen
 							Scroller.a();
 							SkillPanel.a();
 						}
-						if (main.CCanvas.keyHold[4])
+						if (Game3.CCanvas.keyHold[4])
 						{
 							select = 0;
 							CursorRow = -1;
@@ -892,7 +892,7 @@ namespace screen
 							}
 							StartBattle();
 						}
-						if (main.CCanvas.keyHold[6])
+						if (Game3.CCanvas.keyHold[6])
 						{
 							select = 0;
 							CursorRow = -1;
@@ -919,7 +919,7 @@ namespace screen
 					}
 					else if (aP_Renamed_Field)
 					{
-						if (main.CCanvas.keyHold[2])
+						if (Game3.CCanvas.keyHold[2])
 						{
 							if (--CursorRow < 0)
 							{
@@ -927,7 +927,7 @@ namespace screen
 							}
 							SkillPanel.a(CursorRow * SkillPanel.h);
 						}
-						else if (main.CCanvas.keyHold[8])
+						else if (Game3.CCanvas.keyHold[8])
 						{
 							if (++CursorRow >= cH_Renamed_Field)
 							{
@@ -941,7 +941,7 @@ namespace screen
 						// Bag grid: left/right wrap over all bagItems slots. Down moves one row
 						// (Columns slots) and stops at the last full row. Up from the first row
 						// returns focus to the tab strip.
-						if (main.CCanvas.keyHold[4])
+						if (Game3.CCanvas.keyHold[4])
 						{
 							if (--select < 0)
 							{
@@ -953,7 +953,7 @@ namespace screen
 							UpdateSoftKeys();
 							Scroller.a(select / Columns * Scroller.h);
 						}
-						else if (main.CCanvas.keyHold[6])
+						else if (Game3.CCanvas.keyHold[6])
 						{
 							if (++select >= player.Char.myChar().bagItems.Length)
 							{
@@ -965,7 +965,7 @@ namespace screen
 							UpdateSoftKeys();
 							Scroller.a(select / Columns * Scroller.h);
 						}
-						else if (main.CCanvas.keyHold[8])
+						else if (Game3.CCanvas.keyHold[8])
 						{
 							if (select + Columns <= player.Char.myChar().bagItems.Length - 1)
 							{
@@ -977,7 +977,7 @@ namespace screen
 							UpdateSoftKeys();
 							Scroller.a(select / Columns * Scroller.h);
 						}
-						else if (main.CCanvas.keyHold[2])
+						else if (Game3.CCanvas.keyHold[2])
 						{
 							if (select >= 0 && select < Columns)
 							{
@@ -1000,7 +1000,7 @@ namespace screen
 						// Skill tab: up at CursorRow -1 returns to the strip. Left/right change
 						// the selected skill with wrap-around and restart the detail list at row
 						// 0. Down enters the detail list or cycles its rows.
-						if (main.CCanvas.keyHold[2])
+						if (Game3.CCanvas.keyHold[2])
 						{
 							if (cG_Renamed_Field == 1 && CursorRow == -1)
 							{
@@ -1012,9 +1012,9 @@ namespace screen
 							}
 							SkillPanel.a(CursorRow * SkillPanel.h);
 						}
-						else if (!main.CCanvas.keyHold[8])
+						else if (!Game3.CCanvas.keyHold[8])
 						{
-							if (main.CCanvas.keyHold[4])
+							if (Game3.CCanvas.keyHold[4])
 							{
 								CursorRow = -1;
 								if (cG_Renamed_Field == 1 && --select < 0)
@@ -1029,7 +1029,7 @@ namespace screen
 								SkillPanel.a();
 								CursorRow = 0;
 							}
-							else if (main.CCanvas.keyHold[6])
+							else if (Game3.CCanvas.keyHold[6])
 							{
 								CursorRow = -1;
 								if (cG_Renamed_Field == 1 && ++select >= player.Char.myChar().mInfo.skills.Length)
@@ -1069,11 +1069,11 @@ namespace screen
 					{
 						// This tab moves cG_Renamed_Field itself over rows 1 to 4, and down wraps
 						// from 4 back to 1. Up from row 1 reaches 0, which is the tab strip.
-						if (main.CCanvas.keyHold[2])
+						if (Game3.CCanvas.keyHold[2])
 						{
 							cG_Renamed_Field--;
 						}
-						else if (main.CCanvas.keyHold[8])
+						else if (Game3.CCanvas.keyHold[8])
 						{
 							if (++cG_Renamed_Field >= 5)
 							{
@@ -1091,7 +1091,7 @@ namespace screen
 						{
 							CursorRow = 0;
 						}
-						if (main.CCanvas.keyHold[2])
+						if (Game3.CCanvas.keyHold[2])
 						{
 							if (CursorRow == 0)
 							{
@@ -1104,7 +1104,7 @@ namespace screen
 							}
 							Scroller.a(CursorRow * Scroller.h);
 						}
-						else if (main.CCanvas.keyHold[8])
+						else if (Game3.CCanvas.keyHold[8])
 						{
 							if (++CursorRow >= cH_Renamed_Field)
 							{
@@ -1125,54 +1125,54 @@ namespace screen
 						{
 							if (select == 9)
 							{
-								if (main.CCanvas.keyHold[2])
+								if (Game3.CCanvas.keyHold[2])
 								{
 									select -= 2;
 								}
-								else if (main.CCanvas.keyHold[8])
+								else if (Game3.CCanvas.keyHold[8])
 								{
 									select = 15;
 								}
-								else if (main.CCanvas.keyHold[4])
+								else if (Game3.CCanvas.keyHold[4])
 								{
 									select--;
 								}
-								else if (main.CCanvas.keyHold[6])
+								else if (Game3.CCanvas.keyHold[6])
 								{
 									select++;
 								}
 							}
 							else if (select == 10)
 							{
-								if (main.CCanvas.keyHold[2])
+								if (Game3.CCanvas.keyHold[2])
 								{
 									select -= 2;
 								}
-								else if (main.CCanvas.keyHold[4])
+								else if (Game3.CCanvas.keyHold[4])
 								{
 									select--;
 								}
-								else if (main.CCanvas.keyHold[6] || main.CCanvas.keyHold[8])
+								else if (Game3.CCanvas.keyHold[6] || Game3.CCanvas.keyHold[8])
 								{
 									select++;
 								}
 							}
 							else if (select == 15)
 							{
-								if (main.CCanvas.keyHold[2])
+								if (Game3.CCanvas.keyHold[2])
 								{
 									select = 9;
 								}
-								else if (main.CCanvas.keyHold[4])
+								else if (Game3.CCanvas.keyHold[4])
 								{
 									select--;
 								}
-								else if (main.CCanvas.keyHold[8] || main.CCanvas.keyHold[6])
+								else if (Game3.CCanvas.keyHold[8] || Game3.CCanvas.keyHold[6])
 								{
 									select = 0;
 								}
 							}
-							else if (main.CCanvas.keyHold[2])
+							else if (Game3.CCanvas.keyHold[2])
 							{
 								if (select <= 1)
 								{
@@ -1184,21 +1184,21 @@ namespace screen
 									select -= 2;
 								}
 							}
-							else if (main.CCanvas.keyHold[8])
+							else if (Game3.CCanvas.keyHold[8])
 							{
 								if ((select += 2) > 15)
 								{
 									select = 0;
 								}
 							}
-							else if (main.CCanvas.keyHold[4])
+							else if (Game3.CCanvas.keyHold[4])
 							{
 								if (--select < 0)
 								{
 									select = 15;
 								}
 							}
-							else if (main.CCanvas.keyHold[6])
+							else if (Game3.CCanvas.keyHold[6])
 							{
 								if (++select > 11)
 								{
@@ -1206,9 +1206,9 @@ namespace screen
 								}
 							}
 						}
-						else if (!main.CCanvas.keyHold[2] && !main.CCanvas.keyHold[4])
+						else if (!Game3.CCanvas.keyHold[2] && !Game3.CCanvas.keyHold[4])
 						{
-							if (main.CCanvas.keyHold[6] || main.CCanvas.keyHold[8])
+							if (Game3.CCanvas.keyHold[6] || Game3.CCanvas.keyHold[8])
 							{
 								select++;
 							}
@@ -1229,7 +1229,7 @@ namespace screen
 					{
 						// There are five positions, 0 to 4. Down cycles 0 to 3, so 4 is reachable
 						// only sideways. Up from 0 or 4 returns to the tab strip.
-						if (main.CCanvas.keyHold[2])
+						if (Game3.CCanvas.keyHold[2])
 						{
 							if (select == 4)
 							{
@@ -1243,7 +1243,7 @@ namespace screen
 							}
 							UpdateSoftKeys();
 						}
-						else if (main.CCanvas.keyHold[4])
+						else if (Game3.CCanvas.keyHold[4])
 						{
 							if (select >= 2 && select != 4)
 							{
@@ -1255,7 +1255,7 @@ namespace screen
 							}
 							UpdateSoftKeys();
 						}
-						else if (main.CCanvas.keyHold[6])
+						else if (Game3.CCanvas.keyHold[6])
 						{
 							if (select < 2)
 							{
@@ -1267,7 +1267,7 @@ namespace screen
 							}
 							UpdateSoftKeys();
 						}
-						else if (main.CCanvas.keyHold[8])
+						else if (Game3.CCanvas.keyHold[8])
 						{
 							if (++select >= 4)
 							{
@@ -1276,21 +1276,21 @@ namespace screen
 							UpdateSoftKeys();
 						}
 					}
-					if (main.CCanvas.HasPointerEvents)
+					if (Game3.CCanvas.HasPointerEvents)
 					{
 						HandleInput2();
 					}
 					// Every key is consumed while the tabbed panel is open, so the character below
 					// does not move or attack.
-					main.CCanvas.ClearKeyPressed();
-					main.CCanvas.ClearKeyHold();
+					Game3.CCanvas.ClearKeyPressed();
+					Game3.CCanvas.ClearKeyHold();
 				}
 				as_Renamed();
 				if (cQ_Renamed_Field)
 				{
 					if (cG_Renamed_Field == 0)
 					{
-						if (cG_Renamed_Field == 0 && main.CCanvas.keyHold[8])
+						if (cG_Renamed_Field == 0 && Game3.CCanvas.keyHold[8])
 						{
 							cG_Renamed_Field = 1;
 							CursorRow = -1;
@@ -1304,7 +1304,7 @@ namespace screen
 						{
 							CursorRow = 0;
 						}
-						if (main.CCanvas.keyHold[2])
+						if (Game3.CCanvas.keyHold[2])
 						{
 							if (CursorRow == 0)
 							{
@@ -1317,7 +1317,7 @@ namespace screen
 							}
 							Scroller.a(CursorRow * Scroller.h);
 						}
-						else if (main.CCanvas.keyHold[8])
+						else if (Game3.CCanvas.keyHold[8])
 						{
 							if (++CursorRow >= cH_Renamed_Field)
 							{
@@ -1326,7 +1326,7 @@ namespace screen
 							Scroller.a(CursorRow * Scroller.h);
 						}
 					}
-					if (main.CCanvas.HasPointerEvents)
+					if (Game3.CCanvas.HasPointerEvents)
 					{
 						Auth.Selection selection = Scroller.b();
 						if (selection.IsEnabled || selection.IsVisible)
@@ -1341,9 +1341,9 @@ namespace screen
 				// Any held key clears myMove, so a key press overrides it.
 				if (player.Char.myChar().myMove != null)
 				{
-					for (int key = 0; key < main.CCanvas.keyHold.Length; key++)
+					for (int key = 0; key < Game3.CCanvas.keyHold.Length; key++)
 					{
-						if (main.CCanvas.keyHold[key])
+						if (Game3.CCanvas.keyHold[key])
 						{
 							player.Char.myChar().myMove = null;
 							break;
@@ -1353,10 +1353,10 @@ namespace screen
 				// Typed characters go to the open chat field. The back key label follows whether
 				// the field is empty. keyAsciiPress is zeroed so the hotkey code below does not
 				// treat the same character as a skill key.
-				if (screen.ChatScreen.GetInstance().IsOpen && main.CCanvas.keyAsciiPress != 0)
+				if (screen.ChatScreen.GetInstance().IsOpen && Game3.CCanvas.keyAsciiPress != 0)
 				{
 					screen.ChatScreen chat = screen.ChatScreen.GetInstance();
-					i = main.CCanvas.keyAsciiPress;
+					i = Game3.CCanvas.keyAsciiPress;
 					if (chat.IsOpen)
 					{
 						chat.ChatField.keyPressed(i);
@@ -1369,45 +1369,45 @@ namespace screen
 					{
 						chat.BackCommand.a_Renamed_Field = model.CString.S;
 					}
-					main.CCanvas.keyAsciiPress = 0;
+					Game3.CCanvas.keyAsciiPress = 0;
 				}
 				// While dO is set, all keys are consumed here and movement and hotkeys are
 				// skipped.
 				if (dO)
 				{
-					main.CCanvas.ClearKeyPressed();
-					main.CCanvas.ClearKeyHold();
+					Game3.CCanvas.ClearKeyPressed();
+					Game3.CCanvas.ClearKeyHold();
 					return;
 				}
-				if (!main.CCanvas.MenuScreen.c2 && !HasBlockingOverlay() && !player.Char.w2)
+				if (!Game3.CCanvas.MenuScreen.c2 && !HasBlockingOverlay() && !player.Char.w2)
 				{
-					if (main.CCanvas.keyHold[10])
+					if (Game3.CCanvas.keyHold[10])
 					{
-						main.CCanvas.keyHold[10] = false;
+						Game3.CCanvas.keyHold[10] = false;
 						CheckBagFlag();
-						main.CCanvas.ClearKeyHold();
+						Game3.CCanvas.ClearKeyHold();
 					}
-					if (main.CCanvas.keyHold[11])
+					if (Game3.CCanvas.keyHold[11])
 					{
-						main.CCanvas.keyHold[11] = false;
+						Game3.CCanvas.keyHold[11] = false;
 						CheckBagCharm();
-						main.CCanvas.ClearKeyHold();
+						Game3.CCanvas.ClearKeyHold();
 					}
 					// On a QWERTY keyboard, '6' and '7' (ASCII 54, 55) do the same as buttons 10
 					// and 11.
-					if (main.CCanvas.keyAsciiPress != 0 && lib.TField.isQwerty)
+					if (Game3.CCanvas.keyAsciiPress != 0 && Library.TField.isQwerty)
 					{
-						if (main.CCanvas.keyAsciiPress == 54)
+						if (Game3.CCanvas.keyAsciiPress == 54)
 						{
 							CheckBagFlag();
-							main.CCanvas.keyAsciiPress = 0;
-							main.CCanvas.ClearKeyHold();
+							Game3.CCanvas.keyAsciiPress = 0;
+							Game3.CCanvas.ClearKeyHold();
 						}
-						else if (main.CCanvas.keyAsciiPress == 55)
+						else if (Game3.CCanvas.keyAsciiPress == 55)
 						{
 							CheckBagCharm();
-							main.CCanvas.keyAsciiPress = 0;
-							main.CCanvas.ClearKeyHold();
+							Game3.CCanvas.keyAsciiPress = 0;
+							Game3.CCanvas.ClearKeyHold();
 						}
 					}
 					// When bJ2 is set, none of the movement or hotkey handling below runs.
@@ -1417,12 +1417,12 @@ namespace screen
 						{
 							if (player.Char.myChar().state == 1)
 							{
-								if (main.CCanvas.keyHold[5])
+								if (Game3.CCanvas.keyHold[5])
 								{
-									main.CCanvas.keyHold[5] = false;
+									Game3.CCanvas.keyHold[5] = false;
 									RunAutoAttack(false);
 								}
-								else if (main.CCanvas.keyPressed[2])
+								else if (Game3.CCanvas.keyPressed[2])
 								{
 									// While bD2 (auto-attack) or bF2 is set, the direction keys do
 									// not start walking from this state.
@@ -1431,7 +1431,7 @@ namespace screen
 										ResetMoveState(0);
 									}
 								}
-								else if (main.CCanvas.keyPressed[1])
+								else if (Game3.CCanvas.keyPressed[1])
 								{
 									player.Char.myChar().moveLR = -1;
 									if (!player.Char.myChar().bD2 && !player.Char.myChar().bF2)
@@ -1439,7 +1439,7 @@ namespace screen
 										ResetMoveState(-4);
 									}
 								}
-								else if (main.CCanvas.keyPressed[3])
+								else if (Game3.CCanvas.keyPressed[3])
 								{
 									player.Char.myChar().moveLR = 1;
 									if (!player.Char.myChar().bD2 && !player.Char.myChar().bF2)
@@ -1447,7 +1447,7 @@ namespace screen
 										ResetMoveState(4);
 									}
 								}
-								else if (main.CCanvas.keyPressed[4])
+								else if (Game3.CCanvas.keyPressed[4])
 								{
 									player.Char.myChar().aL2 = false;
 									if (player.Char.myChar().moveLR == 1)
@@ -1460,7 +1460,7 @@ namespace screen
 										player.Char.myChar().bX2 = -player.Char.myChar().Speed;
 									}
 								}
-								else if (main.CCanvas.keyPressed[6])
+								else if (Game3.CCanvas.keyPressed[6])
 								{
 									player.Char.myChar().aL2 = false;
 									if (player.Char.myChar().moveLR == -1)
@@ -1476,18 +1476,18 @@ namespace screen
 							}
 							else if (player.Char.myChar().state == 2)
 							{
-								if (main.CCanvas.keyHold[5])
+								if (Game3.CCanvas.keyHold[5])
 								{
-									main.CCanvas.keyHold[5] = false;
+									Game3.CCanvas.keyHold[5] = false;
 									RunAutoAttack(false);
 								}
-								else if (main.CCanvas.keyPressed[2])
+								else if (Game3.CCanvas.keyPressed[2])
 								{
 									player.Char.myChar().bY2 = (player.Char.myChar().ak ? (-10) : (-8));
 									player.Char.myChar().state = 3;
 									player.Char.myChar().bZ2 = 0;
 								}
-								else if (main.CCanvas.keyPressed[1])
+								else if (Game3.CCanvas.keyPressed[1])
 								{
 									player.Char.myChar().moveLR = -1;
 									player.Char.myChar().bY2 = (player.Char.myChar().ak ? (-10) : (-8));
@@ -1495,7 +1495,7 @@ namespace screen
 									player.Char.myChar().state = 3;
 									player.Char.myChar().bZ2 = 0;
 								}
-								else if (main.CCanvas.keyPressed[3])
+								else if (Game3.CCanvas.keyPressed[3])
 								{
 									player.Char.myChar().moveLR = 1;
 									player.Char.myChar().bY2 = (player.Char.myChar().ak ? (-10) : (-8));
@@ -1505,7 +1505,7 @@ namespace screen
 								}
 								else
 								{
-									if (main.CCanvas.keyPressed[4])
+									if (Game3.CCanvas.keyPressed[4])
 									{
 										if (player.Char.myChar().moveLR == 1)
 										{
@@ -1516,7 +1516,7 @@ namespace screen
 											player.Char.myChar().bX2 = -player.Char.myChar().Speed;
 										}
 									}
-									else if (main.CCanvas.keyPressed[6])
+									else if (Game3.CCanvas.keyPressed[6])
 									{
 										if (player.Char.myChar().moveLR == -1)
 										{
@@ -1531,15 +1531,15 @@ namespace screen
 							}
 							else if (player.Char.myChar().state == 3)
 							{
-								if (main.CCanvas.keyHold[5])
+								if (Game3.CCanvas.keyHold[5])
 								{
-									main.CCanvas.keyHold[5] = false;
+									Game3.CCanvas.keyHold[5] = false;
 									RunAutoAttack(false);
 								}
 								// In every movement state, pressing against the facing direction
 								// first only turns the character (moveLR flips). Motion starts on
 								// the next press in that direction.
-								if (main.CCanvas.keyPressed[4] || main.CCanvas.keyPressed[1])
+								if (Game3.CCanvas.keyPressed[4] || Game3.CCanvas.keyPressed[1])
 								{
 									if (player.Char.myChar().moveLR == 1)
 									{
@@ -1550,7 +1550,7 @@ namespace screen
 										player.Char.myChar().bX2 = -player.Char.myChar().Speed;
 									}
 								}
-								else if (main.CCanvas.keyPressed[6] || main.CCanvas.keyPressed[3])
+								else if (Game3.CCanvas.keyPressed[6] || Game3.CCanvas.keyPressed[3])
 								{
 									if (player.Char.myChar().moveLR == -1)
 									{
@@ -1565,7 +1565,7 @@ namespace screen
 								// per airborne phase (bZ2 counts it). It is allowed only after the
 								// upward speed has decayed above -4. The first jump starts at -10
 								// or -8 and the second at -7.
-								if ((main.CCanvas.keyPressed[2] || main.CCanvas.keyPressed[1] || main.CCanvas.keyPressed[3]) && (player.Char.myChar().ak && player.Char.myChar().bZ2 == 0 && player.Char.myChar().bY2 > -4))
+								if ((Game3.CCanvas.keyPressed[2] || Game3.CCanvas.keyPressed[1] || Game3.CCanvas.keyPressed[3]) && (player.Char.myChar().ak && player.Char.myChar().bZ2 == 0 && player.Char.myChar().bY2 > -4))
 								{
 									player.Char.myChar().bZ2++;
 									player.Char.myChar().bY2 = -7;
@@ -1573,16 +1573,16 @@ namespace screen
 							}
 							else if (player.Char.myChar().state == 4)
 							{
-								if (main.CCanvas.keyHold[5])
+								if (Game3.CCanvas.keyHold[5])
 								{
-									main.CCanvas.keyHold[5] = false;
+									Game3.CCanvas.keyHold[5] = false;
 									RunAutoAttack(false);
 								}
-								if (main.CCanvas.keyHold[2])
+								if (Game3.CCanvas.keyHold[2])
 								{
-									main.CCanvas.ClearKeyHold();
+									Game3.CCanvas.ClearKeyHold();
 								}
-								if (main.CCanvas.keyPressed[4])
+								if (Game3.CCanvas.keyPressed[4])
 								{
 									if (player.Char.myChar().moveLR == 1)
 									{
@@ -1593,7 +1593,7 @@ namespace screen
 										player.Char.myChar().bX2 = -player.Char.myChar().Speed;
 									}
 								}
-								else if (main.CCanvas.keyPressed[6])
+								else if (Game3.CCanvas.keyPressed[6])
 								{
 									if (player.Char.myChar().moveLR == -1)
 									{
@@ -1607,12 +1607,12 @@ namespace screen
 							}
 							else if (player.Char.myChar().state == 10)
 							{
-								if (main.CCanvas.keyHold[5])
+								if (Game3.CCanvas.keyHold[5])
 								{
-									main.CCanvas.keyHold[5] = false;
+									Game3.CCanvas.keyHold[5] = false;
 									RunAutoAttack(false);
 								}
-								if (main.CCanvas.keyPressed[2])
+								if (Game3.CCanvas.keyPressed[2])
 								{
 									// States 10 and 11 always jump at -10, whatever ak is, and
 									// state 10 walks at a fixed 5 instead of Speed.
@@ -1620,7 +1620,7 @@ namespace screen
 									player.Char.myChar().state = 3;
 									player.Char.myChar().bZ2 = 0;
 								}
-								else if (main.CCanvas.keyPressed[4])
+								else if (Game3.CCanvas.keyPressed[4])
 								{
 									if (player.Char.myChar().moveLR == 1)
 									{
@@ -1631,7 +1631,7 @@ namespace screen
 										player.Char.myChar().bX2 = -5;
 									}
 								}
-								else if (main.CCanvas.keyPressed[6])
+								else if (Game3.CCanvas.keyPressed[6])
 								{
 									if (player.Char.myChar().moveLR == -1)
 									{
@@ -1645,11 +1645,11 @@ namespace screen
 							}
 							else if (player.Char.myChar().state == 7)
 							{
-								if (main.CCanvas.keyHold[5])
+								if (Game3.CCanvas.keyHold[5])
 								{
-									main.CCanvas.keyHold[5] = false;
+									Game3.CCanvas.keyHold[5] = false;
 								}
-								if (main.CCanvas.keyPressed[4])
+								if (Game3.CCanvas.keyPressed[4])
 								{
 									if (player.Char.myChar().moveLR == 1)
 									{
@@ -1662,7 +1662,7 @@ namespace screen
 										player.Char.myChar().bX2 = -player.Char.myChar().Speed + 2;
 									}
 								}
-								else if (main.CCanvas.keyPressed[6])
+								else if (Game3.CCanvas.keyPressed[6])
 								{
 									if (player.Char.myChar().moveLR == -1)
 									{
@@ -1676,12 +1676,12 @@ namespace screen
 							}
 							else if (player.Char.myChar().state == 11)
 							{
-								if (main.CCanvas.keyHold[5])
+								if (Game3.CCanvas.keyHold[5])
 								{
-									main.CCanvas.keyHold[5] = false;
+									Game3.CCanvas.keyHold[5] = false;
 									RunAutoAttack(false);
 								}
-								if (main.CCanvas.keyPressed[2])
+								if (Game3.CCanvas.keyPressed[2])
 								{
 									player.Char.myChar().bY2 = -10;
 									player.Char.myChar().state = 3;
@@ -1690,9 +1690,9 @@ namespace screen
 							}
 							// A held down key cycles to the next skill, unless the typed character
 							// this frame is '8' (ASCII 56).
-							if (main.CCanvas.keyHold[8] && main.CCanvas.keyAsciiPress != 56)
+							if (Game3.CCanvas.keyHold[8] && Game3.CCanvas.keyAsciiPress != 56)
 							{
-								main.CCanvas.keyHold[8] = false;
+								Game3.CCanvas.keyHold[8] = false;
 								CycleNextSkill();
 							}
 						}
@@ -1703,9 +1703,9 @@ namespace screen
 						// Typed '1' to '5' (ASCII 49 to 53) fire hotkey slots em[0] to em[4]. An
 						// empty slot does nothing but still sets cD_Renamed_Field. Any other
 						// character opens chat with that character as the first input.
-						if (main.CCanvas.keyAsciiPress != 0)
+						if (Game3.CCanvas.keyAsciiPress != 0)
 						{
-							if (main.CCanvas.keyAsciiPress == 49)
+							if (Game3.CCanvas.keyAsciiPress == 49)
 							{
 								cD_Renamed_Field = true;
 								if (em[0] != null)
@@ -1713,7 +1713,7 @@ namespace screen
 									useSkill(em[0], true);
 								}
 							}
-							else if (main.CCanvas.keyAsciiPress == 50)
+							else if (Game3.CCanvas.keyAsciiPress == 50)
 							{
 								cD_Renamed_Field = true;
 								if (em[1] != null)
@@ -1721,7 +1721,7 @@ namespace screen
 									useSkill(em[1], true);
 								}
 							}
-							else if (main.CCanvas.keyAsciiPress == 51)
+							else if (Game3.CCanvas.keyAsciiPress == 51)
 							{
 								cD_Renamed_Field = true;
 								if (em[2] != null)
@@ -1729,7 +1729,7 @@ namespace screen
 									useSkill(em[2], true);
 								}
 							}
-							else if (main.CCanvas.keyAsciiPress == 52)
+							else if (Game3.CCanvas.keyAsciiPress == 52)
 							{
 								cD_Renamed_Field = true;
 								if (em[3] != null)
@@ -1737,7 +1737,7 @@ namespace screen
 									useSkill(em[3], true);
 								}
 							}
-							else if (main.CCanvas.keyAsciiPress == 53)
+							else if (Game3.CCanvas.keyAsciiPress == 53)
 							{
 								cD_Renamed_Field = true;
 								if (em[4] != null)
@@ -1747,12 +1747,12 @@ namespace screen
 							}
 							else
 							{
-								screen.ChatScreen.GetInstance().StartInput(main.CCanvas.keyAsciiPress, this, model.CString.gC[0]);
+								screen.ChatScreen.GetInstance().StartInput(Game3.CCanvas.keyAsciiPress, this, model.CString.gC[0]);
 							}
-							main.CCanvas.keyAsciiPress = 0;
+							Game3.CCanvas.keyAsciiPress = 0;
 						}
 						// Holds are cleared at the end so each held key acts only once.
-						main.CCanvas.ClearKeyHold();
+						Game3.CCanvas.ClearKeyHold();
 					}
 				}
 			}

@@ -980,6 +980,10 @@ namespace screen {
             {
                 this.region = region;
             }
+
+            public void Run()
+            {
+            }
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
-using lib;
+using Library;
 using model;
-using main;
+using Game3;
 
 namespace screen
 {
@@ -18,14 +18,14 @@ namespace screen
 
         public override void show()
         {
-            GameScr.ScreenHeight = main.CCanvas.ScreenHeight;
-            if (main.CCanvas.BgType == 2)
+            GameScr.ScreenHeight = Game3.CCanvas.ScreenHeight;
+            if (Game3.CCanvas.BgType == 2)
             {
-                main.CCanvas.SetBackgroundType(0);
+                Game3.CCanvas.SetBackgroundType(0);
             }
             else
             {
-                main.CCanvas.SetBackgroundType((int)map.TileMap.SignedState);
+                Game3.CCanvas.SetBackgroundType((int)Maps.TileMap.SignedState);
             }
             base.show();
             if (GameScr.instance != null)
@@ -34,53 +34,53 @@ namespace screen
             }
             // The background state comes from the current Unix-time milliseconds mod 9, with 5 and
             // 6 replaced by 4. The background type above was set from the previous value.
-            if ((map.TileMap.SignedState = (sbyte)((System.DateTime.Now.Ticks - 621355968000000000L) / 10000L % 9L)) == 5 || map.TileMap.SignedState == 6)
+            if ((Maps.TileMap.SignedState = (sbyte)((System.DateTime.Now.Ticks - 621355968000000000L) / 10000L % 9L)) == 5 || Maps.TileMap.SignedState == 6)
             {
-                map.TileMap.SignedState = 4;
+                Maps.TileMap.SignedState = 4;
             }
             GameScr.Prepare(true);
             GameScr.CameraX = 100;
             w = 170;
             h = 175;
             // Small screens use a smaller panel.
-            if (main.CCanvas.ScreenWidth == 128 || main.CCanvas.ScreenHeight <= 208)
+            if (Game3.CCanvas.ScreenWidth == 128 || Game3.CCanvas.ScreenHeight <= 208)
             {
                 w = 126;
                 h = 160;
             }
-            x = main.CCanvas.ScreenWidth / 2 - w / 2;
-            y = main.CCanvas.ScreenHeight / 2 - h / 2;
-            if (main.CCanvas.ScreenHeight <= 250)
+            x = Game3.CCanvas.ScreenWidth / 2 - w / 2;
+            y = Game3.CCanvas.ScreenHeight / 2 - h / 2;
+            if (Game3.CCanvas.ScreenHeight <= 250)
             {
                 y -= 10;
             }
             // On touch screens the centre caption is empty; tapping a row acts instead.
-            center = new model.Command(main.CCanvas.HasPointerEvents ? "" : CString.SELECT, (model.IActionListener)this, 1000, (object)null);
-            right = new model.Command(CString.BACK, (model.IActionListener)main.CCanvas.instance, 8885, (object)null);
+            center = new model.Command(Game3.CCanvas.HasPointerEvents ? "" : CString.SELECT, (model.IActionListener)this, 1000, (object)null);
+            right = new model.Command(CString.BACK, (model.IActionListener)Game3.CCanvas.instance, 8885, (object)null);
             // -1 leaves no row highlighted until the user taps.
             selected = -1;
-            if (!main.CCanvas.HasPointerEvents)
+            if (!Game3.CCanvas.HasPointerEvents)
             {
                 selected = 0;
             }
-            if (main.CCanvas.HasPointerEvents && main.CCanvas.ScreenWidth >= 320)
+            if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.ScreenWidth >= 320)
             {
-                center.X = main.CCanvas.ScreenWidth / 2 - 35;
-                right.X = main.CCanvas.ScreenWidth / 2 + 88;
-                center.Y = right.Y = main.CCanvas.ScreenHeight - 26;
+                center.X = Game3.CCanvas.ScreenWidth / 2 - 35;
+                right.X = Game3.CCanvas.ScreenWidth / 2 + 88;
+                center.Y = right.Y = Game3.CCanvas.ScreenHeight - 26;
             }
         }
         public override void paint(mGraphics g)
         {
             g.setColor(0);
-            g.fillRect(0, 0, main.CCanvas.ScreenWidth, main.CCanvas.ScreenHeight);
-            main.CCanvas.DrawBackground(g);
+            g.fillRect(0, 0, Game3.CCanvas.ScreenWidth, Game3.CCanvas.ScreenHeight);
+            Game3.CCanvas.DrawBackground(g);
             Auth.UiPainter.DrawFrame(x, y, w, h, g);
             g.setColor(Auth.UiPainter.FillColor);
-            g.fillRoundRect(main.CCanvas.HalfWidth - mFont.Tahoma8BBold.getWidth(CString.newLanguage) / 2 - 12, y + 7, mFont.Tahoma8BBold.getWidth(CString.newLanguage) + 22, 24, 6, 6);
+            g.fillRoundRect(Game3.CCanvas.HalfWidth - mFont.Tahoma8BBold.getWidth(CString.newLanguage) / 2 - 12, y + 7, mFont.Tahoma8BBold.getWidth(CString.newLanguage) + 22, 24, 6, 6);
             g.setColor(Auth.UiPainter.BorderColor);
-            g.drawRoundRect(main.CCanvas.HalfWidth - mFont.Tahoma8BBold.getWidth(CString.newLanguage) / 2 - 12, y + 7, mFont.Tahoma8BBold.getWidth(CString.newLanguage) + 22, 24, 6, 6);
-            lib.mFont.Tahoma8BBold.drawString(g, CString.newLanguage,main.CCanvas.HalfWidth, y + 12, 2);
+            g.drawRoundRect(Game3.CCanvas.HalfWidth - mFont.Tahoma8BBold.getWidth(CString.newLanguage) / 2 - 12, y + 7, mFont.Tahoma8BBold.getWidth(CString.newLanguage) + 22, 24, 6, 6);
+            Library.mFont.Tahoma8BBold.drawString(g, CString.newLanguage,Game3.CCanvas.HalfWidth, y + 12, 2);
             string[] languages = CString.languages;
             int num;
             num = y + 50;
@@ -97,14 +97,14 @@ namespace screen
                     g.setColor(11053224);
                     g.drawRect(x + 10, num + i * 35, w - 20, 28);
                 }
-                lib.mFont.Tahoma7BWhite.drawString(g, languages[i], x + w / 2, num + i * 35 + 8, 2);
+                Library.mFont.Tahoma7BWhite.drawString(g, languages[i], x + w / 2, num + i * 35 + 8, 2);
             }
             base.paint(g);
             Auth.UiPainter.DrawCommandLabels(g, left, center, right);
         }
         public override void update()
         {
-            if ((GameScr.CameraX = GameScr.CameraX + 1) > main.CCanvas.ScreenWidth * 3 + 100)
+            if ((GameScr.CameraX = GameScr.CameraX + 1) > Game3.CCanvas.ScreenWidth * 3 + 100)
             {
                 GameScr.CameraX = 100;
             }
@@ -113,7 +113,7 @@ namespace screen
         public override void input()
         {
             // Any direction key toggles between rows 0 and 1; from -1 it goes to 0.
-            if (main.CCanvas.keyHold[2] || main.CCanvas.keyHold[4] || main.CCanvas.keyHold[6] || main.CCanvas.keyHold[8])
+            if (Game3.CCanvas.keyHold[2] || Game3.CCanvas.keyHold[4] || Game3.CCanvas.keyHold[6] || Game3.CCanvas.keyHold[8])
             {
                 int num;
                 if (selected != 0)
@@ -128,22 +128,22 @@ namespace screen
             }
             // The hit area covers both 35 px rows from y+45, so the row index is 0 or 1. A release
             // that is not a click performs with the current selection.
-            if (main.CCanvas.isPointerJustRelease && main.CCanvas.IsPointerInRectStrict(x + 10, y + 45, w - 10, 70))
+            if (Game3.CCanvas.isPointerJustRelease && Game3.CCanvas.IsPointerInRectStrict(x + 10, y + 45, w - 10, 70))
             {
-                if (main.CCanvas.IsPointerClick)
+                if (Game3.CCanvas.IsPointerClick)
                 {
-                    selected = (main.CCanvas.PointerY - (y + 45)) / 35;
+                    selected = (Game3.CCanvas.PointerY - (y + 45)) / 35;
                 }
                 perform(1000, null);
             }
             base.input();
-            main.CCanvas.ClearKeyHold();
+            Game3.CCanvas.ClearKeyHold();
         }
         public void perform(int idAction, object p)
         {
             if (idAction == 1000)
             {
-                main.CCanvas.ActiveDialog = null;
+                Game3.CCanvas.ActiveDialog = null;
                 int num;
                 // Anything but 0, including -1, maps to language 1.
                 if (selected == 0)
@@ -157,11 +157,11 @@ namespace screen
                 CString.isLanguage = num;
                 idAction = num;
                 // Stored under "indLanguage" as 0 or 1.
-                lib.Rms.saveRMSInt("indLanguage",  idAction);
+                Library.Rms.saveRMSInt("indLanguage",  idAction);
                 CString.init();
-                lib.Rms.clearAll();
-                main.CCanvas.instance.InitScreens();
-                main.CCanvas.LoadingScreen.show();
+                Library.Rms.clearAll();
+                Game3.CCanvas.instance.InitScreens();
+                Game3.CCanvas.LoadingScreen.show();
             }
         }
         private int selected = -1;

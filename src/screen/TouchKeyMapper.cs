@@ -1,6 +1,6 @@
 using System;
-using lib;
-using main;
+using Library;
+using Game3;
 
 namespace screen
 {
@@ -47,11 +47,11 @@ namespace screen
 					int diff;
 					try
 					{
-						if (lib.CRes.abs(main.CCanvas.DragPoints[i].X - main.CCanvas.DragPoints[i - 1].X) <= 2)
+						if (Library.CRes.abs(Game3.CCanvas.DragPoints[i].X - Game3.CCanvas.DragPoints[i - 1].X) <= 2)
 						{
 							continue;
 						}
-						diff = lib.CRes.abs(main.CCanvas.DragPoints[i].Y - main.CCanvas.DragPoints[i - 1].Y);
+						diff = Library.CRes.abs(Game3.CCanvas.DragPoints[i].Y - Game3.CCanvas.DragPoints[i - 1].Y);
 					}
 					catch (System.Exception ex)
 					{
@@ -71,21 +71,21 @@ namespace screen
 		/// </summary>
 		private static void  reset()
 		{
-			main.CCanvas.keyPressed[1] = false;
-			main.CCanvas.keyPressed[2] = false;
-			main.CCanvas.keyPressed[3] = false;
-			main.CCanvas.keyPressed[4] = false;
-			main.CCanvas.keyPressed[6] = false;
+			Game3.CCanvas.keyPressed[1] = false;
+			Game3.CCanvas.keyPressed[2] = false;
+			Game3.CCanvas.keyPressed[3] = false;
+			Game3.CCanvas.keyPressed[4] = false;
+			Game3.CCanvas.keyPressed[6] = false;
 		}
 		public void  ProcessTouch()
 		{
-			if (main.CCanvas.IsPointerDown && !main.CCanvas.isPointerJustRelease)
+			if (Game3.CCanvas.IsPointerDown && !Game3.CCanvas.isPointerJustRelease)
 			{
-				this.pressX = main.CCanvas.PressX;
-				this.pressY = main.CCanvas.PressY;
+				this.pressX = Game3.CCanvas.PressX;
+				this.pressY = Game3.CCanvas.PressY;
 				// The zone is left of half the width minus 100 and in the lower half: on 800x480
 				// that is x ≤ 300 and y ≥ 240.
-				if (this.pressX <= (main.CCanvas.ScreenWidth >> 1) - 100 && this.pressY >= (main.CCanvas.ScreenHeight >> 1))
+				if (this.pressX <= (Game3.CCanvas.ScreenWidth >> 1) - 100 && this.pressY >= (Game3.CCanvas.ScreenHeight >> 1))
 				{
                     // Anchors the joystick at the first press and keeps that anchor for the whole
                     // drag.
@@ -95,15 +95,15 @@ namespace screen
                         this.startY = this.targetY = this.pressY;
                     }
 					this.isDragging = true;
-					this.dx = main.CCanvas.PointerX - this.startX;
-					this.dy = main.CCanvas.PointerY - this.startY;
+					this.dx = Game3.CCanvas.PointerX - this.startX;
+					this.dy = Game3.CCanvas.PointerY - this.startY;
 					this.distSq = this.dx * this.dx + this.dy * this.dy;
-					this.distance = lib.CRes.sqrt(this.distSq);
+					this.distance = Library.CRes.sqrt(this.distSq);
 					// A 4 px dead zone stops jitter from producing keys.
 					if (System.Math.Abs(this.dx) > 4 || System.Math.Abs(this.dy) > 4)
 					{
-						this.angle = lib.CRes.Atan2(this.dx, this.dy);
-						if (!main.CCanvas.IsPointerInRectStrict(this.startX - this.radius, this.startY - this.radius, this.radius << 1, this.radius << 1))
+						this.angle = Library.CRes.Atan2(this.dx, this.dy);
+						if (!Game3.CCanvas.IsPointerInRectStrict(this.startX - this.radius, this.startY - this.radius, this.radius << 1, this.radius << 1))
 						{
 							if (this.distance != 0)
 							{
@@ -113,7 +113,7 @@ namespace screen
 								this.targetX = this.dx * this.radius / this.distance;
 								this.targetX += this.startX;
 								this.targetY += this.startY;
-								if (!lib.CRes.inRect(this.startX - this.radius, this.startY - this.radius, this.radius << 1, this.radius << 1, this.targetX, this.targetY))
+								if (!Library.CRes.inRect(this.startX - this.radius, this.startY - this.radius, this.radius << 1, this.radius << 1, this.targetX, this.targetY))
 								{
 									this.targetX = this.lastX;
 									this.targetY = this.lastY;
@@ -132,8 +132,8 @@ namespace screen
 						}
 						else
 						{
-							this.targetX = main.CCanvas.PointerX;
-							this.targetY = main.CCanvas.PointerY;
+							this.targetX = Game3.CCanvas.PointerX;
+							this.targetY = Game3.CCanvas.PointerY;
 						}
 						screen.TouchKeyMapper.reset();
 						if (!screen.TouchKeyMapper.IsDragStable(2))
@@ -144,34 +144,34 @@ namespace screen
 						{
 							GameScr.gI();
 							GameScr.itemPickupState = 0;
-							main.CCanvas.keyPressed[6] = true;
-							main.CCanvas.keyHold[6] = true;
+							Game3.CCanvas.keyPressed[6] = true;
+							Game3.CCanvas.keyHold[6] = true;
 						}
 						else if (this.angle > 290 && this.angle <= 340)
 						{
 							GameScr.itemPickupState = 0;
-							main.CCanvas.keyPressed[3] = true;
-							main.CCanvas.keyHold[3] = true;
+							Game3.CCanvas.keyPressed[3] = true;
+							Game3.CCanvas.keyHold[3] = true;
 						}
 						else if (this.angle > 250 && this.angle <= 290)
 						{
 							GameScr.itemPickupState = 0;
-							main.CCanvas.keyPressed[2] = true;
-							main.CCanvas.keyHold[2] = true;
+							Game3.CCanvas.keyPressed[2] = true;
+							Game3.CCanvas.keyHold[2] = true;
 						}
 						else if (this.angle > 200 && this.angle <= 250)
 						{
 							GameScr.gI();
 							GameScr.itemPickupState = 0;
-							main.CCanvas.keyPressed[1] = true;
-							main.CCanvas.keyHold[1] = true;
+							Game3.CCanvas.keyPressed[1] = true;
+							Game3.CCanvas.keyHold[1] = true;
 						}
 						else if (this.angle > 90 && this.angle <= 200)
 						{
 							GameScr.gI();
 							GameScr.itemPickupState = 0;
-							main.CCanvas.keyPressed[4] = true;
-							main.CCanvas.keyHold[4] = true;
+							Game3.CCanvas.keyPressed[4] = true;
+							Game3.CCanvas.keyHold[4] = true;
 						}
 						return;
 					}
@@ -182,7 +182,7 @@ namespace screen
 				// With no press, the knob rests at (50, height - 50) and direction keys are
 				// released.
 				this.startX = this.targetX = 50;
-				this.startY = this.targetY = main.CCanvas.ScreenHeight - 50;
+				this.startY = this.targetY = Game3.CCanvas.ScreenHeight - 50;
 				this.isDragging = false;
 				screen.TouchKeyMapper.reset();
 			}

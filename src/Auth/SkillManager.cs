@@ -1,0 +1,6 @@
+namespace Auth
+{
+	public class SkillManager
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace effect
+{
+	public class SpriteBatch2
+	{
+	}
+}

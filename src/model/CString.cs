@@ -1,0 +1,6 @@
+namespace model
+{
+	public class CString
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace player
+{
+	public class Auto
+	{
+	}
+}

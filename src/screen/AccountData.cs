@@ -1,0 +1,6 @@
+namespace screen
+{
+	public class AccountData : CScreen
+	{
+	}
+}
