@@ -113,7 +113,7 @@ namespace Game3
 
 		public void exit()
 		{
-			CCanvas.l_Renamed_Field = false;
+			CCanvas.ResourceLoaded = false;
 			GC.Collect();
 			notifyDestroyed();
 		}

@@ -8,34 +8,39 @@ namespace Library
     public class Rms
     {
         /// <summary>
-        /// Paths are relative to the working directory and use backslashes.
+        /// Paths are relative to the working directory. They are joined with Path.Combine, so the
+        /// folders are real folders on every system.
         /// </summary>
-        private static String assestsDir = "Assets\\";
+        private static String assestsDir = "Assets";
 
-        private static String dataDir = "Data\\";
+        private static String dataDir = "Data";
         public static byte[] key = new byte[] { 1, 2, 3, 4, 5, 6 };
 
         /// <summary>
-        /// fileName must not be empty. A leading '/' is dropped and other slashes become
-        /// backslashes, so "/sound/3.wav" becomes "Assets\sound\3.wav".
+        /// fileName must not be empty. A leading '/' is dropped and other slashes become the
+        /// system's separator, so "/sound/3.wav" becomes "Assets/sound/3.wav" (Assets\sound\3.wav
+        /// on Windows).
         /// </summary>
         public static string getResourcePath(string fileName)
         {
             if (fileName[0] == '/') fileName = fileName.Substring(1);
-            return assestsDir + fileName.Replace('/', '\\');
+            return Path.Combine(assestsDir, fileName.Replace('/', Path.DirectorySeparatorChar));
         }
 
         /// <summary>
-        /// Creates the data folder on first use, so writes never fail for a missing directory.
+        /// Creates the data folder (and any sub-folder of fileName) on first use, so writes never
+        /// fail for a missing directory.
         /// </summary>
         public static string getDataPath(string fileName)
         {
-            if (!Directory.Exists(dataDir))
-            {
-                Directory.CreateDirectory(dataDir);
-            }
             if (fileName[0] == '/') fileName = fileName.Substring(1);
-            return dataDir + fileName.Replace('/', '\\');
+            string path = Path.Combine(dataDir, fileName.Replace('/', Path.DirectorySeparatorChar));
+            string dir = Path.GetDirectoryName(path);
+            if (!Directory.Exists(dir))
+            {
+                Directory.CreateDirectory(dir);
+            }
+            return path;
         }
 
         public static Stream getResourceAsStream(string fileName)

@@ -15,16 +15,16 @@ namespace Library
 
         /// <summary>
         /// Ids below 22 load the Font1 family and others the Font2 family, suffixed with the zoom
-        /// level. For example, id 5 at zoom 2 loads "font\Font12".
+        /// level. For example, id 5 at zoom 2 loads "font/Font12".
         /// </summary>
         public TemFont(int id)
         {
             this.id = id;
 
             if (this.id < 22)
-                this.font = TCanvas.instance.Content.Load<SpriteFont>("font\\Font1" + mGraphics.zoomLevel);
+                this.font = TCanvas.instance.Content.Load<SpriteFont>("font/Font1" + mGraphics.zoomLevel);
             else
-                this.font = TCanvas.instance.Content.Load<SpriteFont>("font\\Font2" + mGraphics.zoomLevel);
+                this.font = TCanvas.instance.Content.Load<SpriteFont>("font/Font2" + mGraphics.zoomLevel);
 
             this.glyphs = this.font.GetGlyphs();
         }

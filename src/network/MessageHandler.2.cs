@@ -1695,7 +1695,7 @@ namespace network
                             string content = mss.reader().readUTF();
                             sbyte flag = mss.reader().readByte();
                             string lastText = mss.reader().readUTF();
-                            screen.GameScr.gI().a(firstText, firstValue, secondText, secondValue, thirdText, thirdValue, content, lastText, flag);
+                            screen.GameScr.gI().ShowCountdownDialog(firstText, firstValue, secondText, secondValue, thirdText, thirdValue, content, lastText, flag);
                             break;
                         }
                     case 0x36:

@@ -12,23 +12,23 @@ namespace screen
             if (TabIndex == 1)
             {
                 ApplyCameraClip(g);
-                UiPainter.DrawFrame(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, cf_Renamed_Field, g);
+                UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
                 DrawButtonLabel(g, model.CString.ck[TabIndex], true);
-                mFont.Tahoma7BWhite.drawString(g, model.CString.dY, (int) (cd_Renamed_Field + 10), (int) (cc_Renamed_Field + 0x20), 0);
-                mFont.Tahoma7BWhite.drawString(g, player.Char.myChar().H.ToString(), (int) ((cd_Renamed_Field + ce_Renamed_Field) - 10), (int) (cc_Renamed_Field + 0x20), 1);
+                mFont.Tahoma7BWhite.drawString(g, model.CString.dY, (int) (PopupX + 10), (int) (PopupY + 0x20), 0);
+                mFont.Tahoma7BWhite.drawString(g, player.Char.myChar().H.ToString(), (int) ((PopupX + PopupWidth) - 10), (int) (PopupY + 0x20), 1);
                 g.setColor(0);
-                g.fillRect((int) (cd_Renamed_Field + 4), (int) (cc_Renamed_Field + 0x2c), (int) (ce_Renamed_Field - 7), (int) ((CellSize + 3)));
+                g.fillRect((int) (PopupX + 4), (int) (PopupY + 0x2c), (int) (PopupWidth - 7), (int) ((CellSize + 3)));
                 g.setColor(0xbb6611);
-                g.drawRect((int) (cd_Renamed_Field + 5), (int) (cc_Renamed_Field + 0x2d), (int) (ce_Renamed_Field - 10), (int) (CellSize));
+                g.drawRect((int) (PopupX + 5), (int) (PopupY + 0x2d), (int) (PopupWidth - 10), (int) (CellSize));
                 if (cG_Renamed_Field > 0)
                 {
                     g.setColor(UiPainter.d_Renamed_Field);
-                    g.drawRect((int) (cd_Renamed_Field + 5), (int) (((cc_Renamed_Field + 0x30) + CellSize)), (int) (ce_Renamed_Field - 10), (int) ((((cf_Renamed_Field - 0x40) - CellSize))));
+                    g.drawRect((int) (PopupX + 5), (int) (((PopupY + 0x30) + CellSize)), (int) (PopupWidth - 10), (int) ((((PopupHeight - 0x40) - CellSize))));
                 }
                 int skillInSet = player.Char.myChar().mInfo.skills.Length;
-                ContentX = cd_Renamed_Field + 5;
-                ContentY = cc_Renamed_Field + 0x2d;
-                Scroller.a(skillInSet, CellSize + 2, ContentX + 1, ContentY, (ce_Renamed_Field - 12), CellSize + 2, false, 1);
+                ContentX = PopupX + 5;
+                ContentY = PopupY + 0x2d;
+                Scroller.a(skillInSet, CellSize + 2, ContentX + 1, ContentY, (PopupWidth - 12), CellSize + 2, false, 1);
                 Scroller.a(g);
                 for (int i = 0; i < skillInSet; i++)
                 {
@@ -54,12 +54,12 @@ namespace screen
                     // use type, max level and the level line, so 4 + detail.Length. It is bumped
                     // once more when the next level is shown, then passed to SkillPanel.a together
                     // with the 12-pixel line height.
-                    cH_Renamed_Field = 4 + info.detail.Length;
+                    ScrollItemCount = 4 + info.detail.Length;
                     player.Skill skill = player.Char.myChar().a(info);
-                    int x = cd_Renamed_Field;
+                    int x = PopupX;
                     int y = (ContentY + CellSize) + 2;
-                    int w = ce_Renamed_Field - 6;
-                    int h = ((cf_Renamed_Field - 70) - CellSize);
+                    int w = PopupWidth - 6;
+                    int h = ((PopupHeight - 70) - CellSize);
                     SkillPanel.a(g, x, y, w, h);
                     // Text starts 18 pixels below the list origin and every line adds 12 before
                     // drawing, so the first line lands at ContentY + 30.
@@ -118,11 +118,11 @@ namespace screen
                             }
                             mFont.Tahoma7Red.drawString(g, model.CString.getString(model.CString.dm, Convert.ToString(info.skillCaps[index].level)), ContentX + 5, CenterOffset += 12, 0);
                             this.DrawSkillDetail(g, info.skillCaps[index]);
-                            cH_Renamed_Field++;
+                            ScrollItemCount++;
                             this.DrawSkillProperties(g, info.skillCaps[index]);
                         }
                     }
-                    SkillPanel.a(cH_Renamed_Field, 12, x, y, w, h, true, 1);
+                    SkillPanel.a(ScrollItemCount, 12, x, y, w, h, true, 1);
                     if (CursorRow >= 0)
                     {
                         // The cursor marker steps 12 pixels per row, the same step as the text
@@ -299,8 +299,8 @@ namespace screen
                 DrawFramePanel(g, tabs, true);
                 if (items == null)
                 {
-                    Game3.CCanvas.a((cd_Renamed_Field + 90), (cc_Renamed_Field + 75), g, false);
-                    mFont.Tahoma7BWhite.drawString(g, model.CString.t, cd_Renamed_Field + 90, cc_Renamed_Field + 90, 2);
+                    Game3.CCanvas.a((PopupX + 90), (PopupY + 75), g, false);
+                    mFont.Tahoma7BWhite.drawString(g, model.CString.t, PopupX + 90, PopupY + 90, 2);
                 }
                 else
                 {
@@ -367,11 +367,11 @@ namespace screen
 
         private void DrawFramePanel(Library.mGraphics g, string[] tabs, bool showMoney)
         {
-            UiPainter.DrawFrame(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, cf_Renamed_Field, g);
+            UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
             if (showMoney)
             {
-                mFont.Tahoma7White.drawString(g, model.CString.ev + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().xu)), cd_Renamed_Field + 6, (cc_Renamed_Field + cf_Renamed_Field) - 26, 0);
-                mFont.Tahoma7White.drawString(g, model.CString.ew + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().yen)), (cd_Renamed_Field + ce_Renamed_Field) - 6, (cc_Renamed_Field + cf_Renamed_Field) - 26, 1);
+                mFont.Tahoma7White.drawString(g, model.CString.ev + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().xu)), PopupX + 6, (PopupY + PopupHeight) - 26, 0);
+                mFont.Tahoma7White.drawString(g, model.CString.ew + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().yen)), (PopupX + PopupWidth) - 6, (PopupY + PopupHeight) - 26, 1);
                 // Only one bottom line shows, by priority: aR_Renamed_Field, then IsListOpen, then
                 // IsBagOpen, else the luong total.
                 if (aR_Renamed_Field)
@@ -379,31 +379,31 @@ namespace screen
                     // Blinks: drawn on 5 of every 10 frames, when nRun % 10 is 5 to 9.
                     if ((Game3.CCanvas.nRun % 10) > 4)
                     {
-                        mFont.Tahoma7Yellow.drawString(g, model.CString.cc, (int) (cd_Renamed_Field + (ce_Renamed_Field / 2)), (int) ((cc_Renamed_Field + cf_Renamed_Field) - 14), 2);
+                        mFont.Tahoma7Yellow.drawString(g, model.CString.cc, (int) (PopupX + (PopupWidth / 2)), (int) ((PopupY + PopupHeight) - 14), 2);
                     }
                 }
                 else if (IsListOpen)
                 {
                     if ((Game3.CCanvas.nRun % 10) > 4)
                     {
-                        mFont.Tahoma7Yellow.drawString(g, model.CString.ca, (int) (cd_Renamed_Field + (ce_Renamed_Field / 2)), (int) ((cc_Renamed_Field + cf_Renamed_Field) - 14), 2);
+                        mFont.Tahoma7Yellow.drawString(g, model.CString.ca, (int) (PopupX + (PopupWidth / 2)), (int) ((PopupY + PopupHeight) - 14), 2);
                     }
                 }
                 else if (IsBagOpen)
                 {
                     if ((Game3.CCanvas.nRun % 10) > 4)
                     {
-                        mFont.Tahoma7Yellow.drawString(g, model.CString.cb, (int) (cd_Renamed_Field + (ce_Renamed_Field / 2)), (int) ((cc_Renamed_Field + cf_Renamed_Field) - 14), 2);
+                        mFont.Tahoma7Yellow.drawString(g, model.CString.cb, (int) (PopupX + (PopupWidth / 2)), (int) ((PopupY + PopupHeight) - 14), 2);
                     }
                 }
                 else
                 {
-                    mFont.Tahoma7Yellow.drawString(g, model.CString.ex + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().luong)), (int) (cd_Renamed_Field + (ce_Renamed_Field / 2)), (int) ((cc_Renamed_Field + cf_Renamed_Field) - 14), 2);
+                    mFont.Tahoma7Yellow.drawString(g, model.CString.ex + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().luong)), (int) (PopupX + (PopupWidth / 2)), (int) ((PopupY + PopupHeight) - 14), 2);
                 }
             }
             DrawButtonLabel(g, tabs[TabIndex], tabs.Length > 1);
-            ContentX = cd_Renamed_Field + 3;
-            ContentY = cc_Renamed_Field + 0x20;
+            ContentX = PopupX + 3;
+            ContentY = PopupY + 0x20;
             g.setColor(0x1919);
             // Backs a grid area 5 rows high, matching the 5 * CellSize height the grid methods
             // pass to Scroller.a.
@@ -573,11 +573,11 @@ namespace screen
         {
             try
             {
-                UiPainter.DrawFrame(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, cf_Renamed_Field, g);
+                UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
                 DrawButtonLabel(g, tabs[TabIndex], tabs.Length > 1);
-                ContentX = cd_Renamed_Field + 3;
-                ContentY = (cc_Renamed_Field + 0x22) + CellSize;
-                int slotX = cd_Renamed_Field + 0x4a;
+                ContentX = PopupX + 3;
+                ContentY = (PopupY + 0x22) + CellSize;
+                int slotX = PopupX + 0x4a;
                 int slotY = (ContentY - CellSize) - 3;
                 // Rows must be set before the grid fill and loops below read it.
                 Rows = 4;
@@ -695,10 +695,10 @@ namespace screen
             try
             {
                 ApplyCameraClip(g);
-                UiPainter.DrawFrame(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, cf_Renamed_Field, g);
+                UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
                 DrawButtonLabel(g, tabs[TabIndex], tabs.Length > 1);
-                ContentX = cd_Renamed_Field + 3;
-                ContentY = cc_Renamed_Field + 0x20;
+                ContentX = PopupX + 3;
+                ContentY = PopupY + 0x20;
                 g.setColor(0x1919);
                 // Rows is fixed before the text, whose y positions sit below the Rows * CellSize
                 // grid.

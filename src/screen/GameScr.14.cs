@@ -19,26 +19,26 @@ namespace screen
 			{
 				return;
 			}
-			this.ApplyCameraClip(g);
-			UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, g);
-			int width = GameScr.ce_Renamed_Field;
+			ApplyCameraClip(g);
+			UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
+			int width = GameScr.PopupWidth;
 			// In high resolution the dark inner box covers only the left part of the frame: half
 			// its width plus 20.
 			if (Game3.CCanvas.IsHighResolution)
 			{
-				width = GameScr.ce_Renamed_Field / 2 + 20;
+				width = GameScr.PopupWidth / 2 + 20;
 			}
 			g.setColor(0);
 			// These are three nested rectangles, each 1 px further in and 2 px smaller: an outer
 			// fill, a border, then the inner fill.
-			g.fillRect(GameScr.cd_Renamed_Field + 7, GameScr.cc_Renamed_Field + 31, width - 14, GameScr.cf_Renamed_Field - 58);
+			g.fillRect(GameScr.PopupX + 7, GameScr.PopupY + 31, width - 14, GameScr.PopupHeight - 58);
 			g.setColor(-3170504);
-			g.drawRect(GameScr.cd_Renamed_Field + 8, GameScr.cc_Renamed_Field + 32, width - 16, GameScr.cf_Renamed_Field - 60);
+			g.drawRect(GameScr.PopupX + 8, GameScr.PopupY + 32, width - 16, GameScr.PopupHeight - 60);
 			g.setColor(UiPainter.a_Renamed_Field);
-			g.fillRect(GameScr.cd_Renamed_Field + 9, GameScr.cc_Renamed_Field + 33, width - 18, GameScr.cf_Renamed_Field - 62);
+			g.fillRect(GameScr.PopupX + 9, GameScr.PopupY + 33, width - 18, GameScr.PopupHeight - 62);
 			this.DrawFramePanel(g, CString.hK, false);
-			GameScr.ContentX = GameScr.cd_Renamed_Field + 33;
-			GameScr.ContentY = GameScr.cc_Renamed_Field + 40;
+			GameScr.ContentX = GameScr.PopupX + 33;
+			GameScr.ContentY = GameScr.PopupY + 40;
 			// The empty 3x3 backdrop has a 40 px pitch and 29 px cells, drawn before any item
 			// icons so the icons sit on top.
 			for (int i = 0; i < 3; i++)
@@ -129,7 +129,7 @@ namespace screen
 				g.drawRect(GameScr.ContentX + col * 40, GameScr.ContentY + 10 + row * 40, 29, 29);
 			}
 			// This footer is centred horizontally, 20 px above the bottom edge of the frame.
-			Library.mFont.Tahoma7Yellow.drawString(g, string.Concat(CString.hL, this.aG_Renamed_Field), GameScr.cd_Renamed_Field + GameScr.ce_Renamed_Field / 2, GameScr.cc_Renamed_Field + GameScr.cf_Renamed_Field - 20, 2);
+			Library.mFont.Tahoma7Yellow.drawString(g, string.Concat(CString.hL, this.aG_Renamed_Field), GameScr.PopupX + GameScr.PopupWidth / 2, GameScr.PopupY + GameScr.PopupHeight - 20, 2);
 		}
 
 		/// <summary>
@@ -203,12 +203,12 @@ namespace screen
 					// Rows is static, and the text lines below are placed at ContentY + Rows *
 					// CellSize so they sit just under the grid.
 					GameScr.Rows = 3;
-					UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, mGraphics);
-					this.DrawButtonLabel(mGraphics, titles[GameScr.TabIndex], titles.Length > 1);
-					GameScr.ContentX = GameScr.cd_Renamed_Field + 3;
-					GameScr.ContentY = GameScr.cc_Renamed_Field + 34 + GameScr.CellSize;
-					int leftX = GameScr.cd_Renamed_Field + 45;
-					int rightX = GameScr.cd_Renamed_Field + 100;
+					UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, mGraphics);
+					DrawButtonLabel(mGraphics, titles[GameScr.TabIndex], titles.Length > 1);
+					GameScr.ContentX = GameScr.PopupX + 3;
+					GameScr.ContentY = GameScr.PopupY + 34 + GameScr.CellSize;
+					int leftX = GameScr.PopupX + 45;
+					int rightX = GameScr.PopupX + 100;
 					int slotY = GameScr.ContentY - GameScr.CellSize - 3;
 					if (GameScr.aH_Renamed_Field != null)
 					{
@@ -274,11 +274,11 @@ namespace screen
 						{
 							if (!Game3.CCanvas.IsHighResolution)
 							{
-								Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.cN[3], GameScr.cd_Renamed_Field + GameScr.ce_Renamed_Field / 2, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 2);
+								Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.cN[3], GameScr.PopupX + GameScr.PopupWidth / 2, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 2);
 							}
 							else
 							{
-								Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.cN[3], GameScr.cd_Renamed_Field + 7, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
+								Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.cN[3], GameScr.PopupX + 7, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
 							}
 						}
 						else
@@ -510,14 +510,14 @@ namespace screen
 				try
 				{
 					GameScr.Rows = 5;
-					UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, graphics);
+					UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, graphics);
 					self.DrawFramePanel(graphics, titles, false);
 					graphics.setColor(6693376);
-					graphics.fillRect(GameScr.cd_Renamed_Field + 3, GameScr.cc_Renamed_Field + 32, 168, 140);
+					graphics.fillRect(GameScr.PopupX + 3, GameScr.PopupY + 32, 168, 140);
 					graphics.setColor(13408563);
-					graphics.drawRect(GameScr.cd_Renamed_Field + 3, GameScr.cc_Renamed_Field + 32, 168, 140);
-					int slotX = GameScr.cd_Renamed_Field + 74;
-					int slotY = GameScr.cc_Renamed_Field + 40 + GameScr.CellSize;
+					graphics.drawRect(GameScr.PopupX + 3, GameScr.PopupY + 32, 168, 140);
+					int slotX = GameScr.PopupX + 74;
+					int slotY = GameScr.PopupY + 40 + GameScr.CellSize;
 					Library.mFont.Tahoma7White.drawString(graphics, CString.fP, slotX + GameScr.CellSize / 2, slotY - GameScr.CellSize / 2 - 4, 2);
 					if (GameScr.CraftItem != null)
 					{
@@ -546,18 +546,18 @@ namespace screen
 					// added.
 					if (player.Char.myChar().xu < 5000)
 					{
-						Library.mFont.Tahoma7Red.drawString(graphics, CString.hz, slotX + GameScr.CellSize / 2, GameScr.cc_Renamed_Field + GameScr.cf_Renamed_Field - 25, 2);
-						Library.mFont.Tahoma7Red.drawString(graphics, CString.hA, slotX + GameScr.CellSize / 2, GameScr.cc_Renamed_Field + GameScr.cf_Renamed_Field - 13, 2);
+						Library.mFont.Tahoma7Red.drawString(graphics, CString.hz, slotX + GameScr.CellSize / 2, GameScr.PopupY + GameScr.PopupHeight - 25, 2);
+						Library.mFont.Tahoma7Red.drawString(graphics, CString.hA, slotX + GameScr.CellSize / 2, GameScr.PopupY + GameScr.PopupHeight - 13, 2);
 					}
 					else
 					{
-						Library.mFont.Tahoma7White.drawString(graphics, CString.hz, slotX + GameScr.CellSize / 2, GameScr.cc_Renamed_Field + GameScr.cf_Renamed_Field - 25, 2);
-						Library.mFont.Tahoma7White.drawString(graphics, CString.hA, slotX + GameScr.CellSize / 2, GameScr.cc_Renamed_Field + GameScr.cf_Renamed_Field - 13, 2);
+						Library.mFont.Tahoma7White.drawString(graphics, CString.hz, slotX + GameScr.CellSize / 2, GameScr.PopupY + GameScr.PopupHeight - 25, 2);
+						Library.mFont.Tahoma7White.drawString(graphics, CString.hA, slotX + GameScr.CellSize / 2, GameScr.PopupY + GameScr.PopupHeight - 13, 2);
 					}
 					// The input field is repositioned on every paint, so it follows the frame if
 					// cd or cc changes.
-					self.InputField.x = GameScr.cd_Renamed_Field + 40;
-					self.InputField.y = GameScr.cc_Renamed_Field + 130;
+					self.InputField.x = GameScr.PopupX + 40;
+					self.InputField.y = GameScr.PopupY + 130;
 					self.InputField.paint(graphics);
 				}
 				catch (System.Exception ex)
@@ -595,12 +595,12 @@ namespace screen
 				try
 				{
 					GameScr.Rows = 3;
-					UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, mGraphics);
-					this.DrawButtonLabel(mGraphics, titles[GameScr.TabIndex], titles.Length > 1);
-					GameScr.ContentX = GameScr.cd_Renamed_Field + 3;
-					GameScr.ContentY = GameScr.cc_Renamed_Field + 34 + GameScr.CellSize;
-					int leftX = GameScr.cd_Renamed_Field + 45;
-					int rightX = GameScr.cd_Renamed_Field + 100;
+					UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, mGraphics);
+					DrawButtonLabel(mGraphics, titles[GameScr.TabIndex], titles.Length > 1);
+					GameScr.ContentX = GameScr.PopupX + 3;
+					GameScr.ContentY = GameScr.PopupY + 34 + GameScr.CellSize;
+					int leftX = GameScr.PopupX + 45;
+					int rightX = GameScr.PopupX + 100;
 					int slotY = GameScr.ContentY - GameScr.CellSize - 3;
 					if (GameScr.CraftIngredients[0] != null)
 					{

@@ -12,14 +12,14 @@ namespace screen
         {
 			if (this.aR_Renamed_Field)
             {
-				if (this.TabIndex == 0)
+				if (TabIndex == 0)
                 {
 					try
 					{
-						UiPainter.DrawFrame(screen.GameScr.cd_Renamed_Field, screen.GameScr.cc_Renamed_Field, screen.GameScr.ce_Renamed_Field, screen.GameScr.cf_Renamed_Field, g);
-						screen.GameScr.DrawButtonLabel(g, model.CString.cI[(int)this.TabIndex], model.CString.cI.Length > 1);
-						screen.GameScr.ContentX = screen.GameScr.cd_Renamed_Field + 3;
-						screen.GameScr.ContentY = screen.GameScr.cc_Renamed_Field + 45;
+						UiPainter.DrawFrame(screen.GameScr.PopupX, screen.GameScr.PopupY, screen.GameScr.PopupWidth, screen.GameScr.PopupHeight, g);
+						screen.GameScr.DrawButtonLabel(g, model.CString.cI[(int)TabIndex], model.CString.cI.Length > 1);
+						screen.GameScr.ContentX = screen.GameScr.PopupX + 3;
+						screen.GameScr.ContentY = screen.GameScr.PopupY + 45;
 						screen.GameScr.Rows = 4;
                         mFont.Tahoma7Yellow.drawString(g, player.Char.myChar().name, GameScr.ContentX + 1, GameScr.ContentY - 12, 0);
 						int labelX = screen.GameScr.ContentX;
@@ -105,12 +105,12 @@ namespace screen
 							}
 						}
 						// Places the right grid flush with the panel's right edge, 2 pixels in.
-						screen.GameScr.ContentX = screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field - 2 - screen.GameScr.CellSize * 3;
+						screen.GameScr.ContentX = screen.GameScr.PopupX + screen.GameScr.PopupWidth - 2 - screen.GameScr.CellSize * 3;
 						screen.GameScr.Rows = 4;
-						mFont.Tahoma7Yellow.drawString(g, this.bD_Renamed_Field, screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field - 2, screen.GameScr.ContentY - 12, 1);
+						mFont.Tahoma7Yellow.drawString(g, this.bD_Renamed_Field, screen.GameScr.PopupX + screen.GameScr.PopupWidth - 2, screen.GameScr.ContentY - 12, 1);
 						// Three labels 20 pixels apart, starting 63 pixels left of the panel's
 						// right edge.
-						int rightLabelX = screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field - 3 - 60;
+						int rightLabelX = screen.GameScr.PopupX + screen.GameScr.PopupWidth - 3 - 60;
 						for (int i = 0; i < 3; i++)
 						{
 							if (i == (int)this.bh_Renamed_Field)
@@ -126,7 +126,7 @@ namespace screen
 								model.BigImage.Draw(g, 942, rightLabelX + 14 + i * 20, screen.GameScr.ContentY + screen.GameScr.Rows * (screen.GameScr.CellSize + 3) + 13, 0, Auth.AnchorFlags.g);
 							}
 						}
-						mFont.Tahoma7White.drawString(g, NinjaUtil.FormatThousands(Convert.ToString(this.bj_Renamed_Field)) + " " + model.CString.ev, screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field - 2, screen.GameScr.ContentY + screen.GameScr.Rows * screen.GameScr.CellSize + 4, 1);
+						mFont.Tahoma7White.drawString(g, NinjaUtil.FormatThousands(Convert.ToString(this.bj_Renamed_Field)) + " " + model.CString.ev, screen.GameScr.PopupX + screen.GameScr.PopupWidth - 2, screen.GameScr.ContentY + screen.GameScr.Rows * screen.GameScr.CellSize + 4, 1);
 						if (this.bh_Renamed_Field == 0)
 						{
 							g.setColor(0);
@@ -193,12 +193,12 @@ namespace screen
 						// never shows in the same frame.
 						if (remaining > 0L && this.bg_Renamed_Field == 1 && this.bh_Renamed_Field == 1)
 						{
-							mFont.Tahoma7White.drawString(g, model.CString.u + " " + remaining + " " + model.CString.eT, screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field / 2, screen.GameScr.cc_Renamed_Field + screen.GameScr.cf_Renamed_Field - 13, 2);
+							mFont.Tahoma7White.drawString(g, model.CString.u + " " + remaining + " " + model.CString.eT, screen.GameScr.PopupX + screen.GameScr.PopupWidth / 2, screen.GameScr.PopupY + screen.GameScr.PopupHeight - 13, 2);
 							return;
 						}
 						if (this.bg_Renamed_Field == 0)
 						{
-							mFont.Tahoma7White.drawString(g, model.CString.cd, screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field / 2, screen.GameScr.cc_Renamed_Field + screen.GameScr.cf_Renamed_Field - 13, 2);
+							mFont.Tahoma7White.drawString(g, model.CString.cd, screen.GameScr.PopupX + screen.GameScr.PopupWidth / 2, screen.GameScr.PopupY + screen.GameScr.PopupHeight - 13, 2);
 							return;
 						}
 					}
@@ -210,7 +210,7 @@ namespace screen
 					}
 					return;
 				}
-				if (this.TabIndex == 1)
+				if (TabIndex == 1)
 				{
 					this.DrawBagPanel(g, model.CString.cI);
 				}
@@ -218,14 +218,14 @@ namespace screen
 		}
 		private void PaintNotice(mGraphics g)
 		{
-			if (this.IsListOpen)
+			if (IsListOpen)
 			{
-				if (this.TabIndex == 0)
+				if (TabIndex == 0)
 				{
 					this.DrawSellPanel(g, model.CString.cD);
 					return;
 				}
-				if (this.TabIndex == 1)
+				if (TabIndex == 1)
 				{
 					this.DrawBagPanel(g, model.CString.cD);
 				}
@@ -235,12 +235,12 @@ namespace screen
 		{
 			if (this.IsAlertOpen)
 			{
-				if (this.TabIndex == 0)
+				if (TabIndex == 0)
 				{
 					this.DrawSellPanel(g, model.CString.cJ);
 					return;
 				}
-				if (this.TabIndex == 1)
+				if (TabIndex == 1)
 				{
 					this.DrawBagPanel(g, model.CString.cJ);
 				}
@@ -248,9 +248,9 @@ namespace screen
 		}
 		private void PaintBoxPanel(mGraphics g)
 		{
-			if (this.HasBoxData)
+			if (HasBoxData)
 			{
-				if (this.TabIndex == 0)
+				if (TabIndex == 0)
 				{
 					try
 					{
@@ -260,12 +260,12 @@ namespace screen
 						// the money line.
 						if (player.Char.myChar().boxItems == null)
 						{
-							Game3.CCanvas.a(screen.GameScr.cd_Renamed_Field + 90, screen.GameScr.cc_Renamed_Field + 75, g, false);
-							mFont.Tahoma7BWhite.drawString(g, model.CString.t, screen.GameScr.cd_Renamed_Field + 90, screen.GameScr.cc_Renamed_Field + 90, 2);
+							Game3.CCanvas.a(screen.GameScr.PopupX + 90, screen.GameScr.PopupY + 75, g, false);
+							mFont.Tahoma7BWhite.drawString(g, model.CString.t, screen.GameScr.PopupX + 90, screen.GameScr.PopupY + 90, 2);
 						}
 						else
 						{
-							mFont.Tahoma7White.drawString(g, model.CString.bY + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().xuGui)), screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field / 2, screen.GameScr.cc_Renamed_Field + screen.GameScr.cf_Renamed_Field - 18, 2);
+							mFont.Tahoma7White.drawString(g, model.CString.bY + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().xuGui)), screen.GameScr.PopupX + screen.GameScr.PopupWidth / 2, screen.GameScr.PopupY + screen.GameScr.PopupHeight - 18, 2);
 							this.DrawItemGrid(g, player.Char.myChar().boxItems);
 						}
 					}
@@ -275,7 +275,7 @@ namespace screen
 					}
 					return;
 				}
-				if (this.TabIndex == 1)
+				if (TabIndex == 1)
 				{
 					this.DrawBagPanel(g, model.CString.cE);
 				}
@@ -283,16 +283,16 @@ namespace screen
 		}
 		private void PaintAutoPickPanel(mGraphics g)
 		{
-			if (this.IsCommandOpen)
+			if (IsCommandOpen)
 			{
-				if (this.TabIndex == 0)
+				if (TabIndex == 0)
 				{
 					ApplyCameraClip(g);
 					this.DrawFramePanel(g, model.CString.cE2, false);
 					this.DrawItemIdGrid(g, player.AutoMNG.itemNhat);
 					return;
 				}
-				if (this.TabIndex == 1)
+				if (TabIndex == 1)
 				{
 					this.DrawBagPanel(g, model.CString.cE2);
 				}
@@ -300,18 +300,18 @@ namespace screen
 		}
         private void PaintCharacterInfo(mGraphics g)
         {
-            if (this.TabIndex == 2)
+            if (TabIndex == 2)
             {
                 // Cancels any translation left by earlier drawing so the frame is placed in screen
                 // coordinates.
                 g.translate(-g.TranslateX, -g.TranslateY);
-                UiPainter.DrawFrame(screen.GameScr.cd_Renamed_Field, screen.GameScr.cc_Renamed_Field, screen.GameScr.ce_Renamed_Field, screen.GameScr.cf_Renamed_Field, g);
-                screen.GameScr.DrawButtonLabel(g, model.CString.ck[(int)this.TabIndex], true);
-                mFont.Tahoma8BBold.drawString(g, model.CString.dX, screen.GameScr.cd_Renamed_Field + 10, screen.GameScr.cc_Renamed_Field + 33, 0);
-                mFont.Tahoma8BBold.drawString(g, player.Char.myChar().G + "", screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field - 10, screen.GameScr.cc_Renamed_Field + 33, 1);
+                UiPainter.DrawFrame(screen.GameScr.PopupX, screen.GameScr.PopupY, screen.GameScr.PopupWidth, screen.GameScr.PopupHeight, g);
+                screen.GameScr.DrawButtonLabel(g, model.CString.ck[(int)TabIndex], true);
+                mFont.Tahoma8BBold.drawString(g, model.CString.dX, screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 33, 0);
+                mFont.Tahoma8BBold.drawString(g, player.Char.myChar().G + "", screen.GameScr.PopupX + screen.GameScr.PopupWidth - 10, screen.GameScr.PopupY + 33, 1);
                 // Row height leaves 80 pixels for header and footer and splits the rest into five
                 // slots. For example, cf 200 gives rows 24 pixels high, spaced 28 apart.
-                int num = (screen.GameScr.cf_Renamed_Field - 80) / 5;
+                int num = (screen.GameScr.PopupHeight - 80) / 5;
                 for (int i = 0; i < player.Char.myChar().ab.Length; i++)
                 {
                     g.setColor(UiPainter.d_Renamed_Field);
@@ -319,12 +319,12 @@ namespace screen
                     if (screen.GameScr.cG_Renamed_Field > 0 && (int)(screen.GameScr.cG_Renamed_Field - 1) == i)
                     {
                         g.setColor(UiPainter.c_Renamed_Field);
-                        g.fillRect(screen.GameScr.cd_Renamed_Field + 5, screen.GameScr.cc_Renamed_Field + 52 + i * (num + 4), screen.GameScr.ce_Renamed_Field - 10, num);
+                        g.fillRect(screen.GameScr.PopupX + 5, screen.GameScr.PopupY + 52 + i * (num + 4), screen.GameScr.PopupWidth - 10, num);
                         g.setColor(UiPainter.WhiteColor);
                     }
-                    g.drawRect(screen.GameScr.cd_Renamed_Field + 5, screen.GameScr.cc_Renamed_Field + 52 + i * (num + 4), screen.GameScr.ce_Renamed_Field - 10, num);
-                    mFont.Tahoma7BWhite.drawString(g, player.Char.myChar().ab[i] + "", screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field - 10, screen.GameScr.cc_Renamed_Field + 52 + (num - 10) / 2 + i * (num + 4), 1);
-                    mFont.Tahoma7BWhite.drawString(g, model.CString.dQ[i], screen.GameScr.cd_Renamed_Field + 10, screen.GameScr.cc_Renamed_Field + 52 + (num - 10) / 2 + i * (num + 4), 0);
+                    g.drawRect(screen.GameScr.PopupX + 5, screen.GameScr.PopupY + 52 + i * (num + 4), screen.GameScr.PopupWidth - 10, num);
+                    mFont.Tahoma7BWhite.drawString(g, player.Char.myChar().ab[i] + "", screen.GameScr.PopupX + screen.GameScr.PopupWidth - 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + i * (num + 4), 1);
+                    mFont.Tahoma7BWhite.drawString(g, model.CString.dQ[i], screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + i * (num + 4), 0);
                 }
                 if (screen.GameScr.cG_Renamed_Field > 0)
                 {
@@ -334,17 +334,17 @@ namespace screen
                     switch (player.Char.myChar().mInfo.clazzId)
                     {
                         case 0:
-                            mFont.Tahoma7Green.drawString(g, model.CString.gy[0], screen.GameScr.cd_Renamed_Field + 10, screen.GameScr.cc_Renamed_Field + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
+                            mFont.Tahoma7Green.drawString(g, model.CString.gy[0], screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
                             return;
                         case 1:
                         case 3:
                         case 5:
-                            mFont.Tahoma7Green.drawString(g, model.CString.gz[screen.GameScr.cG_Renamed_Field - 1], screen.GameScr.cd_Renamed_Field + 10, screen.GameScr.cc_Renamed_Field + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
+                            mFont.Tahoma7Green.drawString(g, model.CString.gz[screen.GameScr.cG_Renamed_Field - 1], screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
                             return;
                         case 2:
                         case 4:
                         case 6:
-                            mFont.Tahoma7Green.drawString(g, model.CString.gA[screen.GameScr.cG_Renamed_Field - 1], screen.GameScr.cd_Renamed_Field + 10, screen.GameScr.cc_Renamed_Field + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
+                            mFont.Tahoma7Green.drawString(g, model.CString.gA[screen.GameScr.cG_Renamed_Field - 1], screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
                             return;
                         default:
                             return;
@@ -541,28 +541,28 @@ namespace screen
 			// text.
 			int hw = screen.GameScr.ScreenWidth / 2;
 			g.setColor(UiPainter.c_Renamed_Field);
-			g.fillRoundRect(hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 12, screen.GameScr.cc_Renamed_Field + 4, mFont.Tahoma8BBold.getWidth(title) + 22, 24, 6, 6);
+			g.fillRoundRect(hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 12, screen.GameScr.PopupY + 4, mFont.Tahoma8BBold.getWidth(title) + 22, 24, 6, 6);
 			// Arrows show only when the arrow flag is set and either nothing is selected or
 			// pointer input is available. They shift 2 pixels outward for 4 of every 8 frames.
 			if ((screen.GameScr.cG_Renamed_Field == 0 || Game3.CCanvas.HasPointerEvents) & arrow)
 			{
-				model.BigImage.Draw(g, 989, hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 15 - 7 - ((Game3.CCanvas.nRun % 8 <= 3) ? 2 : 0), screen.GameScr.cc_Renamed_Field + 16, 2, Auth.AnchorFlags.g);
-				model.BigImage.Draw(g, 989, hw + mFont.Tahoma8BBold.getWidth(title) / 2 + 15 + 5 + ((Game3.CCanvas.nRun % 8 <= 3) ? 2 : 0), screen.GameScr.cc_Renamed_Field + 16, 0, Auth.AnchorFlags.g);
+				model.BigImage.Draw(g, 989, hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 15 - 7 - ((Game3.CCanvas.nRun % 8 <= 3) ? 2 : 0), screen.GameScr.PopupY + 16, 2, Auth.AnchorFlags.g);
+				model.BigImage.Draw(g, 989, hw + mFont.Tahoma8BBold.getWidth(title) / 2 + 15 + 5 + ((Game3.CCanvas.nRun % 8 <= 3) ? 2 : 0), screen.GameScr.PopupY + 16, 0, Auth.AnchorFlags.g);
 			}
 			// A white outline marks that no item is selected (cG_Renamed_Field 0).
 			g.setColor((screen.GameScr.cG_Renamed_Field == 0) ? UiPainter.WhiteColor : UiPainter.d_Renamed_Field);
-			g.drawRoundRect(hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 12, screen.GameScr.cc_Renamed_Field + 4, mFont.Tahoma8BBold.getWidth(title) + 22, 24, 6, 6);
-			mFont.Tahoma8BBold.drawString(g, title, hw, screen.GameScr.cc_Renamed_Field + 9, 2);
+			g.drawRoundRect(hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 12, screen.GameScr.PopupY + 4, mFont.Tahoma8BBold.getWidth(title) + 22, 24, 6, 6);
+			mFont.Tahoma8BBold.drawString(g, title, hw, screen.GameScr.PopupY + 9, 2);
 		}
         private void PaintItemGrid(mGraphics g)
         {
-            if (this.IsAwaitingReply)
+            if (IsAwaitingReply)
             {
                 ApplyCameraClip(g);
                 this.DrawFramePanel(g, new string[]  {
 					model.CString.fx
 				}, false);
-                mFont.Tahoma7Yellow.drawString(g, Maps.TileMap.StatusText, screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field / 2, screen.GameScr.cc_Renamed_Field + screen.GameScr.cf_Renamed_Field - 25, 2);
+                mFont.Tahoma7Yellow.drawString(g, Maps.TileMap.StatusText, screen.GameScr.PopupX + screen.GameScr.PopupWidth / 2, screen.GameScr.PopupY + screen.GameScr.PopupHeight - 25, 2);
                 if (screen.GameScr.select >= 0 && screen.GameScr.select < screen.GameScr.ReceivedValues.Length)
                 {
                     mFont.Tahoma7White.drawString(g, string.Concat(new object[]
@@ -574,7 +574,7 @@ namespace screen
 						model.CString.fz,
 						": ",
 						screen.GameScr.ReceivedCounts[screen.GameScr.select]
-					}), screen.GameScr.cd_Renamed_Field + screen.GameScr.ce_Renamed_Field / 2, screen.GameScr.cc_Renamed_Field + screen.GameScr.cf_Renamed_Field - 13, 2);
+					}), screen.GameScr.PopupX + screen.GameScr.PopupWidth / 2, screen.GameScr.PopupY + screen.GameScr.PopupHeight - 13, 2);
                 }
                 // Row and column of the selected cell in a grid dH cells wide.
                 int num = screen.GameScr.select / screen.GameScr.dH;
@@ -1089,7 +1089,7 @@ namespace screen
 				}
 				// Without pointer input, or in the listed pointer cases, only the centre command
 				// is left active.
-				if (!Game3.CCanvas.HasPointerEvents || (Game3.CCanvas.HasPointerEvents && (Game3.CCanvas.i_Renamed_Field || (this.aQ_Renamed_Field && this.TabIndex > 0 && this.TabIndex < 4) || (IsStepActive && this.TabIndex == 0))))
+				if (!Game3.CCanvas.HasPointerEvents || (Game3.CCanvas.HasPointerEvents && (Game3.CCanvas.i_Renamed_Field || (this.aQ_Renamed_Field && TabIndex > 0 && TabIndex < 4) || (IsStepActive && TabIndex == 0))))
 				{
 					this.center = screen.GameScr.gz;
 					this.right = null;
@@ -1109,16 +1109,16 @@ namespace screen
             CursorRow = 0;
             // The height is cut only after SetPopupBounds, because SetPopupBounds sets
             // cf_Renamed_Field.
-            this.SetPopupBounds(175, 200);
+            SetPopupBounds(175, 200);
             if (yesno)
             {
-                screen.GameScr.cf_Renamed_Field -= 60;
+                screen.GameScr.PopupHeight -= 60;
             }
             this.right = new model.Command(model.CString.D, 3);
             this.left = (this.center = null);
             this.Subtitle = title;
             // Wrapping must follow SetPopupBounds because the width comes from ce_Renamed_Field.
-            this.ChatLines = mFont.Tahoma7.WrapLines(subtitle, screen.GameScr.ce_Renamed_Field - 30);
+            this.ChatLines = mFont.Tahoma7.WrapLines(subtitle, screen.GameScr.PopupWidth - 30);
         }
 	}
 }

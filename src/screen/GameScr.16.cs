@@ -18,8 +18,8 @@ namespace screen
 			// scroll range will differ between the two. ContentY is whatever the last panel draw
 			// left in it, so this call should come after the chat panel has been drawn at least
 			// once.
-			GameScr.cH_Renamed_Field = this.ChatLines.size();
-			GameScr.Scroller.a(GameScr.cH_Renamed_Field, 12, GameScr.cd_Renamed_Field, GameScr.ContentY + 12, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field - 42 - ((this.Subtitle != null) ? 10 : 0), true, 1);
+			GameScr.ScrollItemCount = this.ChatLines.size();
+			GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.ContentY + 12, GameScr.PopupWidth, GameScr.PopupHeight - 42 - ((this.Subtitle != null) ? 10 : 0), true, 1);
 			// With an empty list, CursorRow becomes -1. DrawChatPanel then skips the cursor arrow.
 			GameScr.CursorRow = this.ChatLines.size() - 1;
 			// The offset is one row height per line. For example, with CursorRow 19 and h 12, the
@@ -32,8 +32,8 @@ namespace screen
 			bool flag = this.ChatLines != null && GameScr.aN_Renamed_Field;
 			if (flag)
 			{
-				this.ApplyCameraClip(g);
-				UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, g);
+				ApplyCameraClip(g);
+				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
 				// A subtitle pushes the content down 10 px and shortens the scroll area by the
 				// same 10 px.
 				bool flag2 = this.Subtitle != null;
@@ -41,15 +41,15 @@ namespace screen
 				{
 					this.DrawButtonLabel(g, this.Subtitle, GameScr.aT_Renamed_Field);
 				}
-				GameScr.ContentX = GameScr.cd_Renamed_Field + 15;
-				GameScr.ContentY = GameScr.cc_Renamed_Field + 15;
+				GameScr.ContentX = GameScr.PopupX + 15;
+				GameScr.ContentY = GameScr.PopupY + 15;
 				bool flag3 = this.Subtitle != null;
 				if (flag3)
 				{
 					GameScr.ContentY += 10;
 				}
-				GameScr.cH_Renamed_Field = this.ChatLines.size();
-				GameScr.Scroller.a(GameScr.cH_Renamed_Field, 12, GameScr.cd_Renamed_Field, GameScr.ContentY + 12, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field - 42 - ((this.Subtitle != null) ? 10 : 0), true, 1);
+				GameScr.ScrollItemCount = this.ChatLines.size();
+				GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.ContentY + 12, GameScr.PopupWidth, GameScr.PopupHeight - 42 - ((this.Subtitle != null) ? 10 : 0), true, 1);
 				GameScr.Scroller.a(g);
 				this.CenterOffset = GameScr.ContentY;
 				bool flag4 = this.ChatLines != null;
@@ -185,27 +185,27 @@ namespace screen
 			bool cS = GameScr.cS_Renamed_Field;
 			if (cS)
 			{
-				UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, g);
+				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
 				this.DrawButtonLabel(g, CString.dz, false);
-				GameScr.ContentX = GameScr.cd_Renamed_Field + 5;
-				GameScr.ContentY = GameScr.cc_Renamed_Field + 40;
+				GameScr.ContentX = GameScr.PopupX + 5;
+				GameScr.ContentY = GameScr.PopupY + 40;
 				// An empty list shows only the gj message, centred at the middle of the panel,
 				// with no scroller.
 				bool flag = GameScr.NearbyPlayers.size() == 0;
 				if (flag)
 				{
-					mFont.Tahoma7White.drawString(g, CString.gj, GameScr.cd_Renamed_Field + GameScr.ce_Renamed_Field / 2, GameScr.cc_Renamed_Field + 40, 2);
+					mFont.Tahoma7White.drawString(g, CString.gj, GameScr.PopupX + GameScr.PopupWidth / 2, GameScr.PopupY + 40, 2);
 				}
 				else
 				{
 					g.setColor(6425);
-					g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, GameScr.ce_Renamed_Field - 6, GameScr.CellSize * 5 + 8);
-					this.ApplyCameraClip(g);
+					g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, GameScr.PopupWidth - 6, GameScr.CellSize * 5 + 8);
+					ApplyCameraClip(g);
 					// The scroll viewport is five cells tall plus 4 px. The backdrop above adds 8
 					// px so it frames the viewport.
-					GameScr.Scroller.a(GameScr.NearbyPlayers.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.ce_Renamed_Field - 3, GameScr.CellSize * 5 + 4, true, 1);
-					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, GameScr.ce_Renamed_Field - 3, GameScr.CellSize * 5 + 6);
-					GameScr.cH_Renamed_Field = GameScr.NearbyPlayers.size();
+					GameScr.Scroller.a(GameScr.NearbyPlayers.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
+					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 6);
+					GameScr.ScrollItemCount = GameScr.NearbyPlayers.size();
 					for (int i = 0; i < GameScr.NearbyPlayers.size(); i++)
 					{
 						PartyMember member = GameScr.NearbyPlayers.elementAt(i);
@@ -216,22 +216,22 @@ namespace screen
 						if (flag2)
 						{
 							g.setColor(UiPainter.b_Renamed_Field);
-							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 							g.setColor(16777215);
-							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 						}
 						else
 						{
 							g.setColor(UiPainter.a_Renamed_Field);
-							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 							g.setColor(13932896);
-							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 						}
 						BigImage.Draw(g, 647, GameScr.ContentX + 12, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2, 0, 3);
 						mFont.Tahoma7White.drawString(g, member.d + " - " + CString.bz + ": " + member.b + " (" + member.g + ")", GameScr.ContentX + 22, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
 					}
 				}
-				this.DrawPageCounter(g);
+				DrawPageCounter(g);
 			}
 		}
 
@@ -240,25 +240,25 @@ namespace screen
 			bool cR = GameScr.cR_Renamed_Field;
 			if (cR)
 			{
-				UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, g);
+				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
 				this.DrawButtonLabel(g, CString.dy, false);
-				GameScr.ContentX = GameScr.cd_Renamed_Field + 5;
-				GameScr.ContentY = GameScr.cc_Renamed_Field + 40;
+				GameScr.ContentX = GameScr.PopupX + 5;
+				GameScr.ContentY = GameScr.PopupY + 40;
 				// This panel lists BagItems as PartyMember entries. An empty list shows only the
 				// gh message and the page counter.
 				bool flag = GameScr.BagItems.size() == 0;
 				if (flag)
 				{
-					mFont.Tahoma7White.drawString(g, CString.gh, GameScr.cd_Renamed_Field + GameScr.ce_Renamed_Field / 2, GameScr.cc_Renamed_Field + 40, 2);
+					mFont.Tahoma7White.drawString(g, CString.gh, GameScr.PopupX + GameScr.PopupWidth / 2, GameScr.PopupY + 40, 2);
 				}
 				else
 				{
 					g.setColor(6425);
-					g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, GameScr.ce_Renamed_Field - 6, GameScr.CellSize * 5 + 8);
-					this.ApplyCameraClip(g);
-					GameScr.Scroller.a(GameScr.BagItems.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.ce_Renamed_Field - 3, GameScr.CellSize * 5 + 4, true, 1);
-					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, GameScr.ce_Renamed_Field - 3, GameScr.CellSize * 5 + 6);
-					GameScr.cH_Renamed_Field = GameScr.BagItems.size();
+					g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, GameScr.PopupWidth - 6, GameScr.CellSize * 5 + 8);
+					ApplyCameraClip(g);
+					GameScr.Scroller.a(GameScr.BagItems.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
+					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 6);
+					GameScr.ScrollItemCount = GameScr.BagItems.size();
 					for (int i = 0; i < GameScr.BagItems.size(); i++)
 					{
 						PartyMember member = GameScr.BagItems.elementAt(i);
@@ -266,16 +266,16 @@ namespace screen
 						if (flag2)
 						{
 							g.setColor(UiPainter.b_Renamed_Field);
-							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 							g.setColor(16777215);
-							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 						}
 						else
 						{
 							g.setColor(UiPainter.a_Renamed_Field);
-							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 							g.setColor(13932896);
-							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 						}
 						BigImage.Draw(g, member.c, GameScr.ContentX + 12, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2, 0, 3);
 						// An entry with a null f shows only its name, in green. Otherwise the
@@ -300,7 +300,7 @@ namespace screen
 						}
 					}
 				}
-				this.DrawPageCounter(g);
+				DrawPageCounter(g);
 			}
 		}
 
@@ -311,13 +311,13 @@ namespace screen
 			{
 				// On high resolution the list takes half the panel width plus 20 px. All row
 				// widths and the right-hand time labels use i.
-				int i = GameScr.ce_Renamed_Field;
+				int i = GameScr.PopupWidth;
 				bool isHighRes = CCanvas.IsHighResolution;
 				if (isHighRes)
 				{
-					i = GameScr.ce_Renamed_Field / 2 + 20;
+					i = GameScr.PopupWidth / 2 + 20;
 				}
-				UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, g);
+				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
 				this.DrawButtonLabel(g, CString.hH[GameScr.TabIndex], CCanvas.HasPointerEvents || GameScr.cG_Renamed_Field == 0);
 				g.setColor(6425);
 				g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, i - 6, GameScr.CellSize * 5 + 4);
@@ -326,19 +326,19 @@ namespace screen
 				bool flag2 = GameScr.aE_Renamed_Field == null;
 				if (flag2)
 				{
-					CCanvas.a(GameScr.cd_Renamed_Field + 90, GameScr.cc_Renamed_Field + 75, g, false);
-					mFont.Tahoma7BWhite.drawString(g, CString.t, GameScr.cd_Renamed_Field + 90, GameScr.cc_Renamed_Field + 90, 2);
+					CCanvas.a(GameScr.PopupX + 90, GameScr.PopupY + 75, g, false);
+					mFont.Tahoma7BWhite.drawString(g, CString.t, GameScr.PopupX + 90, GameScr.PopupY + 90, 2);
 					return;
 				}
 				ItemStand[] array = GameScr.aE_Renamed_Field;
-				GameScr.ContentX = GameScr.cd_Renamed_Field + 5;
-				GameScr.ContentY = GameScr.cc_Renamed_Field + 33;
+				GameScr.ContentX = GameScr.PopupX + 5;
+				GameScr.ContentY = GameScr.PopupY + 33;
 				bool flag3 = array.Length != 0;
 				if (flag3)
 				{
-					GameScr.cH_Renamed_Field = array.Length;
-					this.ApplyCameraClip(g);
-					GameScr.Scroller.a(GameScr.cH_Renamed_Field, GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, i - 3, GameScr.CellSize * 5, true, 1);
+					GameScr.ScrollItemCount = array.Length;
+					ApplyCameraClip(g);
+					GameScr.Scroller.a(GameScr.ScrollItemCount, GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, i - 3, GameScr.CellSize * 5, true, 1);
 					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, i - 3, GameScr.CellSize * 5 + 2);
 					for (int j = 0; j < array.Length; j++)
 					{
@@ -426,10 +426,10 @@ namespace screen
 				{
 					// An empty array still sets the row count to 0, so no stale count from another
 					// list remains.
-					GameScr.cH_Renamed_Field = array.Length;
-					mFont.Tahoma7White.drawString(g, CString.gi, GameScr.cd_Renamed_Field + i / 2, GameScr.cc_Renamed_Field + 40, 2);
+					GameScr.ScrollItemCount = array.Length;
+					mFont.Tahoma7White.drawString(g, CString.gi, GameScr.PopupX + i / 2, GameScr.PopupY + 40, 2);
 				}
-				this.DrawPageCounter(g);
+				DrawPageCounter(g);
 			}
 		}
 
@@ -442,19 +442,19 @@ namespace screen
 			{
 				string text = GameScr.aO_Renamed_Field ? CString.dB[0] : CString.dB[1];
 				ElementVector<NamedCode> entries = GameScr.aO_Renamed_Field ? GameScr.PendingInvites : GameScr.Records;
-				UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, g);
-				this.DrawButtonLabel(g, text, false);
+				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
+				DrawButtonLabel(g, text, false);
 				bool flag2 = entries.size() > 0;
 				if (flag2)
 				{
-					GameScr.ContentX = GameScr.cd_Renamed_Field + 5;
-					GameScr.ContentY = GameScr.cc_Renamed_Field + 40;
+					GameScr.ContentX = GameScr.PopupX + 5;
+					GameScr.ContentY = GameScr.PopupY + 40;
 					g.setColor(6425);
-					g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, GameScr.ce_Renamed_Field - 6, GameScr.CellSize * 5 + 8);
-					this.ApplyCameraClip(g);
-					GameScr.Scroller.a(entries.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.ce_Renamed_Field - 3, GameScr.CellSize * 5 + 4, true, 1);
-					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, GameScr.ce_Renamed_Field - 3, GameScr.CellSize * 5 + 6);
-					GameScr.cH_Renamed_Field = entries.size();
+					g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, GameScr.PopupWidth - 6, GameScr.CellSize * 5 + 8);
+					ApplyCameraClip(g);
+					GameScr.Scroller.a(entries.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
+					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 6);
+					GameScr.ScrollItemCount = entries.size();
 					int num = 0;
 					for (int i = 0; i < entries.size(); i++)
 					{
@@ -497,16 +497,16 @@ namespace screen
 								if (flag8)
 								{
 									g.setColor(UiPainter.b_Renamed_Field);
-									g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+									g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 									g.setColor(16777215);
-									g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+									g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 								}
 								else
 								{
 									g.setColor(UiPainter.a_Renamed_Field);
-									g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+									g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 									g.setColor(13932896);
-									g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.ce_Renamed_Field - 15, GameScr.CellSize - 4);
+									g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 								}
 								bool flag9 = entry.Code == 4;
 								if (flag9)
@@ -522,7 +522,7 @@ namespace screen
 									{
 										mFont.Tahoma7Yellow.drawString(g, entry.Name, GameScr.ContentX + 8, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
 									}
-									mFont.Tahoma7Blue.drawString(g, CString.dD, GameScr.ContentX + GameScr.ce_Renamed_Field - 15, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 1);
+									mFont.Tahoma7Blue.drawString(g, CString.dD, GameScr.ContentX + GameScr.PopupWidth - 15, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 1);
 								}
 								else
 								{
@@ -534,14 +534,14 @@ namespace screen
 					}
 					// The scroller was first sized with the full list. It is resized here with
 					// only the counted entries, so the filter shapes the scroll range.
-					GameScr.cH_Renamed_Field = num;
-					GameScr.Scroller.a(num, GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.ce_Renamed_Field - 3, GameScr.CellSize * 5 + 4, true, 1);
+					GameScr.ScrollItemCount = num;
+					GameScr.Scroller.a(num, GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
 				}
 				else
 				{
-					mFont.Tahoma7White.drawString(g, GameScr.aO_Renamed_Field ? CString.dC : CString.dR, GameScr.cd_Renamed_Field + GameScr.ce_Renamed_Field / 2, GameScr.cc_Renamed_Field + 40, 2);
+					mFont.Tahoma7White.drawString(g, GameScr.aO_Renamed_Field ? CString.dC : CString.dR, GameScr.PopupX + GameScr.PopupWidth / 2, GameScr.PopupY + 40, 2);
 				}
-				this.DrawPageCounter(g);
+				DrawPageCounter(g);
 			}
 		}
 
@@ -553,17 +553,17 @@ namespace screen
 				// The count starts at 0 each frame, and the first Scroller.a call below sees that
 				// 0. The real line count is only applied by the call at the end, so a change in
 				// length takes effect on the next frame.
-				GameScr.cH_Renamed_Field = 0;
-				this.ApplyCameraClip(g);
-				UiPainter.DrawFrame(GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field, g);
+				GameScr.ScrollItemCount = 0;
+				ApplyCameraClip(g);
+				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
 				this.DrawButtonLabel(g, CString.ds[GameScr.TabIndex], false);
-				GameScr.ContentX = GameScr.cd_Renamed_Field + 10;
-				GameScr.ContentY = GameScr.cc_Renamed_Field + 32;
+				GameScr.ContentX = GameScr.PopupX + 10;
+				GameScr.ContentY = GameScr.PopupY + 32;
 				bool flag = GameScr.TabIndex == 0;
 				if (flag)
 				{
 					bool result = false;
-					GameScr.Scroller.a(GameScr.cH_Renamed_Field, 12, GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field + 32, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field - 40, true, 1);
+					GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 40, true, 1);
 					GameScr.Scroller.a(g);
 					bool flag2 = player.Char.myChar().mainNV != null;
 					if (flag2)
@@ -571,7 +571,7 @@ namespace screen
 						for (int i = 0; i < player.Char.myChar().mainNV.currNV.Length; i++)
 						{
 							mFont.Tahoma7BWhite.drawString(g, player.Char.myChar().mainNV.currNV[i], GameScr.ContentX, this.CenterOffset = GameScr.ContentY, 0);
-							GameScr.cH_Renamed_Field++;
+							GameScr.ScrollItemCount++;
 						}
 						int num = 0;
 						for (int j = 0; j < player.Char.myChar().mainNV.nvSteps.Length; j++)
@@ -653,7 +653,7 @@ namespace screen
 										mFont3.drawString(g, text, GameScr.ContentX + 5, this.CenterOffset += 12, 0);
 									}
 								}
-								GameScr.cH_Renamed_Field++;
+								GameScr.ScrollItemCount++;
 							}
 							else
 							{
@@ -676,7 +676,7 @@ namespace screen
 						for (int k = 0; k < player.Char.myChar().mainNV.d.Length; k++)
 						{
 							mFont.Tahoma7White.drawString(g, player.Char.myChar().mainNV.d[k], GameScr.ContentX, this.CenterOffset += 12, 0);
-							GameScr.cH_Renamed_Field++;
+							GameScr.ScrollItemCount++;
 						}
 					}
 					else
@@ -725,17 +725,17 @@ namespace screen
 							{
 								mFont.Tahoma7White.drawString(g, array[l], GameScr.ContentX + 5, this.CenterOffset += 12, 0);
 							}
-							GameScr.cH_Renamed_Field++;
+							GameScr.ScrollItemCount++;
 						}
 					}
 					// The cursor arrow is only drawn when cG_Renamed_Field is 1 and there is at
 					// least one counted row.
-					bool flag18 = GameScr.cG_Renamed_Field == 1 && GameScr.CursorRow >= 0 && GameScr.cH_Renamed_Field > 0;
+					bool flag18 = GameScr.cG_Renamed_Field == 1 && GameScr.CursorRow >= 0 && GameScr.ScrollItemCount > 0;
 					if (flag18)
 					{
 						BigImage.Draw(g, 942, GameScr.ContentX - 8, GameScr.ContentY + 2 + GameScr.CursorRow * 12, 0, AnchorFlags.b);
 					}
-					GameScr.Scroller.a(GameScr.cH_Renamed_Field, 12, GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field + 32, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field - 44, true, 1);
+					GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 44, true, 1);
 				}
 				else
 				{
@@ -743,9 +743,9 @@ namespace screen
 					if (flag19)
 					{
 						this.CenterOffset = GameScr.ContentY - 12;
-						GameScr.Scroller.a(player.Char.myChar().nvPhus.size(), 12, GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field + 32, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field - 44, true, 1);
+						GameScr.Scroller.a(player.Char.myChar().nvPhus.size(), 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 44, true, 1);
 						GameScr.Scroller.a(g);
-						GameScr.cH_Renamed_Field = 0;
+						GameScr.ScrollItemCount = 0;
 						for (int m = 0; m < player.Char.myChar().nvPhus.size(); m++)
 						{
 							NvPhu quest = player.Char.myChar().nvPhus.elementAt(m);
@@ -818,10 +818,10 @@ namespace screen
 							}
 							// Each quest counts as 3 rows, whatever the number of lines its
 							// wrapped note actually takes.
-							GameScr.cH_Renamed_Field += 3;
+							GameScr.ScrollItemCount += 3;
 							// This must be set before DrawWrappedText, which wraps the note to
 							// this width.
-							GameScr.ItemTextWidth = GameScr.ce_Renamed_Field - 25;
+							GameScr.ItemTextWidth = GameScr.PopupWidth - 25;
 							this.DrawWrappedText(g, mFont.Tahoma7White, quest.ghiChu, GameScr.ContentX + 5, this.CenterOffset += 12, 0);
 							this.CenterOffset += 12;
 						}
@@ -862,15 +862,15 @@ namespace screen
 								break;
 							}
 						}
-						bool flag24 = GameScr.cG_Renamed_Field == 1 && GameScr.CursorRow >= 0 && GameScr.cH_Renamed_Field > 0;
+						bool flag24 = GameScr.cG_Renamed_Field == 1 && GameScr.CursorRow >= 0 && GameScr.ScrollItemCount > 0;
 						if (flag24)
 						{
 							BigImage.Draw(g, 942, GameScr.ContentX - 8, GameScr.ContentY + 2 + GameScr.CursorRow * 12, 0, AnchorFlags.b);
 						}
 						// This adds one extra row to the scroll range after all quests have been
 						// counted.
-						GameScr.cH_Renamed_Field++;
-						GameScr.Scroller.a(GameScr.cH_Renamed_Field, 12, GameScr.cd_Renamed_Field, GameScr.cc_Renamed_Field + 32, GameScr.ce_Renamed_Field, GameScr.cf_Renamed_Field - 44, true, 1);
+						GameScr.ScrollItemCount++;
+						GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 44, true, 1);
 					}
 				}
 			}
@@ -879,7 +879,7 @@ namespace screen
 		private static string[] WrapToPanelWidth(mFont font, string text)
 		{
 			// Wraps text 20 px narrower than the panel.
-			return font.WrapToArray(text, GameScr.ce_Renamed_Field - 20);
+			return font.WrapToArray(text, GameScr.PopupWidth - 20);
 		}
 
 		private void DrawColorCodedLines(mGraphics g, mFont font, string[] lines, int x, int y, int startY)
@@ -933,7 +933,7 @@ namespace screen
 					// The test uses Scroller.h as the row height, while y always moves 12 px.
 					// Lines outside the window still advance y so that later lines keep their
 					// positions.
-					bool flag6 = i * GameScr.Scroller.h + startY >= GameScr.Scroller.b_Renamed_Field - 12 && i * GameScr.Scroller.h < GameScr.Scroller.b_Renamed_Field + GameScr.cf_Renamed_Field - 44;
+					bool flag6 = i * GameScr.Scroller.h + startY >= GameScr.Scroller.b_Renamed_Field - 12 && i * GameScr.Scroller.h < GameScr.Scroller.b_Renamed_Field + GameScr.PopupHeight - 44;
 					if (flag6)
 					{
 						y += 12;
@@ -944,7 +944,7 @@ namespace screen
 						y += 12;
 					}
 					this.CenterOffset += 12;
-					GameScr.cH_Renamed_Field++;
+					GameScr.ScrollItemCount++;
 				}
 			}
 		}

@@ -129,7 +129,7 @@ namespace screen
         {
             if (CCanvas.IsHighResolution)
             {
-                if (!this.IsMenuLocked())
+                if (!IsMenuLocked())
                 {
                     if (HasBlockingOverlay() || HasActivePanel() || HasBlockingDialog())
                     {
@@ -956,7 +956,7 @@ namespace screen
             switch (TabIndex) {
                 case 0: {
                     if (FocusMode == 1) {
-                        if (this.GetItemByTab(3) != null) {
+                        if (GetItemByTab(3) != null) {
                             left = ConfirmCommand3;
                             // The centre action is offered only where the cursor arrow is drawn:
                             // non-pointer screens or pointer screens narrower than 320.
@@ -1016,7 +1016,7 @@ namespace screen
                     if (FocusMode == 1) {
                         left = null;
                         Item item;
-                        if ((item = this.GetItemByTab(5)) != null) {
+                        if ((item = GetItemByTab(5)) != null) {
                             // Only the player's own character gets the left command on tab 4. High
                             // resolution selects the item directly instead of offering a centre
                             // command.

@@ -302,7 +302,7 @@ namespace screen
 				GameScr.IsCommandOpen = true;
 				break;
 			}
-			this.SetPopupBounds(175, 200);
+			SetPopupBounds(175, 200);
 		}
 
 		/// <summary>

@@ -77,7 +77,7 @@ namespace screen
 		private void RetrieveStoredItem()
 		{
 			// The item is read before its slot is cleared; swapping these two lines would lose it.
-			Item item = this.GetItemByTab(44);
+			Item item = GetItemByTab(44);
 			GameScr.aA_Renamed_Field[GameScr.select] = null;
 			Char.myChar().bagItems[item.index] = item;
 			this.left = (this.center = null);
@@ -509,7 +509,7 @@ namespace screen
 			{
 				return;
 			}
-			FriendEntry friend = this.GetSelectedItem();
+			FriendEntry friend = GetSelectedItem();
 			if (friend == null || friend.d.Equals(""))
 			{
 				return;
@@ -521,7 +521,7 @@ namespace screen
 
 		private void ShowPlayerMenu()
 		{
-			FriendEntry friend = this.GetSelectedItem();
+			FriendEntry friend = GetSelectedItem();
 			ElementVector<Command> myVT = new ElementVector<Command>();
 			SupportClass.WriteLine("TileMap.mapID: " + Maps.TileMap.mapID);
 			if (Char.myChar().ae == 4)
@@ -606,7 +606,7 @@ namespace screen
 			GameScr.IsBusy = true;
 			GameScr.cN_Renamed_Field = false;
 			this.PromptLines = (this.PromptOptions = null);
-			this.SetPopupBounds(175, 200);
+			SetPopupBounds(175, 200);
 			this.BuildSoftKeys();
 			// Assigned after BuildSoftKeys, so this value is the one left in place.
 			this.right = this.ReturnCommand;
@@ -806,7 +806,7 @@ namespace screen
 		{
 			// Same order as RetrieveStoredItem: read first, then clear the chest slot, then
 			// restore the item to its own bag index.
-			Item item = this.GetItemByTab(11);
+			Item item = GetItemByTab(11);
 			GameScr.ay_Renamed_Field[GameScr.select] = null;
 			Char.myChar().bagItems[item.index] = item;
 			this.left = (this.center = null);

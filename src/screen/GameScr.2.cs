@@ -668,7 +668,7 @@ namespace screen
 						{
 							if (Game3.CCanvas.keyHold[8])
 							{
-								if (++CursorRow >= cH_Renamed_Field)
+								if (++CursorRow >= ScrollItemCount)
 								{
 									CursorRow = 0;
 								}
@@ -678,7 +678,7 @@ namespace screen
 							{
 								if (--CursorRow < 0)
 								{
-									CursorRow = cH_Renamed_Field - 1;
+									CursorRow = ScrollItemCount - 1;
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
@@ -688,7 +688,7 @@ namespace screen
 						{
 							if (Game3.CCanvas.keyHold[8])
 							{
-								if (++CursorRow >= cH_Renamed_Field)
+								if (++CursorRow >= ScrollItemCount)
 								{
 									CursorRow = 0;
 								}
@@ -698,7 +698,7 @@ namespace screen
 							{
 								if (--CursorRow < 0)
 								{
-									CursorRow = cH_Renamed_Field - 1;
+									CursorRow = ScrollItemCount - 1;
 								}
 								Scroller.a(CursorRow * Scroller.h);
 							}
@@ -923,13 +923,13 @@ namespace screen
 						{
 							if (--CursorRow < 0)
 							{
-								CursorRow = cH_Renamed_Field - 1;
+								CursorRow = ScrollItemCount - 1;
 							}
 							SkillPanel.a(CursorRow * SkillPanel.h);
 						}
 						else if (Game3.CCanvas.keyHold[8])
 						{
-							if (++CursorRow >= cH_Renamed_Field)
+							if (++CursorRow >= ScrollItemCount)
 							{
 								CursorRow = 0;
 							}
@@ -1053,7 +1053,7 @@ namespace screen
 							}
 							else if (cG_Renamed_Field == 1)
 							{
-								if (++CursorRow >= cH_Renamed_Field)
+								if (++CursorRow >= ScrollItemCount)
 								{
 									CursorRow = 0;
 								}
@@ -1106,7 +1106,7 @@ namespace screen
 						}
 						else if (Game3.CCanvas.keyHold[8])
 						{
-							if (++CursorRow >= cH_Renamed_Field)
+							if (++CursorRow >= ScrollItemCount)
 							{
 								CursorRow = 0;
 							}
@@ -1319,7 +1319,7 @@ namespace screen
 						}
 						else if (Game3.CCanvas.keyHold[8])
 						{
-							if (++CursorRow >= cH_Renamed_Field)
+							if (++CursorRow >= ScrollItemCount)
 							{
 								CursorRow = 0;
 							}

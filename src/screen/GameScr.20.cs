@@ -513,7 +513,7 @@ namespace screen {
             IsDialogOpen = true;
             DialogVisible = true;
             IsTradeDialogReady = true;
-            this.SetPopupBounds(175, 200);
+            SetPopupBounds(175, 200);
             // On devices without pointer events, the popup moves up 52 px when less than 40 px
             // remain below DetailY. For example, ScreenHeight 320 and DetailY 290 leave 30, so
             // DetailY becomes 238.

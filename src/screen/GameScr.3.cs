@@ -101,7 +101,7 @@ namespace screen
                     // or facing is done, and whichever target is selected is ignored here.
                     if (player.Char.myChar().actSkill != null && player.Char.myChar().actSkill.info.useType == 2 && player.Char.myChar().actNPC == null)
                     {
-                        canAttack = this.CanUseSkill();
+                        canAttack = CanUseSkill();
                     }
                     else if (player.Char.myChar().bJ2 == null && (player.Char.myChar().actChar == null || !player.Char.myChar().actChar.v2()) && (player.Char.myChar().actBossTD != null || player.Char.myChar().actNPC != null || player.Char.myChar().actChar != null || player.Char.myChar().actItemRoi != null))
                     {
@@ -113,7 +113,7 @@ namespace screen
                                 {
                                     screen.ScrollBanner.Show(model.CString.gw);
                                 }
-                                else if (player.Char.myChar().actBossTD.state != 1 && player.Char.myChar().actBossTD.state != 0 && player.Char.myChar().actSkill.info.useType != 4 && this.CanUseSkill())
+                                else if (player.Char.myChar().actBossTD.state != 1 && player.Char.myChar().actBossTD.state != 0 && player.Char.myChar().actSkill.info.useType != 4 && CanUseSkill())
                                 {
                                     if ((int)player.Char.myChar().x < player.Char.myChar().actBossTD.x)
                                     {
@@ -324,7 +324,7 @@ namespace screen
                                     {
                                         screen.ScrollBanner.Show(model.CString.gw);
                                     }
-                                    else if (this.CanUseSkill())
+                                    else if (CanUseSkill())
                                     {
                                         if ((int)player.Char.myChar().x < player.Char.myChar().actChar.x)
                                         {

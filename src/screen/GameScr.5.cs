@@ -502,26 +502,26 @@ namespace screen {
 			PaintCharacterInfo(g);
 			if (TabIndex == 3){
 				ApplyCameraClip(g);
-				Auth.UiPainter.DrawFrame((int) cd_Renamed_Field, (int) cc_Renamed_Field, (int) ce_Renamed_Field, (int) cf_Renamed_Field, g);
+				Auth.UiPainter.DrawFrame((int) PopupX, (int) PopupY, (int) PopupWidth, (int) PopupHeight, g);
 				if (cG_Renamed_Field == 1){
 					g.setColor(Auth.UiPainter.c_Renamed_Field);
-					g.fillRect(cd_Renamed_Field + 7, cc_Renamed_Field + 32, ce_Renamed_Field - 14, cf_Renamed_Field - 40);
+					g.fillRect(PopupX + 7, PopupY + 32, PopupWidth - 14, PopupHeight - 40);
 					g.setColor(16777215);
 				} else{
 					g.setColor(10249521);
 				}
-				g.drawRect(cd_Renamed_Field + 7, cc_Renamed_Field + 32, ce_Renamed_Field - 14, cf_Renamed_Field - 40);
+				g.drawRect(PopupX + 7, PopupY + 32, PopupWidth - 14, PopupHeight - 40);
 				DrawButtonLabel(g, CString.ck[TabIndex], true);
-				ContentX = (int) (cd_Renamed_Field + 17);
-				ContentY = (int) (cc_Renamed_Field + 34);
+				ContentX = (int) (PopupX + 17);
+				ContentY = (int) (PopupY + 34);
 				// Scroller.a runs before cH_Renamed_Field is set below, so a change in row count
 				// between pages reaches the scroller one frame later. Rows are 12 px apart,
 				// matching the lineY += 12 steps.
-				Scroller.a(cH_Renamed_Field, 12, (int) cd_Renamed_Field, (int) (cc_Renamed_Field + 35), (int) ce_Renamed_Field, (int) (cf_Renamed_Field - 44), true, 1);
+				Scroller.a(ScrollItemCount, 12, (int) PopupX, (int) (PopupY + 35), (int) PopupWidth, (int) (PopupHeight - 44), true, 1);
 				Scroller.a(g);
 				if (ActionCode == 0){
 					// Row count for this page: the name plus 18 stat lines makes 19.
-					cH_Renamed_Field = 19;
+					ScrollItemCount = 19;
 					int lineY;
                     if (CurrentPlayer != null)
                     {
@@ -585,7 +585,7 @@ namespace screen {
                     }
 				} else if (ActionCode == 1){
 					// Row count for this page: the clan line plus 19 stat lines makes 20.
-					cH_Renamed_Field = 20;
+					ScrollItemCount = 20;
 					int lineY;
                     if (CurrentPlayer != null)
                     {
@@ -797,7 +797,7 @@ namespace screen {
 			PaintPotionsTab(g);
 			PaintRefineTab(g);
 			PaintCraftTab(g);
-			G(g);
+			DrawItemStands(g);
 			PaintUpgradeTab(g);
 			PaintEnhanceHint(g);
 			PaintSpecialInfo(g);
@@ -811,15 +811,15 @@ namespace screen {
 			PaintItemGrid(g);
 		}
 		DrawStatusPanel(g);
-		I(g);
+		DrawQuestPanel(g);
 		DrawCharacterList(g);
-		F(g);
-		E(g);
-		H(g);
+		DrawPartyList(g);
+		DrawNearbyPlayers(g);
+		DrawFriendList(g);
 		DrawTeamList(g);
 		PaintScreen(g);
 		DrawItemPanel(g);
-		L(g);
+		PaintEntryList(g);
 		ApplyCameraClip(g);
 		// On pointer screens at least 320 wide, the three soft keys are spread around the centre.
 		// Example: at 480 wide they sit at x 80, 205 and 328. LeftCommand and cB_Renamed_Field
@@ -847,9 +847,9 @@ namespace screen {
 			cV_Renamed_Field = true;
 		}
 		ApplyCameraClip(g);
-		D(g);
+		DrawChatPanel(g);
 		ApplyCameraClip(g);
-		M(g);
+		PaintCountdownDialog(g);
 		ApplyCameraClip(g);
 		MessageBar.Draw(g);
 		ApplyCameraClip(g);

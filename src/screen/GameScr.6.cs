@@ -22,25 +22,25 @@ namespace screen
                 // Clears any leftover translation first, so the frame is placed in screen
                 // coordinates.
                 ApplyCameraClip(g);
-                UiPainter.DrawFrame(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, cf_Renamed_Field, g);
+                UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
                 // When cG_Renamed_Field is 1 the content box is filled and outlined in one colour;
                 // otherwise it gets only an outline, in another colour.
                 if (cG_Renamed_Field == 1)
                 {
                     g.setColor(UiPainter.c_Renamed_Field);
-                    g.fillRect(cd_Renamed_Field + 7, cc_Renamed_Field + 32, ce_Renamed_Field - 14, cf_Renamed_Field - 55);
+                    g.fillRect(PopupX + 7, PopupY + 32, PopupWidth - 14, PopupHeight - 55);
                     g.setColor(16777215);
                 }
                 else
                 {
                     g.setColor(10249521);
                 }
-                g.drawRect(cd_Renamed_Field + 7, cc_Renamed_Field + 32, ce_Renamed_Field - 14, cf_Renamed_Field - 55);
+                g.drawRect(PopupX + 7, PopupY + 32, PopupWidth - 14, PopupHeight - 55);
                 DrawButtonLabel(g, CString.gl[7], false);
-                ContentX = cd_Renamed_Field + 17;
-                ContentY = cc_Renamed_Field + 45;
-                cH_Renamed_Field = 21;
-                Scroller.a(cH_Renamed_Field, 35, cd_Renamed_Field, cc_Renamed_Field + 39, ce_Renamed_Field, cf_Renamed_Field - 63, true, 1);
+                ContentX = PopupX + 17;
+                ContentY = PopupY + 45;
+                ScrollItemCount = 21;
+                Scroller.a(ScrollItemCount, 35, PopupX, PopupY + 39, PopupWidth, PopupHeight - 63, true, 1);
                 Scroller.a(g);
                 // Rows start at ContentY and step 30 px. The cursor marker below uses the same 30
                 // px step, so both must change together.
@@ -97,7 +97,7 @@ namespace screen
                 // Drops whatever translation the scroller left behind, so the footer hint stays
                 // fixed at the bottom of the frame instead of scrolling.
                 ApplyCameraClip(g);
-                mFont.Tahoma7Green.drawString(g, CCanvas.HasPointerEvents ? CString.hV : CString.hU, cd_Renamed_Field + ce_Renamed_Field / 2, cc_Renamed_Field + cf_Renamed_Field - 17, 2);
+                mFont.Tahoma7Green.drawString(g, CCanvas.HasPointerEvents ? CString.hV : CString.hU, PopupX + PopupWidth / 2, PopupY + PopupHeight - 17, 2);
             }
         }
 
@@ -140,25 +140,25 @@ namespace screen
         {
             if (cT_Renamed_Field)
             {
-                UiPainter.DrawFrame(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, cf_Renamed_Field, g);
+                UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
                 DrawButtonLabel(g, CString.bh, false);
-                ContentX = cd_Renamed_Field + 5;
-                ContentY = cc_Renamed_Field + 40;
+                ContentX = PopupX + 5;
+                ContentY = PopupY + 40;
                 if (Entries.size() == 0)
                 {
-                    mFont.Tahoma7White.drawString(g, CString.gi, cd_Renamed_Field + ce_Renamed_Field / 2, cc_Renamed_Field + 40, 2);
+                    mFont.Tahoma7White.drawString(g, CString.gi, PopupX + PopupWidth / 2, PopupY + 40, 2);
                     return;
                 }
                 g.setColor(-16770791);
                 // The background is five cells tall plus padding. Example: CellSize 30 gives 158
                 // px.
-                g.fillRect(ContentX - 2, ContentY - 2, ce_Renamed_Field - 6, CellSize * 5 + 8);
+                g.fillRect(ContentX - 2, ContentY - 2, PopupWidth - 6, CellSize * 5 + 8);
                 ApplyCameraClip(g);
-                Scroller.a(Entries.size(), CellSize, ContentX, ContentY, ce_Renamed_Field - 3, CellSize * 5 + 4, true, 1);
-                Scroller.a(g, ContentX, ContentY, ce_Renamed_Field - 3, CellSize * 5 + 6);
+                Scroller.a(Entries.size(), CellSize, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 4, true, 1);
+                Scroller.a(g, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 6);
                 // The scroller and cH_Renamed_Field both take the full entry count, not just the
                 // five visible rows.
-                cH_Renamed_Field = Entries.size();
+                ScrollItemCount = Entries.size();
                 for (int i = 0; i < Entries.size(); i++)
                 {
                     TextRecord record = null;
@@ -178,24 +178,24 @@ namespace screen
                         if (CursorRow == i)
                         {
                             g.setColor(UiPainter.b_Renamed_Field);
-                            g.fillRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, ce_Renamed_Field - 15, CellSize - 4);
+                            g.fillRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             g.setColor(16777215);
-                            g.drawRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, ce_Renamed_Field - 15, CellSize - 4);
+                            g.drawRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                         }
                         else
                         {
                             g.setColor(UiPainter.a_Renamed_Field);
-                            g.fillRect(ContentX + 2, ContentY + i * CellSize + 2, ce_Renamed_Field - 15, CellSize - 4);
+                            g.fillRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             g.setColor(13932896);
-                            g.drawRect(ContentX + 2, ContentY + i * CellSize + 2, ce_Renamed_Field - 15, CellSize - 4);
+                            g.drawRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
                         }
 
                         // Name and Text are placed a quarter of the width either side of the
                         // centre, with " vs " at the centre. Example: ce 200 puts Name at
                         // ContentX+45, " vs " at +95 and Text at +145.
-                        mFont.Tahoma7Yellow.drawString(g, record.Name, ContentX + (ce_Renamed_Field - 10) / 2 - ce_Renamed_Field / 4, ContentY + i * CellSize + CellSize / 2 - 6, 2);
-                        mFont.Tahoma7BRed.drawString(g, " vs ", ContentX + (ce_Renamed_Field - 10) / 2, ContentY + i * CellSize + CellSize / 2 - 6, 2);
-                        mFont.Tahoma7Yellow.drawString(g, record.Text, ContentX + (ce_Renamed_Field - 10) / 2 + ce_Renamed_Field / 4, ContentY + i * CellSize + CellSize / 2 - 6, 2);
+                        mFont.Tahoma7Yellow.drawString(g, record.Name, ContentX + (PopupWidth - 10) / 2 - PopupWidth / 4, ContentY + i * CellSize + CellSize / 2 - 6, 2);
+                        mFont.Tahoma7BRed.drawString(g, " vs ", ContentX + (PopupWidth - 10) / 2, ContentY + i * CellSize + CellSize / 2 - 6, 2);
+                        mFont.Tahoma7Yellow.drawString(g, record.Text, ContentX + (PopupWidth - 10) / 2 + PopupWidth / 4, ContentY + i * CellSize + CellSize / 2 - 6, 2);
                     }
                 }
                 DrawPageCounter(g);
@@ -210,21 +210,21 @@ namespace screen
         {
             if (HasTarget)
             {
-                UiPainter.DrawFrame(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, cf_Renamed_Field, g);
+                UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
                 DrawButtonLabel(g, CString.bh, false);
-                ContentX = cd_Renamed_Field + 5;
-                ContentY = cc_Renamed_Field + 40;
+                ContentX = PopupX + 5;
+                ContentY = PopupY + 40;
                 if (charVector.size() == 0)
                 {
-                    mFont.Tahoma7White.drawString(g, CString.fb, cd_Renamed_Field + ce_Renamed_Field / 2, cc_Renamed_Field + 40, 2);
+                    mFont.Tahoma7White.drawString(g, CString.fb, PopupX + PopupWidth / 2, PopupY + 40, 2);
                     return;
                 }
                 g.setColor(-16770791);
-                g.fillRect(ContentX - 2, ContentY - 2, ce_Renamed_Field - 6, CellSize * 5 + 8);
+                g.fillRect(ContentX - 2, ContentY - 2, PopupWidth - 6, CellSize * 5 + 8);
                 ApplyCameraClip(g);
-                Scroller.a(charVector.size(), CellSize, ContentX, ContentY, ce_Renamed_Field - 3, CellSize * 5 + 4, true, 1);
-                Scroller.a(g, ContentX, ContentY, ce_Renamed_Field - 3, CellSize * 5 + 6);
-                cH_Renamed_Field = charVector.size();
+                Scroller.a(charVector.size(), CellSize, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 4, true, 1);
+                Scroller.a(g, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 6);
+                ScrollItemCount = charVector.size();
                 for (int i = 0; i < charVector.size(); i++)
                 {
                     Char character = null;
@@ -246,16 +246,16 @@ namespace screen
                         if (CursorRow == i)
                         {
                             g.setColor(UiPainter.b_Renamed_Field);
-                            g.fillRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, ce_Renamed_Field - 15, CellSize - 4);
+                            g.fillRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             g.setColor(16777215);
-                            g.drawRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, ce_Renamed_Field - 15, CellSize - 4);
+                            g.drawRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                         }
                         else
                         {
                             g.setColor(UiPainter.a_Renamed_Field);
-                            g.fillRect(ContentX + 2, ContentY + i * CellSize + 2, ce_Renamed_Field - 15, CellSize - 4);
+                            g.fillRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             g.setColor(13932896);
-                            g.drawRect(ContentX + 2, ContentY + i * CellSize + 2, ce_Renamed_Field - 15, CellSize - 4);
+                            g.drawRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
                         }
                         BigImage.Draw(g, 647, ContentX + 12, ContentY + i * CellSize + CellSize / 2, 0, 3);
                         // A positive ActiveCharIndex that equals cc2 marks the row yellow, so

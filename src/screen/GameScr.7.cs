@@ -16,7 +16,7 @@ namespace screen
             // The bar is hidden while a dialog, chat effect, menu or panel is open, or while the
             // center command is SpecialCommand. Pointer devices also need at least two learned
             // skills.
-            if ((CCanvas.ActiveDialog == null) && ((ChatEff.instance == null) && ((!CCanvas.MenuScreen.c2 && !this.HasActivePanel()) && (this.center != this.SpecialCommand))))
+            if ((CCanvas.ActiveDialog == null) && ((ChatEff.instance == null) && ((!CCanvas.MenuScreen.c2 && !HasActivePanel()) && (this.center != this.SpecialCommand))))
             {
                         if (!CCanvas.HasPointerEvents || (Char.myChar().mySkills.size() >= 2))
                         {
@@ -53,7 +53,7 @@ namespace screen
                                 Skill skill = SkillList[i];
                                 // The cycle slot blinks white on 4 of every 10 frames (nRun % 10
                                 // of 6..9), and only when no blocking dialog is open.
-                                if ((i == this.cycleIndex) && (!this.HasBlockingDialog() && ((CCanvas.nRun % 10) > 5)))
+                                if ((i == this.cycleIndex) && (!HasBlockingDialog() && ((CCanvas.nRun % 10) > 5)))
                                 {
                             g.setColor(0xffffff);
                             g.fillRect(slotBaseX + SlotOffsetsX[i] + 1, SlotOffsetsY[i] + 1, 0x16, 0x16);
@@ -497,7 +497,7 @@ namespace screen
                 UiPainter.DrawFrame(PanelX, PanelY, PanelWidth, PanelHeight, g);
                 g.setColor(UiPainter.a_Renamed_Field);
                 DrawButtonLabel(g, CString.ck[TabIndex], true);
-                this.ApplyCameraClip(g);
+                ApplyCameraClip(g);
                 g.setColor(0);
                 g.fillRect(PanelX + 2, PanelY + 0x1f, 0xab, PanelHeight - 0x22);
                 g.setColor(0xcf9f38);

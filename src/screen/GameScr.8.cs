@@ -17,7 +17,7 @@ namespace screen
 			if (IsStepActive)
 			{
 				ApplyCameraClip(g);
-				UiPainter.DrawFrame(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, cf_Renamed_Field, g);
+				UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
 
 				DrawButtonLabel(g, CString.fC[TabIndex], true);
 				if (TabIndex == 0)
@@ -30,7 +30,7 @@ namespace screen
 						for (int j = 0; j < avt.Length; j++)
 						{
 							g.setColor(0x1919);
-							g.fillRect(cd_Renamed_Field + j * CellSize + 18, cc_Renamed_Field + 32, CellSize - 2,
+							g.fillRect(PopupX + j * CellSize + 18, PopupY + 32, CellSize - 2,
 									CellSize - 2);
 							// cG_Renamed_Field 1 highlights the avatar slot at select. A value of
 							// 2 highlights the detail box below.
@@ -42,41 +42,41 @@ namespace screen
 							{
 								g.setColor(0xBB6611);
 							}
-							g.drawRect(cd_Renamed_Field + j * CellSize + 18, cc_Renamed_Field + 32, CellSize - 2,
+							g.drawRect(PopupX + j * CellSize + 18, PopupY + 32, CellSize - 2,
 									CellSize - 2);
 							// Slots from index e upward show the placeholder image. With e = 3,
 							// slots 0 to 2 show avatars and slots 3 and 4 show the placeholder.
 							// With e of 0 or less, every slot shows the placeholder.
 							if (j > player.Char.af.e - 1)
 							{
-								BigImage.Draw(g, 1697, cd_Renamed_Field + j * CellSize + 18 + CellSize / 2,
-										cc_Renamed_Field + 32 + CellSize / 2, 0, 3);
+								BigImage.Draw(g, 1697, PopupX + j * CellSize + 18 + CellSize / 2,
+										PopupY + 32 + CellSize / 2, 0, 3);
 							}
 							else
 							{
-								BigImage.Draw(g, avt[j], cd_Renamed_Field + j * CellSize + 18 + CellSize / 2,
-										cc_Renamed_Field + 32 + CellSize / 2, 0, 3);
+								BigImage.Draw(g, avt[j], PopupX + j * CellSize + 18 + CellSize / 2,
+										PopupY + 32 + CellSize / 2, 0, 3);
 							}
 
 						}
 						if (cG_Renamed_Field == 2)
 						{
 							g.setColor(UiPainter.c_Renamed_Field);
-							g.fillRect(cd_Renamed_Field + 7, cc_Renamed_Field + 60, ce_Renamed_Field - 14, cf_Renamed_Field - 68);
+							g.fillRect(PopupX + 7, PopupY + 60, PopupWidth - 14, PopupHeight - 68);
 							g.setColor(0xffffff);
 						}
 						else
 						{
 							g.setColor(0x9C6531);
 						}
-						g.drawRect(cd_Renamed_Field + 7, cc_Renamed_Field + 60, ce_Renamed_Field - 14,
-								cf_Renamed_Field - 68);
+						g.drawRect(PopupX + 7, PopupY + 60, PopupWidth - 14,
+								PopupHeight - 68);
 
-						ContentX = cd_Renamed_Field + 17;
-						ContentY = cc_Renamed_Field + 62;
+						ContentX = PopupX + 17;
+						ContentY = PopupY + 62;
 						// The detail box scrolls over 12 rows of 12 px each.
-						cH_Renamed_Field = 12;
-						Scroller.a(cH_Renamed_Field, 12, cd_Renamed_Field, cc_Renamed_Field + 62, ce_Renamed_Field, cf_Renamed_Field - 72, true, 1);
+						ScrollItemCount = 12;
+						Scroller.a(ScrollItemCount, 12, PopupX, PopupY + 62, PopupWidth, PopupHeight - 72, true, 1);
 						Scroller.a(g);
 						mFont.Tahoma7BYellow.drawString(g, CString.fD[0] + player.Char.af.a_Renamed_Field, ContentX, ContentY, 0);
 						mFont.Tahoma7Blue1.drawString(g, CString.fD[1] + player.Char.af.j, ContentX, ContentY += 12, 0);
@@ -95,7 +95,7 @@ namespace screen
 						// example ce - 30 from the notes tab.
 						if (mFont.Tahoma7White.getWidth(CString.fD[10] + player.Char.af.f + " " + CString.fB) > ItemTextWidth - 10)
 						{
-							DrawWrappedTextAt(g, mFont.Tahoma7White, CString.fD[10] + player.Char.af.f + " " + CString.fB, ContentX, ContentY += 12, 0, ce_Renamed_Field - 20);
+							DrawWrappedTextAt(g, mFont.Tahoma7White, CString.fD[10] + player.Char.af.f + " " + CString.fB, ContentX, ContentY += 12, 0, PopupWidth - 20);
 						}
 						else
 						{
@@ -103,7 +103,7 @@ namespace screen
 						}
 						if (mFont.Tahoma7White.getWidth(CString.fD[12] + player.Char.af.o + " " + CString.fB) > ItemTextWidth - 10)
 						{
-							DrawWrappedTextAt(g, mFont.Tahoma7White, CString.fD[12] + player.Char.af.o + " " + CString.fB, ContentX, ContentY += 12, 0, ce_Renamed_Field - 20);
+							DrawWrappedTextAt(g, mFont.Tahoma7White, CString.fD[12] + player.Char.af.o + " " + CString.fB, ContentX, ContentY += 12, 0, PopupWidth - 20);
 						}
 						else
 						{
@@ -124,33 +124,33 @@ namespace screen
 						{
 							// The arrow is placed from the fixed top of the box, 12 px per row,
 							// not from ContentY, which has already moved down by this point.
-							BigImage.Draw(g, 942, ContentX - 8, cc_Renamed_Field + 62 + 2 + CursorRow * 12, 0, AnchorFlags.b);
+							BigImage.Draw(g, 942, ContentX - 8, PopupY + 62 + 2 + CursorRow * 12, 0, AnchorFlags.b);
 						}
-						Scroller.a(cH_Renamed_Field, 12, cd_Renamed_Field, cc_Renamed_Field + 62, ce_Renamed_Field, cf_Renamed_Field - 72, true, 1);
+						Scroller.a(ScrollItemCount, 12, PopupX, PopupY + 62, PopupWidth, PopupHeight - 72, true, 1);
 					}
 					else
 					{
-						cH_Renamed_Field = 1;
-						mFont.Tahoma7White.drawString(g, CString.gi, cd_Renamed_Field + ce_Renamed_Field / 2,
-								cc_Renamed_Field + 40, 2);
+						ScrollItemCount = 1;
+						mFont.Tahoma7White.drawString(g, CString.gi, PopupX + PopupWidth / 2,
+								PopupY + 40, 2);
 					}
 				}
 				else if (TabIndex == 1)
 				{
-					ContentX = cd_Renamed_Field + 5;
-					ContentY = cc_Renamed_Field + 32;
+					ContentX = PopupX + 5;
+					ContentY = PopupY + 32;
 					// An empty list returns before cH_Renamed_Field and the page counter are
 					// updated, so cH_Renamed_Field keeps its value from the previous paint.
 					if (FriendList.size() == 0)
 					{
-						mFont.Tahoma7White.drawString(g, CString.gi, cd_Renamed_Field +
-								(ce_Renamed_Field / 2), cc_Renamed_Field + 40, 2);
+						mFont.Tahoma7White.drawString(g, CString.gi, PopupX +
+								(PopupWidth / 2), PopupY + 40, 2);
 						return;
 					}
 					g.setColor(0x1919);
-					g.fillRect(ContentX - 2, ContentY - 2, ce_Renamed_Field - 6, CellSize * 5 + 8);
+					g.fillRect(ContentX - 2, ContentY - 2, PopupWidth - 6, CellSize * 5 + 8);
 					ApplyCameraClip(g);
-					Scroller.a(g, ContentX, ContentY, ce_Renamed_Field - 3, CellSize * 5 + 6);
+					Scroller.a(g, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 6);
 					// PageIndex is reused here as the running count of shown rows and must start
 					// at 0 on every paint.
 					PageIndex = 0;
@@ -173,19 +173,19 @@ namespace screen
 								if (CursorRow == PageIndex)
 								{
 									g.setColor(UiPainter.b_Renamed_Field);
-									g.fillRect(ContentX + 2, ContentY + CursorRow * ((CellSize + CellSize / 2)) + 2, ce_Renamed_Field - 15,
+									g.fillRect(ContentX + 2, ContentY + CursorRow * ((CellSize + CellSize / 2)) + 2, PopupWidth - 15,
 											CellSize + CellSize / 2 - 4);
 									g.setColor(0xFFFFFF);
-									g.drawRect(ContentX + 2, ContentY + CursorRow * ((CellSize + CellSize / 2)) + 2, ce_Renamed_Field - 15,
+									g.drawRect(ContentX + 2, ContentY + CursorRow * ((CellSize + CellSize / 2)) + 2, PopupWidth - 15,
 											CellSize + CellSize / 2 - 4);
 								}
 								else
 								{
 									g.setColor(UiPainter.a_Renamed_Field);
-									g.fillRect(ContentX + 2, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 2, ce_Renamed_Field - 15,
+									g.fillRect(ContentX + 2, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 2, PopupWidth - 15,
 											CellSize + CellSize / 2 - 4);
 									g.setColor(0xD49960);
-									g.drawRect(ContentX + 2, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 2, ce_Renamed_Field - 15,
+									g.drawRect(ContentX + 2, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 2, PopupWidth - 15,
 											CellSize + CellSize / 2 - 4);
 								}
 								BigImage.Draw(g, mess.a, ContentX + 12,
@@ -365,8 +365,8 @@ namespace screen
 					}
 					// The scroller's row count comes from the rows counted above, so it must be
 					// set after the loop.
-					Scroller.a(PageIndex, CellSize + CellSize / 2, ContentX, ContentY, ce_Renamed_Field - 3, CellSize * 5 + 4, true, 1);
-					cH_Renamed_Field = PageIndex;
+					Scroller.a(PageIndex, CellSize + CellSize / 2, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 4, true, 1);
+					ScrollItemCount = PageIndex;
 					DrawPageCounter(g);
 				}
 				else if (TabIndex == 3)
@@ -375,10 +375,10 @@ namespace screen
 					// gi message as the first tab.
 					if (player.Char.af != null && player.Char.af.a_Renamed_Field != null && !player.Char.af.a_Renamed_Field.Equals("") && !player.Char.af.l.Equals(""))
 					{
-						cH_Renamed_Field = 1;
-						ContentX = cd_Renamed_Field + 17;
-						ContentY = cc_Renamed_Field + 34;
-						ItemTextWidth = ce_Renamed_Field - 30;
+						ScrollItemCount = 1;
+						ContentX = PopupX + 17;
+						ContentY = PopupY + 34;
+						ItemTextWidth = PopupWidth - 30;
 						Scroller.a(g);
 						if (PromptOptions == null)
 						{
@@ -387,22 +387,22 @@ namespace screen
 						a(g, mFont.Tahoma7White, PromptOptions, ContentX, ContentY, 0);
 						if (cG_Renamed_Field == 1 && CursorRow >= 0)
 						{
-							BigImage.Draw(g, 942, ContentX - 8, cc_Renamed_Field + 34 + 2 + CursorRow * 12, 0, AnchorFlags.b);
+							BigImage.Draw(g, 942, ContentX - 8, PopupY + 34 + 2 + CursorRow * 12, 0, AnchorFlags.b);
 						}
-						Scroller.a(cH_Renamed_Field, 12, cd_Renamed_Field, cc_Renamed_Field + 35, ce_Renamed_Field, cf_Renamed_Field - 44, true, 1);
+						Scroller.a(ScrollItemCount, 12, PopupX, PopupY + 35, PopupWidth, PopupHeight - 44, true, 1);
 					}
 					else
 					{
-						cH_Renamed_Field = 1;
-						mFont.Tahoma7White.drawString(g, CString.gi, cd_Renamed_Field + ce_Renamed_Field / 2,
-								cc_Renamed_Field + 40, 2);
+						ScrollItemCount = 1;
+						mFont.Tahoma7White.drawString(g, CString.gi, PopupX + PopupWidth / 2,
+								PopupY + 40, 2);
 					}
 
 				}
 				else if (TabIndex == 2)
 				{
-					ContentX = cd_Renamed_Field + 3;
-					ContentY = cc_Renamed_Field + 32;
+					ContentX = PopupX + 3;
+					ContentY = PopupY + 32;
 
 					g.setColor(0x1919);
 					g.fillRect(ContentX - 1, ContentY - 1, Columns * CellSize + 3, 5 * CellSize + 3);
@@ -421,7 +421,7 @@ namespace screen
 				}
 				else if (TabIndex == 4)
 				{
-					N(g);
+					PaintRewardPanel(g);
 				}
 			}
 		}
@@ -435,14 +435,14 @@ namespace screen
 			{
 				current = select;
 			}
-			if (current >= 0 && cH_Renamed_Field > 0)
+			if (current >= 0 && ScrollItemCount > 0)
 			{
 				// Shows a 1-based position capped at the row count. With CellSize rows counted as
 				// cH = 10, CursorRow 4 prints "5/10" and CursorRow 12 prints "10/10". A negative
 				// position or a zero count draws nothing.
-				current = current + 1 < cH_Renamed_Field ? current + 1 : cH_Renamed_Field;
-				mFont.Tahoma7Yellow.drawString(g, current + "/" + cH_Renamed_Field, cd_Renamed_Field + ce_Renamed_Field / 2,
-						cc_Renamed_Field + cf_Renamed_Field - 12, 2, mFont.Tahoma7Grey);
+				current = current + 1 < ScrollItemCount ? current + 1 : ScrollItemCount;
+				mFont.Tahoma7Yellow.drawString(g, current + "/" + ScrollItemCount, PopupX + PopupWidth / 2,
+						PopupY + PopupHeight - 12, 2, mFont.Tahoma7Grey);
 			}
 		}
 
@@ -454,19 +454,19 @@ namespace screen
 				// On screens narrower than 320 px, tab taps are ignored while aP_Renamed_Field is
 				// set.
 				if (Game3.CCanvas.isPointerJustRelease
-						&& Game3.CCanvas.IsPointerInRectStrict(cd_Renamed_Field, cc_Renamed_Field, ce_Renamed_Field, AreaHeight) && (!aP_Renamed_Field || Game3.CCanvas.ScreenWidth >= 320))
+						&& Game3.CCanvas.IsPointerInRectStrict(PopupX, PopupY, PopupWidth, AreaHeight) && (!aP_Renamed_Field || Game3.CCanvas.ScreenWidth >= 320))
 				{
 					if (Game3.CCanvas.IsPointerClick)
 					{
 						// The left and right tab buttons are 60x40 areas at 90 px left of and 20
 						// px right of ButtonBaseX.
-						if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX - 90, cc_Renamed_Field + 5, 60, 40))
+						if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX - 90, PopupY + 5, 60, 40))
 						{
 							select = 0;
 							TabIndex--;
 							Library.Music.play(1, 10f);
 						}
-						if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX + 20, cc_Renamed_Field + 5, 60, 40))
+						if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX + 20, PopupY + 5, 60, 40))
 						{
 							select = 0;
 							TabIndex++;
@@ -589,11 +589,11 @@ namespace screen
 				else if (TabIndex == 2)
 				{
 					if (Game3.CCanvas.isPointerJustRelease
-							&& Game3.CCanvas.IsPointerInRectStrict(cd_Renamed_Field + 5, cc_Renamed_Field + 52, ce_Renamed_Field - 10, 130) && Game3.CCanvas.IsPointerClick)
+							&& Game3.CCanvas.IsPointerInRectStrict(PopupX + 5, PopupY + 52, PopupWidth - 10, 130) && Game3.CCanvas.IsPointerClick)
 					{
 						// Rows are 32 px tall and numbered from 1, so a tap 70 px below the top
 						// gives row 3. Row 0 is never produced.
-						int row = (Game3.CCanvas.PointerY - (cc_Renamed_Field + 52)) / 32;
+						int row = (Game3.CCanvas.PointerY - (PopupY + 52)) / 32;
 						row++;
 						// A second tap on the row already held in index opens the two-command
 						// menu. The first tap only selects the row.
@@ -626,30 +626,30 @@ namespace screen
 					if (Game3.CCanvas.isPointerJustRelease)
 					{
 						cG_Renamed_Field = 1;
-						if (Game3.CCanvas.IsPointerInRectStrict(cd_Renamed_Field + 4, cc_Renamed_Field + 35, CellSize, 130))
+						if (Game3.CCanvas.IsPointerInRectStrict(PopupX + 4, PopupY + 35, CellSize, 130))
 						{
 							// The left column gives even slots, because / binds before <<. With
 							// CellSize 30, a tap 65 px down gives (65 / 30) << 1 = 4.
-							select = (Game3.CCanvas.PointerY - (cc_Renamed_Field + 35)) / CellSize << 1;
+							select = (Game3.CCanvas.PointerY - (PopupY + 35)) / CellSize << 1;
 							left = center = null;
 							Library.Music.play(1, 10f);
 							UpdateSoftKeys();
 						}
-						if (Game3.CCanvas.IsPointerInRectStrict(cd_Renamed_Field + ce_Renamed_Field - 30, cc_Renamed_Field + 35, CellSize, 130))
+						if (Game3.CCanvas.IsPointerInRectStrict(PopupX + PopupWidth - 30, PopupY + 35, CellSize, 130))
 						{
 							// The right column gives the odd slot beside it, so the same height
 							// gives 5. This test reads PressY where the left column reads
 							// PointerY.
-							select = ((Game3.CCanvas.PressY - (cc_Renamed_Field + 35)) / CellSize << 1) + 1;
+							select = ((Game3.CCanvas.PressY - (PopupY + 35)) / CellSize << 1) + 1;
 							left = center = null;
 							Library.Music.play(1, 10f);
 							UpdateSoftKeys();
 						}
-						if (Game3.CCanvas.IsPointerInRectStrict(cd_Renamed_Field + 4, cc_Renamed_Field + 165, ce_Renamed_Field - 8, CellSize))
+						if (Game3.CCanvas.IsPointerInRectStrict(PopupX + 4, PopupY + 165, PopupWidth - 8, CellSize))
 						{
 							// The bottom strip maps columns to slots from 10 up. A tap 70 px in
 							// with CellSize 30 gives 2 + 10 = 12.
-							int column = (Game3.CCanvas.PressX - (cd_Renamed_Field + 4)) / CellSize;
+							int column = (Game3.CCanvas.PressX - (PopupX + 4)) / CellSize;
 							column += 10;
 							select = column;
 							left = center = null;

@@ -25,7 +25,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             return;
         }
 
-        if (cG is 0)
+        if (cG_Renamed_Field is 0)
         {
             // Down from the header enters the tab only when Char.af exists. Otherwise focus stays
             // on the header.
@@ -33,11 +33,11 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             {
                 if (Char.af is null)
                 {
-                    cG = 0;
+                    cG_Renamed_Field = 0;
                 }
                 else
                 {
-                    cG = 1;
+                    cG_Renamed_Field = 1;
                 }
 
                 select = 0;
@@ -140,7 +140,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
             RefreshCommands();
         }
-        else if (aP)
+        else if (aP_Renamed_Field)
         {
             if (Game3.CCanvas.keyHold[2])
             {
@@ -148,14 +148,14 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                 // to 5 * SkillPanel.h.
                 if (--CursorRow < 0)
                 {
-                    CursorRow = cH - 1;
+                    CursorRow = ScrollItemCount - 1;
                 }
 
                 SkillPanel.a(CursorRow * SkillPanel.h);
             }
             else if (Game3.CCanvas.keyHold[8])
             {
-                if (++CursorRow >= cH)
+                if (++CursorRow >= ScrollItemCount)
                 {
                     CursorRow = 0;
                 }
@@ -207,7 +207,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                             // instead of wrapping.
                             if (select >= 0 && select < Columns)
                             {
-                                cG = 0;
+                                cG_Renamed_Field = 0;
                                 select = 0;
                             }
                             else if (select - Columns >= 0)
@@ -225,15 +225,15 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                 }
 
                 // Tab 0 with cG other than 1 falls through to the default row handling.
-                case 0 when cG is 1:
+                case 0 when cG_Renamed_Field is 1:
                 {
                     if (Game3.CCanvas.keyHold[8])
                     {
-                        cG++;
+                        cG_Renamed_Field++;
                     }
                     else if (Game3.CCanvas.keyHold[2])
                     {
-                        cG--;
+                        cG_Renamed_Field--;
                     }
 
                     break;
@@ -246,7 +246,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                         // Up from row 0 returns focus to the header and marks no row as selected.
                         if (CursorRow is 0)
                         {
-                            cG--;
+                            cG_Renamed_Field--;
                             CursorRow = -1;
                         }
                         else
@@ -258,7 +258,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                     }
                     else if (Game3.CCanvas.keyHold[8])
                     {
-                        if (++CursorRow >= cH)
+                        if (++CursorRow >= ScrollItemCount)
                         {
                             CursorRow = 0;
                         }
@@ -291,7 +291,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                     {
                         if (CursorRow is 0)
                         {
-                            cG--;
+                            cG_Renamed_Field--;
                             CursorRow = -1;
                         }
                         else
@@ -309,7 +309,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                     }
                     else if (Game3.CCanvas.keyHold[8])
                     {
-                        if (++CursorRow >= cH)
+                        if (++CursorRow >= ScrollItemCount)
                         {
                             CursorRow = 0;
                         }
@@ -330,28 +330,28 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             {
                 // A tap anywhere in the header strip counts. On screens narrower than 320 it is
                 // ignored while aP is set.
-                if (Game3.CCanvas.IsPointerInRectStrict(cd, cc, ce, AreaHeight) && (!aP || Game3.CCanvas.ScreenWidth >= 320))
+                if (Game3.CCanvas.IsPointerInRectStrict(PopupX, PopupY, PopupWidth, AreaHeight) && (!aP_Renamed_Field || Game3.CCanvas.ScreenWidth >= 320))
                 {
                     if (Game3.CCanvas.IsPointerClick)
                     {
                         // The back and forward arrows are 60x40 boxes at ButtonBaseX - 90 and
                         // ButtonBaseX + 20. A tap elsewhere in the strip still resets aP and the
                         // scrollers and sets cG to 1 without changing tab.
-                        if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX - 90,cc + 5,60,40))
+                        if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX - 90,PopupY + 5,60,40))
                         {
                             select = 0;
                             TabIndex--;
                             CursorRow = 0;
                         }
 
-                        if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX + 20,cc + 5,60,40))
+                        if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX + 20,PopupY + 5,60,40))
                         {
                             select = 0;
                             TabIndex++;
                             CursorRow = 0;
                         }
 
-                        aP = false;
+                        aP_Renamed_Field = false;
                         Scroller.a();
                         SkillPanel.a();
                         if (TabIndex < 0)
@@ -364,7 +364,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                             TabIndex = 0;
                         }
 
-                        cG = 1;
+                        cG_Renamed_Field = 1;
                         if (TabIndex is 1 && IsBusy)
                         {
                             network.GameService.GetInstance().SendEmptyOpMinus112();
@@ -417,18 +417,18 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             }
 
             Selection selection;
-            if (aP)
+            if (aP_Renamed_Field)
             {
                 selection = SkillPanel.b();
                 if (selection.IsEnabled || selection.IsVisible)
                 {
                     CursorRow = selection.SelectedIndex;
-                    cG = 1;
+                    cG_Renamed_Field = 1;
                 }
             }
 
             // With aP set, the list scroller still reacts unless Game3.CCanvas.i is set.
-            if (!aP || !Game3.CCanvas.i)
+            if (!aP_Renamed_Field || !Game3.CCanvas.i)
             {
                 switch (TabIndex)
                 {
@@ -438,7 +438,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                         if (selection.IsEnabled || selection.IsVisible)
                         {
                             select = selection.SelectedIndex;
-                            cG = 1;
+                            cG_Renamed_Field = 1;
                             // A touch pick in the grid runs action 1509 at once, the same action
                             // the tab 2 center command carries.
                             this.b(1509, null);
@@ -448,14 +448,14 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                     }
                     // On tab 0 a released click on the five-cell strip at (cd + 18, cc + 32) jumps
                     // to Char.af.e.
-                    case 0 when Game3.CCanvas.IsPointerInRectStrict(cd + 18,cc + 32,5 * CellSize,CellSize)
+                    case 0 when Game3.CCanvas.IsPointerInRectStrict(PopupX + 18,PopupY + 32,5 * CellSize,CellSize)
                                   && Game3.CCanvas.isPointerJustRelease
                                   && Game3.CCanvas.IsPointerClick:
                     {
                         if (Char.af is not null)
                         {
                             select = Char.af.e;
-                            cG = 1;
+                            cG_Renamed_Field = 1;
                         }
 
                         break;
@@ -467,7 +467,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                             case 0:
                             case 3:
                             {
-                                if (!aP)
+                                if (!aP_Renamed_Field)
                                 {
                                     selection = Scroller.b();
                                     if (selection.IsEnabled || selection.IsVisible)
@@ -475,7 +475,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                                         CursorRow = selection.SelectedIndex;
                                         // On tab 0 a picked row puts focus at level 2, on tab 3 at
                                         // level 1.
-                                        cG = TabIndex is 0 ? 2 : 1;
+                                        cG_Renamed_Field = TabIndex is 0 ? 2 : 1;
                                         if (selection.IsVisible)
                                         {
                                             Scroller.a(CursorRow * Scroller.h);
@@ -522,7 +522,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// </summary>
     private void RefreshCommands()
     {
-        if (aP)
+        if (aP_Renamed_Field)
         {
             return;
         }
@@ -551,7 +551,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             // otherwise 14010.
             if (!Char.myChar().giaToc.Equals(""))
             {
-                center = cG is 1
+                center = cG_Renamed_Field is 1
                              ? new Command(CString.T, 140101)
                              : new Command(CString.gp[3], 14010);
                 return;
@@ -586,7 +586,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
                         // There is no command on this character's own entry. While cM is set it
                         // appears only on pages other than 0.
-                        if (!friend.d.Equals(Char.myChar().name) && (!cM || PageIndex is not 0))
+                        if (!friend.d.Equals(Char.myChar().name) && (!cM_Renamed_Field || PageIndex is not 0))
                         {
                             center = new Command(CString.bs, 14006, friend.d);
                         }
@@ -594,7 +594,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
                     break;
                 }
-                case 2 when cG is 1:
+                case 2 when cG_Renamed_Field is 1:
                 {
                     if (Char.af is null || Char.af.p is null)
                     {
@@ -621,7 +621,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// </summary>
     private void HandleChatInput()
     {
-        if (aN && Game3.CCanvas.ActiveDialog is null)
+        if (aN_Renamed_Field && Game3.CCanvas.ActiveDialog is null)
         {
             bool flag = false;
             if (Game3.CCanvas.keyHold[8])
@@ -665,7 +665,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
             // This runs before the row parsing below, which resets MenuCommand to null whenever a
             // row was moved or picked this call.
-            if (aT && !Game3.CCanvas.HasPointerEvents)
+            if (aT_Renamed_Field && !Game3.CCanvas.HasPointerEvents)
             {
                 ChatLog log;
                 if ((log = MenuController.GetInstance().GetSelected()).a == 2 && CursorRow is 0)
@@ -743,7 +743,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// </summary>
     private void HandleTradeInput()
     {
-        if (!aT)
+        if (!aT_Renamed_Field)
         {
             return;
         }
@@ -765,14 +765,14 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             ShowAlertDetail();
         }
 
-        if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.IsPointerInRectStrict(cd,cc,ce,AreaHeight))
+        if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.IsPointerInRectStrict(PopupX,PopupY,PopupWidth,AreaHeight))
         {
-            if (!aP || Game3.CCanvas.ScreenWidth >= 320)
+            if (!aP_Renamed_Field || Game3.CCanvas.ScreenWidth >= 320)
             {
                 if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
                 {
                     if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX - 90,
-                        cc + 5,
+                        PopupY + 5,
                         60,
                         40))
                     {
@@ -782,7 +782,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                     }
 
                     if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX + 20,
-                        cc + 5,
+                        PopupY + 5,
                         60,
                         40))
                     {
@@ -820,7 +820,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     private void RefreshItemCommands()
     {
         // Commands need a non-empty list, a chosen row and cH above 0.
-        if (Entries.size() > 0 && CursorRow >= 0 && cH > 0)
+        if (Entries.size() > 0 && CursorRow >= 0 && ScrollItemCount > 0)
         {
             center = new Command(CString.h, 14024);
             left = new Command(CString.i, 14025);
@@ -834,7 +834,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
     private void RefreshSellCommand()
     {
-        if (Entries.size() > 0 && CursorRow >= 0 && cH > 0)
+        if (Entries.size() > 0 && CursorRow >= 0 && ScrollItemCount > 0)
         {
             center = new Command(CString.bs, 14021);
         }
@@ -846,7 +846,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
     private void RefreshLotCommand()
     {
-        if (Records.size() > 0 && CursorRow >= 0 && cH > 0)
+        if (Records.size() > 0 && CursorRow >= 0 && ScrollItemCount > 0)
         {
             center = new Command(CString.bs, 11078);
         }
@@ -859,7 +859,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     private void RefreshStockCommand()
     {
         // Also bounds CursorRow by PendingInvites, unlike the other list refreshers.
-        if (PendingInvites.size() > 0 && CursorRow >= 0 && cH > 0 && CursorRow < PendingInvites.size())
+        if (PendingInvites.size() > 0 && CursorRow >= 0 && ScrollItemCount > 0 && CursorRow < PendingInvites.size())
         {
             center = new Command(CString.bs, 11079);
         }
@@ -899,11 +899,11 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// <summary>
     /// True while any panel, fetch or overlay flag is set.
     /// </summary>
-    private static bool HasActivePanel() => IsTransitioning || IsFetchingFirst || aP || aQ || cW || cX || IsFetchingSecond || HasSkillData || cY || cZ || da || db
-                                 || dc || dd || de || df || dg || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData
-                                 || HasEventData || HasRecipeData || HasFoodData || IsAddingItems || aM || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen
-                                 || HasBoxData || IsCommandOpen || aR || aN || IsAwaitingReply || IsNetworkBusy || cR || IsStepActive || cS || cQ || aO
-                                 || cT || cU || HasTarget || aT || IsScreenLocked;
+    private static bool HasActivePanel() => IsTransitioning || IsFetchingFirst || aP_Renamed_Field || aQ_Renamed_Field || cW_Renamed_Field || cX_Renamed_Field || IsFetchingSecond || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field
+                                 || dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData
+                                 || HasEventData || HasRecipeData || HasFoodData || IsAddingItems || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen
+                                 || HasBoxData || IsCommandOpen || aR_Renamed_Field || aN_Renamed_Field || IsAwaitingReply || IsNetworkBusy || cR_Renamed_Field || IsStepActive || cS_Renamed_Field || cQ_Renamed_Field || aO_Renamed_Field
+                                 || cT_Renamed_Field || cU_Renamed_Field || HasTarget || aT_Renamed_Field || IsScreenLocked;
 
     /// <summary>
     /// Touch is blocked without pointer events. It is also blocked while waiting on the network,
@@ -912,7 +912,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// </summary>
     private bool IsInteractionBlocked() => !Game3.CCanvas.HasPointerEvents || Char.v2 || IsAwaitingReply || IsNetworkBusy
                          || ChatScreen.GetInstance().IsOpen
-                         || ((ci == center && Game3.CCanvas.IsHighResolution)
+                         || ((ci_Renamed_Field == center && Game3.CCanvas.IsHighResolution)
                              || (Game3.CCanvas.ActiveDialog is not null || effect.ChatEff.instance is not null
                                                             || Game3.CCanvas.MenuScreen.c2
                                                             || HasActivePanel()));
@@ -920,22 +920,22 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// <summary>
     /// The same flags as HasBlockingOverlay without aP and aQ.
     /// </summary>
-    public static bool HasBlockingDialog() => IsNetworkBusy || cW || IsFetchingFirst || cX || HasSkillData || cY || cZ || da || db || dc || dd || de
-                               || df || dg || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData || HasEventData || HasRecipeData || HasFoodData
-                               || IsAddingItems || IsFetchingSecond || aM || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen || HasBoxData || IsCommandOpen
-                               || aR;
+    public static bool HasBlockingDialog() => IsNetworkBusy || cW_Renamed_Field || IsFetchingFirst || cX_Renamed_Field || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field || dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field
+                               || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData || HasEventData || HasRecipeData || HasFoodData
+                               || IsAddingItems || IsFetchingSecond || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen || HasBoxData || IsCommandOpen
+                               || aR_Renamed_Field;
 
-    private static bool HasBlockingOverlay() => IsNetworkBusy || aP || IsFetchingFirst || aQ || cW || cX || HasSkillData || cY || cZ || da || db ||
-                                dc || dd || de || df || dg || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData ||
-                                HasEventData || HasRecipeData || HasFoodData || IsAddingItems || IsFetchingSecond || aM || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen ||
-                                IsAlertOpen || HasBoxData || IsCommandOpen || aR;
+    private static bool HasBlockingOverlay() => IsNetworkBusy || aP_Renamed_Field || IsFetchingFirst || aQ_Renamed_Field || cW_Renamed_Field || cX_Renamed_Field || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field ||
+                                dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData ||
+                                HasEventData || HasRecipeData || HasFoodData || IsAddingItems || IsFetchingSecond || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen ||
+                                IsAlertOpen || HasBoxData || IsCommandOpen || aR_Renamed_Field;
 
     /// <summary>
     /// aQ locks only tabs 1 to 4. IsStepActive locks every tab but 2.
     /// </summary>
-    private static bool IsMenuLocked() => IsTransitioning || (aQ && TabIndex is > 0 and < 5) || IsNetworkBusy || IsAwaitingReply ||
-                                (IsStepActive && TabIndex is 0 or 1 or 3 or 4) || HasTarget || cR || cS || aO || cT || cU
-                                || cQ || aT || aN || IsScreenLocked;
+    private static bool IsMenuLocked() => IsTransitioning || (aQ_Renamed_Field && TabIndex is > 0 and < 5) || IsNetworkBusy || IsAwaitingReply ||
+                                (IsStepActive && TabIndex is 0 or 1 or 3 or 4) || HasTarget || cR_Renamed_Field || cS_Renamed_Field || aO_Renamed_Field || cT_Renamed_Field || cU_Renamed_Field
+                                || cQ_Renamed_Field || aT_Renamed_Field || aN_Renamed_Field || IsScreenLocked;
 
     /// <summary>
     /// Asks for a quantity. The answer goes to action 11055 with the item.

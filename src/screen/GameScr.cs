@@ -224,8 +224,8 @@ namespace screen
                 // higher.
                 buttonXs = new int[5];
                 buttonYs = new int[5];
-                ContentX = cd_Renamed_Field + 5;
-                ContentY = cc_Renamed_Field + 35;
+                ContentX = PopupX + 5;
+                ContentY = PopupY + 35;
                 buttonXs[0] = ContentX + 5;
                 buttonYs[0] = ContentY + 35;
                 buttonXs[1] = ContentX + 5;
@@ -1016,7 +1016,7 @@ namespace screen
             select = 0;
             LastZoneIndex = -1;
             CursorRow = -1;
-            cH_Renamed_Field = 0;
+            ScrollItemCount = 0;
             cG_Renamed_Field = 0;
             bg_Renamed_Field = bh_Renamed_Field = 0;
             left = LeftCommand;
