@@ -1,13 +1,14 @@
 namespace Auth
 {
 	/// <summary>
-	/// sbyte fields hold only -128 to 127.
+	/// Status effect template: its id, its type (Mode) and the BigImage id of its icon. sbyte
+	/// fields hold only -128 to 127.
 	/// </summary>
 	public sealed class Slot
 	{
-		public sbyte Direction;
+		public sbyte Id;
 		public sbyte Mode;
-		public int Duration;
+		public int IconId;
 	}
 
 }

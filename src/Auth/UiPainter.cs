@@ -27,11 +27,11 @@ namespace Auth
 			{
 				if (left != null)
 				{
-					font.drawString(g, left.a_Renamed_Field, 5, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 0);
+					font.drawString(g, left.Caption, 5, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 0);
 				}
 				if (center != null)
 				{
-					font.drawString(g, center.a_Renamed_Field, CCanvas.HalfWidth, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
+					font.drawString(g, center.Caption, CCanvas.HalfWidth, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
 				}
 				if (right != null)
 				{
@@ -42,7 +42,7 @@ namespace Auth
 						g.drawImage(right.Icon, CCanvas.ScreenWidth - 5, CCanvas.ScreenHeight - 11, 10);
 						return;
 					}
-					font.drawString(g, right.a_Renamed_Field, CCanvas.ScreenWidth - 5, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 1);
+					font.drawString(g, right.Caption, CCanvas.ScreenWidth - 5, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 1);
 					return;
 				}
 			}
@@ -50,7 +50,7 @@ namespace Auth
 			{
 				// In touch mode a label with zero width is skipped entirely, along with its
 				// button.
-				if (left != null && font.getWidth(left.a_Renamed_Field) > 0)
+				if (left != null && font.getWidth(left.Caption) > 0)
 				{
 					// A command with positive X and Y draws itself. Otherwise it gets a fixed slot
 					// at the bottom.
@@ -72,10 +72,10 @@ namespace Auth
 						}
 						// Label x sits about 35 px into the button: left button at 1, text at 35;
 						// right button at ScreenWidth-71, text at ScreenWidth-35.
-						font.drawString(g, left.a_Renamed_Field, 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
+						font.drawString(g, left.Caption, 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
 					}
 				}
-				if (center != null && font.getWidth(center.a_Renamed_Field) > 0)
+				if (center != null && font.getWidth(center.Caption) > 0)
 				{
 					if (center.X > 0 && center.Y > 0)
 					{
@@ -91,10 +91,10 @@ namespace Auth
 						{
 							g.drawImage(GameScr.bz_Renamed_Field, CCanvas.HalfWidth - 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
 						}
-						font.drawString(g, center.a_Renamed_Field, CCanvas.HalfWidth, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
+						font.drawString(g, center.Caption, CCanvas.HalfWidth, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
 					}
 				}
-				if (right != null && font.getWidth(right.a_Renamed_Field) > 0)
+				if (right != null && font.getWidth(right.Caption) > 0)
 				{
 					if (right.X > 0 && right.Y > 0)
 					{
@@ -109,7 +109,7 @@ namespace Auth
 					{
 						g.drawImage(GameScr.bz_Renamed_Field, CCanvas.ScreenWidth - 71, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
 					}
-					font.drawString(g, right.a_Renamed_Field, CCanvas.ScreenWidth - 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
+					font.drawString(g, right.Caption, CCanvas.ScreenWidth - 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
 				}
 			}
 		}

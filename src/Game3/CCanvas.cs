@@ -175,9 +175,9 @@ namespace Game3 {
 			int lg;
 			// A missing or negative stored language falls back to 0.
 			if ((lg = Rms.loadRMSInt("indLanguage")) < 0)
-				model.CString.a = 0;
+				model.CString.isLanguage = 0;
 			else
-				model.CString.a = lg;
+				model.CString.isLanguage = lg;
 
 			// load others image
 			loadingIconImage = loadImage("/u/f.png");
@@ -261,7 +261,7 @@ namespace Game3 {
 					// A dialog or menu receives input first, but the current screen still gets
 					// update (unless paused) and input every frame.
 					if (ActiveDialog != null) {
-						ActiveDialog.a();
+						ActiveDialog.Update();
 					} else if (MenuScreen.IsActive) {
 						MenuScreen.UpdateScrolling();
 						MenuScreen.UpdateInput();
@@ -860,7 +860,7 @@ namespace Game3 {
 			// An open dialog takes the key alone. The screen is not told, no key slot is set, and
 			// the recorded character is cleared.
 			if (ActiveDialog != null) {
-				ActiveDialog.a(keyCode);
+				ActiveDialog.HandleKey(keyCode);
 				keyAsciiPress = 0;
 				return;
 			}
@@ -991,7 +991,7 @@ namespace Game3 {
 
 		public static bool IsPointerInRectOffset(int px, int py, int pw, int ph, Auth.PanelDrawer pos) {
 			int real_x = PointerX + pos.a_Renamed_Field;
-			int real_y = pos.b_Renamed_Field + PointerY;
+			int real_y = pos.ScrollOffset + PointerY;
 			return (IsPointerDown || isPointerJustRelease) && (real_x >= px && real_x <= px + pw) && (real_y >= py)
 					&& (real_y <= py + ph);
 		}
@@ -1033,7 +1033,7 @@ namespace Game3 {
 					// A dialog is drawn in place of the menu, never alongside it. update gives
 					// input to the same one.
 					if (ActiveDialog != null) {
-						ActiveDialog.a(g2);
+						ActiveDialog.Paint(g2);
 					} else if (MenuScreen.IsActive) {
 						MenuScreen.Draw(g2);
 					}
@@ -1061,9 +1061,9 @@ namespace Game3 {
 		public static void ResetDialogInput() {
 			// Restores the 500-character input limit that some actions lower (88836 sets 6) and
 			// closes the dialog.
-			CCanvas.InputDialog.a_Renamed_Field.MaxTextLength = 500;
-			CCanvas.TextDialog.a_Renamed_Field.MaxTextLength = 500;
-			CCanvas.TextDialog.e.MaxTextLength = 500;
+			CCanvas.InputDialog.Field.MaxTextLength = 500;
+			CCanvas.TextDialog.FirstField.MaxTextLength = 500;
+			CCanvas.TextDialog.SecondField.MaxTextLength = 500;
 			CCanvas.ActiveDialog = null;
 		}
 
@@ -1271,13 +1271,13 @@ namespace Game3 {
 			model.Item[] items;
 			switch (actionId) {
 			case 1608:
-				network.GameService.GetInstance().SendStringPairAndByteOpMinus21(CCanvas.TextDialog.a_Renamed_Field.Text,
-					CCanvas.TextDialog.e.Text, (sbyte)0);
+				network.GameService.GetInstance().SendStringPairAndByteOpMinus21(CCanvas.TextDialog.FirstField.Text,
+					CCanvas.TextDialog.SecondField.Text, (sbyte)0);
 				CCanvas.ResetDialogInput();
 				break;
 			case 1700:
 				network.GameService.GetInstance().SendShortStringByteOp92((short) 100,
-					CCanvas.InputDialog.a_Renamed_Field.Text, screen.GameScr.cm_Renamed_Field);
+					CCanvas.InputDialog.Field.Text, screen.GameScr.cm_Renamed_Field);
 				CCanvas.ResetDialogInput();
 				break;
 			case 8881:
@@ -1331,8 +1331,8 @@ namespace Game3 {
 				break;
 			// Same request as 1608 with the final byte 1 instead of 0.
 			case 16081:
-				network.GameService.GetInstance().SendStringPairAndByteOpMinus21(CCanvas.TextDialog.a_Renamed_Field.Text,
-					CCanvas.TextDialog.e.Text, (sbyte)1);
+				network.GameService.GetInstance().SendStringPairAndByteOpMinus21(CCanvas.TextDialog.FirstField.Text,
+					CCanvas.TextDialog.SecondField.Text, (sbyte)1);
 				CCanvas.ResetDialogInput();
 				break;
 			case 88810:
@@ -1367,22 +1367,22 @@ namespace Game3 {
 				screen.GameScr.SendUpgradeRequest();
 				break;
 			case 88816:
-				network.GameService.GetInstance().SendTwoStringsOpMinus99(CCanvas.TextDialog.a_Renamed_Field.Text,
-					CCanvas.TextDialog.e.Text);
+				network.GameService.GetInstance().SendTwoStringsOpMinus99(CCanvas.TextDialog.FirstField.Text,
+					CCanvas.TextDialog.SecondField.Text);
 				CCanvas.ResetDialogInput();
 				break;
 
 			case 88817:
 				if (player.Char.myChar().actNPC != null) {
-					network.GameService.GetInstance().SendThreeBytesOp29(player.Char.myChar().actNPC.myInfo.id, MenuScreen.b_Renamed_Field, 0);
+					network.GameService.GetInstance().SendThreeBytesOp29(player.Char.myChar().actNPC.myInfo.id, MenuScreen.indexRow, 0);
 				} else {
-					network.GameService.GetInstance().SendThreeBytesOp29(0, MenuScreen.b_Renamed_Field, 0);
+					network.GameService.GetInstance().SendThreeBytesOp29(0, MenuScreen.indexRow, 0);
 				}
 				break;
 
 			case 88818:
 				number = (short) data;
-				network.GameService.GetInstance().SendShortAndStringOp92(number, CCanvas.InputDialog.a_Renamed_Field.Text);
+				network.GameService.GetInstance().SendShortAndStringOp92(number, CCanvas.InputDialog.Field.Text);
 				CCanvas.ResetDialogInput();
 				break;
 
@@ -1399,7 +1399,7 @@ namespace Game3 {
 				if (player.Char.myChar().actNPC == null) {
 					return;
 				}
-				int selected = CCanvas.MenuScreen.b_Renamed_Field;
+				int selected = CCanvas.MenuScreen.indexRow;
 				if (menuItems.Length <= 1) {
 					effect.ChatEff.Create("", 1, player.Char.myChar().actNPC);
 					network.GameService.GetInstance().SendThreeBytesOp29(player.Char.myChar().actNPC.myInfo.id, selected, 0);
@@ -1417,12 +1417,12 @@ namespace Game3 {
 				int menuId = (int) data;
 				effect.ChatEff.Create("", 1, player.Char.myChar().actNPC);
 				network.GameService.GetInstance().SendThreeBytesOp29(player.Char.myChar().actNPC.myInfo.id, menuId,
-					CCanvas.MenuScreen.b_Renamed_Field);
+					CCanvas.MenuScreen.indexRow);
 				return; }
 			case 88822:
 				effect.ChatEff.Create("", 1, player.Char.myChar().actNPC);
 				network.GameService.GetInstance().SendThreeBytesOp29(player.Char.myChar().actNPC.myInfo.id,
-					CCanvas.MenuScreen.b_Renamed_Field, 0);
+					CCanvas.MenuScreen.indexRow, 0);
 				break;
 			case 88823:
 				ShowMessage(model.CString.bW);
@@ -1450,7 +1450,7 @@ namespace Game3 {
 
 			case 88829:
 				// Empty input returns without closing the dialog.
-				if ((text = InputDialog.a_Renamed_Field.Text).Equals(""))
+				if ((text = InputDialog.Field.Text).Equals(""))
 					return;
 				network.GameService.GetInstance().SendStringAndIntOpMinus97(text, (int) data);
 				ShowMessageWithClose(model.CString.t);
@@ -1469,7 +1469,7 @@ namespace Game3 {
 
 			case 88832:
 				// The text is read before ResetDialogInput closes the dialog.
-				text = InputDialog.a_Renamed_Field.Text;
+				text = InputDialog.Field.Text;
 				CCanvas.ResetDialogInput();
 
 				if (text.Equals(""))
@@ -1478,7 +1478,7 @@ namespace Game3 {
 				network.GameService.GetInstance().SendStringOpMinus95(text);
 				break;
 			case 88833:
-				text = InputDialog.a_Renamed_Field.Text;
+				text = InputDialog.Field.Text;
 				CCanvas.ResetDialogInput();
 
 				if (text.Equals(""))
@@ -1498,7 +1498,7 @@ namespace Game3 {
 				break;
 
 			case 88834:
-				text = InputDialog.a_Renamed_Field.Text;
+				text = InputDialog.Field.Text;
 				CCanvas.ResetDialogInput();
 
 				if (text.Equals(""))
@@ -1516,7 +1516,7 @@ namespace Game3 {
 				break;
 			case 88835:
 				int index = int.Parse((string) data);
-				int quantity = int.Parse(InputDialog.a_Renamed_Field.Text);
+				int quantity = int.Parse(InputDialog.Field.Text);
 				ActiveDialog = null;
 				// The quantity must be at least 1 and below the stack size. Parse failures here
 				// are not caught in this method.
@@ -1528,13 +1528,13 @@ namespace Game3 {
 
 				break;
 			case 88836:
-				InputDialog.a_Renamed_Field.MaxTextLength = 6;
+				InputDialog.Field.MaxTextLength = 6;
 				// Limits input to 6 characters; the OK command runs 888361.
-				InputDialog.a(model.CString.gR, new model.Command(model.CString.bf, CCanvas.instance, 888361, null), 1);
+				InputDialog.Show(model.CString.gR, new model.Command(model.CString.bf, CCanvas.instance, 888361, null), 1);
 				break;
 
 			case 88837:
-				text = InputDialog.a_Renamed_Field.Text;
+				text = InputDialog.Field.Text;
 				CCanvas.ResetDialogInput();
 				try {
 					network.GameService.GetInstance().SendIntOpMinus103Alt(int.Parse(text.Trim()));
@@ -1543,8 +1543,8 @@ namespace Game3 {
 				break;
 
 			case 88838: {
-				string firstText = TextDialog.a_Renamed_Field.Text.Trim();
-				string secondText = TextDialog.e.Text.Trim();
+				string firstText = TextDialog.FirstField.Text.Trim();
+				string secondText = TextDialog.SecondField.Text.Trim();
 				CCanvas.ResetDialogInput();
 				// Both fields need at least 6 characters after trimming and values of at least
 				// 99999. gL reports too short, gN too small and gM a parse failure.
@@ -1565,7 +1565,7 @@ namespace Game3 {
 				ShowMessage(model.CString.gL);
 				break; }
 			case 88839:
-				text = InputDialog.a_Renamed_Field.Text;
+				text = InputDialog.Field.Text;
 				ResetDialogInput();
 				try {
 					// The parse only validates. The raw text goes to the confirm dialog, and
@@ -1590,7 +1590,7 @@ namespace Game3 {
 				network.GameService.GetInstance().SendEmptyOpMinus68();
 				break;
 			case 88843:
-				string characterName = InputDialog.a_Renamed_Field.Text;
+				string characterName = InputDialog.Field.Text;
 				CCanvas.ResetDialogInput();
 				if (characterName.Equals("")) {
 					ShowMessage(model.CString.ht);
@@ -1601,12 +1601,12 @@ namespace Game3 {
 				break;
 			case 888181:
 				number = (short) data;
-				network.GameService.GetInstance().SendShortAndStringOp118(number, InputDialog.a_Renamed_Field.Text);
+				network.GameService.GetInstance().SendShortAndStringOp118(number, InputDialog.Field.Text);
 				PendingImage = null;
 				CCanvas.ResetDialogInput();
 				break;
 			case 888361: {
-				string code = InputDialog.a_Renamed_Field.Text;
+				string code = InputDialog.Field.Text;
 				CCanvas.ResetDialogInput();
 				// A length of 6 or more already rules out the empty string.
 				if (code.Length >= 6 && !code.Equals("")) {

@@ -90,6 +90,13 @@ namespace Game3
 		public static string model;
 
 		/// <summary>
+		/// "host:port" (or just "host") read from Assets/server.txt. When it is present it is used
+		/// in place of the chosen entry's address, so a test points the client at its own server
+		/// (e.g. "127.0.0.1:14444"); when the file is missing or empty the entry's address stands.
+		/// </summary>
+		public static string ServerOverride = "";
+
+		/// <summary>
 		/// Runs from the TCanvas constructor, before Initialize and LoadContent, so Instance and
 		/// the agent and provider values exist before init() and load().
 		/// </summary>
@@ -101,6 +108,7 @@ namespace Game3
 			// provider.txt must hold a whole number in sbyte range (-128..127); sbyte.Parse throws
 			// on anything else, including the empty string ReadResource returns on failure.
 			ProviderId = sbyte.Parse(ReadResource("provider.txt"));
+			ServerOverride = ReadResource("server.txt").Trim();
 			SupportClass.WriteLine(string.Concat(new object[]
 			{
 				"AGENT: ",
@@ -109,6 +117,31 @@ namespace Game3
 				ProviderId
 			}));
 			network.Session_ME.GetInstance().MessageHandler = network.MessageHandler.GetInstance();
+		}
+
+		/// <summary>
+		/// Takes entry index of the four parallel arrays: its address and port for ConnectServer and
+		/// its flag as the Level byte of the login (entries 2 and 3 share one address and differ
+		/// only there). ServerOverride, when set, replaces the address and, if it has one, the port.
+		/// </summary>
+		public static void SelectServer(int index)
+		{
+			ServerHost = ServerAddresses[index];
+			DefaultPort = ServerPorts[index];
+			Level = ServerFlags[index];
+			if (!ServerOverride.Equals(""))
+			{
+				int colon = ServerOverride.LastIndexOf(':');
+				if (colon > 0)
+				{
+					ServerHost = ServerOverride.Substring(0, colon);
+					DefaultPort = int.Parse(ServerOverride.Substring(colon + 1));
+				}
+				else
+				{
+					ServerHost = ServerOverride;
+				}
+			}
 		}
 
 		public void exit()

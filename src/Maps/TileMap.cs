@@ -1666,11 +1666,11 @@ namespace Maps
                 // This map list is the exact complement of the first test in PlayAmbientMusic, and
                 // the list for the second effect matches that method's first music branch. Edit
                 // them together.
-                if (!Game3.CCanvas.a_Renamed_Field && (TileMap.mapID == 0 || TileMap.mapID <= 4 || (TileMap.mapID >= 16 && TileMap.mapID <= 18) || (TileMap.mapID >= 24 && TileMap.mapID <= 27) || TileMap.mapID == 22 || TileMap.mapID == 33 || TileMap.mapID == 34 || TileMap.mapID == 38 || TileMap.mapID == 57 || TileMap.mapID == 58 || TileMap.mapID == 60 || TileMap.mapID == 68 || (TileMap.mapID >= 70 && TileMap.mapID <= 75) || TileMap.mapID == 81))
+                if (!Game3.CCanvas.IsLowGraphics && (TileMap.mapID == 0 || TileMap.mapID <= 4 || (TileMap.mapID >= 16 && TileMap.mapID <= 18) || (TileMap.mapID >= 24 && TileMap.mapID <= 27) || TileMap.mapID == 22 || TileMap.mapID == 33 || TileMap.mapID == 34 || TileMap.mapID == 38 || TileMap.mapID == 57 || TileMap.mapID == 58 || TileMap.mapID == 60 || TileMap.mapID == 68 || (TileMap.mapID >= 70 && TileMap.mapID <= 75) || TileMap.mapID == 81))
                 {
                     effect.Effect.BackgroundEffects.addElement(new effect.WeatherEffect(1, 10));
                 }
-                if (!Game3.CCanvas.a_Renamed_Field && ((TileMap.mapID >= 39 && TileMap.mapID <= 44) || (TileMap.mapID >= 46 && TileMap.mapID <= 48) || TileMap.mapID == 56 || (TileMap.mapID >= 62 && TileMap.mapID <= 65)))
+                if (!Game3.CCanvas.IsLowGraphics && ((TileMap.mapID >= 39 && TileMap.mapID <= 44) || (TileMap.mapID >= 46 && TileMap.mapID <= 48) || TileMap.mapID == 56 || (TileMap.mapID >= 62 && TileMap.mapID <= 65)))
                 {
                     effect.Effect.BackgroundEffects.addElement(new effect.WeatherEffect(3, Library.CRes.RandomRange(150, 200)));
                 }
@@ -2000,10 +2000,10 @@ namespace Maps
                     model.PartyMember r = screen.GameScr.BagItems.elementAt(n);
                     // Party members other than the character itself get a green marker, clamped
                     // and blinking like the bosses.
-                    if (r.f != null && r.f != player.Char.myChar())
+                    if (r.Character != null && r.Character != player.Char.myChar())
                     {
-                        int markX = r.f.x / 12;
-                        int markY = r.f.y / 12;
+                        int markX = r.Character.x / 12;
+                        int markY = r.Character.y / 12;
                         if (markX < TileMap.camX)
                         {
                             markX = TileMap.camX;
@@ -2040,11 +2040,11 @@ namespace Maps
         /// <summary>
         /// Runs after paint over the same visible range. It draws the under-water overlay (bit
         /// 2048), the animated water surface (bit 64) and the bit 256 tiles that paint skipped.
-        /// Nothing is drawn while CCanvas.a_Renamed_Field is set.
+        /// Nothing is drawn while CCanvas.IsLowGraphics is set.
         /// </summary>
         public static void PaintOverlay(Library.mGraphics g)
         {
-            if (!Game3.CCanvas.a_Renamed_Field)
+            if (!Game3.CCanvas.IsLowGraphics)
             {
                 for (int i = screen.GameScr.CameraX2; i < screen.GameScr.width; i++)
                 {
@@ -2080,7 +2080,7 @@ namespace Maps
                 }
                 // When the lower edge is in view, the second-to-last row is repeated four tiles
                 // downward to fill the area below the map. Type 4 maps skip this.
-                if (TileMap.MapType != 4 && Game3.CCanvas.HasPointerEvents && Game3.CCanvas.h_Renamed_Field && screen.GameScr.height >= TileMap.height - 2)
+                if (TileMap.MapType != 4 && Game3.CCanvas.HasPointerEvents && Game3.CCanvas.IsLargeScreen && screen.GameScr.height >= TileMap.height - 2)
                 {
                     for (int k = screen.GameScr.CameraX2; k < screen.GameScr.width; k++)
                     {

@@ -80,11 +80,11 @@ public sealed class MoveEffect :Effect
 			nextY = target.y;
 		}
 		// A direction other than 1 mirrors the x offset and draws flipped.
-		int drawX = nextX + group.Items[frame].a2 * direction;
-		int drawY = nextY + group.Items[frame].b2;
+		int drawX = nextX + group.Items[frame].Primary * direction;
+		int drawY = nextY + group.Items[frame].Secondary;
 		if(CCanvas.IsPointInView(drawX, drawY))
 		{
-            BigImage.Draw(g, group.Items[frame].c2, drawX, drawY, direction == 1?0:2, 3);
+            BigImage.Draw(g, group.Items[frame].Tertiary, drawX, drawY, direction == 1?0:2, 3);
 		}
 	}
 
@@ -105,7 +105,7 @@ public sealed class MoveEffect :Effect
 			if(((DateTime.Now.Ticks - 621355968000000000L) / 10000) - endTime > 0L)
 			{
 				if(group.Index == 120)
-					CCanvas.e_Renamed_Field = false;
+					CCanvas.IsFlashing = false;
 				ActiveEffects.removeElement(this);
 			}
 		}
@@ -119,7 +119,7 @@ public sealed class MoveEffect :Effect
 				if(loopCount <= 0)
 				{
 					if(group.Index == 120)
-						CCanvas.e_Renamed_Field = false;
+						CCanvas.IsFlashing = false;
 					ActiveEffects.removeElement(this);
 				}
 				else

@@ -58,17 +58,17 @@ public sealed class WeatherEffect : Effect
 				Point point = new Point((GameScr.CameraX - 20 + CRes.RandomNext((CCanvas.ScreenWidth + 40) / 5) * 5) * 10, (GameScr.CameraY - 20 + CRes.RandomNext(CCanvas.ScreenHeight / 5) * 5) * 10);
 				if (type == 3)
 				{
-					point.d = CRes.RandomNext(3);
+					point.Layer = CRes.RandomNext(3);
 				}
 				else
 				{
-					point.d = CRes.RandomNext(4);
+					point.Layer = CRes.RandomNext(4);
 				}
-				// f is the animation period, 16 plus a multiple of 4. e is the phase within it,
-				// and c is the sideways drift.
-				point.f = 16 + (CRes.RandomNext(3) << 2);
-				point.c = CRes.RandomRange(-1, 1);
-				point.e = CRes.RandomNext(point.f);
+				// Period is the animation period, 16 plus a multiple of 4. Phase is the phase within it,
+				// and DriftX is the sideways drift.
+				point.Period = 16 + (CRes.RandomNext(3) << 2);
+				point.DriftX = CRes.RandomRange(-1, 1);
+				point.Phase = CRes.RandomNext(point.Period);
 				this.particles.addElement(point);
 			}
 		}
@@ -86,9 +86,9 @@ public sealed class WeatherEffect : Effect
 				for (int index = 0; index < this.count; index++)
 				{
 					Point point = this.particles.elementAt(index);
-					// Four leaf frames per period. For example, f = 20 and e = 13 give frame 13 /
+					// Four leaf frames per period. For example, Period = 20 and Phase = 13 give frame 13 /
 					// 5 = 2.
-					leafSprites.a(point.e / (point.f / 4), point.a / 10 - GameScr.CameraX, point.b / 10 - GameScr.CameraY, 0, 3, g);
+					leafSprites.a(point.Phase / (point.Period / 4), point.X / 10 - GameScr.CameraX, point.Y / 10 - GameScr.CameraY, 0, 3, g);
 				}
 				break;
 			}
@@ -97,17 +97,17 @@ public sealed class WeatherEffect : Effect
 				for (int index = 0; index < this.count; index++)
 				{
 					Point point;
-					// Snow particles with d = 0 are never drawn.
-					if ((point = this.particles.elementAt(index)).d > 0)
+					// Snow particles with Layer 0 are never drawn.
+					if ((point = this.particles.elementAt(index)).Layer > 0)
 					{
 						GameScr.gI();
 						if (PanelDrawer.g == null)
 						{
 							PanelDrawer.g = new PanelDrawer();
 						}
-						// d = 2 gets no parallax shift; lower layers shift more.
-						int offsetX = PanelDrawer.g.a_Renamed_Field * (2 - point.d) * 20 / 120 - GameScr.CameraX;
-						snowSprites.a(point.d, offsetX + point.a / 10, point.b / 10 - GameScr.CameraY, 2, 0, g);
+						// Layer 2 gets no parallax shift; lower layers shift more.
+						int offsetX = PanelDrawer.g.a_Renamed_Field * (2 - point.Layer) * 20 / 120 - GameScr.CameraX;
+						snowSprites.a(point.Layer, offsetX + point.X / 10, point.Y / 10 - GameScr.CameraY, 2, 0, g);
 					}
 				}
 				break;
@@ -123,16 +123,16 @@ public sealed class WeatherEffect : Effect
 				for (int index = 0; index < this.count; index++)
 				{
 					Point point = this.particles.elementAt(index);
-					point.b += 10;
-					point.a += point.c * 10;
-					point.e++;
-					if (point.e >= point.f)
+					point.Y += 10;
+					point.X += point.DriftX * 10;
+					point.Phase++;
+					if (point.Phase >= point.Period)
 					{
-						point.e = 0;
+						point.Phase = 0;
 					}
-					// Leaves fall 1 px per update and respawn (3 - d) * 40 px above the screen
+					// Leaves fall 1 px per update and respawn (3 - Layer) * 40 px above the screen
 					// bottom, or when more than half a screen off either side.
-					if (point.b / 10 > GameScr.CameraY + CCanvas.ScreenHeight - (3 - point.d) * 40 || point.a / 10 < GameScr.CameraX - CCanvas.HalfWidth || point.a / 10 > GameScr.CameraX + CCanvas.ScreenWidth + CCanvas.HalfWidth)
+					if (point.Y / 10 > GameScr.CameraY + CCanvas.ScreenHeight - (3 - point.Layer) * 40 || point.X / 10 < GameScr.CameraX - CCanvas.HalfWidth || point.X / 10 > GameScr.CameraX + CCanvas.ScreenWidth + CCanvas.HalfWidth)
 					{
 						this.Reset(point);
 					}
@@ -143,23 +143,23 @@ public sealed class WeatherEffect : Effect
 				for (int index = 0; index < this.count; index++)
 				{
 					Point point = this.particles.elementAt(index);
-					// Snow falls (d + 1) / 2 px and drifts right (d + 1) / 5 px per update.
-					point.b += (point.d + 1) * 5;
-					point.a = point.a + (point.d + 1 << 1);
-					if (point.b / 10 > GameScr.CameraY + CCanvas.ScreenHeight - (3 - point.d) * 30)
+					// Snow falls (Layer + 1) / 2 px and drifts right (Layer + 1) / 5 px per update.
+					point.Y += (point.Layer + 1) * 5;
+					point.X = point.X + (point.Layer + 1 << 1);
+					if (point.Y / 10 > GameScr.CameraY + CCanvas.ScreenHeight - (3 - point.Layer) * 30)
 					{
 						this.Reset(point);
 					}
-					int parallax = GameScr.CameraX * (2 - point.d) * 20 / 120;
+					int parallax = GameScr.CameraX * (2 - point.Layer) * 20 / 120;
 					// Wraps by the screen width plus 20 px once the parallax position leaves the
 					// view by 10 px.
-					if (point.a / 10 + parallax < GameScr.CameraX - 10)
+					if (point.X / 10 + parallax < GameScr.CameraX - 10)
 					{
-						point.a += (CCanvas.ScreenWidth + 20) * 10;
+						point.X += (CCanvas.ScreenWidth + 20) * 10;
 					}
-					if (point.a / 10 + parallax > GameScr.CameraX + CCanvas.ScreenWidth + 10)
+					if (point.X / 10 + parallax > GameScr.CameraX + CCanvas.ScreenWidth + 10)
 					{
-						point.a -= (CCanvas.ScreenWidth + 20) * 10;
+						point.X -= (CCanvas.ScreenWidth + 20) * 10;
 					}
 				}
 				break;
@@ -168,20 +168,20 @@ public sealed class WeatherEffect : Effect
 		}
 		
 		/// <summary>
-		/// Respawns above the view; c, e and f are kept.
+		/// Respawns above the view; DriftX, Phase and Period are kept.
 		/// </summary>
 		private void Reset(Point point)
 		{
-			point.a = (GameScr.CameraX - 20 + CRes.RandomNext((CCanvas.ScreenWidth + 40) / 5) * 5) * 10;
-			point.b = (GameScr.CameraY - CCanvas.HalfHeight + CRes.RandomNext(CCanvas.ScreenHeight / 5) * 5) * 10;
+			point.X = (GameScr.CameraX - 20 + CRes.RandomNext((CCanvas.ScreenWidth + 40) / 5) * 5) * 10;
+			point.Y = (GameScr.CameraY - CCanvas.HalfHeight + CRes.RandomNext(CCanvas.ScreenHeight / 5) * 5) * 10;
 
 			if (this.type == 3)
 			{
-				point.d = CRes.RandomNext(3);
+				point.Layer = CRes.RandomNext(3);
 			}
 			else
 			{
-				point.d = CRes.RandomNext(4);
+				point.Layer = CRes.RandomNext(4);
 			}
 		}
 		

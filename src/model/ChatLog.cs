@@ -40,7 +40,7 @@ namespace model
 			}
 			if (flag)
 			{
-				GameScr.gI().I();
+				GameScr.gI().ScrollChatToBottom();
 			}
 			this.TrimLines();
 		}
@@ -69,7 +69,7 @@ namespace model
 			}
 			if (flag)
 			{
-				GameScr.gI().I();
+				GameScr.gI().ScrollChatToBottom();
 			}
 			this.TrimLines();
 		}

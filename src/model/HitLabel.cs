@@ -25,7 +25,7 @@ namespace model
 		public string Describe()
 		{
 			// Every "#" in the template text becomes the hit count.
-			return NinjaUtil.ReplaceAll(this.Value.b, "#", Convert.ToString(this.Hits));
+			return NinjaUtil.ReplaceAll(this.Value.Label, "#", Convert.ToString(this.Hits));
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace model
 		/// </summary>
 		public string BuildRangeText()
 		{
-			string text = NinjaUtil.ReplaceAll(this.Value.b, "#", Convert.ToString(this.Hits));
+			string text = NinjaUtil.ReplaceAll(this.Value.Label, "#", Convert.ToString(this.Hits));
 			int span;
 			switch (this.Value.index)
 			{

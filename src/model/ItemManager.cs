@@ -22,9 +22,9 @@ namespace model
 		/// <summary>
 		/// The index must be registered, because the looked-up record is dereferenced directly.
 		/// </summary>
-		public static short GetBigImageId(short index)
+		public static short GetBigImageId(int index)
 		{
-			return model.ItemManager.Find(index).idBigImg;
+			return model.ItemManager.Find((short)index).idBigImg;
 		}
 		public static KeyedTable<short, ItemInfo> Items = new KeyedTable<short,ItemInfo>();
 	}

@@ -4,17 +4,18 @@ namespace model
 {
 	
 	/// <summary>
-	/// A slot with a position, an index and a stored item. Label starts empty.
+	/// An item offered for sale with its price, the seconds it had left when received (Duration)
+	/// and the time of receipt in seconds (StartTime). Label starts empty.
 	/// </summary>
 	public sealed class ItemStand
 	{
 		public Item Stored;
 		
-		public int PosX;
+		public int Price;
 		
-		public int PosY;
+		public int Duration;
 		
-		public int Index;
+		public int StartTime;
 		public string Label = "";
 	}
 }

@@ -7,7 +7,8 @@ namespace model
 	public sealed class Point
 	{
 		/// <summary>
-		/// Both constructors leave Width, Height, Tag and Flags at 0.
+		/// Both constructors leave DriftX, Layer, Phase and Period at 0. Weather particles use Layer
+		/// for depth, DriftX for sideways drift, and Phase counting up to Period for animation.
 		/// </summary>
 		public Point()
 		{
@@ -21,9 +22,9 @@ namespace model
 		}
 		public int X;
 		public int Y;
-		public int Width;
-		public int Height;
-		public int Tag;
-		public int Flags;
+		public int DriftX;
+		public int Layer;
+		public int Phase;
+		public int Period;
 	}
 }

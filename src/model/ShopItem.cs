@@ -2,6 +2,7 @@ using System;
 using Library;
 using Game3;
 using player;
+using Char = player.Char;
 using screen;
 
 namespace model

@@ -70,7 +70,7 @@ public sealed class TextDialog : Dialog
     if (this.a_Renamed_Field)
     {
       var2 += 8;
-      CCanvas.a(CCanvas.HalfWidth, var2 - 12, var1, false);
+      CCanvas.DrawLoadingIcon(CCanvas.HalfWidth, var2 - 12, var1, false);
     }
     int var3 = 0;
     while (var3 < this.lines.Length)

@@ -82,7 +82,7 @@ namespace network
 				msg.writer().writeUTF(GameMidlet.model);
 				msg.writer().writeByte(0);
 				msg.writer().writeInt(0);
-				msg.writer().writeByte(CString.a);
+				msg.writer().writeByte(CString.isLanguage);
 				msg.writer().writeInt(GameMidlet.ProviderId);
 				msg.writer().writeUTF(GameMidlet.AgentData);
 				session.sendMessage(msg);
@@ -464,7 +464,7 @@ namespace network
 			// This check is outside the try, so i must be a valid bagItems index. Otherwise it
 			// throws to the caller after the message has already been sent. Only an item whose
 			// info.id is 24 clears the game screen state and shows the notice.
-			bool flag = player.Char.myChar().bagItems[i] != null && player.Char.myChar().bagItems[i].info.id == 24;
+			bool flag = player.Char.myChar().bagItems[i] != null && player.Char.myChar().bagItems[i].info.Kind == 24;
 			if (flag)
 			{
 				GameScr.gI().ClearState();
@@ -473,12 +473,12 @@ namespace network
 		}
 
 		/// <summary>
-		/// CCanvas.DialogBox.mb() runs before the message is built, so it happens even if sending
+		/// CCanvas.DialogBox.ShowDialog() runs before the message is built, so it happens even if sending
 		/// then fails.
 		/// </summary>
 		public void SendByteAndOptionalInt(int i, int j)
 		{
-			CCanvas.DialogBox.mb();
+			CCanvas.DialogBox.ShowDialog();
 			Message msg = null;
 			try
 			{
@@ -505,7 +505,7 @@ namespace network
 
 		public void SendByteByteOptionalShort(int i, int j, int k)
 		{
-			CCanvas.DialogBox.mb();
+			CCanvas.DialogBox.ShowDialog();
 			Message msg = null;
 			try
 			{
@@ -784,7 +784,7 @@ namespace network
 		/// </summary>
 		public void SendItemIndexesOp19(Item[] arr)
 		{
-			CCanvas.DialogBox.mb();
+			CCanvas.DialogBox.ShowDialog();
 			Message msg = null;
 			try
 			{
@@ -816,7 +816,7 @@ namespace network
 		/// </summary>
 		public void SendItemWithListAndFlag(Item item, Item[] arr, bool flag)
 		{
-			CCanvas.DialogBox.mb();
+			CCanvas.DialogBox.ShowDialog();
 			Message msg = null;
 			try
 			{
@@ -845,7 +845,7 @@ namespace network
 
 		public void SendItemIndexesOp20(Item[] arr)
 		{
-			CCanvas.DialogBox.mb();
+			CCanvas.DialogBox.ShowDialog();
 			Message msg = null;
 			try
 			{
@@ -872,7 +872,7 @@ namespace network
 
 		public void SendItemIndexOp22(Item item)
 		{
-			CCanvas.DialogBox.mb();
+			CCanvas.DialogBox.ShowDialog();
 			Message msg = null;
 			try
 			{
@@ -2739,7 +2739,7 @@ namespace network
 		/// </summary>
 		public void SendSpecialItemsOp110(Item[] arr)
 		{
-			CCanvas.DialogBox.mb();
+			CCanvas.DialogBox.ShowDialog();
 			Message msg = null;
 			try
 			{
@@ -2787,7 +2787,7 @@ namespace network
 		/// </summary>
 		public void SendItemWithFilteredListOp111(Item item, Item[] arr)
 		{
-			CCanvas.DialogBox.mb();
+			CCanvas.DialogBox.ShowDialog();
 			Message msg = null;
 			try
 			{
@@ -2824,7 +2824,7 @@ namespace network
 		/// </summary>
 		public void SendItemWithCountedListOp112(Item item, Item[] arr)
 		{
-			CCanvas.DialogBox.mb();
+			CCanvas.DialogBox.ShowDialog();
 			Message msg = null;
 			try
 			{

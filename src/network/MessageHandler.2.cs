@@ -20,7 +20,7 @@ namespace network
                         break;
 
                     case -29:
-                        this.cmdNotLogin(mss);
+                        cmdNotLogin(mss);
                         break;
 
                     case -28:
@@ -31,12 +31,12 @@ namespace network
                         {
                             string text = mss.reader().readUTF();
                             Game3.CCanvas.ShowMessage(text);
-                            if (text.StartsWith(this.reAfter[0]))
+                            if (text.StartsWith(reAfter[0]))
                             {
                                 int delay = 0;
                                 try
                                 {
-                                    text = text.Substring(this.reAfter[0].Length, text.IndexOf(this.reAfter[1]) - this.reAfter[0].Length).Trim();
+                                    text = text.Substring(reAfter[0].Length, text.IndexOf(reAfter[1]) - reAfter[0].Length).Trim();
                                     delay = int.Parse(text);
                                 }
                                 catch (Exception ex)
@@ -86,7 +86,7 @@ namespace network
                             string sender = mss.reader().readUTF();
                             string content = mss.reader().readUTF();
                             model.MenuController.GetInstance().SetEntryValue(sender, sender, content);
-                            if (!screen.GameScr.aT_Renamed_Field || !model.MenuController.GetInstance().GetSelected().b2.Equals(sender))
+                            if (!screen.GameScr.aT_Renamed_Field || !model.MenuController.GetInstance().GetSelected().Name.Equals(sender))
                             {
                                 if (!model.MenuController.d_Renamed_Field)
                                 {
@@ -111,7 +111,7 @@ namespace network
                             string sender = mss.reader().readUTF();
                             string text = mss.reader().readUTF();
                             model.MenuController.GetInstance().SetEntryValue(model.CString.gD[0], sender, text);
-                            if (!screen.GameScr.aT_Renamed_Field || (model.MenuController.GetInstance().GetSelected().a_Renamed_Field != 1))
+                            if (!screen.GameScr.aT_Renamed_Field || (model.MenuController.GetInstance().GetSelected().Id != 1))
                             {
                                 model.MenuController.IsNarrowLayout = true;
                             }
@@ -122,7 +122,7 @@ namespace network
                             string sender = mss.reader().readUTF();
                             string text = mss.reader().readUTF();
                             model.MenuController.GetInstance().SetEntryValue(model.CString.gF[0], sender, text);
-                            if (!screen.GameScr.aT_Renamed_Field || (model.MenuController.GetInstance().GetSelected().a_Renamed_Field != 4))
+                            if (!screen.GameScr.aT_Renamed_Field || (model.MenuController.GetInstance().GetSelected().Id != 4))
                             {
                                 model.MenuController.IsWideLayout = true;
                             }
@@ -144,7 +144,7 @@ namespace network
                             try
                             {
                                 Maps.TileMap.loadMap();
-                                this.readMap(mss);
+                                readMap(mss);
                                 if (player.Char.myChar().thuCuoi != null)
                                 {
                                     player.Char.myChar().thuCuoi.x = player.Char.myChar().x;
@@ -204,8 +204,8 @@ namespace network
                                 model.ItemRoi roi = screen.GameScr.itemRoiVector.elementAt(index);
                                 if (roi.id == itemId)
                                 {
-                                    roi.a(player.Char.myChar().x, player.Char.myChar().y - 10);
-                                    if (roi.info.id == 19)
+                                    roi.SetTarget(player.Char.myChar().x, player.Char.myChar().y - 10);
+                                    if (roi.info.Kind == 19)
                                     {
                                         int amount = mss.reader().readUnsignedShort();
                                         player.Char.myChar().yen += amount;
@@ -214,7 +214,7 @@ namespace network
                                             screen.ScrollBanner.Show(model.CString.eH + " " + amount + " " + model.CString.ew);
                                         }
                                     }
-                                    else if ((roi.info.id == 25) && (roi.info.index != 238))
+                                    else if ((roi.info.Kind == 25) && (roi.info.index != 238))
                                     {
                                         screen.ScrollBanner.ShowWithFont(model.CString.eH + " " + roi.info.name, 15, Library.mFont.Tahoma7Yellow);
                                     }
@@ -236,7 +236,7 @@ namespace network
                                     {
                                         break;
                                     }
-                                    roi.a(picker.x, picker.y - 10);
+                                    roi.SetTarget(picker.x, picker.y - 10);
                                     if (roi.x < picker.x)
                                     {
                                         picker.moveLR = -1;
@@ -568,7 +568,7 @@ namespace network
                                         effect.MoveEffect.moveEff(0x8d, other.x, other.y, 0);
                                     }
                                     screen.GameScr.charVector.removeElementAt(index);
-                                    model.PartyMember.a(charId);
+                                    model.PartyMember.ClearCharacter(charId);
                                     break;
                                 }
                             }
@@ -578,7 +578,7 @@ namespace network
                         {
                             player.Char newChar = new player.Char();
                             newChar.cc2 = mss.reader().readInt();
-                            if (this.ReadPlayerInfo(newChar, mss))
+                            if (ReadPlayerInfo(newChar, mss))
                             {
                                 screen.GameScr.charVector.addElement(newChar);
                             }
@@ -703,15 +703,15 @@ namespace network
                         {
                             sbyte bagIndex = mss.reader().readByte();
                             player.Char.myChar().bagItems[bagIndex] = new model.Item();
-                            player.Char.myChar().bagItems[bagIndex].n_Renamed_Field = 3;
+                            player.Char.myChar().bagItems[bagIndex].KindCode = 3;
                             player.Char.myChar().bagItems[bagIndex].index = bagIndex;
-                            player.Char.myChar().bagItems[bagIndex].info = model.ItemManager.a(mss.reader().readShort());
-                            player.Char.myChar().bagItems[bagIndex].g_Renamed_Field = mss.reader().readBoolean();
+                            player.Char.myChar().bagItems[bagIndex].info = model.ItemManager.Find(mss.reader().readShort());
+                            player.Char.myChar().bagItems[bagIndex].IsPreview = mss.reader().readBoolean();
                             if (player.Char.myChar().bagItems[bagIndex].Eqiup)
                             {
                                 player.Char.myChar().bagItems[bagIndex].level = mss.reader().readByte();
                             }
-                            player.Char.myChar().bagItems[bagIndex].o_Renamed_Field = mss.reader().readBoolean();
+                            player.Char.myChar().bagItems[bagIndex].IsLocked = mss.reader().readBoolean();
                             try
                             {
                                 player.Char.myChar().bagItems[bagIndex].numb = mss.reader().readUnsignedShort();
@@ -720,11 +720,11 @@ namespace network
                             {
                                 player.Char.myChar().bagItems[bagIndex].numb = 1;
                             }
-                            if (player.Char.myChar().bagItems[bagIndex].info.id == 0x10)
+                            if (player.Char.myChar().bagItems[bagIndex].info.Kind == 0x10)
                             {
                                 screen.GameScr.nHP += player.Char.myChar().bagItems[bagIndex].numb;
                             }
-                            if (player.Char.myChar().bagItems[bagIndex].info.id == 0x11)
+                            if (player.Char.myChar().bagItems[bagIndex].info.Kind == 0x11)
                             {
                                 screen.GameScr.nMP += player.Char.myChar().bagItems[bagIndex].numb;
                             }
@@ -761,7 +761,7 @@ namespace network
                                     gameScr.bE_Renamed_Field += ", " + player.Char.myChar().bagItems[bagIndex].info.name;
                                 }
                             }
-                            else if (player.Char.myChar().bagItems[bagIndex].info.id != 20)
+                            else if (player.Char.myChar().bagItems[bagIndex].info.Kind != 20)
                             {
                                 screen.ScrollBanner.Show(model.CString.eH + " " + player.Char.myChar().bagItems[bagIndex].info.name);
                             }
@@ -780,11 +780,11 @@ namespace network
                                 amount = 1;
                             }
                             item.numb += amount;
-                            if (item.info.id == 0x10)
+                            if (item.info.Kind == 0x10)
                             {
                                 screen.GameScr.nHP += amount;
                             }
-                            if (item.info.id == 0x11)
+                            if (item.info.Kind == 0x11)
                             {
                                 screen.GameScr.nMP += amount;
                             }
@@ -822,7 +822,7 @@ namespace network
                                     gameScr.bE_Renamed_Field += ", " + item.info.name;
                                 }
                             }
-                            else if (item.info.id != 20)
+                            else if (item.info.Kind != 20)
                             {
                                 screen.ScrollBanner.Show(model.CString.eH + " " + item.info.name);
                             }
@@ -831,11 +831,11 @@ namespace network
                     case 10:
                         {
                             sbyte bagIndex = mss.reader().readByte();
-                            if (player.Char.myChar().bagItems[bagIndex].info.id == 0x10)
+                            if (player.Char.myChar().bagItems[bagIndex].info.Kind == 0x10)
                             {
                                 screen.GameScr.nHP -= player.Char.myChar().bagItems[bagIndex].numb;
                             }
-                            if (player.Char.myChar().bagItems[bagIndex].info.id == 0x11)
+                            if (player.Char.myChar().bagItems[bagIndex].info.Kind == 0x11)
                             {
                                 screen.GameScr.nMP -= player.Char.myChar().bagItems[bagIndex].numb;
                             }
@@ -870,7 +870,7 @@ namespace network
                     case 11:
                         {
                             sbyte bagIndex = mss.reader().readByte();
-                            if (player.Char.myChar().bagItems[bagIndex].info.id == 0x18)
+                            if (player.Char.myChar().bagItems[bagIndex].info.Kind == 0x18)
                             {
                                 screen.Notice.Reset();
                             }
@@ -902,11 +902,11 @@ namespace network
                                 amount = 1;
                             }
                             item.numb -= amount;
-                            if (item.info.id == 0x10)
+                            if (item.info.Kind == 0x10)
                             {
                                 screen.GameScr.nHP -= amount;
                             }
-                            if (item.info.id == 0x11)
+                            if (item.info.Kind == 0x11)
                             {
                                 screen.GameScr.nMP -= amount;
                             }
@@ -959,15 +959,15 @@ namespace network
                             catch (Exception)
                             {
                             }
-                            if (player.Char.myChar().bagItems[bagIndex].info.id == 0x18)
+                            if (player.Char.myChar().bagItems[bagIndex].info.Kind == 0x18)
                             {
                                 screen.Notice.Reset();
                             }
-                            if (player.Char.myChar().bagItems[bagIndex].info.id == 0x10)
+                            if (player.Char.myChar().bagItems[bagIndex].info.Kind == 0x10)
                             {
                                 screen.GameScr.nHP--;
                             }
-                            if (player.Char.myChar().bagItems[bagIndex].info.id == 0x11)
+                            if (player.Char.myChar().bagItems[bagIndex].info.Kind == 0x11)
                             {
                                 screen.GameScr.nMP--;
                             }
@@ -1020,8 +1020,8 @@ namespace network
                             if (screen.GameScr.aH_Renamed_Field != null)
                             {
                                 screen.GameScr.aH_Renamed_Field.level = mss.reader().readByte();
-                                screen.GameScr.aH_Renamed_Field.g_Renamed_Field = true;
-                                screen.GameScr.aH_Renamed_Field.f();
+                                screen.GameScr.aH_Renamed_Field.IsPreview = true;
+                                screen.GameScr.aH_Renamed_Field.ClearExpiryIfInvalid();
                                 if (result == 1)
                                 {
                                     screen.GameScr.Animation = screen.GameScr.ItemImages[0x35];
@@ -1060,12 +1060,12 @@ namespace network
                             for (int index = 0; index < count; index++)
                             {
                                 model.Item item = new model.Item();
-                                item.n_Renamed_Field = 3;
+                                item.KindCode = 3;
                                 item.index = mss.reader().readByte();
-                                item.info = model.ItemManager.a(mss.reader().readShort());
-                                item.hanSD = -1L;
+                                item.info = model.ItemManager.Find(mss.reader().readShort());
+                                item.ExpireMillis = -1L;
                                 item.numb = 1;
-                                item.g_Renamed_Field = screen.GameScr.aI_Renamed_Field.g_Renamed_Field;
+                                item.IsPreview = screen.GameScr.aI_Renamed_Field.IsPreview;
                                 player.Char.myChar().bagItems[item.index] = item;
                                 str = str + item.info.name;
                                 if (index < (count - 1))
@@ -1074,7 +1074,7 @@ namespace network
                                 }
                             }
                             screen.GameScr.aI_Renamed_Field.level = 0;
-                            screen.GameScr.aI_Renamed_Field.f();
+                            screen.GameScr.aI_Renamed_Field.ClearExpiryIfInvalid();
                             screen.GameScr.gI().center = null;
                             screen.GameScr.gI().left = null;
                             screen.GameScr.gI().BuildSoftKeys();
@@ -1087,7 +1087,7 @@ namespace network
                     case 0x17:
                         {
                             string name = mss.reader().readUTF();
-                            Game3.CCanvas.a(name + " " + model.CString.fu, 8889, name, 0x22b2, null);
+                            Game3.CCanvas.ShowAcceptDialog(name + " " + model.CString.fu, 8889, name, 0x22b2, null);
                             break;
                         }
                     case 0x19:
@@ -1148,15 +1148,15 @@ namespace network
                             if (defId != -1)
                             {
                                 player.Char.myChar().boxItems[slot] = new model.Item();
-                                player.Char.myChar().boxItems[slot].n_Renamed_Field = 4;
+                                player.Char.myChar().boxItems[slot].KindCode = 4;
                                 player.Char.myChar().boxItems[slot].index = slot;
-                                player.Char.myChar().boxItems[slot].info = model.ItemManager.a(defId);
-                                player.Char.myChar().boxItems[slot].g_Renamed_Field = mss.reader().readBoolean();
+                                player.Char.myChar().boxItems[slot].info = model.ItemManager.Find(defId);
+                                player.Char.myChar().boxItems[slot].IsPreview = mss.reader().readBoolean();
                                 if (player.Char.myChar().boxItems[slot].Eqiup)
                                 {
                                     player.Char.myChar().boxItems[slot].level = mss.reader().readByte();
                                 }
-                                player.Char.myChar().boxItems[slot].o_Renamed_Field = mss.reader().readBoolean();
+                                player.Char.myChar().boxItems[slot].IsLocked = mss.reader().readBoolean();
                                 player.Char.myChar().boxItems[slot].numb = mss.reader().readShort();
                             }
                         }
@@ -1171,9 +1171,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.BagTabOneItems.Length; num++)
                                 {
                                     screen.GameScr.BagTabOneItems[num] = new model.Item();
-                                    screen.GameScr.BagTabOneItems[num].n_Renamed_Field = 14;
+                                    screen.GameScr.BagTabOneItems[num].KindCode = 14;
                                     screen.GameScr.BagTabOneItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.BagTabOneItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.BagTabOneItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 15)
@@ -1182,9 +1182,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.aw_Renamed_Field.Length; num++)
                                 {
                                     screen.GameScr.aw_Renamed_Field[num] = new model.Item();
-                                    screen.GameScr.aw_Renamed_Field[num].n_Renamed_Field = 15;
+                                    screen.GameScr.aw_Renamed_Field[num].KindCode = 15;
                                     screen.GameScr.aw_Renamed_Field[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.aw_Renamed_Field[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.aw_Renamed_Field[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x20)
@@ -1193,9 +1193,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.ax_Renamed_Field.Length; num++)
                                 {
                                     screen.GameScr.ax_Renamed_Field[num] = new model.Item();
-                                    screen.GameScr.ax_Renamed_Field[num].n_Renamed_Field = 0x20;
+                                    screen.GameScr.ax_Renamed_Field[num].KindCode = 0x20;
                                     screen.GameScr.ax_Renamed_Field[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.ax_Renamed_Field[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.ax_Renamed_Field[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x22)
@@ -1204,9 +1204,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.TradeItems.Length; num++)
                                 {
                                     screen.GameScr.TradeItems[num] = new model.Item();
-                                    screen.GameScr.TradeItems[num].n_Renamed_Field = 0x22;
+                                    screen.GameScr.TradeItems[num].KindCode = 0x22;
                                     screen.GameScr.TradeItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.TradeItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.TradeItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x23)
@@ -1215,9 +1215,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.BagTabTwoItems.Length; num++)
                                 {
                                     screen.GameScr.BagTabTwoItems[num] = new model.Item();
-                                    screen.GameScr.BagTabTwoItems[num].n_Renamed_Field = 0x23;
+                                    screen.GameScr.BagTabTwoItems[num].KindCode = 0x23;
                                     screen.GameScr.BagTabTwoItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.BagTabTwoItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.BagTabTwoItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 20)
@@ -1226,9 +1226,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.ArmorItems.Length; num++)
                                 {
                                     screen.GameScr.ArmorItems[num] = new model.Item();
-                                    screen.GameScr.ArmorItems[num].n_Renamed_Field = type;
+                                    screen.GameScr.ArmorItems[num].KindCode = type;
                                     screen.GameScr.ArmorItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.ArmorItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.ArmorItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x15)
@@ -1237,9 +1237,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.Inventory.Length; num++)
                                 {
                                     screen.GameScr.Inventory[num] = new model.Item();
-                                    screen.GameScr.Inventory[num].n_Renamed_Field = type;
+                                    screen.GameScr.Inventory[num].KindCode = type;
                                     screen.GameScr.Inventory[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.Inventory[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.Inventory[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x16)
@@ -1248,9 +1248,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.x2_Renamed_Field.Length; num++)
                                 {
                                     screen.GameScr.x2_Renamed_Field[num] = new model.Item();
-                                    screen.GameScr.x2_Renamed_Field[num].n_Renamed_Field = type;
+                                    screen.GameScr.x2_Renamed_Field[num].KindCode = type;
                                     screen.GameScr.x2_Renamed_Field[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.x2_Renamed_Field[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.x2_Renamed_Field[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x17)
@@ -1259,9 +1259,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.ArmorItems2.Length; num++)
                                 {
                                     screen.GameScr.ArmorItems2[num] = new model.Item();
-                                    screen.GameScr.ArmorItems2[num].n_Renamed_Field = type;
+                                    screen.GameScr.ArmorItems2[num].KindCode = type;
                                     screen.GameScr.ArmorItems2[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.ArmorItems2[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.ArmorItems2[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x18)
@@ -1270,9 +1270,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.BootItems.Length; num++)
                                 {
                                     screen.GameScr.BootItems[num] = new model.Item();
-                                    screen.GameScr.BootItems[num].n_Renamed_Field = type;
+                                    screen.GameScr.BootItems[num].KindCode = type;
                                     screen.GameScr.BootItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.BootItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.BootItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x19)
@@ -1281,9 +1281,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.A2_Renamed_Field.Length; num++)
                                 {
                                     screen.GameScr.A2_Renamed_Field[num] = new model.Item();
-                                    screen.GameScr.A2_Renamed_Field[num].n_Renamed_Field = type;
+                                    screen.GameScr.A2_Renamed_Field[num].KindCode = type;
                                     screen.GameScr.A2_Renamed_Field[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.A2_Renamed_Field[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.A2_Renamed_Field[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x1a)
@@ -1292,9 +1292,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.MaterialItems.Length; num++)
                                 {
                                     screen.GameScr.MaterialItems[num] = new model.Item();
-                                    screen.GameScr.MaterialItems[num].n_Renamed_Field = type;
+                                    screen.GameScr.MaterialItems[num].KindCode = type;
                                     screen.GameScr.MaterialItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.MaterialItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.MaterialItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x1b)
@@ -1303,9 +1303,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.BeltItems.Length; num++)
                                 {
                                     screen.GameScr.BeltItems[num] = new model.Item();
-                                    screen.GameScr.BeltItems[num].n_Renamed_Field = type;
+                                    screen.GameScr.BeltItems[num].KindCode = type;
                                     screen.GameScr.BeltItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.BeltItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.BeltItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x1c)
@@ -1314,9 +1314,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.CapeItems.Length; num++)
                                 {
                                     screen.GameScr.CapeItems[num] = new model.Item();
-                                    screen.GameScr.CapeItems[num].n_Renamed_Field = type;
+                                    screen.GameScr.CapeItems[num].KindCode = type;
                                     screen.GameScr.CapeItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.CapeItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.CapeItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x1d)
@@ -1325,9 +1325,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.PetItems.Length; num++)
                                 {
                                     screen.GameScr.PetItems[num] = new model.Item();
-                                    screen.GameScr.PetItems[num].n_Renamed_Field = type;
+                                    screen.GameScr.PetItems[num].KindCode = type;
                                     screen.GameScr.PetItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.PetItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.PetItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x10)
@@ -1336,9 +1336,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.MountItems.Length; num++)
                                 {
                                     screen.GameScr.MountItems[num] = new model.Item();
-                                    screen.GameScr.MountItems[num].n_Renamed_Field = type;
+                                    screen.GameScr.MountItems[num].KindCode = type;
                                     screen.GameScr.MountItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.MountItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.MountItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x11)
@@ -1347,9 +1347,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.G2_Renamed_Field.Length; num++)
                                 {
                                     screen.GameScr.G2_Renamed_Field[num] = new model.Item();
-                                    screen.GameScr.G2_Renamed_Field[num].n_Renamed_Field = type;
+                                    screen.GameScr.G2_Renamed_Field[num].KindCode = type;
                                     screen.GameScr.G2_Renamed_Field[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.G2_Renamed_Field[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.G2_Renamed_Field[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x12)
@@ -1358,9 +1358,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.FashionItems.Length; num++)
                                 {
                                     screen.GameScr.FashionItems[num] = new model.Item();
-                                    screen.GameScr.FashionItems[num].n_Renamed_Field = type;
+                                    screen.GameScr.FashionItems[num].KindCode = type;
                                     screen.GameScr.FashionItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.FashionItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.FashionItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x13)
@@ -1369,9 +1369,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.EffectItems.Length; num++)
                                 {
                                     screen.GameScr.EffectItems[num] = new model.Item();
-                                    screen.GameScr.EffectItems[num].n_Renamed_Field = type;
+                                    screen.GameScr.EffectItems[num].KindCode = type;
                                     screen.GameScr.EffectItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.EffectItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.EffectItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 2)
@@ -1380,9 +1380,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.PetItems2.Length; num++)
                                 {
                                     screen.GameScr.PetItems2[num] = new model.Item();
-                                    screen.GameScr.PetItems2[num].n_Renamed_Field = type;
+                                    screen.GameScr.PetItems2[num].KindCode = type;
                                     screen.GameScr.PetItems2[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.PetItems2[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.PetItems2[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 6)
@@ -1391,9 +1391,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.MountItems2.Length; num++)
                                 {
                                     screen.GameScr.MountItems2[num] = new model.Item();
-                                    screen.GameScr.MountItems2[num].n_Renamed_Field = type;
+                                    screen.GameScr.MountItems2[num].KindCode = type;
                                     screen.GameScr.MountItems2[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.MountItems2[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.MountItems2[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 7)
@@ -1402,10 +1402,10 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.EventItems.Length; num++)
                                 {
                                     screen.GameScr.EventItems[num] = new model.Item();
-                                    screen.GameScr.EventItems[num].n_Renamed_Field = type;
-                                    screen.GameScr.EventItems[num].g_Renamed_Field = true;
+                                    screen.GameScr.EventItems[num].KindCode = type;
+                                    screen.GameScr.EventItems[num].IsPreview = true;
                                     screen.GameScr.EventItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.EventItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.EventItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 8)
@@ -1414,9 +1414,9 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.M2_Renamed_Field.Length; num++)
                                 {
                                     screen.GameScr.M2_Renamed_Field[num] = new model.Item();
-                                    screen.GameScr.M2_Renamed_Field[num].n_Renamed_Field = type;
+                                    screen.GameScr.M2_Renamed_Field[num].KindCode = type;
                                     screen.GameScr.M2_Renamed_Field[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.M2_Renamed_Field[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.M2_Renamed_Field[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 9)
@@ -1425,10 +1425,10 @@ namespace network
                                 for (int num = 0; num < screen.GameScr.CraftItems.Length; num++)
                                 {
                                     screen.GameScr.CraftItems[num] = new model.Item();
-                                    screen.GameScr.CraftItems[num].n_Renamed_Field = type;
-                                    screen.GameScr.CraftItems[num].g_Renamed_Field = true;
+                                    screen.GameScr.CraftItems[num].KindCode = type;
+                                    screen.GameScr.CraftItems[num].IsPreview = true;
                                     screen.GameScr.CraftItems[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.CraftItems[num].info = model.ItemManager.a(mss.reader().readShort());
+                                    screen.GameScr.CraftItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             break;
@@ -1449,7 +1449,7 @@ namespace network
                                 model.Command value = new model.Command(caption, (model.IActionListener)Game3.CCanvas.instance, 88819, actionData);
                                 ms.addElement(value);
                             }
-                            Game3.CCanvas.MenuScreen.a(ms);
+                            Game3.CCanvas.MenuScreen.Open(ms);
                             break;
                         }
                     case 0x24:
@@ -1521,12 +1521,12 @@ namespace network
                                     string[] control = player.Char.myChar().actNPC.myInfo.controlString[index];
                                     commands.addElement(new model.Command(control[0], (model.IActionListener)Game3.CCanvas.instance, 88820, control));
                                 }
-                                Game3.CCanvas.MenuScreen.a(commands);
+                                Game3.CCanvas.MenuScreen.Open(commands);
                             }
                             break;
                         }
                     case 0x2a:
-                        this.requestItemInfo(mss);
+                        requestItemInfo(mss);
                         break;
 
                     case 0x2b:
@@ -1535,7 +1535,7 @@ namespace network
                             player.Char other = screen.GameScr.GetCharById(charId);
                             if (other != null)
                             {
-                                Game3.CCanvas.a(other.name + " " + model.CString.fo, 88810, charId, 88811, null);
+                                Game3.CCanvas.ShowAcceptDialog(other.name + " " + model.CString.fo, 88810, charId, 88811, null);
                             }
                             break;
                         }
@@ -1548,15 +1548,15 @@ namespace network
                             for (int index = 0; index < count; index++)
                             {
                                 screen.GameScr.aC_Renamed_Field[index] = new model.Item();
-                                screen.GameScr.aC_Renamed_Field[index].n_Renamed_Field = 3;
+                                screen.GameScr.aC_Renamed_Field[index].KindCode = 3;
                                 screen.GameScr.aC_Renamed_Field[index].index = index;
-                                screen.GameScr.aC_Renamed_Field[index].info = model.ItemManager.a(mss.reader().readShort());
-                                screen.GameScr.aC_Renamed_Field[index].g_Renamed_Field = false;
+                                screen.GameScr.aC_Renamed_Field[index].info = model.ItemManager.Find(mss.reader().readShort());
+                                screen.GameScr.aC_Renamed_Field[index].IsPreview = false;
                                 if (screen.GameScr.aC_Renamed_Field[index].Eqiup)
                                 {
                                     screen.GameScr.aC_Renamed_Field[index].level = mss.reader().readByte();
                                 }
-                                screen.GameScr.aC_Renamed_Field[index].o_Renamed_Field = mss.reader().readBoolean();
+                                screen.GameScr.aC_Renamed_Field[index].IsLocked = mss.reader().readBoolean();
                                 screen.GameScr.aC_Renamed_Field[index].numb = mss.reader().readShort();
                             }
                             if ((screen.GameScr.gI().bg_Renamed_Field == 1) && (screen.GameScr.gI().bh_Renamed_Field == 1))
@@ -1699,11 +1699,11 @@ namespace network
                             break;
                         }
                     case 0x36:
-                        Game3.CCanvas.GetInstance().a(mss.reader().readUTF(), mss.reader().readUTF(), mss.reader().readUTF(), mss.reader().readUTF());
+                        Game3.CCanvas.GetInstance().ShowConfirmDialog(mss.reader().readUTF(), mss.reader().readUTF(), mss.reader().readUTF(), mss.reader().readUTF());
                         break;
 
                     case 0x37:
-                        Game3.CCanvas.GetInstance().a(mss.reader().readUTF(), mss.reader().readUTF(), mss.reader().readShort(), mss.reader().readUTF(), mss.reader().readUTF());
+                        Game3.CCanvas.GetInstance().ShowSmsDialog(mss.reader().readUTF(), mss.reader().readUTF(), mss.reader().readShort(), mss.reader().readUTF(), mss.reader().readUTF());
                         break;
 
                     case 0x39:
@@ -1976,7 +1976,7 @@ namespace network
                             {
                                 commands.addElement(new model.Command(mss.reader().readUTF(), (model.IActionListener)Game3.CCanvas.instance, 88817, null));
                             }
-                            Game3.CCanvas.MenuScreen.a(commands);
+                            Game3.CCanvas.MenuScreen.Open(commands);
                             break;
                         }
                     case 0x40:
@@ -2023,7 +2023,7 @@ namespace network
                             player.Char other = screen.GameScr.GetCharById(mss.reader().readInt());
                             if (other != null)
                             {
-                                Game3.CCanvas.a(other.name + " " + model.CString.fr, 88812, other, 0x22b2, null);
+                                Game3.CCanvas.ShowAcceptDialog(other.name + " " + model.CString.fr, 88812, other, 0x22b2, null);
                             }
                             break;
                         }
@@ -2305,7 +2305,7 @@ namespace network
                         {
                             int charId = mss.reader().readInt();
                             string name = mss.reader().readUTF();
-                            Game3.CCanvas.a(name + " " + model.CString.ft, 0x22b7, charId, 0x22b8, charId);
+                            Game3.CCanvas.ShowAcceptDialog(name + " " + model.CString.ft, 0x22b7, charId, 0x22b8, charId);
                             break;
                         }
                     case 0x52:
@@ -2470,7 +2470,7 @@ namespace network
                         {
                             string text = mss.reader().readUTF();
                             short itemId = mss.reader().readShort();
-                            Game3.CCanvas.InputDialog.a(text, new model.Command(model.CString.bf, (model.IActionListener)Game3.CCanvas.instance, 88818, itemId), 0);
+                            Game3.CCanvas.InputDialog.Show(text, new model.Command(model.CString.bf, (model.IActionListener)Game3.CCanvas.instance, 88818, itemId), 0);
                             break;
                         }
                     case 0x5d:
@@ -2546,26 +2546,26 @@ namespace network
                                 screen.GameScr.CurrentPlayer.k();
                                 for (int index = 0; index < screen.GameScr.CurrentPlayer.itemBodys.Length; index++)
                                 {
-                                    model.ItemInfo info = model.ItemManager.a(mss.reader().readShort());
-                                    sbyte slot = info.id;
+                                    model.ItemInfo info = model.ItemManager.Find(mss.reader().readShort());
+                                    sbyte slot = info.Kind;
                                     screen.GameScr.CurrentPlayer.itemBodys[slot] = new model.Item();
                                     screen.GameScr.CurrentPlayer.itemBodys[slot].index = slot;
-                                    screen.GameScr.CurrentPlayer.itemBodys[slot].n_Renamed_Field = 5;
+                                    screen.GameScr.CurrentPlayer.itemBodys[slot].KindCode = 5;
                                     screen.GameScr.CurrentPlayer.itemBodys[slot].info = info;
-                                    screen.GameScr.CurrentPlayer.itemBodys[slot].g_Renamed_Field = true;
+                                    screen.GameScr.CurrentPlayer.itemBodys[slot].IsPreview = true;
                                     screen.GameScr.CurrentPlayer.itemBodys[slot].level = mss.reader().readByte();
                                     screen.GameScr.CurrentPlayer.itemBodys[slot].property = mss.reader().readByte();
                                     if (slot == 1)
                                     {
-                                        screen.GameScr.CurrentPlayer.br2 = screen.GameScr.CurrentPlayer.itemBodys[slot].info.h;
+                                        screen.GameScr.CurrentPlayer.br2 = screen.GameScr.CurrentPlayer.itemBodys[slot].info.Extra;
                                     }
                                     else if (slot == 2)
                                     {
-                                        screen.GameScr.CurrentPlayer.bq2 = screen.GameScr.CurrentPlayer.itemBodys[slot].info.h;
+                                        screen.GameScr.CurrentPlayer.bq2 = screen.GameScr.CurrentPlayer.itemBodys[slot].info.Extra;
                                     }
                                     else if (slot == 6)
                                     {
-                                        screen.GameScr.CurrentPlayer.bp2 = screen.GameScr.CurrentPlayer.itemBodys[slot].info.h;
+                                        screen.GameScr.CurrentPlayer.bp2 = screen.GameScr.CurrentPlayer.itemBodys[slot].info.Extra;
                                     }
                                 }
                             }
@@ -2575,7 +2575,7 @@ namespace network
                             break;
                         }
                     case 94:
-                        this.ReadItemBodyInfo(mss);
+                        ReadItemBodyInfo(mss);
                         break;
 
                     case 0x5f:
@@ -2601,7 +2601,7 @@ namespace network
                                 if (quest.id == questId)
                                 {
                                     quest.num = mss.reader().readInt();
-                                    if (quest.num == quest.ycau)
+                                    if (quest.num == quest.Requirement)
                                     {
                                         player.Char.myChar().c(0x3d);
                                     }
@@ -2629,7 +2629,7 @@ namespace network
                             player.Char other = screen.GameScr.GetCharById(mss.reader().readInt());
                             if (other != null)
                             {
-                                Game3.CCanvas.a(other.name + " " + model.CString.fs, 88840, other, 0x22b2, null);
+                                Game3.CCanvas.ShowAcceptDialog(other.name + " " + model.CString.fs, 88840, other, 0x22b2, null);
                             }
                             break;
                         }
@@ -2677,11 +2677,11 @@ namespace network
                             player.Char.myChar().xu = mss.reader().readInt();
                             if (screen.GameScr.CraftItem != null)
                             {
-                                if (screen.GameScr.CraftItem.info.id == 0x10)
+                                if (screen.GameScr.CraftItem.info.Kind == 0x10)
                                 {
                                     screen.GameScr.nHP -= screen.GameScr.CraftItem.numb;
                                 }
-                                if (screen.GameScr.CraftItem.info.id == 0x11)
+                                if (screen.GameScr.CraftItem.info.Kind == 0x11)
                                 {
                                     screen.GameScr.nMP -= screen.GameScr.CraftItem.numb;
                                 }
@@ -2722,20 +2722,20 @@ namespace network
                             for (int i = 0; i < screen.GameScr.aE_Renamed_Field.Length; i++)
                             {
                                 screen.GameScr.aE_Renamed_Field[i] = new model.ItemStand();
-                                screen.GameScr.aE_Renamed_Field[i].a = new model.Item();
-                                screen.GameScr.aE_Renamed_Field[i].a.c_Renamed_Field = mss.reader().readInt();
-                                screen.GameScr.aE_Renamed_Field[i].d = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
-                                screen.GameScr.aE_Renamed_Field[i].c = mss.reader().readInt();
-                                screen.GameScr.aE_Renamed_Field[i].a.numb = mss.reader().readUnsignedShort();
-                                screen.GameScr.aE_Renamed_Field[i].e = mss.reader().readUTF();
-                                screen.GameScr.aE_Renamed_Field[i].b = mss.reader().readInt();
-                                screen.GameScr.aE_Renamed_Field[i].a.info = model.ItemManager.a(mss.reader().readShort());
+                                screen.GameScr.aE_Renamed_Field[i].Stored = new model.Item();
+                                screen.GameScr.aE_Renamed_Field[i].Stored.Position = mss.reader().readInt();
+                                screen.GameScr.aE_Renamed_Field[i].StartTime = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
+                                screen.GameScr.aE_Renamed_Field[i].Duration = mss.reader().readInt();
+                                screen.GameScr.aE_Renamed_Field[i].Stored.numb = mss.reader().readUnsignedShort();
+                                screen.GameScr.aE_Renamed_Field[i].Label = mss.reader().readUTF();
+                                screen.GameScr.aE_Renamed_Field[i].Price = mss.reader().readInt();
+                                screen.GameScr.aE_Renamed_Field[i].Stored.info = model.ItemManager.Find(mss.reader().readShort());
                             }
                             screen.GameScr.gI().PerformCommand(0x25);
                             break;
                         }
                     case 0x68:
-                        this.ReadEquippedItemInfo(mss);
+                        ReadEquippedItemInfo(mss);
                         break;
 
                     case 0x6a:
@@ -2743,14 +2743,14 @@ namespace network
                             player.Char other = screen.GameScr.GetCharById(mss.reader().readInt());
                             if (other != null)
                             {
-                                Game3.CCanvas.a(other.name + " " + model.CString.hM, 88841, other, 0x22b2, null);
+                                Game3.CCanvas.ShowAcceptDialog(other.name + " " + model.CString.hM, 88841, other, 0x22b2, null);
                             }
                             break;
                         }
                     case 0x6b:
                         {
                             sbyte type = mss.reader().readByte();
-                            Game3.CCanvas.a(mss.reader().readUTF(), 0x22ba, type, 0x22b2, null);
+                            Game3.CCanvas.ShowAcceptDialog(mss.reader().readUTF(), 0x22ba, type, 0x22b2, null);
                             break;
                         }
                     case 0x6c:
@@ -2783,14 +2783,14 @@ namespace network
                             {
                                 break;
                             }
-                            Game3.CCanvas.MenuScreen.a(ms);
+                            Game3.CCanvas.MenuScreen.Open(ms);
                             break;
                         }
                     case 0x70:
                         {
                             model.Item item = player.Char.myChar().bagItems[mss.reader().readByte()];
                             item.level = mss.reader().readByte();
-                            item.hanSD = 0L;
+                            item.ExpireMillis = 0L;
                             break;
                         }
                     case 0x72:
@@ -2802,12 +2802,12 @@ namespace network
                             player.Char other = screen.GameScr.GetCharById(mss.reader().readInt());
                             if (other != null)
                             {
-                                this.ReadPlayerInfo(other, mss);
+                                ReadPlayerInfo(other, mss);
                             }
                             break;
                         }
                     case 0x75:
-                        if (Game3.CCanvas.a_Renamed_Field)
+                        if (Game3.CCanvas.IsLowGraphics)
                         {
                             break;
                         }
@@ -2815,9 +2815,9 @@ namespace network
                         {
                             Maps.Boss.summons.removeAllElements();
                             Maps.TileMap.ImageCache.clear();
-                            screen.GameScr.fbO.removeAllElements();
-                            screen.GameScr.fbP.removeAllElements();
-                            screen.GameScr.fbN.removeAllElements();
+                            screen.GameScr.PendingTasksB.removeAllElements();
+                            screen.GameScr.PendingTasksC.removeAllElements();
+                            screen.GameScr.PendingTasksA.removeAllElements();
                             sbyte imageCount = mss.reader().readByte();
                             for (int index = 0; index < imageCount; index++)
                             {
@@ -2830,7 +2830,7 @@ namespace network
                                 }
                                 byte[] buffer = new byte[imageLength];
                                 mss.reader().read(buffer, 0, buffer.Length);
-                                Image image = this.createImage(buffer);
+                                Image image = createImage(buffer);
                                 Maps.TileMap.ImageCache.put(name, image);
                             }
                             int tileCount = mss.reader().readUnsignedByte();
@@ -2841,7 +2841,7 @@ namespace network
                                 int tileY = mss.reader().readUnsignedByte();
                                 Auth.MapTile tile = new Auth.MapTile(tileX, tileY);
                                 tile.a_Renamed_Field = tileType;
-                                screen.GameScr.fbO.addElement(tile);
+                                screen.GameScr.PendingTasksB.addElement(tile);
                             }
                             tileCount = mss.reader().readUnsignedByte();
                             for (int index = 0; index < tileCount; index++)
@@ -2851,7 +2851,7 @@ namespace network
                                 int tileY = mss.reader().readUnsignedByte();
                                 Auth.MapTile tile = new Auth.MapTile(tileX, tileY);
                                 tile.a_Renamed_Field = tileType;
-                                screen.GameScr.fbP.addElement(tile);
+                                screen.GameScr.PendingTasksC.addElement(tile);
                             }
                             tileCount = mss.reader().readUnsignedByte();
                             for (int index = 0; index < tileCount; index++)
@@ -2861,7 +2861,7 @@ namespace network
                                 int tileY = mss.reader().readUnsignedByte();
                                 Auth.MapTile tile = new Auth.MapTile(tileX, tileY);
                                 tile.a_Renamed_Field = tileType;
-                                screen.GameScr.fbN.addElement(tile);
+                                screen.GameScr.PendingTasksA.addElement(tile);
                             }
                         }
                         catch (Exception ex)
@@ -2951,19 +2951,19 @@ namespace network
                             sbyte type = mss.reader().readByte();
                             if (type == 0)
                             {
-                                this.addMob(mss);
+                                addMob(mss);
                             }
                             else if (type == 1)
                             {
-                                this.addEffAuto(mss);
+                                addEffAuto(mss);
                             }
                             else if (type == 2)
                             {
-                                this.getImgEffAuto(mss);
+                                getImgEffAuto(mss);
                             }
                             else if (type == 3)
                             {
-                                this.addEffAuto2(mss);
+                                addEffAuto2(mss);
                             }
                             break;
                         }
@@ -2972,11 +2972,11 @@ namespace network
                             sbyte type = mss.reader().readByte();
                             if (type == 0)
                             {
-                                Game3.CCanvas.Q2 = true;
+                                Game3.CCanvas.ShowSecondaryInfo = true;
                             }
                             else if (type == 1)
                             {
-                                Game3.CCanvas.Q2 = false;
+                                Game3.CCanvas.ShowSecondaryInfo = false;
                             }
                             else if (type == 2)
                             {

@@ -110,21 +110,21 @@ namespace network
                                 continue;
                             }
                             Char.myChar().bagItems[slot] = new Item();
-                            Char.myChar().bagItems[slot].n_Renamed_Field = 3;
+                            Char.myChar().bagItems[slot].KindCode = 3;
                             Char.myChar().bagItems[slot].index = slot;
-                            Char.myChar().bagItems[slot].info = ItemManager.a(itemId);
-                            Char.myChar().bagItems[slot].g_Renamed_Field = message.reader().readBoolean();
-                            if (Char.myChar().bagItems[slot].Eqiup || Char.myChar().bagItems[slot].c())
+                            Char.myChar().bagItems[slot].info = ItemManager.Find(itemId);
+                            Char.myChar().bagItems[slot].IsPreview = message.reader().readBoolean();
+                            if (Char.myChar().bagItems[slot].Eqiup || Char.myChar().bagItems[slot].IsSpecialGroup())
                             {
                                 Char.myChar().bagItems[slot].level = message.reader().readByte();
                             }
-                            Char.myChar().bagItems[slot].o_Renamed_Field = message.reader().readBoolean();
+                            Char.myChar().bagItems[slot].IsLocked = message.reader().readBoolean();
                             Char.myChar().bagItems[slot].numb = message.reader().readUnsignedShort();
-                            if (Char.myChar().bagItems[slot].info.id == 16)
+                            if (Char.myChar().bagItems[slot].info.Kind == 16)
                             {
                                 GameScr.nHP += Char.myChar().bagItems[slot].numb;
                             }
-                            if (Char.myChar().bagItems[slot].info.id == 17)
+                            if (Char.myChar().bagItems[slot].info.Kind == 17)
                             {
                                 GameScr.nMP += Char.myChar().bagItems[slot].numb;
                             }
@@ -160,26 +160,26 @@ namespace network
                                 {
                                     continue;
                                 }
-                                ItemInfo bodyInfo = ItemManager.a(itemId);
+                                ItemInfo bodyInfo = ItemManager.Find(itemId);
                                 sbyte id;
-                                Char.myChar().itemBodys[id = (sbyte)bodyInfo.id] = new Item();
+                                Char.myChar().itemBodys[id = (sbyte)bodyInfo.Kind] = new Item();
                                 Char.myChar().itemBodys[id].index = id;
-                                Char.myChar().itemBodys[id].n_Renamed_Field = 5;
+                                Char.myChar().itemBodys[id].KindCode = 5;
                                 Char.myChar().itemBodys[id].info = bodyInfo;
-                                Char.myChar().itemBodys[id].g_Renamed_Field = true;
+                                Char.myChar().itemBodys[id].IsPreview = true;
                                 Char.myChar().itemBodys[id].level = message.reader().readByte();
                                 Char.myChar().itemBodys[id].property = message.reader().readByte();
                                 if (id == 1)
                                 {
-                                    Char.myChar().br2 = Char.myChar().itemBodys[id].info.h;
+                                    Char.myChar().br2 = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 else if (id == 2)
                                 {
-                                    Char.myChar().bq2 = Char.myChar().itemBodys[id].info.h;
+                                    Char.myChar().bq2 = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 else if (id == 6)
                                 {
-                                    Char.myChar().bp2 = Char.myChar().itemBodys[id].info.h;
+                                    Char.myChar().bp2 = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 
                             }
@@ -305,7 +305,7 @@ namespace network
                         Char.myChar().mp = message.reader().readInt();
                         if (message.reader().readByte() == 1)
                         {
-                            GameScr.gI().M();
+                            GameScr.gI().ResetMagicCode();
                             Char.myChar().maAm = true;
                         }
                         else
@@ -552,7 +552,7 @@ namespace network
                         status = null;
                         for (int i3 = 0; i3 < Char.myChar().ag2.size(); i3++)
                         {
-                            if ((status = Char.myChar().ag2.elementAt(i3)).Template.Direction == myEffectId)
+                            if ((status = Char.myChar().ag2.elementAt(i3)).Template.Id == myEffectId)
                             {
                                 if (status.Template.Mode == 7)
                                 {
@@ -687,7 +687,7 @@ namespace network
                             status = null;
                             for (int i4 = 0; i4 < effectEndChar.ag2.size(); i4++)
                             {
-                                if ((status = effectEndChar.ag2.elementAt(i4)).Template.Direction == effectId)
+                                if ((status = effectEndChar.ag2.elementAt(i4)).Template.Id == effectId)
                                 {
                                     effectEndChar.ag2.removeElementAt(i4);
                                     break;
@@ -816,7 +816,7 @@ namespace network
                         GameScr.BagItems.setElementAt(GameScr.BagItems.elementAt(0), (int)selected);
                         GameScr.BagItems.setElementAt(chosen, 0);
                         GameScr.gI().RefreshTradeCommands();
-                        ScrollBanner.ShowWithFont(chosen.d + CString.gs, 20, mFont.Tahoma7Yellow);
+                        ScrollBanner.ShowWithFont(chosen.Name + CString.gs, 20, mFont.Tahoma7Yellow);
                         return;
                     case -86:
                         GameScr.BagItems.removeAllElements();
@@ -919,7 +919,7 @@ namespace network
                         }
                         break;
                     case -76:
-                        GameScr.BagItems.firstElement().e = message.reader().readBoolean();
+                        GameScr.BagItems.firstElement().IsNew = message.reader().readBoolean();
                         return;
                     case -75:
                         Char.myChar().boxItems[(int)message.reader().readByte()] = null;
@@ -1028,7 +1028,7 @@ namespace network
                         if ((inviteChar = GameScr.GetCharById(
                             inviterId = message.reader().readInt())) != null)
                         {
-                            CCanvas.a(inviteChar.name + " " + CString
+                            CCanvas.ShowAcceptDialog(inviteChar.name + " " + CString
                                 .getString(CString.fp, message.reader().readUTF()), 88830, inviterId, 88811, null);
                         }
 
@@ -1056,7 +1056,7 @@ namespace network
                             Char requestChar;
                             if ((requestChar = GameScr.GetCharById(requesterId = message.reader().readInt())) != null)
                             {
-                                CCanvas.a(requestChar.name + " " + CString.fq, 88831, requesterId, 88811, null);
+                                CCanvas.ShowAcceptDialog(requestChar.name + " " + CString.fq, 88831, requesterId, 88811, null);
                             }
 
                         }
@@ -1079,12 +1079,12 @@ namespace network
                     case -58:
                         GameScr.gI().ClearState();
                         CCanvas.FlashTimer = 70;
-                        CCanvas.e_Renamed_Field = true;
+                        CCanvas.IsFlashing = true;
                         effect.MoveEffect.moveEff((sbyte)119, GameScr.ButtonBaseX + GameScr.CameraX, GameScr.HalfScreenHeight + GameScr.CameraY, (sbyte)1);
                         break;
                     case -57:
                         CCanvas.FlashTimer = 40;
-                        CCanvas.e_Renamed_Field = true;
+                        CCanvas.IsFlashing = true;
                         break;
                     case -56:
                         Char partChar4;
@@ -1127,13 +1127,13 @@ namespace network
                                     continue;
                                 }
                                 equipChar.am2[slotIndex] = new Item();
-                                equipChar.am2[slotIndex].n_Renamed_Field = 41;
+                                equipChar.am2[slotIndex].KindCode = 41;
                                 equipChar.am2[slotIndex].index = slotIndex;
-                                equipChar.am2[slotIndex].info = ItemManager.a(itemId);
+                                equipChar.am2[slotIndex].info = ItemManager.Find(itemId);
                                 equipChar.am2[slotIndex].level = message.reader().readByte();
-                                equipChar.am2[slotIndex].hanSD = message.reader().readLong();
+                                equipChar.am2[slotIndex].ExpireMillis = message.reader().readLong();
                                 equipChar.am2[slotIndex].property = message.reader().readByte();
-                                equipChar.am2[slotIndex].g_Renamed_Field = true;
+                                equipChar.am2[slotIndex].IsPreview = true;
                                 if (slotIndex == 4)
                                 {
                                     if (equipChar.am2[slotIndex].info.index != 485 && equipChar.am2[slotIndex].info.index != 524)
@@ -1149,10 +1149,10 @@ namespace network
                                     }
                                 }
                                 sbyte optionCount = message.reader().readByte();
-                                equipChar.am2[slotIndex].b2 = new ElementVector<HitLabel>();
+                                equipChar.am2[slotIndex].Options = new ElementVector<HitLabel>();
                                 for (int optionIndex = 0; optionIndex < optionCount; optionIndex++)
                                 {
-                                    equipChar.am2[slotIndex].b2.addElement(new HitLabel(message.reader().readByte(), message.reader().readShort()));
+                                    equipChar.am2[slotIndex].Options.addElement(new HitLabel(message.reader().readByte(), message.reader().readShort()));
                                 }
                             }
                         }
@@ -1232,21 +1232,21 @@ namespace network
                                 continue;
                             }
                             Char.myChar().bagItems[k1] = new Item();
-                            Char.myChar().bagItems[k1].n_Renamed_Field = 3;
+                            Char.myChar().bagItems[k1].KindCode = 3;
                             Char.myChar().bagItems[k1].index = k1;
-                            Char.myChar().bagItems[k1].info = ItemManager.a(s8);
-                            Char.myChar().bagItems[k1].g_Renamed_Field = message.reader().readBoolean();
-                            if (Char.myChar().bagItems[k1].Eqiup || Char.myChar().bagItems[k1].c())
+                            Char.myChar().bagItems[k1].info = ItemManager.Find(s8);
+                            Char.myChar().bagItems[k1].IsPreview = message.reader().readBoolean();
+                            if (Char.myChar().bagItems[k1].Eqiup || Char.myChar().bagItems[k1].IsSpecialGroup())
                             {
                                 Char.myChar().bagItems[k1].level = (sbyte)message.reader().readByte();
                             }
-                            Char.myChar().bagItems[k1].o_Renamed_Field = message.reader().readBoolean();
+                            Char.myChar().bagItems[k1].IsLocked = message.reader().readBoolean();
                             Char.myChar().bagItems[k1].numb = message.reader().readUnsignedShort();
-                            if (Char.myChar().bagItems[k1].info.id == 16)
+                            if (Char.myChar().bagItems[k1].info.Kind == 16)
                             {
                                 GameScr.nHP += Char.myChar().bagItems[k1].numb;
                             }
-                            if (Char.myChar().bagItems[k1].info.id == 17)
+                            if (Char.myChar().bagItems[k1].info.Kind == 17)
                             {
                                 GameScr.nMP += Char.myChar().bagItems[k1].numb;
                             }
@@ -1284,24 +1284,24 @@ namespace network
                                 }
                                 ItemInfo bodyInfo;
                                 sbyte id;
-                                Char.myChar().itemBodys[id = (sbyte)(bodyInfo = ItemManager.a(s8)).id] = new Item();
+                                Char.myChar().itemBodys[id = (sbyte)(bodyInfo = ItemManager.Find(s8)).Kind] = new Item();
                                 Char.myChar().itemBodys[id].index = id;
-                                Char.myChar().itemBodys[id].n_Renamed_Field = 5;
+                                Char.myChar().itemBodys[id].KindCode = 5;
                                 Char.myChar().itemBodys[id].info = bodyInfo;
-                                Char.myChar().itemBodys[id].g_Renamed_Field = true;
+                                Char.myChar().itemBodys[id].IsPreview = true;
                                 Char.myChar().itemBodys[id].level = message.reader().readByte();
                                 Char.myChar().itemBodys[id].property = message.reader().readByte();
                                 if (id == 1)
                                 {
-                                    Char.myChar().br2 = Char.myChar().itemBodys[id].info.h;
+                                    Char.myChar().br2 = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 else if (id == 2)
                                 {
-                                    Char.myChar().bq2 = Char.myChar().itemBodys[id].info.h;
+                                    Char.myChar().bq2 = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 else if (id == 6)
                                 {
-                                    Char.myChar().bp2 = Char.myChar().itemBodys[id].info.h;
+                                    Char.myChar().bp2 = Char.myChar().itemBodys[id].info.Extra;
                                 }
 
                             }

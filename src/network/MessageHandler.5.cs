@@ -56,7 +56,7 @@ public sealed partial class MessageHandler : IMessageHandler {
 				{
 					StatusEffect n = new StatusEffect(mss.reader().readByte(), mss.reader().readInt(), mss.reader().readInt(), mss.reader().readShort());
 					pl.ag2.addElement(n);
-					if (n.Template.b2 == 12 || n.Template.b2 == 11) pl.aN2 = true;
+					if (n.Template.Mode == 12 || n.Template.Mode == 11) pl.aN2 = true;
 					i++;
 				}
 				if (!pl.aN2) MoveEffect.SpawnFollowing(60, pl, 1);
@@ -91,9 +91,9 @@ public sealed partial class MessageHandler : IMessageHandler {
 				for (int p = 0; p < GameScr.BagItems.size(); p++)
 				{
 					PartyMember q;
-					if ((q = GameScr.BagItems.elementAt(p)).a2 == pl.cc2)
+					if ((q = GameScr.BagItems.elementAt(p)).CharId == pl.cc2)
 					{
-						q.f = pl;
+						q.Character = pl;
 						break;
 					}
 				}
@@ -296,18 +296,18 @@ public sealed partial class MessageHandler : IMessageHandler {
 			  i = Char.af.p[GameScr.select];
 			  break;
 		  }
-		  i.hanSD = var0.reader().readLong();
-		  if (i.g())
+		  i.ExpireMillis = var0.reader().readLong();
+		  if (i.IsConsumableType())
 		  {
-			  i.banYen = var0.reader().readInt();
+			  i.SellYen = var0.reader().readInt();
 		  }
-		  else if (i.i() || i.j() || i.k() || i.l() || i.m() || i.n())
+		  else if (i.IsBuffKind() || i.IsCraftKind() || i.IsCardKind() || i.IsBadgeKind() || i.IsMaskKind() || i.IsFragmentKind())
 		  {
-			  i.muaXu = var0.reader().readInt();
-			  i.muaYen = var0.reader().readInt();
+			  i.BuyCoin = var0.reader().readInt();
+			  i.BuyYen = var0.reader().readInt();
 			  i.muaLuong = var0.reader().readInt();
 		  }
-		  if (!i.Eqiup && !i.c())
+		  if (!i.Eqiup && !i.IsSpecialGroup())
 		  {
 			  if (i.info.index == 233)
 			  {
@@ -327,12 +327,12 @@ public sealed partial class MessageHandler : IMessageHandler {
 		  else
 		  {
 			  i.property = var0.reader().readByte();
-			  i.b2 = new ElementVector<HitLabel>();
+			  i.Options = new ElementVector<HitLabel>();
 			  try
 			  {
 				  for (;;)
 				  {
-					  i.b2.addElement(new HitLabel(var0.reader().readByte(), var0.reader().readShort()));
+					  i.Options.addElement(new HitLabel(var0.reader().readByte(), var0.reader().readShort()));
 				  }
 			  }
 			  catch (Exception)

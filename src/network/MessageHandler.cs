@@ -31,7 +31,7 @@ namespace network
 				Session_ME.instance.doReconnect(5);
 				return;
 			}
-			CCanvas.a(CString.bC, 8884, null);
+			CCanvas.ShowMessageWithAction(CString.bC, 8884, null);
 		}
 		public void onDisconnected()
 		{
@@ -50,17 +50,17 @@ namespace network
 				// An index past itemBodys throws and is only logged below.
 				int num = (int)message.reader().readUnsignedByte();
 				Item item = GameScr.CurrentPlayer.itemBodys[num];
-				item.hanSD = message.reader().readLong();
-				item.banYen = message.reader().readInt();
+				item.ExpireMillis = message.reader().readLong();
+				item.SellYen = message.reader().readInt();
 				item.property = message.reader().readByte();
-				item.b2 = new ElementVector<HitLabel>();
+				item.Options = new ElementVector<HitLabel>();
 				try
 				{
 					// Byte and short pairs are read until the reader throws at message end; the
 					// empty catch stops the loop, dropping any unpaired trailing byte.
 					for (;;)
 					{
-						item.b2.addElement(new HitLabel(message.reader().readByte(), message.reader().readShort()));
+						item.Options.addElement(new HitLabel(message.reader().readByte(), message.reader().readShort()));
 					}
 				}
 				catch (System.Exception)
@@ -80,18 +80,18 @@ namespace network
 				int num = message.reader().readInt();
 				for (int i = 0; i < GameScr.aE_Renamed_Field.Length; i++)
 				{
-					if (GameScr.aE_Renamed_Field[i].a.c_Renamed_Field == num)
+					if (GameScr.aE_Renamed_Field[i].Stored.Position == num)
 					{
-						item = GameScr.aE_Renamed_Field[i].a;
+						item = GameScr.aE_Renamed_Field[i].Stored;
 						break;
 					}
 				}
-				item.n_Renamed_Field = 37;
-				item.hanSD = -1L;
-				item.banYen = message.reader().readInt();
+				item.KindCode = 37;
+				item.ExpireMillis = -1L;
+				item.SellYen = message.reader().readInt();
 				if (item.Eqiup)
 				{
-					item.b2 = new ElementVector<HitLabel>();
+					item.Options = new ElementVector<HitLabel>();
 					try
 					{
 						// Level and property follow only for equipment; other items end after the
@@ -101,7 +101,7 @@ namespace network
 						// As above, the empty catch ends this loop at message end.
 						for (;;)
 						{
-							item.b2.addElement(new HitLabel(message.reader().readByte(), message.reader().readShort()));
+							item.Options.addElement(new HitLabel(message.reader().readByte(), message.reader().readShort()));
 						}
 					}
 					catch (System.Exception)

@@ -11,7 +11,7 @@ namespace network
         private static void LoadHitValuesAndItems(byte[] ht)
         {
             Library.MyDataInputStream dis = new Library.MyDataInputStream(new MemoryStream(ht));
-            screen.GameScr.hitValueVersion = (byte)dis.readByte();
+            screen.GameScr.ItemVersion = (byte)dis.readByte();
             // The count is a signed byte, so the table holds at most 127 entries. Each entry's
             // index is its position in the stream.
             screen.GameScr.hitValues = new model.HitValue[dis.readByte()];
@@ -20,8 +20,8 @@ namespace network
             {
                 screen.GameScr.hitValues[i] = new model.HitValue();
                 screen.GameScr.hitValues[i].index = i;
-                screen.GameScr.hitValues[i].name = dis.readUTF();
-                screen.GameScr.hitValues[i].value = dis.readByte();
+                screen.GameScr.hitValues[i].Label = dis.readUTF();
+                screen.GameScr.hitValues[i].Amount = dis.readByte();
             }
 
             short soLuongItem = dis.readShort();
@@ -29,7 +29,7 @@ namespace network
             {
                 // C# evaluates arguments left to right, so the nine reads happen in ItemInfo's
                 // parameter order; reordering the arguments changes which bytes each field gets.
-                model.ItemManager.AddItem(new model.ItemInfo(itemID, dis.readByte(), dis.readByte(), dis.readUTF(), dis.readUTF(), dis.readByte(), dis.readShort(), dis.readShort(), dis.readBoolean()));
+                model.ItemManager.Register(new model.ItemInfo(itemID, dis.readByte(), dis.readByte(), dis.readUTF(), dis.readUTF(), dis.readByte(), dis.readShort(), dis.readShort(), dis.readBoolean()));
 
             }
         }
@@ -37,7 +37,7 @@ namespace network
         private static void LoadClazzInfos(byte[] ht)
         {
             Library.MyDataInputStream dis = new Library.MyDataInputStream(new MemoryStream(ht));
-            screen.GameScr.clazzVersion = (byte)dis.readByte();
+            screen.GameScr.SkillVersion = (byte)dis.readByte();
             // The count is unsigned, up to 255 templates. Code is the position, which skill
             // properties use to look a template up.
             screen.GameScr.skillTemplates = new Auth.NamedValue[dis.readUnsignedByte()];
@@ -110,7 +110,7 @@ namespace network
         {
             Library.MyDataInputStream dis = new Library.MyDataInputStream(new MemoryStream(ht));
             SupportClass.WriteLine("loi menu (createMap - controller)");
-            screen.GameScr.mapDataVersion = (byte)dis.readByte();
+            screen.GameScr.MapVersion = (byte)dis.readByte();
             // The map name count is unsigned (up to 255). The NPC count below is signed, which is
             // why an sbyte loop index is enough for it.
             Maps.TileMap.mapNames = new String[dis.readUnsignedByte()];
@@ -160,7 +160,7 @@ namespace network
         private static void LoadRmsAndTables(byte[] ht)
         {
             Library.MyDataInputStream dis = new Library.MyDataInputStream(new MemoryStream(ht));
-            screen.GameScr.rmsVersion = (byte)dis.readByte();
+            screen.GameScr.DataVersion = (byte)dis.readByte();
             // The five payloads come in this fixed order and each is stored under its own record
             // name.
             Library.Rms.saveRMS("nj_arrow", Library.NinjaUtil.ReadStreamPayload(dis));
@@ -193,76 +193,76 @@ namespace network
 
             }
 
-            screen.GameScr.dameNormal = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.dameNormal.Length; i++)
+            screen.GameScr.aW_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.aW_Renamed_Field.Length; i++)
             {
-                screen.GameScr.dameNormal[i] = dis.readInt();
+                screen.GameScr.aW_Renamed_Field[i] = dis.readInt();
 
             }
 
-            screen.GameScr.damageCrit = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.damageCrit.Length; i++)
+            screen.GameScr.aX_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.aX_Renamed_Field.Length; i++)
             {
-                screen.GameScr.damageCrit[i] = dis.readInt();
+                screen.GameScr.aX_Renamed_Field[i] = dis.readInt();
 
             }
-            screen.GameScr.damageBonus = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.damageBonus.Length; i++)
+            screen.GameScr.aY_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.aY_Renamed_Field.Length; i++)
             {
-                screen.GameScr.damageBonus[i] = dis.readInt();
+                screen.GameScr.aY_Renamed_Field[i] = dis.readInt();
 
             }
-            screen.GameScr.defNormal = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.defNormal.Length; i++)
+            screen.GameScr.aZ_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.aZ_Renamed_Field.Length; i++)
             {
-                screen.GameScr.defNormal[i] = dis.readInt();
+                screen.GameScr.aZ_Renamed_Field[i] = dis.readInt();
 
             }
-            screen.GameScr.defCrit = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.defCrit.Length; i++)
+            screen.GameScr.ba_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.ba_Renamed_Field.Length; i++)
             {
-                screen.GameScr.defCrit[i] = dis.readInt();
+                screen.GameScr.ba_Renamed_Field[i] = dis.readInt();
 
             }
-            screen.GameScr.hpMp = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.hpMp.Length; i++)
+            screen.GameScr.bb_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.bb_Renamed_Field.Length; i++)
             {
-                screen.GameScr.hpMp[i] = dis.readInt();
+                screen.GameScr.bb_Renamed_Field[i] = dis.readInt();
 
             }
-            screen.GameScr.mpHp = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.mpHp.Length; i++)
+            screen.GameScr.bc_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.bc_Renamed_Field.Length; i++)
             {
-                screen.GameScr.mpHp[i] = dis.readInt();
+                screen.GameScr.bc_Renamed_Field[i] = dis.readInt();
 
             }
-            screen.GameScr.bonusTableA = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.bonusTableA.Length; i++)
+            screen.GameScr.bd_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.bd_Renamed_Field.Length; i++)
             {
-                screen.GameScr.bonusTableA[i] = dis.readInt();
+                screen.GameScr.bd_Renamed_Field[i] = dis.readInt();
 
             }
-            screen.GameScr.bonusTableC = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.bonusTableC.Length; i++)
+            screen.GameScr.be_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.be_Renamed_Field.Length; i++)
             {
-                screen.GameScr.bonusTableC[i] = dis.readInt();
+                screen.GameScr.be_Renamed_Field[i] = dis.readInt();
 
             }
-            screen.GameScr.bonusTableB = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.bonusTableB.Length; i++)
+            screen.GameScr.bf_Renamed_Field = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.bf_Renamed_Field.Length; i++)
             {
-                screen.GameScr.bonusTableB[i] = dis.readInt();
+                screen.GameScr.bf_Renamed_Field[i] = dis.readInt();
 
             }
             model.StatusEffect.Templates = new Auth.Slot[dis.readByte()];
             for (int i = 0; i < model.StatusEffect.Templates.Length; i++)
             {
                 model.StatusEffect.Templates[i] = new Auth.Slot();
-                model.StatusEffect.Templates[i].Direction = dis.readByte();
+                model.StatusEffect.Templates[i].Id = dis.readByte();
                 model.StatusEffect.Templates[i].Mode = dis.readByte();
-                // This string is read and discarded only to keep the stream aligned for Duration.
+                // This string is read and discarded only to keep the stream aligned for IconId.
                 dis.readUTF();
-                model.StatusEffect.Templates[i].Duration = dis.readShort();
+                model.StatusEffect.Templates[i].IconId = dis.readShort();
 
             }
         }
@@ -406,7 +406,7 @@ namespace network
                         screen.GameScr.itemRoiVector.addElement(itemRoi);
                     }
                 }
-                screen.GameScr.ResetMapState(false);
+                screen.GameScr.a(false);
                 try
                 {
                     // Cleared first so that a failed read leaves PendingText null while StatusText
@@ -450,7 +450,7 @@ namespace network
                     screen.GameScr.gI().show();
                     screen.Notice.Reset();
                     screen.Notice.Show(Maps.TileMap.StatusText, model.CString.zone + " " + Maps.TileMap.SignedCounter, 30);
-                    model.PartyMember.Clear();
+                    model.PartyMember.RefreshCharacters();
                     Game3.CCanvas.ResetDialogInput();
                 }
                 Game3.CCanvas.IsPaused = false;

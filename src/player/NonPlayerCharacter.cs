@@ -146,25 +146,25 @@ namespace player
 				// the third lifts y; the other facing subtracts the horizontal offsets.
 				if (this.moveLR == 1)
 				{
-					BigImage.Draw(g, (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].a2, this.x + (int)Char.t2[(int)this.aM2][0][1] + (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].b2, this.y - (int)Char.t2[(int)this.aM2][0][2] + (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].c2, 0, 0);
-					BigImage.Draw(g, (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].a2, this.x + (int)Char.t2[(int)this.aM2][1][1] + (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].b2, this.y - (int)Char.t2[(int)this.aM2][1][2] + (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].c2, 0, 0);
-					BigImage.Draw(g, (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].a2, this.x + (int)Char.t2[(int)this.aM2][2][1] + (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].b2, this.y - (int)Char.t2[(int)this.aM2][2][2] + (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].c2, 0, 0);
+					BigImage.Draw(g, (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].ImageId, this.x + (int)Char.t2[(int)this.aM2][0][1] + (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][0][2] + (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].Dy, 0, 0);
+					BigImage.Draw(g, (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].ImageId, this.x + (int)Char.t2[(int)this.aM2][1][1] + (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][1][2] + (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].Dy, 0, 0);
+					BigImage.Draw(g, (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].ImageId, this.x + (int)Char.t2[(int)this.aM2][2][1] + (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][2][2] + (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].Dy, 0, 0);
 				}
 				else
 				{
-					BigImage.Draw(g, (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].a2, this.x - (int)Char.t2[(int)this.aM2][0][1] - (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].b2, this.y - (int)Char.t2[(int)this.aM2][0][2] + (int)body.a2[(int)Char.t2[(int)this.aM2][0][0]].c2, 2, 24);
-					BigImage.Draw(g, (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].a2, this.x - (int)Char.t2[(int)this.aM2][1][1] - (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].b2, this.y - (int)Char.t2[(int)this.aM2][1][2] + (int)leg.a2[(int)Char.t2[(int)this.aM2][1][0]].c2, 2, 24);
-					BigImage.Draw(g, (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].a2, this.x - (int)Char.t2[(int)this.aM2][2][1] - (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].b2, this.y - (int)Char.t2[(int)this.aM2][2][2] + (int)head.a2[(int)Char.t2[(int)this.aM2][2][0]].c2, 2, 24);
+					BigImage.Draw(g, (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].ImageId, this.x - (int)Char.t2[(int)this.aM2][0][1] - (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][0][2] + (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].Dy, 2, 24);
+					BigImage.Draw(g, (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].ImageId, this.x - (int)Char.t2[(int)this.aM2][1][1] - (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][1][2] + (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].Dy, 2, 24);
+					BigImage.Draw(g, (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].ImageId, this.x - (int)Char.t2[(int)this.aM2][2][1] - (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][2][2] + (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].Dy, 2, 24);
 				}
 				if ((int)this.bu2 >= 0 && this.bv2 != null && this.aU2 == 0)
 				{
-					BigImage.Draw(g, this.bv2.b2[(int)this.bu2].c2, this.x + this.bv2.b2[(int)this.bu2].a2, this.y + this.bv2.b2[(int)this.bu2].b2, 0, 3);
+					BigImage.Draw(g, this.bv2.Items[(int)this.bu2].Tertiary, this.x + this.bv2.Items[(int)this.bu2].Primary, this.y + this.bv2.Items[(int)this.bu2].Secondary, 0, 3);
 					// The icon frame advances on every other tick and wraps to 0 after the last
 					// frame.
 					if (CCanvas.nRun % 2 == 0)
 					{
 						this.bu2 += 1;
-						if ((int)this.bu2 >= this.bv2.b2.Length)
+						if ((int)this.bu2 >= this.bv2.Items.Length)
 						{
 							this.bu2 = 0;
 						}

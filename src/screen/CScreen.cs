@@ -191,27 +191,27 @@ public class CScreen
 			{
 				// The bottom slots extend 10 px beyond CmdHeight to make them easier to hit. The
 				// center x is (ScreenWidth - CmdWidth) >> 1, so a width of 320 gives 125.
-				if (CCanvas.ActiveDialog.c != null && CCanvas.IsPointerInRectStrict(CCanvas.ScreenWidth - CmdWidth >> 1, CCanvas.ScreenHeight - CmdHeight - 5, CmdWidth, CmdHeight + 10))
+				if (CCanvas.ActiveDialog.CenterCommand != null && CCanvas.IsPointerInRectStrict(CCanvas.ScreenWidth - CmdWidth >> 1, CCanvas.ScreenHeight - CmdHeight - 5, CmdWidth, CmdHeight + 10))
 				{
 					SoftKeyFocus = 1;
-					if (command == CCanvas.ActiveDialog.c && CCanvas.IsPointerClick && CCanvas.isPointerJustRelease)
+					if (command == CCanvas.ActiveDialog.CenterCommand && CCanvas.IsPointerClick && CCanvas.isPointerJustRelease)
 					{
 						return true;
 					}
 				}
-				if (CCanvas.ActiveDialog.b != null && CCanvas.IsPointerInRectStrict(0, CCanvas.ScreenHeight - CmdHeight - 5, CmdWidth, CmdHeight + 10))
+				if (CCanvas.ActiveDialog.LeftCommand != null && CCanvas.IsPointerInRectStrict(0, CCanvas.ScreenHeight - CmdHeight - 5, CmdWidth, CmdHeight + 10))
 				{
 					SoftKeyFocus = 0;
-					if (command == CCanvas.ActiveDialog.b && CCanvas.IsPointerClick && CCanvas.isPointerJustRelease)
+					if (command == CCanvas.ActiveDialog.LeftCommand && CCanvas.IsPointerClick && CCanvas.isPointerJustRelease)
 					{
 						return true;
 					}
 				}
-				if (CCanvas.ActiveDialog.d != null && CCanvas.IsPointerInRectStrict(CCanvas.ScreenWidth - CmdWidth, CCanvas.ScreenHeight - CmdHeight - 5, CmdWidth, CmdHeight + 10))
+				if (CCanvas.ActiveDialog.RightCommand != null && CCanvas.IsPointerInRectStrict(CCanvas.ScreenWidth - CmdWidth, CCanvas.ScreenHeight - CmdHeight - 5, CmdWidth, CmdHeight + 10))
 				{
 					SoftKeyFocus = 2;
 					// The dialog's right slot also accepts the chat back command.
-					if ((command == CCanvas.ActiveDialog.d || command == ChatScreen.GetInstance().BackCommand) && CCanvas.IsPointerClick && CCanvas.isPointerJustRelease)
+					if ((command == CCanvas.ActiveDialog.RightCommand || command == ChatScreen.GetInstance().BackCommand) && CCanvas.IsPointerClick && CCanvas.isPointerJustRelease)
 					{
 						return true;
 					}
@@ -257,7 +257,7 @@ public class CScreen
 			g.setClip(0, 0, CCanvas.ScreenWidth, CCanvas.ScreenHeight + 1);
 			UiPainter.DrawBottomBar(g);
 			// Label precedence runs chat effect, then open chat, then this screen. This screen's
-			// labels are drawn only with no dialog and MenuScreen.c2 false.
+			// labels are drawn only with no dialog and MenuScreen.IsActive false.
 			if (effect.ChatEff.instance != null)
 			{
 				UiPainter.DrawCommandLabels(g, null, effect.ChatEff.instance.ActionCommand, null);
@@ -268,7 +268,7 @@ public class CScreen
 				UiPainter.DrawCommandLabels(g, ChatScreen.GetInstance().SendCommand, ChatScreen.GetInstance().MenuCommand, ChatScreen.GetInstance().BackCommand);
 				return;
 			}
-			if (CCanvas.ActiveDialog == null && !CCanvas.MenuScreen.c2)
+			if (CCanvas.ActiveDialog == null && !CCanvas.MenuScreen.IsActive)
 			{
 				UiPainter.DrawCommandLabels(g, this.left, this.center, this.right);
 				return;

@@ -42,7 +42,7 @@ namespace screen
 
 		public void StartInput(int keyCode, Auth.IAccountClient callback, string title)
 		{
-			this.BackCommand.a_Renamed_Field = CString.D;
+			this.BackCommand.Caption = CString.D;
 			this.Title = title;
 			this.ChatField.keyPressed(keyCode);
 			// The key always reaches the field. The overlay opens only if that key left text in it
@@ -56,7 +56,7 @@ namespace screen
 
 		public void Open(string title)
 		{
-			this.BackCommand.a_Renamed_Field = CString.D;
+			this.BackCommand.Caption = CString.D;
 			this.Title = title;
 			if (CCanvas.ActiveDialog == null)
 			{
@@ -94,7 +94,7 @@ namespace screen
 						this.lastSendTime = num;
 						this.Callback.Login(this.ChatField.Text, this.Title);
 						this.ChatField.Text = "";
-						this.BackCommand.a_Renamed_Field = CString.D;
+						this.BackCommand.Caption = CString.D;
 						return;
 					}
 				}

@@ -226,8 +226,8 @@ namespace screen
         private static void DrawPart(mGraphics g, BodyPart part, int frame, int x, int y)
         {
             var info = player.Char.t2[0][frame];
-            var piece = part.a2[info[0]];
-            BigImage.Draw(g, piece.a2, x + info[1] + piece.b2, y - info[2] + piece.c2, 0, 0);
+            var piece = part.Slots[info[0]];
+            BigImage.Draw(g, piece.ImageId, x + info[1] + piece.Dx, y - info[2] + piece.Dy, 0, 0);
         }
 
         public override void paint(mGraphics g)
@@ -259,11 +259,11 @@ namespace screen
                     BodyPart weapon = GameScr.BodyParts[WeaponIds[i]];
                     // A body with fewer than 8 pieces, or with any piece image not yet loaded,
                     // falls back to the default body for the slot's class.
-                    if (body.a2 != null && body.a2.Length >= 8)
+                    if (body.Slots != null && body.Slots.Length >= 8)
                     {
-                        for (int j = 0; j < body.a2.Length; j++)
+                        for (int j = 0; j < body.Slots.Length; j++)
                         {
-                            if (body.a2[j] == null || !BigImage.IsReady(body.a2[j].a2))
+                            if (body.Slots[j] == null || !BigImage.IsReady(body.Slots[j].ImageId))
                             {
                                 body = player.Char.c2(ClassIds[i]);
                                 break;
@@ -291,8 +291,8 @@ namespace screen
                             // Key devices show details only for the selected slot, centred above
                             // the slots.
                             mFont.Tahoma8BBold.drawString(g, CString.fL[0] + ": " + Names[i], CCanvas.HalfWidth, startY - 45, 2);
-                            mFont.Tahoma7BWhite.drawString(g, CString.fL[1] + ": " + Levels[i], CCanvas.HalfWidth, startY - 28, 2, mFont.b2_Renamed_Field);
-                            mFont.Tahoma7BWhite.drawString(g, Descriptions[i], CCanvas.HalfWidth, startY - 16, 2, mFont.b2_Renamed_Field);
+                            mFont.Tahoma7BWhite.drawString(g, CString.fL[1] + ": " + Levels[i], CCanvas.HalfWidth, startY - 28, 2, mFont.Tahoma7);
+                            mFont.Tahoma7BWhite.drawString(g, Descriptions[i], CCanvas.HalfWidth, startY - 16, 2, mFont.Tahoma7);
                         }
                     }
                     else

@@ -73,9 +73,9 @@ namespace screen
                     model.Command cmd = (model.Command)listcmd.elementAt(i);
                     // Captions wider than the button minus 8 px padding are wrapped into Options,
                     // one 14 px line each.
-                    if (Library.mFont.Tahoma7Yellow.getWidth(cmd.caption) > this.WCmd - 8)
+                    if (Library.mFont.Tahoma7Yellow.getWidth(cmd.Caption) > this.WCmd - 8)
                     {
-                        cmd.Options = Library.mFont.Tahoma7Yellow.WrapToArray(cmd.caption, this.WCmd - 8);
+                        cmd.Options = Library.mFont.Tahoma7Yellow.WrapToArray(cmd.Caption, this.WCmd - 8);
                     }
                 }
                 // Centres the strip. With a width of 320 and 3 commands: (320-180)/2 = 70. A strip
@@ -132,7 +132,7 @@ namespace screen
                                 {
                                     if ((object)cmdLoad.Listener == (object)GameScr.gI())
                                     {
-                                        GameScr.gI().ExecuteAction(cmdLoad.ActionId, cmdLoad.Data);
+                                        GameScr.gI().b(cmdLoad.ActionId, cmdLoad.Data);
                                     }
                                     else
                                     {
@@ -188,9 +188,9 @@ namespace screen
                 if (GameScr.isKhiEnd && !Game3.CCanvas.HasPointerEvents && indexRow != -1)
                 {
                     model.Command ct = (model.Command)listcmd.elementAt(indexRow);
-                    model.ChatLog entry = model.MenuController.GetInstance().FindEntry(ct.caption);
+                    model.ChatLog entry = model.MenuController.GetInstance().FindEntry(ct.Caption);
                     model.ChatLog _entry = entry;
-                    if (entry != null && _entry.Type == 2)
+                    if (entry != null && _entry.Id == 2)
                     {
                         cmdLoad = new model.Command(CString.LOAD_CAPTION, (model.IActionListener)this, 1000, (object)_entry);
                     }
@@ -370,7 +370,7 @@ namespace screen
                         string[] content;
                         if ((content = ((model.Command)listcmd.elementAt(i)).Options) == null)
                         {
-                            content = new string[] { ((model.Command)listcmd.elementAt(i)).caption };
+                            content = new string[] { ((model.Command)listcmd.elementAt(i)).Caption };
                         }
                         // Centres the text lines in the 60 px button: 2 lines give (60-28)/2+1 =
                         // 17.
@@ -421,7 +421,7 @@ namespace screen
                         string[] content;
                         if ((content = ((model.Command)listcmd.elementAt(i)).Options) == null)
                         {
-                            content = new string[] { ((model.Command)listcmd.elementAt(i)).caption };
+                            content = new string[] { ((model.Command)listcmd.elementAt(i)).Caption };
                         }
                         int yS = strY + (HCmd - content.Length * 14) / 2 + 1 - 23;
                         for (int j = 0; j < content.Length; j++)
@@ -559,9 +559,9 @@ namespace screen
                 for (idAction = 0; idAction < listcmd.size(); idAction++)
                 {
                     model.Command cm = (model.Command)listcmd.elementAt(idAction);
-                    if (Library.mFont.Tahoma7Yellow.getWidth(cm.caption) > this.WCmd - 8)
+                    if (Library.mFont.Tahoma7Yellow.getWidth(cm.Caption) > this.WCmd - 8)
                     {
-                        cm.Options = Library.mFont.Tahoma7Yellow.WrapToArray(cm.caption, this.WCmd - 8);
+                        cm.Options = Library.mFont.Tahoma7Yellow.WrapToArray(cm.Caption, this.WCmd - 8);
                     }
                 }
                 // Recomputes the scroll limit and recentres for the new list length, as in Open

@@ -76,7 +76,7 @@ namespace screen
                                         {
                                             secondCount++;
                                         }
-                                        else if (item.info.id == 26)
+                                        else if (item.info.Kind == 26)
                                         {
                                             stoneCount++;
                                             // Only the last stone found is kept; the stone rules
@@ -760,8 +760,8 @@ namespace screen
                         }
                     }
                     // Pointer input is handled only on devices with pointer events, while
-                    // MenuScreen.c2 is false and no canvas dialog is open.
-                    if (Game3.CCanvas.HasPointerEvents && !Game3.CCanvas.MenuScreen.c2 && Game3.CCanvas.ActiveDialog == null)
+                    // MenuScreen.IsActive is false and no canvas dialog is open.
+                    if (Game3.CCanvas.HasPointerEvents && !Game3.CCanvas.MenuScreen.IsActive && Game3.CCanvas.ActiveDialog == null)
                     {
                         // Only a release inside the header strip, the top AreaHeight pixels of the
                         // panel, is handled here.

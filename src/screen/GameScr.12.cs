@@ -614,7 +614,7 @@ namespace screen
                                 center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11099);
                                 return;
                             }
-                            else if (select == 1 && !TargetItem.IsLocked())
+                            else if (select == 1 && !TargetItem.IsLocked)
                             {
                                 if (CCanvas.IsHighResolution)
                                 {
@@ -846,7 +846,7 @@ namespace screen
                         {
                             // On high resolution the view action runs at once instead of being
                             // bound to a center key.
-                            PerformAction(1505, null);
+                            b(1505, null);
                             return;
                         }
                         center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 1505);
@@ -1154,7 +1154,7 @@ namespace screen
                                 {
                                     secondKindCount++;
                                 }
-                                else if (entry.info.id == 26)
+                                else if (entry.info.Kind == 26)
                                 {
                                     // Items with info.id 26 count as keys. keyIndex keeps the
                                     // index of the last key seen and keyCount counts all keys, so

@@ -22,7 +22,7 @@ namespace screen
                 g.drawRect((int) (PopupX + 5), (int) (PopupY + 0x2d), (int) (PopupWidth - 10), (int) (CellSize));
                 if (cG_Renamed_Field > 0)
                 {
-                    g.setColor(UiPainter.d_Renamed_Field);
+                    g.setColor(UiPainter.AccentColor);
                     g.drawRect((int) (PopupX + 5), (int) (((PopupY + 0x30) + CellSize)), (int) (PopupWidth - 10), (int) ((((PopupHeight - 0x40) - CellSize))));
                 }
                 int skillInSet = player.Char.myChar().mInfo.skills.Length;
@@ -217,7 +217,7 @@ namespace screen
                     int row = k / Columns;
                     int col = k - (row * Columns);
                     model.ItemInfo info;
-                    if ((info = model.ItemManager.a(id)) != null)
+                    if ((info = model.ItemManager.Find(id)) != null)
                     {
                         model.BigImage.Draw(g, info.idBigImg, (ContentX + (col * CellSize)) + (CellSize / 2), (ContentY + (row * CellSize)) + (CellSize / 2), 0, 3);
                     }
@@ -299,7 +299,7 @@ namespace screen
                 DrawFramePanel(g, tabs, true);
                 if (items == null)
                 {
-                    Game3.CCanvas.a((PopupX + 90), (PopupY + 75), g, false);
+                    Game3.CCanvas.DrawLoadingIcon((PopupX + 90), (PopupY + 75), g, false);
                     mFont.Tahoma7BWhite.drawString(g, model.CString.t, PopupX + 90, PopupY + 90, 2);
                 }
                 else
@@ -339,9 +339,9 @@ namespace screen
                             // anywhere in the grid.
                             int row = item.index / Columns;
                             int col = item.index - (row * Columns);
-                            // Items whose g_Renamed_Field is false get a 0x2f33 tinted cell under
+                            // Items whose IsPreview is false get a 0x2f33 tinted cell under
                             // the icon.
-                            if (!item.g_Renamed_Field)
+                            if (!item.IsPreview)
                             {
                                 g.setColor(0x2f33);
                                 g.fillRect((ContentX + (col * CellSize)) + 1, (ContentY + (row * CellSize)) + 1, CellSize - 1, CellSize - 1);
@@ -419,7 +419,7 @@ namespace screen
         {
             // When item.c() is true, the background and glow are skipped and only the icon is
             // drawn.
-            if (!item.c())
+            if (!item.IsSpecialGroup())
             {
                 // The level argument is added to item.level. DrawItemSlot passes 0, so the item's
                 // own level decides. At 0 or below only the plain background is drawn.
@@ -557,7 +557,7 @@ namespace screen
         /// </summary>
         private static void DrawItemSlotBackground(Library.mGraphics g, model.Item item, int x, int y, int inset)
         {
-            if (!item.g_Renamed_Field)
+            if (!item.IsPreview)
             {
                 g.setColor(0x2f33);
             }
@@ -612,7 +612,7 @@ namespace screen
                         // Grid cells follow the array position k here.
                         int row = k / Columns;
                         int col = k - (row * Columns);
-                        if (!item.g_Renamed_Field)
+                        if (!item.IsPreview)
                         {
                             g.setColor(0x2f33);
                             g.fillRect((ContentX + (col * CellSize)) + 1, (ContentY + (row * CellSize)) + 1, CellSize - 1, CellSize - 1);
@@ -639,7 +639,7 @@ namespace screen
                     // cg_Renamed_Field, not cG_Renamed_Field, is the frame index into
                     // Animation.Items. Each item supplies image c2 and offsets a2 and b2 from the
                     // slot center.
-                    model.BigImage.Draw(g, Animation.Items[cg_Renamed_Field].c2, (slotX + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].a2, (slotY + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].b2, 0, 3);
+                    model.BigImage.Draw(g, Animation.Items[cg_Renamed_Field].Tertiary, (slotX + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].Primary, (slotY + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].Secondary, 0, 3);
                     // Advances one frame every second tick. After the last frame the index resets
                     // to 0 and Animation is cleared, which ends the effect.
                     if (Game3.CCanvas.nRun % 2 == 0)
@@ -657,9 +657,9 @@ namespace screen
                     model.HitLabel label = null;
                     // Looks for the HitLabel whose Value.index is 85. label is reset to null after
                     // each miss, so it stays null when nothing matches and the red message shows.
-                    for (int m = 0; m < aI_Renamed_Field.b2.size(); m++)
+                    for (int m = 0; m < aI_Renamed_Field.Options.size(); m++)
                     {
-                        label = (model.HitLabel)aI_Renamed_Field.b2.elementAt(m);
+                        label = (model.HitLabel)aI_Renamed_Field.Options.elementAt(m);
                         if (label.Value.index == 85)
                         {
                             break;
@@ -715,7 +715,7 @@ namespace screen
                         {
                             continue;
                         }
-                        if (ay_Renamed_Field[i].g_Renamed_Field)
+                        if (ay_Renamed_Field[i].IsPreview)
                         {
                             anyFlagged = true;
                         }
@@ -819,7 +819,7 @@ namespace screen
                         // Cells follow the array position n.
                         int row = n / Columns;
                         int col = n - (row * Columns);
-                        if (!item.g_Renamed_Field)
+                        if (!item.IsPreview)
                         {
                             g.setColor(0x455555);
                             g.fillRect((ContentX + (col * CellSize)) + 1, (ContentY + (row * CellSize)) + 1, CellSize - 1, CellSize - 1);
@@ -836,7 +836,7 @@ namespace screen
                 }
                 if (Animation != null)
                 {
-                    model.BigImage.Draw(g, Animation.Items[cg_Renamed_Field].c2, ((ContentX + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].a2) + 1, ((ContentY + (CellSize / 2)) + 9) + Animation.Items[cg_Renamed_Field].b2, 0, 3);
+                    model.BigImage.Draw(g, Animation.Items[cg_Renamed_Field].Tertiary, ((ContentX + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].Primary) + 1, ((ContentY + (CellSize / 2)) + 9) + Animation.Items[cg_Renamed_Field].Secondary, 0, 3);
                     if (Game3.CCanvas.nRun % 2 == 0)
                     {
                         cg_Renamed_Field++;

@@ -34,7 +34,7 @@ namespace screen
 			g.fillRect(GameScr.PopupX + 7, GameScr.PopupY + 31, width - 14, GameScr.PopupHeight - 58);
 			g.setColor(-3170504);
 			g.drawRect(GameScr.PopupX + 8, GameScr.PopupY + 32, width - 16, GameScr.PopupHeight - 60);
-			g.setColor(UiPainter.a_Renamed_Field);
+			g.setColor(UiPainter.PanelColor);
 			g.fillRect(GameScr.PopupX + 9, GameScr.PopupY + 33, width - 18, GameScr.PopupHeight - 62);
 			this.DrawFramePanel(g, CString.hK, false);
 			GameScr.ContentX = GameScr.PopupX + 33;
@@ -45,13 +45,13 @@ namespace screen
 			{
 				for (int j = 0; j < 3; j++)
 				{
-					g.setColor(UiPainter.c_Renamed_Field);
+					g.setColor(UiPainter.DarkPanelColor);
 					g.fillRect(GameScr.ContentX + j * 40, GameScr.ContentY + 10 + i * 40, 29, 29);
 					g.setColor(-6527695);
 					g.drawRect(GameScr.ContentX + j * 40, GameScr.ContentY + 10 + i * 40, 29, 29);
 					g.setColor(-6737152);
 					g.fillRect(GameScr.ContentX + j * 40 + 2, GameScr.ContentY + 12 + i * 40, 26, 26);
-					g.setColor(UiPainter.c_Renamed_Field);
+					g.setColor(UiPainter.DarkPanelColor);
 					g.fillRect(GameScr.ContentX + j * 40 + 4, GameScr.ContentY + 14 + i * 40, 22, 22);
 					BigImage.Draw(g, 1414, GameScr.ContentX + j * 40 + 20 - 5, GameScr.ContentY + i * 40 + 20 + 4, 0, AnchorFlags.g);
 				}
@@ -75,20 +75,20 @@ namespace screen
 					{
 						if (i == GameScr.W_Renamed_Field)
 						{
-							BigImage.Draw(g, ItemManager.b((int)GameScr.ItemCodes[GameScr.W_Renamed_Field]), GameScr.ContentX + col * 40 + 17 - 3, GameScr.ContentY + 7 + row * 40 + 17, 0, 3);
+							BigImage.Draw(g, ItemManager.GetBigImageId((int)GameScr.ItemCodes[GameScr.W_Renamed_Field]), GameScr.ContentX + col * 40 + 17 - 3, GameScr.ContentY + 7 + row * 40 + 17, 0, 3);
 						}
 						else
 						{
 							BigImage.Draw(g, 1414, GameScr.ContentX + col * 40 + 17 - 2, GameScr.ContentY + 7 + row * 40 + 17, 0, AnchorFlags.g);
 						}
 					}
-					else if ((int)GameScr.ItemCodes[i] >= 0 && (int)GameScr.ItemCodes[i] < ItemManager.fa.size())
+					else if ((int)GameScr.ItemCodes[i] >= 0 && (int)GameScr.ItemCodes[i] < ItemManager.Items.size())
 					{
-						BigImage.Draw(g, ItemManager.b((int)GameScr.ItemCodes[i]), GameScr.ContentX + col * 40 + 17 - 3, GameScr.ContentY + 7 + row * 40 + 17, 0, 3);
+						BigImage.Draw(g, ItemManager.GetBigImageId((int)GameScr.ItemCodes[i]), GameScr.ContentX + col * 40 + 17 - 3, GameScr.ContentY + 7 + row * 40 + 17, 0, 3);
 					}
 					else
 					{
-						BigImage.Draw(g, ItemManager.b(242), GameScr.ContentX + col * 40 + 17 - 3, GameScr.ContentY + 7 + row * 40 + 17, 0, 3);
+						BigImage.Draw(g, ItemManager.GetBigImageId(242), GameScr.ContentX + col * 40 + 17 - 3, GameScr.ContentY + 7 + row * 40 + 17, 0, 3);
 					}
 					// Painting also writes state. Whenever bK is positive, the bM entry for slot W
 					// is replaced by bK's text on every frame.
@@ -115,7 +115,7 @@ namespace screen
 					}
 					else
 					{
-						g.setColor(UiPainter.b_Renamed_Field);
+						g.setColor(UiPainter.HighlightColor);
 					}
 				}
 				else
@@ -124,7 +124,7 @@ namespace screen
 					{
 						continue;
 					}
-					g.setColor((i == GameScr.select) ? -1 : UiPainter.b_Renamed_Field);
+					g.setColor((i == GameScr.select) ? -1 : UiPainter.HighlightColor);
 				}
 				g.drawRect(GameScr.ContentX + col * 40, GameScr.ContentY + 10 + row * 40, 29, 29);
 			}
@@ -233,7 +233,7 @@ namespace screen
 					BigImage.Draw(mGraphics, 942, leftX + 43, GameScr.ContentY - 15, 0, AnchorFlags.g);
 					// The right slot previews level + 1 only when o() is false. When o() is true,
 					// the placeholder is drawn and message cN[3] appears below instead.
-					if (GameScr.aH_Renamed_Field != null && !GameScr.aH_Renamed_Field.o())
+					if (GameScr.aH_Renamed_Field != null && !GameScr.aH_Renamed_Field.IsAtLevel())
 					{
 						self.DrawItemSlotLevel(mGraphics, GameScr.aH_Renamed_Field, rightX, slotY, 1, 0);
 						mGraphics.setColor(12281361);
@@ -270,7 +270,7 @@ namespace screen
 					}
 					if (GameScr.aH_Renamed_Field != null)
 					{
-						if (GameScr.aH_Renamed_Field.o())
+						if (GameScr.aH_Renamed_Field.IsAtLevel())
 						{
 							if (!Game3.CCanvas.IsHighResolution)
 							{
@@ -288,7 +288,7 @@ namespace screen
 							int stoneTotal = 0;
 							for (int j = 0; j < GameScr.az_Renamed_Field.Length; j++)
 							{
-								if (GameScr.az_Renamed_Field[j] != null && GameScr.az_Renamed_Field[j].info.id == 26)
+								if (GameScr.az_Renamed_Field[j] != null && GameScr.az_Renamed_Field[j].info.Kind == 26)
 								{
 									stoneTotal += GameScr.aW_Renamed_Field[(int)GameScr.az_Renamed_Field[j].info.index];
 								}
@@ -297,7 +297,7 @@ namespace screen
 							// q(), r() and s() choose the divisor table (aX, aY, aZ) and the coin
 							// table (bb, bc, bd). If none of them is true, no cost or chance lines
 							// are drawn.
-							if (GameScr.aH_Renamed_Field.q())
+							if (GameScr.aH_Renamed_Field.IsArmorSlot())
 							{
 								// Integer division truncates, and the result is capped by be at
 								// the same level. For example, 25 * 100 / 60 = 41; with a cap of
@@ -343,7 +343,7 @@ namespace screen
 									"%"
 								}), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 29, 0);
 							}
-							else if (GameScr.aH_Renamed_Field.r())
+							else if (GameScr.aH_Renamed_Field.IsAccessorySlot())
 							{
 								int chance = stoneTotal * 100 / GameScr.aY_Renamed_Field[GameScr.aH_Renamed_Field.level];
 								if (chance > GameScr.be_Renamed_Field[GameScr.aH_Renamed_Field.level])
@@ -379,7 +379,7 @@ namespace screen
 									"%"
 								}), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 29, 0);
 							}
-							else if (GameScr.aH_Renamed_Field.s())
+							else if (GameScr.aH_Renamed_Field.IsHelmetSlot())
 							{
 								int chance = stoneTotal * 100 / GameScr.aZ_Renamed_Field[GameScr.aH_Renamed_Field.level];
 								if (chance > GameScr.be_Renamed_Field[GameScr.aH_Renamed_Field.level])
@@ -454,7 +454,7 @@ namespace screen
 							int row = i / GameScr.Columns;
 							int col = i - row * GameScr.Columns;
 							// Items whose g flag is false get a dark fill behind their icon.
-							if (!item.g_Renamed_Field)
+							if (!item.IsPreview)
 							{
 								mGraphics.setColor(12083);
 								mGraphics.fillRect(GameScr.ContentX + col * GameScr.CellSize + 1, GameScr.ContentY + row * GameScr.CellSize + 1, GameScr.CellSize - 1, GameScr.CellSize - 1);
@@ -467,7 +467,7 @@ namespace screen
 					// frame the index resets and Animation is cleared, so the sequence plays once.
 					if (GameScr.Animation != null)
 					{
-						BigImage.Draw(mGraphics, GameScr.Animation.Items[GameScr.cg_Renamed_Field].c2, leftX + GameScr.CellSize / 2 + GameScr.Animation.Items[GameScr.cg_Renamed_Field].a2 + 1, slotY + GameScr.CellSize / 2 + 9 + GameScr.Animation.Items[GameScr.cg_Renamed_Field].b2, 0, 3);
+						BigImage.Draw(mGraphics, GameScr.Animation.Items[GameScr.cg_Renamed_Field].Tertiary, leftX + GameScr.CellSize / 2 + GameScr.Animation.Items[GameScr.cg_Renamed_Field].Primary + 1, slotY + GameScr.CellSize / 2 + 9 + GameScr.Animation.Items[GameScr.cg_Renamed_Field].Secondary, 0, 3);
 						if (Game3.CCanvas.nRun % 2 == 0 && ++GameScr.cg_Renamed_Field >= GameScr.Animation.Items.Length)
 						{
 							GameScr.cg_Renamed_Field = 0;
@@ -633,7 +633,7 @@ namespace screen
 						// The source level carries over only when both items share info.id and the
 						// target's lvRequire is at least the source's. Otherwise the target's own
 						// level is shown.
-						if (GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[0].info.id == item.info.id && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
+						if (GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[0].info.Kind == item.info.Kind && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
 						{
 							item.level = GameScr.CraftIngredients[0].level;
 						}
@@ -686,7 +686,7 @@ namespace screen
 					{
 						int row = 0 / GameScr.Columns;
 						int col = 0 - row * GameScr.Columns;
-						if (!item.g_Renamed_Field)
+						if (!item.IsPreview)
 						{
 							mGraphics.setColor(12083);
 							mGraphics.fillRect(GameScr.ContentX + col * GameScr.CellSize + 1, GameScr.ContentY + row * GameScr.CellSize + 1, GameScr.CellSize - 1, GameScr.CellSize - 1);

@@ -10,7 +10,7 @@ namespace screen
     {
 		private void PaintItemBoard(mGraphics g)
         {
-			if (this.aR_Renamed_Field)
+			if (aR_Renamed_Field)
             {
 				if (TabIndex == 0)
                 {
@@ -87,7 +87,7 @@ namespace screen
 									int col = i - row * 3;
 									// The fill is inset by 1 pixel, so the cell outline and any
 									// highlight drawn earlier stay visible around it.
-									if (!item.g_Renamed_Field)
+									if (!item.IsPreview)
 									{
 										g.setColor(12083);
 										g.fillRect(screen.GameScr.ContentX + col * screen.GameScr.CellSize + 1, screen.GameScr.ContentY + row * screen.GameScr.CellSize + 1, screen.GameScr.CellSize - 1, screen.GameScr.CellSize - 1);
@@ -165,7 +165,7 @@ namespace screen
 								{
 									int row = i / 3;
 									int col = i - row * 3;
-									if (!item.g_Renamed_Field)
+									if (!item.IsPreview)
 									{
 										g.setColor(12083);
 										g.fillRect(screen.GameScr.ContentX + col * screen.GameScr.CellSize + 1, screen.GameScr.ContentY + row * screen.GameScr.CellSize + 1, screen.GameScr.CellSize - 1, screen.GameScr.CellSize - 1);
@@ -233,7 +233,7 @@ namespace screen
 		}
 		private void PaintPrompt(mGraphics g)
 		{
-			if (this.IsAlertOpen)
+			if (IsAlertOpen)
 			{
 				if (TabIndex == 0)
 				{
@@ -260,7 +260,7 @@ namespace screen
 						// the money line.
 						if (player.Char.myChar().boxItems == null)
 						{
-							Game3.CCanvas.a(screen.GameScr.PopupX + 90, screen.GameScr.PopupY + 75, g, false);
+							Game3.CCanvas.DrawLoadingIcon(screen.GameScr.PopupX + 90, screen.GameScr.PopupY + 75, g, false);
 							mFont.Tahoma7BWhite.drawString(g, model.CString.t, screen.GameScr.PopupX + 90, screen.GameScr.PopupY + 90, 2);
 						}
 						else
@@ -314,11 +314,11 @@ namespace screen
                 int num = (screen.GameScr.PopupHeight - 80) / 5;
                 for (int i = 0; i < player.Char.myChar().ab.Length; i++)
                 {
-                    g.setColor(UiPainter.d_Renamed_Field);
+                    g.setColor(UiPainter.AccentColor);
                     // cG_Renamed_Field is a 1-based row selection; 0 means no row is selected.
                     if (screen.GameScr.cG_Renamed_Field > 0 && (int)(screen.GameScr.cG_Renamed_Field - 1) == i)
                     {
-                        g.setColor(UiPainter.c_Renamed_Field);
+                        g.setColor(UiPainter.DarkPanelColor);
                         g.fillRect(screen.GameScr.PopupX + 5, screen.GameScr.PopupY + 52 + i * (num + 4), screen.GameScr.PopupWidth - 10, num);
                         g.setColor(UiPainter.WhiteColor);
                     }
@@ -540,7 +540,7 @@ namespace screen
 			// The title pill is centred on the screen's middle and is 22 pixels wider than the
 			// text.
 			int hw = screen.GameScr.ScreenWidth / 2;
-			g.setColor(UiPainter.c_Renamed_Field);
+			g.setColor(UiPainter.DarkPanelColor);
 			g.fillRoundRect(hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 12, screen.GameScr.PopupY + 4, mFont.Tahoma8BBold.getWidth(title) + 22, 24, 6, 6);
 			// Arrows show only when the arrow flag is set and either nothing is selected or
 			// pointer input is available. They shift 2 pixels outward for 4 of every 8 frames.
@@ -550,7 +550,7 @@ namespace screen
 				model.BigImage.Draw(g, 989, hw + mFont.Tahoma8BBold.getWidth(title) / 2 + 15 + 5 + ((Game3.CCanvas.nRun % 8 <= 3) ? 2 : 0), screen.GameScr.PopupY + 16, 0, Auth.AnchorFlags.g);
 			}
 			// A white outline marks that no item is selected (cG_Renamed_Field 0).
-			g.setColor((screen.GameScr.cG_Renamed_Field == 0) ? UiPainter.WhiteColor : UiPainter.d_Renamed_Field);
+			g.setColor((screen.GameScr.cG_Renamed_Field == 0) ? UiPainter.WhiteColor : UiPainter.AccentColor);
 			g.drawRoundRect(hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 12, screen.GameScr.PopupY + 4, mFont.Tahoma8BBold.getWidth(title) + 22, 24, 6, 6);
 			mFont.Tahoma8BBold.drawString(g, title, hw, screen.GameScr.PopupY + 9, 2);
 		}
@@ -650,16 +650,16 @@ namespace screen
                     // are not counted.
                     if ((int)screen.GameScr.ay_Renamed_Field[i].info.index == 11)
                     {
-                        Game3.CCanvas.DialogBox.a(model.CString.fd, null, new model.Command(model.CString.D, 1), null);
+                        Game3.CCanvas.DialogBox.SetContent(model.CString.fd, null, new model.Command(model.CString.D, 1), null);
                         Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
                         return;
                     }
                 }
-                if (screen.GameScr.ay_Renamed_Field[i] != null && screen.GameScr.ay_Renamed_Field[i].g_Renamed_Field)
+                if (screen.GameScr.ay_Renamed_Field[i] != null && screen.GameScr.ay_Renamed_Field[i].IsPreview)
                 {
                     anyFlagged = true;
                 }
-                if (screen.GameScr.ay_Renamed_Field[i] != null && !screen.GameScr.ay_Renamed_Field[i].g_Renamed_Field)
+                if (screen.GameScr.ay_Renamed_Field[i] != null && !screen.GameScr.ay_Renamed_Field[i].IsPreview)
                 {
                     anyUnflagged = true;
                 }
@@ -667,7 +667,7 @@ namespace screen
             // At least two items must be selected before any price is worked out.
             if (num <= 1)
             {
-                Game3.CCanvas.DialogBox.a(model.CString.eZ, null, new model.Command(model.CString.D, 1), null);
+                Game3.CCanvas.DialogBox.SetContent(model.CString.eZ, null, new model.Command(model.CString.D, 1), null);
                 Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
                 return;
             }
@@ -695,7 +695,7 @@ namespace screen
                 // lets xu and yen together cover it.
                 if (screen.GameScr.ba_Renamed_Field[j + 1] > player.Char.myChar().xu)
                 {
-                    Game3.CCanvas.DialogBox.a(model.CString.ff, null, new model.Command(model.CString.D, 1), null);
+                    Game3.CCanvas.DialogBox.SetContent(model.CString.ff, null, new model.Command(model.CString.D, 1), null);
                     Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
                     return;
                 }
@@ -703,7 +703,7 @@ namespace screen
                 // sending it directly. The other branch confirms on any unflagged item instead.
                 if (anyFlagged)
                 {
-                    Game3.CCanvas.a(model.CString.fe, 88813, screen.GameScr.ay_Renamed_Field, 8882, null);
+                    Game3.CCanvas.ShowAcceptDialog(model.CString.fe, 88813, screen.GameScr.ay_Renamed_Field, 8882, null);
                     return;
                 }
                 network.GameService.GetInstance().SendItemIndexesOp19(screen.GameScr.ay_Renamed_Field);
@@ -713,13 +713,13 @@ namespace screen
             {
                 if (screen.GameScr.ba_Renamed_Field[j + 1] > player.Char.myChar().xu + player.Char.myChar().yen)
                 {
-                    Game3.CCanvas.DialogBox.a(model.CString.ff, null, new model.Command(model.CString.D, 1), null);
+                    Game3.CCanvas.DialogBox.SetContent(model.CString.ff, null, new model.Command(model.CString.D, 1), null);
                     Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
                     return;
                 }
                 if (anyUnflagged)
                 {
-                    Game3.CCanvas.a(model.CString.fe, 88814, screen.GameScr.ay_Renamed_Field, 8882, null);
+                    Game3.CCanvas.ShowAcceptDialog(model.CString.fe, 88814, screen.GameScr.ay_Renamed_Field, 8882, null);
                     return;
                 }
                 network.GameService.GetInstance().SendItemIndexesOp20(screen.GameScr.ay_Renamed_Field);
@@ -749,7 +749,7 @@ namespace screen
                         }
                         else
                         {
-                            if (item.info.id == 26)
+                            if (item.info.Kind == 26)
                             {
                                 num3++;
                                 num4 = item.info.index;
@@ -889,7 +889,7 @@ namespace screen
             int num = 0;
             for (int i = 0; i < screen.GameScr.az_Renamed_Field.Length; i++)
             {
-                if (screen.GameScr.az_Renamed_Field[i] != null && screen.GameScr.az_Renamed_Field[i].info.id == 26)
+                if (screen.GameScr.az_Renamed_Field[i] != null && screen.GameScr.az_Renamed_Field[i].info.Kind == 26)
                 {
                     num += screen.GameScr.aW_Renamed_Field[(int)screen.GameScr.az_Renamed_Field[i].info.index];
                 }
@@ -900,7 +900,7 @@ namespace screen
             // Only one of q, r and s picks the price and requirement tables for aH's level. If
             // none holds, flag stays false and num2 stays 0, so the request goes straight to
             // sending.
-            if (screen.GameScr.aH_Renamed_Field.q())
+            if (screen.GameScr.aH_Renamed_Field.IsArmorSlot())
             {
                 if (screen.GameScr.bb_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level] > player.Char.myChar().xu + player.Char.myChar().yen)
                 {
@@ -912,7 +912,7 @@ namespace screen
             }
             else
             {
-                if (screen.GameScr.aH_Renamed_Field.r())
+                if (screen.GameScr.aH_Renamed_Field.IsAccessorySlot())
                 {
                     if (screen.GameScr.bc_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level] > player.Char.myChar().xu + player.Char.myChar().yen)
                     {
@@ -922,7 +922,7 @@ namespace screen
                 }
                 else
                 {
-                    if (screen.GameScr.aH_Renamed_Field.s())
+                    if (screen.GameScr.aH_Renamed_Field.IsHelmetSlot())
                     {
                         if (screen.GameScr.bd_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level] > player.Char.myChar().xu + player.Char.myChar().yen)
                         {
@@ -953,7 +953,7 @@ namespace screen
             }
             if (num2 > 250)
             {
-                Game3.CCanvas.a(model.CString.fi, 88815, null, 8882, null);
+                Game3.CCanvas.ShowAcceptDialog(model.CString.fi, 88815, null, 8882, null);
                 return;
             }
             screen.GameScr.SendUpgradeRequest();
@@ -963,9 +963,9 @@ namespace screen
         {
             // An item whose g_Renamed_Field is false needs confirmation through command 11063
             // before anything is sent.
-            if (!screen.GameScr.aH_Renamed_Field.g_Renamed_Field)
+            if (!screen.GameScr.aH_Renamed_Field.IsPreview)
             {
-                Game3.CCanvas.a(model.CString.fj, new model.Command(model.CString.ae, 11063), new model.Command(model.CString.ar, 1));
+                Game3.CCanvas.ShowMenuDialog(model.CString.fj, new model.Command(model.CString.ae, 11063), new model.Command(model.CString.ar, 1));
                 return;
             }
             network.GameService.GetInstance().SendItemWithListAndFlag(screen.GameScr.aH_Renamed_Field, screen.GameScr.az_Renamed_Field, screen.GameScr.BonusActive);
@@ -988,7 +988,7 @@ namespace screen
             // A level-0 source item is refused before bag space is counted.
             if (screen.GameScr.aI_Renamed_Field.level == 0)
             {
-                Game3.CCanvas.DialogBox.a(model.CString.fk, null, new model.Command(model.CString.D, 1), null);
+                Game3.CCanvas.DialogBox.SetContent(model.CString.fk, null, new model.Command(model.CString.D, 1), null);
                 Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
                 return;
             }
@@ -1012,13 +1012,13 @@ namespace screen
             }
             if (num2 > num)
             {
-                Game3.CCanvas.DialogBox.a(model.CString.fl, null, new model.Command(model.CString.D, 1), null);
+                Game3.CCanvas.DialogBox.SetContent(model.CString.fl, null, new model.Command(model.CString.D, 1), null);
                 Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
                 return;
             }
             // The transfer is only sent after the player confirms; command 11087 carries
             // aI_Renamed_Field.
-            Game3.CCanvas.a(model.CString.fm, new model.Command(model.CString.ae, 11087, screen.GameScr.aI_Renamed_Field), new model.Command(model.CString.ar, 1));
+            Game3.CCanvas.ShowMenuDialog(model.CString.fm, new model.Command(model.CString.ae, 11087, screen.GameScr.aI_Renamed_Field), new model.Command(model.CString.ar, 1));
         }
 
         private void ShowItemMenu(int idShop, model.Item item, model.Command lt, model.Command rt)
@@ -1027,13 +1027,13 @@ namespace screen
             if (lt != null)
             {
                 // Only lt's label is kept; its action becomes 11040.
-                this.left = new model.Command(lt.a_Renamed_Field, 11040);
+                this.left = new model.Command(lt.Caption, 11040);
             }
         }
 		public void ClearMessage()
 		{
 			// ClearState runs after the message fields are cleared.
-			this.aN_Renamed_Field = false;
+			aN_Renamed_Field = false;
 			this.Subtitle = null;
 			this.ChatLines = null;
 			this.center = null;
@@ -1049,25 +1049,25 @@ namespace screen
 				screen.GameScr.PanelHeight = 120;
 				// On pointer devices without i_Renamed_Field, the panel gets 18 extra pixels of
 				// height.
-				if (Game3.CCanvas.HasPointerEvents && !Game3.CCanvas.i_Renamed_Field)
+				if (Game3.CCanvas.HasPointerEvents && !Game3.CCanvas.IsSmallScreen)
 				{
 					screen.GameScr.PanelHeight += 18;
 				}
-				this.aP_Renamed_Field = true;
+				aP_Renamed_Field = true;
 				SkillPanel.a();
 				CursorRow = 0;
-				// Details are requested from the server only when hanSD is 0.
-				if (item.hanSD == 0L)
+				// Details are requested from the server only when ExpireMillis is 0.
+				if (item.ExpireMillis == 0L)
 				{
 					// Menu and panel modes send an extra request keyed by the item's own
 					// n_Renamed_Field and index.
 					if (screen.GameScr.IsMenuOpen || screen.GameScr.IsPanelOpen)
 					{
-						network.GameService.GetInstance().SendByteAndByteOp42((int)item.n_Renamed_Field, (int)item.index);
+						network.GameService.GetInstance().SendByteAndByteOp42((int)item.KindCode, (int)item.index);
 					}
 					if (IsFetchingSecond)
 					{
-						network.GameService.GetInstance().SendIntOp104((int)item.c_Renamed_Field);
+						network.GameService.GetInstance().SendIntOp104((int)item.Position);
 					}
 					else
 					{
@@ -1089,7 +1089,7 @@ namespace screen
 				}
 				// Without pointer input, or in the listed pointer cases, only the centre command
 				// is left active.
-				if (!Game3.CCanvas.HasPointerEvents || (Game3.CCanvas.HasPointerEvents && (Game3.CCanvas.i_Renamed_Field || (this.aQ_Renamed_Field && TabIndex > 0 && TabIndex < 4) || (IsStepActive && TabIndex == 0))))
+				if (!Game3.CCanvas.HasPointerEvents || (Game3.CCanvas.HasPointerEvents && (Game3.CCanvas.IsSmallScreen || (aQ_Renamed_Field && TabIndex > 0 && TabIndex < 4) || (IsStepActive && TabIndex == 0))))
 				{
 					this.center = screen.GameScr.gz;
 					this.right = null;
@@ -1104,7 +1104,7 @@ namespace screen
         public void ShowMessageDialog(string title, string subtitle, bool yesno)
         {
             screen.Notice.Reset();
-            this.aN_Renamed_Field = true;
+            aN_Renamed_Field = true;
             this.dO = true;
             CursorRow = 0;
             // The height is cut only after SetPopupBounds, because SetPopupBounds sets

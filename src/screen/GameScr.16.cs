@@ -39,7 +39,7 @@ namespace screen
 				bool flag2 = this.Subtitle != null;
 				if (flag2)
 				{
-					this.DrawButtonLabel(g, this.Subtitle, GameScr.aT_Renamed_Field);
+					DrawButtonLabel(g, this.Subtitle, GameScr.aT_Renamed_Field);
 				}
 				GameScr.ContentX = GameScr.PopupX + 15;
 				GameScr.ContentY = GameScr.PopupY + 15;
@@ -138,7 +138,7 @@ namespace screen
 														if (flag15)
 														{
 															text = text.Substring(2);
-															mFont = mFont.b2_Renamed_Field;
+															mFont = mFont.Tahoma7;
 														}
 														else
 														{
@@ -186,7 +186,7 @@ namespace screen
 			if (cS)
 			{
 				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
-				this.DrawButtonLabel(g, CString.dz, false);
+				DrawButtonLabel(g, CString.dz, false);
 				GameScr.ContentX = GameScr.PopupX + 5;
 				GameScr.ContentY = GameScr.PopupY + 40;
 				// An empty list shows only the gj message, centred at the middle of the panel,
@@ -215,20 +215,20 @@ namespace screen
 						bool flag2 = GameScr.CursorRow == i;
 						if (flag2)
 						{
-							g.setColor(UiPainter.b_Renamed_Field);
+							g.setColor(UiPainter.HighlightColor);
 							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 							g.setColor(16777215);
 							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 						}
 						else
 						{
-							g.setColor(UiPainter.a_Renamed_Field);
+							g.setColor(UiPainter.PanelColor);
 							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 							g.setColor(13932896);
 							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 						}
 						BigImage.Draw(g, 647, GameScr.ContentX + 12, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2, 0, 3);
-						mFont.Tahoma7White.drawString(g, member.d + " - " + CString.bz + ": " + member.b + " (" + member.g + ")", GameScr.ContentX + 22, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
+						mFont.Tahoma7White.drawString(g, member.Name + " - " + CString.bz + ": " + member.Level + " (" + member.Extra + ")", GameScr.ContentX + 22, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
 					}
 				}
 				DrawPageCounter(g);
@@ -241,7 +241,7 @@ namespace screen
 			if (cR)
 			{
 				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
-				this.DrawButtonLabel(g, CString.dy, false);
+				DrawButtonLabel(g, CString.dy, false);
 				GameScr.ContentX = GameScr.PopupX + 5;
 				GameScr.ContentY = GameScr.PopupY + 40;
 				// This panel lists BagItems as PartyMember entries. An empty list shows only the
@@ -265,37 +265,37 @@ namespace screen
 						bool flag2 = GameScr.CursorRow == i;
 						if (flag2)
 						{
-							g.setColor(UiPainter.b_Renamed_Field);
+							g.setColor(UiPainter.HighlightColor);
 							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 							g.setColor(16777215);
 							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 						}
 						else
 						{
-							g.setColor(UiPainter.a_Renamed_Field);
+							g.setColor(UiPainter.PanelColor);
 							g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 							g.setColor(13932896);
 							g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 						}
-						BigImage.Draw(g, member.c, GameScr.ContentX + 12, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2, 0, 3);
+						BigImage.Draw(g, member.ImageId, GameScr.ContentX + 12, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2, 0, 3);
 						// An entry with a null f shows only its name, in green. Otherwise the
 						// first row (i == 0) is yellow and the rest are white, each followed by
 						// the level.
-						bool flag3 = member.f == null;
+						bool flag3 = member.Character == null;
 						if (flag3)
 						{
-							mFont.Tahoma7Green.drawString(g, member.d, GameScr.ContentX + 22, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
+							mFont.Tahoma7Green.drawString(g, member.Name, GameScr.ContentX + 22, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
 						}
 						else
 						{
 							bool flag4 = i == 0;
 							if (flag4)
 							{
-								mFont.Tahoma7Yellow.drawString(g, member.d + " - " + CString.bz + ": " + member.f.level, GameScr.ContentX + 22, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
+								mFont.Tahoma7Yellow.drawString(g, member.Name + " - " + CString.bz + ": " + member.Character.level, GameScr.ContentX + 22, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
 							}
 							else
 							{
-								mFont.Tahoma7White.drawString(g, member.d + " - " + CString.bz + ": " + member.f.level, GameScr.ContentX + 22, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
+								mFont.Tahoma7White.drawString(g, member.Name + " - " + CString.bz + ": " + member.Character.level, GameScr.ContentX + 22, GameScr.ContentY + i * GameScr.CellSize + GameScr.CellSize / 2 - 6, 0);
 							}
 						}
 					}
@@ -318,7 +318,7 @@ namespace screen
 					i = GameScr.PopupWidth / 2 + 20;
 				}
 				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
-				this.DrawButtonLabel(g, CString.hH[GameScr.TabIndex], CCanvas.HasPointerEvents || GameScr.cG_Renamed_Field == 0);
+				DrawButtonLabel(g, CString.hH[GameScr.TabIndex], CCanvas.HasPointerEvents || GameScr.cG_Renamed_Field == 0);
 				g.setColor(6425);
 				g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, i - 6, GameScr.CellSize * 5 + 4);
 				// While the stand array is null, a loading indicator is shown and the method
@@ -326,7 +326,7 @@ namespace screen
 				bool flag2 = GameScr.aE_Renamed_Field == null;
 				if (flag2)
 				{
-					CCanvas.a(GameScr.PopupX + 90, GameScr.PopupY + 75, g, false);
+					CCanvas.DrawLoadingIcon(GameScr.PopupX + 90, GameScr.PopupY + 75, g, false);
 					mFont.Tahoma7BWhite.drawString(g, CString.t, GameScr.PopupX + 90, GameScr.PopupY + 90, 2);
 					return;
 				}
@@ -349,10 +349,10 @@ namespace screen
 						bool flag4 = itemStand != null;
 						if (flag4)
 						{
-							bool flag5 = itemStand2.a != null;
+							bool flag5 = itemStand2.Stored != null;
 							if (flag5)
 							{
-								bool flag6 = itemStand2.a.info != null;
+								bool flag6 = itemStand2.Stored.info != null;
 								if (flag6)
 								{
 									// Seconds since 1970-01-01, read from DateTime.Now, so it is
@@ -366,7 +366,7 @@ namespace screen
 									// above the scroll offset to 5 cells + 4 px below it. For
 									// example, with CellSize 30 and offset 60, only rows 1 to 7
 									// are drawn, because j*30 must be at least 30 and below 214.
-									bool flag7 = j * GameScr.CellSize >= GameScr.Scroller.b_Renamed_Field - GameScr.CellSize && j * GameScr.CellSize < GameScr.Scroller.b_Renamed_Field + GameScr.CellSize * 5 + 4;
+									bool flag7 = j * GameScr.CellSize >= GameScr.Scroller.ScrollOffset - GameScr.CellSize && j * GameScr.CellSize < GameScr.Scroller.ScrollOffset + GameScr.CellSize * 5 + 4;
 									if (flag7)
 									{
 										// Here the highlighted row follows GameScr.select, not
@@ -374,14 +374,14 @@ namespace screen
 										bool flag8 = GameScr.select == j;
 										if (flag8)
 										{
-											g.setColor(UiPainter.b_Renamed_Field);
+											g.setColor(UiPainter.HighlightColor);
 											g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.select * GameScr.CellSize + 2, i - 15, GameScr.CellSize - 4);
 											g.setColor(16777215);
 											g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.select * GameScr.CellSize + 2, i - 15, GameScr.CellSize - 4);
 										}
 										else
 										{
-											g.setColor(UiPainter.a_Renamed_Field);
+											g.setColor(UiPainter.PanelColor);
 											g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + j * GameScr.CellSize + 2, i - 15, GameScr.CellSize - 4);
 											g.setColor(13932896);
 											g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + j * GameScr.CellSize + 2, i - 15, GameScr.CellSize - 4);
@@ -390,21 +390,21 @@ namespace screen
 										g.fillRect(GameScr.ContentX + 4, GameScr.ContentY + j * GameScr.CellSize + 4, GameScr.CellSize - 1, GameScr.CellSize - 8);
 										g.setColor((GameScr.select == j) ? 16777215 : 12281361);
 										g.drawRect(GameScr.ContentX + 4, GameScr.ContentY + j * GameScr.CellSize + 4, GameScr.CellSize - 1, GameScr.CellSize - 8);
-										BigImage.Draw(g, itemStand2.a.info.idBigImg, GameScr.ContentX + GameScr.CellSize / 2, GameScr.ContentY + j * GameScr.CellSize + GameScr.CellSize / 2, 0, 3);
+										BigImage.Draw(g, itemStand2.Stored.info.idBigImg, GameScr.ContentX + GameScr.CellSize / 2, GameScr.ContentY + j * GameScr.CellSize + GameScr.CellSize / 2, 0, 3);
 										// A stack count is drawn only when it is greater than 1.
-										bool flag9 = itemStand2.a.numb > 1;
+										bool flag9 = itemStand2.Stored.numb > 1;
 										if (flag9)
 										{
-											mFont.NumberYellow.drawString(g, Convert.ToString(itemStand2.a.numb), GameScr.ContentX + GameScr.CellSize, GameScr.ContentY + j * GameScr.CellSize + GameScr.CellSize / 2 + 2, 1);
+											mFont.NumberYellow.drawString(g, Convert.ToString(itemStand2.Stored.numb), GameScr.ContentX + GameScr.CellSize, GameScr.ContentY + j * GameScr.CellSize + GameScr.CellSize / 2 + 2, 1);
 										}
-										// The remaining time is itemStand2.c minus the seconds
-										// elapsed since itemStand2.d. For example, with c = 3600
-										// and d = now - 600, it is 3000. Below 60, including
+										// The remaining time is itemStand2.Duration minus the seconds
+										// elapsed since itemStand2.StartTime. For example, with Duration = 3600
+										// and StartTime = now - 600, it is 3000. Below 60, including
 										// negative values, the row shows the blue hF/hG pair;
 										// otherwise it shows hE and the formatted duration.
-										num = itemStand2.c - (num - itemStand2.d);
-										mFont.Tahoma7White.drawString(g, CString.hD + ": " + itemStand2.e, GameScr.ContentX + GameScr.CellSize + 7, GameScr.ContentY + j * GameScr.CellSize + GameScr.CellSize / 2 - mFont.NumberYellow.Height - 2, 0);
-										mFont.Tahoma7White.drawString(g, CString.ao + ": " + NinjaUtil.FormatThousands(Convert.ToString(itemStand2.b)) + " " + CString.ev, GameScr.ContentX + GameScr.CellSize + 7, GameScr.ContentY + j * GameScr.CellSize + GameScr.CellSize / 2 - mFont.NumberYellow.Height + 9, 0);
+										num = itemStand2.Duration - (num - itemStand2.StartTime);
+										mFont.Tahoma7White.drawString(g, CString.hD + ": " + itemStand2.Label, GameScr.ContentX + GameScr.CellSize + 7, GameScr.ContentY + j * GameScr.CellSize + GameScr.CellSize / 2 - mFont.NumberYellow.Height - 2, 0);
+										mFont.Tahoma7White.drawString(g, CString.ao + ": " + NinjaUtil.FormatThousands(Convert.ToString(itemStand2.Price)) + " " + CString.ev, GameScr.ContentX + GameScr.CellSize + 7, GameScr.ContentY + j * GameScr.CellSize + GameScr.CellSize / 2 - mFont.NumberYellow.Height + 9, 0);
 										bool flag10 = num < 60;
 										if (flag10)
 										{
@@ -490,20 +490,20 @@ namespace screen
 							}
 							// This window extends 8 px below the five visible cells, while the
 							// backdrop and the scroller use +4 and +6.
-							bool flag7 = i * GameScr.CellSize >= GameScr.Scroller.b_Renamed_Field - GameScr.CellSize && i * GameScr.CellSize < GameScr.Scroller.b_Renamed_Field + GameScr.CellSize * 5 + 8;
+							bool flag7 = i * GameScr.CellSize >= GameScr.Scroller.ScrollOffset - GameScr.CellSize && i * GameScr.CellSize < GameScr.Scroller.ScrollOffset + GameScr.CellSize * 5 + 8;
 							if (flag7)
 							{
 								bool flag8 = GameScr.CursorRow == i;
 								if (flag8)
 								{
-									g.setColor(UiPainter.b_Renamed_Field);
+									g.setColor(UiPainter.HighlightColor);
 									g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 									g.setColor(16777215);
 									g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + GameScr.CursorRow * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 								}
 								else
 								{
-									g.setColor(UiPainter.a_Renamed_Field);
+									g.setColor(UiPainter.PanelColor);
 									g.fillRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
 									g.setColor(13932896);
 									g.drawRect(GameScr.ContentX + 2, GameScr.ContentY + i * GameScr.CellSize + 2, GameScr.PopupWidth - 15, GameScr.CellSize - 4);
@@ -556,7 +556,7 @@ namespace screen
 				GameScr.ScrollItemCount = 0;
 				ApplyCameraClip(g);
 				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
-				this.DrawButtonLabel(g, CString.ds[GameScr.TabIndex], false);
+				DrawButtonLabel(g, CString.ds[GameScr.TabIndex], false);
 				GameScr.ContentX = GameScr.PopupX + 10;
 				GameScr.ContentY = GameScr.PopupY + 32;
 				bool flag = GameScr.TabIndex == 0;
@@ -673,9 +673,9 @@ namespace screen
 							}
 						}
 						this.CenterOffset += 5;
-						for (int k = 0; k < player.Char.myChar().mainNV.d.Length; k++)
+						for (int k = 0; k < player.Char.myChar().mainNV.DetailLines.Length; k++)
 						{
-							mFont.Tahoma7White.drawString(g, player.Char.myChar().mainNV.d[k], GameScr.ContentX, this.CenterOffset += 12, 0);
+							mFont.Tahoma7White.drawString(g, player.Char.myChar().mainNV.DetailLines[k], GameScr.ContentX, this.CenterOffset += 12, 0);
 							GameScr.ScrollItemCount++;
 						}
 					}
@@ -775,12 +775,12 @@ namespace screen
 								text2 = CString.dc;
 								break;
 							}
-							// Id 6 shows no num/ycau counter. For every id, the line is white only
-							// when num equals ycau, and yellow otherwise.
+							// Id 6 shows no num/Requirement counter. For every id, the line is white only
+							// when num equals Requirement, and yellow otherwise.
 							bool flag20 = quest.id == 6;
 							if (flag20)
 							{
-								bool flag21 = quest.num == quest.ycau;
+								bool flag21 = quest.num == quest.Requirement;
 								if (flag21)
 								{
 									mFont.Tahoma7White.drawString(g, text2, GameScr.ContentX + 5, this.CenterOffset += 12, 0);
@@ -792,7 +792,7 @@ namespace screen
 							}
 							else
 							{
-								bool flag22 = quest.num == quest.ycau;
+								bool flag22 = quest.num == quest.Requirement;
 								if (flag22)
 								{
 									mFont.Tahoma7White.drawString(g, string.Concat(new object[]
@@ -801,7 +801,7 @@ namespace screen
 										" ",
 										quest.num,
 										"/",
-										quest.ycau
+										quest.Requirement
 									}), GameScr.ContentX + 5, this.CenterOffset += 12, 0);
 								}
 								else
@@ -812,7 +812,7 @@ namespace screen
 										" ",
 										quest.num,
 										"/",
-										quest.ycau
+										quest.Requirement
 									}), GameScr.ContentX + 5, this.CenterOffset += 12, 0);
 								}
 							}
@@ -822,7 +822,7 @@ namespace screen
 							// This must be set before DrawWrappedText, which wraps the note to
 							// this width.
 							GameScr.ItemTextWidth = GameScr.PopupWidth - 25;
-							this.DrawWrappedText(g, mFont.Tahoma7White, quest.ghiChu, GameScr.ContentX + 5, this.CenterOffset += 12, 0);
+							this.DrawWrappedText(g, mFont.Tahoma7White, quest.Note, GameScr.ContentX + 5, this.CenterOffset += 12, 0);
 							this.CenterOffset += 12;
 						}
 						// Values 1 to 8 each add one fixed line under the heading. Any other
@@ -933,7 +933,7 @@ namespace screen
 					// The test uses Scroller.h as the row height, while y always moves 12 px.
 					// Lines outside the window still advance y so that later lines keep their
 					// positions.
-					bool flag6 = i * GameScr.Scroller.h + startY >= GameScr.Scroller.b_Renamed_Field - 12 && i * GameScr.Scroller.h < GameScr.Scroller.b_Renamed_Field + GameScr.PopupHeight - 44;
+					bool flag6 = i * GameScr.Scroller.h + startY >= GameScr.Scroller.ScrollOffset - 12 && i * GameScr.Scroller.h < GameScr.Scroller.ScrollOffset + GameScr.PopupHeight - 44;
 					if (flag6)
 					{
 						y += 12;

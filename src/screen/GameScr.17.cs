@@ -145,28 +145,28 @@ namespace screen
                 Item item = SelectedItem;
                 // Previews the item one level higher on tab 0. Everything below reads item, not
                 // SelectedItem, so the whole panel shows the previewed level.
-                if (GameScr.ShowNextLevel && !SelectedItem.o() && TabIndex == 0)
+                if (GameScr.ShowNextLevel && !SelectedItem.IsAtLevel() && TabIndex == 0)
                 {
-                    item = SelectedItem.a(SelectedItem.level + 1);
+                    item = SelectedItem.Upgrade(SelectedItem.level + 1);
                 }
                 // When both craft slots hold the same id and slot 1 needs at least slot 0's level,
                 // a level-0 equipment piece is previewed at slot 0's upgrade level.
                 // CraftIngredients[1] is read without its own null check.
-                if (GameScr.IsFilterOpen && TabIndex == 0 && GameScr.FocusMode == 1 && item.Eqiup && item.level == 0 && GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[0].info.id == GameScr.CraftIngredients[1].info.id && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
+                if (GameScr.IsFilterOpen && TabIndex == 0 && GameScr.FocusMode == 1 && item.Eqiup && item.level == 0 && GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[0].info.Kind == GameScr.CraftIngredients[1].info.Kind && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
                 {
-                    item = SelectedItem.a(GameScr.CraftIngredients[0].level);
+                    item = SelectedItem.Upgrade(GameScr.CraftIngredients[0].level);
                 }
                 ApplyCameraClip(g);
                 int width;
-                if (item.hanSD != 0 && item.b2 != null && item.b2.size() > 0)
+                if (item.ExpireMillis != 0 && item.Options != null && item.Options.size() > 0)
                 {
                     int i = 0;
-                    while (i < item.b2.size())
+                    while (i < item.Options.size())
                     {
                         // Rough width estimate of 5 px per character; a 30-character option asks
                         // for 150 px. The panel only grows on low-resolution screens, because high
                         // resolution uses the fixed bounds from UpdatePanelBounds.
-                        width = item.b2.elementAt(i).Describe().Length * 5;
+                        width = item.Options.elementAt(i).Describe().Length * 5;
                         if (width > ItemTextWidth && !CCanvas.IsHighResolution)
                         {
                             ItemTextWidth = width;
@@ -244,7 +244,7 @@ namespace screen
                     // Name colour bands by level: 0 white, 1–3 blue, 4–7 green, 8–11 yellow, 12–14
                     // purple, 15 and up red. When c() is true the name stays white and gets no
                     // "+level" suffix.
-                    if (!item.c())
+                    if (!item.IsSpecialGroup())
                     {
                         if (item.level > 0 && item.level < 4)
                         {
@@ -271,7 +271,7 @@ namespace screen
                     {
                         g.drawRegion(item.img, 0, 0, mGraphics.getWidth(item.img), mGraphics.getHeight(item.img), 0, GameScr.PanelX + GameScr.ItemTextWidth / 2, CenterOffset + GameScr.PanelHeight - 10, 33);
                     }
-                    if (item.c())
+                    if (item.IsSpecialGroup())
                     {
                         this.DrawWrappedText(g, nameFont, item.info.name, GameScr.PanelX + 8, CenterOffset, 0);
                     }
@@ -282,13 +282,13 @@ namespace screen
                     // From level 15 the name blinks: on frames where BlinkOn is false it is drawn
                     // again in white over the red. If the red name wrapped, CenterOffset is
                     // stepped back 12 so the overdraw starts on the same row.
-                    if (item.level >= 15 && !GameScr.BlinkOn && !item.c())
+                    if (item.level >= 15 && !GameScr.BlinkOn && !item.IsSpecialGroup())
                     {
                         if (nameFont.WrapToArray(item.info.name + (item.level > 0 ? " +" + item.level : ""), GameScr.ItemTextWidth - (CCanvas.HasPointerEvents && CCanvas.ScreenWidth >= 320 ? 20 : 10)).Length > 1)
                         {
                             CenterOffset -= 12;
                         }
-                        if (item.c())
+                        if (item.IsSpecialGroup())
                         {
                             this.DrawWrappedText(g, mFont.Tahoma7BWhite, item.info.name, GameScr.PanelX + 8, CenterOffset, 0);
                         }
@@ -440,7 +440,7 @@ namespace screen
                             }
                         }
                     }
-                    else if (item.c() && Char.myChar().am2[4] != null)
+                    else if (item.IsSpecialGroup() && Char.myChar().am2[4] != null)
                     {
                         CenterOffset += 12;
                         starCount = Char.myChar().am2[4].property + 1;
@@ -452,16 +452,16 @@ namespace screen
                     // The lock-state row is always drawn and moves the pen, but it does not bump
                     // LineCount.
                     mFont.Tahoma7White.drawString(g, item.IsLocked ? CString.cX : CString.dd, GameScr.PanelX + 8, CenterOffset += 12, 0);
-                    if (item.Eqiup || item.c())
+                    if (item.Eqiup || item.IsSpecialGroup())
                     {
                         String requirement;
                         // id 12 gets bR. Ids below 10 needing level 10 or more get bP, but only at
                         // level 0; once upgraded they get no line. Everything else gets bQ.
-                        if (item.info.id == 12)
+                        if (item.info.Kind == 12)
                         {
                             requirement = CString.bR;
                         }
-                        else if (item.info.lvRequire >= 10 && item.info.id < 10)
+                        else if (item.info.lvRequire >= 10 && item.info.Kind < 10)
                         {
                             if (item.level == 0)
                             {
@@ -551,7 +551,7 @@ namespace screen
                         }
                         GameScr.LineCount++;
                     }
-                    if (!item.c())
+                    if (!item.IsSpecialGroup())
                     {
                         // Indices 420, 421 and 422 are each limited to a pair of classes: 1/2, 3/4
                         // and 5/6. They reuse eG[1..3] as the text and are red for any other
@@ -593,26 +593,26 @@ namespace screen
                             GameScr.LineCount++;
                         }
                     }
-                    if (item.hanSD > 0)
+                    if (item.ExpireMillis > 0)
                     {
-                        // The expiry row uses d() unless any of i()..n() holds or Category is 39,
-                        // in which case it uses e(). Both paths may widen the panel on low
+                        // The expiry row uses GetExpiryDate() unless any of IsBuffKind()..IsFragmentKind() holds or KindCode is 39,
+                        // in which case it uses GetRemainingText(). Both paths may widen the panel on low
                         // resolution.
-                        if (!item.i() && !item.j() && !item.k() && !item.l() && !item.m() && !item.n() && item.Category != 39)
+                        if (!item.IsBuffKind() && !item.IsCraftKind() && !item.IsCardKind() && !item.IsBadgeKind() && !item.IsMaskKind() && !item.IsFragmentKind() && item.KindCode != 39)
                         {
-                            if ((width = mFont.Tahoma7.getWidth(CString.de + ": " + item.d()) + 10) > ItemTextWidth && !CCanvas.IsHighResolution)
+                            if ((width = mFont.Tahoma7.getWidth(CString.de + ": " + item.GetExpiryDate()) + 10) > ItemTextWidth && !CCanvas.IsHighResolution)
                             {
                                 ItemTextWidth = width;
                             }
-                            this.DrawWrappedText(g, mFont.Tahoma7Yellow, CString.de + ": " + item.d(), PanelX + 8, CenterOffset += 12, 0);
+                            this.DrawWrappedText(g, mFont.Tahoma7Yellow, CString.de + ": " + item.GetExpiryDate(), PanelX + 8, CenterOffset += 12, 0);
                         }
                         else
                         {
-                            if ((width = mFont.Tahoma7.getWidth(CString.de + ": " + item.e()) + 10) > ItemTextWidth && !CCanvas.IsHighResolution)
+                            if ((width = mFont.Tahoma7.getWidth(CString.de + ": " + item.GetRemainingText()) + 10) > ItemTextWidth && !CCanvas.IsHighResolution)
                             {
                                 ItemTextWidth = width;
                             }
-                            this.DrawWrappedText(g, mFont.Tahoma7Yellow, CString.de + ": " + item.e(), PanelX + 8, CenterOffset += 12, 0);
+                            this.DrawWrappedText(g, mFont.Tahoma7Yellow, CString.de + ": " + item.GetRemainingText(), PanelX + 8, CenterOffset += 12, 0);
                         }
                         GameScr.LineCount++;
                     }
@@ -623,34 +623,34 @@ namespace screen
                         this.DrawWrappedText(g, mFont.Tahoma7White, item.info.detail, GameScr.PanelX + 8, CenterOffset += 12, 0);
                         GameScr.LineCount++;
                     }
-                    // Only the first positive buy price is shown, in the order muaXu, muaYen,
-                    // muaLuong, and only when one of i()..n() holds. When g() is true or Category
-                    // is 37, the sell price banYen is shown instead.
-                    if (!item.g() && item.Category != 37)
+                    // Only the first positive buy price is shown, in the order BuyCoin, BuyYen,
+                    // muaLuong, and only when one of IsBuffKind()..IsFragmentKind() holds. When IsConsumableType() is true or KindCode
+                    // is 37, the sell price SellYen is shown instead.
+                    if (!item.IsConsumableType() && item.KindCode != 37)
                     {
-                        if (item.i() || item.j() || item.k() || item.l() || item.m() || item.n())
+                        if (item.IsBuffKind() || item.IsCraftKind() || item.IsCardKind() || item.IsBadgeKind() || item.IsMaskKind() || item.IsFragmentKind())
                         {
-                            if (item.muaXu > 0)
+                            if (item.BuyCoin > 0)
                             {
-                                // n() items phrase the muaXu price with dh instead of dg, and only
+                                // IsFragmentKind() items phrase the BuyCoin price with dh instead of dg, and only
                                 // this variant may widen the panel.
-                                if (item.n())
+                                if (item.IsFragmentKind())
                                 {
-                                    if ((width = mFont.Tahoma7.getWidth(CString.getString(CString.dh, NinjaUtil.FormatThousands(Convert.ToString(item.muaXu)))) + 10) > ItemTextWidth && !CCanvas.IsHighResolution)
+                                    if ((width = mFont.Tahoma7.getWidth(CString.getString(CString.dh, NinjaUtil.FormatThousands(Convert.ToString(item.BuyCoin)))) + 10) > ItemTextWidth && !CCanvas.IsHighResolution)
                                     {
                                         ItemTextWidth = width;
                                     }
-                                    mFont.Tahoma7Yellow.drawString(g, CString.getString(CString.dh, NinjaUtil.FormatThousands(Convert.ToString(item.muaXu))), PanelX + 8, CenterOffset += 12, 0);
+                                    mFont.Tahoma7Yellow.drawString(g, CString.getString(CString.dh, NinjaUtil.FormatThousands(Convert.ToString(item.BuyCoin))), PanelX + 8, CenterOffset += 12, 0);
                                 }
                                 else
                                 {
-                                    mFont.Tahoma7Yellow.drawString(g, CString.getString(CString.dg, NinjaUtil.FormatThousands(Convert.ToString(item.muaXu))), PanelX + 8, CenterOffset += 12, 0);
+                                    mFont.Tahoma7Yellow.drawString(g, CString.getString(CString.dg, NinjaUtil.FormatThousands(Convert.ToString(item.BuyCoin))), PanelX + 8, CenterOffset += 12, 0);
                                 }
                                 GameScr.LineCount++;
                             }
-                            else if (item.muaYen > 0)
+                            else if (item.BuyYen > 0)
                             {
-                                mFont.Tahoma7Yellow.drawString(g, CString.getString(CString.di, NinjaUtil.FormatThousands(Convert.ToString(item.muaYen))), PanelX + 8, CenterOffset += 12, 0);
+                                mFont.Tahoma7Yellow.drawString(g, CString.getString(CString.di, NinjaUtil.FormatThousands(Convert.ToString(item.BuyYen))), PanelX + 8, CenterOffset += 12, 0);
                                 GameScr.LineCount++;
                             }
                             else if (item.muaLuong > 0)
@@ -662,11 +662,11 @@ namespace screen
                     }
                     else
                     {
-                        mFont.Tahoma7Yellow.drawString(g, CString.getString(CString.df, NinjaUtil.FormatThousands(Convert.ToString(item.banYen))), PanelX + 8, CenterOffset += 12, 0);
+                        mFont.Tahoma7Yellow.drawString(g, CString.getString(CString.df, NinjaUtil.FormatThousands(Convert.ToString(item.SellYen))), PanelX + 8, CenterOffset += 12, 0);
                         GameScr.LineCount++;
                     }
                     // For id 33 the row shows level + 1, not the raw level.
-                    if (item.info.id == 33)
+                    if (item.info.Kind == 33)
                     {
                         mFont.Tahoma7Yellow.drawString(g, CString.by + ": " + (item.level + 1), PanelX + 8, CenterOffset += 12, 0);
                         GameScr.LineCount++;
@@ -678,63 +678,63 @@ namespace screen
                         mFont.Tahoma7Blue1.drawString(g, CString.eG[item.property], GameScr.PanelX + 8, CenterOffset += 12, 0);
                         ++GameScr.LineCount;
                     }
-                    // This check uses hanSD != 0, while the expiry row above uses hanSD > 0, so a
-                    // negative hanSD still lists options.
-                    if (item.hanSD != 0L && item.b2 != null && item.b2.size() > 0)
+                    // This check uses ExpireMillis != 0, while the expiry row above uses ExpireMillis > 0, so a
+                    // negative ExpireMillis still lists options.
+                    if (item.ExpireMillis != 0L && item.Options != null && item.Options.size() > 0)
                     {
                         bool setShown = false;
                         bool upgradeShown = false;
                         int optionIndex = 0;
-                        while (optionIndex < item.b2.size())
+                        while (optionIndex < item.Options.size())
                         {
-                            HitLabel option = item.b2.elementAt(optionIndex);
+                            HitLabel option = item.Options.elementAt(optionIndex);
                             // The set header is written once, before the first option with c == 2.
                             // Its text comes from info.id 0–9 in pairs; other ids get the bare
                             // header.
-                            if (!setShown && option.Value.c == 2)
+                            if (!setShown && option.Value.Amount == 2)
                             {
                                 setShown = true;
                                 String setText = CString.fJ[0] + ": ";
-                                if (item.info.id == 1)
+                                if (item.info.Kind == 1)
                                 {
                                     // The set bonus reads SelectedItem.property, not
                                     // item.property, so a previewed level keeps the real item's
                                     // value.
-                                    setText = setText + CString.fI[(int)item.info.id] + "(" + CString.fK[SelectedItem.property] + ")";
+                                    setText = setText + CString.fI[(int)item.info.Kind] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
-                                else if (item.info.id == 0)
+                                else if (item.info.Kind == 0)
                                 {
                                     setText = setText + CString.fI[6] + "(" + CString.fK[SelectedItem.property] + "), " + CString.fI[5] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
-                                else if (item.info.id == 6)
+                                else if (item.info.Kind == 6)
                                 {
                                     setText = setText + CString.fI[0] + "(" + CString.fK[SelectedItem.property] + "), " + CString.fI[5] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
-                                else if (item.info.id == 5)
+                                else if (item.info.Kind == 5)
                                 {
                                     setText = setText + CString.fI[0] + "(" + CString.fK[SelectedItem.property] + "), " + CString.fI[6] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
-                                else if (item.info.id == 2)
+                                else if (item.info.Kind == 2)
                                 {
                                     setText = setText + CString.fI[8] + "(" + CString.fK[SelectedItem.property] + "), " + CString.fI[7] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
-                                else if (item.info.id == 8)
+                                else if (item.info.Kind == 8)
                                 {
                                     setText = setText + CString.fI[2] + "(" + CString.fK[SelectedItem.property] + "), " + CString.fI[7] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
-                                else if (item.info.id == 7)
+                                else if (item.info.Kind == 7)
                                 {
                                     setText = setText + CString.fI[2] + "(" + CString.fK[SelectedItem.property] + "), " + CString.fI[8] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
-                                else if (item.info.id == 4)
+                                else if (item.info.Kind == 4)
                                 {
                                     setText = setText + CString.fI[3] + "(" + CString.fK[SelectedItem.property] + "), " + CString.fI[9] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
-                                else if (item.info.id == 3)
+                                else if (item.info.Kind == 3)
                                 {
                                     setText = setText + CString.fI[4] + "(" + CString.fK[SelectedItem.property] + "), " + CString.fI[9] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
-                                else if (item.info.id == 9)
+                                else if (item.info.Kind == 9)
                                 {
                                     setText = setText + CString.fI[4] + "(" + CString.fK[SelectedItem.property] + "), " + CString.fI[3] + "(" + CString.fK[SelectedItem.property] + ")";
                                 }
@@ -747,7 +747,7 @@ namespace screen
                             }
                             // The upgrade header is written once, before the first option with c
                             // from 3 to 7.
-                            if (!upgradeShown && option.Value.c > 2 && option.Value.c < 8)
+                            if (!upgradeShown && option.Value.Amount > 2 && option.Value.Amount < 8)
                             {
                                 upgradeShown = true;
                                 mFont.Tahoma7White.drawString(g, CString.fJ[1], GameScr.PanelX + 8, CenterOffset += 12, 0);
@@ -781,10 +781,10 @@ namespace screen
                                 }
                                 this.DrawWrappedText(g, mFont.Tahoma7Blue1, text, GameScr.PanelX + 8, CenterOffset += 12, 0);
                             }
-                            else if (option.Value.c == 0)
+                            else if (option.Value.Amount == 0)
                             {
                                 String text;
-                                if (item.h())
+                                if (item.IsUsableKind())
                                 {
                                     text = option.BuildRangeText();
                                 }
@@ -794,10 +794,10 @@ namespace screen
                                 }
                                 this.DrawWrappedText(g, mFont.Tahoma7Blue1, text, GameScr.PanelX + 8, CenterOffset += 12, 0);
                             }
-                            else if (option.Value.c == 1)
+                            else if (option.Value.Amount == 1)
                             {
                                 String text;
-                                if (item.h())
+                                if (item.IsUsableKind())
                                 {
                                     text = option.BuildRangeText();
                                 }
@@ -807,12 +807,12 @@ namespace screen
                                 }
                                 this.DrawWrappedText(g, mFont.Tahoma7Green, text, GameScr.PanelX + 8, CenterOffset += 12, 0);
                             }
-                            else if (option.Value.c == 8)
+                            else if (option.Value.Amount == 8)
                             {
                                 if (option.Value.index == 85)
                                 {
                                     String text;
-                                    if (item.h())
+                                    if (item.IsUsableKind())
                                     {
                                         text = option.BuildRangeText();
                                     }
@@ -820,20 +820,20 @@ namespace screen
                                     {
                                         // Option 85 fills the "#" in its template with Hits,
                                         // unless h() asks for the range text.
-                                        text = NinjaUtil.ReplaceAll(option.Value.b, "#", Convert.ToString(option.Hits));
+                                        text = NinjaUtil.ReplaceAll(option.Value.Label, "#", Convert.ToString(option.Hits));
                                     }
                                     this.DrawWrappedText(g, mFont.Tahoma7Yellow, text, GameScr.PanelX + 8, CenterOffset += 12, 0);
                                 }
                                 else
                                 {
-                                    item.h();
+                                    item.IsUsableKind();
                                     this.DrawWrappedText(g, mFont.Tahoma7BBlue, option.BuildRangeText(), GameScr.PanelX + 8, CenterOffset += 12, 0);
                                 }
                             }
-                            else if (option.Value.c == 2 && item.Category == 5 && option.Param == 1 || option.Value.c == 3 && item.level >= 4 || option.Value.c == 4 && item.level >= 8 || option.Value.c == 5 && item.level >= 12 || option.Value.c == 6 && item.level >= 14 || option.Value.c == 7 && item.level >= 16)
+                            else if (option.Value.Amount == 2 && item.KindCode == 5 && option.Hits == 1 || option.Value.Amount == 3 && item.level >= 4 || option.Value.Amount == 4 && item.level >= 8 || option.Value.Amount == 5 && item.level >= 12 || option.Value.Amount == 6 && item.level >= 14 || option.Value.Amount == 7 && item.level >= 16)
                             {
                                 String text;
-                                if (item.h())
+                                if (item.IsUsableKind())
                                 {
                                     text = option.BuildRangeText();
                                 }
@@ -846,7 +846,7 @@ namespace screen
                             else
                             {
                                 String text;
-                                if (item.h())
+                                if (item.IsUsableKind())
                                 {
                                     text = option.BuildRangeText();
                                 }
@@ -870,7 +870,7 @@ namespace screen
                             // this is shown.
                             mFont.Tahoma7Red.drawString(g, NinjaUtil.FormatThousands(this.AmountTexts[select]) + " " + CString.ew, GameScr.PanelX + 8, CenterOffset += 12, 0);
                         }
-                        if (item.info.id >= 0 && item.info.id <= 9)
+                        if (item.info.Kind >= 0 && item.info.Kind <= 9)
                         {
                             mFont.Tahoma7Yellow.drawString(g, CString.hN, GameScr.PanelX + 8, CenterOffset += 12, 0);
                         }

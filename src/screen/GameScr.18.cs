@@ -362,7 +362,7 @@ namespace screen
 						// instead.
 						if (GameScr.BagItems.size() == 0)
 						{
-							model.MenuController.GetInstance().GetSelected().a(model.CString.fA);
+							model.MenuController.GetInstance().GetSelected().AddWrappedText(model.CString.fA);
 							return;
 						}
 						network.GameService.GetInstance().SendStringOpMinus20(var1);
@@ -378,7 +378,7 @@ namespace screen
 						// An empty giaToc blocks this channel and shows fF instead.
 						if (player.Char.myChar().giaToc.Equals(""))
 						{
-							model.MenuController.GetInstance().GetSelected().a(model.CString.fF);
+							model.MenuController.GetInstance().GetSelected().AddWrappedText(model.CString.fF);
 							return;
 						}
 						network.GameService.GetInstance().SendStringOpMinus19(var1);

@@ -59,7 +59,7 @@ namespace screen
 					}
 					// The server is told about whatever now sits in the slot, whether it was just
 					// placed or swapped in.
-					network.GameService.GetInstance().SendByteAndByteOp42(GameScr.aI_Renamed_Field.n_Renamed_Field, GameScr.aI_Renamed_Field.index);
+					network.GameService.GetInstance().SendByteAndByteOp42(GameScr.aI_Renamed_Field.KindCode, GameScr.aI_Renamed_Field.index);
 				}
 				else
 				{
@@ -207,7 +207,7 @@ namespace screen
 			if (GameScr.ItemCodes != null)
 			{
 				Item item = new Item();
-				item.info = ItemManager.a(GameScr.ItemCodes[GameScr.select]);
+				item.info = ItemManager.Find(GameScr.ItemCodes[GameScr.select]);
 				this.SelectItem(38, item);
 			}
 		}
@@ -229,7 +229,7 @@ namespace screen
 				{
 					if (this.SortByValue == 1)
 					{
-						if (GameScr.aE_Renamed_Field[i].b < GameScr.aE_Renamed_Field[j].b)
+						if (GameScr.aE_Renamed_Field[i].Price < GameScr.aE_Renamed_Field[j].Price)
 						{
 							ItemStand itemStand = GameScr.aE_Renamed_Field[i];
 							GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
@@ -238,7 +238,7 @@ namespace screen
 					}
 					else if (this.SortByValue == 2)
 					{
-						if (GameScr.aE_Renamed_Field[i].b > GameScr.aE_Renamed_Field[j].b)
+						if (GameScr.aE_Renamed_Field[i].Price > GameScr.aE_Renamed_Field[j].Price)
 						{
 							ItemStand itemStand = GameScr.aE_Renamed_Field[i];
 							GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
@@ -247,9 +247,9 @@ namespace screen
 					}
 					if (this.SortByName == 1)
 					{
-						if (!GameScr.aE_Renamed_Field[i].a.info.name.Equals(GameScr.aE_Renamed_Field[j].a.info.name))
+						if (!GameScr.aE_Renamed_Field[i].Stored.info.name.Equals(GameScr.aE_Renamed_Field[j].Stored.info.name))
 						{
-							if (string.CompareOrdinal(GameScr.aE_Renamed_Field[i].a.info.name, GameScr.aE_Renamed_Field[j].a.info.name) > 0)
+							if (string.CompareOrdinal(GameScr.aE_Renamed_Field[i].Stored.info.name, GameScr.aE_Renamed_Field[j].Stored.info.name) > 0)
 							{
 								ItemStand itemStand = GameScr.aE_Renamed_Field[i];
 								GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
@@ -257,7 +257,7 @@ namespace screen
 							}
 						}
 					}
-					else if (this.SortByName == 2 && !GameScr.aE_Renamed_Field[i].a.info.name.Equals(GameScr.aE_Renamed_Field[j].a.info.name) && string.CompareOrdinal(GameScr.aE_Renamed_Field[i].a.info.name, GameScr.aE_Renamed_Field[j].a.info.name) < 0)
+					else if (this.SortByName == 2 && !GameScr.aE_Renamed_Field[i].Stored.info.name.Equals(GameScr.aE_Renamed_Field[j].Stored.info.name) && string.CompareOrdinal(GameScr.aE_Renamed_Field[i].Stored.info.name, GameScr.aE_Renamed_Field[j].Stored.info.name) < 0)
 					{
 						ItemStand itemStand = GameScr.aE_Renamed_Field[i];
 						GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
@@ -265,14 +265,14 @@ namespace screen
 					}
 					if (this.SortByLevel == 1)
 					{
-						if (GameScr.aE_Renamed_Field[i].a.info.lvRequire < GameScr.aE_Renamed_Field[j].a.info.lvRequire)
+						if (GameScr.aE_Renamed_Field[i].Stored.info.lvRequire < GameScr.aE_Renamed_Field[j].Stored.info.lvRequire)
 						{
 							ItemStand itemStand = GameScr.aE_Renamed_Field[i];
 							GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
 							GameScr.aE_Renamed_Field[j] = itemStand;
 						}
 					}
-					else if (this.SortByLevel == 2 && GameScr.aE_Renamed_Field[i].a.info.lvRequire > GameScr.aE_Renamed_Field[j].a.info.lvRequire)
+					else if (this.SortByLevel == 2 && GameScr.aE_Renamed_Field[i].Stored.info.lvRequire > GameScr.aE_Renamed_Field[j].Stored.info.lvRequire)
 					{
 						ItemStand itemStand = GameScr.aE_Renamed_Field[i];
 						GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
@@ -288,7 +288,7 @@ namespace screen
 			v.addElement(new Command(CString.hv, 150411));
 			v.addElement(new Command(CString.hx, 150412));
 			v.addElement(new Command(CString.hw, 150413));
-			CCanvas.MenuScreen.a(v);
+			CCanvas.MenuScreen.Open(v);
 		}
 
 		private static void ShowConfirmMenu()
@@ -296,7 +296,7 @@ namespace screen
 			ElementVector<Command> v = new ElementVector<Command>();
 			v.addElement(new Command(CString.aa, 15041));
 			v.addElement(new Command(CString.ap, 15042));
-			CCanvas.MenuScreen.a(v);
+			CCanvas.MenuScreen.Open(v);
 		}
 
 		private void ReturnMovingItem()
@@ -313,7 +313,7 @@ namespace screen
 			if (item != null)
 			{
 				// Items with either the g or the o flag set are refused with eb.
-				if (!item.g_Renamed_Field && !item.o_Renamed_Field)
+				if (!item.IsPreview && !item.IsLocked)
 				{
 					if (GameScr.CraftItem == null)
 					{
@@ -339,7 +339,7 @@ namespace screen
 			ElementVector<Command> v = new ElementVector<Command>();
 			v.addElement(new Command(CString.ap, 140191));
 			v.addElement(new Command(CString.aq, 140192));
-			CCanvas.MenuScreen.a(v);
+			CCanvas.MenuScreen.Open(v);
 		}
 
 		private static void ShowOkCancelMenu()
@@ -347,19 +347,19 @@ namespace screen
 			ElementVector<Command> v = new ElementVector<Command>();
 			v.addElement(new Command(CString.W, null, 120081, null));
 			v.addElement(new Command(CString.X, null, 12007, null));
-			CCanvas.MenuScreen.a(v);
+			CCanvas.MenuScreen.Open(v);
 		}
 
 		private void ShowMapChangeDialog()
 		{
 			if (this.MapMode == 1)
 			{
-				CCanvas.TextDialog.a(CString.hh, CString.hg);
-				CCanvas.TextDialog.a(CString.hd, new Command(CString.D, CCanvas.GetInstance(), 8882, null), new Command(CString.Y, null, 120071, null), 0, 0);
+				CCanvas.TextDialog.SetTitles(CString.hh, CString.hg);
+				CCanvas.TextDialog.Setup(CString.hd, new Command(CString.D, CCanvas.GetInstance(), 8882, null), new Command(CString.Y, null, 120071, null), 0, 0);
 				return;
 			}
-			CCanvas.TextDialog.a(CString.hi, CString.hj);
-			CCanvas.TextDialog.a(CString.he, new Command(CString.D, CCanvas.GetInstance(), 8882, null), new Command(CString.au, null, 120072, null), 0, 0);
+			CCanvas.TextDialog.SetTitles(CString.hi, CString.hj);
+			CCanvas.TextDialog.Setup(CString.he, new Command(CString.D, CCanvas.GetInstance(), 8882, null), new Command(CString.au, null, 120072, null), 0, 0);
 		}
 
 		public static void RemoveEntryByName(string text)
@@ -391,14 +391,14 @@ namespace screen
 			ElementVector<Command> v = new ElementVector<Command>();
 			v.addElement(new Command(CString.gp[0] + ": " + (GameScr.cM_Renamed_Field ? CString.N : CString.M), 140071));
 			v.addElement(new Command(CString.gq, 140072));
-			CCanvas.MenuScreen.a(v);
+			CCanvas.MenuScreen.Open(v);
 		}
 
 		private static void ShowAutoPickToggle()
 		{
 			ElementVector<Command> myVT = new ElementVector<Command>();
 			myVT.addElement(new Command(CString.gp[0] + ": " + (GameScr.cM_Renamed_Field ? CString.N : CString.M), 140071));
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private static void ShowSettingsMenu()
@@ -406,7 +406,7 @@ namespace screen
 			ElementVector<Command> myVT = new ElementVector<Command>();
 			myVT.addElement(new Command(CString.gv, 110441));
 			myVT.addElement(new Command(CString.gp[0] + ": " + (GameScr.cM_Renamed_Field ? CString.N : CString.M), 140071));
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private static void ShowTradeRoleMenu()
@@ -426,7 +426,7 @@ namespace screen
 				myVT.addElement(new Command(CString.gW, 11000674));
 				myVT.addElement(new Command(CString.gV, 11000673));
 			}
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private static void ShowConfirmPair()
@@ -434,7 +434,7 @@ namespace screen
 			ElementVector<Command> myVT = new ElementVector<Command>();
 			myVT.addElement(new Command(CString.ga, 110471));
 			myVT.addElement(new Command(CString.gl[4], 1100061));
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private static void SendCraftRequest()
@@ -463,20 +463,20 @@ namespace screen
 				}
 				myVT.addElement(new Command(CString.fV[10] + ": " + (GameScr.AutoSellOn ? CString.N : CString.M), 11000665));
 			}
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private static void ShowNearbyPlayerMenu()
 		{
 			PartyMember member = GameScr.NearbyPlayers.elementAt(GameScr.CursorRow);
 			// The player's own name gets no menu.
-			if (member != null && !Char.myChar().name.Equals(member.d))
+			if (member != null && !Char.myChar().name.Equals(member.Name))
 			{
 				ElementVector<Command> myVT = new ElementVector<Command>();
-				myVT.addElement(new Command(CString.fV[6], 1108041, member.d));
-				myVT.addElement(new Command(CString.at, 12002, member.d));
-				myVT.addElement(new Command(CString.gr[2], 110803, member.d));
-				CCanvas.MenuScreen.a(myVT);
+				myVT.addElement(new Command(CString.fV[6], 1108041, member.Name));
+				myVT.addElement(new Command(CString.at, 12002, member.Name));
+				myVT.addElement(new Command(CString.gr[2], 110803, member.Name));
+				CCanvas.MenuScreen.Open(myVT);
 			}
 		}
 
@@ -490,16 +490,16 @@ namespace screen
 			{
 				myVT.addElement(new Command(CString.gf, 110451));
 			}
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private static void ShowFriendMenu()
 		{
 			FriendEntry friend = GameScr.FriendList.elementAt(GameScr.CursorRow);
 			ElementVector<Command> myVT = new ElementVector<Command>();
-			myVT.addElement(new Command(CString.gn[1], 140091, friend.d));
-			myVT.addElement(new Command(CString.gn[2], 140092, friend.d));
-			CCanvas.MenuScreen.a(myVT);
+			myVT.addElement(new Command(CString.gn[1], 140091, friend.Text));
+			myVT.addElement(new Command(CString.gn[2], 140092, friend.Text));
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private void SendFriendRequest()
@@ -510,11 +510,11 @@ namespace screen
 				return;
 			}
 			FriendEntry friend = GetSelectedItem();
-			if (friend == null || friend.d.Equals(""))
+			if (friend == null || friend.Text.Equals(""))
 			{
 				return;
 			}
-			network.GameService.GetInstance().SendStringAndByteOp93(friend.d, 0);
+			network.GameService.GetInstance().SendStringAndByteOp93(friend.Text, 0);
 			GameScr.IsStepActive = false;
 			GameScr.gI().ClearState();
 		}
@@ -527,52 +527,52 @@ namespace screen
 			if (Char.myChar().ae == 4)
 			{
 				// No member actions are added for entries whose c is 4.
-				if (friend.c != 4)
+				if (friend.PosY != 4)
 				{
-					if (friend.c == 3 || friend.c == 2)
+					if (friend.PosY == 3 || friend.PosY == 2)
 					{
-						myVT.addElement(new Command(CString.gJ, 140093, friend.d));
+						myVT.addElement(new Command(CString.gJ, 140093, friend.Text));
 					}
 					else
 					{
-						myVT.addElement(new Command(CString.gI, 14009, friend.d));
+						myVT.addElement(new Command(CString.gI, 14009, friend.Text));
 					}
 					// On maps 98 and 104, gp[7] with 140096 replaces gp[6] with 140095.
 					if (Maps.TileMap.mapID == 98 || Maps.TileMap.mapID == 104)
 					{
-						myVT.addElement(new Command(CString.gp[7], 140096, friend.d));
+						myVT.addElement(new Command(CString.gp[7], 140096, friend.Text));
 					}
 					else
 					{
-						myVT.addElement(new Command(CString.gp[6], 140095, friend.d));
+						myVT.addElement(new Command(CString.gp[6], 140095, friend.Text));
 					}
-					myVT.addElement(new Command(CString.gK, 140094, friend.d));
+					myVT.addElement(new Command(CString.gK, 140094, friend.Text));
 				}
 				myVT.addElement(new Command(CString.R, 14007));
 			}
 			else if (Char.myChar().ae == 3)
 			{
-				if (friend.c != 4 && !friend.d.Equals(Char.myChar().name))
+				if (friend.PosY != 4 && !friend.Text.Equals(Char.myChar().name))
 				{
-					myVT.addElement(new Command(CString.gK, 140094, friend.d));
+					myVT.addElement(new Command(CString.gK, 140094, friend.Text));
 					if (Maps.TileMap.mapID == 98 || Maps.TileMap.mapID == 104)
 					{
-						myVT.addElement(new Command(CString.gp[7], 140096, friend.d));
+						myVT.addElement(new Command(CString.gp[7], 140096, friend.Text));
 					}
 					else
 					{
-						myVT.addElement(new Command(CString.gp[6], 140095, friend.d));
+						myVT.addElement(new Command(CString.gp[6], 140095, friend.Text));
 					}
 				}
 				myVT.addElement(new Command(CString.R, 14007));
-				myVT.addElement(new Command(CString.gp[1], 14008, friend.d));
+				myVT.addElement(new Command(CString.gp[1], 14008, friend.Text));
 			}
 			else
 			{
 				myVT.addElement(new Command(CString.R, 14007));
-				myVT.addElement(new Command(CString.gp[1], 14008, friend.d));
+				myVT.addElement(new Command(CString.gp[1], 14008, friend.Text));
 			}
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private static bool HasTeleportScroll()
@@ -597,7 +597,7 @@ namespace screen
 			myVT.addElement(new Command(CString.gu, 110791, name));
 			myVT.addElement(new Command(CString.x, 14020, name));
 			myVT.addElement(new Command(CString.gr[2], 110803, name));
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private void StartTrade()
@@ -622,7 +622,7 @@ namespace screen
 			myVT.addElement(new Command(CString.fC[2], 11000663));
 			myVT.addElement(new Command(CString.fC[3], 11000664));
 			myVT.addElement(new Command(CString.fC[4], 11000666));
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private void ClearTarget()
@@ -670,11 +670,11 @@ namespace screen
 		{
 			PartyMember member = GameScr.BagItems.elementAt(GameScr.CursorRow);
 			// Skips empty entries and the player's own character, compared by reference.
-			if (member.f == null || (object)member.f == (object)Char.myChar())
+			if (member.Character == null || (object)member.Character == (object)Char.myChar())
 			{
 				return;
 			}
-			network.GameService.GetInstance().SendStringAndByteOp93(member.f.name, 0);
+			network.GameService.GetInstance().SendStringAndByteOp93(member.Character.name, 0);
 			GameScr.cR_Renamed_Field = false;
 			GameScr.gI().ClearState();
 		}
@@ -684,7 +684,7 @@ namespace screen
 			ElementVector<Command> myVT = new ElementVector<Command>();
 			myVT.addElement(new Command(CString.aa, 110221));
 			myVT.addElement(new Command(CString.ai, 11050));
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private static void ShowDeclineMenu()
@@ -692,12 +692,12 @@ namespace screen
 			ElementVector<Command> myVT = new ElementVector<Command>();
 			myVT.addElement(new Command(CString.aa, 11048));
 			myVT.addElement(new Command(CString.ah, 11049));
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private void PutItemInChest()
 		{
-			if (Char.myChar().bagItems[GameScr.select].info.id != 26 && Char.myChar().bagItems[GameScr.select].info.index != 455 && Char.myChar().bagItems[GameScr.select].info.index != 456)
+			if (Char.myChar().bagItems[GameScr.select].info.Kind != 26 && Char.myChar().bagItems[GameScr.select].info.index != 455 && Char.myChar().bagItems[GameScr.select].info.index != 456)
 			{
 				string text;
 				if (Char.myChar().bagItems[GameScr.select].info.index == 457)
@@ -708,11 +708,11 @@ namespace screen
 				{
 					text = CString.ie;
 				}
-				CCanvas.DialogBox.a(text, null, new Command(CString.D, 2), null);
+				CCanvas.DialogBox.SetContent(text, null, new Command(CString.D, 2), null);
 			}
 			else
 			{
-				if (Char.myChar().bagItems[GameScr.select].info.id == 26 && Char.myChar().bagItems[GameScr.select].info.index < 10)
+				if (Char.myChar().bagItems[GameScr.select].info.Kind == 26 && Char.myChar().bagItems[GameScr.select].info.index < 10)
 				{
 					CCanvas.ShowMessage(CString.ih);
 					return;
@@ -725,7 +725,7 @@ namespace screen
 				// id 26 items are left out of both the template match and the count.
 				for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
 				{
-					if (GameScr.ay_Renamed_Field[i] != null && GameScr.ay_Renamed_Field[i].info.id != 26)
+					if (GameScr.ay_Renamed_Field[i] != null && GameScr.ay_Renamed_Field[i].info.Kind != 26)
 					{
 						num = GameScr.ay_Renamed_Field[i].info.index;
 						num2++;
@@ -737,7 +737,7 @@ namespace screen
 					{
 						// Items with id 26 always go to slot 12, whichever empty slot was found.
 						// An item already there goes back to the bag slot given by its own index.
-						if (Char.myChar().bagItems[GameScr.select].info.id == 26)
+						if (Char.myChar().bagItems[GameScr.select].info.Kind == 26)
 						{
 							if (GameScr.ay_Renamed_Field[12] == null)
 							{
@@ -770,7 +770,7 @@ namespace screen
 						return;
 					}
 				}
-				CCanvas.DialogBox.a(CString.ej, null, new Command(CString.D, 2), null);
+				CCanvas.DialogBox.SetContent(CString.ej, null, new Command(CString.D, 2), null);
 			}
 			// Reached only after line 676 or 733 filled the dialog; the successful paths return
 			// earlier.
@@ -781,9 +781,9 @@ namespace screen
 		{
 			// Only id 26 items are accepted here. They take the first empty slot, without the
 			// slot-12 rule of PutItemInChest.
-			if (Char.myChar().bagItems[GameScr.select].info.id != 26)
+			if (Char.myChar().bagItems[GameScr.select].info.Kind != 26)
 			{
-				CCanvas.DialogBox.a(CString.ec, null, new Command(CString.D, 2), null);
+				CCanvas.DialogBox.SetContent(CString.ec, null, new Command(CString.D, 2), null);
 				CCanvas.ActiveDialog = CCanvas.DialogBox;
 				return;
 			}
@@ -798,7 +798,7 @@ namespace screen
 					return;
 				}
 			}
-			CCanvas.DialogBox.a(CString.ej, null, new Command(CString.D, 2), null);
+			CCanvas.DialogBox.SetContent(CString.ej, null, new Command(CString.D, 2), null);
 			CCanvas.ActiveDialog = CCanvas.DialogBox;
 		}
 
@@ -827,7 +827,7 @@ namespace screen
 					break;
 				}
 			}
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private static void ShowChestMenuSecond()
@@ -842,7 +842,7 @@ namespace screen
 					break;
 				}
 			}
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 
 		private void UseBagItem()
@@ -851,9 +851,9 @@ namespace screen
 			{
 				if (GameScr.IsMenuOpen)
 				{
-					if (!Char.myChar().bagItems[GameScr.select].Eqiup && !Char.myChar().bagItems[GameScr.select].c() && Char.myChar().bagItems[GameScr.select].info.index != 455 && Char.myChar().bagItems[GameScr.select].info.index != 456 && Char.myChar().bagItems[GameScr.select].info.index != 457)
+					if (!Char.myChar().bagItems[GameScr.select].Eqiup && !Char.myChar().bagItems[GameScr.select].IsSpecialGroup() && Char.myChar().bagItems[GameScr.select].info.index != 455 && Char.myChar().bagItems[GameScr.select].info.index != 456 && Char.myChar().bagItems[GameScr.select].info.index != 457)
 					{
-						CCanvas.DialogBox.a(CString.il, null, new Command(CString.D, 2), null);
+						CCanvas.DialogBox.SetContent(CString.il, null, new Command(CString.D, 2), null);
 						CCanvas.ActiveDialog = CCanvas.DialogBox;
 					}
 					else if (Char.myChar().bagItems[GameScr.select].info.index != 455 && Char.myChar().bagItems[GameScr.select].info.index != 456 && Char.myChar().bagItems[GameScr.select].info.index != 457)
@@ -862,7 +862,7 @@ namespace screen
 						int num = 0;
 						// Finds the option whose index is 85. If none matches, itemOption ends up
 						// null and the item is accepted.
-						while (num < Char.myChar().bagItems[GameScr.select].b2.size() && (itemOption = Char.myChar().bagItems[GameScr.select].b2.elementAt(num)).Value.index != 85)
+						while (num < Char.myChar().bagItems[GameScr.select].Options.size() && (itemOption = Char.myChar().bagItems[GameScr.select].Options.elementAt(num)).Value.index != 85)
 						{
 							itemOption = null;
 							num++;
@@ -886,7 +886,7 @@ namespace screen
 								Char.myChar().bagItems[GameScr.aI_Renamed_Field.index] = GameScr.aI_Renamed_Field;
 								GameScr.aI_Renamed_Field = item;
 							}
-							network.GameService.GetInstance().SendByteAndByteOp42(GameScr.aI_Renamed_Field.n_Renamed_Field, GameScr.aI_Renamed_Field.index);
+							network.GameService.GetInstance().SendByteAndByteOp42(GameScr.aI_Renamed_Field.KindCode, GameScr.aI_Renamed_Field.index);
 						}
 					}
 					else
@@ -931,7 +931,7 @@ namespace screen
 					if (GameScr.aI_Renamed_Field != null)
 					{
 						int num = 0;
-						if (GameScr.aI_Renamed_Field.q())
+						if (GameScr.aI_Renamed_Field.IsArmorSlot())
 						{
 							// Sums the first `level` entries of the table that matches the item
 							// kind, so level 3 adds entries 0, 1 and 2. A level above the table
@@ -941,14 +941,14 @@ namespace screen
 								num += GameScr.aX_Renamed_Field[j];
 							}
 						}
-						else if (GameScr.aI_Renamed_Field.r())
+						else if (GameScr.aI_Renamed_Field.IsAccessorySlot())
 						{
 							for (int k = 0; k < GameScr.aI_Renamed_Field.level; k++)
 							{
 								num += GameScr.aY_Renamed_Field[k];
 							}
 						}
-						else if (GameScr.aI_Renamed_Field.s())
+						else if (GameScr.aI_Renamed_Field.IsHelmetSlot())
 						{
 							for (int l = 0; l < GameScr.aI_Renamed_Field.level; l++)
 							{
@@ -968,10 +968,10 @@ namespace screen
 								// Only 24 pieces fit; a value needing more makes this write throw,
 								// and the catch below shows the il dialog.
 								GameScr.aA_Renamed_Field[num2] = new Item();
-								GameScr.aA_Renamed_Field[num2].n_Renamed_Field = 3;
-								GameScr.aA_Renamed_Field[num2].info = ItemManager.a((short)num3);
-								GameScr.aA_Renamed_Field[num2].g_Renamed_Field = GameScr.aI_Renamed_Field.g_Renamed_Field;
-								GameScr.aA_Renamed_Field[num2].hanSD = -1L;
+								GameScr.aA_Renamed_Field[num2].KindCode = 3;
+								GameScr.aA_Renamed_Field[num2].info = ItemManager.Find((short)num3);
+								GameScr.aA_Renamed_Field[num2].IsPreview = GameScr.aI_Renamed_Field.IsPreview;
+								GameScr.aA_Renamed_Field[num2].ExpireMillis = -1L;
 								num -= GameScr.aW_Renamed_Field[num3];
 								num3++;
 								num2++;
@@ -983,13 +983,13 @@ namespace screen
 				}
 				else
 				{
-					CCanvas.DialogBox.a(CString.eh, null, new Command(CString.D, 2), null);
+					CCanvas.DialogBox.SetContent(CString.eh, null, new Command(CString.D, 2), null);
 					CCanvas.ActiveDialog = CCanvas.DialogBox;
 				}
 			}
 			catch (Exception)
 			{
-				CCanvas.DialogBox.a(CString.il, null, new Command(CString.D, 2), null);
+				CCanvas.DialogBox.SetContent(CString.il, null, new Command(CString.D, 2), null);
 				CCanvas.ActiveDialog = CCanvas.DialogBox;
 			}
 		}
@@ -1002,7 +1002,7 @@ namespace screen
 			{
 				myVT.addElement(new Command(CString.bZ, 111031));
 			}
-			CCanvas.MenuScreen.a(myVT);
+			CCanvas.MenuScreen.Open(myVT);
 		}
 	}
 }

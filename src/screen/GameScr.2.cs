@@ -6,10 +6,10 @@ namespace screen
 	{
 		public override void input()
 		{
-			if (!Game3.CCanvas.MenuScreen.c2 && !screen.Notice.IsCountingDown)
+			if (!Game3.CCanvas.MenuScreen.IsActive && !screen.Notice.IsCountingDown)
 			{
 				int i;
-				if (Game3.CCanvas.HasPointerEvents && !screen.ChatScreen.GetInstance().IsOpen && !Game3.CCanvas.MenuScreen.c2)
+				if (Game3.CCanvas.HasPointerEvents && !screen.ChatScreen.GetInstance().IsOpen && !Game3.CCanvas.MenuScreen.IsActive)
 				{
 					int clickedIndex = -1;
 					if (Game3.CCanvas.IsPointerClick)
@@ -82,7 +82,7 @@ namespace screen
 					// Focus is cleared every frame and set again by whichever button the pointer
 					// is over, so the highlight follows the finger.
 					CScreen.SoftKeyFocus = -1;
-					if (Game3.CCanvas.IsPointerInRectStrict(Maps.TileMap.c2_Renamed_Field, Maps.TileMap.MiniMapY, Maps.TileMap.a2_Renamed_Field, Maps.TileMap.b2_Renamed_Field))
+					if (Game3.CCanvas.IsPointerInRectStrict(Maps.TileMap.MiniMapX, Maps.TileMap.MiniMapY, Maps.TileMap.MiniMapWidth, Maps.TileMap.MiniMapHeight))
 					{
 						if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
 						{
@@ -90,7 +90,7 @@ namespace screen
 							handled = true;
 						}
 					}
-					if (Game3.CCanvas.HasPointerEvents && (!Game3.CCanvas.MenuScreen.c2 || !Game3.CCanvas.i_Renamed_Field) && Game3.CCanvas.ActiveDialog == null && effect.ChatEff.instance == null && !Game3.CCanvas.MenuScreen.c2 && !HasActivePanel())
+					if (Game3.CCanvas.HasPointerEvents && (!Game3.CCanvas.MenuScreen.IsActive || !Game3.CCanvas.IsSmallScreen) && Game3.CCanvas.ActiveDialog == null && effect.ChatEff.instance == null && !Game3.CCanvas.MenuScreen.IsActive && !HasActivePanel())
 					{
 						if (Game3.CCanvas.IsPointerInRectStrict(sidePanelX, sidePanelY, 34, 34))
 						{
@@ -108,11 +108,11 @@ namespace screen
 							// sendMa with 0, 1 or 2 on release and clear all pressed keys.
 							if (!player.Char.myChar().maAm)
 							{
-								// With aE2 false, the on-screen pad goes to eH2.a(). The fixed
+								// With aE2 false, the on-screen pad goes to TouchMapper.ProcessTouch(). The fixed
 								// buttons below are used only when it is true.
 								if (!aE2)
 								{
-									eH2.a();
+									TouchMapper.ProcessTouch();
 								}
 								else
 								{
@@ -245,11 +245,11 @@ namespace screen
 							// The skill bar needs at least two skills. It is a horizontal strip of
 							// 30 px slots, or, when h_Renamed_Field is false, also a vertical
 							// column of 25 px slots.
-							if (player.Char.myChar().mySkills.size() >= 2 && (Game3.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], SkillList.Length * 30, 30) || (!Game3.CCanvas.h_Renamed_Field && Game3.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], 30, SkillList.Length * 25))))
+							if (player.Char.myChar().mySkills.size() >= 2 && (Game3.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], SkillList.Length * 30, 30) || (!Game3.CCanvas.IsLargeScreen && Game3.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], 30, SkillList.Length * 25))))
 							{
 								if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
 								{
-									if (!Game3.CCanvas.h_Renamed_Field)
+									if (!Game3.CCanvas.IsLargeScreen)
 									{
 										// The slot comes from the press offset. Example:
 										// horizontal bar, PressX 95 with the bar starting at 35
@@ -301,7 +301,7 @@ namespace screen
 									// from y. For example, a boss at x 200 with width 40 and
 									// height 60 is hit between x 180 and 220, and between y-60 and
 									// y.
-									if (boss.IsOnScreen() && Game3.CCanvas.a(boss.x - boss.width / 2, boss.y - boss.h_Renamed_Field, boss.width, boss.h_Renamed_Field) && Game3.CCanvas.isPointerJustRelease)
+									if (boss.IsOnScreen() && Game3.CCanvas.IsPointerInRect(boss.x - boss.width / 2, boss.y - boss.h_Renamed_Field, boss.width, boss.h_Renamed_Field) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = boss;
 										player.Char.myChar().q2();
@@ -315,7 +315,7 @@ namespace screen
 								while (i < npcVector.size())
 								{
 									player.NonPlayerCharacter npc = npcVector.elementAt(i);
-									if (npc.m2() && Game3.CCanvas.a(npc.x - npc.ag / 2, npc.y - npc.aG2, npc.ag, npc.aG2) && Game3.CCanvas.isPointerJustRelease)
+									if (npc.m2() && Game3.CCanvas.IsPointerInRect(npc.x - npc.ag / 2, npc.y - npc.aG2, npc.ag, npc.aG2) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = null;
 										player.Char.myChar().q2();
@@ -331,7 +331,7 @@ namespace screen
 								while (i < charVector.size())
 								{
 									player.Char character = charVector.elementAt(i);
-									if (character.m2() && !character.v2() && Game3.CCanvas.a(character.x - character.ag / 2, character.y - character.aG2, character.ag, character.aG2) && Game3.CCanvas.isPointerJustRelease)
+									if (character.m2() && !character.v2() && Game3.CCanvas.IsPointerInRect(character.x - character.ag / 2, character.y - character.aG2, character.ag, character.aG2) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = null;
 										player.Char.myChar().q2();
@@ -349,7 +349,7 @@ namespace screen
 									// Dropped items have no size of their own, so they use a fixed
 									// 24x24 box centred over the item and extending above its
 									// position.
-									if (Game3.CCanvas.a(itemRoi.x - 12, itemRoi.y - 24, 24, 24) && Game3.CCanvas.isPointerJustRelease)
+									if (Game3.CCanvas.IsPointerInRect(itemRoi.x - 12, itemRoi.y - 24, 24, 24) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = null;
 										player.Char.myChar().q2();
@@ -768,7 +768,7 @@ namespace screen
 							}
 							RefreshItemCommands();
 						}
-						if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.ActiveDialog == null && !Game3.CCanvas.MenuScreen.c2)
+						if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.ActiveDialog == null && !Game3.CCanvas.MenuScreen.IsActive)
 						{
 							int itemCount = 0;
 							if (cR_Renamed_Field)
@@ -1285,7 +1285,7 @@ namespace screen
 					Game3.CCanvas.ClearKeyPressed();
 					Game3.CCanvas.ClearKeyHold();
 				}
-				as_Renamed();
+				HandleTabInput();
 				if (cQ_Renamed_Field)
 				{
 					if (cG_Renamed_Field == 0)
@@ -1363,11 +1363,11 @@ namespace screen
 					}
 					if (chat.ChatField.Text.Equals(""))
 					{
-						chat.BackCommand.a_Renamed_Field = model.CString.D;
+						chat.BackCommand.Caption = model.CString.D;
 					}
 					else
 					{
-						chat.BackCommand.a_Renamed_Field = model.CString.S;
+						chat.BackCommand.Caption = model.CString.S;
 					}
 					Game3.CCanvas.keyAsciiPress = 0;
 				}
@@ -1379,7 +1379,7 @@ namespace screen
 					Game3.CCanvas.ClearKeyHold();
 					return;
 				}
-				if (!Game3.CCanvas.MenuScreen.c2 && !HasBlockingOverlay() && !player.Char.w2)
+				if (!Game3.CCanvas.MenuScreen.IsActive && !HasBlockingOverlay() && !player.Char.w2)
 				{
 					if (Game3.CCanvas.keyHold[10])
 					{
@@ -1698,7 +1698,7 @@ namespace screen
 						}
 						else
 						{
-							dg();
+							HandleMagicCodeKeys();
 						}
 						// Typed '1' to '5' (ASCII 49 to 53) fire hotkey slots em[0] to em[4]. An
 						// empty slot does nothing but still sets cD_Renamed_Field. Any other

@@ -17,11 +17,11 @@ namespace screen {
         /// </summary>
         private void UseSelectedBagItem() {
             if (Char.myChar().bagItems[select].Eqiup) {
-                if (Char.myChar().bagItems[select].info.lvRequire >= 10 && Char.myChar().bagItems[select].info.id < 10) {
+                if (Char.myChar().bagItems[select].info.lvRequire >= 10 && Char.myChar().bagItems[select].info.Kind < 10) {
                     // An item whose level has already reached p() is refused before any slot
                     // changes.
-                    if (Char.myChar().bagItems[select].level >= Char.myChar().bagItems[select].p()) {
-                        CCanvas.DialogBox.a(CString.eg, null, new Command(CString.D, 2), null);
+                    if (Char.myChar().bagItems[select].level >= Char.myChar().bagItems[select].GetRequiredTier()) {
+                        CCanvas.DialogBox.SetContent(CString.eg, null, new Command(CString.D, 2), null);
                         CCanvas.ActiveDialog = CCanvas.DialogBox;
                         return;
                     }
@@ -38,20 +38,20 @@ namespace screen {
                     this.BuildSoftKeys();
                     return;
                 }
-                CCanvas.DialogBox.a(CString.ef, null, new Command(CString.D, 2), null);
+                CCanvas.DialogBox.SetContent(CString.ef, null, new Command(CString.D, 2), null);
                 CCanvas.ActiveDialog = CCanvas.DialogBox;
                 return;
-            } else if (Char.myChar().bagItems[select].info.id != 26 && Char.myChar().bagItems[select].info.id != 28) {
-                CCanvas.DialogBox.a(CString.ed, null, new Command(CString.D, 2), null);
+            } else if (Char.myChar().bagItems[select].info.Kind != 26 && Char.myChar().bagItems[select].info.Kind != 28) {
+                CCanvas.DialogBox.SetContent(CString.ed, null, new Command(CString.D, 2), null);
                 CCanvas.ActiveDialog = CCanvas.DialogBox;
                 return;
             }
             // At most one id 28 item sits among the materials. A second one swaps with the first,
             // which goes back to its bag slot. This path returns without rebuilding the soft keys.
-            if (Char.myChar().bagItems[select].info.id == 28) {
+            if (Char.myChar().bagItems[select].info.Kind == 28) {
                 int i = 0;
                 while (i < MaterialItems.Length) {
-                    if (MaterialItems[i] != null && MaterialItems[i].info.id == 28) {
+                    if (MaterialItems[i] != null && MaterialItems[i].info.Kind == 28) {
                         Item item2 = Char.myChar().bagItems[select];
                         Char.myChar().bagItems[select] = null;
                         Char.myChar().bagItems[MaterialItems[i].index] = MaterialItems[i];
@@ -72,7 +72,7 @@ namespace screen {
                     return;
                 }
             }
-            CCanvas.DialogBox.a(CString.ej, null, new Command(CString.D, 2), null);
+            CCanvas.DialogBox.SetContent(CString.ej, null, new Command(CString.D, 2), null);
             CCanvas.ActiveDialog = CCanvas.DialogBox;
         }
 
@@ -110,7 +110,7 @@ namespace screen {
                 return;
             } else {
                 if (Char.myChar().bagItems[select].info.index != 269 && Char.myChar().bagItems[select].info.index != 270 && Char.myChar().bagItems[select].info.index != 271) {
-                    CCanvas.DialogBox.a(CString.ee, null, new Command(CString.D, 2), null);
+                    CCanvas.DialogBox.SetContent(CString.ee, null, new Command(CString.D, 2), null);
                     CCanvas.ActiveDialog = CCanvas.DialogBox;
                     return;
                 }
@@ -162,7 +162,7 @@ namespace screen {
                     }
                 }
             }
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private void ShowSlotMenu() {
@@ -180,7 +180,7 @@ namespace screen {
                     vt.addElement(new Command(CString.bZ, 140131));
                 }
             }
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private void ShowPackMenu() {
@@ -192,14 +192,14 @@ namespace screen {
                     break;
                 }
             }
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowItemConfirmMenu(Item item) {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.ap, 110921, (object) item));
             vt.addElement(new Command(CString.aq, 110922, (object) item));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ToggleSelectionMode() {
@@ -229,27 +229,27 @@ namespace screen {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.ap, 110851));
             vt.addElement(new Command(CString.aq, 110852));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowSecondConfirmMenu() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.bb, 110841));
             vt.addElement(new Command(CString.bc, 110842));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowOkMenu() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.ey, 110821));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowTwoChoiceMenu() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.hm[0], 110811));
             vt.addElement(new Command(CString.hm[1], 110812));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowFriendOptionsMenu(string url) {
@@ -259,18 +259,18 @@ namespace screen {
             vt.addElement(new Command(CString.gr[2], 110803, (object) url));
             vt.addElement(new Command(CString.fV[7], 12002, (object) url));
             vt.addElement(new Command(CString.fV[6], 110804));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowTwoChoiceMenuB() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.bb, 140011));
             vt.addElement(new Command(CString.bc, 140012));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowInvitePrompt(string url) {
-            CCanvas.a(CString.gx, new Command(CString.ae, 1107921, (object) url), new Command(CString.ar, 1));
+            CCanvas.ShowMenuDialog(CString.gx, new Command(CString.ae, 1107921, (object) url), new Command(CString.ar, 1));
         }
 
         private static void ShowSelectedModelMenu() {
@@ -288,7 +288,7 @@ namespace screen {
                 vt.addElement(new Command(CString.x, 14020, (object) entry.Name));
                 vt.addElement(new Command(CString.S, 110792, (object) entry.Name));
             }
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private void SendSelectedEntry(sbyte w) {
@@ -325,11 +325,11 @@ namespace screen {
             vt.addElement(new Command(CString.gu, 11076, (object) entry.Name));
             vt.addElement(new Command(CString.x, 14020, (object) entry.Name));
             vt.addElement(new Command(CString.S, 11077, (object) entry.Name));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowConfirmPrompt(string url) {
-            CCanvas.a(CString.gx, new Command(CString.ae, 110771, (object) url), new Command(CString.ar, 1));
+            CCanvas.ShowMenuDialog(CString.gx, new Command(CString.ae, 110771, (object) url), new Command(CString.ar, 1));
         }
 
         private void ClearPendingSelection() {
@@ -354,18 +354,18 @@ namespace screen {
             vt.addElement(new Command(CString.al, 110721));
             vt.addElement(new Command(CString.am, 110722));
             vt.addElement(new Command(CString.an, 110723));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowStatusMenu(PartyMember member) {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.gb, 110701));
-            if (!member.e) {
+            if (!member.IsNew) {
                 vt.addElement(new Command(CString.gd, 110702));
             } else {
                 vt.addElement(new Command(CString.ge, 110703));
             }
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private void ClearPendingSelectionAndRefresh() {
@@ -416,7 +416,7 @@ namespace screen {
         /// shows eN. Only 1..numb reaches the confirm prompt.
         /// </summary>
         private static void PromptItemQuantity(Item item) {
-            string text = CCanvas.InputDialog.a_Renamed_Field.Text;
+            string text = CCanvas.InputDialog.Field.Text;
             if (text.Trim().Equals("")) {
                 return;
             }
@@ -438,15 +438,15 @@ namespace screen {
                 return;
             }
             CCanvas.ResetDialogInput();
-            CCanvas.a(CString.eD, new Command(CString.ae, 11058, (object) item), new Command(CString.ar, 1));
+            CCanvas.ShowMenuDialog(CString.eD, new Command(CString.ae, 11058, (object) item), new Command(CString.ar, 1));
         }
 
         private static void PromptTransferItem(Item item) {
-            string text = CCanvas.InputDialog.a_Renamed_Field.Text;
+            string text = CCanvas.InputDialog.Field.Text;
             // Blank input shows the eI dialog here, unlike the other amount prompts, which just
             // reset.
             if (text.Trim().Equals("")) {
-                CCanvas.DialogBox.a(CString.eI, null, new Command(CString.D, 1), null);
+                CCanvas.DialogBox.SetContent(CString.eI, null, new Command(CString.D, 1), null);
                 CCanvas.ActiveDialog = CCanvas.DialogBox;
                 return;
             }
@@ -461,7 +461,7 @@ namespace screen {
                 CCanvas.ResetDialogInput();
                 return;
             }
-            GameService.GetInstance().SendByteByteOptionalShort(item.n_Renamed_Field, item.index, num);
+            GameService.GetInstance().SendByteByteOptionalShort(item.KindCode, item.index, num);
             CCanvas.ResetDialogInput();
         }
 
@@ -483,7 +483,7 @@ namespace screen {
             {
                 vt.addElement(new Command(CString.fH[3][i], 110531, (object) item));
             }
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowToggleMenu() {
@@ -491,7 +491,7 @@ namespace screen {
             // Each label gets M or N appended, depending on its flag.
             vt.addElement(new Command(CString.gG + (MenuController.c_Renamed_Field ? CString.M : CString.N), 120061));
             vt.addElement(new Command(CString.gH + (MenuController.d_Renamed_Field ? CString.M : CString.N), 120062));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowListMenu() {
@@ -504,7 +504,7 @@ namespace screen {
             }
             vt.addElement(new Command(CString.hk, 12006));
             vt.addElement(new Command(CString.hl, 12008));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
             IsListMenuOpen = true;
         }
 
@@ -530,39 +530,39 @@ namespace screen {
                 left = new Command(CString.at, 12005);
             }
             // Only type 2 logs get a center command, and it carries the log itself.
-            if (log.a_Renamed_Field == 2) {
+            if (log.Id == 2) {
                 center = new Command(CString.E, 120051, (object) log);
             }
             ChatScreen.GetInstance().MenuCommand = null;
             Subtitle = log.Name;
             ChatLines = log.Lines;
             MenuController.GetInstance().RemoveLabel(log.Name);
-            if (log.a_Renamed_Field == 1) {
+            if (log.Id == 1) {
                 MenuController.IsNarrowLayout = false;
             }
-            if (log.a_Renamed_Field == 4) {
+            if (log.Id == 4) {
                 MenuController.IsWideLayout = false;
             }
-            this.RefreshLayout();
+            this.ScrollChatToBottom();
         }
 
         private void ShowStatusMessage() {
             ChatLog log = MenuController.GetInstance().GetSelected();
             // The log type 0..4 picks the chat title; type 2 uses the log's own name. Any other
             // value opens nothing.
-            if (log.a_Renamed_Field == 0) {
+            if (log.Id == 0) {
                 ChatScreen.GetInstance().Open(CString.gC[0]);
             }
-            if (log.a_Renamed_Field == 1) {
+            if (log.Id == 1) {
                 ChatScreen.GetInstance().Open(CString.gD[0]);
             }
-            if (log.a_Renamed_Field == 2) {
+            if (log.Id == 2) {
                 ChatScreen.GetInstance().Open(log.Name);
             }
-            if (log.a_Renamed_Field == 3) {
+            if (log.Id == 3) {
                 ChatScreen.GetInstance().Open(CString.gE[0]);
             }
-            if (log.a_Renamed_Field == 4) {
+            if (log.Id == 4) {
                 ChatScreen.GetInstance().Open(CString.gF[0]);
             }
         }
@@ -595,7 +595,7 @@ namespace screen {
             }
             PartyMember member;
             if ((member = NearbyPlayers.elementAt(CursorRow)) != null) {
-                GameService.GetInstance().SendStringOp23(member.d);
+                GameService.GetInstance().SendStringOp23(member.Name);
             }
         }
 
@@ -617,7 +617,7 @@ namespace screen {
         }
 
         private static void SendXuDepositRequest() {
-            string text = CCanvas.InputDialog.a_Renamed_Field.Text;
+            string text = CCanvas.InputDialog.Field.Text;
             if (text.Trim().Equals("")) {
                 CCanvas.ResetDialogInput();
                 return;
@@ -649,7 +649,7 @@ namespace screen {
         /// xu 300 and add 200 to DepositedXu.
         /// </summary>
         private void DepositXu() {
-            string text = CCanvas.InputDialog.a_Renamed_Field.Text;
+            string text = CCanvas.InputDialog.Field.Text;
             if (text.Trim().Equals("")) {
                 CCanvas.ResetDialogInput();
                 return;
@@ -675,7 +675,7 @@ namespace screen {
         }
 
         private static void WithdrawXuGui() {
-            string text = CCanvas.InputDialog.a_Renamed_Field.Text;
+            string text = CCanvas.InputDialog.Field.Text;
             if (text.Trim().Equals("")) {
                 CCanvas.ResetDialogInput();
                 return;
@@ -705,7 +705,7 @@ namespace screen {
             vt.addElement(new Command(CString.gk[0], 11000651));
             vt.addElement(new Command(CString.gk[1], 11000652));
             vt.addElement(new Command(CString.gk[3], 11000653));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void doTinhNang() {
@@ -715,7 +715,7 @@ namespace screen {
             vt.addElement(new Command(CString.gl[1], 1100063));
             vt.addElement(new Command(CString.gl[2], 1100064));
             vt.addElement(new Command(CString.gl[0], 1100065));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private void RunRightCommand() {
@@ -808,7 +808,7 @@ namespace screen {
         }
 
         private static void ShowExitConfirm() {
-            CCanvas.a(CString.bA, new Command(CString.ae, 1100041), new Command(CString.ar, 1));
+            CCanvas.ShowMenuDialog(CString.bA, new Command(CString.ae, 1100041), new Command(CString.ar, 1));
         }
 
         private static void ShowHelpMenu() {
@@ -816,7 +816,7 @@ namespace screen {
             vt.addElement(new Command(CString.fY[1], 110381));
             vt.addElement(new Command(CString.fY[2], 110382));
             vt.addElement(new Command(CString.fY[3], 110383));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void SendRefreshRequest() {
@@ -892,10 +892,10 @@ namespace screen {
         }
 
         private void MoveItemToStorage() {
-            // Items with g_Renamed_Field cannot be traded. Others fill the first free TradeItems
+            // Items with IsPreview cannot be traded. Others fill the first free TradeItems
             // slot. When all slots are full, dialog ei is shown.
-            if (Char.myChar().bagItems[select].g_Renamed_Field) {
-                CCanvas.DialogBox.a(CString.ea, null, new Command(CString.D, 2), null);
+            if (Char.myChar().bagItems[select].IsPreview) {
+                CCanvas.DialogBox.SetContent(CString.ea, null, new Command(CString.D, 2), null);
                 CCanvas.ActiveDialog = CCanvas.DialogBox;
                 return;
             }
@@ -908,7 +908,7 @@ namespace screen {
                     return;
                 }
             }
-            CCanvas.DialogBox.a(CString.ei, null, new Command(CString.D, 2), null);
+            CCanvas.DialogBox.SetContent(CString.ei, null, new Command(CString.D, 2), null);
             CCanvas.ActiveDialog = CCanvas.DialogBox;
         }
 
@@ -916,7 +916,7 @@ namespace screen {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(this.centerCommand);
             vt.addElement(this.ConfirmCommand);
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private void ShowConditionalMenu() {
@@ -927,7 +927,7 @@ namespace screen {
             } else if (ReadyState == 1 && PartnerReadyState > 0 && ReadyTime - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L) {
                 vt.addElement(this.confirmReadyCommand);
             }
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ProcessSelectedGift() {
@@ -937,17 +937,17 @@ namespace screen {
                 // gtinh 2 fits any character. Any other gtinh must equal cd2. The level check
                 // comes only after this test passes.
                 if (item.info.gtinh != 2 && item2.info.gtinh != Char.myChar().cd2) {
-                    CCanvas.DialogBox.a(CString.fa, null, new Command(CString.D, 1), null);
+                    CCanvas.DialogBox.SetContent(CString.fa, null, new Command(CString.D, 1), null);
                     CCanvas.ActiveDialog = CCanvas.DialogBox;
                 } else if (item2.info.lvRequire > Char.myChar().level) {
-                    CCanvas.DialogBox.a(CString.fc, null, new Command(CString.D, 1), null);
+                    CCanvas.DialogBox.SetContent(CString.fc, null, new Command(CString.D, 1), null);
                     CCanvas.ActiveDialog = CCanvas.DialogBox;
                 } else {
                     // Equipment, or items where c() is true, and without g_Renamed_Field stop at
                     // the confirm prompt and are not used directly.
-                    if (item2.Eqiup || item2.c()) {
-                        if (!item2.g_Renamed_Field) {
-                            CCanvas.a(CString.eC, new Command(CString.ae, 11051, (object) null), new Command(CString.ar, 1));
+                    if (item2.Eqiup || item2.IsSpecialGroup()) {
+                        if (!item2.IsPreview) {
+                            CCanvas.ShowMenuDialog(CString.eC, new Command(CString.ae, 11051, (object) null), new Command(CString.ar, 1));
                             return;
                         }
                     }
@@ -955,11 +955,11 @@ namespace screen {
                     // text dialog, and every other item is used through UseBagPotion(select).
                     if (item2.info.index != 35 && item2.info.index != 37) {
                         if (item2.info.index == 514) {
-                            CCanvas.TextDialog.a("Đến: ", "Lời chúc: ");
-                            CCanvas.TextDialog.a("Chúc tết", new Command(CString.D, (IActionListener) CCanvas.instance, 8882, (object) null), new Command("Gửi", (IActionListener) CCanvas.instance, 1608, (object) null), 0, 0);
+                            CCanvas.TextDialog.SetTitles("Đến: ", "Lời chúc: ");
+                            CCanvas.TextDialog.Setup("Chúc tết", new Command(CString.D, (IActionListener) CCanvas.instance, 8882, (object) null), new Command("Gửi", (IActionListener) CCanvas.instance, 1608, (object) null), 0, 0);
                         } else if (item2.info.index == 515) {
-                            CCanvas.TextDialog.a("Đến: ", "Lời chúc: ");
-                            CCanvas.TextDialog.a("Chúc tết", new Command(CString.D, (IActionListener) CCanvas.instance, 8882, (object) null), new Command("Gử\u00ADi", (IActionListener) CCanvas.instance, 16081, (object) null), 0, 0);
+                            CCanvas.TextDialog.SetTitles("Đến: ", "Lời chúc: ");
+                            CCanvas.TextDialog.Setup("Chúc tết", new Command(CString.D, (IActionListener) CCanvas.instance, 8882, (object) null), new Command("Gử\u00ADi", (IActionListener) CCanvas.instance, 16081, (object) null), 0, 0);
                         } else {
                             GameService.GetInstance().UseBagPotion(select);
                         }
@@ -970,7 +970,7 @@ namespace screen {
                         }
                         vt.addElement(new Command(CString.fH[3][0], 11053, (object) item2));
                         vt.addElement(new Command(CString.fH[4][0], 11054));
-                        CCanvas.MenuScreen.a(vt);
+                        CCanvas.MenuScreen.Open(vt);
                     }
                 }
             } catch (Exception) {
@@ -981,14 +981,14 @@ namespace screen {
             // Only stacks of more than one can be split. The bag index travels as a string in the
             // command argument.
             if (Char.myChar().bagItems[select] != null && Char.myChar().bagItems[select].numb > 1) {
-                CCanvas.InputDialog.a(CString.hf, new Command(CString.au, (IActionListener) CCanvas.instance, 88835, (object) Convert.ToString(select)), 1);
+                CCanvas.InputDialog.Show(CString.hf, new Command(CString.au, (IActionListener) CCanvas.instance, 88835, (object) Convert.ToString(select)), 1);
             }
         }
 
         private static void RequestSelectedItemAction() {
             if (Char.myChar().bagItems[select] != null) {
-                // Items with g_Renamed_Field show a banner instead of sending the request.
-                if (Char.myChar().bagItems[select].g_Renamed_Field) {
+                // Items with IsPreview show a banner instead of sending the request.
+                if (Char.myChar().bagItems[select].IsPreview) {
                     ScrollBanner.Show(CString.fO);
                     return;
                 }
@@ -1018,28 +1018,28 @@ namespace screen {
                 vt.addElement(this.splitCommand);
             }
             vt.addElement(new Command(CString.aa, 110221));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowReplyMenuA() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.ap, 140221));
             vt.addElement(new Command(CString.aq, 140222));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowReplyMenuB() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.ap, 110201));
             vt.addElement(new Command(CString.aq, 110202));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
 
         private static void ShowReplyMenuC() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.ap, 110181));
             vt.addElement(new Command(CString.aq, 110182));
-            CCanvas.MenuScreen.a(vt);
+            CCanvas.MenuScreen.Open(vt);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace screen {
             ElementVector<Command> v = new ElementVector<Command>();
             v.addElement(new Command(CString.ap, 130021));
             v.addElement(new Command(CString.aq, 130022));
-            CCanvas.MenuScreen.a(v);
+            CCanvas.MenuScreen.Open(v);
         }
 
 		private static void  ShowReplyMenu2()
@@ -36,7 +36,7 @@ namespace screen {
             ElementVector<Command> v = new ElementVector<Command>();
             v.addElement(new Command(CString.ap, 110161));
             v.addElement(new Command(CString.aq, 110162));
-            CCanvas.MenuScreen.a(v);
+            CCanvas.MenuScreen.Open(v);
         }
 
 		private static void  ShowReplyMenu3()
@@ -44,7 +44,7 @@ namespace screen {
             ElementVector<Command> v = new ElementVector<Command>();
             v.addElement(new Command(CString.ap, 110141));
             v.addElement(new Command(CString.aq, 110142));
-            CCanvas.MenuScreen.a(v);
+            CCanvas.MenuScreen.Open(v);
         }
 
 		private static void  ShowReplyMenu4()
@@ -52,7 +52,7 @@ namespace screen {
             ElementVector<Command> v = new ElementVector<Command>();
             v.addElement(new Command(CString.ap, 110121));
             v.addElement(new Command(CString.aq, 110122));
-            CCanvas.MenuScreen.a(v);
+            CCanvas.MenuScreen.Open(v);
         }
 
 		private static void  ShowReplyMenu5()
@@ -60,7 +60,7 @@ namespace screen {
             ElementVector<Command> v = new ElementVector<Command>();
             v.addElement(new Command(CString.ap, 110101));
             v.addElement(new Command(CString.aq, 110102));
-            CCanvas.MenuScreen.a(v);
+            CCanvas.MenuScreen.Open(v);
         }
 
 		private static void  ShowReplyMenu6()
@@ -68,7 +68,7 @@ namespace screen {
             ElementVector<Command> v = new ElementVector<Command>();
             v.addElement(new Command(CString.ap, 110081));
             v.addElement(new Command(CString.aq, 110082));
-            CCanvas.MenuScreen.a(v);
+            CCanvas.MenuScreen.Open(v);
         }
 
 		private static void  ShowReplyMenu7()
@@ -76,14 +76,14 @@ namespace screen {
             ElementVector<Command> v = new ElementVector<Command>();
             v.addElement(new Command(CString.ap, 110051));
             v.addElement(new Command(CString.aq, 110052));
-            CCanvas.MenuScreen.a(v);
+            CCanvas.MenuScreen.Open(v);
         }
 
         private static void UseTabItem(sbyte tab)
         {
             Item item = GetItemByTab(tab);
             // Sends the item's n_Renamed_Field and index with a fixed 1.
-            GameService.GetInstance().SendByteByteOptionalShort(item.n_Renamed_Field, item.index, 1);
+            GameService.GetInstance().SendByteByteOptionalShort(item.KindCode, item.index, 1);
         }
 
         private void ShowSellPromptForTab(sbyte tab)
@@ -94,7 +94,7 @@ namespace screen {
         private void SelectTabItem(sbyte tab)
         {
             Item item = GetItemByTab(tab);
-            this.SelectItem(item.n_Renamed_Field, item);
+            this.SelectItem(item.KindCode, item);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace screen {
         /// </summary>
         private static void SubmitSlotAmount()
         {
-            string text = CCanvas.InputDialog.a_Renamed_Field.Text;
+            string text = CCanvas.InputDialog.Field.Text;
             if (text.Trim().Equals(""))
             {
                 CCanvas.ShowMessage(CString.el);
@@ -138,7 +138,7 @@ namespace screen {
 
         private static void SubmitSkillAmount()
         {
-            string text = CCanvas.InputDialog.a_Renamed_Field.Text;
+            string text = CCanvas.InputDialog.Field.Text;
             if (text.Trim().Equals(""))
             {
                 CCanvas.ShowMessage(CString.el);
@@ -168,7 +168,7 @@ namespace screen {
 
         private static void SubmitTextInput()
         {
-            string text = CCanvas.InputDialog.a_Renamed_Field.Text;
+            string text = CCanvas.InputDialog.Field.Text;
             if (text.Trim().Equals(""))
             {
                 CCanvas.ShowMessage(CString.eq);
@@ -228,14 +228,14 @@ namespace screen {
                             // rows get the normal fill.
                             if (CursorRow == i)
                             {
-                                g.setColor(UiPainter.b_Renamed_Field);
+                                g.setColor(UiPainter.HighlightColor);
                                 g.fillRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                                 g.setColor(16777215);
                                 g.drawRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             }
                             else
                             {
-                                g.setColor(UiPainter.a_Renamed_Field);
+                                g.setColor(UiPainter.PanelColor);
                                 g.fillRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
                                 g.setColor(13932896);
                                 g.drawRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
@@ -269,7 +269,7 @@ namespace screen {
         {
             short data = 1;
             // The confirm command carries action 1700 with data 1 back to CCanvas.
-            CCanvas.InputDialog.a(CString.e, new Command(CString.f, CCanvas.instance, 1700, data), 1);
+            CCanvas.InputDialog.Show(CString.e, new Command(CString.f, CCanvas.instance, 1700, data), 1);
         }
 
         public void ShowCountdownDialog(string title, short seconds, string heading, short percent, string fraction, short count, string body, string note, sbyte kind)
@@ -491,7 +491,7 @@ namespace screen {
                     else if (line.StartsWith("c7"))
                     {
                         line = line.Substring(2);
-                        font = mFont.b2_Renamed_Field;
+                        font = mFont.Tahoma7;
                     }
                     else if (line.StartsWith("c8"))
                     {
@@ -908,10 +908,10 @@ namespace screen {
 
         public static int SecondaryIndex;
         public static sbyte DialogType;
-        public static int DataVersion = 0;
-        public static int MapVersion = 0;
-        public static int SkillVersion = 0;
-        public static int ItemVersion = 0;
+        public static byte DataVersion = 0;
+        public static byte MapVersion = 0;
+        public static byte SkillVersion = 0;
+        public static byte ItemVersion = 0;
         public static ElementVector<MapTile> PendingTasksA = new ElementVector<MapTile>();
         public static ElementVector<MapTile> PendingTasksB = new ElementVector<MapTile>();
         public static ElementVector<MapTile> PendingTasksC = new ElementVector<MapTile>();
@@ -953,6 +953,15 @@ namespace screen {
             labelState = new int[5];
             labels = new string[5];
             labelColors = new int[8];
+            // Two effect slots; -1 marks a free slot (see TrySetEffect).
+            effectState = new int[2];
+            effectValue = new int[2];
+            effectX = new int[2];
+            effectY = new int[2];
+            for (int i = 0; i < 2; i++)
+            {
+                effectState[i] = -1;
+            }
             // Every label state starts at -1.
             for (int i = 0; i < 5; i++)
             {
@@ -981,8 +990,27 @@ namespace screen {
                 this.region = region;
             }
 
+            /// <summary>
+            /// Walks to the zone keeper (NPC 13) when it is on this map, asks the server for
+            /// zone region and waits until the new zone's map has been read.
+            /// </summary>
             public void Run()
             {
+                try
+                {
+                    NonPlayerCharacter npc = GameScr.gI().getNPCNear(13);
+                    if (npc != null)
+                    {
+                        Char.myChar().moveTo(npc.x, npc.y);
+                        SupportClass.ThreadClass.Sleep(5L);
+                    }
+                    GameService.GetInstance().SendTwoByteValues(region, -1);
+                    MessageHandler.waitMap();
+                }
+                catch (Exception ex)
+                {
+                    SupportClass.WriteStackTrace(ex);
+                }
             }
         }
     }

@@ -26,7 +26,7 @@ namespace screen
             {
                 for (int i = 0; i < player.Char.myChar().bagItems.Length; i++)
                 {
-                    if (player.Char.myChar().bagItems[i] != null && player.Char.myChar().bagItems[i].info.id == 17)
+                    if (player.Char.myChar().bagItems[i] != null && player.Char.myChar().bagItems[i].info.Kind == 17)
                     {
                         screen.ScrollBanner.Show(model.CString.fS);
                         return;
@@ -56,7 +56,7 @@ namespace screen
                 // so Seconds - (now - Amount) is the time left. Example: Seconds 30 with Amount 25
                 // s ago leaves 5, which is at least 2, so the warning is skipped. With 1 s left
                 // the loop goes on and the bag check runs.
-                if (effect.Template.a == 21 && effect.Seconds - (now - effect.Amount) >= 2)
+                if (effect.Template.Id == 21 && effect.Seconds - (now - effect.Amount) >= 2)
                 {
                     return;
                 }
@@ -66,7 +66,7 @@ namespace screen
             {
                 for (i = 0; i < player.Char.myChar().bagItems.Length; i++)
                 {
-                    if (player.Char.myChar().bagItems[i] != null && player.Char.myChar().bagItems[i].info.id == 16)
+                    if (player.Char.myChar().bagItems[i] != null && player.Char.myChar().bagItems[i].info.Kind == 16)
                     {
                         screen.ScrollBanner.Show(model.CString.fS);
                         return;
@@ -160,11 +160,11 @@ namespace screen
                                         {
                                             if (dx > player.Char.myChar().actSkill.RangeX || dy > player.Char.myChar().actSkill.RangeY || player.Char.myChar().y < player.Char.myChar().actBossTD.y - 10)
                                             {
-                                                // The walk target is offset 12 px by the boss p2
-                                                // value. Example: boss x 200 with p2 -1 gives a
+                                                // The walk target is offset 12 px by the boss facing
+                                                // value. Example: boss x 200 with facing -1 gives a
                                                 // target x of 188. The player's own y is kept, so
                                                 // only x changes.
-                                                player.Char.myChar().myMove = new player.MoveAct(player.Char.myChar().actBossTD.x + (int)player.Char.myChar().actBossTD.p2 * 12, (int)player.Char.myChar().y);
+                                                player.Char.myChar().myMove = new player.MoveAct(player.Char.myChar().actBossTD.x + (int)player.Char.myChar().actBossTD.facing * 12, (int)player.Char.myChar().y);
                                                 CCanvas.ClearKeyPressed();
                                                 CCanvas.ClearKeyHold();
                                             }
@@ -306,7 +306,7 @@ namespace screen
                                                     }
                                                 }
                                                 commands.addElement(new Command(CString.fV[3], 110396));
-                                                CCanvas.MenuScreen.a(commands);
+                                                CCanvas.MenuScreen.Open(commands);
                                             }
                                             this.cD_Renamed_Field = false;
                                         }
@@ -428,7 +428,7 @@ namespace screen
                     {
                         ElementVector<Command> bossCommands = new ElementVector<Command>();
                         bossCommands.addElement(new Command(model.CString.io, 151301));
-                        CCanvas.MenuScreen.a(bossCommands);
+                        CCanvas.MenuScreen.Open(bossCommands);
                         return;
                     }
                     // Boss index 144 on map 130 is also answered with a menu instead of a skill.
@@ -437,7 +437,7 @@ namespace screen
                     {
                         ElementVector<Command> mapCommands = new ElementVector<Command>();
                         mapCommands.addElement(new Command(model.CString.is_Renamed, 151301));
-                        CCanvas.MenuScreen.a(mapCommands);
+                        CCanvas.MenuScreen.Open(mapCommands);
                         return;
                     }
                     // ChatBoxes is indexed by the active skill id, so every id that can reach here
@@ -636,7 +636,7 @@ namespace screen
                     // c, f, g, b, then d. Two entries without e are never swapped with each other.
                     if (GameScr.cM_Renamed_Field && !GameScr.cN_Renamed_Field)
                     {
-                        if (other.e && !current.e)
+                        if (other.IsActive && !current.IsActive)
                         {
                             model.FriendEntry temp = other;
                             other = current;
@@ -646,9 +646,9 @@ namespace screen
                         }
                         else
                         {
-                            if (other.e && current.e)
+                            if (other.IsActive && current.IsActive)
                             {
-                                if (other.c > current.c)
+                                if (other.PosY > current.PosY)
                                 {
                                     model.FriendEntry temp = other;
                                     other = current;
@@ -658,9 +658,9 @@ namespace screen
                                 }
                                 else
                                 {
-                                    if (other.c == current.c)
+                                    if (other.PosY == current.PosY)
                                     {
-                                        if (other.f > current.f)
+                                        if (other.Value > current.Value)
                                         {
                                             model.FriendEntry temp = other;
                                             other = current;
@@ -670,9 +670,9 @@ namespace screen
                                         }
                                         else
                                         {
-                                            if (current.f == other.f)
+                                            if (current.Value == other.Value)
                                             {
-                                                if (other.g > current.g)
+                                                if (other.Extra > current.Extra)
                                                 {
                                                     model.FriendEntry temp = other;
                                                     other = current;
@@ -682,9 +682,9 @@ namespace screen
                                                 }
                                                 else
                                                 {
-                                                    if (current.g == other.g)
+                                                    if (current.Extra == other.Extra)
                                                     {
-                                                        if (other.b > current.b)
+                                                        if (other.PosX > current.PosX)
                                                         {
                                                             model.FriendEntry temp = other;
                                                             other = current;
@@ -694,7 +694,7 @@ namespace screen
                                                         }
                                                         else
                                                         {
-                                                            if (current.b == other.b && string.CompareOrdinal(current.d, other.d) > 0)
+                                                            if (current.PosX == other.PosX && string.CompareOrdinal(current.Text, other.Text) > 0)
                                                             {
                                                                 model.FriendEntry temp = other;
                                                                 other = current;
@@ -721,7 +721,7 @@ namespace screen
                             // mode, so an equal-c pair with different b stays as it is.
                             if (GameScr.cM_Renamed_Field)
                             {
-                                if (other.e && !current.e)
+                                if (other.IsActive && !current.IsActive)
                                 {
                                     model.FriendEntry temp = other;
                                     other = current;
@@ -731,9 +731,9 @@ namespace screen
                                 }
                                 else
                                 {
-                                    if (other.e && current.e)
+                                    if (other.IsActive && current.IsActive)
                                     {
-                                        if (other.g > current.g)
+                                        if (other.Extra > current.Extra)
                                         {
                                             model.FriendEntry temp = other;
                                             other = current;
@@ -743,9 +743,9 @@ namespace screen
                                         }
                                         else
                                         {
-                                            if (current.g == other.g)
+                                            if (current.Extra == other.Extra)
                                             {
-                                                if (other.f > current.f)
+                                                if (other.Value > current.Value)
                                                 {
                                                     model.FriendEntry temp = other;
                                                     other = current;
@@ -755,9 +755,9 @@ namespace screen
                                                 }
                                                 else
                                                 {
-                                                    if (current.f == other.f)
+                                                    if (current.Value == other.Value)
                                                     {
-                                                        if (other.c > current.c)
+                                                        if (other.PosY > current.PosY)
                                                         {
                                                             model.FriendEntry temp = other;
                                                             other = current;
@@ -767,7 +767,7 @@ namespace screen
                                                         }
                                                         else
                                                         {
-                                                            if (other.c == current.c && current.b == other.b && string.CompareOrdinal(current.d, other.d) > 0)
+                                                            if (other.PosY == current.PosY && current.PosX == other.PosX && string.CompareOrdinal(current.Text, other.Text) > 0)
                                                             {
                                                                 model.FriendEntry temp = other;
                                                                 other = current;
@@ -787,7 +787,7 @@ namespace screen
                             {
                                 // With cN set and cM clear, there is no e grouping: g, f, c, then
                                 // d when b is equal.
-                                if (other.g > current.g)
+                                if (other.Extra > current.Extra)
                                 {
                                     model.FriendEntry temp = other;
                                     other = current;
@@ -797,9 +797,9 @@ namespace screen
                                 }
                                 else
                                 {
-                                    if (current.g == other.g)
+                                    if (current.Extra == other.Extra)
                                     {
-                                        if (other.f > current.f)
+                                        if (other.Value > current.Value)
                                         {
                                             model.FriendEntry temp = other;
                                             other = current;
@@ -809,9 +809,9 @@ namespace screen
                                         }
                                         else
                                         {
-                                            if (current.f == other.f)
+                                            if (current.Value == other.Value)
                                             {
-                                                if (other.c > current.c)
+                                                if (other.PosY > current.PosY)
                                                 {
                                                     model.FriendEntry temp = other;
                                                     other = current;
@@ -821,7 +821,7 @@ namespace screen
                                                 }
                                                 else
                                                 {
-                                                    if (other.c == current.c && current.b == other.b && string.CompareOrdinal(current.d, other.d) > 0)
+                                                    if (other.PosY == current.PosY && current.PosX == other.PosX && string.CompareOrdinal(current.Text, other.Text) > 0)
                                                     {
                                                         model.FriendEntry temp = other;
                                                         other = current;
@@ -840,7 +840,7 @@ namespace screen
                         {
                             // Reached only with both flags clear: c, f, g, b, then d, with no e
                             // grouping.
-                            if (other.c > current.c)
+                            if (other.PosY > current.PosY)
                             {
                                 model.FriendEntry temp = other;
                                 other = current;
@@ -850,9 +850,9 @@ namespace screen
                             }
                             else
                             {
-                                if (other.c == current.c)
+                                if (other.PosY == current.PosY)
                                 {
-                                    if (other.f > current.f)
+                                    if (other.Value > current.Value)
                                     {
                                         model.FriendEntry temp = other;
                                         other = current;
@@ -862,9 +862,9 @@ namespace screen
                                     }
                                     else
                                     {
-                                        if (current.f == other.f)
+                                        if (current.Value == other.Value)
                                         {
-                                            if (other.g > current.g)
+                                            if (other.Extra > current.Extra)
                                             {
                                                 model.FriendEntry temp = other;
                                                 other = current;
@@ -874,9 +874,9 @@ namespace screen
                                             }
                                             else
                                             {
-                                                if (current.g == other.g)
+                                                if (current.Extra == other.Extra)
                                                 {
-                                                    if (other.b > current.b)
+                                                    if (other.PosX > current.PosX)
                                                     {
                                                         model.FriendEntry temp = other;
                                                         other = current;
@@ -886,7 +886,7 @@ namespace screen
                                                     }
                                                     else
                                                     {
-                                                        if (current.b == other.b && string.CompareOrdinal(current.d, other.d) > 0)
+                                                        if (current.PosX == other.PosX && string.CompareOrdinal(current.Text, other.Text) > 0)
                                                         {
                                                             model.FriendEntry temp = other;
                                                             other = current;

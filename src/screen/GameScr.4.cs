@@ -15,7 +15,7 @@ namespace screen
             int i;
             // Shake adds a random -7..7 px each frame and ends after 21 frames. The clamping below
             // runs only when not shaking, so a shake can push the camera past the map bounds.
-            if (ShakeTime != 0 && !CCanvas.a_Renamed_Field)
+            if (ShakeTime != 0 && !CCanvas.IsLowGraphics)
             {
                 CameraX += NinjaUtil.NextOffset(-7, 7);
                 if (++ShakeStep > 20)
@@ -116,7 +116,7 @@ namespace screen
                     gi.ChatField.j = false;
                     gi.Callback.Login(gi.ChatField.Text, gi.Title);
                     gi.ChatField.Text = "";
-                    gi.BackCommand.a_Renamed_Field = CString.D;
+                    gi.BackCommand.Caption = CString.D;
                 }
             }
             TileMap.SmoothCamera();
@@ -208,12 +208,12 @@ namespace screen
             for (int l = 0; l < floatTexts.size(); l++)
             {
                 BuffInfo d;
-                (d = floatTexts.elementAt(l)).b2 -= (d = floatTexts.elementAt(l)).c2;
-                if (d.d2_Renamed_Field - d.b2 > 150)
+                (d = floatTexts.elementAt(l)).Max -= (d = floatTexts.elementAt(l)).Step;
+                if (d.Initial - d.Max > 150)
                 {
-                    d.e2 = true;
+                    d.Done = true;
                 }
-                if (floatTexts.elementAt(l).e2)
+                if (floatTexts.elementAt(l).Done)
                 {
                     floatTexts.removeElementAt(l);
                 }
@@ -257,14 +257,14 @@ namespace screen
             CCanvas.UpdateClouds();
             for (i = 0; i < ActiveEffects.size(); i++)
             {
-                ActiveEffects.elementAt(i).a();
+                ActiveEffects.elementAt(i).Step();
             }
             for (i = 0; i < itemRoiVector.size(); i++)
             {
                 ItemRoi itemRoi;
                 // A state-2 item back at its home position is dropped and cleared as the player's
                 // active item, so no stale reference remains.
-                if ((itemRoi = itemRoiVector.elementAt(i)).state == 2 && itemRoi.x == itemRoi.iniX && itemRoi.y == itemRoi.iniY)
+                if ((itemRoi = itemRoiVector.elementAt(i)).state == 2 && itemRoi.x == itemRoi.StartX && itemRoi.y == itemRoi.StartY)
                 {
                     itemRoiVector.removeElement(itemRoi);
                     if (player.Char.myChar().actItemRoi != null && player.Char.myChar().actItemRoi.Equals(itemRoi))
@@ -278,26 +278,26 @@ namespace screen
                     // overshoots the home position.
                     if (itemRoi.addX == 0)
                     {
-                        itemRoi.x = itemRoi.iniX;
+                        itemRoi.x = itemRoi.StartX;
                     }
                     if (itemRoi.addY == 0)
                     {
-                        itemRoi.y = itemRoi.iniY;
+                        itemRoi.y = itemRoi.StartY;
                     }
-                    if (itemRoi.x != itemRoi.iniX)
+                    if (itemRoi.x != itemRoi.StartX)
                     {
                         itemRoi.x += itemRoi.addX;
-                        if (itemRoi.addX > 0 && itemRoi.x > itemRoi.iniX || itemRoi.addX < 0 && itemRoi.x < itemRoi.iniX)
+                        if (itemRoi.addX > 0 && itemRoi.x > itemRoi.StartX || itemRoi.addX < 0 && itemRoi.x < itemRoi.StartX)
                         {
-                            itemRoi.x = itemRoi.iniX;
+                            itemRoi.x = itemRoi.StartX;
                         }
                     }
-                    if (itemRoi.y != itemRoi.iniY)
+                    if (itemRoi.y != itemRoi.StartY)
                     {
                         itemRoi.y += itemRoi.addY;
-                        if (itemRoi.addY > 0 && itemRoi.y > itemRoi.iniY || itemRoi.addY < 0 && itemRoi.y < itemRoi.iniY)
+                        if (itemRoi.addY > 0 && itemRoi.y > itemRoi.StartY || itemRoi.addY < 0 && itemRoi.y < itemRoi.StartY)
                         {
-                            itemRoi.y = itemRoi.iniY;
+                            itemRoi.y = itemRoi.StartY;
                         }
                     }
                 }
@@ -315,7 +315,7 @@ namespace screen
             }
             for (i = 0; i < FxList.size(); i++)
             {
-                FxList.elementAt(i).a();
+                FxList.elementAt(i).Update();
             }
             for (i = 0; i < ad2.size(); i++)
             {
@@ -335,7 +335,7 @@ namespace screen
                 g.e2 = charVector.elementAt(0).y - player.Char.myChar().aI2;
 
             }
-            if (TileMap.width * TileMap.MiniScale >= TileMap.a2_Renamed_Field || TileMap.height * TileMap.MiniScale >= TileMap.b2_Renamed_Field)
+            if (TileMap.width * TileMap.MiniScale >= TileMap.MiniMapWidth || TileMap.height * TileMap.MiniScale >= TileMap.MiniMapHeight)
             {
                 if ((DateTime.Now.Ticks - 621355968000000000L) / 10000 / 100 > 20L)
                 {
@@ -377,7 +377,7 @@ namespace screen
                         {
                             s.Extent = 0;
                         }
-                        if ((Maps.TileMap.GetFlagsAtPixel(s.a_Renamed_Field, s.Y) & 2) == 2)
+                        if ((Maps.TileMap.GetFlagsAtPixel(s.X, s.Y) & 2) == 2)
                         {
                             s.Category = 1;
                             s.Index = 0;
@@ -452,7 +452,7 @@ namespace screen
             }
             effect.EffAuto.b();
             effect.EffAuto.c();
-            if (CCanvas.Q2)
+            if (CCanvas.ShowSecondaryInfo)
             {
                 CCanvas.SecondaryScreen.show();
             }

@@ -12,6 +12,7 @@ using effect;
 using Maps;
 using player;
 using Game3;
+using Char = player.Char;
 #endregion
 
 namespace screen {
@@ -23,7 +24,7 @@ namespace screen {
 			g.setColor(0);
 			g.fillRect(0, 0, CCanvas.ScreenWidth, CCanvas.ScreenHeight);
 			mFont.Tahoma7BYellow.drawString(g, CString.bH, CCanvas.HalfWidth, CCanvas.HalfHeight + 20, 2);
-			CCanvas.a(CCanvas.HalfWidth, CCanvas.HalfHeight, g, false);
+			CCanvas.DrawLoadingIcon(CCanvas.HalfWidth, CCanvas.HalfHeight, g, false);
 			return;
 		}
 		CCanvas.DrawBackground(g);
@@ -48,7 +49,7 @@ namespace screen {
             {
 				// Extent selects a 32 px row of the strip. Example: Extent 3 gives a source y of
 				// 96.
-				g.drawRegion(bQ_Renamed_Field, 0, zone.Extent << 5, 32, 32, 0, zone.a_Renamed_Field, zone.Y, 33);
+				g.drawRegion(bQ_Renamed_Field, 0, zone.Extent << 5, 32, 32, 0, zone.X, zone.Y, 33);
 			}
 		}
 		for (int i = 0; i < Parties.size(); i++){
@@ -134,8 +135,8 @@ namespace screen {
 			model.PartyMember current = member = BagItems.elementAt(i);
 			// The local player's own entry is skipped here, because the local player is painted
 			// later on top.
-			if (member.f != null && current.f != Char.myChar()){
-				current.f.b(g);
+			if (member.Character != null && current.Character != Char.myChar()){
+				current.Character.b(g);
 			}
 		}
 		mGraphics textGraphics = g;
@@ -150,9 +151,9 @@ namespace screen {
 				} else if (labelColors[i] == 2){
 					mFont.NumberGreen.drawString(textGraphics, labels[i], labelX[i], labelY[i], 2);
 				} else if (labelColors[i] == 3){
-					mFont.Tahoma7BYellow.drawString(textGraphics, labels[i], labelX[i], labelY[i], 2, mFont.b2_Renamed_Field);
+					mFont.Tahoma7BYellow.drawString(textGraphics, labels[i], labelX[i], labelY[i], 2, mFont.Tahoma7);
 				} else if (labelColors[i] == 8){
-					mFont.Tahoma7BWhite.drawString(textGraphics, labels[i], labelX[i], labelY[i], 2, mFont.b2_Renamed_Field);
+					mFont.Tahoma7BWhite.drawString(textGraphics, labels[i], labelX[i], labelY[i], 2, mFont.Tahoma7);
 				} else if (labelColors[i] == 4){
                     BigImage.Draw(textGraphics, 1062, labelX[i], labelY[i], 0, 3);
 				} else if (labelColors[i] == 5){
@@ -169,9 +170,9 @@ namespace screen {
 			BuffInfo info = floatTexts.elementAt(i);
 			// Image 1292 shows for 8 of every 10 frames and 1291 for the other 2.
 			if (CCanvas.nRun % 10 < 8){
-                BigImage.Draw(markerGraphics, 1292, info.a, info.b2, 0, 3);
+                BigImage.Draw(markerGraphics, 1292, info.Current, info.Max, 0, 3);
 			} else{
-                BigImage.Draw(markerGraphics, 1291, info.a, info.b2, 0, 3);
+                BigImage.Draw(markerGraphics, 1291, info.Current, info.Max, 0, 3);
 			}
 		}
 		mGraphics effectGraphics = g;
@@ -190,6 +191,9 @@ namespace screen {
 		player.Char.myChar().paint(g);
         if (player.Char.myChar().maAm)
         {
+			if (MaImage != null){
+				g.drawImage(MaImage, player.Char.myChar().x, player.Char.myChar().y - 60, 3);
+			}
 			for (int i = 0; i < MagicCodeBuffer.Length; i++){
 				if (MagicCodeBuffer[i] != -1){
 					// Code 0 maps to transform 2 and code 1 maps to transform 6. Code 2 and any
@@ -226,7 +230,7 @@ namespace screen {
 			}
 		}
 		for (int i = 0; i < FxList.size(); i++){
-			FxList.elementAt(i).a(g);
+			FxList.elementAt(i).Draw(g);
 		}
 		Maps.TileMap.PaintOverlay(g);
 		for (int i = 0; i < effect.Effect.ActiveEffects.size(); i++){
@@ -235,7 +239,7 @@ namespace screen {
 		for (int i = 0; i < PendingTasksA.size(); i++){
 			PendingTasksA.elementAt(i).a(g);
 		}
-		if (!CCanvas.a_Renamed_Field){
+		if (!CCanvas.IsLowGraphics){
 			for (int i = 0; i < effect.Effect.BackgroundEffects.size(); i++){
 				effect.Effect.BackgroundEffects.elementAt(i).paint(g);
 			}
@@ -352,8 +356,8 @@ namespace screen {
 			int hpWidth = Char.myChar().hp * layoutLeftX / Char.myChar().hpmax;
 			int mpWidth = Char.myChar().mp * layoutPadding / Char.myChar().mpmax;
 			// The product is taken in long so that large experience values do not overflow int.
-			// aV, indexed by level, is the full bar's worth of experience.
-			int expWidth = (int) (Char.myChar().F * (long) layoutRightX / (long) aV[(int) Char.myChar().level]);
+			// exps, indexed by level, is the full bar's worth of experience.
+			int expWidth = (int) (Char.myChar().F * (long) layoutRightX / (long) exps[(int) Char.myChar().level]);
 			if (hpWidth > layoutLeftX){
 				hpWidth = 0;
 			}
@@ -381,7 +385,7 @@ namespace screen {
 			// The percent is kept in hundredths. Example: 2500 of 8000 gives 2500 * 10000 / 8000 =
 			// 3125, shown as "31.25%". When i is positive, i is shown instead, with a leading
 			// minus.
-			long expPercent = ((Char.myChar().i > 0L) ? Char.myChar().i : Char.myChar().F) * 10000L / (long) aV[(int) Char.myChar().level];
+			long expPercent = ((Char.myChar().i > 0L) ? Char.myChar().i : Char.myChar().F) * 10000L / (long) exps[(int) Char.myChar().level];
 			// mpWidth is reused here to hold the two decimal digits. A value under 10 gets a
 			// leading zero, so 5 becomes "05".
 			mpWidth = (int) (expPercent % 100L);
@@ -399,7 +403,7 @@ namespace screen {
 			Maps.TileMap.paintMiniMap(g);
 			// The translation is undone here so that the bottom bar uses screen coordinates.
 			g.translate(-g.TranslateX, -g.TranslateY);
-			if (CCanvas.HasPointerEvents && CCanvas.h_Renamed_Field){
+			if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen){
 				Auth.UiPainter.DrawBottomBar(g);
 			} else{
 				// The bottom bar is built from one-pixel rows in several colours. Changing the row
@@ -456,7 +460,7 @@ namespace screen {
 				g.fillRect(layoutHeight, layoutTopY + 12, barWidth, 2);
 				g.setColor(4573);
 				g.fillRect(layoutHeight, layoutTopY + 14, barWidth, layoutGap - 2);
-				int expWidth = (int) (Char.myChar().F * (long) layoutRightX / (long) aV[(int) Char.myChar().level]);
+				int expWidth = (int) (Char.myChar().F * (long) layoutRightX / (long) exps[(int) Char.myChar().level]);
 				g.setColor(94373);
 				g.fillRect(46, ChatBoxY + 31, expWidth, 1);
 				g.setColor(65535);
@@ -464,9 +468,9 @@ namespace screen {
 				mFont.NumberYellow.drawString(g, string.Concat(Char.myChar().level), 28, ChatBoxY + 9, 2);
 				long expPercent;
 				if (Char.myChar().i > 0L){
-					expPercent = Char.myChar().i * 10000L / (long) aV[(int) Char.myChar().level];
+					expPercent = Char.myChar().i * 10000L / (long) exps[(int) Char.myChar().level];
 				} else{
-					expPercent = Char.myChar().F * 10000L / (long) aV[(int) Char.myChar().level];
+					expPercent = Char.myChar().F * 10000L / (long) exps[(int) Char.myChar().level];
 				}
 				int fraction = (int) (expPercent % 100L);
 	            mFont.Tahoma7White.drawString(g, (Char.myChar().i > 0L ? "-" + (expPercent / 100L) : string.Concat((expPercent / 100L))) + "." + ((fraction < 10) ? "0" + fraction : string.Concat((fraction))) + "%", 24, ChatBoxY + 23, 2);
@@ -504,7 +508,7 @@ namespace screen {
 				ApplyCameraClip(g);
 				Auth.UiPainter.DrawFrame((int) PopupX, (int) PopupY, (int) PopupWidth, (int) PopupHeight, g);
 				if (cG_Renamed_Field == 1){
-					g.setColor(Auth.UiPainter.c_Renamed_Field);
+					g.setColor(Auth.UiPainter.DarkPanelColor);
 					g.fillRect(PopupX + 7, PopupY + 32, PopupWidth - 14, PopupHeight - 40);
 					g.setColor(16777215);
 				} else{
@@ -826,23 +830,23 @@ namespace screen {
 		// keep their own positions.
 		if (CCanvas.HasPointerEvents && CCanvas.ScreenWidth >= 320){
 			if (left != null && left != LeftCommand){
-				left.f = (float) (CCanvas.ScreenWidth / 2 - 160);
-				left.g = (float) (CCanvas.ScreenHeight - 26);
+				left.X = (int) (CCanvas.ScreenWidth / 2 - 160);
+				left.Y = (int) (CCanvas.ScreenHeight - 26);
 			}
 			if (center != null){
-				center.f = (float) (CCanvas.ScreenWidth / 2 - 35);
-				center.g = (float) (CCanvas.ScreenHeight - 26);
+				center.X = (int) (CCanvas.ScreenWidth / 2 - 35);
+				center.Y = (int) (CCanvas.ScreenHeight - 26);
 			}
 			if (right != null && right != cB_Renamed_Field){
-				right.f = (float) (CCanvas.ScreenWidth / 2 + 88);
-				right.g = (float) (CCanvas.ScreenHeight - 26);
+				right.X = (int) (CCanvas.ScreenWidth / 2 + 88);
+				right.Y = (int) (CCanvas.ScreenHeight - 26);
 			}
 		}
             }
 		// The base screen is painted after the game HUD. The message bar, chat and banner come
 		// last so they sit on top. The clip is reapplied before each of them.
 		base.paint(g);
-		if (CCanvas.HasPointerEvents && CCanvas.h_Renamed_Field){
+		if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen){
 			DrawHeroHud(g);
 			cV_Renamed_Field = true;
 		}

@@ -27,7 +27,7 @@ namespace screen
                 // otherwise it gets only an outline, in another colour.
                 if (cG_Renamed_Field == 1)
                 {
-                    g.setColor(UiPainter.c_Renamed_Field);
+                    g.setColor(UiPainter.DarkPanelColor);
                     g.fillRect(PopupX + 7, PopupY + 32, PopupWidth - 14, PopupHeight - 55);
                     g.setColor(16777215);
                 }
@@ -122,7 +122,7 @@ namespace screen
             font.drawString(g, s, x + 18, y, 0);
             if (!val.Equals(""))
             {
-                g.setColor(UiPainter.b_Renamed_Field);
+                g.setColor(UiPainter.HighlightColor);
                 // Value box is 30x20, starting 115 px right of the checkbox and 3 px above the row
                 // so it frames the text.
                 g.fillRect(x + 115, y - 3, 30, 20);
@@ -177,14 +177,14 @@ namespace screen
                         // lines up with the other rows.
                         if (CursorRow == i)
                         {
-                            g.setColor(UiPainter.b_Renamed_Field);
+                            g.setColor(UiPainter.HighlightColor);
                             g.fillRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             g.setColor(16777215);
                             g.drawRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                         }
                         else
                         {
-                            g.setColor(UiPainter.a_Renamed_Field);
+                            g.setColor(UiPainter.PanelColor);
                             g.fillRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             g.setColor(13932896);
                             g.drawRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
@@ -245,14 +245,14 @@ namespace screen
                     {
                         if (CursorRow == i)
                         {
-                            g.setColor(UiPainter.b_Renamed_Field);
+                            g.setColor(UiPainter.HighlightColor);
                             g.fillRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             g.setColor(16777215);
                             g.drawRect(ContentX + 2, ContentY + CursorRow * CellSize + 2, PopupWidth - 15, CellSize - 4);
                         }
                         else
                         {
-                            g.setColor(UiPainter.a_Renamed_Field);
+                            g.setColor(UiPainter.PanelColor);
                             g.fillRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             g.setColor(13932896);
                             g.drawRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
@@ -295,11 +295,11 @@ namespace screen
                 int y = 5;
                 // The default top is 5. With pointer events and h_Renamed_Field, the top moves
                 // below the message bar.
-                if (CCanvas.HasPointerEvents && CCanvas.h_Renamed_Field)
+                if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen)
                 {
-                    y = 45 + screen.MessageBar.a_Renamed_Field;
+                    y = 45 + screen.MessageBar.BarHeight;
                 }
-                if (CCanvas.i_Renamed_Field && Char.myChar().myActSkills.size() > 4)
+                if (CCanvas.IsSmallScreen && Char.myChar().myActSkills.size() > 4)
                 {
                     y += 25;
                 }
@@ -315,7 +315,7 @@ namespace screen
                         StatusEffect status = Char.myChar().ag2.elementAt(slot);
                         // `*` binds tighter than `<<`, so the offset is slot * 26. Example: slot 2
                         // is drawn at ScreenWidth - 65.
-                        BigImage.Draw(g, status.Template.c2, CCanvas.ScreenWidth - 13 - (slot * 13 << 1), y + 14, 0, 33);
+                        BigImage.Draw(g, status.Template.IconId, CCanvas.ScreenWidth - 13 - (slot * 13 << 1), y + 14, 0, 33);
                         int elapsed = now - status.Amount;
                         int left = status.Seconds - (now - status.Amount);
                         remaining = status.Seconds - elapsed;
@@ -406,20 +406,20 @@ namespace screen
                         PartyMember member;
                         // Members with f set take 18 px (label, level and f's own drawing).
                         // Members without f take 16 px with only the name.
-                        if ((member = BagItems.elementAt(i)).f != null)
+                        if ((member = BagItems.elementAt(i)).Character != null)
                         {
-                            string label = member.d + "(" + member.f.level + ")";
+                            string label = member.Name + "(" + member.Character.level + ")";
                             int x = CCanvas.ScreenWidth - 14;
                             y += 18;
                             mFont.Tahoma7White.drawString(g, label, x, y, 1, mFont.Tahoma7Grey);
-                            member.f.a(g, CCanvas.ScreenWidth - 41, y + 12);
-                            BigImage.Draw(g, member.c, CCanvas.ScreenWidth - 7, y + 9, 0, 3);
+                            member.Character.a(g, CCanvas.ScreenWidth - 41, y + 12);
+                            BigImage.Draw(g, member.ImageId, CCanvas.ScreenWidth - 7, y + 9, 0, 3);
                         }
                         else
                         {
                             y += 16;
-                            mFont.Tahoma7Green.drawString(g, member.d, CCanvas.ScreenWidth - 14, y + 5, 1, mFont.Tahoma7Grey);
-                            BigImage.Draw(g, member.c, CCanvas.ScreenWidth - 7, y + 11, 0, 3);
+                            mFont.Tahoma7Green.drawString(g, member.Name, CCanvas.ScreenWidth - 14, y + 5, 1, mFont.Tahoma7Grey);
+                            BigImage.Draw(g, member.ImageId, CCanvas.ScreenWidth - 7, y + 11, 0, 3);
                         }
                     }
                 }
@@ -447,21 +447,21 @@ namespace screen
         {
             try
             {
-                if (!CCanvas.MenuScreen.c2 && !screen.Notice.a_Renamed_Field && !HasActivePanel())
+                if (!CCanvas.MenuScreen.IsActive && !screen.Notice.visible && !HasActivePanel())
                 {
                     // Starts at -7, so the first line's +12 puts it at y 5.
                     int y = -7;
                     int x = 3;
                     // Equal to: cV_Renamed_Field and (no pointer events, or h_Renamed_Field
                     // unset). In that case the text moves 30 px right.
-                    if ((!CCanvas.HasPointerEvents || (CCanvas.HasPointerEvents && !CCanvas.h_Renamed_Field)) && cV_Renamed_Field)
+                    if ((!CCanvas.HasPointerEvents || (CCanvas.HasPointerEvents && !CCanvas.IsLargeScreen)) && cV_Renamed_Field)
                     {
                         x += 30;
                     }
                     if (CCanvas.HasPointerEvents)
                     {
-                        y = 38 + screen.MessageBar.a_Renamed_Field;
-                        if (CCanvas.i_Renamed_Field)
+                        y = 38 + screen.MessageBar.BarHeight;
+                        if (CCanvas.IsSmallScreen)
                         {
                             y += 35;
                         }
@@ -478,7 +478,7 @@ namespace screen
                             StatusEffect status = Char.myChar().ag2.elementAt(slot);
                             // Same slot * 26 spacing as the right-edge icons, but growing
                             // rightwards from x+13.
-                            BigImage.Draw(g, status.Template.c2, x + 13 + (slot * 13 << 1), y + 27, 0, 33);
+                            BigImage.Draw(g, status.Template.IconId, x + 13 + (slot * 13 << 1), y + 27, 0, 33);
                             int elapsed = now - status.Amount;
                             int left = status.Seconds - (now - status.Amount);
                             num = status.Seconds - elapsed;
@@ -681,7 +681,7 @@ namespace screen
                     }
                     if (Char.myChar().actBossTD != null)
                     {
-                        string bossText = Char.myChar().actBossTD.Info.name + " lv" + Char.myChar().actBossTD.w2;
+                        string bossText = Char.myChar().actBossTD.Info.name + " lv" + Char.myChar().actBossTD.level;
                         // HP is left out of the boss line for ids 0, 142 and 143.
                         if (Char.myChar().actBossTD.id != 0 && Char.myChar().actBossTD.id != 142 && Char.myChar().actBossTD.id != 143)
                         {
@@ -755,19 +755,19 @@ namespace screen
         /// </summary>
         private void DrawHeroHud(mGraphics g)
         {
-            if (CCanvas.HasPointerEvents && !(CCanvas.MenuScreen.c2 && CCanvas.i_Renamed_Field) && (CCanvas.ActiveDialog == null && effect.ChatEff.instance == null) && !CCanvas.MenuScreen.c2 && !HasActivePanel())
+            if (CCanvas.HasPointerEvents && !(CCanvas.MenuScreen.IsActive && CCanvas.IsSmallScreen) && (CCanvas.ActiveDialog == null && effect.ChatEff.instance == null) && !CCanvas.MenuScreen.IsActive && !HasActivePanel())
             {
                 ApplyCameraClip(g);
                 g.drawImage(dW, sidePanelX + 17, sidePanelY + 17, 3);
                 if (!IsInteractionBlocked())
                 {
-                    // aE2 off draws the two images at eH2's positions. aE2 on draws three arrow
+                    // aE2 off draws the two images at TouchMapper's positions. aE2 on draws three arrow
                     // buttons from one image (dU) at different transforms, with a highlighted
                     // version when SoftKeyFocus points at that button (4, 6, 3).
                     if (!aE2)
                     {
-                        TouchKeyMapper keys = eH2;
-                        g.drawImage(bx2, keys.a_Renamed_Field, keys.startY, 3);
+                        TouchKeyMapper keys = TouchMapper;
+                        g.drawImage(bx2, keys.startX, keys.startY, 3);
                         g.drawImage(by2, keys.targetX, keys.targetY, 3);
                     }
                     else

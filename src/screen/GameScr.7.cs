@@ -16,7 +16,7 @@ namespace screen
             // The bar is hidden while a dialog, chat effect, menu or panel is open, or while the
             // center command is SpecialCommand. Pointer devices also need at least two learned
             // skills.
-            if ((CCanvas.ActiveDialog == null) && ((ChatEff.instance == null) && ((!CCanvas.MenuScreen.c2 && !HasActivePanel()) && (this.center != this.SpecialCommand))))
+            if ((CCanvas.ActiveDialog == null) && ((ChatEff.instance == null) && ((!CCanvas.MenuScreen.IsActive && !HasActivePanel()) && (this.center != this.SpecialCommand))))
             {
                         if (!CCanvas.HasPointerEvents || (Char.myChar().mySkills.size() >= 2))
                         {
@@ -28,18 +28,18 @@ namespace screen
                             {
                                 // Slot rows are reset to y 55, pushed down by the message bar
                                 // height when that height is positive.
-                                if (CCanvas.i_Renamed_Field)
+                                if (CCanvas.IsSmallScreen)
                                 {
-                                    if (MessageBar.a_Renamed_Field > 0)
+                                    if (MessageBar.BarHeight > 0)
                                     {
-                                        SlotOffsetsY[i] = 0x37 + MessageBar.a_Renamed_Field;
+                                        SlotOffsetsY[i] = 0x37 + MessageBar.BarHeight;
                                     }
                                     else
                                     {
                                         SlotOffsetsY[i] = 0x37;
                                     }
                                 }
-                                if (CCanvas.HasPointerEvents && CCanvas.h_Renamed_Field)
+                                if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen)
                                 {
                                     g.drawImage(skillBarFrame, (slotBaseX + SlotOffsetsX[i]) - 1, SlotOffsetsY[i] - 1, 0);
                                 }
@@ -174,22 +174,22 @@ namespace screen
                 layoutHeight = 0x34;
                 // In debug mode the top is fixed at 25; otherwise it sits 10 px below the message
                 // bar.
-                layoutTopY = CCanvas.IsShowingDebug ? 0x19 : (10 + MessageBar.a_Renamed_Field);
+                layoutTopY = CCanvas.IsShowingDebug ? 0x19 : (10 + MessageBar.BarHeight);
                 layoutRightX = ScreenWidth - 0x3d;
-                if (CCanvas.i_Renamed_Field)
+                if (CCanvas.IsSmallScreen)
                 {
                     sidePanelX = (ScreenWidth / 2) - 2;
                     sidePanelY = Counter + 50;
                 }
                 else
                 {
-                    LeftCommand.Y = 6 + MessageBar.a_Renamed_Field;
+                    LeftCommand.Y = 6 + MessageBar.BarHeight;
                     sidePanelX = ScreenWidth - 100;
-                    sidePanelY = 2 + MessageBar.a_Renamed_Field;
+                    sidePanelY = 2 + MessageBar.BarHeight;
                 }
                 // The view is 60 px wide at the right edge and 42 px tall; its top is 16 in debug
                 // mode, otherwise the message bar height.
-                TileMap.SetViewSize(CCanvas.ScreenWidth - 60, CCanvas.IsShowingDebug ? 0x10 : MessageBar.a_Renamed_Field, 60, 0x2a);
+                TileMap.SetViewSize(CCanvas.ScreenWidth - 60, CCanvas.IsShowingDebug ? 0x10 : MessageBar.BarHeight, 60, 0x2a);
             }
         }
 
@@ -201,13 +201,13 @@ namespace screen
                 // coordinates.
                 g.translate(-g.TranslateX, -g.TranslateY);
                 UiPainter.DrawFrame(PanelX, PanelY, PanelWidth, PanelHeight, g);
-                g.setColor(UiPainter.a_Renamed_Field);
+                g.setColor(UiPainter.PanelColor);
                 DrawButtonLabel(g, CString.ck[TabIndex], true);
                 // With no worn-item array, only the waiting text is shown and the method returns
                 // before any slot is painted.
                 if (CurrentPlayer.itemBodys == null)
                 {
-                    CCanvas.a(PanelX + 90, PanelY + 75, g, false);
+                    CCanvas.DrawLoadingIcon(PanelX + 90, PanelY + 75, g, false);
                     mFont.Tahoma7BWhite.drawString(g, CString.t, PanelX + (PanelWidth / 2), PanelY + 90, 2);
                     return;
                 }
@@ -290,9 +290,9 @@ namespace screen
                         {
                             // An item without an image gets ItemImages[0x38], so the frame wrap
                             // below always has an array to measure.
-                            if (item.p_Renamed_Field == null)
+                            if (item.Group == null)
                             {
-                                item.p_Renamed_Field = ItemImages[0x38];
+                                item.Group = ItemImages[0x38];
                             }
                             // Index 10 takes the left-column branch because it is even; its row 10
                             // / 2 = 5 is the bottom row, so it lands on bottom column 0.
@@ -339,14 +339,14 @@ namespace screen
                                 this.DrawItemSlotLevel(g, item, rowX - 2, rowY - 1, 0, 1);
                             }
                             // Every 4th frame each worn item steps its animation frame and wraps
-                            // at the length of p_Renamed_Field.Items. This runs inside paint, so
+                            // at the length of Group.Items. This runs inside paint, so
                             // the speed follows how often paint runs per nRun tick.
                             if ((CCanvas.nRun % 4) == 0)
                             {
-                                item.q_Renamed_Field++;
-                                if (item.q_Renamed_Field >= item.p_Renamed_Field.Items.Length)
+                                item.Extra++;
+                                if (item.Extra >= item.Group.Items.Length)
                                 {
-                                    item.q_Renamed_Field = 0;
+                                    item.Extra = 0;
                                 }
                             }
                         }
@@ -432,16 +432,16 @@ namespace screen
                 // info.h.
                 if ((CurrentPlayer.itemBodys != null) && (CurrentPlayer.itemBodys[11] != null))
                 {
-                    mainPart = BodyParts[CurrentPlayer.itemBodys[11].info.h];
+                    mainPart = BodyParts[CurrentPlayer.itemBodys[11].info.Extra];
                 }
                 // The main part is used only if it has at least 8 frames, none of them null, and
                 // every frame image is ready. Otherwise it falls back to Char.c2 of the own
                 // character's cd2, so the preview never draws a missing frame.
-                if ((mainPart.a2 != null) && (mainPart.a2.Length >= 8))
+                if ((mainPart.Slots != null) && (mainPart.Slots.Length >= 8))
                 {
-                    for (int k = 0; k < mainPart.a2.Length; k++)
+                    for (int k = 0; k < mainPart.Slots.Length; k++)
                     {
-                        if ((mainPart.a2[k] == null) || !BigImage.IsReady(mainPart.a2[k].a2))
+                        if ((mainPart.Slots[k] == null) || !BigImage.IsReady(mainPart.Slots[k].ImageId))
                         {
                             mainPart = Char.c2(Char.myChar().cd2);
                             break;
@@ -461,31 +461,31 @@ namespace screen
                         // colors is indexed by bn2, so it needs at least bn2 + 1 entries. Its x
                         // shift depends on bn2: 0 gives -2, 1 gives -9, 2 gives -12, and any other
                         // value gives -9.
-                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].b2) - 2, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].c2 + 0x10, 0, 0);
+                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx) - 2, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
                     }
                     else if (Char.myChar().bn2 == 1)
                     {
-                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].b2) - 9, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].c2 + 0x10, 0, 0);
+                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx) - 9, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
                     }
                     else if (Char.myChar().bn2 == 2)
                     {
-                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].b2) - 12, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].c2 + 0x10, 0, 0);
+                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx) - 12, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
             }
             else
             {
-                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].b2) - 9, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].c2 + 0x10, 0, 0);
+                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx) - 9, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
                     }
                 }
                 // The preview is painted back to front: the colour overlay, then b2 at +18, then
                 // the fourth, main, second and third parts, then b2 at +5 and c2 at +22.
                 // Reordering these calls changes which layer covers which.
-                CurrentPlayer.b2(g, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].b2 + 0x12, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].c2 + 5);
-                BigImage.Draw(g, fourthPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][0]].a2, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][1]) + fourthPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][0]].b2, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][2] + fourthPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][0]].c2, 0, 0);
-                BigImage.Draw(g, mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].a2, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].b2, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].c2, 0, 0);
-                BigImage.Draw(g, secondPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].a2, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][1]) + secondPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].b2, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].c2, 0, 0);
-                BigImage.Draw(g, thirdPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].a2, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].b2, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][2] + thirdPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].c2, 0, 0);
-                CurrentPlayer.b2(g, ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].b2) + 5, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].c2 + 5);
-                CurrentPlayer.c2(g, ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].b2) + 0x16, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.a2[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].c2 + 5);
+                CurrentPlayer.b2(g, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dx + 0x12, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dy + 5);
+                BigImage.Draw(g, fourthPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][0]].ImageId, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][1]) + fourthPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][0]].Dx, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][2] + fourthPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][0]].Dy, 0, 0);
+                BigImage.Draw(g, mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].ImageId, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy, 0, 0);
+                BigImage.Draw(g, secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].ImageId, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][1]) + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dx, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dy, 0, 0);
+                BigImage.Draw(g, thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].ImageId, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dx, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][2] + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dy, 0, 0);
+                CurrentPlayer.b2(g, ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dx) + 5, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dy + 5);
+                CurrentPlayer.c2(g, ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dx) + 0x16, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dy + 5);
             }
         }
 
@@ -495,14 +495,14 @@ namespace screen
             {
                 g.translate(-g.TranslateX, -g.TranslateY);
                 UiPainter.DrawFrame(PanelX, PanelY, PanelWidth, PanelHeight, g);
-                g.setColor(UiPainter.a_Renamed_Field);
+                g.setColor(UiPainter.PanelColor);
                 DrawButtonLabel(g, CString.ck[TabIndex], true);
                 ApplyCameraClip(g);
                 g.setColor(0);
                 g.fillRect(PanelX + 2, PanelY + 0x1f, 0xab, PanelHeight - 0x22);
                 g.setColor(0xcf9f38);
                 g.drawRect(PanelX + 3, PanelY + 0x20, 0xa8, PanelHeight - 0x25);
-                g.setColor(UiPainter.a_Renamed_Field);
+                g.setColor(UiPainter.PanelColor);
                 g.fillRect(PanelX + 4, PanelY + 0x22, 0xa6, PanelHeight - 0x27);
                 if (CurrentPlayer.am2[4] != null)
                 {
@@ -681,11 +681,11 @@ namespace screen
                             }
                         }
                     }
-                    if (CurrentPlayer.am2[4].b2 != null)
+                    if (CurrentPlayer.am2[4].Options != null)
                     {
-                        for (int k = 0; k < CurrentPlayer.am2[4].b2.size(); k++)
+                        for (int k = 0; k < CurrentPlayer.am2[4].Options.size(); k++)
                         {
-                            HitLabel hit = (HitLabel)CurrentPlayer.am2[4].b2.elementAt(k);
+                            HitLabel hit = (HitLabel)CurrentPlayer.am2[4].Options.elementAt(k);
                             // If several entries carry the same index, the last one wins. Both
                             // values stay 0 when b2 is null or holds neither index.
                             if (hit.Value.index == 0x41)

@@ -61,7 +61,7 @@ namespace screen
 						}
 						if (cG_Renamed_Field == 2)
 						{
-							g.setColor(UiPainter.c_Renamed_Field);
+							g.setColor(UiPainter.DarkPanelColor);
 							g.fillRect(PopupX + 7, PopupY + 60, PopupWidth - 14, PopupHeight - 68);
 							g.setColor(0xffffff);
 						}
@@ -117,9 +117,9 @@ namespace screen
 						// works the same way for l.
 						if (PromptLines == null)
 						{
-							PromptLines = a(mFont.Tahoma7Yellow, player.Char.af.m);
+							PromptLines = WrapToPanelWidth(mFont.Tahoma7Yellow, player.Char.af.m);
 						}
-						a(g, mFont.Tahoma7Yellow, PromptLines, ContentX, ContentY += 12, 0);
+						DrawColorCodedLines(g, mFont.Tahoma7Yellow, PromptLines, ContentX, ContentY += 12, 0);
 						if (cG_Renamed_Field == 2 && CursorRow >= 0)
 						{
 							// The arrow is placed from the fixed top of the box, 12 px per row,
@@ -160,19 +160,19 @@ namespace screen
 						// When cM_Renamed_Field is set, only entries with e true are listed.
 						// PageIndex counts only the listed entries, so it gives both the on-screen
 						// row and the final row count.
-						if ((!cM_Renamed_Field || mess.e))
+						if ((!cM_Renamed_Field || mess.IsActive))
 						{
 							// Each row is CellSize + CellSize / 2 tall. With CellSize 24 that is
 							// 36, and a row is drawn only if its offset lies in [scroll - 36,
 							// scroll + 128). Rows outside that range are skipped but still
 							// counted.
-							if (i * ((CellSize + CellSize / 2)) >= Scroller.b_Renamed_Field - (CellSize + CellSize / 2) && i * ((CellSize + CellSize / 2)) < Scroller.b_Renamed_Field + CellSize * 5 + 8)
+							if (i * ((CellSize + CellSize / 2)) >= Scroller.ScrollOffset - (CellSize + CellSize / 2) && i * ((CellSize + CellSize / 2)) < Scroller.ScrollOffset + CellSize * 5 + 8)
 							{
 								// CursorRow is compared with the index among shown rows, not with
 								// the list index i.
 								if (CursorRow == PageIndex)
 								{
-									g.setColor(UiPainter.b_Renamed_Field);
+									g.setColor(UiPainter.HighlightColor);
 									g.fillRect(ContentX + 2, ContentY + CursorRow * ((CellSize + CellSize / 2)) + 2, PopupWidth - 15,
 											CellSize + CellSize / 2 - 4);
 									g.setColor(0xFFFFFF);
@@ -181,14 +181,14 @@ namespace screen
 								}
 								else
 								{
-									g.setColor(UiPainter.a_Renamed_Field);
+									g.setColor(UiPainter.PanelColor);
 									g.fillRect(ContentX + 2, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 2, PopupWidth - 15,
 											CellSize + CellSize / 2 - 4);
 									g.setColor(0xD49960);
 									g.drawRect(ContentX + 2, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 2, PopupWidth - 15,
 											CellSize + CellSize / 2 - 4);
 								}
-								BigImage.Draw(g, mess.a, ContentX + 12,
+								BigImage.Draw(g, mess.ImageId, ContentX + 12,
 										ContentY + PageIndex * ((CellSize + CellSize / 2)) + 13, 0,
 										3);
 								// The entry type c picks both the icon and the label: 4 uses
@@ -196,23 +196,23 @@ namespace screen
 								// value gets no icon or label, and its text starts at +22 instead
 								// of +45. In every branch e chooses coloured text, while grey
 								// marks the other state.
-								if (mess.c == 4)
+								if (mess.PosY == 4)
 								{
 									BigImage.Draw(g, 1216, ContentX + 12,
 											ContentY + PageIndex * ((CellSize + CellSize / 2)) + 30, 0,
 											3);
-									if (mess.e)
+									if (mess.IsActive)
 									{
 										mFont.Tahoma7Yellow.drawString(g, CString.go[0] + " ", ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0, mFont.Tahoma7Grey);
 										mFont.Tahoma7White.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 45,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 45,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Green.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Blue1.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 									else
@@ -220,33 +220,33 @@ namespace screen
 										mFont.Tahoma7Grey.drawString(g, CString.go[0] + " ", ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 45,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 45,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 								}
-								else if (mess.c == 3)
+								else if (mess.PosY == 3)
 								{
 									BigImage.Draw(g, 1215, ContentX + 12,
 											ContentY + PageIndex * ((CellSize + CellSize / 2)) + 30, 0,
 											3);
-									if (mess.e)
+									if (mess.IsActive)
 									{
 										mFont.Tahoma7Yellow.drawString(g, CString.go[1] + " ", ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0, mFont.Tahoma7Grey);
 										mFont.Tahoma7White.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 45,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 45,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Green.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Blue1.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 									else
@@ -254,33 +254,33 @@ namespace screen
 										mFont.Tahoma7Grey.drawString(g, CString.go[1] + " ", ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 45,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 45,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 								}
-								else if (mess.c == 2)
+								else if (mess.PosY == 2)
 								{
 									BigImage.Draw(g, 1217, ContentX + 12,
 											ContentY + PageIndex * ((CellSize + CellSize / 2)) + 30, 0,
 											3);
-									if (mess.e)
+									if (mess.IsActive)
 									{
 										mFont.Tahoma7Yellow.drawString(g, CString.go[2] + " ", ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0, mFont.Tahoma7Grey);
 										mFont.Tahoma7White.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 45,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 45,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Green.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Blue1.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 									else
@@ -288,33 +288,33 @@ namespace screen
 										mFont.Tahoma7Grey.drawString(g, CString.go[2] + " ", ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 45,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 45,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 								}
-								else if (mess.c == 1)
+								else if (mess.PosY == 1)
 								{
 									BigImage.Draw(g, 1214, ContentX + 12,
 											ContentY + PageIndex * ((CellSize + CellSize / 2)) + 30, 0,
 											3);
-									if (mess.e)
+									if (mess.IsActive)
 									{
 										mFont.Tahoma7Yellow.drawString(g, CString.go[3] + " ", ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0, mFont.Tahoma7Grey);
 										mFont.Tahoma7White.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 45,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 45,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Green.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Blue1.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 									else
@@ -322,40 +322,40 @@ namespace screen
 										mFont.Tahoma7Grey.drawString(g, CString.go[3] + " ", ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 45,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 45,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 								}
 								else
 								{
-									if (mess.e)
+									if (mess.IsActive)
 									{
 										mFont.Tahoma7White.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 22,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Green.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Blue1.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 									else
 									{
 										mFont.Tahoma7Grey.drawString(g,
-												mess.d + " - " + CString.bz + ": " + mess.b, ContentX + 22,
+												mess.Text + " - " + CString.bz + ": " + mess.PosX, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 5, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[7] + mess.f, ContentX + 22,
+												CString.fD[7] + mess.Value, ContentX + 22,
 												ContentY + PageIndex * ((CellSize + CellSize / 2)) + 16, 0);
 										mFont.Tahoma7Grey.drawString(g,
-												CString.fD[11] + mess.g, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
+												CString.fD[11] + mess.Extra, ContentX + 22, ContentY + PageIndex * ((CellSize + CellSize / 2)) + 26,
 												0);
 									}
 								}
@@ -382,9 +382,9 @@ namespace screen
 						Scroller.a(g);
 						if (PromptOptions == null)
 						{
-							PromptOptions = a(mFont.Tahoma7White, player.Char.af.l);
+							PromptOptions = WrapToPanelWidth(mFont.Tahoma7White, player.Char.af.l);
 						}
-						a(g, mFont.Tahoma7White, PromptOptions, ContentX, ContentY, 0);
+						DrawColorCodedLines(g, mFont.Tahoma7White, PromptOptions, ContentX, ContentY, 0);
 						if (cG_Renamed_Field == 1 && CursorRow >= 0)
 						{
 							BigImage.Draw(g, 942, ContentX - 8, PopupY + 34 + 2 + CursorRow * 12, 0, AnchorFlags.b);
@@ -449,7 +449,7 @@ namespace screen
 		private void HandleInput2()
 		{
 			// Input is ignored while the menu or a dialog is open.
-			if (!Game3.CCanvas.MenuScreen.c2 && Game3.CCanvas.ActiveDialog == null)
+			if (!Game3.CCanvas.MenuScreen.IsActive && Game3.CCanvas.ActiveDialog == null)
 			{
 				// On screens narrower than 320 px, tab taps are ignored while aP_Renamed_Field is
 				// set.
@@ -519,7 +519,7 @@ namespace screen
 					}
 					// When aP_Renamed_Field and i_Renamed_Field are both set, the skill panel
 					// takes the input and the per-tab handling is skipped.
-					if (Game3.CCanvas.i_Renamed_Field)
+					if (Game3.CCanvas.IsSmallScreen)
 					{
 						return;
 					}
@@ -535,7 +535,7 @@ namespace screen
 						{
 							select = p.SelectedIndex;
 							left = center = null;
-							if (Game3.CCanvas.i_Renamed_Field)
+							if (Game3.CCanvas.IsSmallScreen)
 							{
 								UpdateSoftKeys();
 							}
@@ -602,7 +602,7 @@ namespace screen
 							ElementVector<Command> v = new ElementVector<Command>();
 							v.addElement(new Command(CString.bb, 11064));
 							v.addElement(new Command(CString.bc, 11065));
-							Game3.CCanvas.MenuScreen.a(v);
+							Game3.CCanvas.MenuScreen.Open(v);
 						}
 						cG_Renamed_Field = row;
 						index = row;
@@ -676,7 +676,7 @@ namespace screen
 									UpdateSoftKeys();
 									// When i_Renamed_Field is set, a tap only selects the button,
 									// and the action is left to the soft keys.
-									if (!Game3.CCanvas.i_Renamed_Field)
+									if (!Game3.CCanvas.IsSmallScreen)
 									{
 										if (center != null)
 										{
@@ -695,7 +695,7 @@ namespace screen
 									cG_Renamed_Field = 1;
 									select = l;
 									UpdateSoftKeys();
-									if (!Game3.CCanvas.i_Renamed_Field)
+									if (!Game3.CCanvas.IsSmallScreen)
 									{
 										// The command runs only when that slot of am2 holds
 										// something. An empty slot clears aP_Renamed_Field

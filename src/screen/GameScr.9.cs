@@ -324,7 +324,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             RefreshCommands();
         }
 
-        if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.ActiveDialog is null && !Game3.CCanvas.MenuScreen.c2)
+        if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.ActiveDialog is null && !Game3.CCanvas.MenuScreen.IsActive)
         {
             if (Game3.CCanvas.isPointerJustRelease)
             {
@@ -428,7 +428,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             }
 
             // With aP set, the list scroller still reacts unless Game3.CCanvas.i is set.
-            if (!aP_Renamed_Field || !Game3.CCanvas.i)
+            if (!aP_Renamed_Field || !Game3.CCanvas.IsSmallScreen)
             {
                 switch (TabIndex)
                 {
@@ -586,9 +586,9 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
                         // There is no command on this character's own entry. While cM is set it
                         // appears only on pages other than 0.
-                        if (!friend.d.Equals(Char.myChar().name) && (!cM_Renamed_Field || PageIndex is not 0))
+                        if (!friend.Text.Equals(Char.myChar().name) && (!cM_Renamed_Field || PageIndex is not 0))
                         {
-                            center = new Command(CString.bs, 14006, friend.d);
+                            center = new Command(CString.bs, 14006, friend.Text);
                         }
                     }
 
@@ -668,7 +668,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             if (aT_Renamed_Field && !Game3.CCanvas.HasPointerEvents)
             {
                 ChatLog log;
-                if ((log = MenuController.GetInstance().GetSelected()).a == 2 && CursorRow is 0)
+                if ((log = MenuController.GetInstance().GetSelected()).Id == 2 && CursorRow is 0)
                 {
                     ChatScreen.GetInstance().MenuCommand = new Command(CString.E, 120051, log);
                 }
@@ -883,16 +883,16 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
         }
 
         PartyMember member;
-        if (BagItems.elementAt(0).a2 == Char.myChar().cc2)
+        if (BagItems.elementAt(0).CharId == Char.myChar().cc2)
         {
-            if ((member = BagItems.elementAt(CursorRow)).a2 != Char.myChar().cc2)
+            if ((member = BagItems.elementAt(CursorRow)).CharId != Char.myChar().cc2)
             {
-                center = new Command(CString.bs, 11080, member.d);
+                center = new Command(CString.bs, 11080, member.Name);
             }
         }
-        else if ((member = BagItems.elementAt(CursorRow)).a2 != Char.myChar().cc2)
+        else if ((member = BagItems.elementAt(CursorRow)).CharId != Char.myChar().cc2)
         {
-            center = new Command(CString.bs, 12009, member.d);
+            center = new Command(CString.bs, 12009, member.Name);
         }
     }
 
@@ -910,11 +910,11 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// while chat or a dialog is open, or while any panel is active. On high resolution it is
     /// blocked when ci is the center command.
     /// </summary>
-    private bool IsInteractionBlocked() => !Game3.CCanvas.HasPointerEvents || Char.v2 || IsAwaitingReply || IsNetworkBusy
+    private bool IsInteractionBlocked() => !Game3.CCanvas.HasPointerEvents || Char.v2_Renamed_Field || IsAwaitingReply || IsNetworkBusy
                          || ChatScreen.GetInstance().IsOpen
                          || ((ci_Renamed_Field == center && Game3.CCanvas.IsHighResolution)
                              || (Game3.CCanvas.ActiveDialog is not null || effect.ChatEff.instance is not null
-                                                            || Game3.CCanvas.MenuScreen.c2
+                                                            || Game3.CCanvas.MenuScreen.IsActive
                                                             || HasActivePanel()));
 
     /// <summary>
@@ -943,7 +943,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     private static void ShowSellPrompt(Item item)
     {
         Command command = new Command(CString.bf, 11055, item);
-        Game3.CCanvas.InputDialog.a(CString.et, command, 1);
+        Game3.CCanvas.InputDialog.Show(CString.et, command, 1);
     }
 
     private static void ShowUseItemPrompt(Item item)
@@ -951,7 +951,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
         // An equipped item above level 0 only gets a notice with action 110561.
         if (item.level > 0 && item.Eqiup)
         {
-            Game3.CCanvas.DialogBox.a(CString.eJ, null, new Command(CString.D, 110561), null);
+            Game3.CCanvas.DialogBox.SetContent(CString.eJ, null, new Command(CString.D, 110561), null);
             Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
             return;
         }
@@ -961,11 +961,11 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
         if (item.numb > 1)
         {
             Command command = new Command(CString.bf, 110562, item);
-            Game3.CCanvas.InputDialog.a(CString.et, command, 1);
+            Game3.CCanvas.InputDialog.Show(CString.et, command, 1);
             return;
         }
 
-        Game3.CCanvas.a(CString.eD, new Command(CString.ae, 11061, item), new Command(CString.ar, 1));
+        Game3.CCanvas.ShowMenuDialog(CString.eD, new Command(CString.ae, 11061, item), new Command(CString.ar, 1));
     }
 
     /// <summary>
@@ -975,18 +975,18 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     private static void ShowExitPrompt()
     {
         Command command = new Command(CString.bf, 11042);
-        Game3.CCanvas.InputDialog.a(CString.es, command, 1);
+        Game3.CCanvas.InputDialog.Show(CString.es, command, 1);
     }
 
     private static void ShowDisbandPrompt()
     {
         Command command = new Command(CString.bf, 110361);
-        Game3.CCanvas.InputDialog.a(CString.es, command, 1);
+        Game3.CCanvas.InputDialog.Show(CString.es, command, 1);
     }
 
     private static void ShowKickPrompt()
     {
         Command command = new Command(CString.bf, 11043);
-        Game3.CCanvas.InputDialog.a(CString.es, command, 1);
+        Game3.CCanvas.InputDialog.Show(CString.es, command, 1);
     }
 }

@@ -2,6 +2,7 @@
 
 using Auth;
 using Game3;
+using javax.microedition.lcdui;
 using Library;
 using Maps;
 using model;
@@ -27,6 +28,9 @@ namespace screen
         public string tradeText = string.Empty;
 
         public int ActiveCharIndex = -1;
+
+        // The target index kept aside while ActiveCharIndex is replaced; -1 when none is kept.
+        public int bm_Renamed_Field = -1;
 
         public int pendingIndex = -1;
 
@@ -63,6 +67,480 @@ namespace screen
 
         private int LastZoneIndex = -1;
 
+        // Members the other GameScr pieces share.
+        // Layout, camera, tables and other state.
+        public static int[] aW_Renamed_Field;
+        public static int[] aX_Renamed_Field;
+        public static int[] aY_Renamed_Field;
+        public static int[] aZ_Renamed_Field;
+        public static int[] ba_Renamed_Field;
+        public static int[] bb_Renamed_Field;
+        public static int[] bc_Renamed_Field;
+        public static int[] bd_Renamed_Field;
+        public static int[] be_Renamed_Field;
+        public static int[] bf_Renamed_Field;
+        public static sbyte[][] bn3;
+        public static sbyte[][] bo_Renamed_Field;
+        public static BodyPart[] BodyParts;
+        public static int bT2;
+        public static byte bt_Renamed_Field;
+        public static byte bu_Renamed_Field;
+        public static int ButtonBaseX;
+        public static byte bv_Renamed_Field;
+        public static byte bw_Renamed_Field;
+        public static int CameraX2;
+        public static int CameraX;
+        public static int CameraY2;
+        public static int CameraY;
+        public static int cG_Renamed_Field;
+        public static int cg_Renamed_Field;
+        public static object[] ChatBoxes;
+        public static int ChatBoxWidth;
+        public static int ChatBoxY;
+        public static int cj_Renamed_Field;
+        public static int ck_Renamed_Field;
+        public static int cl_Renamed_Field;
+        public static sbyte cm_Renamed_Field;
+        public static int ContentX;
+        public static int ContentY;
+        public static int Counter;
+        public static int dH;
+        public static int eC;
+        public static int eE;
+        public static int eF;
+        public static int[] effectState;
+        public static int[] effectValue;
+        public static int[] effectX;
+        public static int[] effectY;
+        public static int eH;
+        public static int eI;
+        public static int eK;
+        public static int eL;
+        public static int eM;
+        public static int eN;
+        public static Skill[] EquippedSkills;
+        public static int eR;
+        public static int eS;
+        public static long[] exps;
+        public static int ey;
+        public static int ez;
+        public static int HalfScreenHeight;
+        public static int height;
+        public static HitValue[] hitValues;
+        public static sbyte[][] imgData;
+        public static sbyte[][] imgInfo;
+        public static GameScr instance;
+        public static short[] ItemCodes;
+        public static int itemPickupState;
+        public static int[] labelColors;
+        public static int[] labelOffset;
+        public static string[] labels;
+        public static int[] labelState;
+        public static int[] labelTimer;
+        public static int[] labelX;
+        public static int[] labelY;
+        public static int maxCameraX;
+        public static int maxCameraY;
+        public static int nHP;
+        public static int nMP;
+        public static int nTTV;
+        public static int nTTX;
+        public static int nTV;
+        public static int nTX;
+        public static int PendingDelay;
+        public static int[] ReceivedCounts;
+        public static int[] ReceivedValues;
+        public static int RetryCount;
+        public static int Rows;
+        public static int ShakeStep;
+        public static int ShakeTime;
+        public static int sidePanelX;
+        public static int sidePanelY;
+        public static int SixthScreenWidth;
+        public static Skill[] SkillList;
+        public static int SkillTargetX;
+        public static int SkillTargetY;
+        public static NamedValue[] skillTemplates;
+        public static int slotBaseX;
+        public static int[] SlotOffsetsX;
+        public static int[] SlotOffsetsY;
+        public static int TilesAcrossView;
+        public static int TilesDownView;
+        public static int TwoThirdsHeight;
+        public static int W_Renamed_Field;
+        public static int width;
+        public ElementVector<g2> ad2;
+        public object[] AddedItems;
+        public object AddTarget;
+        public int aG_Renamed_Field;
+        public int AreaHeight;
+        public string bD_Renamed_Field;
+        public string bE_Renamed_Field;
+        public int bF_Renamed_Field;
+        public long bg_Renamed_Field;
+        public int bG_Renamed_Field;
+        public long bh_Renamed_Field;
+        public long bi_Renamed_Field;
+        public long bI_Renamed_Field;
+        public int bj_Renamed_Field;
+        public long bk_Renamed_Field;
+        public int bK_Renamed_Field;
+        public int bL_Renamed_Field;
+        public string[] bM_Renamed_Field;
+        public int[] buttonXs;
+        public int[] buttonYs;
+        public int camAccelX;
+        public int camAccelY;
+        public int camVelX;
+        public int camVelY;
+        public int cC_Renamed_Field;
+        public ElementVector<string> ChatLines;
+        public int ClickSize;
+        public int ClickX;
+        public int ClickY;
+        public int cornerRightX;
+        public int cornerWidthLeft;
+        public int cornerWidthRight;
+        public int CountdownSeconds;
+        public string CountdownText;
+        public mFont DefaultFont;
+        public int DepositedXu;
+        public int DetailY;
+        public string DialogBody;
+        public int DialogCount;
+        public string DialogHeading;
+        public string DialogNote;
+        public long DialogStartTime;
+        public int[] dN2;
+        public int eA2;
+        public int eB2;
+        public int eC2;
+        public int ElapsedTicks;
+        public Skill[] em;
+        public byte[] EquippedSkillIds;
+        public int ez2;
+        public object[] FetchedEntries;
+        public int FocusArea;
+        public int focusArea;
+        public int FocusLevel;
+        public int frameIndex;
+        public int[] fX2;
+        public int[] fY2;
+        public string HideLabel;
+        public int hitPoints;
+        public string hq;
+        public int ImageBoxHeight;
+        public int ImageBoxWidth;
+        public int ImageBoxX;
+        public int ImageBoxY;
+        public TField InputField;
+        public long lastSkillRequestTime;
+        public long LastTick;
+        public long LastTickMs;
+        public int layoutGap;
+        public int layoutHeight;
+        public int layoutLeftX;
+        public int layoutPadding;
+        public int layoutRightX;
+        public int layoutTopY;
+        public string LinkUrl;
+        public sbyte[] MagicCodeBuffer;
+        public int MapMode;
+        public int PageIndex;
+        public int PanelHeight2;
+        public int PanelLeft;
+        public int PanelSpan;
+        public int PanelTop;
+        public int PanelWidth;
+        public int PanelX2;
+        public int PanelY2;
+        public int PartnerReadyState;
+        public object[] PendingItems;
+        public string PendingText;
+        public int ProgressBarY;
+        public string ProgressFraction;
+        public int ProgressPercent;
+        public string[] PromptLines;
+        public string[] PromptOptions;
+        public int ReadyState;
+        public long ReadyTime;
+        public string RemainingTimeText;
+        public int RowCount;
+        public int SelectedIndex;
+        public byte[] SkillIds;
+        public int SortByLevel;
+        public int SortByName;
+        public int SortByValue;
+        public string Subtitle;
+        public int TimedPanelCount;
+        public long TimedPanelEndTime;
+        public int TimedPanelState;
+        public int TradeCount;
+        public Item[] TradeOfferItems;
+        public Item[] TradeReceivedItems;
+        public int TradeState;
+        public long TradeUnlockTime;
+        public int ViewMode;
+
+        // Item lists and the items being worked on.
+        public static Item[] A2_Renamed_Field;
+        public static Item[] aA_Renamed_Field;
+        public static Item[] aB_Renamed_Field;
+        public static Item[] aC_Renamed_Field;
+        public static ItemStand[] aE_Renamed_Field;
+        public static Item aH_Renamed_Field;
+        public static Item aI_Renamed_Field;
+        public static ItemGroup2 Animation;
+        public static Item[] ArmorItems2;
+        public static Item[] ArmorItems;
+        public static Item[] aw_Renamed_Field;
+        public static Item[] ax_Renamed_Field;
+        public static Item[] ay_Renamed_Field;
+        public static Item[] az_Renamed_Field;
+        public static Item[] BagTabOneItems;
+        public static Item[] BagTabTwoItems;
+        public static Item[] BeltItems;
+        public static Item[] BootItems;
+        public static Item[] CapeItems;
+        public static Item CraftItem;
+        public static Item[] CraftItems;
+        public static Item[] EffectItems;
+        public static Item[] EventItems;
+        public static Item[] FashionItems;
+        public static Item[] G2_Renamed_Field;
+        public static Item[] Inventory;
+        public static ItemGroup2[] ItemImages;
+        public static ItemGroup2[] Arrows;
+        public static Image MaImage;
+        public static Item[] M2_Renamed_Field;
+        public static Item MainItem;
+        public static Item[] MaterialItems;
+        public static Item[] MountItems2;
+        public static Item[] MountItems;
+        public static Item[] PetItems2;
+        public static Item[] PetItems;
+        public static Item[] TradeItems;
+        public static Item[] x2_Renamed_Field;
+        public Item BagItem;
+        public ElementVector<ListItem> ChatMessages;
+        public Item cI_Renamed_Field;
+        public Item[] CombineItems;
+        public Item[] InputItems;
+        public Item PendingItem;
+        public Item TargetItem;
+        public Item UpgradeItem;
+        public Item[] UpgradeMaterials;
+
+        // Panel and state flags.
+        public static bool aM_Renamed_Field;
+        public static bool aN_Renamed_Field;
+        public static bool aO_Renamed_Field;
+        public static bool aQ_Renamed_Field;
+        public static bool aR_Renamed_Field;
+        public static bool aT_Renamed_Field;
+        public static bool bi2;
+        public static bool bX_Renamed_Field;
+        public static bool cK_Renamed_Field;
+        public static bool cM_Renamed_Field;
+        public static bool cN_Renamed_Field;
+        public static bool cQ_Renamed_Field;
+        public static bool cR_Renamed_Field;
+        public static bool cS_Renamed_Field;
+        public static bool cU_Renamed_Field;
+        public static bool cV_Renamed_Field;
+        public static bool cW_Renamed_Field;
+        public static bool cX_Renamed_Field;
+        public static bool cY_Renamed_Field;
+        public static bool cZ_Renamed_Field;
+        public static bool da_Renamed_Field;
+        public static bool db_Renamed_Field;
+        public static bool dc_Renamed_Field;
+        public static bool dd_Renamed_Field;
+        public static bool de_Renamed_Field;
+        public static bool df_Renamed_Field;
+        public static bool dg_Renamed_Field;
+        public static bool IsAlertOpen;
+        public static bool isKhiEnd;
+        public static bool IsListMenuOpen;
+        public static bool IsMenuOpen;
+        public static bool IsPanelOpen;
+        public bool aE2;
+        public bool aL_Renamed_Field;
+        public static bool aP_Renamed_Field;
+        public bool cD_Renamed_Field;
+        public bool cL_Renamed_Field;
+        public static bool cT_Renamed_Field;
+        public bool DialogVisible;
+        public bool dO;
+        public bool isAutoAttacking;
+        public bool IsCraftOpen;
+        public bool IsDialogOpen;
+        public bool IsItemSelected;
+        public bool IsScrollListOpen1;
+        public bool IsScrollListOpen2;
+        public bool IsScrollListOpen3;
+        public bool IsScrollListOpen4;
+        public bool IsScrollListOpen5;
+        public bool IsScrollListOpen6;
+        public bool IsScrollListOpen7;
+        public bool IsScrollListOpen8;
+        public bool IsScrollListOpen9;
+        public bool IsShop14Open;
+        public bool IsShop20Open;
+        public bool IsShop21Open;
+        public bool IsShop22Open;
+        public bool IsShop23Open;
+        public bool IsShop24Open;
+        public bool IsShop25Open;
+        public bool IsShop26Open;
+        public bool IsShop27Open;
+        public bool IsShop28Open;
+        public bool IsShop35Open;
+        public bool IsSingleTabOpen;
+        public bool IsSkillPanelOpen;
+        public bool IsSwitching;
+        public bool IsTabbedListOpen;
+        public bool IsTimedPanelOpen;
+        public bool IsTradeDialogReady;
+        public bool IsTradeOpen;
+        public bool ShowingDetail;
+        public bool showSkillBar;
+        public bool UseSecondSlot;
+
+        // Images.
+        public static Image AnalogBaseImage;
+        public static Image AnalogStickImage;
+        public static Image ArrowImage;
+        public static Image ArrowPressedImage;
+        public static Image bA_Renamed_Field;
+        public static Image BackgroundImage;
+        public static Image bC1;
+        public static Image bD1;
+        public static Image bR_Renamed_Field;
+        public static Image bS_Renamed_Field;
+        public static Image bT_Renamed_Field;
+        public static Image bU_Renamed_Field;
+        public static Image ButtonImage;
+        public static Image ButtonPressedImage;
+        public static Image bV_Renamed_Field;
+        public static Image bx_Renamed_Field;
+        public static Image by_Renamed_Field;
+        public static Image bz_Renamed_Field;
+        public static Image ChatImage;
+        public static Image CursorImage;
+        public static Image EffectImage10;
+        public static Image EffectImage132;
+        public static Image EffectImage6;
+        public static Image EffectImage99;
+        public static Image EffectImage9;
+        public static Image EggImage;
+        public static Image EyeImage;
+        public static Image FireImage;
+        public static Image FrameImage;
+        public static Image HeaderImage;
+        public static Image LeftButtonFocusImage;
+        public static Image LeftButtonImage;
+        public static Image MapBorderImage;
+        public static Image RightImage;
+        public static Image RightPressedImage;
+        public static Image SelectorImage;
+        public static Image skillBarFrame;
+        public static Image TextFieldImage;
+        public static Image TopBarImage;
+        public static Image TransparentImage;
+        public Image bQ_Renamed_Field;
+        public Image bx2;
+        public Image by2;
+        public Image[] cornerImages;
+        public Image dS;
+        public Image dT;
+        public Image dU;
+        public Image dV;
+        public Image dW;
+        public Image dZ;
+        public Image ea;
+        public Image ed;
+        public Image ee;
+        public Image[] ff;
+
+        // Soft-key commands.
+        public static Command gz;
+        public Command BackCommand;
+        public Command buyHpCommand;
+        public Command buyItemCommand;
+        public Command cA_Renamed_Field;
+        public Command CancelCommand;
+        public Command cB_Renamed_Field;
+        public Command centerCommand;
+        public Command ci_Renamed_Field;
+        public Command ClaimTimedCommand;
+        public Command CloseCommand;
+        public Command ConfirmCommand2;
+        public Command ConfirmCommand;
+        public Command confirmReadyCommand;
+        public Command cw_Renamed_Field;
+        public Command cx_Renamed_Field;
+        public Command cy_Renamed_Field;
+        public Command cz_Renamed_Field;
+        public Command ep;
+        public Command eq;
+        public Command er;
+        public Command ffE;
+        public Command ffG;
+        public Command ffH;
+        public Command ffJ;
+        public Command ffK;
+        public Command ffR;
+        public Command fL;
+        public Command fM;
+        public Command fN;
+        public Command fO;
+        public Command fW;
+        public Command fx;
+        public Command fy;
+        public Command fY;
+        public Command fz;
+        public Command gA;
+        public Command gb;
+        public Command gB;
+        public Command gc;
+        public Command gd;
+        public Command ge;
+        public Command gx;
+        public Command infoCommand;
+        public Command LeftCommand2;
+        public Command LeftCommand;
+        public Command leftCommand;
+        public Command MaterialInfoCommand;
+        public Command MenuCommand;
+        public Command readyCommand;
+        public Command RightCommand;
+        public Command SelectCommand;
+        public Command Shop14CenterCommand;
+        public Command Shop14LeftCommand;
+        public Command Shop21CenterCommand;
+        public Command Shop22CenterCommand;
+        public Command Shop24CenterCommand;
+        public Command Shop24LeftCommand;
+        public Command Shop25CenterCommand;
+        public Command Shop25LeftCommand;
+        public Command Shop32LeftCommand;
+        public Command Shop34CenterCommand;
+        public Command Shop34LeftCommand;
+        public Command Shop35CenterCommand;
+        public Command Shop35LeftCommand;
+        public Command SpecialCommand;
+        public Command splitCommand;
+        public Command StartTimedCommand;
+        public Command thirdCommand;
+        public Command TradeAcceptCommand;
+        public Command TradeAddCommand;
+        public Command TradeEmptyCommand;
+        public Command TradeLockCommand;
+        public Command TradeViewCommand;
+        public Command useCommand;
+        public Command useItemCommand;
+
         public GameScr()
         {
             // ci is the center key shown after a reset while the player is dead or in state 14 or
@@ -71,8 +549,10 @@ namespace screen
             AreaHeight = 30;
             MapMode = 0;
             PendingText = string.Empty;
-            DefaultFont = mFont.d2;
-            gX = new sbyte[] { -1, -1, -1, -1, -1, -1 };
+            DefaultFont = mFont.Tahoma7BYellow;
+            MagicCodeBuffer = new sbyte[] { -1, -1, -1, -1, -1, -1 };
+            dN2 = new int[2];
+            em = new Skill[5];
             SelectedIndex = 0;
             ChatMessages = new ElementVector<ListItem>();
             hq = string.Empty;
@@ -136,14 +616,14 @@ namespace screen
             new Command("Toàn Map", 110401);
             // On touch layouts with h set, the left key becomes an icon near the top-right corner,
             // or bottom-centre when i is set, and cB is placed at the screen's far corner.
-            if (CCanvas.HasPointerEvents && CCanvas.h_Renamed_Field)
+            if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen)
             {
                 LeftCommand.X = ScreenWidth - 135;
                 LeftCommand.Y = 6;
                 LeftCommand.Icon = BackgroundImage;
                 cB_Renamed_Field.X = ScreenWidth;
                 cB_Renamed_Field.Y = ScreenHeight;
-                if (CCanvas.i_Renamed_Field)
+                if (CCanvas.IsSmallScreen)
                 {
                     LeftCommand.X = (ScreenWidth / 2) - 38;
                     LeftCommand.Y = ScreenHeight - 34;
@@ -185,7 +665,7 @@ namespace screen
             // defend prompt below needs 1 to 4 on every device.
             if ((cG_Renamed_Field > 0 && cG_Renamed_Field <= 4) || CCanvas.HasPointerEvents)
             {
-                CCanvas.InputDialog.a(CString.er, ep, 1);
+                CCanvas.InputDialog.Show(CString.er, ep, 1);
             }
         }
 
@@ -193,7 +673,7 @@ namespace screen
         {
             if (cG_Renamed_Field > 0 && cG_Renamed_Field <= 4)
             {
-                CCanvas.InputDialog.a(CString.er, eq, 1);
+                CCanvas.InputDialog.Show(CString.er, eq, 1);
             }
         }
 
@@ -201,7 +681,7 @@ namespace screen
         {
             if (aO_Renamed_Field)
             {
-                CCanvas.InputDialog.a(CString.bF, er, 0);
+                CCanvas.InputDialog.Show(CString.bF, er, 0);
             }
         }
 
@@ -258,7 +738,7 @@ namespace screen
             commands.addElement(cA_Renamed_Field);
             commands.addElement(cz_Renamed_Field);
             commands.addElement(new Command(CString.ck[5], 1100016));
-            CCanvas.MenuScreen.a(commands);
+            CCanvas.MenuScreen.Open(commands);
         }
 
         private static void doTongHop()
@@ -269,7 +749,7 @@ namespace screen
             commands.addElement(new Command(CString.gm[2], 1100033));
             commands.addElement(new Command(CString.e, 1100034));
             commands.addElement(new Command(CString.R, LoginScr.b(), 1004, null));
-            CCanvas.MenuScreen.a(commands);
+            CCanvas.MenuScreen.Open(commands);
         }
 
         private static void doMenu()
@@ -289,7 +769,7 @@ namespace screen
             commands.addElement(new Command("Tự sát", 110020));
             commands.addElement(new Command(CString.dI[16], 110016));
             commands.addElement(new Command(CString.dI[4], 110004));
-            CCanvas.MenuScreen.a(commands);
+            CCanvas.MenuScreen.Open(commands);
         }
 
         private void ShowChoiceScreen()
@@ -416,7 +896,7 @@ namespace screen
             }
 
             PartyMember member = NearbyPlayers.elementAt(CursorRow);
-            if (member != null && !Char.myChar().name.Equals(member.d))
+            if (member != null && !Char.myChar().name.Equals(member.Name))
             {
                 center = new Command(CString.bs, 11046);
             }
@@ -444,7 +924,7 @@ namespace screen
             }
 
             PartyMember leader;
-            if ((leader = BagItems.firstElement()).a2 == Char.myChar().cc2)
+            if ((leader = BagItems.firstElement()).CharId == Char.myChar().cc2)
             {
                 left = new Command(CString.gc, 11070, leader);
             }
@@ -524,7 +1004,7 @@ namespace screen
         public static void a(bool fullScreen)
         {
             ScreenWidth = CCanvas.ScreenWidth;
-            if (!CCanvas.HasPointerEvents || !CCanvas.h_Renamed_Field)
+            if (!CCanvas.HasPointerEvents || !CCanvas.IsLargeScreen)
             {
                 bT2 = 36;
                 if (CCanvas.HasPointerEvents)
@@ -546,7 +1026,7 @@ namespace screen
                 ScreenHeight = CCanvas.ScreenHeight;
             }
 
-            if (CCanvas.HasPointerEvents && CCanvas.h_Renamed_Field)
+            if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen)
             {
                 ScreenHeight = CCanvas.ScreenHeight;
             }
@@ -579,7 +1059,7 @@ namespace screen
 
             maxCameraX = (TileMap.width - 1) * TileMap.TileSize - ScreenWidth;
             maxCameraY = (TileMap.height - 1) * TileMap.TileSize - ScreenHeight;
-            if (CCanvas.HasPointerEvents && CCanvas.h_Renamed_Field)
+            if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen)
             {
                 maxCameraY += 60;
             }
@@ -666,7 +1146,7 @@ namespace screen
 
             ChatScreen.GetInstance().Callback = instance;
             ChatScreen.GetInstance().ChatField.y = CCanvas.ScreenHeight - 35 - ChatScreen.GetInstance().ChatField.height;
-            if (!CCanvas.HasPointerEvents || !CCanvas.h_Renamed_Field)
+            if (!CCanvas.HasPointerEvents || !CCanvas.IsLargeScreen)
             {
                 TileMap.SetViewSize(CCanvas.ScreenWidth - 51, ChatBoxY - 4, 50, 40);
             }
@@ -680,7 +1160,7 @@ namespace screen
                 Counter = ScreenHeight - 88;
                 sidePanelX = ScreenWidth - 100;
                 sidePanelY = 2;
-                if (CCanvas.i_Renamed_Field)
+                if (CCanvas.IsSmallScreen)
                 {
                     sidePanelX = (ScreenWidth / 2) - 2;
                     sidePanelY = Counter + 50;
@@ -717,7 +1197,7 @@ namespace screen
 
             if (CCanvas.HasPointerEvents)
             {
-                if (CCanvas.i_Renamed_Field)
+                if (CCanvas.IsSmallScreen)
                 {
                     slotBaseX = 2;
                     eR = 55;
@@ -942,7 +1422,7 @@ namespace screen
                 GameService.GetInstance().SendEmptyOp57();
             }
 
-            CCanvas.MenuScreen.c2 = false;
+            CCanvas.MenuScreen.IsActive = false;
 
             ChatScreen chat = ChatScreen.GetInstance();
             chat.ChatField.Text = string.Empty;
@@ -1027,9 +1507,9 @@ namespace screen
             // reset, so every panel close leaves that command in place.
             if (Char.myChar().hp <= 0 || Char.myChar().state == 14 || Char.myChar().state == 5)
             {
-                if (CCanvas.i_Renamed_Field)
+                if (CCanvas.IsSmallScreen)
                 {
-                    ci_Renamed_Field.a_Renamed_Field = string.Empty;
+                    ci_Renamed_Field.Caption = string.Empty;
                 }
 
                 center = ci_Renamed_Field;
@@ -1048,6 +1528,354 @@ namespace screen
             }
 
             base.keyPressed(keyCode);
+        }
+
+        public static GameScr gI()
+        {
+            // One game screen serves the whole session; it is built on first use.
+            if (instance == null)
+            {
+                instance = new GameScr();
+            }
+
+            return instance;
+        }
+
+        /// <summary>
+        /// Total experience needed to finish levels 0 to level, from the exps table. A negative
+        /// level gives 0.
+        /// </summary>
+        public static long b(int level)
+        {
+            long total = 0L;
+            for (int i = 0; i <= level && i < exps.Length; i++)
+            {
+                total += exps[i];
+            }
+
+            return total;
+        }
+
+        /// <summary>
+        /// Works out the level the experience total reaches and the experience already gained
+        /// inside that level (F), which the experience bar shows against exps[level].
+        /// </summary>
+        public static void a(long exp, bool setLevel)
+        {
+            Char me = Char.myChar();
+            int level = 0;
+            long rest = exp;
+            while (level < exps.Length - 1 && rest >= exps[level])
+            {
+                rest -= exps[level];
+                level++;
+            }
+
+            if (setLevel)
+            {
+                me.level = level;
+            }
+
+            me.F = rest;
+        }
+
+        /// <summary>
+        /// Empties everything that belongs to the current map: mobs, NPCs, other characters,
+        /// dropped items, parties and floating texts. A map change and a return to character
+        /// select both start from an empty map.
+        /// </summary>
+        public static void b()
+        {
+            bosses.removeAllElements();
+            bossInfos.removeAllElements();
+            npcVector.removeAllElements();
+            charVector.removeAllElements();
+            itemRoiVector.removeAllElements();
+            Parties.removeAllElements();
+            floatTexts.removeAllElements();
+            PendingTasksA.removeAllElements();
+            PendingTasksB.removeAllElements();
+            PendingTasksC.removeAllElements();
+        }
+
+        /// <summary>
+        /// Forgets the item lists and the items held by the panels, so that the next character
+        /// does not see the last one's.
+        /// </summary>
+        public static void o()
+        {
+            aA_Renamed_Field = aB_Renamed_Field = aC_Renamed_Field = null;
+            ay_Renamed_Field = az_Renamed_Field = null;
+            aH_Renamed_Field = aI_Renamed_Field = null;
+            CraftItem = MainItem = null;
+            TradeItems = MaterialItems = CraftItems = EventItems = null;
+            ActiveEffects.removeAllElements();
+            ExtraTemplates.removeAllElements();
+            CurrentPlayer = null;
+            IsMenuOpen = IsPanelOpen = IsAlertOpen = false;
+        }
+
+        /// <summary>
+        /// Called once a new map has been read: lays out the HUD corners and side panel for the
+        /// view size that a(bool) has just worked out.
+        /// </summary>
+        public void loadMapScreen()
+        {
+            LoadLayout();
+        }
+
+        /// <summary>
+        /// Opens the character panel on the info tab for CurrentPlayer, the character whose data
+        /// the server has just sent.
+        /// </summary>
+        public void K()
+        {
+            Scroller.a();
+            SkillPanel.a();
+            TabIndex = 3;
+            cG_Renamed_Field = 0;
+            StartBattle();
+        }
+
+        /// <summary>
+        /// Called when the clan storage items (Char.af.p) arrive: the open panel rebuilds its
+        /// soft keys for the new contents.
+        /// </summary>
+        public void N()
+        {
+            UpdateSoftKeys();
+        }
+
+        /// <summary>
+        /// The options an NPC offers after speaking (S->C 39). Each option is a menu command
+        /// 88817, which sends the chosen row to the NPC with op 29.
+        /// </summary>
+        public static void a(string[] options, NonPlayerCharacter npc)
+        {
+            ElementVector<Command> commands = new ElementVector<Command>();
+            for (int i = 0; i < options.Length; i++)
+            {
+                commands.addElement(new Command(options[i], (IActionListener)CCanvas.instance, 88817, null));
+            }
+
+            CCanvas.MenuScreen.Open(commands);
+        }
+
+        /// <summary>
+        /// A newly learnt skill takes the first free on-screen slot.
+        /// </summary>
+        public void a(Skill skill)
+        {
+            for (int i = 0; i < SkillList.Length; i++)
+            {
+                if (SkillList[i] == null)
+                {
+                    SkillList[i] = skill;
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Skill ids saved by the server, one byte per slot, 255 (-1) for an empty slot. Each id
+        /// is looked up among the character's own skills.
+        /// </summary>
+        private static Skill[] ReadSkillSlots(byte[] data, int length)
+        {
+            Skill[] slots = new Skill[length];
+            if (data == null)
+            {
+                return slots;
+            }
+
+            for (int i = 0; i < length && i < data.Length; i++)
+            {
+                if (data[i] == 255)
+                {
+                    continue;
+                }
+
+                for (int j = 0; j < Char.myChar().mySkills.size(); j++)
+                {
+                    Skill skill = Char.myChar().mySkills.elementAt(j);
+                    if (skill.info.id == data[i])
+                    {
+                        slots[i] = skill;
+                        break;
+                    }
+                }
+            }
+
+            return slots;
+        }
+
+        /// <summary>
+        /// "OSkill": the on-screen skill slots (SkillList), saved from SkillIds in OnHide.
+        /// </summary>
+        public void a(byte[] data)
+        {
+            SkillList = ReadSkillSlots(data, SkillList.Length);
+        }
+
+        /// <summary>
+        /// "KSkill": the skills on the number keys 1 to 5 (em).
+        /// </summary>
+        public void b(byte[] data)
+        {
+            em = ReadSkillSlots(data, 5);
+        }
+
+        /// <summary>
+        /// "CSkill": the three equipped skills, saved from EquippedSkillIds in OnHide.
+        /// </summary>
+        public void c(byte[] data)
+        {
+            EquippedSkills = ReadSkillSlots(data, EquippedSkills.Length);
+        }
+
+        /// <summary>
+        /// nj_part: a short count, then for each part its type byte (0..3, which sets the slot
+        /// count in BodyPart) and for each slot the image id (short) and the x and y offsets
+        /// (bytes). The part id is its position.
+        /// </summary>
+        public static void j()
+        {
+            try
+            {
+                MyDataInputStream dis = new MyDataInputStream(new System.IO.MemoryStream(Rms.loadRMS("nj_part")));
+                BodyParts = new BodyPart[dis.readShort()];
+                for (int i = 0; i < BodyParts.Length; i++)
+                {
+                    BodyParts[i] = new BodyPart(dis.readByte());
+                    for (int k = 0; k < BodyParts[i].Slots.Length; k++)
+                    {
+                        ItemOption slot = new ItemOption();
+                        slot.ImageId = dis.readShort();
+                        slot.Dx = dis.readByte();
+                        slot.Dy = dis.readByte();
+                        BodyParts[i].Slots[k] = slot;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                SupportClass.WriteStackTrace(ex);
+            }
+        }
+
+        /// <summary>
+        /// nj_effect: a short count, then for each effect a frame count byte and for each frame
+        /// the image id (short) and the x and y offsets (bytes). The effect id is its position in
+        /// ItemImages.
+        /// </summary>
+        public static void k()
+        {
+            try
+            {
+                MyDataInputStream dis = new MyDataInputStream(new System.IO.MemoryStream(Rms.loadRMS("nj_effect")));
+                ItemImages = new ItemGroup2[dis.readShort()];
+                for (int i = 0; i < ItemImages.Length; i++)
+                {
+                    ItemImages[i] = new ItemGroup2();
+                    ItemImages[i].Index = i;
+                    ItemImages[i].Items = new Counters[dis.readByte()];
+                    for (int f = 0; f < ItemImages[i].Items.Length; f++)
+                    {
+                        Counters frame = new Counters();
+                        frame.Primary = dis.readShort();
+                        frame.Secondary = dis.readByte();
+                        frame.Tertiary = dis.readByte();
+                        ItemImages[i].Items[f] = frame;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                SupportClass.WriteStackTrace(ex);
+            }
+        }
+            /// <summary>
+        /// nj_arrow: the same layout as nj_effect (a short count, then for each arrow a frame
+        /// count byte and for each frame the image id and the x and y offsets).
+        /// </summary>
+        public static void l()
+        {
+            try
+            {
+                MyDataInputStream dis = new MyDataInputStream(new System.IO.MemoryStream(Rms.loadRMS("nj_arrow")));
+                Arrows = new ItemGroup2[dis.readShort()];
+                for (int i = 0; i < Arrows.Length; i++)
+                {
+                    Arrows[i] = new ItemGroup2();
+                    Arrows[i].Index = i;
+                    Arrows[i].Items = new Counters[dis.readByte()];
+                    for (int f = 0; f < Arrows[i].Items.Length; f++)
+                    {
+                        Counters frame = new Counters();
+                        frame.Primary = dis.readShort();
+                        frame.Secondary = dis.readByte();
+                        frame.Tertiary = dis.readByte();
+                        Arrows[i].Items[f] = frame;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                SupportClass.WriteStackTrace(ex);
+            }
+        }
+
+        /// <summary>
+        /// nj_skill: a short count, then for each skill effect the skill template id (short), its
+        /// image id (short) and a flag byte. ChatBoxes is indexed by the skill template id.
+        /// </summary>
+        public static void m()
+        {
+            try
+            {
+                MyDataInputStream dis = new MyDataInputStream(new System.IO.MemoryStream(Rms.loadRMS("nj_skill")));
+                int count = dis.readShort();
+                ChatBoxes = new object[count];
+                for (int i = 0; i < count; i++)
+                {
+                    Counters entry = new Counters();
+                    entry.Primary = dis.readShort();
+                    entry.Secondary = dis.readShort();
+                    entry.Tertiary = dis.readByte();
+                    ChatBoxes[entry.Primary >= 0 && entry.Primary < count ? entry.Primary : i] = entry;
+                }
+            }
+            catch (Exception ex)
+            {
+                SupportClass.WriteStackTrace(ex);
+            }
+        }
+
+        /// <summary>
+        /// The own character arrived with its first flag set: the account still has to be
+        /// verified, so the verification screen is shown (GameScr.update shows it while the flag
+        /// stays set).
+        /// </summary>
+        public static void g3()
+        {
+            CCanvas.ShowSecondaryInfo = true;
+        }
+
+        /// <summary>
+        /// The own character arrived verified: the verification screen is not forced.
+        /// </summary>
+        public static void h3()
+        {
+            CCanvas.ShowSecondaryInfo = false;
+        }
+
+        /// <summary>
+        /// The server's code image (boss image 219) is kept and drawn above the player while the
+        /// code check is on.
+        /// </summary>
+        public void parseMa(Image image)
+        {
+            MaImage = image;
         }
     }
 }

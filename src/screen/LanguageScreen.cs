@@ -38,7 +38,7 @@ namespace screen
             {
                 Maps.TileMap.SignedState = 4;
             }
-            GameScr.Prepare(true);
+            GameScr.a(true);
             GameScr.CameraX = 100;
             w = 170;
             h = 175;
@@ -76,9 +76,9 @@ namespace screen
             g.fillRect(0, 0, Game3.CCanvas.ScreenWidth, Game3.CCanvas.ScreenHeight);
             Game3.CCanvas.DrawBackground(g);
             Auth.UiPainter.DrawFrame(x, y, w, h, g);
-            g.setColor(Auth.UiPainter.FillColor);
+            g.setColor(Auth.UiPainter.DarkPanelColor);
             g.fillRoundRect(Game3.CCanvas.HalfWidth - mFont.Tahoma8BBold.getWidth(CString.newLanguage) / 2 - 12, y + 7, mFont.Tahoma8BBold.getWidth(CString.newLanguage) + 22, 24, 6, 6);
-            g.setColor(Auth.UiPainter.BorderColor);
+            g.setColor(Auth.UiPainter.HighlightColor);
             g.drawRoundRect(Game3.CCanvas.HalfWidth - mFont.Tahoma8BBold.getWidth(CString.newLanguage) / 2 - 12, y + 7, mFont.Tahoma8BBold.getWidth(CString.newLanguage) + 22, 24, 6, 6);
             Library.mFont.Tahoma8BBold.drawString(g, CString.newLanguage,Game3.CCanvas.HalfWidth, y + 12, 2);
             string[] languages = CString.languages;
@@ -86,13 +86,13 @@ namespace screen
             num = y + 50;
             for (int i = 0; i < languages.Length; i++)
             {
-                g.setColor(Auth.UiPainter.FillColor);
+                g.setColor(Auth.UiPainter.DarkPanelColor);
                 g.fillRect(x + 10, num + i * 35, w - 20, 28);
                 g.setColor(5720393);
                 g.drawRect(x + 10, num + i * 35, w - 20, 28);
                 if (i == selected)
                 {
-                    g.setColor(Auth.UiPainter.BorderColor);
+                    g.setColor(Auth.UiPainter.HighlightColor);
                     g.fillRect(x + 10, num + i * 35, w - 20, 28);
                     g.setColor(11053224);
                     g.drawRect(x + 10, num + i * 35, w - 20, 28);

@@ -58,7 +58,7 @@ namespace screen
 				Auth.UiPainter.DrawFrame(CCanvas.HalfWidth - 64, 10, 128, 40, g);
 				if (Notice.IsCountingDown)
 				{
-					CCanvas.a(CCanvas.HalfWidth - mFont.Tahoma8BBold.getWidth(text) / 2 - 10, 30, g, false);
+					CCanvas.DrawLoadingIcon(CCanvas.HalfWidth - mFont.Tahoma8BBold.getWidth(text) / 2 - 10, 30, g, false);
 					mFont.Tahoma8BBold.drawString(g, text, CCanvas.HalfWidth + 5, 23, 2);
 					return;
 				}

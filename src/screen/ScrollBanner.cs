@@ -45,7 +45,7 @@ namespace screen
 			}
 			if (current != null)
 			{
-				if (CCanvas.ActiveDialog == null || CCanvas.ActiveDialog.c == null)
+				if (CCanvas.ActiveDialog == null || CCanvas.ActiveDialog.CenterCommand == null)
 				{
 					graphics.setClip(0, 0, CCanvas.ScreenWidth, CCanvas.ScreenHeight);
 					if (CCanvas.HasPointerEvents)

@@ -1,0 +1,541 @@
+using System;
+using Auth;
+using Library;
+using Game3;
+using model;
+using effect;
+using player;
+using Maps;
+using network;
+using screen;
+using Char = player.Char;
+namespace screen {
+	public sealed partial class GameScr:CScreen, IActionListener, IAccountClient {
+		/// <summary>
+		/// Runs the action of a command built without a listener (Command.Perform). Each id calls
+		/// the helper that carries it out; ids the screen does not know do nothing.
+		/// </summary>
+		public void  b(int idAction, Object p)
+		{
+			switch (idAction)
+			{
+			// Dialog keys: 1 and 2 close the dialog, 3 closes the message popup.
+			case 1:
+			case 2:
+				CCanvas.ResetDialogInput();
+				break;
+			case 3:
+				ClearMessage();
+				break;
+
+			// Main menu (11000) and its entries.
+			case 11000:
+				doMenu();
+				break;
+			case 110001:
+				doBanThan();
+				break;
+			case 110002:
+				ShowMapIfNeeded();
+				break;
+			case 110003:
+				doTongHop();
+				break;
+			case 110004:
+				ShowExitConfirm();
+				break;
+			case 1100041:
+				ForceLogout();
+				break;
+			case 110006:
+				doTinhNang();
+				break;
+			case 110018:
+				ShowListMenu();
+				break;
+			case 1100014:
+				OpenThirdTab();
+				break;
+			case 1100032:
+				ShowChoiceScreen();
+				break;
+			case 110019:
+				ToggleTabIndex();
+				break;
+			case 1100033:
+				StartTrade();
+				break;
+			case 1100034:
+				ShowAmountInput();
+				break;
+			case 1701:
+				ShowAmountInput();
+				break;
+			case 1702:
+				SendDialogClose();
+				break;
+			case 11021:
+				ClearState();
+				break;
+			case 11060:
+				ReloadAfterSelection();
+				break;
+			case 11086:
+				ReloadCharacterScreen();
+				break;
+
+			// Reply menus of the paired soft keys.
+			case 11005:
+				ShowReplyMenu7();
+				break;
+			case 11008:
+				ShowReplyMenu6();
+				break;
+			case 11010:
+				ShowReplyMenu5();
+				break;
+			case 11012:
+				ShowReplyMenu4();
+				break;
+			case 11014:
+				ShowReplyMenu3();
+				break;
+			case 11016:
+				ShowReplyMenu2();
+				break;
+			case 11018:
+				ShowReplyMenuC();
+				break;
+			case 11020:
+				ShowReplyMenuB();
+				break;
+			case 13002:
+				ShowReplyMenu1();
+				break;
+			case 14019:
+				ShowYesNoMenu();
+				break;
+			case 14022:
+				ShowReplyMenuA();
+				break;
+
+			// Character list and targets.
+			case 11001:
+				ShowItemScreen();
+				break;
+			case 14002:
+				ClearTarget();
+				break;
+			case 14003:
+				SelectCharacter();
+				break;
+			case 110391:
+				RunCharacterAction(1);
+				break;
+			case 110392:
+				RunCharacterAction(2);
+				break;
+			case 110393:
+				RunCharacterAction(3);
+				break;
+			case 110394:
+				RunCharacterAction(4);
+				break;
+			case 110395:
+				RunCharacterAction(5);
+				break;
+			case 110396:
+				RunCharacterAction(6);
+				break;
+			case 110397:
+				RunCharacterAction(7);
+				break;
+			case 110398:
+				RunCharacterAction(8);
+				break;
+			case 110399:
+				RunCharacterAction(9);
+				break;
+			case 1103991:
+				RunCharacterAction(10);
+				break;
+			case 12009:
+				ShowCharacterMenu((string) p);
+				break;
+			case 12002:
+			case 12004:
+				ChatScreen.GetInstance().Open((string) p);
+				break;
+
+			// Skills, skill points and slot points.
+			case 11059:
+				UseSelectedSkill();
+				break;
+			case 11081:
+				ShowTwoChoiceMenu();
+				break;
+			case 14001:
+				ShowTwoChoiceMenuB();
+				break;
+			case 140012:
+				ShowDefendCommand();
+				break;
+			case 11003:
+				SubmitSkillAmount();
+				break;
+			case 11084:
+				ShowSecondConfirmMenu();
+				break;
+			case 110842:
+			case 11065:
+				ShowAttackCommand();
+				break;
+			case 11006:
+				SubmitSlotAmount();
+				break;
+			case 110854:
+				ShowConfirmMenu2();
+				break;
+			case 11038:
+				ShowHelpMenu();
+				break;
+
+			// Features menu (110006).
+			case 1100061:
+				ShowTradeScreen();
+				break;
+			case 1100062:
+				ShowPartyScreen();
+				break;
+			case 1100063:
+				ShowLeaveScreen();
+				break;
+			case 1100064:
+				ShowDisbandScreen();
+				break;
+			case 1100065:
+				ShowSettingsMenu2();
+				break;
+			case 11000651:
+				SendModeRequest(1);
+				break;
+			case 11000652:
+				SendModeRequest(2);
+				break;
+			case 11000653:
+				SendModeRequest(3);
+				break;
+			case 1100067:
+				ShowTradeRoleMenu();
+				break;
+
+			// Name lists and the op 59 request.
+			case 11044:
+				ShowSettingsMenu();
+				break;
+			case 110441:
+				ShowDialogCommand();
+				break;
+			case 11002:
+				SubmitTextInput();
+				break;
+			case 14017:
+				ShowAutoPickToggle();
+				break;
+			case 11078:
+				ShowTradeOptionsMenu();
+				break;
+			case 11079:
+				ShowSelectedModelMenu();
+				break;
+			case 11077:
+				ShowConfirmPrompt((string) p);
+				break;
+			case 110792:
+				ShowInvitePrompt((string) p);
+				break;
+			case 14021:
+				SendSelectedIdRequest();
+				break;
+
+			// Party.
+			case 11045:
+				ShowNearbyMenu();
+				break;
+			case 110451:
+				SendSelectedEntryRequest();
+				break;
+			case 110452:
+				SendResetRequest();
+				break;
+			case 11046:
+				ShowNearbyPlayerMenu();
+				break;
+			case 11047:
+				ShowConfirmPair();
+				break;
+			case 11070:
+				ShowStatusMenu((PartyMember) p);
+				break;
+			case 11080:
+				ShowFriendOptionsMenu((string) p);
+				break;
+
+			// Clan.
+			case 14004:
+				ShowGuildMenu();
+				break;
+			case 14005:
+				ShowPlayerMenu();
+				break;
+			case 14006:
+				SendFriendRequest();
+				break;
+			case 14007:
+				ShowAutoPickMenu();
+				break;
+			case 14009:
+				ShowFriendMenu();
+				break;
+
+			// Chat tabs and links.
+			case 11066:
+				ClearPendingSelection();
+				break;
+			case 12000:
+				OpenPlatformUrl();
+				break;
+			case 12005:
+				ShowStatusMessage();
+				break;
+			case 12006:
+				ShowToggleMenu();
+				break;
+			case 12007:
+				ShowMapChangeDialog();
+				break;
+			case 12008:
+				ShowOkCancelMenu();
+				break;
+
+			// Automatic play options.
+			case 1510:
+				ToggleOption();
+				break;
+
+			// Bag: use, sort, sell, buy.
+			case 110221:
+				SendRefreshRequest();
+				break;
+			case 11051:
+				SendSelectedItemAction();
+				break;
+			case 11053:
+				ShowItemSubMenu((Item) p);
+				break;
+			case 11072:
+				ShowThreeOptionMenu();
+				break;
+			case 110562:
+				PromptItemQuantity((Item) p);
+				break;
+			case 11058:
+			case 11061:
+				ConfirmDropItem((Item) p);
+				break;
+			case 11092:
+				ShowItemConfirmMenu((Item) p);
+				break;
+			case 110922:
+				ShowSellPrompt((Item) p);
+				break;
+			case 11055:
+				PromptTransferItem((Item) p);
+				break;
+
+			// Item views: the same call the high-resolution path makes at once.
+			case 11088:
+				SelectItem(26, (Item) p);
+				break;
+			case 11089:
+				SelectItem(27, GetItemByTab(27));
+				break;
+			case 11090:
+				SelectItem(28, GetItemByTab(28));
+				break;
+			case 11091:
+				SelectItem(29, GetItemByTab(29));
+				break;
+			case 110923:
+				SelectItem(16, GetItemByTab(16));
+				break;
+			case 110924:
+				SelectItem(17, GetItemByTab(17));
+				break;
+			case 110925:
+				SelectItem(18, GetItemByTab(18));
+				break;
+			case 110926:
+				SelectItem(19, GetItemByTab(19));
+				break;
+			case 11093:
+				SelectItem(2, GetItemByTab(2));
+				break;
+			case 11094:
+				SelectItem(6, GetItemByTab(6));
+				break;
+			case 11095:
+				SelectItem(7, GetItemByTab(7));
+				break;
+			case 11096:
+				SelectItem(8, GetItemByTab(8));
+				break;
+			case 11097:
+				SelectItem(9, GetItemByTab(9));
+				break;
+			case 11101:
+				SelectItem(3, GetItemByTab(10));
+				break;
+			case 11104:
+				SelectItem(3, (Item) p);
+				break;
+			case 11108:
+				SelectItem(3, GetItemByTab(11));
+				break;
+			case 11110:
+				SelectItem(30, TradeReceivedItems[select]);
+				break;
+			case 11111:
+				SelectItem(4, GetItemByTab(4));
+				break;
+			case 11114:
+				SelectItem(3, Char.myChar().bagItems[select]);
+				break;
+			case 14016:
+				SelectItem(3, CraftIngredients[select]);
+				break;
+			case 1501:
+				SelectItem(3, CraftItem);
+				break;
+			case 1602:
+				SelectItem(43, GetItemByTab(43));
+				break;
+
+			// Storage chest and trade coins.
+			case 11048:
+				SendPrimaryRequest();
+				break;
+			case 11042:
+				SendXuDepositRequest();
+				break;
+			case 11043:
+				WithdrawXuGui();
+				break;
+			case 11036:
+				ShowDisbandPrompt();
+				break;
+			case 110361:
+				DepositXu();
+				break;
+
+			// Refine (main item and materials).
+			case 11098:
+				ShowPackMenu();
+				break;
+			case 11100:
+				ShowRefineMenu();
+				break;
+			case 111001:
+				UnequipItemFromPack();
+				break;
+			case 11102:
+				UseSelectedBagItem();
+				break;
+			case 110981:
+				TryUpgradeEnhancement();
+				break;
+			case 11063:
+				SubmitCurrentTrade();
+				break;
+
+			// Combine.
+			case 11062:
+				TryBuySelectedItems();
+				break;
+			case 1600:
+				TryCraftItems();
+				break;
+			case 11107:
+				ShowChestMenuSecond();
+				break;
+			case 1601:
+				ShowChestMenu();
+				break;
+			case 111071:
+				TakeItemFromChest();
+				break;
+			case 11109:
+				PutScrollInChest();
+				break;
+			case 1603:
+				PutItemInChest();
+				break;
+
+			// Transfer and the three-slot craft.
+			case 11103:
+				ShowInventoryMenu();
+				break;
+			case 11035:
+				RestorePendingItem();
+				break;
+			case 111031:
+			case 11105:
+				TryTransferItems();
+				break;
+			case 11106:
+				UseBagItem();
+				break;
+			case 1605:
+				RetrieveStoredItem();
+				break;
+			case 1606:
+				TryStoreBagItem();
+				break;
+			case 14012:
+				ChooseSlotForSelectedItem();
+				break;
+			case 14013:
+				ShowSlotMenu();
+				break;
+			case 14014:
+				UnequipSelectedSlot();
+				break;
+			case 140151:
+				ReturnSlotTwoItemToBag();
+				break;
+			case 140131:
+				SendCraftRequest();
+				break;
+
+			// Player stall.
+			case 1500:
+				ReturnMovingItem();
+				break;
+			case 1503:
+				PickMovingItem();
+				break;
+			case 1504:
+				ShowConfirmMenu();
+				break;
+			case 15041:
+				ShowPartyMenu();
+				break;
+
+			// Equipment tab.
+			case 11082:
+				ShowOkMenu();
+				break;
+			}
+		}
+	}
+}
