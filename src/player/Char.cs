@@ -746,10 +746,10 @@ namespace player
 			int dx = this.myMove.x - this.x;
 			if (Math.Abs(dx) <= this.Speed)
 			{
+				this.bX2 = 0;
 				if (this.state == 1 || this.state == 2)
 				{
 					this.x = this.myMove.x;
-					this.bX2 = 0;
 					this.state = 1;
 				}
 				this.myMove = null;
