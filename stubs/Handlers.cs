@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace StubServer
 {
-	public static class Handlers
+	public static partial class Handlers
 	{
 		public static readonly Dictionary<int, Action<Session, R>> Table = new Dictionary<int, Action<Session, R>>();
 		public static int Key(int cmd, int sub) { return (cmd << 16) | (sub & 0xFFFF); }
@@ -17,8 +17,17 @@ namespace StubServer
 		static readonly Random Rnd = new Random();
 		const int Plain = 999;
 
+		static partial void RegisterMoving();
+		static partial void RegisterCombat();
+		static partial void RegisterItems();
+		static partial void RegisterShops();
+		static partial void RegisterCharacter();
+		static partial void RegisterSocial();
+		static partial void RegisterAccount();
+
 		static Handlers()
 		{
+			RegisterMoving(); RegisterCombat(); RegisterItems(); RegisterShops(); RegisterCharacter(); RegisterSocial(); RegisterAccount();
 			// account, data, characters
 			On(-29, -125, (s, r) => { });                         // client info; nothing to answer
 			On(-29, -127, Login);
