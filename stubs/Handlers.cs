@@ -27,7 +27,6 @@ namespace StubServer
 
 		static Handlers()
 		{
-			RegisterMoving(); RegisterCombat(); RegisterItems(); RegisterShops(); RegisterCharacter(); RegisterSocial(); RegisterAccount();
 			// account, data, characters
 			On(-29, -125, (s, r) => { });                         // client info; nothing to answer
 			On(-29, -127, Login);
@@ -107,6 +106,8 @@ namespace StubServer
 			// friends
 			InGame(59, Plain, AddFriend);
 			InGame(-30, -85, (s, r) => { var w = new W(-30, -85); foreach (var f in s.Me.Friends) w.U(f).B(World.FindOnline(f) != null ? 1 : 0); s.Send(w); });
+			// each job area registers its own handlers last, so it may replace one above
+			RegisterMoving(); RegisterCombat(); RegisterItems(); RegisterShops(); RegisterCharacter(); RegisterSocial(); RegisterAccount();
 		}
 
 		// ---------------- account ----------------
