@@ -1770,58 +1770,43 @@ namespace screen
         /// </summary>
         public static void k()
         {
-            try
-            {
-                MyDataInputStream dis = new MyDataInputStream(new System.IO.MemoryStream(Rms.loadRMS("nj_effect")));
-                ItemImages = new ItemGroup2[dis.readShort()];
-                for (int i = 0; i < ItemImages.Length; i++)
-                {
-                    ItemImages[i] = new ItemGroup2();
-                    ItemImages[i].Index = i;
-                    ItemImages[i].Items = new Counters[dis.readByte()];
-                    for (int f = 0; f < ItemImages[i].Items.Length; f++)
-                    {
-                        Counters frame = new Counters();
-                        frame.Primary = dis.readShort();
-                        frame.Secondary = dis.readByte();
-                        frame.Tertiary = dis.readByte();
-                        ItemImages[i].Items[f] = frame;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                SupportClass.WriteStackTrace(ex);
-            }
+            ItemImages = ReadFrameTable("nj_effect");
         }
-            /// <summary>
-        /// nj_arrow: the same layout as nj_effect (a short count, then for each arrow a frame
-        /// count byte and for each frame the image id and the x and y offsets).
+
+        /// <summary>
+        /// nj_arrow: the same layout as nj_effect.
         /// </summary>
         public static void l()
         {
+            Arrows = ReadFrameTable("nj_arrow");
+        }
+
+        private static ItemGroup2[] ReadFrameTable(string record)
+        {
             try
             {
-                MyDataInputStream dis = new MyDataInputStream(new System.IO.MemoryStream(Rms.loadRMS("nj_arrow")));
-                Arrows = new ItemGroup2[dis.readShort()];
-                for (int i = 0; i < Arrows.Length; i++)
+                MyDataInputStream dis = new MyDataInputStream(new System.IO.MemoryStream(Rms.loadRMS(record)));
+                ItemGroup2[] table = new ItemGroup2[dis.readShort()];
+                for (int i = 0; i < table.Length; i++)
                 {
-                    Arrows[i] = new ItemGroup2();
-                    Arrows[i].Index = i;
-                    Arrows[i].Items = new Counters[dis.readByte()];
-                    for (int f = 0; f < Arrows[i].Items.Length; f++)
+                    table[i] = new ItemGroup2();
+                    table[i].Index = i;
+                    table[i].Items = new Counters[dis.readByte()];
+                    for (int f = 0; f < table[i].Items.Length; f++)
                     {
                         Counters frame = new Counters();
                         frame.Primary = dis.readShort();
                         frame.Secondary = dis.readByte();
                         frame.Tertiary = dis.readByte();
-                        Arrows[i].Items[f] = frame;
+                        table[i].Items[f] = frame;
                     }
                 }
+                return table;
             }
             catch (Exception ex)
             {
                 SupportClass.WriteStackTrace(ex);
+                return null;
             }
         }
 
