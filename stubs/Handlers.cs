@@ -24,6 +24,7 @@ namespace StubServer
 		static partial void RegisterCharacter();
 		static partial void RegisterSocial();
 		static partial void RegisterAccount();
+		static partial void RegisterSafety();
 
 		static Handlers()
 		{
@@ -107,7 +108,7 @@ namespace StubServer
 			InGame(59, Plain, AddFriend);
 			InGame(-30, -85, (s, r) => { var w = new W(-30, -85); foreach (var f in s.Me.Friends) w.U(f).B(World.FindOnline(f) != null ? 1 : 0); s.Send(w); });
 			// each job area registers its own handlers last, so it may replace one above
-			RegisterMoving(); RegisterCombat(); RegisterItems(); RegisterShops(); RegisterCharacter(); RegisterSocial(); RegisterAccount();
+			RegisterMoving(); RegisterCombat(); RegisterItems(); RegisterShops(); RegisterCharacter(); RegisterSocial(); RegisterAccount(); RegisterSafety();
 		}
 
 		// ---------------- account ----------------

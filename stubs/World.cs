@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace StubServer
 {
-	public sealed class ItemT { public string Name, Detail; public int Kind, Lv = 1, Icon, Extra, Price, Hp, Mp, Atk, Def; public bool Stack; }
+	public sealed class ItemT { public string Name, Detail; public int Kind, Lv = 1, Gender = 2, Icon, Extra, Price, Hp, Mp, Atk, Def; public bool Stack; }
 	public sealed class SkillT { public int Id, Info, Level, Req, Mp, Time, RangeX, RangeY, Dmg, Opt; }
 	public sealed class SkillInfoT { public int Id, LvMax, UseType, Icon; public string Name, Detail; public List<SkillT> Levels = new List<SkillT>(); }
 	public sealed class ClassT { public string Name; public List<SkillInfoT> Skills = new List<SkillInfoT>(); }
@@ -36,7 +36,7 @@ namespace StubServer
 		public int[] Stats = new int[4];
 		public long Exp; public string Name;
 		public List<int> Skills = new List<int>();
-		public Slot[] Bag = new Slot[30], Body = new Slot[16], Box = new Slot[30];
+		public Slot[] Bag = new Slot[30], Body = new Slot[16], Box = new Slot[30], Mounts = new Slot[5];
 		public int BoxXu, QuestStep;
 		public List<string> Friends = new List<string>();
 		public int Level { get { int l = 1; while (l < World.Exps.Length && Exp >= World.Exps[l]) l++; return l; } }
@@ -74,6 +74,8 @@ namespace StubServer
 			new ItemT { Name = "Binh MP vua", Kind = 17, Mp = 150, Price = 60, Stack = true, Lv = 5 },
 			new ItemT { Name = "Yen", Kind = 19, Stack = true },
 			new ItemT { Name = "Da mai", Kind = 26, Price = 30, Stack = true },
+			new ItemT { Name = "Ao lua nu", Kind = 2, Gender = 1, Def = 4, Extra = 3, Price = 200 },
+			new ItemT { Name = "Ngua go", Kind = 33, Lv = 2, Extra = 1, Price = 500 },   // mount: Extra = its monster template
 		};
 		public static readonly MobT[] MobTs =
 		{
@@ -87,7 +89,7 @@ namespace StubServer
 			new NpcT { Name = "Ba Hoa", Body = 2, Head = 1, Leg = 0, Menu = new[] { new[] { "Mua thuoc" }, new[] { "Ban vat pham" } } },
 			new NpcT { Name = "Ong Ren", Body = 3, Head = 5, Leg = 4, Menu = new[] { new[] { "Mua trang bi" }, new[] { "Ban vat pham" } } },
 			new NpcT { Name = "Co Thu Kho", Body = 6, Head = 10, Leg = 7, Menu = new[] { new[] { "Ruong do" } } },
-			new NpcT { Name = "Truong Lang", Body = 8, Head = 11, Leg = 9, Menu = new[] { new[] { "Nhiem vu" }, new[] { "Vao truong", "Truong Kiem", "Truong Tieu" }, new[] { "Noi chuyen" } } },
+			new NpcT { Name = "Truong Lang", Body = 8, Head = 11, Leg = 9, Menu = new[] { new[] { "Nhiem vu" }, new[] { "Vao truong", "Truong Kiem", "Truong Tieu" }, new[] { "Noi chuyen" }, new[] { "Tu dong", "Tuy chon", "Danh sach nhat" } } },
 		};
 		// shop list type (S->C 33 / C->S -30/-103) -> item template indexes; the position is the shop index
 		public static readonly ShopT[] Shops = { new ShopT { Type = 14, Items = new[] { 7, 8, 9, 10 } }, new ShopT { Type = 15, Items = new[] { 0, 1, 2, 3, 4, 5, 6 } } };
@@ -96,7 +98,7 @@ namespace StubServer
 		public static readonly long[] Exps = Enumerable.Range(0, 60).Select(i => 50L * i * (i + 1)).ToArray();
 		public static readonly List<ClassT> Classes = new List<ClassT>();
 		public static readonly Dictionary<int, SkillT> Skills = new Dictionary<int, SkillT>();
-		public const int QuestMob = 0, QuestCount = 5;
+		public const int QuestMob = 0, QuestCount = 5, MaMob = 219;
 
 		static SkillInfoT Info(ClassT c, int id, string name, int useType, int mp, int rx, int ry, int dmg, int opt, params int[] ids)
 		{
@@ -154,6 +156,8 @@ namespace StubServer
 			c.Bag[0] = new Slot { Tpl = 7, Qty = 5 };
 			c.Bag[1] = new Slot { Tpl = 9, Qty = 5 };
 			c.Bag[2] = new Slot { Tpl = 1 };
+			c.Bag[3] = new Slot { Tpl = 13 };
+			c.Bag[4] = new Slot { Tpl = 14 };
 			c.Body[2] = new Slot { Tpl = 2 };
 			c.Body[6] = new Slot { Tpl = 5 };
 			c.Hp = c.HpMax; c.Mp = c.MpMax;
@@ -202,8 +206,8 @@ namespace StubServer
 				w.U(t.Name).S(t.Body).S(t.Head).S(t.Leg).B(t.Menu.Length);
 				foreach (var row in t.Menu) { w.B(row.Length); foreach (var s in row) w.U(s); }
 			}
-			w.B(MobTs.Length);
-			foreach (var t in MobTs) w.B(0).U(t.Name).I(t.Hp).B(0).B(0);
+			w.B(MaMob + 1);                              // the templates, up to the code check's monster
+			for (int i = 0; i <= MaMob; i++) w.B(0).U(i < MobTs.Length ? MobTs[i].Name : "Ma").I(i < MobTs.Length ? MobTs[i].Hp : 1).B(0).B(0);
 			return w.Data;
 		}
 
@@ -232,7 +236,7 @@ namespace StubServer
 			for (int i = 0; i < Items.Length; i++)
 			{
 				var t = Items[i];
-				w.B(t.Kind).B(2).U(t.Name).U(t.Detail ?? t.Name).B(t.Lv).S(1000 + i).S(t.Extra).Bo(t.Stack);
+				w.B(t.Kind).B(t.Gender).U(t.Name).U(t.Detail ?? t.Name).B(t.Lv).S(1000 + i).S(t.Extra).Bo(t.Stack);
 			}
 			return w.Data;
 		}

@@ -178,6 +178,7 @@ namespace Game3 {
 				model.CString.isLanguage = 0;
 			else
 				model.CString.isLanguage = lg;
+			model.CString.init();
 
 			// load others image
 			loadingIconImage = loadImage("/u/f.png");

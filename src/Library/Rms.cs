@@ -95,7 +95,7 @@ namespace Library
             deleteRMS("map");
             deleteRMS("mapVersion");
             deleteRMS("skill");
-            deleteRMS("killVersion");
+            deleteRMS("skillVersion");
             deleteRMS("item");
             deleteRMS("itemVersion");
         }

@@ -15,6 +15,9 @@ namespace model
 		public static string SELECT, BACK, newLanguage, CHOOSE, HELP, LOAD_CAPTION, NOT_USE_KHI, ATTACK_SUI;
 		public static string ChooseText, BuyText, ViewText, ExecuteText, RemoveText, CraftText, TakeOutText, EmptySlotText, StoreText, RemovePickupText, AddPickupText;
 		public static string RequiredLevelText, ImpactText, ManaCostText, RangeText, CooldownText, SecondsText;
+		public static string AccountText, PasswordText, EmailText, PhoneText, Password2Text, IdCardText, IssuePlaceText, FullNameText, IssueDateText;
+		public static string LoginText, RegisterText, ForgotPasswordText, EmptyLoginText, MissingFieldText, ChooseServerText, PlayNowText, RegisterEmailText, RegisterPhoneText, RegisterCardText;
+		public static string CreateText, CreateCharText, HairText, ScreenSizeText, SoundText, LowGraphicsText, OnText, OffText, ScreenSizeNoticeText, VerifyText, VerifyAccountText;
 		public static string b, c, d, e, f, g, h, i, t, u, v, w, x, zone, ldo, leo, lif, ayytema, as_Renamed, in_Renamed, is_Renamed;
 		public static string D, E, I, J, K, L, M, N, O, P, Q, R, S, T, U, W, X, Y, Z;
 		public static string aY, aa, ab, ac, ad, ae, ag, ah, ai, aj, al, am, an, ao, ap, aq, ar, at, au;
@@ -106,11 +109,11 @@ namespace model
 			bs = Lang("Chọn", "Select");
 			as_Renamed = Lang("Thoát", "Exit");
 			bI = Lang("Đóng", "Close");
-			ag = Lang("Đóng", "Close");
+			ag = Lang("Bỏ ra", "Remove");
 			v = Lang("Menu", "Menu");
-			aa = Lang("Vứt bỏ", "Drop");
+			aa = Lang("Sắp xếp", "Sort");
 			ab = Lang("Tách", "Split");
-			ac = Lang("Sắp xếp", "Sort");
+			ac = Lang("Vứt bỏ", "Drop");
 			Z = Lang("Sử dụng", "Use");
 			cO = Lang("Trở về", "Back");
 			aj = Lang("Giao dịch", "Trade");
@@ -144,9 +147,9 @@ namespace model
 			x = Lang("Thêm bạn", "Add friend");
 			gu = Lang("Mời vào nhóm", "Invite to party");
 			R = Lang("Thoát", "Log out");
-			ey = Lang("Mặc vào", "Equip");
-			ai = Lang("Lấy ra", "Take out");
-			ah = Lang("Cất vào", "Put in");
+			ey = Lang("Tháo ra", "Take off");
+			ai = Lang("Gửi xu", "Put in xu");
+			ah = Lang("Rút xu", "Take out xu");
 			bJ = Lang("Thưởng", "Bonus");
 			hm = new string[] { Lang("Học kỹ năng", "Learn skill"), Lang("Cộng điểm kỹ năng", "Add skill point") };
 			fY = new string[] { Lang("Hồi sinh", "Revive"), Lang("Hồi sinh tại chỗ", "Revive here"), Lang("Về làng", "Go to town"), Lang("Chờ hồi sinh", "Wait for help") };
@@ -532,6 +535,38 @@ namespace model
 			el = Lang("Hãy nhập số", "Enter a number");
 			ek = Lang("Vượt quá số điểm đang có", "More than the points you have");
 			eq = Lang("Hãy nhập nội dung", "Enter some text");
+
+			// Login, register and verification forms, character creation, local settings.
+			AccountText = Lang("Tài khoản", "Account");
+			PasswordText = Lang("Mật khẩu", "Password");
+			EmailText = "Email";
+			PhoneText = Lang("Số điện thoại", "Phone number");
+			Password2Text = Lang("Mật khẩu cấp 2", "Second password");
+			IdCardText = Lang("Số CMND", "ID card number");
+			IssuePlaceText = Lang("Nơi cấp", "Place of issue");
+			FullNameText = Lang("Họ tên", "Full name");
+			IssueDateText = Lang("Ngày cấp", "Date of issue");
+			LoginText = Lang("Đăng nhập", "Log in");
+			RegisterText = Lang("Đăng ký", "Register");
+			ForgotPasswordText = Lang("Quên mật khẩu", "Forgot password");
+			EmptyLoginText = Lang("Bạn chưa nhập tài khoản hoặc mật khẩu", "Enter your account and password");
+			MissingFieldText = Lang("Bạn chưa nhập ", "Please enter: ");
+			ChooseServerText = Lang("Chọn server", "Choose server");
+			PlayNowText = Lang("Chơi ngay", "Play now");
+			RegisterEmailText = Lang("Đăng ký (email)", "Register (e-mail)");
+			RegisterPhoneText = Lang("Đăng ký (SĐT)", "Register (phone)");
+			RegisterCardText = Lang("Đăng ký (CMND)", "Register (ID card)");
+			CreateText = Lang("Tạo", "Create");
+			CreateCharText = Lang("Tạo nhân vật", "New character");
+			HairText = Lang("Tóc ", "Hair ");
+			ScreenSizeText = Lang("Màn hình: ", "Screen: ");
+			SoundText = Lang("Âm thanh: ", "Sound: ");
+			LowGraphicsText = Lang("Đồ họa thấp: ", "Low graphics: ");
+			OnText = Lang("Bật", "On");
+			OffText = Lang("Tắt", "Off");
+			ScreenSizeNoticeText = Lang("Kích thước màn hình # có hiệu lực khi mở lại trò chơi", "The screen size # takes effect when the game starts again");
+			VerifyText = Lang("Xác thực", "Verify");
+			VerifyAccountText = Lang("Xác thực tài khoản", "Account verification");
 
 			// Card form and countdown dialog.
 			hh = Lang("Số seri:", "Serial:");

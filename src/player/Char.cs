@@ -142,16 +142,20 @@ namespace player
 		}
 
 		/// <summary>
-		/// Status list of the own character (S→C 108): b n; n × (b template, i seconds already
-		/// run, i milliseconds, s slot). It replaces ag2.
+		/// S→C 108, the answer to C→S 108 (take a mount item off, from the mount tab): b mount
+		/// slot, b bag index. The item in am2 goes into the bag, as 15 does for itemBodys.
 		/// </summary>
 		public void b(Message msg)
 		{
-			this.ag2.removeAllElements();
-			int count = msg.reader().readByte();
-			for (int i = 0; i < count; i++)
+			int slot = msg.reader().readByte();
+			int bagIndex = msg.reader().readByte();
+			Item item = this.am2[slot];
+			this.am2[slot] = null;
+			if (item != null)
 			{
-				this.ag2.addElement(new StatusEffect(msg.reader().readByte(), (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L - msg.reader().readInt()), msg.reader().readInt(), msg.reader().readShort()));
+				item.index = bagIndex;
+				item.KindCode = 3;
+				this.bagItems[bagIndex] = item;
 			}
 		}
 

@@ -101,23 +101,23 @@ namespace screen
 			switch (form)
 			{
 			case FormRegisterEmail:
-				titles = new string[] { "Tài khoản", "Mật khẩu", "Email" };
+				titles = new string[] { CString.AccountText, CString.PasswordText, CString.EmailText };
 				types = new int[] { InputAny, InputPassword, InputAny };
 				break;
 			case FormRegisterPhone:
-				titles = new string[] { "Tài khoản", "Mật khẩu", "Số điện thoại" };
+				titles = new string[] { CString.AccountText, CString.PasswordText, CString.PhoneText };
 				types = new int[] { InputAny, InputPassword, InputNumeric };
 				break;
 			case FormRegisterCard:
-				titles = new string[] { "Tài khoản", "Mật khẩu", "Mật khẩu cấp 2", "Số CMND", "Nơi cấp" };
+				titles = new string[] { CString.AccountText, CString.PasswordText, CString.Password2Text, CString.IdCardText, CString.IssuePlaceText };
 				types = new int[] { InputAny, InputPassword, InputPassword, InputNumeric, InputAny };
 				break;
 			case FormForgotPassword:
-				titles = new string[] { "Tài khoản" };
+				titles = new string[] { CString.AccountText };
 				types = new int[] { InputAny };
 				break;
 			default:
-				titles = new string[] { "Tài khoản", "Mật khẩu" };
+				titles = new string[] { CString.AccountText, CString.PasswordText };
 				types = new int[] { InputAny, InputPassword };
 				break;
 			}
@@ -152,13 +152,13 @@ namespace screen
 			if (form == FormLogin)
 			{
 				left = new Command(CString.v, this, 2002, null);
-				center = new Command("Đăng nhập", this, 2001, null);
+				center = new Command(CString.LoginText, this, 2001, null);
 				right = new Command(CString.BACK, CCanvas.instance, 8885, null);
 			}
 			else
 			{
 				left = null;
-				center = new Command(form == FormForgotPassword ? CString.au : "Đăng ký", this, 2010, null);
+				center = new Command(form == FormForgotPassword ? CString.au : CString.RegisterText, this, 2010, null);
 				right = new Command(CString.cO, this, 2011, null);
 			}
 			PlaceCommands(left, center, right);
@@ -171,9 +171,9 @@ namespace screen
 			case FormRegisterEmail:
 			case FormRegisterPhone:
 			case FormRegisterCard:
-				return "Đăng ký";
+				return CString.RegisterText;
 			case FormForgotPassword:
-				return "Quên mật khẩu";
+				return CString.ForgotPasswordText;
 			}
 			return "Server " + (GameMidlet.ServerIndexes[ServerIndex] + 1);
 		}
@@ -381,7 +381,7 @@ namespace screen
 			string pass = fields[1].Text;
 			if (user.Equals("") || pass.Equals(""))
 			{
-				CCanvas.ShowMessage("Bạn chưa nhập tài khoản hoặc mật khẩu");
+				CCanvas.ShowMessage(CString.EmptyLoginText);
 				return;
 			}
 			fa = user;
@@ -407,7 +407,7 @@ namespace screen
 			{
 				if (fields[i].Text.Equals(""))
 				{
-					CCanvas.ShowMessage("Bạn chưa nhập " + fields[i].title);
+					CCanvas.ShowMessage(CString.MissingFieldText + fields[i].title);
 					return;
 				}
 			}
@@ -451,12 +451,12 @@ namespace screen
 		private void OpenMenu()
 		{
 			ElementVector<Command> commands = new ElementVector<Command>();
-			commands.addElement(new Command("Chọn server", this, 2003, null));
-			commands.addElement(new Command("Chơi ngay", this, 2009, null));
-			commands.addElement(new Command("Đăng ký (email)", this, 2005, null));
-			commands.addElement(new Command("Đăng ký (SĐT)", this, 2006, null));
-			commands.addElement(new Command("Đăng ký (CMND)", this, 2007, null));
-			commands.addElement(new Command("Quên mật khẩu", this, 2008, null));
+			commands.addElement(new Command(CString.ChooseServerText, this, 2003, null));
+			commands.addElement(new Command(CString.PlayNowText, this, 2009, null));
+			commands.addElement(new Command(CString.RegisterEmailText, this, 2005, null));
+			commands.addElement(new Command(CString.RegisterPhoneText, this, 2006, null));
+			commands.addElement(new Command(CString.RegisterCardText, this, 2007, null));
+			commands.addElement(new Command(CString.ForgotPasswordText, this, 2008, null));
 			commands.addElement(new Command(CString.hk, LoginScr.b(), 1004, null));
 			CCanvas.MenuScreen.Open(commands);
 		}

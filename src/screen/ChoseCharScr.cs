@@ -232,6 +232,8 @@ namespace screen
 
         public override void paint(mGraphics g)
         {
+            g.setColor(0);
+            g.fillRect(0, 0, CCanvas.ScreenWidth, CCanvas.ScreenHeight);
             CCanvas.DrawBackground(g);
             int i = 0;
             while (i < 3)

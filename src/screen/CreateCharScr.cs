@@ -59,7 +59,7 @@ namespace screen
 			gender = 0;
 			hair = 0;
 			left = null;
-			center = new Command("Tạo", this, 1000, null);
+			center = new Command(CString.CreateText, this, 1000, null);
 			right = new Command(CString.cO, this, 1001, null);
 			AccountData.PlaceCommands(left, center, right);
 		}
@@ -104,9 +104,11 @@ namespace screen
 
 		public override void paint(mGraphics g)
 		{
+			g.setColor(0);
+			g.fillRect(0, 0, CCanvas.ScreenWidth, CCanvas.ScreenHeight);
 			CCanvas.DrawBackground(g);
 			UiPainter.DrawFrame(x, y, w, h, g);
-			mFont.Tahoma8BBold.drawString(g, "Tạo nhân vật", CCanvas.HalfWidth, y + 8, 2);
+			mFont.Tahoma8BBold.drawString(g, CString.CreateCharText, CCanvas.HalfWidth, y + 8, 2);
 			AccountData.PaintFields(g, new TField[] { nameField });
 			for (int i = 1; i < 3; i++)
 			{
@@ -120,7 +122,7 @@ namespace screen
 					UiPainter.FillPanel(x + 10, ry, w - 70, LineHeight + 2, g);
 				}
 				UiPainter.DrawFrameOutline(x + 10, ry, w - 70, LineHeight + 2, g);
-				string text = i == 1 ? "< " + CString.fw[gender] + " >" : "< Tóc " + (hair + 1) + " >";
+				string text = i == 1 ? "< " + CString.fw[gender] + " >" : "< " + CString.HairText + (hair + 1) + " >";
 				mFont.Tahoma7BWhite.drawString(g, text, x + 10 + (w - 70) / 2, ry + 5, 2);
 			}
 			PaintFigure(g, x + w - 30, rowY + 3 * (LineHeight + 6));

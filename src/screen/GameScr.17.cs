@@ -20,7 +20,6 @@ namespace screen
         public static int ScreenWidth;
         public static int ScreenHeight;
         public static ClazzInfo[] clazzInfos;
-        private static int FocusMode;
         /// <summary>
         /// Row count of the item panel, passed to SkillPanel.a after the last row. Each row drawn
         /// must bump it once, and wrapped lines are added inside DrawWrappedText.
@@ -152,7 +151,7 @@ namespace screen
                 // When both craft slots hold the same id and slot 1 needs at least slot 0's level,
                 // a level-0 equipment piece is previewed at slot 0's upgrade level.
                 // CraftIngredients[1] is read without its own null check.
-                if (GameScr.IsFilterOpen && TabIndex == 0 && GameScr.FocusMode == 1 && item.Eqiup && item.level == 0 && GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[0].info.Kind == GameScr.CraftIngredients[1].info.Kind && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
+                if (GameScr.IsFilterOpen && TabIndex == 0 && GameScr.cG_Renamed_Field == 1 && item.Eqiup && item.level == 0 && GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[0].info.Kind == GameScr.CraftIngredients[1].info.Kind && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
                 {
                     item = SelectedItem.Upgrade(GameScr.CraftIngredients[0].level);
                 }
@@ -945,9 +944,9 @@ namespace screen
         }
         public void UpdateSoftKeys() {
             center = null;
-            // With FocusMode 0, tabs 1, 3 and 4 clear left and return before right is set, so
+            // With cG_Renamed_Field 0, tabs 1, 3 and 4 clear left and return before right is set, so
             // right keeps its previous command. Tabs 0 and 2 in that state leave left as it was.
-            if (FocusMode == 0) {
+            if (cG_Renamed_Field == 0) {
                 if(TabIndex == 1 || TabIndex == 3 || TabIndex == 4) {
                     left = null;
                     return;
@@ -955,7 +954,7 @@ namespace screen
             }
             switch (TabIndex) {
                 case 0: {
-                    if (FocusMode == 1) {
+                    if (cG_Renamed_Field == 1) {
                         if (GetItemByTab(3) != null) {
                             left = ConfirmCommand3;
                             // The centre action is offered only where the cursor arrow is drawn:
@@ -974,7 +973,7 @@ namespace screen
                     break;
                 }
                 case 1: {
-                    if (FocusMode == 1) {
+                    if (cG_Renamed_Field == 1) {
                         left = null;
                         // select indexes mInfo.skills, so it must be within that array. Left stays
                         // null when the player lacks the skill.
@@ -1000,7 +999,7 @@ namespace screen
                     break;
                 }
                 case 2: {
-                    if ((FocusMode) > 0) {
+                    if ((cG_Renamed_Field) > 0) {
                         // Left and centre both send 11084; the centre has an empty label.
                         left = new Command(CString.bb, 11084);
                         center = new Command("", 11084);
@@ -1013,7 +1012,7 @@ namespace screen
                     break;
                 }
                 case 4: {
-                    if (FocusMode == 1) {
+                    if (cG_Renamed_Field == 1) {
                         left = null;
                         Item item;
                         if ((item = GetItemByTab(5)) != null) {
@@ -1047,7 +1046,7 @@ namespace screen
                     left = null;
                     // Tab 5 needs a focused, non-empty am2 slot. The left command is only for the
                     // own character, and the centre label is empty on high resolution.
-                    if (FocusMode == 1 && select >= 0 && CurrentPlayer.am2[select] != null) {
+                    if (cG_Renamed_Field == 1 && select >= 0 && CurrentPlayer.am2[select] != null) {
                         if (Char.myChar().cc2 == CurrentPlayer.cc2) {
                             left = new Command(CString.ag, 1516);
                         }

@@ -429,6 +429,26 @@ namespace screen
 			CCanvas.MenuScreen.Open(myVT);
 		}
 
+		/// <summary>
+		/// The forms of the account code entries: unlock and remove ask for the code (88837,
+		/// 88839), change asks for the old and the new one (88838).
+		/// </summary>
+		private static void ShowCodeUnlockInput()
+		{
+			CCanvas.InputDialog.Show(CString.gR, new Command(CString.bf, CCanvas.instance, 88837, null), 1);
+		}
+
+		private static void ShowCodeRemoveInput()
+		{
+			CCanvas.InputDialog.Show(CString.gR, new Command(CString.bf, CCanvas.instance, 88839, null), 1);
+		}
+
+		private static void ShowCodeChangeForm()
+		{
+			CCanvas.TextDialog.SetTitles("Mã cũ", "Mã mới");
+			CCanvas.TextDialog.Setup(CString.gW, new Command(CString.D, CCanvas.instance, 8882, null), new Command(CString.bf, CCanvas.instance, 88838, null), 1, 1);
+		}
+
 		private static void ShowConfirmPair()
 		{
 			ElementVector<Command> myVT = new ElementVector<Command>();

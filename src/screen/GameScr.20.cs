@@ -997,12 +997,12 @@ namespace screen {
         }
 
         private void ShowSelectedItemMenu() {
-            // Works only in ViewMode 1. The info command is offered only on high-resolution
-            // screens.
-            if (this.ViewMode == 1) {
+            // Works only while the focus is inside the tab (cG_Renamed_Field 1). The left key
+            // is offered only on high-resolution screens.
+            if (cG_Renamed_Field == 1) {
                 Item item = GetItemByTab(3);
                 if (CCanvas.IsHighResolution) {
-                    this.ShowItemMenu(3, item, infoCommand, null);
+                    this.ShowItemMenu(3, item, dropCommand, null);
                     return;
                 }
                 this.ShowItemMenu(3, item, null, null);
@@ -1011,7 +1011,7 @@ namespace screen {
 
         private void ShowItemActionMenu() {
             ElementVector<Command> vt = new ElementVector<Command>();
-            vt.addElement(infoCommand);
+            vt.addElement(this.dropCommand);
             vt.addElement(this.useCommand);
             // The split command follows the same numb > 1 rule as PromptSplitStack.
             if (Char.myChar().bagItems[select] != null && Char.myChar().bagItems[select].numb > 1) {

@@ -126,14 +126,52 @@ namespace screen {
                 return;
             }
             // The amount is sent only when G is not zero and the amount does not exceed G. The
-            // slot sent is one less than SelectedSlot.
+            // slot sent is one less than the selected row cG (rows are numbered from 1).
             if (Char.myChar().G != 0 && amount <= Char.myChar().G)
             {
-                GameService.GetInstance().SendByteAndShortOp109(SelectedSlot - 1, amount);
+                GameService.GetInstance().SendByteAndShortOp109(cG_Renamed_Field - 1, amount);
                 CCanvas.ResetDialogInput();
                 return;
             }
             CCanvas.ShowMessage(CString.ek);
+        }
+
+        /// <summary>
+        /// "Cộng 1 điểm" on the points tab: one point to the selected row, under the same rule as
+        /// SubmitSlotAmount.
+        /// </summary>
+        private static void AddOneSlotPoint()
+        {
+            if (Char.myChar().G != 0 && 1 <= Char.myChar().G)
+            {
+                GameService.GetInstance().SendByteAndShortOp109(cG_Renamed_Field - 1, 1);
+                return;
+            }
+            CCanvas.ShowMessage(CString.ek);
+        }
+
+        /// <summary>
+        /// "Cộng 1 điểm" on the skills tab: one skill point to the skill at index select, under the
+        /// same rule as SubmitSkillAmount.
+        /// </summary>
+        private static void AddOneSkillPoint()
+        {
+            if (Char.myChar().H != 0 && 1 <= Char.myChar().H)
+            {
+                GameService.GetInstance().SendShortAndByteOp108(Char.myChar().mInfo.skills[select].id, 1);
+                return;
+            }
+            CCanvas.ShowMessage(CString.ek);
+        }
+
+        /// <summary>
+        /// "Xem thông tin" on a named list entry: asks op 93 for that player's info and closes the
+        /// list, as RunCharacterAction(7) does for the target.
+        /// </summary>
+        private void ViewPlayerInfo(string name)
+        {
+            GameService.GetInstance().SendStringAndByteOp93(name, 0);
+            ClearState();
         }
 
         private static void SubmitSkillAmount()

@@ -50,11 +50,29 @@ namespace screen {
 			case 110006:
 				doTinhNang();
 				break;
+			case 1100181:
+				CCanvas.SecondaryScreen.show();
+				break;
 			case 110018:
 				ShowListMenu();
 				break;
+			case 1100011:
+				OpenOwnPanel(0);
+				break;
+			case 1100012:
+				OpenOwnPanel(1);
+				break;
+			case 1100013:
+				OpenOwnPanel(2);
+				break;
 			case 1100014:
-				OpenThirdTab();
+				OpenOwnPanel(3);
+				break;
+			case 1100015:
+				OpenOwnPanel(4);
+				break;
+			case 1100016:
+				OpenOwnPanel(5);
 				break;
 			case 1100032:
 				ShowChoiceScreen();
@@ -162,6 +180,13 @@ namespace screen {
 			case 12009:
 				ShowCharacterMenu((string) p);
 				break;
+			case 1108041:
+				ViewPlayerInfo((string) p);
+				break;
+			case 110804:
+			case 110805:
+				InviteMember();
+				break;
 			case 12002:
 			case 12004:
 				ChatScreen.GetInstance().Open((string) p);
@@ -177,6 +202,9 @@ namespace screen {
 			case 14001:
 				ShowTwoChoiceMenuB();
 				break;
+			case 140011:
+				AddOneSkillPoint();
+				break;
 			case 140012:
 				ShowDefendCommand();
 				break;
@@ -185,6 +213,10 @@ namespace screen {
 				break;
 			case 11084:
 				ShowSecondConfirmMenu();
+				break;
+			case 110841:
+			case 11064:
+				AddOneSlotPoint();
 				break;
 			case 110842:
 			case 11065:
@@ -227,6 +259,18 @@ namespace screen {
 				break;
 			case 1100067:
 				ShowTradeRoleMenu();
+				break;
+			case 11000671:
+				CCanvas.instance.perform(88836, null);
+				break;
+			case 11000672:
+				ShowCodeUnlockInput();
+				break;
+			case 11000673:
+				ShowCodeRemoveInput();
+				break;
+			case 11000674:
+				ShowCodeChangeForm();
 				break;
 
 			// Name lists and the op 59 request.
@@ -317,6 +361,9 @@ namespace screen {
 			case 12008:
 				ShowOkCancelMenu();
 				break;
+			case 120072:
+				CCanvas.instance.perform(88816, null);
+				break;
 
 			// Automatic play options.
 			case 1510:
@@ -326,6 +373,22 @@ namespace screen {
 			// Bag: use, sort, sell, buy.
 			case 110221:
 				SendRefreshRequest();
+				break;
+			case 11022:
+			case 11040:
+				ShowItemActionMenu();
+				break;
+			case 11023:
+				ShowSelectedItemMenu();
+				break;
+			case 11026:
+				ProcessSelectedGift();
+				break;
+			case 11024:
+				PromptSplitStack();
+				break;
+			case 110244:
+				RequestSelectedItemAction();
 				break;
 			case 11051:
 				SendSelectedItemAction();
@@ -424,6 +487,24 @@ namespace screen {
 			// Storage chest and trade coins.
 			case 11048:
 				SendPrimaryRequest();
+				break;
+			case 11115:
+				ShowDeclineMenu();
+				break;
+			case 11116:
+				ShowAcceptMenu();
+				break;
+			case 11049:
+				ShowKickPrompt();
+				break;
+			case 11050:
+				ShowExitPrompt();
+				break;
+			case 111101:
+				GameService.GetInstance().SendByteOp16(select);
+				break;
+			case 11113:
+				GameService.GetInstance().SendByteOp17(select);
 				break;
 			case 11042:
 				SendXuDepositRequest();
@@ -534,6 +615,20 @@ namespace screen {
 			// Equipment tab.
 			case 11082:
 				ShowOkMenu();
+				break;
+			case 110821:
+				GameService.GetInstance().SendByteOp15(select);
+				break;
+			case 11083:
+				SelectItem(5, GetItemByTab(5));
+				break;
+
+			// Mount tab.
+			case 1516:
+				GameService.GetInstance().SendByteOp108(select);
+				break;
+			case 1515:
+				SelectItem(41, CurrentPlayer.am2[select]);
 				break;
 			}
 		}

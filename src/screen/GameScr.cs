@@ -169,7 +169,7 @@ namespace screen
         public static int TwoThirdsHeight;
         public static int W_Renamed_Field;
         public static int width;
-        public ElementVector<g2> ad2;
+        public ElementVector<g2> ad2 = new ElementVector<g2>();
         public object[] AddedItems;
         public object AddTarget;
         public int aG_Renamed_Field;
@@ -224,8 +224,8 @@ namespace screen
         public int focusArea;
         public int FocusLevel;
         public int frameIndex;
-        public int[] fX2;
-        public int[] fY2;
+        public int[] fX2 = { -1, -1 };
+        public int[] fY2 = { -1, -1 };
         public string HideLabel;
         public int hitPoints;
         public string hq;
@@ -280,7 +280,6 @@ namespace screen
         public Item[] TradeReceivedItems;
         public int TradeState;
         public long TradeUnlockTime;
-        public int ViewMode;
 
         // Item lists and the items being worked on.
         public static Item[] A2_Renamed_Field;
@@ -500,14 +499,11 @@ namespace screen
         public Command fy;
         public Command fY;
         public Command fz;
-        public Command gA;
         public Command gb;
-        public Command gB;
         public Command gc;
         public Command gd;
         public Command ge;
-        public Command gx;
-        public Command infoCommand;
+        public Command dropCommand;
         public Command LeftCommand2;
         public Command LeftCommand;
         public Command leftCommand;
@@ -592,10 +588,10 @@ namespace screen
             ReturnCommand = new Command(CString.D, 11021);
             ConfirmCommand3 = new Command(CString.bs, 11022);
             ActionCommand = new Command(CCanvas.HasPointerEvents ? CString.T : string.Empty, 11023);
-            gA = new Command(CString.ab, 11024);
-            gB = new Command(CString.ac, 110244);
+            splitCommand = new Command(CString.ab, 11024);
+            dropCommand = new Command(CString.ac, 110244);
             gz = new Command(CString.D, 11025);
-            gx = new Command(CString.Z, 11026);
+            useCommand = new Command(CString.Z, 11026);
             CancelCommand2 = new Command(CString.aa, 110221);
             ffH = new Command(CString.bs, 11027);
             ffG = new Command(CString.bs, 11028);
@@ -1638,6 +1634,20 @@ namespace screen
         }
 
         /// <summary>
+        /// The entries of doBanThan: opens the character panel on the given tab (CString.ck) for
+        /// the player's own character. The info tab (3) asks op 93 for it in StartBattle.
+        /// </summary>
+        private void OpenOwnPanel(int tab)
+        {
+            CurrentPlayer = Char.myChar();
+            Scroller.a();
+            SkillPanel.a();
+            TabIndex = tab;
+            cG_Renamed_Field = 0;
+            StartBattle();
+        }
+
+        /// <summary>
         /// Called when the clan storage items (Char.af.p) arrive: the open panel rebuilds its
         /// soft keys for the new contents.
         /// </summary>
@@ -1837,21 +1847,21 @@ namespace screen
         }
 
         /// <summary>
-        /// The own character arrived with its first flag set: the account still has to be
-        /// verified, so the verification screen is shown (GameScr.update shows it while the flag
-        /// stays set).
+        /// The own character arrived with its first flag (c) set: it gets the effect that a
+        /// character with that flag shows when it goes (MessageHandler.2, message 2).
         /// </summary>
         public static void g3()
         {
-            CCanvas.ShowSecondaryInfo = true;
+            effect.MoveEffect.moveEff(60, Char.myChar().x, Char.myChar().y, 1);
         }
 
         /// <summary>
-        /// The own character arrived verified: the verification screen is not forced.
+        /// The own character arrived with its second flag (bP2) set: it gets the effect that a
+        /// character with that flag shows when it comes (MessageHandler.5, ReadPlayerInfo).
         /// </summary>
         public static void h3()
         {
-            CCanvas.ShowSecondaryInfo = false;
+            effect.MoveEffect.moveEff(141, Char.myChar().x, Char.myChar().y, 0);
         }
 
         /// <summary>

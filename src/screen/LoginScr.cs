@@ -82,11 +82,11 @@ namespace screen
 			switch (row)
 			{
 			case 0:
-				return "Màn hình: " + sizeNames[sizeIndex];
+				return CString.ScreenSizeText + sizeNames[sizeIndex];
 			case 1:
-				return "Âm thanh: " + (Music.isSound ? "Bật" : "Tắt");
+				return CString.SoundText + (Music.isSound ? CString.OnText : CString.OffText);
 			}
-			return "Đồ họa thấp: " + (CCanvas.IsLowGraphics ? "Bật" : "Tắt");
+			return CString.LowGraphicsText + (CCanvas.IsLowGraphics ? CString.OnText : CString.OffText);
 		}
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace screen
 			case 0:
 				sizeIndex = (sizeIndex + 1) % sizeNames.Length;
 				Rms.saveRMSInt("bounds", sizeIndex + 1);
-				CCanvas.ShowMessage("Kích thước màn hình " + sizeNames[sizeIndex] + " có hiệu lực khi mở lại trò chơi");
+				CCanvas.ShowMessage(CString.getString(CString.ScreenSizeNoticeText, sizeNames[sizeIndex]));
 				break;
 			case 1:
 				Music.isSound = !Music.isSound;

@@ -30,12 +30,12 @@ namespace screen
 			temporary = AccountData.b();
 			if (temporary)
 			{
-				fields = AccountData.CreateFields(new string[] { "Tài khoản", "Mật khẩu", "Email" },
+				fields = AccountData.CreateFields(new string[] { CString.AccountText, CString.PasswordText, CString.EmailText },
 					new int[] { AccountData.InputAny, AccountData.InputPassword, AccountData.InputAny });
 			}
 			else
 			{
-				fields = AccountData.CreateFields(new string[] { "Tài khoản", "Mật khẩu", "Mật khẩu cấp 2", "Số CMND", "Nơi cấp", "Họ tên", "Ngày cấp" },
+				fields = AccountData.CreateFields(new string[] { CString.AccountText, CString.PasswordText, CString.Password2Text, CString.IdCardText, CString.IssuePlaceText, CString.FullNameText, CString.IssueDateText },
 					new int[] { AccountData.InputAny, AccountData.InputPassword, AccountData.InputPassword, AccountData.InputNumeric, AccountData.InputAny, AccountData.InputAny, AccountData.InputAny });
 				fields[0].Text = AccountData.fa != null ? AccountData.fa : "";
 			}
@@ -54,7 +54,7 @@ namespace screen
 			}
 			AccountData.LayoutFields(fields, x, y + 26, w);
 			left = null;
-			center = new Command("Xác thực", this, 1000, null);
+			center = new Command(CString.VerifyText, this, 1000, null);
 			// While the server demands the verification there is no way back to the game.
 			right = CCanvas.ShowSecondaryInfo ? null : new Command(CString.cO, this, 1001, null);
 			AccountData.PlaceCommands(left, center, right);
@@ -73,7 +73,7 @@ namespace screen
 			g.setColor(0);
 			g.fillRect(0, 0, CCanvas.ScreenWidth, CCanvas.ScreenHeight);
 			UiPainter.DrawFrame(x, y, w, h, g);
-			mFont.Tahoma8BBold.drawString(g, "Xác thực tài khoản", CCanvas.HalfWidth, y + 6, 2);
+			mFont.Tahoma8BBold.drawString(g, CString.VerifyAccountText, CCanvas.HalfWidth, y + 6, 2);
 			AccountData.PaintFields(g, fields);
 			base.paint(g);
 		}
@@ -110,7 +110,7 @@ namespace screen
 				{
 					if (fields[i].Text.Equals(""))
 					{
-						CCanvas.ShowMessage("Bạn chưa nhập " + fields[i].title);
+						CCanvas.ShowMessage(CString.MissingFieldText + fields[i].title);
 						return;
 					}
 				}

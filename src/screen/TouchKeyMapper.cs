@@ -179,12 +179,15 @@ namespace screen
 			}
 			else
 			{
-				// With no press, the knob rests at (50, height - 50) and direction keys are
-				// released.
+				// With no press, the knob rests at (50, height - 50); the direction keys a drag
+				// pressed are released when it ends, so keys held on a keyboard stay down.
 				this.startX = this.targetX = 50;
 				this.startY = this.targetY = Game3.CCanvas.ScreenHeight - 50;
+				if (this.isDragging)
+				{
+					screen.TouchKeyMapper.reset();
+				}
 				this.isDragging = false;
-				screen.TouchKeyMapper.reset();
 			}
 		}
 	}

@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Game3;
+using Library;
+using model;
+using network;
+using screen;
+using Xunit;
+
+namespace PeltaRa.Tests
+{
+	/// <summary>Jobs 1-5: language, log in, account messages, create, select and enter, through the client's screens.</summary>
+	[Collection("Game")]
+	public class StartJobTests
+	{
+		static int Updates()
+		{
+			return Harness.ClientLog.Split('\n').Count(l => l.StartsWith("GET UPDATE_"));
+		}
+
+		[Fact]
+		public void Job1_ChoosingALanguageSavesItSwitchesTheTextsAndWipesTheData()
+		{
+			Harness.ToLoginScreen();
+			Run(() => { Rms.deleteRMS("indLanguage"); new SplashScr().show(); });
+			Harness.Until(() => CCanvas.curScr is LanguageScreen, 10, "the language screen on a start with no language saved");
+			Assert.True(Harness.Run(() => File.Exists("Data/data")), "the downloaded data should be stored before the choice");
+			Harness.Tap(160, 124);
+			Harness.Until(() => CCanvas.curScr is AccountData, 5, "the login screen");
+			Assert.Equal(1, Harness.Run(() => Rms.loadRMSInt("indLanguage")));
+			Assert.Equal("Log in", Harness.Run(() => CCanvas.curScr.center.Caption));
+			Assert.False(Harness.Run(() => File.Exists("Data/data") || File.Exists("Data/skillVersion")), "the choice wipes the data records");
+
+			// The next start reads the saved choice before any screen is built.
+			Run(() => { CString.isLanguage = 0; CString.init(); typeof(CCanvas).GetMethod("load", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Harness.Game, null); });
+			Assert.Equal("Exit", Harness.Run(() => CString.BACK));
+			Run(() => { AccountData.fa = null; new SplashScr().show(); });
+			Harness.Until(() => CCanvas.curScr is AccountData, 10, "a second start to skip the language screen");
+
+			Run(() => CCanvas.ServerScreen.show());
+			Harness.Tap(160, 89);
+			Harness.Until(() => CCanvas.curScr is AccountData && CString.LoginText == "Đăng nhập", 5, "the switch back to Vietnamese");
+		}
+
+		[Fact]
+		public void Job2_LoginShowsTheListAndASecondStartFillsInTheAccountAndAsksNoData()
+		{
+			// A fresh client: no stored data, versions 0, so it asks for every blob and stores it.
+			Harness.ToLoginScreen();
+			Run(() => { Rms.clearAll(); GameScr.DataVersion = GameScr.MapVersion = GameScr.SkillVersion = GameScr.ItemVersion = 0; });
+			int before = Updates();
+			string user = Harness.Login(null, "secret1");
+			Assert.Equal(before + 4, Updates());
+			Assert.True(Harness.Run(() => new[] { "data", "map", "skill", "item" }.All(r => Rms.loadRMS(r) != null && Rms.loadRMS(r + "Version")[0] == GameScr.SkillVersion)));
+
+			// A second start: the saved account is filled in and the same versions ask for nothing.
+			Run(() => { Session_ME.GetInstance().close(); CCanvas.instance.ReturnToCharSelect(); AccountData.fa = null; CCanvas.LoadingScreen.show(); });
+			Assert.Equal(user, Harness.Run(() => Rms.loadRMSString("acc")));
+			Assert.Equal(user, Harness.Run(() => AccountData.fa));
+			before = Updates();
+			Harness.TapCommand(() => CCanvas.curScr.center);
+			Harness.Until(() => CCanvas.curScr is ChoseCharScr || CCanvas.curScr is CreateCharScr, 10, "the list on the second login");
+			Harness.Frames(10);
+			Assert.Equal(before, Updates());
+		}
+
+		[Fact]
+		public void Job2_RefusalsEmptyFieldWrongPasswordAndNoServer()
+		{
+			string user = Harness.Login(null, "right1");
+
+			Harness.ToLoginScreen();
+			Harness.Type("", 40);
+			Harness.TapCommand(() => CCanvas.curScr.center);
+			Assert.Equal(CString.EmptyLoginText, Harness.Run(() => Harness.DialogText()));
+
+			Harness.Run(() => CCanvas.ActiveDialog = null);
+			Harness.Type(user);
+			Harness.Key(-2);
+			Harness.Type("wrong1", 40);
+			Harness.TapCommand(() => CCanvas.curScr.center);
+			Harness.Until(() => Harness.DialogText() == "Sai mat khau.", 10, "the server's refusal");
+			Assert.True(Harness.Run(() => CCanvas.curScr is AccountData));
+
+			string saved = GameMidlet.ServerOverride;
+			try
+			{
+				Harness.ToLoginScreen();
+				Run(() => { Session_ME.GetInstance().close(); GameMidlet.ServerOverride = "127.0.0.1:1"; });
+				Harness.TapCommand(() => CCanvas.curScr.center);
+				Harness.Until(() => Harness.DialogText() == CString.bC, 10, "the connection-failed dialog");
+				Harness.TapCommand(() => CCanvas.ActiveDialog.CenterCommand);
+				Harness.Until(() => CCanvas.curScr is AccountData && CCanvas.ActiveDialog == null, 5, "the way back to the login screen");
+			}
+			finally
+			{
+				Run(() => GameMidlet.ServerOverride = saved);
+			}
+		}
+
+		[Fact]
+		public void Job3_ARegisterFormCreatesTheAccountAndTheLoginFormTakesIt()
+		{
+			string user = Harness.NewName("reg");
+			Harness.ToLoginScreen();
+			Run(() => ((AccountData)CCanvas.curScr).perform(2005, null));
+			Harness.Type(user, 40);
+			Harness.Key(-2);
+			Harness.Type("pass9", 40);
+			Harness.Key(-2);
+			Harness.Type("a@b.c", 40);
+			Harness.TapCommand(() => CCanvas.curScr.center);
+			Harness.Until(() => Harness.DialogText().Contains(user), 10, "the server's answer to the register form");
+			Assert.Equal(user, Harness.Run(() => AccountData.c));
+			Harness.Run(() => CCanvas.ActiveDialog = null);
+			Harness.TapCommand(() => CCanvas.curScr.center);
+			Harness.Until(() => CCanvas.curScr is CreateCharScr || CCanvas.curScr is ChoseCharScr, 10, "the list after logging in with the registered pair");
+		}
+
+		[Fact]
+		public void Job4_CreateRefusesAnEmptyOrTakenNameAndListsTheNewOne()
+		{
+			Harness.Login();
+			string name = Harness.CreateChar();
+
+			Run(() => CreateCharScr.b().show());
+			Harness.TapCommand(() => CCanvas.curScr.center);
+			Assert.Equal(CString.ht, Harness.Run(() => Harness.DialogText()));
+
+			Harness.Run(() => CCanvas.ActiveDialog = null);
+			Harness.Type(name);
+			Harness.TapCommand(() => CCanvas.curScr.center);
+			Harness.Until(() => Harness.DialogText().Contains(name), 10, "the server refusing a taken name");
+			Assert.Equal(1, Harness.Run(() => ChoseCharScr.GetInstance().Names.Count(n => n == name)));
+		}
+
+		[Fact]
+		public void Job5_SelectEntersTheMapWithPlayerNpcsAndMonsters()
+		{
+			string name = Harness.NewPlayer();
+			Assert.True(Harness.Run(() => CCanvas.curScr == GameScr.gI() && Maps.TileMap.mapID == 8 && Maps.TileMap.data != null));
+			Assert.True(Harness.Run(() => player.Char.myChar().x > 0 && player.Char.myChar().y > 0));
+			Assert.True(Harness.Run(() => GameScr.npcVector.size() > 0 && GameScr.bosses.size() > 0));
+			Harness.Frames(3);
+			Assert.Null(Harness.LastFrameError);
+		}
+
+		static void Run(Action a)
+		{
+			Harness.Run(a);
+		}
+	}
+}
