@@ -23,7 +23,7 @@ namespace StubServer
 		public Trade Trade;
 		public readonly HashSet<int> Invites = new HashSet<int>(), TradeAsks = new HashSet<int>(), JoinAsks = new HashSet<int>(), DuelAsks = new HashSet<int>();
 		public Session Duel;
-		public int Killed;
+		public int Killed, Zone;
 		static int nextNo;
 		readonly int no = ++nextNo;
 
@@ -78,8 +78,8 @@ namespace StubServer
 		}
 
 		// ---- map presence ----
-		public IEnumerable<Session> Others { get { return Map == null ? Enumerable.Empty<Session>() : Map.Players.Where(p => p != this).ToList(); } }
-		public void ToMap(W m) { if (Map != null) foreach (var p in Map.Players.ToList()) p.Send(m); }
+		public IEnumerable<Session> Others { get { return Map == null ? Enumerable.Empty<Session>() : Map.Players.Where(p => p != this && p.Zone == Zone).ToList(); } }
+		public void ToMap(W m) { if (Map != null) foreach (var p in Map.Players.ToList()) if (p.Zone == Zone) p.Send(m); }
 		public void ToOthers(W m) { foreach (var p in Others) p.Send(m); }
 
 		public void LeaveMap()
@@ -88,7 +88,7 @@ namespace StubServer
 			Map.Players.Remove(this);
 			if (Duel != null) { Duel.Duel = null; Duel = null; }
 			foreach (var mob in Map.Mobs) if (mob.Target == this) mob.Target = null;
-			foreach (var p in Map.Players) p.Send(new W(2).I(Me.Id));
+			foreach (var p in Map.Players) if (p.Zone == Zone) p.Send(new W(2).I(Me.Id));
 			Map = null;
 		}
 
@@ -97,15 +97,16 @@ namespace StubServer
 			LeaveMap();
 			Map = m; Me.Map = m.Id; Me.X = x; Me.Y = y;
 			Send(MapMsg());
-			foreach (var p in m.Players) { p.Send(PlayerMsg(3, this)); Send(PlayerMsg(3, p)); }
+			foreach (var p in m.Players) if (p.Zone == Zone) { p.Send(PlayerMsg(3, this)); Send(PlayerMsg(3, p)); }
 			m.Players.Add(this);
+			Handlers.ShowMounts(this);
 		}
 
 		// ---- messages built from state ----
 		public W MapMsg()
 		{
 			var m = Map;
-			var w = new W(-18).B(m.Id).B(m.Type).B(0).B(0).U(m.Name).B(0).S(Me.X).S(Me.Y);
+			var w = new W(-18).B(m.Id).B(m.Type).B(0).B(0).U(m.Name).B(Zone).S(Me.X).S(Me.Y);
 			w.B(m.Ways.Count); foreach (var way in m.Ways) w.S(way.L).S(way.T).S(way.R).S(way.B);
 			w.B(m.Mobs.Count);
 			foreach (var b in m.Mobs)
@@ -113,14 +114,14 @@ namespace StubServer
 			w.B(0);
 			w.B(m.Npcs.Count); foreach (var n in m.Npcs) w.B(1).S(n.X).S(n.Y).B(n.Tpl);
 			w.B(m.Items.Count); foreach (var g in m.Items) w.S(g.Id).S(g.Tpl).S(g.X).S(g.Y);
-			w.U(m.Name + ": " + m.Players.Count + " nguoi choi khac").B(0);
+			w.U(m.Name + ": " + m.Players.Count(p => p.Zone == Zone) + " nguoi choi khac").B(0);
 			return w;
 		}
 
 		static void SlotBody(W w, Slot s, bool level)
 		{
 			w.S(s.Tpl).Bo(s.Locked);
-			if (level && s.T.Kind <= 15) w.B(s.Level);
+			if (level && (s.T.Kind <= 15 || s.T.Kind >= 29 && s.T.Kind <= 33)) w.B(s.Level);
 			w.Bo(false);
 		}
 
@@ -128,7 +129,7 @@ namespace StubServer
 		public W MeMsg(int sub)
 		{
 			var c = Me;
-			var w = new W(-30, sub).I(c.Id).U("").B(c.QuestStep).B(c.Gender).S(c.Head).B(4).U(c.Name).B(0).B(0);
+			var w = new W(-30, sub).I(c.Id).U("").B(c.QuestStep).B(c.Gender).S(c.Head).B(c.Speed).U(c.Name).B(0).B(0);
 			w.I(c.HpMax).I(c.Hp).I(c.MpMax).I(c.Mp).L(c.Exp).L(0).S(0).S(0).B(c.Cls).S(c.Pot);
 			w.S(c.Stats[0]).S(c.Stats[1]).I(c.Stats[2]).I(c.Stats[3]).S(c.SkillPts);
 			w.B(c.Skills.Count); foreach (int s in c.Skills) w.S(s);
@@ -165,7 +166,7 @@ namespace StubServer
 			var s = Me.Bag[i];
 			if (s == null) { Send(new W(10).B(i)); return; }
 			var w = new W(8).B(i);
-			SlotBody(w, s, true);
+			SlotBody(w, s, s.T.Kind <= 15);
 			Send(w.S(s.Qty));
 		}
 

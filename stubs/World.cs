@@ -44,6 +44,7 @@ namespace StubServer
 		public int MpMax { get { return 50 + Level * 10 + Stats[3] * 10; } }
 		public int Atk { get { return 8 + Level * 3 + Stats[0] * 2 + Body.Where(s => s != null).Sum(s => s.T.Atk); } }
 		public int Def { get { return Stats[1] + Body.Where(s => s != null).Sum(s => s.T.Def); } }
+		public int Speed { get { return Mounts[4] != null ? 6 : 4; } }
 	}
 
 	public sealed class Account { public string User, Pass, Email; public List<Ch> Chars = new List<Ch>(); }
@@ -86,13 +87,13 @@ namespace StubServer
 		};
 		public static readonly NpcT[] NpcTs =
 		{
-			new NpcT { Name = "Ba Hoa", Body = 2, Head = 1, Leg = 0, Menu = new[] { new[] { "Mua thuoc" }, new[] { "Ban vat pham" } } },
-			new NpcT { Name = "Ong Ren", Body = 3, Head = 5, Leg = 4, Menu = new[] { new[] { "Mua trang bi" }, new[] { "Ban vat pham" } } },
+			new NpcT { Name = "Ba Hoa", Body = 2, Head = 1, Leg = 0, Menu = new[] { new[] { "Mua thuoc" }, new[] { "Ban vat pham" }, new[] { "Sap hang", "Bay ban", "Xem sap hang" }, new[] { "Lat the" }, new[] { "Vong quay" } } },
+			new NpcT { Name = "Ong Ren", Body = 3, Head = 5, Leg = 4, Menu = new[] { new[] { "Mua trang bi" }, new[] { "Ban vat pham" }, new[] { "Nang cap", "Thuong", "Bao ve bang luong" }, new[] { "Ghep da", "Tra bang xu", "Tra bang xu va yen", "Ghep bua" }, new[] { "Chuyen hoa", "Tach da", "Dung bua", "Dung 20 phu", "Chuyen cap" } } },
 			new NpcT { Name = "Co Thu Kho", Body = 6, Head = 10, Leg = 7, Menu = new[] { new[] { "Ruong do" } } },
 			new NpcT { Name = "Truong Lang", Body = 8, Head = 11, Leg = 9, Menu = new[] { new[] { "Nhiem vu" }, new[] { "Vao truong", "Truong Kiem", "Truong Tieu" }, new[] { "Noi chuyen" }, new[] { "Tu dong", "Tuy chon", "Danh sach nhat" } } },
 		};
 		// shop list type (S->C 33 / C->S -30/-103) -> item template indexes; the position is the shop index
-		public static readonly ShopT[] Shops = { new ShopT { Type = 14, Items = new[] { 7, 8, 9, 10 } }, new ShopT { Type = 15, Items = new[] { 0, 1, 2, 3, 4, 5, 6 } } };
+		public static readonly ShopT[] Shops = { new ShopT { Type = 14, Items = new[] { 7, 8, 9, 10 } }, new ShopT { Type = 15, Items = new[] { 0, 1, 2, 3, 4, 5, 6 } }, new ShopT { Type = 20, Items = new[] { 12, 60, 61, 62, 63, 64, 340 } } };
 		// body part table (nj_part): type per part id; 0/1/2/3 have 8/18/10/2 frames (model/BodyPart.cs)
 		public static readonly int[] PartTypes = { 2, 0, 1, 1, 2, 0, 1, 2, 1, 2, 0, 0, 1, 2, 3, 3, 3, 3, 1, 2 };
 		public static readonly long[] Exps = Enumerable.Range(0, 60).Select(i => 50L * i * (i + 1)).ToArray();
@@ -120,6 +121,14 @@ namespace StubServer
 			AddMap(8, "Lang Tre", 1, new[] { 7, 9 }, new[] { 0, 1, 2, 3 }, new[] { 0, 0, 0 });
 			AddMap(9, "Rung Thong", 2, new[] { 8, 10 }, new int[0], new[] { 1, 1, 1, 2, 2 });
 			AddMap(10, "Nui Da", 3, new[] { 9, 11 }, new[] { 3 }, new[] { 3, 3, 1, 1 });
+			// the teleport items at the template ids the client checks (35/37: the go-to menu, 279: go to a player)
+			Items = Items.Concat(Enumerable.Range(Items.Length, Math.Max(0, 280 - Items.Length)).Select(i => new ItemT { Name = "Vat pham " + i, Kind = 20 })).ToArray();
+			Items[35] = new ItemT { Name = "Giay dich chuyen", Kind = 20, Price = 50, Stack = true };
+			Items[37] = new ItemT { Name = "Giay dich chuyen vinh vien", Kind = 20, Price = 500 };
+			Items[279] = new ItemT { Name = "Phu tim ban", Kind = 20, Price = 100, Stack = true };
+			// the crafting and card-flip templates at the ids the client checks (Craft, Handlers.Shops.cs)
+			Items = Items.Concat(Enumerable.Range(Items.Length, Math.Max(0, 458 - Items.Length)).Select(i => new ItemT { Name = "Vat pham " + i, Kind = 20 })).ToArray();
+			Craft.Templates(Items);
 		}
 
 		// waysTo lists the destinations in the order of the client's route table TileMap.mapGT[id]
@@ -158,6 +167,9 @@ namespace StubServer
 			c.Bag[2] = new Slot { Tpl = 1 };
 			c.Bag[3] = new Slot { Tpl = 13 };
 			c.Bag[4] = new Slot { Tpl = 14 };
+			c.Bag[5] = new Slot { Tpl = 35, Qty = 3 };
+			c.Bag[6] = new Slot { Tpl = 37 };
+			c.Bag[7] = new Slot { Tpl = 279 };
 			c.Body[2] = new Slot { Tpl = 2 };
 			c.Body[6] = new Slot { Tpl = 5 };
 			c.Hp = c.HpMax; c.Mp = c.MpMax;
@@ -188,7 +200,7 @@ namespace StubServer
 			}));
 			w.B(0);                                      // imgInfo/imgData
 			w.B(Exps.Length); foreach (long e in Exps) w.L(e);
-			for (int k = 0; k < 10; k++) { w.B(5); for (int i = 0; i < 5; i++) w.I((k + 1) * (i + 1) * 10); }
+			foreach (int[] t in Craft.Tables()) { w.B(t.Length); foreach (int v in t) w.I(v); }   // aW..bf (Craft, Handlers.Shops.cs)
 			string[] eff = { "Hoi HP", "Hoi MP", "Tang toc" };
 			w.B(eff.Length); for (int i = 0; i < eff.Length; i++) w.B(0).B(i).U(eff[i]).S(30);
 			return w.Data;

@@ -1278,7 +1278,7 @@ namespace Game3 {
 				break;
 			case 1700:
 				network.GameService.GetInstance().SendShortStringByteOp92((short) 100,
-					CCanvas.InputDialog.Field.Text, screen.GameScr.cm_Renamed_Field);
+					CCanvas.InputDialog.Field.Text, screen.GameScr.DialogType);
 				CCanvas.ResetDialogInput();
 				break;
 			case 8881:

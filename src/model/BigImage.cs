@@ -188,6 +188,7 @@ namespace model
 			}
 			bool created;
 			au entry = GetOrLoad(id, out created);
+			entry.c = NowMillis();
 			if (created)
 			{
 				return false;

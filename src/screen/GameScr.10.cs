@@ -46,11 +46,11 @@ namespace screen
                                     left = new model.Command(model.CString.v, 11116);
                                 }
                             }
-                            else if (TabIndex == 1 && IsTimedPanelOpen && TimedPanelState == 0)
+                            else if (TabIndex == 1 && aR_Renamed_Field && bg_Renamed_Field == 0)
                             {
                                 left = ConfirmCommand;
                             }
-                            else if (TabIndex == 1 && !IsTabbedListOpen && !IsSingleTabOpen && !IsListOpen && !IsAlertOpen && !IsAddingItems && !IsFilterOpen && !IsBagOpen && !IsMenuOpen && !IsPanelOpen && !IsTimedPanelOpen && !IsFetchingSecond && !IsCraftOpen)
+                            else if (TabIndex == 1 && !IsTabbedListOpen && !IsSingleTabOpen && !IsListOpen && !IsAlertOpen && !IsAddingItems && !IsFilterOpen && !IsBagOpen && !IsMenuOpen && !IsPanelOpen && !aR_Renamed_Field && !IsFetchingSecond && !IsCraftOpen)
                             {
                                 // Tab 1 gets its default command only when none of the panel flags
                                 // is set.
@@ -117,13 +117,13 @@ namespace screen
                             if (IsAddingItems && TabIndex == 0 && AddTarget != null)
                             {
                                 int slot = 0;
-                                while (slot < AddedItems.Length)
+                                while (slot < az_Renamed_Field.Length)
                                 {
-                                    if (AddedItems[slot] != null)
+                                    if (az_Renamed_Field[slot] != null)
                                     {
                                         // The center key gets an empty label but the same action
                                         // id as left, so either key starts action 110981. It needs
-                                        // an AddTarget and at least one filled AddedItems slot.
+                                        // an AddTarget and at least one filled az_Renamed_Field slot.
                                         center = new model.Command("", 110981);
                                         left = new model.Command(model.CString.bZ, 110981);
                                         break;
@@ -159,28 +159,28 @@ namespace screen
                                     slot++;
                                 }
                             }
-                            if (IsBagOpen && TabIndex == 0 && BagItem != null && BagItem.level > 0)
+                            if (IsBagOpen && TabIndex == 0 && aI_Renamed_Field != null && aI_Renamed_Field.level > 0)
                             {
                                 // Only a bag item with a level above zero offers the action.
                                 self.left = new model.Command(model.CString.bZ, 11105);
                             }
-                            if (IsTimedPanelOpen && TabIndex == 0)
+                            if (aR_Renamed_Field && TabIndex == 0)
                             {
-                                if (self.TimedPanelState == 0)
+                                if (self.bg_Renamed_Field == 0)
                                 {
-                                    self.left = self.StartTimedCommand;
+                                    self.left = self.fx;
                                 }
-                                else if (self.TimedPanelState == 1 && self.TimedPanelCount > 0 && self.TimedPanelEndTime - (System.DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L)
+                                else if (self.bg_Renamed_Field == 1 && self.bh_Renamed_Field > 0 && self.bk_Renamed_Field - (System.DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L)
                                 {
-                                    // TimedPanelEndTime is compared in whole seconds since
+                                    // bk_Renamed_Field is compared in whole seconds since
                                     // 1970-01-01. DateTime ticks are 100 ns, and
                                     // 621355968000000000 is the tick count of that date, so
                                     // subtracting it and dividing by 10,000 (to ms) and then by
                                     // 1,000 gives seconds: 10,000,000 ticks become 1,000 ms, which
                                     // become 1 s. The claim key appears only in state 1, with a
-                                    // positive TimedPanelCount, once the end time is reached (the
+                                    // positive bh_Renamed_Field, once the end time is reached (the
                                     // difference is zero or less).
-                                    self.left = self.ClaimTimedCommand;
+                                    self.left = self.fy;
                                 }
                             }
                             if (Game3.CCanvas.keyHold[8])
@@ -214,7 +214,7 @@ namespace screen
                                         TabIndex = model.CString.hH.Length - 1;
                                     }
                                     network.GameService.GetInstance().SendThreeBytesOp29(28, 0, TabIndex);
-                                    FetchedEntries = null;
+                                    aE_Renamed_Field = null;
                                     select = -1;
                                 }
                                 else if (!IsSingleTabOpen && !IsNetworkBusy)
@@ -267,7 +267,7 @@ namespace screen
                                         TabIndex = 0;
                                     }
                                     network.GameService.GetInstance().SendThreeBytesOp29(28, 0, TabIndex);
-                                    FetchedEntries = null;
+                                    aE_Renamed_Field = null;
                                     select = -1;
                                 }
                                 else if (!IsSingleTabOpen && !IsNetworkBusy)
@@ -353,7 +353,7 @@ namespace screen
                                 // also acts on them.
                                 clearKeys = !Game3.CCanvas.HasPointerEvents;
                             }
-                            else if (IsTimedPanelOpen && TabIndex == 0)
+                            else if (aR_Renamed_Field && TabIndex == 0)
                             {
                                 // Tab 0 of the timed panel is two side-by-side grids of 3 columns
                                 // and 4 rows (select 0..11, row = select / 3). FocusLevel 1 is the
@@ -570,14 +570,14 @@ namespace screen
                             {
                                 if (Game3.CCanvas.keyHold[4])
                                 {
-                                    if (FetchedEntries != null)
+                                    if (aE_Renamed_Field != null)
                                     {
                                         // Left and right page by 5 entries. Below 0 jumps to the
                                         // last entry and past the end jumps to the first; with 12
                                         // entries, select 9 plus 5 is 14, which becomes 0.
                                         if ((select = select - 5) < 0)
                                         {
-                                            select = FetchedEntries.Length - 1;
+                                            select = aE_Renamed_Field.Length - 1;
                                         }
                                         Scroller.a(select * Scroller.h);
                                         BuildSoftKeys();
@@ -585,9 +585,9 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[6])
                                 {
-                                    if (FetchedEntries != null)
+                                    if (aE_Renamed_Field != null)
                                     {
-                                        if ((select = select + 5) >= FetchedEntries.Length)
+                                        if ((select = select + 5) >= aE_Renamed_Field.Length)
                                         {
                                             select = 0;
                                         }
@@ -597,9 +597,9 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[8])
                                 {
-                                    if (FetchedEntries != null)
+                                    if (aE_Renamed_Field != null)
                                     {
-                                        if ((select = select + 1) >= FetchedEntries.Length)
+                                        if ((select = select + 1) >= aE_Renamed_Field.Length)
                                         {
                                             select = 0;
                                         }
@@ -607,7 +607,7 @@ namespace screen
                                         BuildSoftKeys();
                                     }
                                 }
-                                else if (Game3.CCanvas.keyHold[2] && FetchedEntries != null)
+                                else if (Game3.CCanvas.keyHold[2] && aE_Renamed_Field != null)
                                 {
                                     if ((select = select - 1) < 0)
                                     {
@@ -887,7 +887,7 @@ namespace screen
                             }
                             else if (!IsSingleTabOpen && !IsTabbedListOpen && !HasBoxData && !IsCommandOpen && !HasRecipeData && !HasFoodData && !HasQuestData && !HasEventData && !IsScrollListOpen1 && !IsScrollListOpen2 && !IsScrollListOpen3 && !IsScrollListOpen4 && !IsScrollListOpen5 && !IsScrollListOpen6 && !IsScrollListOpen7 && !IsScrollListOpen8 && !IsScrollListOpen9 && !HasPetData && !HasSkillData && !HasMountData && !HasTitleData && !HasFashionData && !HasEffectData)
                             {
-                                if (IsTimedPanelOpen)
+                                if (aR_Renamed_Field)
                                 {
                                     if (TabIndex == 0)
                                     {

@@ -49,18 +49,18 @@ namespace screen
             }
             // The shop flags are tested in a fixed order, so if several are set only the first one
             // builds keys.
-            if (IsShop35Open)
+            if (cX_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
                     if (GetItemByTab(35) != null)
                     {
-                        left = Shop35LeftCommand;
+                        left = fN;
                         // Low-resolution screens get a center key. High-resolution screens preview
                         // the item directly instead and leave center null.
                         if (!CCanvas.IsHighResolution)
                         {
-                            center = Shop35CenterCommand;
+                            center = fO;
                             return;
                         }
                         SelectTabItem(35);
@@ -69,16 +69,16 @@ namespace screen
                 }
                 return;
             }
-            if (IsShop14Open)
+            if (cW_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
                     if (GetItemByTab(14) != null)
                     {
-                        left = Shop14LeftCommand;
+                        left = fL;
                         if (!CCanvas.IsHighResolution)
                         {
-                            center = Shop14CenterCommand;
+                            center = fM;
                             return;
                         }
                         SelectTabItem(14);
@@ -103,7 +103,7 @@ namespace screen
                 {
                     if (GetItemByTab(32) != null)
                     {
-                        left = Shop32LeftCommand;
+                        left = ffR;
                         if (!CCanvas.IsHighResolution)
                         {
                             center = useItemCommand;
@@ -115,10 +115,10 @@ namespace screen
                 }
                 else if (TabIndex == 3 && GetItemByTab(34) != null)
                 {
-                    left = Shop34LeftCommand;
+                    left = ffJ;
                     if (!CCanvas.IsHighResolution)
                     {
-                        center = Shop34CenterCommand;
+                        center = ffK;
                         return;
                     }
                     SelectTabItem(34);
@@ -126,7 +126,7 @@ namespace screen
                 }
                 return;
             }
-            if (IsShop20Open)
+            if (cY_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
@@ -147,7 +147,7 @@ namespace screen
                     SetBagItemCommand();
                 }
             }
-            else if (IsShop21Open)
+            else if (cZ_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
@@ -156,7 +156,7 @@ namespace screen
                         left = MenuCommand;
                         if (!CCanvas.IsHighResolution)
                         {
-                            center = Shop21CenterCommand;
+                            center = fW;
                             return;
                         }
                         SelectTabItem(21);
@@ -168,7 +168,7 @@ namespace screen
                     SetBagItemCommand();
                 }
             }
-            else if (IsShop22Open)
+            else if (da_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
@@ -177,7 +177,7 @@ namespace screen
                         left = ConfirmCommand2;
                         if (!CCanvas.IsHighResolution)
                         {
-                            center = Shop22CenterCommand;
+                            center = fY;
                             return;
                         }
                         SelectTabItem(22);
@@ -189,7 +189,7 @@ namespace screen
                     SetBagItemCommand();
                 }
             }
-            else if (IsShop23Open)
+            else if (db_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
@@ -210,16 +210,16 @@ namespace screen
                     SetBagItemCommand();
                 }
             }
-            else if (IsShop24Open)
+            else if (dc_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
                     if (GetItemByTab(24) != null)
                     {
-                        left = Shop24LeftCommand;
+                        left = gb;
                         if (!CCanvas.IsHighResolution)
                         {
-                            center = Shop24CenterCommand;
+                            center = gc;
                             return;
                         }
                         SelectTabItem(24);
@@ -231,16 +231,16 @@ namespace screen
                     SetBagItemCommand();
                 }
             }
-            else if (IsShop25Open)
+            else if (dd_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
                     if (GetItemByTab(25) != null)
                     {
-                        left = Shop25LeftCommand;
+                        left = gd;
                         if (!CCanvas.IsHighResolution)
                         {
-                            center = Shop25CenterCommand;
+                            center = ge;
                             return;
                         }
                         SelectTabItem(25);
@@ -252,7 +252,7 @@ namespace screen
                     SetBagItemCommand();
                 }
             }
-            else if (IsShop26Open)
+            else if (de_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
@@ -276,7 +276,7 @@ namespace screen
                     SetBagItemCommand();
                 }
             }
-            else if (IsShop27Open)
+            else if (df_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
@@ -298,7 +298,7 @@ namespace screen
                     SetBagItemCommand();
                 }
             }
-            else if (IsShop28Open)
+            else if (dg_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {
@@ -598,7 +598,7 @@ namespace screen
                 {
                     if (FocusArea == 1)
                     {
-                        if (TargetItem != null)
+                        if (aH_Renamed_Field != null)
                         {
                             if (select == 0)
                             {
@@ -608,18 +608,18 @@ namespace screen
                                     // UseSecondSlot records which of the two target slots is being
                                     // previewed, and it has to be set before SelectItem is called.
                                     UseSecondSlot = false;
-                                    SelectItem(3, TargetItem);
+                                    SelectItem(3, aH_Renamed_Field);
                                     return;
                                 }
                                 center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11099);
                                 return;
                             }
-                            else if (select == 1 && !TargetItem.IsLocked)
+                            else if (select == 1 && !aH_Renamed_Field.IsLocked)
                             {
                                 if (CCanvas.IsHighResolution)
                                 {
                                     UseSecondSlot = true;
-                                    SelectItem(3, TargetItem);
+                                    SelectItem(3, aH_Renamed_Field);
                                     return;
                                 }
                                 center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 110991);
@@ -652,13 +652,13 @@ namespace screen
                         {
                             left = null;
                             IsItemSelected = false;
-                            if (TargetItem != null)
+                            if (aH_Renamed_Field != null)
                             {
                                 // With a target chosen, Execute needs at least one non-null
-                                // AddedItems entry. Without a target, no left key is offered.
-                                for (int i = 0; i < AddedItems.Length; i++)
+                                // az_Renamed_Field entry. Without a target, no left key is offered.
+                                for (int i = 0; i < az_Renamed_Field.Length; i++)
                                 {
-                                    if (AddedItems[i] != null)
+                                    if (az_Renamed_Field[i] != null)
                                     {
                                         left = new Command(CString.ExecuteText, 110981);
                                         break;
@@ -837,9 +837,9 @@ namespace screen
             {
                 if (IsFetchingSecond)
                 {
-                    // FetchedEntries may be null or shorter than the list, so select is
+                    // aE_Renamed_Field may be null or shorter than the list, so select is
                     // range-checked before indexing.
-                    if (FocusArea == 1 && FetchedEntries != null && select >= 0 && select < FetchedEntries.Length && FetchedEntries[select] != null)
+                    if (FocusArea == 1 && aE_Renamed_Field != null && select >= 0 && select < aE_Renamed_Field.Length && aE_Renamed_Field[select] != null)
                     {
                         left = new Command(CString.ChooseText, 1504);
                         if (CCanvas.IsHighResolution)
@@ -861,11 +861,11 @@ namespace screen
                         {
                             // Choose appears only for an upgrade item above level 0. A level-0
                             // item gets CloseCommand instead.
-                            if (UpgradeItem != null && UpgradeItem.level > 0)
+                            if (aI_Renamed_Field != null && aI_Renamed_Field.level > 0)
                             {
                                 left = new Command(CString.ChooseText, 11103);
                             }
-                            else if (UpgradeItem != null)
+                            else if (aI_Renamed_Field != null)
                             {
                                 left = CloseCommand;
                             }
@@ -873,14 +873,14 @@ namespace screen
                             {
                                 IsItemSelected = false;
                             }
-                            // The preview is requested even when UpgradeItem is null; the
+                            // The preview is requested even when aI_Renamed_Field is null; the
                             // selection flag was already cleared above.
                             if (CCanvas.IsHighResolution)
                             {
-                                SelectItem(3, UpgradeItem);
+                                SelectItem(3, aI_Renamed_Field);
                                 return;
                             }
-                            center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11104, UpgradeItem);
+                            center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11104, aI_Renamed_Field);
                             return;
                         }
                         else
@@ -888,7 +888,7 @@ namespace screen
                             Item item;
                             if (FocusArea == 2)
                             {
-                                item = UpgradeMaterials[select];
+                                item = aA_Renamed_Field[select];
                                 if (item != null)
                                 {
                                     if (CCanvas.IsHighResolution)
@@ -906,7 +906,7 @@ namespace screen
                                 }
                                 // Execute needs an upgrade item above level 0 even while a
                                 // material is highlighted.
-                                if (UpgradeItem != null && UpgradeItem.level > 0)
+                                if (aI_Renamed_Field != null && aI_Renamed_Field.level > 0)
                                 {
                                     left = new Command(CString.ExecuteText, 11105);
                                     return;
@@ -930,7 +930,7 @@ namespace screen
                 else if (IsMenuOpen)
                 {
                     // Every exception in this branch is swallowed, including an out-of-range
-                    // select on UpgradeMaterials. The soft keys then keep whatever was assigned
+                    // select on aA_Renamed_Field. The soft keys then keep whatever was assigned
                     // before the throw.
                     try
                     {
@@ -938,7 +938,7 @@ namespace screen
                         {
                             if (FocusArea == 1)
                             {
-                                if (UpgradeItem != null)
+                                if (aI_Renamed_Field != null)
                                 {
                                     left = new Command(CString.ChooseText, 11103);
                                 }
@@ -948,15 +948,15 @@ namespace screen
                                 }
                                 if (CCanvas.IsHighResolution)
                                 {
-                                    SelectItem(3, UpgradeItem);
+                                    SelectItem(3, aI_Renamed_Field);
                                     return;
                                 }
-                                center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11104, UpgradeItem);
+                                center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11104, aI_Renamed_Field);
                                 return;
                             }
                             else if (FocusArea == 2)
                             {
-                                var item = UpgradeMaterials[select];
+                                var item = aA_Renamed_Field[select];
                                 if (item != null)
                                 {
                                     if (CCanvas.IsHighResolution)
@@ -974,8 +974,8 @@ namespace screen
                                     IsItemSelected = false;
                                 }
                                 // This overwrites the Remove command set just above. Remove
-                                // therefore survives only while no UpgradeItem is chosen.
-                                if (UpgradeItem != null)
+                                // therefore survives only while no aI_Renamed_Field is chosen.
+                                if (aI_Renamed_Field != null)
                                 {
                                     left = new Command(CString.ChooseText, 1604);
                                 }
@@ -1006,11 +1006,11 @@ namespace screen
                         {
                             // This screen accepts only items above level 11. Lower levels get
                             // CloseCommand, unlike the bag screen, where the threshold is 0.
-                            if (UpgradeItem != null && UpgradeItem.level > 11)
+                            if (aI_Renamed_Field != null && aI_Renamed_Field.level > 11)
                             {
                                 left = new Command(CString.ChooseText, 11103);
                             }
-                            else if (UpgradeItem != null)
+                            else if (aI_Renamed_Field != null)
                             {
                                 left = CloseCommand;
                             }
@@ -1020,17 +1020,17 @@ namespace screen
                             }
                             if (CCanvas.IsHighResolution)
                             {
-                                SelectItem(3, UpgradeItem);
+                                SelectItem(3, aI_Renamed_Field);
                                 return;
                             }
-                            center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11104, UpgradeItem);
+                            center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11104, aI_Renamed_Field);
                             return;
                         }
                         else
                         {
                             if (FocusArea == 2)
                             {
-                                var item = UpgradeMaterials[select];
+                                var item = aA_Renamed_Field[select];
                                 if (item != null)
                                 {
                                     if (CCanvas.IsHighResolution)
@@ -1048,7 +1048,7 @@ namespace screen
                                 }
                                 // The left key for materials follows the same level-11 threshold
                                 // as the main slot.
-                                if (UpgradeItem != null && UpgradeItem.level > 11)
+                                if (aI_Renamed_Field != null && aI_Renamed_Field.level > 11)
                                 {
                                     left = new Command(CString.ChooseText, 1604);
                                     return;
@@ -1076,9 +1076,9 @@ namespace screen
                         // Only "at least two filled" matters, so the count stops at 2 instead of
                         // scanning every slot.
                         int filled = 0;
-                        for (int i = 0; i < CombineItems.Length; i++)
+                        for (int i = 0; i < ay_Renamed_Field.Length; i++)
                         {
-                            if (CombineItems[i] != null)
+                            if (ay_Renamed_Field[i] != null)
                             {
                                 filled++;
                                 if (filled >= 2)
@@ -1141,10 +1141,10 @@ namespace screen
                         int secondKindCount = 0;
                         int keyCount = 0;
                         short keyIndex = 0;
-                        for (int i = 0; i < CombineItems.Length; i++)
+                        for (int i = 0; i < ay_Renamed_Field.Length; i++)
                         {
                             Item entry;
-                            if ((entry = CombineItems[i]) != null)
+                            if ((entry = ay_Renamed_Field[i]) != null)
                             {
                                 if (entry.info.index == 455)
                                 {
@@ -1222,56 +1222,56 @@ namespace screen
                 }
                 else
                 {
-                    if (IsTradeOpen)
+                    if (aR_Renamed_Field)
                     {
                         if (TabIndex == 0)
                         {
                             if (FocusArea == 1)
                             {
-                                var item = TradeOfferItems[select];
+                                var item = aB_Renamed_Field[select];
                                 if (item != null)
                                 {
                                     // In state 0 the left key locks the offer. In state 1 it
                                     // becomes accept, and only after the unlock time.
-                                    if (TradeState == 0)
+                                    if (bg_Renamed_Field == 0)
                                     {
-                                        left = TradeLockCommand;
+                                        left = ffG;
                                     }
-                                    else if (TradeState == 1 && TradeCount > 0 && (TradeUnlockTime - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L))
+                                    else if (bg_Renamed_Field == 1 && bh_Renamed_Field > 0 && (bk_Renamed_Field - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L))
                                     {
-                                        left = TradeAcceptCommand;
+                                        left = fy;
                                     }
                                     if (CCanvas.IsHighResolution)
                                     {
-                                        item = TradeOfferItems[select];
+                                        item = aB_Renamed_Field[select];
                                         SelectItem(3, item);
                                     }
                                     else
                                     {
-                                        center = TradeViewCommand;
+                                        center = ffE;
                                     }
                                 }
                                 else
                                 {
                                     IsItemSelected = false;
-                                    if (TradeState == 0)
+                                    if (bg_Renamed_Field == 0)
                                     {
-                                        left = TradeEmptyCommand;
+                                        left = fx;
                                     }
-                                    else if (TradeState == 1 && TradeCount > 0 && (TradeUnlockTime - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L))
+                                    else if (bg_Renamed_Field == 1 && bh_Renamed_Field > 0 && (bk_Renamed_Field - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L))
                                     {
-                                        left = TradeAcceptCommand;
+                                        left = fy;
                                     }
                                 }
                             }
                             if (FocusArea == 2)
                             {
-                                var item = TradeReceivedItems[select];
+                                var item = aC_Renamed_Field[select];
                                 if (item != null)
                                 {
                                     if (CCanvas.IsHighResolution)
                                     {
-                                        item = TradeReceivedItems[select];
+                                        item = aC_Renamed_Field[select];
                                         SelectItem(30, item);
                                     }
                                     else
@@ -1285,11 +1285,11 @@ namespace screen
                                 }
                             }
                         }
-                        else if (TabIndex == 1 && TradeState == 0)
+                        else if (TabIndex == 1 && bg_Renamed_Field == 0)
                         {
                             if (player.Char.myChar().bagItems[select] != null)
                             {
-                                left = TradeAddCommand;
+                                left = ffH;
                             }
                             else
                             {

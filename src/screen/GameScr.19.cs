@@ -84,6 +84,37 @@ namespace screen
 			this.BuildSoftKeys();
 		}
 
+		/// <summary>
+		/// The pick-up list (AutoMNG.itemNhat, panel 46): the selected bag item's kind goes into the
+		/// first free slot unless it is listed already; a listed slot is emptied.
+		/// </summary>
+		private void AddPickupItem()
+		{
+			short id = Char.myChar().bagItems[GameScr.select].info.index;
+			int free = -1;
+			for (int i = 0; i < AutoMNG.itemNhat.Length; i++)
+			{
+				if (AutoMNG.itemNhat[i] == id)
+				{
+					return;
+				}
+				if (free < 0 && AutoMNG.itemNhat[i] <= 0)
+				{
+					free = i;
+				}
+			}
+			if (free >= 0)
+			{
+				AutoMNG.itemNhat[free] = id;
+			}
+		}
+
+		private void RemovePickupItem()
+		{
+			AutoMNG.itemNhat[GameScr.select] = 0;
+			this.BuildSoftKeys();
+		}
+
 		private static void ToggleOption()
 		{
 			switch (GameScr.CursorRow)
@@ -305,6 +336,32 @@ namespace screen
 			Char.myChar().bagItems[GameScr.CraftItem.index] = GameScr.CraftItem;
 			GameScr.CraftItem = null;
 			this.left = (this.center = null);
+		}
+
+		/// <summary>
+		/// 150411 (price), 150412 (name), 150413 (level): the chosen key turns to mode 1, or from 1
+		/// to 2 when it is already on; the other two keys go back to 0.
+		/// </summary>
+		private void SortStandBy(int key)
+		{
+			this.SortByValue = key == 1 ? (this.SortByValue == 1 ? 2 : 1) : 0;
+			this.SortByName = key == 2 ? (this.SortByName == 1 ? 2 : 1) : 0;
+			this.SortByLevel = key == 3 ? (this.SortByLevel == 1 ? 2 : 1) : 0;
+			this.SortStandItems();
+		}
+
+		private static void BuyStandItem()
+		{
+			network.GameService.GetInstance().SendIntOp105(GameScr.aE_Renamed_Field[GameScr.select].Stored.Position);
+		}
+
+		/// <summary>
+		/// 15002 is offered only with a chosen item and a positive price in InputField (see
+		/// BuildSoftKeys).
+		/// </summary>
+		private void PutUpStandItem()
+		{
+			network.GameService.GetInstance().SendItemIndexAndIntOp102(GameScr.CraftItem, int.Parse(this.InputField.Text));
 		}
 
 		private static void PickMovingItem()
@@ -607,6 +664,18 @@ namespace screen
 				}
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// Goes to the named player with a teleport scroll (item 279): op 92 with the item id and
+		/// the name. Without a scroll the character may use, nothing is sent.
+		/// </summary>
+		private static void GoToPlayer(string name)
+		{
+			if (HasTeleportScroll())
+			{
+				network.GameService.GetInstance().SendShortAndStringOp92((short) 279, name);
+			}
 		}
 
 		private static void ShowCharacterMenu(string name)

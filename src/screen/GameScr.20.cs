@@ -11,7 +11,7 @@ namespace screen {
     public sealed partial class GameScr : CScreen, IActionListener, IAccountClient {
         /// <summary>
         /// Moves the selected bag item into the refine area. Equipment with lvRequire &gt;= 10 and
-        /// info.id &lt; 10 becomes MainItem. Items with info.id 26 or 28 go to MaterialItems.
+        /// info.id &lt; 10 becomes aH_Renamed_Field. Items with info.id 26 or 28 go to az_Renamed_Field.
         /// Anything else gets a dialog. Every item keeps its bag index, so it can go back to
         /// bagItems[item.index].
         /// </summary>
@@ -25,14 +25,14 @@ namespace screen {
                         CCanvas.ActiveDialog = CCanvas.DialogBox;
                         return;
                     }
-                    if (MainItem == null) {
-                        MainItem = Char.myChar().bagItems[select];
+                    if (aH_Renamed_Field == null) {
+                        aH_Renamed_Field = Char.myChar().bagItems[select];
                         Char.myChar().bagItems[select] = null;
                     } else {
                         Item item = Char.myChar().bagItems[select];
                         Char.myChar().bagItems[select] = null;
-                        Char.myChar().bagItems[MainItem.index] = MainItem;
-                        MainItem = item;
+                        Char.myChar().bagItems[aH_Renamed_Field.index] = aH_Renamed_Field;
+                        aH_Renamed_Field = item;
                     }
                     this.left = (this.center = null);
                     this.BuildSoftKeys();
@@ -50,12 +50,12 @@ namespace screen {
             // which goes back to its bag slot. This path returns without rebuilding the soft keys.
             if (Char.myChar().bagItems[select].info.Kind == 28) {
                 int i = 0;
-                while (i < MaterialItems.Length) {
-                    if (MaterialItems[i] != null && MaterialItems[i].info.Kind == 28) {
+                while (i < az_Renamed_Field.Length) {
+                    if (az_Renamed_Field[i] != null && az_Renamed_Field[i].info.Kind == 28) {
                         Item item2 = Char.myChar().bagItems[select];
                         Char.myChar().bagItems[select] = null;
-                        Char.myChar().bagItems[MaterialItems[i].index] = MaterialItems[i];
-                        MaterialItems[i] = item2;
+                        Char.myChar().bagItems[az_Renamed_Field[i].index] = az_Renamed_Field[i];
+                        az_Renamed_Field[i] = item2;
                         return;
                     }
                     i++;
@@ -63,9 +63,9 @@ namespace screen {
             }
             // Other materials take the first empty slot. When every slot is full, dialog ej is
             // shown and the bag is left unchanged.
-            for (int j = 0; j < MaterialItems.Length; j++) {
-                if (MaterialItems[j] == null) {
-                    MaterialItems[j] = Char.myChar().bagItems[select];
+            for (int j = 0; j < az_Renamed_Field.Length; j++) {
+                if (az_Renamed_Field[j] == null) {
+                    az_Renamed_Field[j] = Char.myChar().bagItems[select];
                     Char.myChar().bagItems[select] = null;
                     this.left = (this.center = null);
                     this.BuildSoftKeys();
@@ -143,7 +143,7 @@ namespace screen {
 
         private void UnequipItemFromPack() {
             Item item = GetItemByTab(10);
-            MaterialItems[select] = null;
+            az_Renamed_Field[select] = null;
             Char.myChar().bagItems[item.index] = item;
             left = center = null;
             BuildSoftKeys();
@@ -154,9 +154,9 @@ namespace screen {
             vt.addElement(new Command(CString.ag, 111001));
             // The second command is offered only when a main item is set and at least one material
             // is present. The break keeps it to a single entry.
-            if (MainItem != null) {
-                for (int i = 0; i < MaterialItems.Length; i++) {
-                    if (MaterialItems[i] != null) {
+            if (aH_Renamed_Field != null) {
+                for (int i = 0; i < az_Renamed_Field.Length; i++) {
+                    if (az_Renamed_Field[i] != null) {
                         vt.addElement(new Command(CString.bZ, 110981));
                         break;
                     }
@@ -185,9 +185,9 @@ namespace screen {
 
         private void ShowPackMenu() {
             ElementVector<Command> vt = new ElementVector<Command>();
-            vt.addElement(MaterialInfoCommand);
-            for (int i = 0; i < MaterialItems.Length; i++) {
-                if (MaterialItems[i] != null) {
+            vt.addElement(fz);
+            for (int i = 0; i < az_Renamed_Field.Length; i++) {
+                if (az_Renamed_Field[i] != null) {
                     vt.addElement(new Command(CString.bZ, 110981));
                     break;
                 }
@@ -387,12 +387,25 @@ namespace screen {
 
         private static void SubmitCurrentTrade() {
             CCanvas.ResetDialogInput();
-            GameService.GetInstance().SendItemWithListAndFlag(MainItem, MaterialItems, BonusActive);
+            GameService.GetInstance().SendItemWithListAndFlag(aH_Renamed_Field, az_Renamed_Field, BonusActive);
         }
 
-        private static void ConfirmDropItem(Item item) {
+        private static void ConfirmDropItem(Item item, int amount) {
             CCanvas.ResetDialogInput();
-            GameService.GetInstance().SendByteAndOptionalInt(item.index, 1);
+            GameService.GetInstance().SendByteAndOptionalInt(item.index, amount);
+        }
+
+        // The amount the sell confirm (11058) sends: the typed count or the whole stack.
+        private static int SellAmount;
+
+        private static void SendTransferRequest(Item item) {
+            CCanvas.ResetDialogInput();
+            GameService.GetInstance().SendItemIndexOp22(item);
+        }
+
+        private static void ConfirmSellAll(Item item) {
+            SellAmount = item.numb;
+            CCanvas.ShowMenuDialog(CString.eD, new Command(CString.ae, 11058, (object) item), new Command(CString.ar, 1));
         }
 
         private void ReloadAfterSelection() {
@@ -438,6 +451,7 @@ namespace screen {
                 return;
             }
             CCanvas.ResetDialogInput();
+            SellAmount = num;
             CCanvas.ShowMenuDialog(CString.eD, new Command(CString.ae, 11058, (object) item), new Command(CString.ar, 1));
         }
 
@@ -644,9 +658,9 @@ namespace screen {
         }
 
         /// <summary>
-        /// This only moves coins locally from xu into DepositedXu, and sends nothing. The total
+        /// This only moves coins locally from xu into bi_Renamed_Field, and sends nothing. The total
         /// reaches the server later, in SendReadyRequest. For example, xu 500 and input 200 leave
-        /// xu 300 and add 200 to DepositedXu.
+        /// xu 300 and add 200 to bi_Renamed_Field.
         /// </summary>
         private void DepositXu() {
             string text = CCanvas.InputDialog.Field.Text;
@@ -666,7 +680,7 @@ namespace screen {
                 return;
             }
             if (Char.myChar().xu != 0L && (long) num <= Char.myChar().xu) {
-                DepositedXu += num;
+                bi_Renamed_Field += num;
                 Char.myChar().xu -= num;
                 CCanvas.ResetDialogInput();
                 return;
@@ -824,22 +838,22 @@ namespace screen {
         }
 
         private void RestoreSelectedItem() {
-            Item item = TradeItems[select];
-            TradeItems[select] = null;
+            Item item = aB_Renamed_Field[select];
+            aB_Renamed_Field[select] = null;
             Char.myChar().bagItems[item.index] = item;
             left = center = null;
             BuildSoftKeys();
         }
 
         private void RestorePendingItem() {
-            Item item = PendingItem;
+            Item item = aI_Renamed_Field;
             Char.myChar().bagItems[item.index] = item;
-            PendingItem = null;
+            aI_Renamed_Field = null;
             // The other pending slots are cleared only when neither the menu nor the panel is
             // open.
-            if (!IsMenuOpen && !IsPanelOpen && PendingItems != null) {
-                for (int i = 0; i < PendingItems.Length; i++) {
-                    PendingItems[i] = null;
+            if (!IsMenuOpen && !IsPanelOpen && aA_Renamed_Field != null) {
+                for (int i = 0; i < aA_Renamed_Field.Length; i++) {
+                    aA_Renamed_Field[i] = null;
                 }
             }
             left = center = null;
@@ -847,9 +861,9 @@ namespace screen {
         }
 
         private void RestoreCurrentItem() {
-            Item item = MainItem;
+            Item item = aH_Renamed_Field;
             Char.myChar().bagItems[item.index] = item;
-            MainItem = null;
+            aH_Renamed_Field = null;
             left = center = null;
             BuildSoftKeys();
         }
@@ -864,44 +878,44 @@ namespace screen {
 
         private void ConfirmReadyState() {
             GameService.GetInstance().SendEmptyOp46();
-            ReadyState = 2;
+            bg_Renamed_Field = 2;
             // The notice shows only once both this side and the partner have reached state 2. The
             // side that confirms second is the one that sees it.
-            if (gI().ReadyState >= 2 && gI().PartnerReadyState >= 2) {
+            if (gI().bg_Renamed_Field >= 2 && gI().bh_Renamed_Field >= 2) {
                 Notice.ShowDefault();
             }
         }
 
         private void SendReadyRequest() {
-            // DepositedXu and the trade items go out together before this side is marked ready,
+            // bi_Renamed_Field and the trade items go out together before this side is marked ready,
             // state 1. The left key then becomes the confirm command.
-            GameService.GetInstance().SendIntAndItemIndexes(DepositedXu, TradeItems);
-            ReadyState = 1;
-            if (gI().ReadyState == 1 && gI().PartnerReadyState == 1) {
-                // When both sides are at ReadyState 1, ReadyTime is set to the current Unix second
+            GameService.GetInstance().SendIntAndItemIndexes((int) bi_Renamed_Field, aB_Renamed_Field);
+            bg_Renamed_Field = 1;
+            if (gI().bg_Renamed_Field == 1 && gI().bh_Renamed_Field == 1) {
+                // When both sides are at bg_Renamed_Field 1, bk_Renamed_Field is set to the current Unix second
                 // plus 5. ShowConditionalMenu holds back the confirm command until that time has
                 // passed.
-                gI().ReadyTime = (int) ((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L + 5L);
+                gI().bk_Renamed_Field = (int) ((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L + 5L);
             }
-            left = this.confirmReadyCommand;
+            left = this.fy;
         }
 
         private void StashSelectedItem() {
-            Item item = TradeItems[select];
+            Item item = aB_Renamed_Field[select];
             this.SelectItem(3, item);
         }
 
         private void MoveItemToStorage() {
-            // Items with IsPreview cannot be traded. Others fill the first free TradeItems
+            // Items with IsPreview cannot be traded. Others fill the first free aB_Renamed_Field
             // slot. When all slots are full, dialog ei is shown.
             if (Char.myChar().bagItems[select].IsPreview) {
                 CCanvas.DialogBox.SetContent(CString.ea, null, new Command(CString.D, 2), null);
                 CCanvas.ActiveDialog = CCanvas.DialogBox;
                 return;
             }
-            for (int i = 0; i < TradeItems.Length; i++) {
-                if (TradeItems[i] == null) {
-                    TradeItems[i] = Char.myChar().bagItems[select];
+            for (int i = 0; i < aB_Renamed_Field.Length; i++) {
+                if (aB_Renamed_Field[i] == null) {
+                    aB_Renamed_Field[i] = Char.myChar().bagItems[select];
                     Char.myChar().bagItems[select] = null;
                     left = center = null;
                     BuildSoftKeys();
@@ -922,10 +936,10 @@ namespace screen {
         private void ShowConditionalMenu() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(this.thirdCommand);
-            if (ReadyState == 0) {
-                vt.addElement(this.readyCommand);
-            } else if (ReadyState == 1 && PartnerReadyState > 0 && ReadyTime - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L) {
-                vt.addElement(this.confirmReadyCommand);
+            if (bg_Renamed_Field == 0) {
+                vt.addElement(this.centerCommand);
+            } else if (bg_Renamed_Field == 1 && bh_Renamed_Field > 0 && bk_Renamed_Field - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L) {
+                vt.addElement(this.fy);
             }
             CCanvas.MenuScreen.Open(vt);
         }

@@ -50,6 +50,12 @@ namespace screen {
 			case 110006:
 				doTinhNang();
 				break;
+			case 110016:
+				RefreshAreaAndRequest();
+				break;
+			case 11067:
+				moveRegion(select);
+				break;
 			case 1100181:
 				CCanvas.SecondaryScreen.show();
 				break;
@@ -179,6 +185,9 @@ namespace screen {
 				break;
 			case 12009:
 				ShowCharacterMenu((string) p);
+				break;
+			case 14020:
+				GoToPlayer((string) p);
 				break;
 			case 1108041:
 				ViewPlayerInfo((string) p);
@@ -369,6 +378,12 @@ namespace screen {
 			case 1510:
 				ToggleOption();
 				break;
+			case 1100077:
+				RemovePickupItem();
+				break;
+			case 1100079:
+				AddPickupItem();
+				break;
 
 			// Bag: use, sort, sell, buy.
 			case 110221:
@@ -396,21 +411,143 @@ namespace screen {
 			case 11053:
 				ShowItemSubMenu((Item) p);
 				break;
+			case 110531:
+				GameService.GetInstance().SendByteByteOp12(((Item) p).index, CCanvas.MenuScreen.indexRow);
+				break;
 			case 11072:
 				ShowThreeOptionMenu();
+				break;
+			case 11073:
+			case 110723:
+				ShowUseItemPrompt(Char.myChar().bagItems[select]);
+				break;
+			case 110721:
+				Game3.CCanvas.ShowMenuDialog(CString.eD, new Command(CString.ae, 11061, Char.myChar().bagItems[select]), new Command(CString.ar, 1));
+				break;
+			case 110722:
+				ConfirmSellAll(Char.myChar().bagItems[select]);
+				break;
+			case 110561:
+				CCanvas.ResetDialogInput();
 				break;
 			case 110562:
 				PromptItemQuantity((Item) p);
 				break;
 			case 11058:
+				ConfirmDropItem((Item) p, SellAmount);
+				break;
 			case 11061:
-				ConfirmDropItem((Item) p);
+				ConfirmDropItem((Item) p, 1);
 				break;
 			case 11092:
 				ShowItemConfirmMenu((Item) p);
 				break;
+			case 110921:
+				UseTabItem((sbyte) ((Item) p).KindCode);
+				break;
 			case 110922:
 				ShowSellPrompt((Item) p);
+				break;
+
+			// NPC shop panels: the left key opens buy one / buy several, the center key views.
+			case 11004:
+				SelectTabItem(25);
+				break;
+			case 110051:
+				UseTabItem(25);
+				break;
+			case 110052:
+				ShowSellPromptForTab(25);
+				break;
+			case 11007:
+				SelectTabItem(24);
+				break;
+			case 110081:
+				UseTabItem(24);
+				break;
+			case 110082:
+				ShowSellPromptForTab(24);
+				break;
+			case 11009:
+				SelectTabItem(23);
+				break;
+			case 110101:
+				UseTabItem(23);
+				break;
+			case 110102:
+				ShowSellPromptForTab(23);
+				break;
+			case 11011:
+				SelectTabItem(22);
+				break;
+			case 110121:
+				UseTabItem(22);
+				break;
+			case 110122:
+				ShowSellPromptForTab(22);
+				break;
+			case 11013:
+				SelectTabItem(21);
+				break;
+			case 110141:
+				UseTabItem(21);
+				break;
+			case 110142:
+				ShowSellPromptForTab(21);
+				break;
+			case 11015:
+				SelectTabItem(20);
+				break;
+			case 110161:
+				UseTabItem(20);
+				break;
+			case 110162:
+				ShowSellPromptForTab(20);
+				break;
+			case 11017:
+				SelectTabItem(15);
+				break;
+			case 110181:
+				UseTabItem(15);
+				break;
+			case 110182:
+				ShowSellPromptForTab(15);
+				break;
+			case 11019:
+				SelectTabItem(14);
+				break;
+			case 110201:
+				UseTabItem(14);
+				break;
+			case 110202:
+				ShowSellPromptForTab(14);
+				break;
+			case 13001:
+				SelectTabItem(32);
+				break;
+			case 130021:
+				UseTabItem(32);
+				break;
+			case 130022:
+				ShowSellPromptForTab(32);
+				break;
+			case 14023:
+				SelectTabItem(34);
+				break;
+			case 140221:
+				UseTabItem(34);
+				break;
+			case 140222:
+				ShowSellPromptForTab(34);
+				break;
+			case 14018:
+				SelectTabItem(35);
+				break;
+			case 140191:
+				UseTabItem(35);
+				break;
+			case 140192:
+				ShowSellPromptForTab(35);
 				break;
 			case 11055:
 				PromptTransferItem((Item) p);
@@ -466,7 +603,7 @@ namespace screen {
 				SelectItem(3, GetItemByTab(11));
 				break;
 			case 11110:
-				SelectItem(30, TradeReceivedItems[select]);
+				SelectItem(30, aC_Renamed_Field[select]);
 				break;
 			case 11111:
 				SelectItem(4, GetItemByTab(4));
@@ -520,6 +657,17 @@ namespace screen {
 				break;
 
 			// Refine (main item and materials).
+			case 11034:
+				RestoreCurrentItem();
+				break;
+			case 11099:
+				UseSecondSlot = false;
+				SelectItem(3, aH_Renamed_Field);
+				break;
+			case 110991:
+				UseSecondSlot = true;
+				SelectItem(3, aH_Renamed_Field);
+				break;
 			case 11098:
 				ShowPackMenu();
 				break;
@@ -563,6 +711,9 @@ namespace screen {
 				break;
 
 			// Transfer and the three-slot craft.
+			case 11087:
+				SendTransferRequest((Item) p);
+				break;
 			case 11103:
 				ShowInventoryMenu();
 				break;
@@ -610,6 +761,55 @@ namespace screen {
 				break;
 			case 15041:
 				ShowPartyMenu();
+				break;
+			case 150411:
+				SortStandBy(1);
+				break;
+			case 150412:
+				SortStandBy(2);
+				break;
+			case 150413:
+				SortStandBy(3);
+				break;
+			case 15042:
+				BuyStandItem();
+				break;
+			case 15002:
+				PutUpStandItem();
+				break;
+			case 1505:
+				SelectItem(37, aE_Renamed_Field[select].Stored);
+				break;
+
+			// Card flip.
+			case 1506:
+				GameService.GetInstance().SendSelectedOpMinus72();
+				break;
+			case 1507:
+				PreviewShopItem();
+				break;
+
+			// Trade window: add, lock, ready, view, remove, confirm.
+			case 11027:
+				MoveItemToStorage();
+				break;
+			case 11028:
+				ShowConditionalMenu();
+				break;
+			case 11029:
+				SendReadyRequest();
+				break;
+			case 11030:
+				StashSelectedItem();
+				break;
+			case 11032:
+				ShowPairMenu();
+				break;
+			case 11033:
+				ConfirmReadyState();
+				break;
+			case 11037:
+				RestoreSelectedItem();
 				break;
 
 			// Equipment tab.

@@ -100,7 +100,6 @@ namespace screen
         public static int cj_Renamed_Field;
         public static int ck_Renamed_Field;
         public static int cl_Renamed_Field;
-        public static sbyte cm_Renamed_Field;
         public static int ContentX;
         public static int ContentY;
         public static int Counter;
@@ -170,7 +169,6 @@ namespace screen
         public static int W_Renamed_Field;
         public static int width;
         public ElementVector<g2> ad2 = new ElementVector<g2>();
-        public object[] AddedItems;
         public object AddTarget;
         public int aG_Renamed_Field;
         public int AreaHeight;
@@ -204,7 +202,6 @@ namespace screen
         public int CountdownSeconds;
         public string CountdownText;
         public mFont DefaultFont;
-        public int DepositedXu;
         public int DetailY;
         public string DialogBody;
         public int DialogCount;
@@ -219,7 +216,6 @@ namespace screen
         public Skill[] em;
         public byte[] EquippedSkillIds;
         public int ez2;
-        public object[] FetchedEntries;
         public int FocusArea;
         public int focusArea;
         public int FocusLevel;
@@ -254,16 +250,12 @@ namespace screen
         public int PanelWidth;
         public int PanelX2;
         public int PanelY2;
-        public int PartnerReadyState;
-        public object[] PendingItems;
         public string PendingText;
         public int ProgressBarY;
         public string ProgressFraction;
         public int ProgressPercent;
         public string[] PromptLines;
         public string[] PromptOptions;
-        public int ReadyState;
-        public long ReadyTime;
         public string RemainingTimeText;
         public int RowCount;
         public int SelectedIndex;
@@ -272,14 +264,6 @@ namespace screen
         public int SortByName;
         public int SortByValue;
         public string Subtitle;
-        public int TimedPanelCount;
-        public long TimedPanelEndTime;
-        public int TimedPanelState;
-        public int TradeCount;
-        public Item[] TradeOfferItems;
-        public Item[] TradeReceivedItems;
-        public int TradeState;
-        public long TradeUnlockTime;
 
         // Item lists and the items being worked on.
         public static Item[] A2_Renamed_Field;
@@ -312,7 +296,6 @@ namespace screen
         public static ItemGroup2[] Arrows;
         public static Image MaImage;
         public static Item[] M2_Renamed_Field;
-        public static Item MainItem;
         public static Item[] MaterialItems;
         public static Item[] MountItems2;
         public static Item[] MountItems;
@@ -320,15 +303,9 @@ namespace screen
         public static Item[] PetItems;
         public static Item[] TradeItems;
         public static Item[] x2_Renamed_Field;
-        public Item BagItem;
         public ElementVector<ListItem> ChatMessages;
         public Item cI_Renamed_Field;
-        public Item[] CombineItems;
         public Item[] InputItems;
-        public Item PendingItem;
-        public Item TargetItem;
-        public Item UpgradeItem;
-        public Item[] UpgradeMaterials;
 
         // Panel and state flags.
         public static bool aM_Renamed_Field;
@@ -384,24 +361,11 @@ namespace screen
         public bool IsScrollListOpen7;
         public bool IsScrollListOpen8;
         public bool IsScrollListOpen9;
-        public bool IsShop14Open;
-        public bool IsShop20Open;
-        public bool IsShop21Open;
-        public bool IsShop22Open;
-        public bool IsShop23Open;
-        public bool IsShop24Open;
-        public bool IsShop25Open;
-        public bool IsShop26Open;
-        public bool IsShop27Open;
-        public bool IsShop28Open;
-        public bool IsShop35Open;
         public bool IsSingleTabOpen;
         public bool IsSkillPanelOpen;
         public bool IsSwitching;
         public bool IsTabbedListOpen;
-        public bool IsTimedPanelOpen;
         public bool IsTradeDialogReady;
-        public bool IsTradeOpen;
         public bool ShowingDetail;
         public bool showSkillBar;
         public bool UseSecondSlot;
@@ -472,11 +436,9 @@ namespace screen
         public Command cB_Renamed_Field;
         public Command centerCommand;
         public Command ci_Renamed_Field;
-        public Command ClaimTimedCommand;
         public Command CloseCommand;
         public Command ConfirmCommand2;
         public Command ConfirmCommand;
-        public Command confirmReadyCommand;
         public Command cw_Renamed_Field;
         public Command cx_Renamed_Field;
         public Command cy_Renamed_Field;
@@ -507,33 +469,12 @@ namespace screen
         public Command LeftCommand2;
         public Command LeftCommand;
         public Command leftCommand;
-        public Command MaterialInfoCommand;
         public Command MenuCommand;
-        public Command readyCommand;
         public Command RightCommand;
         public Command SelectCommand;
-        public Command Shop14CenterCommand;
-        public Command Shop14LeftCommand;
-        public Command Shop21CenterCommand;
-        public Command Shop22CenterCommand;
-        public Command Shop24CenterCommand;
-        public Command Shop24LeftCommand;
-        public Command Shop25CenterCommand;
-        public Command Shop25LeftCommand;
-        public Command Shop32LeftCommand;
-        public Command Shop34CenterCommand;
-        public Command Shop34LeftCommand;
-        public Command Shop35CenterCommand;
-        public Command Shop35LeftCommand;
         public Command SpecialCommand;
         public Command splitCommand;
-        public Command StartTimedCommand;
         public Command thirdCommand;
-        public Command TradeAcceptCommand;
-        public Command TradeAddCommand;
-        public Command TradeEmptyCommand;
-        public Command TradeLockCommand;
-        public Command TradeViewCommand;
         public Command useCommand;
         public Command useItemCommand;
 
@@ -1603,7 +1544,7 @@ namespace screen
             aA_Renamed_Field = aB_Renamed_Field = aC_Renamed_Field = null;
             ay_Renamed_Field = az_Renamed_Field = null;
             aH_Renamed_Field = aI_Renamed_Field = null;
-            CraftItem = MainItem = null;
+            CraftItem = null;
             TradeItems = MaterialItems = CraftItems = EventItems = null;
             ActiveEffects.removeAllElements();
             ExtraTemplates.removeAllElements();

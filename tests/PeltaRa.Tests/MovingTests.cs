@@ -2,45 +2,293 @@ using System;
 using System.Reflection;
 using Game3;
 using Maps;
+using model;
 using screen;
 using Xunit;
-using Xunit.Abstractions;
 using Char = player.Char;
 
 namespace PeltaRa.Tests
 {
+	/// <summary>Jobs 6-10: walk and jump, change map, change zone, the go-to items, the map screen.</summary>
 	[Collection("Game")]
 	public class MovingTests
 	{
-		readonly ITestOutputHelper o;
-		public MovingTests(ITestOutputHelper o) { this.o = o; }
-		static System.Text.StringBuilder sb = new System.Text.StringBuilder();
-		static void W(string s) { sb.AppendLine(s); }
-
-		static void Call(string m, params object[] a) { typeof(CCanvas).GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Harness.Game, a); }
-
-		static string Extra()
+		static void Call(string method, params object[] args)
 		{
-			var t = typeof(GameScr);
-			var sb2 = new System.Text.StringBuilder();
-			sb2.Append(" cd=" + Notice.IsCountingDown + " menu=" + CCanvas.MenuScreen.IsActive + " w2=" + Char.w2 + " v2=" + Char.v2_Renamed_Field + " bD2=" + Char.myChar().bD2 + " bF2=" + Char.myChar().bF2 + " paused=" + CCanvas.IsPaused);
-			foreach (var n in new[] { "HasBlockingOverlay", "HasActivePanel", "IsBossSkillReady" }) sb2.Append(" " + n + "=" + t.GetMethod(n, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null));
-			sb2.Append(" dO=" + t.GetField("dO", BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(GameScr.gI()));
-			sb2.Append(" mapID=" + TileMap.mapID + " moveLR=" + Char.myChar().moveLR);
-			return sb2.ToString();
+			typeof(CCanvas).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Harness.Game, args);
+		}
+
+		/// <summary>Holds a key (TCanvas codes: -1 up, -3 left, -4 right) for some frames.</summary>
+		static void Hold(int key, int frames)
+		{
+			Harness.Run(() => Call("onKeyPressed", key));
+			Harness.Frames(frames);
+			Harness.Run(() => Call("onKeyReleased", key));
+			Harness.Frames(1);
+		}
+
+		static T Me<T>(Func<Char, T> f)
+		{
+			return Harness.Run(() => f(Char.myChar()));
+		}
+
+		/// <summary>Runs a dispatcher id as a listener-less command does.</summary>
+		static void Id(int id, object p = null)
+		{
+			Harness.Run(() => new Command("", id, p).Perform());
+			Harness.Frames(2);
+		}
+
+		/// <summary>Picks a row of the open command menu, as the menu does when it closes on it.</summary>
+		static void PickRow(int row, int expectedId)
+		{
+			Harness.Run(() =>
+			{
+				var menu = CCanvas.MenuScreen;
+				var list = (Library.ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+				Assert.True(menu.IsActive, "no menu open");
+				Assert.Equal(expectedId, list.elementAt(row).ActionId);
+				menu.indexRow = row;
+				menu.IsActive = false;
+				list.elementAt(row).Perform();
+			});
+			Harness.Frames(2);
+		}
+
+		static int RowOf(int id)
+		{
+			return Harness.Run(() =>
+			{
+				var list = (Library.ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
+				for (int i = 0; i < list.size(); i++)
+				{
+					if (list.elementAt(i).ActionId == id) return i;
+				}
+				return -1;
+			});
+		}
+
+		static void WaitMap(int map, int zone = -1)
+		{
+			Harness.Until(() => TileMap.mapID == map && (zone < 0 || TileMap.SignedCounter == zone) && !Char.v2_Renamed_Field && !CCanvas.IsPaused && CCanvas.curScr is GameScr, 15, "map " + map + (zone >= 0 ? " zone " + zone : ""));
+		}
+
+		static string Dialog()
+		{
+			Harness.Until(() => CCanvas.ActiveDialog != null, 10, "a message");
+			string text = Harness.Run(() => Harness.DialogText());
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+			return text;
+		}
+
+		static bool Sees(string name)
+		{
+			for (int i = 0; i < GameScr.charVector.size(); i++)
+			{
+				if (GameScr.charVector.elementAt(i).name == name) return true;
+			}
+			return false;
+		}
+
+		// ---------------- job 6 ----------------
+
+		[Fact]
+		public void ArrowsWalkAndJumpAndTheMovesReachTheOthers()
+		{
+			Harness.NewPlayer();
+			using (var two = new RawPlayer().Join())
+			{
+				int id = Me(c => c.cc2);
+				Harness.Until(() => Sees(two.Name), 10, "the second player on the map");
+				int x0 = Me(c => c.x);
+				Hold(-4, 12);
+				Harness.Until(() => Char.myChar().state == 1, 5, "standing again");
+				int x1 = Me(c => c.x);
+				Assert.True(x1 > x0 + 20, "walked from " + x0 + " to " + x1);
+				two.WaitFor(1, match: m => m.reader().readInt() == id && m.reader().readShort() == x1);
+
+				// the jump goes up from the ground and lands on it again
+				int y0 = Me(c => c.y);
+				Harness.Run(() => Call("onKeyPressed", -1));
+				Harness.Frames(2);
+				Harness.Run(() => Call("onKeyReleased", -1));
+				int top = y0;
+				for (int i = 0; i < 40 && (i < 3 || Me(c => c.state) != 1); i++)
+				{
+					top = Math.Min(top, Me(c => c.y));
+					Harness.Frames(1);
+				}
+				Assert.True(top <= y0 - 20, "jumped only to " + top);
+				Assert.Equal(y0, Me(c => c.y));
+
+				// the other player's move (op 1) moves its character here
+				two.Send(1, o => { o.writeShort(x1 + 60); o.writeShort(y0); });
+				Harness.Until(() => { Char c = GameScr.charVector.elementAt(0); return c.x == x1 + 60; }, 10, "the other player at " + (x1 + 60));
+			}
 		}
 
 		[Fact]
-		public void Probe()
+		public void LeftAtTheMapEdgeTheClosedExitPutsThePlayerBack()
 		{
 			Harness.NewPlayer();
-			W(Harness.Run(() => "x=" + Char.myChar().x + " y=" + Char.myChar().y + " st=" + Char.myChar().state + " dlg=" + CCanvas.ActiveDialog + " w=" + TileMap.rWidth + " h=" + TileMap.rHeight + " ts=" + TileMap.TileSize));
-			Harness.Run(() => Call("onKeyPressed", -4));
-			for (int i = 0; i < 20; i++) { Harness.Frames(1); W(Harness.Run(() => "x=" + Char.myChar().x + " y=" + Char.myChar().y + " st=" + Char.myChar().state + " kp6=" + CCanvas.keyPressed[6] + " bJ2=" + Char.myChar().bJ2 + " maAm=" + Char.myChar().maAm + Extra())); }
-			Harness.Run(() => Call("onKeyReleased", -4));
-			W(Harness.Run(() => { Char.myChar().state = 2; Char.myChar().bX2 = 4; Char.myChar().update(); return "after update x=" + Char.myChar().x + " st=" + Char.myChar().state + " ag=" + Char.myChar().ag + " flags=" + TileMap.GetFlagsAtPixel(204, 239) + "/" + TileMap.GetFlagsAtPixel(204, 240); }));
-			W(Harness.Run(() => { CCanvas.keyPressed[6] = true; GameScr.gI().input(); return "after input st=" + Char.myChar().state + " bX2=" + Char.myChar().bX2; }));
-			W(Harness.State()); Assert.Fail(sb.ToString());
+			Hold(-3, 70);
+			Assert.Contains("chua mo", Dialog());
+			Assert.Equal(8, Harness.Run(() => (int) TileMap.mapID));
+			Assert.True(Me(c => c.x) >= 24, "still in the exit");
+		}
+
+		// ---------------- job 7 ----------------
+
+		[Fact]
+		public void WalkingIntoTheExitLoadsTheNextMap()
+		{
+			Harness.NewPlayer();
+			using (var two = new RawPlayer().Join())
+			{
+				int id = Me(c => c.cc2);
+				Harness.Run(() => Char.myChar().moveTo(TileMap.rWidth - 60, Char.myChar().y));
+				Hold(-4, 20);
+				WaitMap(9);
+				Assert.Equal(72, Me(c => c.x));
+				Assert.Equal(2, Harness.Run(() => TileMap.chuyenMaps.size()));
+				two.WaitFor(2, match: m => m.reader().readInt() == id);
+			}
+		}
+
+		[Fact]
+		public void TheMapScreenWalksTheRouteAcrossMaps()
+		{
+			Harness.NewPlayer();
+			Harness.Run(() => MapScr.b().show());
+			Harness.Run(() => MapScr.b().perform(1000, null));
+			Assert.True(Harness.Run(() => CCanvas.curScr is GameScr), "the current map closes the map screen");
+			Harness.Run(() => TileMap.moveMap(10));
+			WaitMap(10);
+			Assert.False(Harness.Run(() => TileMap.doMoveMap));
+
+			// no route: the walk does not start
+			Harness.Run(() => TileMap.moveMap(0));
+			Assert.Contains("Không thể chuyển", Dialog());
+			Assert.Equal(10, Harness.Run(() => (int) TileMap.mapID));
+		}
+
+		// ---------------- job 8 ----------------
+
+		[Fact]
+		public void TheZoneGridBringsTheSameMapBackInTheChosenZone()
+		{
+			Harness.NewPlayer();
+			using (var two = new RawPlayer().Join())
+			{
+				int id = Me(c => c.cc2);
+				Harness.Until(() => Sees(two.Name), 10, "the second player on the map");
+				Id(110016);
+				Harness.Until(() => GameScr.IsAwaitingReply, 10, "the zone grid");
+				Assert.Equal(10, Harness.Run(() => GameScr.ReceivedValues.Length));
+				Assert.Equal(2, Harness.Run(() => GameScr.ReceivedValues[0]));
+				Assert.Equal(0, Harness.Run(() => GameScr.select));
+				for (int i = 0; i < 3; i++)
+				{
+					Harness.Run(() => { CCanvas.keyHold[6] = true; });
+					Harness.Frames(2);
+				}
+				Assert.Equal(3, Harness.Run(() => GameScr.select));
+				Harness.TapCommand(() => GameScr.gI().left);
+				WaitMap(8, 3);
+				Assert.False(Harness.Run(() => GameScr.IsAwaitingReply));
+				Assert.False(Harness.Run(() => Sees(two.Name)), "the other zone's player is still shown");
+				two.WaitFor(2, match: m => m.reader().readInt() == id);
+
+				// the zone the player is in already
+				Id(110016);
+				Harness.Until(() => GameScr.IsAwaitingReply, 10, "the zone grid");
+				Assert.Equal(1, Harness.Run(() => GameScr.ReceivedValues[3]));
+				Assert.Equal(3, Harness.Run(() => GameScr.select));
+				Harness.TapCommand(() => GameScr.gI().left);
+				Assert.Contains("khu 3", Dialog());
+				Assert.Equal(3, Harness.Run(() => (int) TileMap.SignedCounter));
+			}
+		}
+
+		// ---------------- job 9 ----------------
+
+		static int Slot(int template)
+		{
+			return Harness.Run(() =>
+			{
+				var bag = Char.myChar().bagItems;
+				for (int i = 0; i < bag.Length; i++)
+				{
+					if (bag[i] != null && bag[i].info.index == template) return i;
+				}
+				return -1;
+			});
+		}
+
+		[Fact]
+		public void TheGoToItemsAndTheScrollTeleport()
+		{
+			Harness.NewPlayer();
+			int paper = Slot(35);
+			Assert.True(paper >= 0, "no item 35 in the bag");
+			Item item = Harness.Run(() => Char.myChar().bagItems[paper]);
+			Id(11053, item);
+			PickRow(2, 110531);
+			WaitMap(9);
+			Harness.Until(() => Char.myChar().bagItems[paper].numb == 2, 5, "one paper used");
+
+			Id(11053, item);
+			PickRow(0, 110531);
+			WaitMap(8);
+			Id(11053, Harness.Run(() => Char.myChar().bagItems[Slot(37)]));
+			PickRow(0, 110531);
+			Assert.Contains("Lang Tre", Dialog());
+
+			// the scroll takes the player to the other one, once
+			Id(11053, item);
+			PickRow(2, 110531);
+			WaitMap(9);
+			using (var two = new RawPlayer().Join())
+			{
+				Id(14020, two.Name);
+				WaitMap(8);
+				Harness.Until(() => Sees(two.Name), 10, "the other player beside");
+				Assert.Equal(-1, Slot(279));
+
+				Id(11053, item);
+				PickRow(2, 110531);
+				WaitMap(9);
+				Id(14020, two.Name);
+				Harness.Frames(20);
+				Assert.Equal(9, Harness.Run(() => (int) TileMap.mapID));
+			}
+		}
+
+		// ---------------- job 10 ----------------
+
+		[Fact]
+		public void TheMapScreenOpensFromTheMiniMapAndTheMenu()
+		{
+			Harness.NewPlayer();
+			int[] r = Harness.Run(() => new[] { TileMap.MiniMapX, TileMap.MiniMapY, TileMap.MiniMapWidth, TileMap.MiniMapHeight });
+			Harness.Tap(r[0] + r[2] / 2, r[1] + r[3] / 2);
+			Assert.True(Harness.Run(() => CCanvas.curScr is MapScr), "the mini-map tap shows " + Harness.State());
+			Assert.Equal(12, Harness.Run(() => TileMap.mapNames.Length));
+			Assert.Equal("Lang Tre", Harness.Run(() => TileMap.mapNames[TileMap.mapID]));
+			Harness.Run(() => MapScr.b().perform(1001, null));
+			Assert.True(Harness.Run(() => CCanvas.curScr is GameScr));
+
+			Id(11000);
+			PickRow(RowOf(110003), 110003);
+			PickRow(0, 110002);
+			Assert.True(Harness.Run(() => CCanvas.curScr is MapScr));
+			Harness.Run(() => MapScr.b().perform(1001, null));
+
+			// a map whose direction is 1 has no map screen
+			Harness.Run(() => { TileMap.SignedDirection = 1; });
+			Id(110002);
+			Assert.True(Harness.Run(() => CCanvas.curScr is GameScr));
+			Harness.Run(() => { TileMap.SignedDirection = 0; });
 		}
 	}
 }

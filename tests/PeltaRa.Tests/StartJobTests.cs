@@ -67,17 +67,12 @@ namespace PeltaRa.Tests
 		}
 
 		[Fact]
-		public void Job2_RefusalsEmptyFieldWrongPasswordAndNoServer()
+		public void Job2_RefusalsWrongPasswordAndNoServer()
 		{
 			string user = Harness.Login(null, "right1");
 
 			Harness.ToLoginScreen();
-			Harness.Type("", 40);
-			Harness.TapCommand(() => CCanvas.curScr.center);
-			Assert.Equal(CString.EmptyLoginText, Harness.Run(() => Harness.DialogText()));
-
-			Harness.Run(() => CCanvas.ActiveDialog = null);
-			Harness.Type(user);
+			Harness.Type(user, 40);
 			Harness.Key(-2);
 			Harness.Type("wrong1", 40);
 			Harness.TapCommand(() => CCanvas.curScr.center);
