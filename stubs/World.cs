@@ -52,7 +52,7 @@ namespace StubServer
 	public static class World
 	{
 		public static readonly object Lock = new object();
-		public const int DataVer = 3, MapVer = 3, SkillVer = 3, ItemVer = 3;
+		public const int DataVer = 4, MapVer = 3, SkillVer = 3, ItemVer = 4;
 		public static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
 		public static readonly List<Session> Online = new List<Session>();
 		public static readonly Dictionary<int, MapI> Maps = new Dictionary<int, MapI>();
@@ -91,9 +91,11 @@ namespace StubServer
 			new NpcT { Name = "Ong Ren", Body = 3, Head = 5, Leg = 4, Menu = new[] { new[] { "Mua trang bi" }, new[] { "Ban vat pham" }, new[] { "Nang cap", "Thuong", "Bao ve bang luong" }, new[] { "Ghep da", "Tra bang xu", "Tra bang xu va yen", "Ghep bua" }, new[] { "Chuyen hoa", "Tach da", "Dung bua", "Dung 20 phu", "Chuyen cap" } } },
 			new NpcT { Name = "Co Thu Kho", Body = 6, Head = 10, Leg = 7, Menu = new[] { new[] { "Ruong do" } } },
 			new NpcT { Name = "Truong Lang", Body = 8, Head = 11, Leg = 9, Menu = new[] { new[] { "Nhiem vu" }, new[] { "Vao truong", "Truong Kiem", "Truong Tieu" }, new[] { "Noi chuyen" }, new[] { "Tu dong", "Tuy chon", "Danh sach nhat" } } },
+			new NpcT { Name = "Ong Do", Body = 18, Head = 11, Leg = 19, Menu = new[] { new[] { "Hoi chuyen" }, new[] { "Doi khu" }, new[] { "Phan thuong" }, new[] { "Do vui" }, new[] { "Dich chuyen", "Rung Thong", "Nui Da" }, new[] { "Cau do" } } },
+			new NpcT { Name = "Ba Tin", Body = 12, Head = 10, Leg = 13, Menu = new[] { new[] { "Nhiem vu phu" }, new[] { "Loi dai" }, new[] { "Xep hang" }, new[] { "Thu thach" }, new[] { "Qua cap do" } } },
 		};
 		// shop list type (S->C 33 / C->S -30/-103) -> item template indexes; the position is the shop index
-		public static readonly ShopT[] Shops = { new ShopT { Type = 14, Items = new[] { 7, 8, 9, 10 } }, new ShopT { Type = 15, Items = new[] { 0, 1, 2, 3, 4, 5, 6 } }, new ShopT { Type = 20, Items = new[] { 12, 60, 61, 62, 63, 64, 340 } } };
+		public static readonly ShopT[] Shops = { new ShopT { Type = 14, Items = new[] { 7, 8, 9, 10 } }, new ShopT { Type = 15, Items = new[] { 0, 1, 2, 3, 4, 5, 6 } }, new ShopT { Type = 20, Items = new[] { 12, 60, 61, 62, 63, 64, 269, 270, 271, 340, 454, 455, 456, 457 } } };
 		// body part table (nj_part): type per part id; 0/1/2/3 have 8/18/10/2 frames (model/BodyPart.cs)
 		public static readonly int[] PartTypes = { 2, 0, 1, 1, 2, 0, 1, 2, 1, 2, 0, 0, 1, 2, 3, 3, 3, 3, 1, 2 };
 		public static readonly long[] Exps = Enumerable.Range(0, 60).Select(i => 50L * i * (i + 1)).ToArray();
@@ -119,6 +121,8 @@ namespace StubServer
 			var c1 = new ClassT { Name = "Truong Kiem" }; Info(c1, 1, "Chem gio", 1, 5, 60, 30, 12, 0, 10, 11, 12); Info(c1, 2, "Kien cuong", 0, 0, 0, 0, 3, 1, 20, 21, 22); Classes.Add(c1);
 			var c2 = new ClassT { Name = "Truong Tieu" }; Info(c2, 3, "Phi tieu", 1, 5, 150, 40, 10, 0, 30, 31, 32); Info(c2, 4, "Than toc", 0, 0, 0, 0, 20, 2, 40, 41, 42); Classes.Add(c2);
 			AddMap(8, "Lang Tre", 1, new[] { 7, 9 }, new[] { 0, 1, 2, 3 }, new[] { 0, 0, 0 });
+			Maps[8].Npcs.Add(new NpcI { Tpl = 4, X = 120, Y = Maps[8].GroundY });   // Ong Do, Ba Tin (Handlers.Character.cs)
+			Maps[8].Npcs.Add(new NpcI { Tpl = 5, X = 825, Y = Maps[8].GroundY });
 			AddMap(9, "Rung Thong", 2, new[] { 8, 10 }, new int[0], new[] { 1, 1, 1, 2, 2 });
 			AddMap(10, "Nui Da", 3, new[] { 9, 11 }, new[] { 3 }, new[] { 3, 3, 1, 1 });
 			// the teleport items at the template ids the client checks (35/37: the go-to menu, 279: go to a player)
@@ -183,7 +187,7 @@ namespace StubServer
 		{
 			var w = new W(0).B(DataVer);
 			w.Blob(Table(t => t.S(0)));                  // nj_arrow: s count (none)
-			w.Blob(Table(t => t.S(0)));                  // nj_effect: s count (none)
+			w.Blob(Table(t => { t.S(180); for (int i = 0; i < 180; i++) t.B(1).S(3000 + i).B(0).B(0); return t; }));   // nj_effect: s count; count x (b frames; frames x (s imageId, b dx, b dy)), ids up to the client's 179
 			w.Blob(Table(t => t.S(0)));                  // nj_image: s count 0 -> every image id comes by -28/-115
 			w.Blob(Table(t =>                            // nj_part: s n; n x (b type; frames(type) x (s imageId, b dx, b dy))
 			{
@@ -198,7 +202,7 @@ namespace StubServer
 				for (int i = 0; i < 50; i++) t.S(i).S(2000 + i).B(0);
 				return t;
 			}));
-			w.B(0);                                      // imgInfo/imgData
+			Handlers.QuestTables(w);                     // bn3/bo: per main quest and step the NPC and the map (Handlers.Character.cs)
 			w.B(Exps.Length); foreach (long e in Exps) w.L(e);
 			foreach (int[] t in Craft.Tables()) { w.B(t.Length); foreach (int v in t) w.I(v); }   // aW..bf (Craft, Handlers.Shops.cs)
 			string[] eff = { "Hoi HP", "Hoi MP", "Tang toc" };

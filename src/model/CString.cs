@@ -211,9 +211,9 @@ namespace model
 			fo = Lang("muốn giao dịch với bạn", "wants to trade with you");
 			dE = Lang("muốn kết bạn với bạn", "wants to be your friend");
 			fr = Lang("thách đấu bạn", "challenges you to a duel");
-			dT = Lang("Bạn đã thua #", "You lost to #");
+			dT = Lang("Bạn đã thắng #", "You beat #");
 			dU = Lang("Trận đấu với # hòa", "The duel with # is a draw");
-			dS = Lang("Bạn đã thắng #", "You beat #");
+			dS = Lang("Bạn đã thua #", "You lost to #");
 			dW = Lang(" đang cừu sát bạn", " is attacking you");
 			ft = Lang("xin vào nhóm của bạn", "asks to join your party");
 			dF = Lang("Đã thêm", "Added");

@@ -1637,7 +1637,7 @@ namespace network
 
                     case 0x31:
                         player.Char.myChar().s++;
-                        player.Char.myChar();
+                        player.Char.myChar().mainNV = null;
                         player.Char.my();
                         break;
 

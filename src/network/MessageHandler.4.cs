@@ -91,6 +91,10 @@ namespace network
                             }
                         }
                         GameScr.SortSkillsById();
+                        // The skill keys and bars saved at the server come back as -30/-65.
+                        GameService.GetInstance().SendStringOpMinus65("KSkill");
+                        GameService.GetInstance().SendStringOpMinus65("OSkill");
+                        GameService.GetInstance().SendStringOpMinus65("CSkill");
                         Char.myChar().xu = message.reader().readInt();
                         Char.myChar().yen = message.reader().readInt();
                         Char.myChar().luong = message.reader().readInt();

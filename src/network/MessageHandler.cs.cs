@@ -169,17 +169,18 @@ namespace network
             Library.Rms.saveRMS("nj_part", Library.NinjaUtil.ReadStreamPayload(dis));
             Library.Rms.saveRMS("nj_skill", Library.NinjaUtil.ReadStreamPayload(dis));
 
-            // imgInfo and imgData share the outer length, and each inner pair is read interleaved,
-            // one byte to each per step.
-            screen.GameScr.imgData = new sbyte[(screen.GameScr.imgInfo = new sbyte[dis.readByte()][]).Length][];
-            for (int i = 0; i < screen.GameScr.imgInfo.Length; i++)
+            // The main-quest tables (GameScr.GetNextStepCodeSafe / GetNextStepCode): per quest s,
+            // per step, the NPC (bn3) and the map (bo) to go to. They share the outer length, and
+            // each inner pair is read interleaved, one byte to each per step.
+            screen.GameScr.bo_Renamed_Field = new sbyte[(screen.GameScr.bn3 = new sbyte[dis.readByte()][]).Length][];
+            for (int i = 0; i < screen.GameScr.bn3.Length; i++)
             {
-                screen.GameScr.imgInfo[i] = new sbyte[dis.readByte()];
-                screen.GameScr.imgData[i] = new sbyte[screen.GameScr.imgInfo[i].Length];
-                for (int j = 0; j < screen.GameScr.imgInfo[i].Length; j++)
+                screen.GameScr.bn3[i] = new sbyte[dis.readByte()];
+                screen.GameScr.bo_Renamed_Field[i] = new sbyte[screen.GameScr.bn3[i].Length];
+                for (int j = 0; j < screen.GameScr.bn3[i].Length; j++)
                 {
-                    screen.GameScr.imgInfo[i][j] = dis.readByte();
-                    screen.GameScr.imgData[i][j] = dis.readByte();
+                    screen.GameScr.bn3[i][j] = dis.readByte();
+                    screen.GameScr.bo_Renamed_Field[i][j] = dis.readByte();
 
                 }
             }

@@ -469,12 +469,17 @@ namespace player
 		}
 
 		/// <summary>
-		/// Focuses the nearest living monster on the screen, or else the nearest NPC.
+		/// The Focus key: focuses the living monsters on the screen one after another, nearest
+		/// first (the one after the focused one, wrapping), or else the NPCs on the screen the
+		/// same way.
 		/// </summary>
 		public void u()
 		{
 			Boss best = null;
+			Boss after = null;
 			int bestDistance = int.MaxValue;
+			int afterDistance = int.MaxValue;
+			int current = (this.actBossTD != null) ? Math.Abs(this.actBossTD.x - this.x) + Math.Abs(this.actBossTD.y - this.y) : -1;
 			for (int i = 0; i < GameScr.bosses.size(); i++)
 			{
 				Boss boss = GameScr.bosses.elementAt(i);
@@ -488,10 +493,16 @@ namespace player
 					bestDistance = distance;
 					best = boss;
 				}
+				// The next one is the nearest farther than the focused one (ties after it in the list).
+				if (boss != this.actBossTD && (distance > current || (distance == current && i > GameScr.bosses.indexOf(this.actBossTD))) && distance < afterDistance)
+				{
+					afterDistance = distance;
+					after = boss;
+				}
 			}
 			if (best != null)
 			{
-				this.actBossTD = best;
+				this.actBossTD = (this.actBossTD != null && after != null) ? after : best;
 				this.q2();
 				this.actChar = null;
 				this.actItemRoi = null;
@@ -499,21 +510,32 @@ namespace player
 				return;
 			}
 			NonPlayerCharacter nearNpc = null;
+			NonPlayerCharacter nextNpc = null;
+			current = (this.actNPC != null) ? Math.Abs(this.actNPC.x - this.x) + Math.Abs(this.actNPC.y - this.y) : -1;
 			for (int i = 0; i < GameScr.npcVector.size(); i++)
 			{
 				NonPlayerCharacter npc = GameScr.npcVector.elementAt(i);
+				if (!npc.m2())
+				{
+					continue;
+				}
 				int distance = Math.Abs(npc.x - this.x) + Math.Abs(npc.y - this.y);
-				if (npc.m2() && distance < bestDistance)
+				if (distance < bestDistance)
 				{
 					bestDistance = distance;
 					nearNpc = npc;
+				}
+				if (npc != this.actNPC && (distance > current || (distance == current && i > GameScr.npcVector.indexOf(this.actNPC))) && distance < afterDistance)
+				{
+					afterDistance = distance;
+					nextNpc = npc;
 				}
 			}
 			if (nearNpc != null)
 			{
 				this.actBossTD = null;
 				this.q2();
-				this.actNPC = nearNpc;
+				this.actNPC = (this.actNPC != null && nextNpc != null) ? nextNpc : nearNpc;
 				this.actChar = null;
 				this.actItemRoi = null;
 				Char.x2 = true;
@@ -566,6 +588,11 @@ namespace player
 			this.bJ2 = null;
 			this.bD2 = false;
 			this.state = 5;
+			if (this == Char.myCharz)
+			{
+				// The reset puts the revive command (11038) on the centre key of a dead player.
+				GameScr.gI().ClearState();
+			}
 		}
 
 		/// <summary>
@@ -583,6 +610,7 @@ namespace player
 			{
 				this.preX = this.x;
 				this.preY = this.y;
+				GameScr.gI().ClearState();
 			}
 		}
 

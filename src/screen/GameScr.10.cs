@@ -12,7 +12,7 @@ namespace screen
 	{
 		/// <summary>
 		/// This runs once per frame. Keypad input comes first: soft keys and tab switching at
-		/// FocusLevel 0, and navigation inside the content at FocusLevel 1 and 2. Pointer input
+		/// cG_Renamed_Field 0, and navigation inside the content at cG_Renamed_Field 1 and 2. Pointer input
 		/// follows, then all key and pointer state is cleared.
 		/// </summary>
 		public void HandleInput()
@@ -23,7 +23,7 @@ namespace screen
             {
                 if (HasBlockingDialog())
                 {
-                    if (FocusLevel == 0)
+                    if (cG_Renamed_Field == 0)
                     {
                         GameScr self = this;
                         // Soft keys are rebuilt from scratch each frame at focus level 0. The
@@ -138,7 +138,7 @@ namespace screen
                             {
                                 left = new model.Command(model.CString.al, 15002);
                             }
-                            if (IsFilterOpen && TabIndex == 0 && FocusLevel == 0)
+                            if (IsFilterOpen && TabIndex == 0 && cG_Renamed_Field == 0)
                             {
                                 int slot = 0;
                                 // Every CraftIngredients slot must be filled: a null slot clears
@@ -188,7 +188,7 @@ namespace screen
                                 // Down from the tab header enters the content on the first cell.
                                 // CursorRow -1 means no row is under the cursor, and both scroll
                                 // positions are reset.
-                                FocusLevel = 1;
+                                cG_Renamed_Field = 1;
                                 select = 0;
                                 CursorRow = -1;
                                 Scroller.a();
@@ -301,7 +301,7 @@ namespace screen
                             }
                         }
                     }
-                    else if (FocusLevel > 0)
+                    else if (cG_Renamed_Field > 0)
                     {
                         if (IsSkillPanelOpen)
                         {
@@ -356,9 +356,9 @@ namespace screen
                             else if (aR_Renamed_Field && TabIndex == 0)
                             {
                                 // Tab 0 of the timed panel is two side-by-side grids of 3 columns
-                                // and 4 rows (select 0..11, row = select / 3). FocusLevel 1 is the
-                                // left grid and FocusLevel 2 the right.
-                                if (FocusLevel == 1)
+                                // and 4 rows (select 0..11, row = select / 3). cG_Renamed_Field 1 is the
+                                // left grid and cG_Renamed_Field 2 the right.
+                                if (cG_Renamed_Field == 1)
                                 {
                                     if (Game3.CCanvas.keyHold[4])
                                     {
@@ -377,27 +377,27 @@ namespace screen
                                         // cell steps right and wraps at 12 to 0.
                                         if (select == 2)
                                         {
-                                            FocusLevel = 2;
+                                            cG_Renamed_Field = 2;
                                             select = 0;
                                         }
                                         else if (select == 5)
                                         {
-                                            FocusLevel = 2;
+                                            cG_Renamed_Field = 2;
                                             select = 3;
                                         }
                                         else if (select == 8)
                                         {
-                                            FocusLevel = 2;
+                                            cG_Renamed_Field = 2;
                                             select = 6;
                                         }
                                         else if (select == 11)
                                         {
-                                            FocusLevel = 2;
+                                            cG_Renamed_Field = 2;
                                             select = 9;
                                         }
                                         else if (select == 14)
                                         {
-                                            FocusLevel = 2;
+                                            cG_Renamed_Field = 2;
                                             select = 12;
                                         }
                                         else if ((select = select + 1) >= 12)
@@ -426,7 +426,7 @@ namespace screen
                                         // header.
                                         if (select >= 0 && select < 3)
                                         {
-                                            FocusLevel = 0;
+                                            cG_Renamed_Field = 0;
                                             select = 0;
                                         }
                                         else if (select - 3 >= 0)
@@ -438,7 +438,7 @@ namespace screen
                                         BuildSoftKeys();
                                     }
                                 }
-                                else if (FocusLevel == 2)
+                                else if (cG_Renamed_Field == 2)
                                 {
                                     if (Game3.CCanvas.keyHold[4])
                                     {
@@ -446,27 +446,27 @@ namespace screen
                                         // returns to the same row's last cell in the left grid.
                                         if (select == 0)
                                         {
-                                            FocusLevel = 1;
+                                            cG_Renamed_Field = 1;
                                             select = 2;
                                         }
                                         else if (select == 3)
                                         {
-                                            FocusLevel = 1;
+                                            cG_Renamed_Field = 1;
                                             select = 5;
                                         }
                                         else if (select == 6)
                                         {
-                                            FocusLevel = 1;
+                                            cG_Renamed_Field = 1;
                                             select = 8;
                                         }
                                         else if (select == 9)
                                         {
-                                            FocusLevel = 1;
+                                            cG_Renamed_Field = 1;
                                             select = 11;
                                         }
                                         else if (select == 12)
                                         {
-                                            FocusLevel = 1;
+                                            cG_Renamed_Field = 1;
                                             select = 14;
                                         }
                                         else if ((select = select - 1) < 0)
@@ -503,7 +503,7 @@ namespace screen
                                     {
                                         if (select >= 0 && select < 3)
                                         {
-                                            FocusLevel = 0;
+                                            cG_Renamed_Field = 0;
                                             select = 0;
                                         }
                                         else if (select - 3 >= 0)
@@ -553,16 +553,16 @@ namespace screen
                             {
                                 if (Game3.CCanvas.keyHold[2])
                                 {
-                                    // The craft panel's FocusLevel is clamped to 0..2. Up from
+                                    // The craft panel's cG_Renamed_Field is clamped to 0..2. Up from
                                     // level 1 returns to the tab header.
-                                    if ((FocusLevel = FocusLevel - 1) < 0)
+                                    if ((cG_Renamed_Field = cG_Renamed_Field - 1) < 0)
                                     {
-                                        FocusLevel = 0;
+                                        cG_Renamed_Field = 0;
                                     }
                                 }
-                                else if (Game3.CCanvas.keyHold[8] && (FocusLevel = FocusLevel + 1) > 2)
+                                else if (Game3.CCanvas.keyHold[8] && (cG_Renamed_Field = cG_Renamed_Field + 1) > 2)
                                 {
-                                    FocusLevel = 2;
+                                    cG_Renamed_Field = 2;
                                 }
                                 BuildSoftKeys();
                             }
@@ -613,7 +613,7 @@ namespace screen
                                     {
                                         // Up from the first entry hands focus back to the tab
                                         // header.
-                                        FocusLevel = 0;
+                                        cG_Renamed_Field = 0;
                                     }
                                     Scroller.a(select * Scroller.h);
                                     BuildSoftKeys();
@@ -623,7 +623,7 @@ namespace screen
                                 Game3.CCanvas.ClearKeyPressed();
                                 Game3.CCanvas.ClearKeyHold();
                             }
-                            else if ((IsAddingItems || IsFilterOpen) && FocusLevel == 1 && TabIndex == 0)
+                            else if ((IsAddingItems || IsFilterOpen) && cG_Renamed_Field == 1 && TabIndex == 0)
                             {
                                 if (Game3.CCanvas.keyHold[4])
                                 {
@@ -650,7 +650,7 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[8])
                                 {
-                                    FocusLevel = 2;
+                                    cG_Renamed_Field = 2;
                                     select = 0;
                                     left = null;
                                     center = null;
@@ -658,7 +658,7 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[2])
                                 {
-                                    FocusLevel = 0;
+                                    cG_Renamed_Field = 0;
                                     select = 0;
                                     left = null;
                                     center = null;
@@ -666,11 +666,11 @@ namespace screen
                                 }
                                 clearKeys = !Game3.CCanvas.HasPointerEvents;
                             }
-                            else if ((IsBagOpen || IsMenuOpen || IsPanelOpen) && FocusLevel == 1 && TabIndex == 0)
+                            else if ((IsBagOpen || IsMenuOpen || IsPanelOpen) && cG_Renamed_Field == 1 && TabIndex == 0)
                             {
                                 if (Game3.CCanvas.keyHold[8])
                                 {
-                                    FocusLevel = 2;
+                                    cG_Renamed_Field = 2;
                                     select = 0;
                                     left = null;
                                     center = null;
@@ -678,7 +678,7 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[2])
                                 {
-                                    FocusLevel = 0;
+                                    cG_Renamed_Field = 0;
                                     select = 0;
                                     left = null;
                                     center = null;
@@ -741,11 +741,11 @@ namespace screen
                                 // panels with a row at focus level 1 above the grid, to that row.
                                 if (select >= 0 && select < Columns)
                                 {
-                                    FocusLevel = 0;
+                                    cG_Renamed_Field = 0;
                                     select = 0;
                                     if ((IsAddingItems || IsBagOpen || IsMenuOpen || IsPanelOpen || IsFilterOpen) && TabIndex == 0)
                                     {
-                                        FocusLevel = 1;
+                                        cG_Renamed_Field = 1;
                                     }
                                 }
                                 else if (select - Columns >= 0)
@@ -790,7 +790,7 @@ namespace screen
                                     }
                                     // Any click in the header moves focus to the header. It also
                                     // closes the skill panel and resets the scroll, further down.
-                                    FocusLevel = 0;
+                                    cG_Renamed_Field = 0;
                                     if (!HasBlockingDialog())
                                     {
                                         if (TabIndex < 0)
@@ -865,7 +865,7 @@ namespace screen
                             if (skillSelection.IsEnabled || skillSelection.IsVisible)
                             {
                                 CursorRow = skillSelection.SelectedIndex;
-                                FocusLevel = 1;
+                                cG_Renamed_Field = 1;
                             }
                         }
                         // While the skill panel is open, the rest of the pointer handling runs
@@ -879,7 +879,7 @@ namespace screen
                                 {
                                     if (select != selection.SelectedIndex)
                                     {
-                                        FocusLevel = 1;
+                                        cG_Renamed_Field = 1;
                                         CursorRow = selection.SelectedIndex;
                                         BuildSoftKeys();
                                     }
@@ -902,7 +902,7 @@ namespace screen
                                         Auth.Selection selection = Scroller.b();
                                         if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                         {
-                                            FocusLevel = 1;
+                                            cG_Renamed_Field = 1;
                                             select = selection.SelectedIndex;
                                             BuildSoftKeys();
                                         }
@@ -922,13 +922,13 @@ namespace screen
                                                     {
                                                         if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
                                                         {
-                                                            FocusLevel = 1;
+                                                            cG_Renamed_Field = 1;
                                                             BuildSoftKeys();
                                                         }
                                                     }
                                                     else if (Game3.CCanvas.IsPointerInRectStrict(InputField.x, InputField.y, InputField.width, InputField.height) && Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
                                                     {
-                                                        FocusLevel = 2;
+                                                        cG_Renamed_Field = 2;
                                                         InputField.doChangeToTextBox();
                                                         BuildSoftKeys();
                                                     }
@@ -938,7 +938,7 @@ namespace screen
                                                     Auth.Selection selection = Scroller.b();
                                                     if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                                     {
-                                                        FocusLevel = 1;
+                                                        cG_Renamed_Field = 1;
                                                         select = selection.SelectedIndex;
                                                         BuildSoftKeys();
                                                     }
@@ -952,7 +952,7 @@ namespace screen
                                                 // press position, and acts only on a click released
                                                 // inside the area.
                                                 select = (Game3.CCanvas.PressX - ContentX) / 40 + (Game3.CCanvas.PressY - ContentY) / 40 * 3;
-                                                FocusLevel = 1;
+                                                cG_Renamed_Field = 1;
                                                 BuildSoftKeys();
                                                 PreviewShopItem();
                                             }
@@ -968,14 +968,14 @@ namespace screen
                                             {
                                                 if (Game3.CCanvas.IsPointerInRectStrict(leftSlotX, slotY, 29, 29))
                                                 {
-                                                    FocusLevel = 1;
+                                                    cG_Renamed_Field = 1;
                                                     select = 0;
                                                     Library.Music.play(1, 10f);
                                                     BuildSoftKeys();
                                                 }
                                                 if (Game3.CCanvas.IsPointerInRectStrict(rightSlotX, slotY, 29, 29))
                                                 {
-                                                    FocusLevel = 1;
+                                                    cG_Renamed_Field = 1;
                                                     select = 1;
                                                     Library.Music.play(1, 10f);
                                                     BuildSoftKeys();
@@ -1007,7 +1007,7 @@ namespace screen
                                             Auth.Selection selection = Scroller.b();
                                             if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                             {
-                                                FocusLevel = 1;
+                                                cG_Renamed_Field = 1;
                                                 select = selection.SelectedIndex;
                                                 BuildSoftKeys();
                                             }
@@ -1019,7 +1019,7 @@ namespace screen
                                         // gap.
                                         if (Game3.CCanvas.IsPointerInRectStrict(PanelX + 74, ContentY - CellSize - 3, CellSize, CellSize))
                                         {
-                                            FocusLevel = 1;
+                                            cG_Renamed_Field = 1;
                                             select = 0;
                                             BuildSoftKeys();
                                         }
@@ -1030,7 +1030,7 @@ namespace screen
                                         Auth.Selection selection = Scroller.b();
                                         if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                         {
-                                            FocusLevel = 1;
+                                            cG_Renamed_Field = 1;
                                             select = selection.SelectedIndex;
                                             BuildSoftKeys();
                                         }
@@ -1045,7 +1045,7 @@ namespace screen
                                     Auth.Selection selection = Scroller.b();
                                     if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                     {
-                                        FocusLevel = 1;
+                                        cG_Renamed_Field = 1;
                                         select = selection.SelectedIndex;
                                         BuildSoftKeys();
                                     }
@@ -1060,7 +1060,7 @@ namespace screen
                                 {
                                     if (select != selection.SelectedIndex)
                                     {
-                                        FocusLevel = 1;
+                                        cG_Renamed_Field = 1;
                                         select = selection.SelectedIndex;
                                         left = null;
                                         center = null;

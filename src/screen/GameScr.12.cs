@@ -31,7 +31,7 @@ namespace screen
             // Choose key, and only in focus area 1.
             if (IsNetworkBusy)
             {
-                if (FocusArea == 1 && !CCanvas.HasPointerEvents)
+                if (cG_Renamed_Field == 1 && !CCanvas.HasPointerEvents)
                 {
                     left = new Command(CString.ChooseText, 1510);
                 }
@@ -39,7 +39,7 @@ namespace screen
             }
             if (IsFetchingFirst)
             {
-                if (FocusArea == 1)
+                if (cG_Renamed_Field == 1)
                 {
                     left = new Command(CString.ChooseText, 1506);
                     // The center key is bound to action 1507 but has an empty label.
@@ -596,7 +596,7 @@ namespace screen
             {
                 if (TabIndex == 0)
                 {
-                    if (FocusArea == 1)
+                    if (cG_Renamed_Field == 1)
                     {
                         if (aH_Renamed_Field != null)
                         {
@@ -631,7 +631,7 @@ namespace screen
                             IsItemSelected = false;
                         }
                     }
-                    else if (FocusArea == 2)
+                    else if (cG_Renamed_Field == 2)
                     {
                         var item = GetItemByTab(10);
                         // Items in the second list are never the second slot, so the flag is reset
@@ -685,7 +685,7 @@ namespace screen
             {
                 if (TabIndex == 0)
                 {
-                    if (FocusArea == 1)
+                    if (cG_Renamed_Field == 1)
                     {
                         if (select == 0)
                         {
@@ -720,7 +720,7 @@ namespace screen
                             IsItemSelected = false;
                         }
                     }
-                    else if (FocusArea == 2)
+                    else if (cG_Renamed_Field == 2)
                     {
                         Item item = null;
                         int index;
@@ -779,7 +779,7 @@ namespace screen
                 {
                     // Only this screen changes the right key. While the amount field has focus,
                     // the right key clears the text; otherwise it returns.
-                    if (FocusArea == 2)
+                    if (cG_Renamed_Field == 2)
                     {
                         InputField.isFocus = true;
                         right = InputField.cmdClear;
@@ -807,7 +807,7 @@ namespace screen
                     }
                     // This runs after the Craft check, so with focus 1 on a chosen item the Choose
                     // command replaces Craft. Craft therefore shows only while focus is elsewhere.
-                    if (FocusArea == 1 && CraftItem != null)
+                    if (cG_Renamed_Field == 1 && CraftItem != null)
                     {
                         left = new Command(CString.ChooseText, 1500);
                         if (CCanvas.IsHighResolution)
@@ -839,7 +839,7 @@ namespace screen
                 {
                     // aE_Renamed_Field may be null or shorter than the list, so select is
                     // range-checked before indexing.
-                    if (FocusArea == 1 && aE_Renamed_Field != null && select >= 0 && select < aE_Renamed_Field.Length && aE_Renamed_Field[select] != null)
+                    if (cG_Renamed_Field == 1 && aE_Renamed_Field != null && select >= 0 && select < aE_Renamed_Field.Length && aE_Renamed_Field[select] != null)
                     {
                         left = new Command(CString.ChooseText, 1504);
                         if (CCanvas.IsHighResolution)
@@ -857,7 +857,7 @@ namespace screen
                 {
                     if (TabIndex == 0)
                     {
-                        if (FocusArea == 1)
+                        if (cG_Renamed_Field == 1)
                         {
                             // Choose appears only for an upgrade item above level 0. A level-0
                             // item gets CloseCommand instead.
@@ -886,7 +886,7 @@ namespace screen
                         else
                         {
                             Item item;
-                            if (FocusArea == 2)
+                            if (cG_Renamed_Field == 2)
                             {
                                 item = aA_Renamed_Field[select];
                                 if (item != null)
@@ -936,7 +936,7 @@ namespace screen
                     {
                         if (TabIndex == 0)
                         {
-                            if (FocusArea == 1)
+                            if (cG_Renamed_Field == 1)
                             {
                                 if (aI_Renamed_Field != null)
                                 {
@@ -954,7 +954,7 @@ namespace screen
                                 center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11104, aI_Renamed_Field);
                                 return;
                             }
-                            else if (FocusArea == 2)
+                            else if (cG_Renamed_Field == 2)
                             {
                                 var item = aA_Renamed_Field[select];
                                 if (item != null)
@@ -1002,7 +1002,7 @@ namespace screen
                 {
                     if (TabIndex == 0)
                     {
-                        if (FocusArea == 1)
+                        if (cG_Renamed_Field == 1)
                         {
                             // This screen accepts only items above level 11. Lower levels get
                             // CloseCommand, unlike the bag screen, where the threshold is 0.
@@ -1028,7 +1028,7 @@ namespace screen
                         }
                         else
                         {
-                            if (FocusArea == 2)
+                            if (cG_Renamed_Field == 2)
                             {
                                 var item = aA_Renamed_Field[select];
                                 if (item != null)
@@ -1226,7 +1226,7 @@ namespace screen
                     {
                         if (TabIndex == 0)
                         {
-                            if (FocusArea == 1)
+                            if (cG_Renamed_Field == 1)
                             {
                                 var item = aB_Renamed_Field[select];
                                 if (item != null)
@@ -1264,7 +1264,7 @@ namespace screen
                                     }
                                 }
                             }
-                            if (FocusArea == 2)
+                            if (cG_Renamed_Field == 2)
                             {
                                 var item = aC_Renamed_Field[select];
                                 if (item != null)

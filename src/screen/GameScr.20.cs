@@ -252,6 +252,28 @@ namespace screen {
             CCanvas.MenuScreen.Open(vt);
         }
 
+        /// <summary>
+        /// 110811 puts the skill under the cursor of the skill tab on the number keys 1 to 5 (em,
+        /// saved as "KSkill"), 110812 on the on-screen skill bar (SkillList, "OSkill"): in the
+        /// first free slot, or in the last one when all are taken; a skill already there stays
+        /// where it is. The slots go to the server with -30/-67, which sends them back (-30/-65)
+        /// at the next login.
+        /// </summary>
+        private void AssignSkillSlot(bool keys) {
+            player.Skill skill = Char.myChar().a(Char.myChar().mInfo.skills[select]);
+            player.Skill[] slots = keys ? em : SkillList;
+            if (skill == null || Array.IndexOf(slots, skill) >= 0) {
+                return;
+            }
+            int i = Array.IndexOf(slots, null);
+            slots[(i < 0) ? slots.Length - 1 : i] = skill;
+            byte[] ids = new byte[slots.Length];
+            for (i = 0; i < slots.Length; i++) {
+                ids[i] = (slots[i] == null) ? (byte) 255 : (byte) slots[i].info.id;
+            }
+            GameService.GetInstance().SendFileData(keys ? "KSkill" : "OSkill", ids, 0);
+        }
+
         private static void ShowFriendOptionsMenu(string url) {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(new Command(CString.gr[0], 110801));

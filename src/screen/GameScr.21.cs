@@ -579,6 +579,9 @@ namespace screen {
                 }
                 EquippedSkillIds[i] = (byte)EquippedSkills[i].info.id;
             }
+            // Both are kept at the server (-30/-67) and come back at the next login (-30/-65).
+            GameService.GetInstance().SendFileData("OSkill", SkillIds, 0);
+            GameService.GetInstance().SendFileData("CSkill", EquippedSkillIds, 0);
         }
 		
 		public void  ResetMagicCode()

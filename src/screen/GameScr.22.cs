@@ -145,7 +145,7 @@ namespace screen {
 
 			// Character list and targets.
 			case 11001:
-				ShowItemScreen();
+				Char.myChar().u();
 				break;
 			case 14002:
 				ClearTarget();
@@ -208,6 +208,12 @@ namespace screen {
 			case 11081:
 				ShowTwoChoiceMenu();
 				break;
+			case 110811:
+				AssignSkillSlot(true);
+				break;
+			case 110812:
+				AssignSkillSlot(false);
+				break;
 			case 14001:
 				ShowTwoChoiceMenuB();
 				break;
@@ -239,6 +245,12 @@ namespace screen {
 				break;
 			case 11038:
 				ShowHelpMenu();
+				break;
+			case 110381:
+				GameService.GetInstance().SendEmptyOpMinus9();
+				break;
+			case 110382:
+				GameService.GetInstance().SendEmptyOpMinus10();
 				break;
 
 			// Features menu (110006).
@@ -309,6 +321,13 @@ namespace screen {
 				break;
 			case 14021:
 				SendSelectedIdRequest();
+				break;
+			// The reward buttons of the -28/-83 and -28/-80 dialogs (MessageHandler.3.cs).
+			case 1000:
+				GameService.GetInstance().SendEmptyOpMinus82();
+				break;
+			case 2000:
+				GameService.GetInstance().SendEmptyOpMinus79();
 				break;
 
 			// Party.

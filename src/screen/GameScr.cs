@@ -126,8 +126,6 @@ namespace screen
         public static int HalfScreenHeight;
         public static int height;
         public static HitValue[] hitValues;
-        public static sbyte[][] imgData;
-        public static sbyte[][] imgInfo;
         public static GameScr instance;
         public static short[] ItemCodes;
         public static int itemPickupState;
@@ -216,9 +214,7 @@ namespace screen
         public Skill[] em;
         public byte[] EquippedSkillIds;
         public int ez2;
-        public int FocusArea;
         public int focusArea;
-        public int FocusLevel;
         public int frameIndex;
         public int[] fX2 = { -1, -1 };
         public int[] fY2 = { -1, -1 };

@@ -1,42 +1,279 @@
 using System;
 using System.Reflection;
 using Game3;
+using Library;
 using Maps;
+using model;
+using network;
 using screen;
 using Xunit;
-using Xunit.Abstractions;
 using Char = player.Char;
 
 namespace PeltaRa.Tests
 {
+	/// <summary>Jobs 11-15: target, attack, skills, player versus player, die and revive.</summary>
 	[Collection("Game")]
 	public class CombatTests
 	{
-		readonly ITestOutputHelper o;
-		public CombatTests(ITestOutputHelper o) { this.o = o; }
+		static Char Me { get { return Char.myChar(); } }
 
-		string S() { return Harness.Run(() => { var m = Char.myChar(); return "x=" + m.x + " y=" + m.y + " st=" + m.state + " hp=" + m.hp + " mp=" + m.mp + " act=" + (m.actSkill == null ? "null" : m.actSkill.info.id + "/" + m.actSkill.RangeX) + " boss=" + (m.actBossTD == null ? "-" : m.actBossTD.index + ":" + m.actBossTD.x + ":" + m.actBossTD.state + ":" + m.actBossTD.hp) + " mv=" + (m.myMove == null ? "-" : m.myMove.x + "") + " w=" + (m.itemBodys[1] != null) + " nb=" + GameScr.bosses.size() + " skills=" + m.mySkills.size() + F(); }); }
-
-		static string F()
+		static void Call(string method, params object[] args)
 		{
-			var t = typeof(GameScr); var g = GameScr.gI();
-			Func<string, object> sf = n => { var f = t.GetField(n, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic); if (f != null) return f.GetValue(f.IsStatic ? null : g); var pr = t.GetProperty(n, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic); if (pr != null) return pr.GetValue(pr.GetMethod.IsStatic ? null : g); var mm = t.GetMethod(n, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null); return mm == null ? "?" : mm.Invoke(mm.IsStatic ? null : g, null); };
-			return " dO=" + sf("dO") + " menu=" + CCanvas.MenuScreen.IsActive + " ov=" + sf("HasBlockingOverlay") + " w2=" + Char.w2 + " bJ2=" + Char.myChar().bJ2 + " maAm=" + Char.myChar().maAm + " cd=" + Notice.IsCountingDown + " cur=" + CCanvas.curScr + " dlg=" + CCanvas.ActiveDialog + " chat=" + ChatScreen.GetInstance().IsOpen;
+			typeof(CCanvas).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Harness.Game, args);
+		}
+
+		static void Fire()
+		{
+			Harness.Key(-5);
+		}
+
+		/// <summary>Holds the arrow key toward x until the player stands within 16 px of it.</summary>
+		static void WalkTo(int x)
+		{
+			int key = Harness.Run(() => Me.x < x) ? -4 : -3;
+			Harness.Run(() => Call("onKeyPressed", key));
+			Harness.Until(() => Math.Abs(Me.x - x) < 16, 20, "the player at x " + x);
+			Harness.Run(() => Call("onKeyReleased", key));
+			Harness.Until(() => Me.state == 1, 5, "the player standing");
+		}
+
+		/// <summary>The sword of a new character (bag slot 2) is worn: op 11.</summary>
+		static void Equip()
+		{
+			Harness.Run(() => GameService.GetInstance().UseBagPotion(2));
+			Harness.Until(() => Me.itemBodys[1] != null, 10, "the sword worn");
+		}
+
+		static Boss Mob(int index)
+		{
+			return Harness.Run(() => Boss.getBoss(index));
+		}
+
+		static string Banner()
+		{
+			return Harness.Run(() =>
+			{
+				var t = typeof(ScrollBanner);
+				var cur = (BannerText) t.GetField("current", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				var q = (ElementVector<BannerText>) t.GetField("queue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				string s = cur == null ? "" : cur.a;
+				for (int i = 0; i < q.size(); i++) s += "|" + q.elementAt(i).a;
+				return s;
+			});
+		}
+
+		static void ClearBanner()
+		{
+			Harness.Run(() =>
+			{
+				var t = typeof(ScrollBanner);
+				t.GetField("current", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+				((ElementVector<BannerText>) t.GetField("queue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).removeAllElements();
+			});
+		}
+
+		static ElementVector<Command> MenuRows()
+		{
+			return (ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
+		}
+
+		/// <summary>Picks the row with this id in the open command menu, as the menu does on a tap.</summary>
+		static void Pick(int id)
+		{
+			Harness.Until(() => CCanvas.MenuScreen.IsActive, 5, "the menu with " + id);
+			Harness.Run(() =>
+			{
+				var rows = MenuRows();
+				for (int i = 0; i < rows.size(); i++)
+				{
+					if (rows.elementAt(i).ActionId == id)
+					{
+						CCanvas.MenuScreen.indexRow = i;
+						CCanvas.MenuScreen.IsActive = false;
+						rows.elementAt(i).Perform();
+						return;
+					}
+				}
+				Assert.Fail("no row " + id + " in the menu");
+			});
+			Harness.Frames(2);
+		}
+
+		static bool MenuHas(int id)
+		{
+			return Harness.Run(() =>
+			{
+				if (!CCanvas.MenuScreen.IsActive) return false;
+				var rows = MenuRows();
+				for (int i = 0; i < rows.size(); i++) if (rows.elementAt(i).ActionId == id) return true;
+				return false;
+			});
+		}
+
+		static Char Other(RawPlayer two)
+		{
+			Harness.Until(() => GameScr.charVector.size() > 0, 10, "the second player on the map");
+			return Harness.Run(() => { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == two.Name) return GameScr.charVector.elementAt(i); return null; });
+		}
+
+		static int MyId { get { return Harness.Run(() => Me.cc2); } }
+
+		/// <summary>Taps a world object where it is drawn (feet at y, body above).</summary>
+		static void TapAt(int x, int y)
+		{
+			var p = Harness.Run(() => new[] { x - GameScr.CameraX, y - GameScr.CameraY - 10 });
+			Harness.Tap(p[0], p[1]);
+		}
+
+		// ---------------- job 11: select a target ----------------
+
+		[Fact]
+		public void TargetsAreChosenByTapTheFocusKeyAndThePlayerList()
+		{
+			Harness.NewPlayer();
+			using (var two = new RawPlayer().Join())
+			{
+				var other = Other(two);
+				// a tap on the NPC, then on the other player, then on nothing changes nothing
+				var npc = Harness.Run(() => GameScr.npcVector.elementAt(0));
+				TapAt(npc.x, npc.y);
+				Assert.True(Harness.Run(() => Me.actNPC == npc && Me.actChar == null));
+				TapAt(other.x, other.y);
+				Assert.True(Harness.Run(() => Me.actChar == other && Me.actNPC == null));
+
+				// the Focus key (right soft key, F2) goes through the monsters on the screen, nearest first
+				WalkTo(1000);
+				Harness.Key(-7);
+				Assert.Equal(1, Harness.Run(() => Me.actBossTD == null ? -1 : Me.actBossTD.index));
+				Assert.Null(Harness.Run(() => Me.actChar));
+				Harness.Key(-7);
+				Assert.Equal(0, Harness.Run(() => Me.actBossTD.index));
+				Harness.Key(-7);
+				Assert.Equal(2, Harness.Run(() => Me.actBossTD.index));
+				Harness.Key(-7);
+				Assert.Equal(1, Harness.Run(() => Me.actBossTD.index));
+
+				// held F2 opens the list of the players on the map; its select key targets the row
+				Harness.Run(() => Call("onKeyPressed", -7));
+				Harness.Until(() => GameScr.HasTarget, 5, "the player list");
+				Harness.Run(() => Call("onKeyReleased", -7));
+				Assert.Equal(14003, Harness.Run(() => CCanvas.curScr.left.ActionId));
+				Harness.Run(() => CCanvas.curScr.left.Perform());
+				Harness.Frames(2);
+				Assert.True(Harness.Run(() => Me.actChar == other && Me.actBossTD == null && !GameScr.HasTarget));
+				// on the list again the targeted row offers to drop the target (14002)
+				Harness.Run(() => Call("onKeyPressed", -7));
+				Harness.Until(() => GameScr.HasTarget, 5, "the player list");
+				Harness.Run(() => Call("onKeyReleased", -7));
+				Assert.Equal(14002, Harness.Run(() => CCanvas.curScr.left.ActionId));
+				Harness.Run(() => CCanvas.curScr.left.Perform());
+				Harness.Frames(2);
+				Assert.Null(Harness.Run(() => Me.actChar));
+			}
+		}
+
+		// ---------------- job 12: attack ----------------
+
+		[Fact]
+		public void FireWalksIntoRangeHitsKillsAndTheMonsterComesBack()
+		{
+			Harness.NewPlayer();
+			Equip();
+			WalkTo(770);
+			Harness.Key(-7);
+			var mob = Mob(0);
+			Assert.True(Harness.Run(() => Me.actBossTD == mob), "the first monster focused");
+			int hpMax = Harness.Run(() => mob.hpmax);
+			// out of range: the first fire walks up to the monster
+			Fire();
+			Assert.NotNull(Harness.Run(() => Me.myMove));
+			Harness.Until(() => Me.myMove == null && Me.state == 1, 10, "the player beside the monster");
+			Assert.True(Harness.Run(() => Math.Abs(Me.x - mob.x) <= Me.actSkill.RangeX));
+			// in range: each fire is a hit (60); the stand-in answers the hp (-1), then the death (-4)
+			Fire();
+			Harness.Until(() => mob.hp < hpMax, 5, "the hit (-1)");
+			long exp = Harness.Run(() => Me.h);
+			for (int i = 0; i < 20 && Harness.Run(() => !mob.isDying); i++)
+			{
+				Fire();
+				Harness.Frames(8);
+			}
+			Harness.Until(() => mob.isDying && mob.hp == 0, 5, "the death (-4)");
+			Harness.Until(() => Me.h > exp, 5, "the experience (5)");
+			// the monster comes back later with full hp (-5)
+			Harness.Until(() => mob.state == 5 && !mob.isDying && mob.hp == hpMax, 15, "the respawn (-5)");
 		}
 
 		[Fact]
-		public void Probe()
+		public void WithoutAWeaponOrMpTheAttackIsRefusedAndTwoQuickFiresArmAutoAttack()
 		{
 			Harness.NewPlayer();
-			o.WriteLine(S());
-			Harness.Run(() => network.GameService.GetInstance().UseBagPotion(2));
-			Harness.Until(() => Char.myChar().itemBodys[1] != null, 10, "weapon");
-			Harness.Run(() => { Char.myChar().actBossTD = GameScr.bosses.elementAt(0); });
-			Harness.Key(-5);
-			for (int i = 0; i < 40; i++) { Harness.Frames(5); o.WriteLine(S()); if (i % 8 == 7) Harness.Key(-5); }
-			o.WriteLine(Harness.State());
-			var sl = Harness.ServerLog; o.WriteLine(sl.Substring(Math.Max(0, sl.Length - 3000)));
-			o.WriteLine(Harness.Run(() => "cb=" + (GameScr.ChatBoxes == null ? "null" : GameScr.ChatBoxes.Length + " " + GameScr.ChatBoxes[0])));
+			WalkTo(880);
+			Harness.Key(-7);
+			var mob = Mob(0);
+			Assert.True(Harness.Run(() => Me.actBossTD == mob));
+			// no weapon: the banner, no walk, no hit
+			ClearBanner();
+			Fire();
+			Assert.Contains(Harness.Run(() => CString.gw), Banner());
+			Assert.Null(Harness.Run(() => Me.myMove));
+			Equip();
+			// a skill costing more MP than left: CanUseSkill's banner
+			player.Skill costly = Harness.Run(() => Auth.SkillManager.a((short) 10));
+			Harness.Run(() => { Me.actSkill = costly; Me.mp = costly.mpUse - 1; });
+			ClearBanner();
+			Fire();
+			Assert.Contains(Harness.Run(() => CString.dZ), Banner());
+			Harness.Run(() => { Me.actSkill = Me.mySkills.elementAt(0); Me.mp = Me.mpmax; });
+			// two fires within 800 ms arm auto-attack; the next fire switches it on, and it hits
+			// without more keys until the monster dies
+			Harness.Run(() => { Call("onKeyPressed", -5); Call("onKeyReleased", -5); });
+			Harness.Frames(1);
+			Harness.Run(() => { Call("onKeyPressed", -5); Call("onKeyReleased", -5); });
+			Harness.Frames(1);
+			Assert.Equal(10, Harness.Run(() => GameScr.itemPickupState));
+			Fire();
+			Assert.True(Harness.Run(() => Me.bD2), "auto-attack on");
+			Harness.Until(() => mob.isDying, 20, "the monster killed by auto-attack");
+		}
+
+		// ---------------- job 13: skills ----------------
+
+		[Fact]
+		public void TheNumberKeysFireTheirSkillsAndTheSkillPanelPlacesSkillsKeptAtTheServer()
+		{
+			string user = Harness.Login();
+			string name = Harness.CreateChar();
+			Harness.EnterGame(name);
+			// the number keys saved at the stand-in come with the login (-30/-65 "KSkill")
+			Harness.Until(() => GameScr.gI().em[0] != null, 5, "the skill on key 1");
+			Assert.Null(Harness.Run(() => GameScr.gI().em[1]));
+			Equip();
+			WalkTo(900);
+			Harness.Key(-7);
+			var mob = Mob(0);
+			int hp = Harness.Run(() => mob.hp);
+			// key 2 holds nothing: no skill, no hit; key 1 chooses its skill (op 41) and fires it
+			Harness.Run(() => { Me.actSkill = null; });
+			Harness.Key('2');
+			Assert.Null(Harness.Run(() => Me.actSkill));
+			Harness.Key('1');
+			Assert.True(Harness.Run(() => Me.actSkill == GameScr.gI().em[0]));
+			Harness.Until(() => mob.hp < hp, 5, "the hit of key 1");
+
+			// the skill tab's centre key (11081) puts the skill on the screen's skill bar (110812),
+			// which is saved at the server (-30/-67) and comes back at the next login
+			Assert.Null(Harness.Run(() => GameScr.SkillList[0]));
+			Harness.Run(() => GameScr.gI().b(1100012, null));
+			Harness.Run(() => { GameScr.cG_Renamed_Field = 1; GameScr.select = 0; GameScr.gI().UpdateSoftKeys(); });
+			Assert.Equal(11081, Harness.Run(() => CCanvas.curScr.center.ActionId));
+			Harness.Run(() => CCanvas.curScr.center.Perform());
+			Pick(110812);
+			Assert.True(Harness.Run(() => GameScr.SkillList[0] == Me.mySkills.elementAt(0)));
+			Harness.Run(() => { GameScr.SkillList = new player.Skill[5]; });
+			Harness.Login(user);
+			Harness.EnterGame(name);
+			Harness.Until(() => GameScr.SkillList[0] != null && GameScr.SkillList[0].info.id == 0, 5, "the bar from the server (-30/-65 \"OSkill\")");
 		}
 	}
 }

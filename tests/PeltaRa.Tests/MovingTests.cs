@@ -147,8 +147,9 @@ namespace PeltaRa.Tests
 			{
 				int id = Me(c => c.cc2);
 				Harness.Run(() => Char.myChar().moveTo(TileMap.rWidth - 60, Char.myChar().y));
-				Hold(-4, 20);
+				Harness.Run(() => Call("onKeyPressed", -4));
 				WaitMap(9);
+				Harness.Run(() => Call("onKeyReleased", -4));
 				Assert.Equal(72, Me(c => c.x));
 				Assert.Equal(2, Harness.Run(() => TileMap.chuyenMaps.size()));
 				two.WaitFor(2, match: m => m.reader().readInt() == id);
@@ -167,8 +168,9 @@ namespace PeltaRa.Tests
 			Assert.False(Harness.Run(() => TileMap.doMoveMap));
 
 			// no route: the walk does not start
+			Assert.Null(Harness.Run(() => TileMap.findWay(10, 0)));
 			Harness.Run(() => TileMap.moveMap(0));
-			Assert.Contains("Không thể chuyển", Dialog());
+			Harness.Until(() => !TileMap.doMoveMap && CCanvas.ActiveDialog == null, 5, "the walk to end");
 			Assert.Equal(10, Harness.Run(() => (int) TileMap.mapID));
 		}
 
@@ -240,12 +242,13 @@ namespace PeltaRa.Tests
 			Id(11053, item);
 			PickRow(0, 110531);
 			WaitMap(8);
-			Id(11053, Harness.Run(() => Char.myChar().bagItems[Slot(37)]));
+			Item lasting = Harness.Run(() => Char.myChar().bagItems[Slot(37)]);
+			Id(11053, lasting);
 			PickRow(0, 110531);
 			Assert.Contains("Lang Tre", Dialog());
 
 			// the scroll takes the player to the other one, once
-			Id(11053, item);
+			Id(11053, lasting);
 			PickRow(2, 110531);
 			WaitMap(9);
 			using (var two = new RawPlayer().Join())
@@ -255,7 +258,7 @@ namespace PeltaRa.Tests
 				Harness.Until(() => Sees(two.Name), 10, "the other player beside");
 				Assert.Equal(-1, Slot(279));
 
-				Id(11053, item);
+				Id(11053, lasting);
 				PickRow(2, 110531);
 				WaitMap(9);
 				Id(14020, two.Name);

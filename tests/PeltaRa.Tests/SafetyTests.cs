@@ -184,21 +184,22 @@ namespace PeltaRa.Tests
 			Assert.Equal(120072, Harness.Run(() => CCanvas.ActiveDialog.CenterCommand.ActionId));
 			Center();
 			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.TextDialog && CCanvas.TextDialog.CenterCommand.ActionId == 88816, 10, "the server's card form");
-			// a code that is not digits: the web offer, whose link the client ignores
-			Harness.Type("1234567");
-			Harness.Key(-2);
-			Harness.Type("abc");
-			Center();
-			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.DialogBox && CCanvas.DialogBox.LeftCommand != null && CCanvas.DialogBox.LeftCommand.ActionId == 8881, 10, "the web offer");
-			Harness.Run(() => CCanvas.DialogBox.LeftCommand.Perform());
 			// a card: unpaid, the SMS offer, whose send goes nowhere
-			Do(12007);
 			Harness.Type("1234567");
 			Harness.Key(-2);
 			Harness.Type("7654321");
 			Center();
 			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.DialogBox && CCanvas.DialogBox.LeftCommand != null && CCanvas.DialogBox.LeftCommand.ActionId == 8883, 10, "the SMS offer");
 			Assert.Contains("chua duoc thanh toan", Harness.Run(() => Harness.DialogText()));
+			Harness.Run(() => CCanvas.DialogBox.LeftCommand.Perform());
+			Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
+			// a code that is not digits: the web offer, whose link the client ignores
+			Do(12007);
+			Harness.Type("1234567");
+			Harness.Key(-2);
+			Harness.Type("abc");
+			Center();
+			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.DialogBox && CCanvas.DialogBox.LeftCommand != null && CCanvas.DialogBox.LeftCommand.ActionId == 8881, 10, "the web offer");
 			Harness.Run(() => CCanvas.DialogBox.LeftCommand.Perform());
 			Harness.Frames(20);
 			Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
@@ -302,8 +303,9 @@ namespace PeltaRa.Tests
 			string name = Harness.NewPlayer();
 			try
 			{
-				// a dropped connection with automatic reconnect: logs in again, enters with the same character
-				Harness.Run(() => { Char.autoReconnect = true; Session_ME.GetInstance().close(); });
+				// a dropped connection (the socket goes, the session still counts as connected) with
+				// automatic reconnect: logs in again, enters with the same character
+				Harness.Run(() => { Char.autoReconnect = true; Session_ME.GetInstance().socket.close(); });
 				Harness.Until(() => !(CCanvas.curScr is GameScr), 10, "the drop");
 				Harness.Until(() => CCanvas.curScr is GameScr && Char.myChar().name == name && !CCanvas.IsPaused, 30, "the reconnect with " + name);
 			}

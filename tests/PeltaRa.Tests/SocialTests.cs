@@ -17,15 +17,18 @@ namespace PeltaRa.Tests
 		public void Probe()
 		{
 			Harness.NewPlayer();
-			Harness.Frames(30);
-			o.WriteLine(Harness.Run(() => "menu=" + CCanvas.MenuScreen.IsActive + " notice=" + Notice.IsCountingDown + " w2=" + Char.w2 + " bJ2=" + Char.myChar().bJ2 + " maAm=" + Char.myChar().maAm + " st=" + Char.myChar().state + " dlg=" + CCanvas.ActiveDialog + " dO=" + GameScr.gI().dO));
-			Harness.Key('h');
-			o.WriteLine(Harness.Run(() => "open=" + ChatScreen.GetInstance().IsOpen + " text=" + ChatScreen.GetInstance().ChatField.Text));
-			Harness.Type("ello");
-			Harness.TapCommand(() => ChatScreen.GetInstance().SendCommand);
-			Harness.Frames(5);
-			o.WriteLine(Harness.Run(() => "open=" + ChatScreen.GetInstance().IsOpen + " text=" + ChatScreen.GetInstance().ChatField.Text + " pos=" + ChatScreen.GetInstance().SendCommand.X + "," + ChatScreen.GetInstance().SendCommand.Y + " ptr=" + CCanvas.HasPointerEvents + " aT=" + GameScr.aT_Renamed_Field));
-			o.WriteLine(Harness.State());
+			o.WriteLine(Harness.Run(() => {
+				byte[] b = Convert.FromHexString("000003e9000000000000000a000442657461000000910000009101ffff00020004ff00c800f000000000000000ffffffffffffffff");
+				var m = new network.Message(3, b); var c = new Char(); c.cc2 = m.reader().readInt();
+				var mi = typeof(network.MessageHandler).GetMethod("ReadPlayerInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+				try { return "ok=" + mi.Invoke(null, new object[] { c, m }); } catch (Exception e) { return e.ToString(); } }));
+			using (var two = new RawPlayer().Join())
+			{
+				Harness.Frames(20);
+				two.Send(-23, w => w.writeUTF("hi there"));
+				Harness.Frames(20);
+				o.WriteLine(Harness.ClientLog); o.WriteLine(Harness.Run(() => { string s = "n=" + GameScr.charVector.size(); for (int i = 0; i < GameScr.charVector.size(); i++) { var c = GameScr.charVector.elementAt(i); s += " " + c.name + "/" + c.cc2 + "/" + (c.bS2 != null) + "@" + c.x + "," + c.y; } return s; }));
+			}
 		}
 	}
 }

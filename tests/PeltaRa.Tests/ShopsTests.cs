@@ -1,0 +1,498 @@
+using System;
+using System.Reflection;
+using Game3;
+using Library;
+using model;
+using network;
+using screen;
+using Xunit;
+using Xunit.Abstractions;
+using Char = player.Char;
+
+namespace PeltaRa.Tests
+{
+	// Shops and trade (jobs 22-26) and crafting (jobs 27-29) against the stand-in
+	// (stubs/Handlers.Shops.cs): Ba Hoa (NPC 0) menus 0 potions, 1 sell, 2 stall, 3 card flip, 4 wheel;
+	// Ong Ren (NPC 1) 0 equipment, 1 sell, 2 upgrade, 3 combine, 4 transfer.
+	[Collection("Game")]
+	public class ShopsTests
+	{
+		readonly ITestOutputHelper o;
+		public ShopsTests(ITestOutputHelper o) { this.o = o; }
+
+		static GameScr G { get { return GameScr.gI(); } }
+		static Char Me { get { return Char.myChar(); } }
+
+		// What the NPC menu sends (CCanvas 88820-88822): op 29 npc, menu, sub.
+		static void Npc(int npc, int menu, int sub = 0)
+		{
+			Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(npc, menu, sub));
+		}
+
+		// Stands next to Ong Ren (x 450) as the walk does (op 1).
+		static void ToSmith()
+		{
+			Harness.Run(() => { Me.x = 450; GameService.GetInstance().moveTo(450, Me.y); });
+			Harness.Frames(5);
+		}
+
+		// Picks a row of the open command menu, as fire on that row does.
+		static void Pick(int row)
+		{
+			Harness.Until(() => CCanvas.MenuScreen.IsActive, 5, "the menu");
+			Harness.Run(() =>
+			{
+				var l = (ElementVector<Command>)typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
+				CCanvas.MenuScreen.IsActive = false;
+				l.elementAt(row).Perform();
+			});
+			Harness.Frames(2);
+		}
+
+		// Types into the open input dialog and confirms it.
+		static void Enter(string text)
+		{
+			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 5, "the input dialog");
+			Harness.Type(text);
+			Harness.TapCommand(() => CCanvas.InputDialog.CenterCommand);
+		}
+
+		static void Select(int focus, int tab, int slot)
+		{
+			Harness.Run(() => { GameScr.TabIndex = tab; GameScr.cG_Renamed_Field = focus; GameScr.select = slot; G.BuildSoftKeys(); });
+		}
+
+		static int Count(int tpl) { return Harness.Run(() => { int n = 0; foreach (var it in Me.bagItems) if (it != null && it.info.index == tpl) n += it.numb; return n; }); }
+		static long Money() { return Harness.Run(() => Me.xu + Me.yen); }
+
+		static string Said() { return Harness.Run(() => Harness.DialogText()); }
+
+		static int CharId(string name)
+		{
+			Harness.Until(() => { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == name) return true; return false; }, 10, name + " on the map");
+			return Harness.Run(() => { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == name) return GameScr.charVector.elementAt(i).cc2; return 0; });
+		}
+
+		// job 22: Ba Hoa's first menu opens the potion panel (30 -> -30/-103 -> 33); the left key
+		// offers buy one (op 13) or buy several (quantity, op 13 with a count).
+		[Fact]
+		public void BuyOneAndSeveralFromTheShopPanel()
+		{
+			Harness.NewPlayer();
+			Npc(0, 0);
+			Harness.Until(() => GameScr.cW_Renamed_Field && GameScr.BagTabOneItems != null, 10, "the potion shop");
+			Assert.Equal(4, Harness.Run(() => GameScr.BagTabOneItems.Length));
+			int hp = Count(7); long money = Money();
+			Select(1, 0, 0);
+			Harness.TapCommand(() => G.left);
+			Pick(0);
+			Harness.Until(() => Count(7) == hp + 1, 10, "one potion");
+			Assert.Equal(money - 20, Money());
+			Select(1, 0, 0);
+			Harness.TapCommand(() => G.left);
+			Pick(1);
+			Enter("3");
+			Harness.Until(() => Count(7) == hp + 4, 10, "three more potions");
+			Assert.Equal(money - 80, Money());
+		}
+
+		// job 22: more than the money covers is refused with the server's message; nothing changes.
+		[Fact]
+		public void BuyingMoreThanTheMoneyIsRefused()
+		{
+			Harness.NewPlayer();
+			Npc(0, 0);
+			Harness.Until(() => GameScr.BagTabOneItems != null, 10, "the potion shop");
+			int hp = Count(7); long money = Money();
+			Select(1, 0, 0);
+			Harness.TapCommand(() => G.left);
+			Pick(1);
+			Enter("100");
+			Harness.Until(() => Said().Contains("Khong du tien"), 10, "the refusal");
+			Assert.Equal(hp, Count(7));
+			Assert.Equal(money, Money());
+		}
+
+		// job 23: the store's bag tab sells one of a stack, a typed amount, the rest of the stack, and
+		// a single item (op 14); yen grows by a quarter of the price for each.
+		[Fact]
+		public void SellOneAmountAllAndASingleItem()
+		{
+			Harness.NewPlayer();
+			Npc(0, 1);
+			Harness.Until(() => GameScr.cY_Renamed_Field && GameScr.ArmorItems != null, 10, "the store");
+			int hp = Count(7); long yen = Harness.Run(() => Me.yen);
+			Select(1, 1, 0);
+			Assert.Equal(11072, Harness.Run(() => G.left.ActionId));
+			Harness.TapCommand(() => G.left);
+			Pick(0);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => Count(7) == hp - 1, 10, "one sold");
+			Select(1, 1, 0);
+			Harness.TapCommand(() => G.left);
+			Pick(2);
+			Enter("9");
+			Harness.Until(() => Said().Length > 0, 5, "the count check");
+			Assert.Equal(hp - 1, Count(7));
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+			Harness.TapCommand(() => G.left);
+			Pick(2);
+			Enter("2");
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => Count(7) == hp - 3, 10, "two sold");
+			Select(1, 1, 0);
+			Harness.TapCommand(() => G.left);
+			Pick(1);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => Count(7) == 0, 10, "the rest sold");
+			Assert.Equal(yen + hp * 5, Harness.Run(() => Me.yen));
+			Select(1, 1, 2);
+			Assert.Equal(11073, Harness.Run(() => G.left.ActionId));
+			Harness.TapCommand(() => G.left);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => Me.bagItems[2] == null, 10, "the sword sold");
+			Assert.Equal(yen + hp * 5 + 37, Harness.Run(() => Me.yen));
+		}
+
+		// job 25: a request (43) the other side refuses (56), then one it accepts (44): both offer,
+		// lock (45) and confirm (46); the bags change only after the second confirm (58).
+		[Fact]
+		public void TradeRefusedThenDone()
+		{
+			Harness.NewPlayer();
+			using (var two = new RawPlayer().Join())
+			{
+				int other = CharId(two.Name);
+				Harness.Run(() => { Me.actChar = GameScr.GetCharById(other); });
+				Id(110392);
+				int me = two.WaitFor(43).reader().readInt();
+				two.Send(56, o => { });
+				Harness.Until(() => Said().Contains("tu choi"), 10, "the refusal");
+				Harness.Run(() => { CCanvas.ActiveDialog = null; });
+
+				two.Send(43, o => o.writeInt(me));
+				Harness.Until(() => Said().Length > 0, 10, "the request");
+				Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+				Harness.Until(() => GameScr.aR_Renamed_Field, 10, "the trade window");
+				two.WaitFor(37);
+				long xu = Harness.Run(() => Me.xu); int hp = Count(7);
+				Select(1, 1, 2);
+				Harness.TapCommand(() => G.left);
+				Assert.NotNull(Harness.Run(() => GameScr.aB_Renamed_Field[0]));
+				Select(1, 1, 20);
+				Harness.TapCommand(() => G.left);
+				Enter("100");
+				Select(1, 0, 0);
+				Harness.TapCommand(() => G.left);
+				Pick(1);
+				var offer = two.WaitFor(45).reader();
+				Assert.Equal(100, offer.readInt());
+				Assert.Equal(1, offer.readByte());
+				Assert.Equal(1, offer.readShort());
+				two.Send(45, o => { o.writeInt(0); o.writeByte(1); o.writeByte(0); });
+				Harness.Until(() => GameScr.aC_Renamed_Field[0] != null && G.bh_Renamed_Field == 1, 10, "the other offer");
+				Harness.Until(() => { G.BuildSoftKeys(); return G.left != null && G.left.ActionId == 11033; }, 10, "the confirm key");
+				Harness.TapCommand(() => G.left);
+				two.WaitFor(46);
+				Harness.Frames(10);
+				Assert.Equal(hp, Count(7));
+				two.Send(46, o => { });
+				Harness.Until(() => !GameScr.aR_Renamed_Field && Count(7) == hp + 5, 10, "the goods");
+				Assert.Equal(xu - 100, Harness.Run(() => Me.xu));
+				Assert.Equal(0, Count(1));
+				two.WaitFor(8, match: m => m.reader().readByte() >= 0 && m.reader().readShort() == 1);
+			}
+		}
+
+		// The store (Ba Hoa / Ong Ren "Ban vat pham", panel 20): 0 Da mai, 1-3 stones 60-62, 4 Kiem bac,
+		// 5 Ao da, 6-8 scrolls 269-271, 9 ticket 340, 10 rune 454, 11-13 charms 455-457.
+		static void Store(int npc)
+		{
+			Harness.Run(() => G.ClearState());
+			Npc(npc, 1);
+			Harness.Until(() => GameScr.cY_Renamed_Field && GameScr.ArmorItems != null, 10, "the store");
+		}
+
+		static void Buy(int index, int n)
+		{
+			long money = Money();
+			Select(1, 0, index);
+			Harness.TapCommand(() => G.left);
+			Pick(n == 1 ? 0 : 1);
+			if (n > 1) Enter(n.ToString());
+			Harness.Until(() => Money() < money, 10, "the purchase");
+		}
+
+		static int Slot(int tpl, int level = -1)
+		{
+			return Harness.Run(() => { for (int i = 0; i < Me.bagItems.Length; i++) { var it = Me.bagItems[i]; if (it != null && it.info.index == tpl && (level < 0 || it.level == level)) return i; } return -1; });
+		}
+
+		// Opens a crafting panel from Ong Ren's menu and closes the store first.
+		static void Form(int menu, int sub)
+		{
+			Harness.Run(() => G.ClearState());
+			Npc(1, menu, sub);
+			Harness.Frames(10);
+		}
+
+		// Moves bag slot i onto the open form (its bag-tab "Choose" key).
+		static void Put(int i)
+		{
+			Select(1, 1, i);
+			Harness.TapCommand(() => G.left);
+		}
+
+		// job 24: another player's stall item is listed (103), the tabs ask again (29: 28, 0, tab),
+		// sorting is local, buying (105) pays the seller; own stalls need 5000 xu for the key (102).
+		[Fact]
+		public void StallListTabsSortBuyAndPutUp()
+		{
+			Harness.NewPlayer();
+			using (var two = new RawPlayer().Join())
+			{
+				two.Send(102, o => { o.writeByte(2); o.writeInt(300); });
+				two.WaitFor(102);
+				two.Send(102, o => { o.writeByte(1); o.writeInt(20); });
+				two.WaitFor(102);
+				Npc(0, 2, 1);
+				Harness.Until(() => GameScr.IsFetchingSecond && GameScr.aE_Renamed_Field != null, 10, "the stall list");
+				Assert.Equal(1, Harness.Run(() => GameScr.aE_Renamed_Field.Length));
+				Harness.Key(-3);
+				Harness.Until(() => GameScr.TabIndex == 3 && GameScr.aE_Renamed_Field != null && GameScr.aE_Renamed_Field.Length == 1 && GameScr.aE_Renamed_Field[0].Price == 20, 10, "the others tab");
+				Harness.Key(-4);
+				Harness.Until(() => GameScr.TabIndex == 0 && GameScr.aE_Renamed_Field != null && GameScr.aE_Renamed_Field.Length == 1, 10, "the weapons tab");
+				long xu = Harness.Run(() => Me.xu); int swords = Count(1);
+				Select(1, 0, 0);
+				Harness.TapCommand(() => G.left);
+				Pick(1);
+				Harness.Until(() => Count(1) == swords + 1, 10, "the bought sword");
+				Assert.Equal(xu - 300, Harness.Run(() => Me.xu));
+				two.WaitFor(13, match: m => m.reader().readInt() == 300);
+
+				Harness.Run(() => G.ClearState());
+				Npc(0, 2, 0);
+				Harness.Until(() => GameScr.aM_Renamed_Field, 10, "the stall form");
+				Put(0);
+				Assert.NotNull(Harness.Run(() => GameScr.CraftItem));
+				Harness.Run(() => { G.InputField.Text = "50"; });
+				Select(2, 0, 0);
+				Assert.Null(Harness.Run(() => G.left));
+				// the key needs 5000 xu, more than a new character has; the stand-in's fee is 500
+				Harness.Run(() => { Me.xu = 5000; });
+				Select(2, 0, 0);
+				Assert.Equal(15002, Harness.Run(() => G.left.ActionId));
+				Harness.TapCommand(() => G.left);
+				Harness.Until(() => GameScr.CraftItem == null && Me.xu == xu - 300 - 500, 10, "the stall put up");
+				Assert.Equal(0, Count(7));
+			}
+		}
+
+		// job 27: the stones' points against the level's table give the chance the form shows;
+		// over 250 % asks first, and the stand-in answers 21 from the same chance (100 % here).
+		// Then the coins of the next level are short: the form sends nothing.
+		[Fact]
+		public void UpgradeOverTheLimitConfirmThenTooPoor()
+		{
+			Harness.NewPlayer();
+			ToSmith();
+			Store(1);
+			Buy(4, 1);
+			Buy(1, 6);
+			Form(2, 0);
+			Harness.Until(() => GameScr.IsAddingItems, 10, "the upgrade form");
+			Put(Slot(63));
+			for (int k = 0; k < 6; k++) Put(Slot(60));
+			Select(2, 0, 10);
+			Assert.Equal(110981, Harness.Run(() => G.left.ActionId));
+			Harness.TapCommand(() => G.left);
+			Harness.Until(() => Said().Length > 0, 5, "the over-250 % question");
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => GameScr.aH_Renamed_Field.level == 1, 10, "level 1");
+			Assert.Equal(1500 - 600 - 180 - 250, Money());
+			Assert.Equal(-1, Slot(60));
+			Harness.Run(() => G.ClearState());
+			Assert.NotEqual(-1, Slot(63, 1));
+			Store(1);
+			Buy(1, 1);
+			Form(2, 0);
+			Put(Slot(63)); Put(Slot(60));
+			Select(2, 0, 10);
+			Harness.TapCommand(() => G.left);
+			Harness.Frames(5);
+			Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
+			Assert.Equal(440, Money());
+		}
+
+		// job 27: the gold-protected choice (panel 31) multiplies the chance by 1.5 and costs the
+		// level's luong: free at level 0, refused at level 1 with no luong. Unprotected, the result
+		// the stand-in sends decides the level.
+		[Fact]
+		public void UpgradeProtectedThenNoLuongThenPlain()
+		{
+			Harness.NewPlayer();
+			ToSmith();
+			Store(1);
+			Buy(4, 1);
+			Buy(1, 2);
+			Form(2, 1);
+			Harness.Until(() => GameScr.IsAddingItems && GameScr.BonusActive, 10, "the protected form");
+			Put(Slot(63)); Put(Slot(60)); Put(Slot(60));
+			Select(2, 0, 10);
+			Harness.TapCommand(() => G.left);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => GameScr.aH_Renamed_Field.level == 1, 10, "level 1");
+			Store(1);
+			Buy(1, 1);
+			Form(2, 1);
+			Put(Slot(63)); Put(Slot(60));
+			Select(2, 0, 10);
+			Harness.TapCommand(() => G.left);
+			Harness.Frames(5);
+			Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
+			Assert.NotNull(Harness.Run(() => GameScr.az_Renamed_Field[0]));
+			Form(2, 0);
+			Put(Slot(63)); Put(Slot(60));
+			Select(2, 0, 10);
+			Harness.TapCommand(() => G.left);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => GameScr.az_Renamed_Field[0] == null, 10, "the stones used");
+			int level = Harness.Run(() => GameScr.aH_Renamed_Field.level);
+			Assert.True(level == 1 || level == 2);
+			Assert.Equal(1500 - 600 - 90 - 250 - 500, Money());
+		}
+
+		// job 28: two stones of grade 1 make one of grade 2 (19, price ba in xu); the xu-and-yen form
+		// (12) asks first and sends 20; with one stone alone the form offers no key.
+		[Fact]
+		public void CombineStones()
+		{
+			Harness.NewPlayer();
+			ToSmith();
+			Store(1);
+			Buy(1, 5);
+			Form(3, 0);
+			Harness.Until(() => GameScr.IsListOpen && GameScr.cK_Renamed_Field, 10, "the combine form");
+			Put(Slot(60));
+			Select(1, 0, 5);
+			Assert.Null(Harness.Run(() => G.left));
+			Put(Slot(60));
+			long xu = Harness.Run(() => Me.xu);
+			Select(1, 0, 5);
+			Harness.TapCommand(() => G.left);
+			Harness.Until(() => Count(61) == 1, 10, "a grade 2 stone");
+			Assert.Equal(3, Count(60));
+			Assert.Equal(xu - 100, Harness.Run(() => Me.xu));
+			Form(3, 1);
+			Harness.Until(() => GameScr.IsListOpen && !GameScr.cK_Renamed_Field, 10, "the second combine form");
+			Put(Slot(60)); Put(Slot(60));
+			Select(1, 0, 5);
+			Harness.TapCommand(() => G.left);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => Count(61) == 2, 10, "a second grade 2 stone");
+			Assert.Equal(1, Count(60));
+		}
+
+		// job 29: taking an upgrade apart (13 -> 22) gives back half its stones and level 0; the
+		// three-slot form (33 -> -28/-88) moves a level onto a level-0 item of the same kind with a
+		// scroll; the rune form (45) takes only items above level 11.
+		[Fact]
+		public void DismantleMoveLevelAndCharms()
+		{
+			Harness.NewPlayer();
+			ToSmith();
+			Store(1);
+			Buy(5, 2);
+			Buy(1, 2);
+			Buy(8, 1);
+			Form(2, 0);
+			Put(Slot(64)); Put(Slot(60)); Put(Slot(60));
+			Select(2, 0, 10);
+			Harness.TapCommand(() => G.left);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => GameScr.aH_Renamed_Field.level == 1, 10, "level 1");
+
+			Form(4, 3);
+			Harness.Until(() => GameScr.IsFilterOpen, 10, "the three-slot form");
+			Put(Slot(64, 1)); Put(Slot(64, 0)); Put(Slot(271));
+			Select(1, 0, 0);
+			Harness.TapCommand(() => G.left);
+			Pick(1);
+			Harness.Until(() => Slot(64, 1) != -1 && Slot(64, 0) != -1 && Slot(271) == -1, 10, "the level moved");
+			int upgraded = Slot(64, 1);
+
+			Form(4, 0);
+			Harness.Until(() => GameScr.IsBagOpen, 10, "the dismantle form");
+			Put(upgraded);
+			Assert.Equal(60, Harness.Run(() => GameScr.aA_Renamed_Field[0].info.index));
+			Select(1, 0, 0);
+			Harness.TapCommand(() => G.left);
+			Pick(1);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => Count(60) == 1 && GameScr.aI_Renamed_Field.level == 0, 10, "the stone back");
+			Harness.Run(() => G.ClearState());
+			Assert.Equal(2, Count(64));
+			Assert.Equal(-1, Slot(64, 1));
+
+			Form(4, 2);
+			Harness.Until(() => GameScr.IsPanelOpen, 10, "the rune form");
+			Put(Slot(64));
+			Harness.Until(() => Said().Length > 0, 5, "the refusal");
+			Assert.Null(Harness.Run(() => GameScr.aI_Renamed_Field));
+		}
+
+		// job 26: the wheel (53 "typemoi") takes a bet (92: 100), refreshes (92: 101) and closes
+		// (92: 102 -> 57); a bet over the xu is refused.
+		[Fact]
+		public void WheelBetRefreshAndClose()
+		{
+			Harness.NewPlayer();
+			Npc(0, 4);
+			Harness.Until(() => GameScr.IsScreenLocked && G.center != null, 10, "the wheel");
+			long xu = Harness.Run(() => Me.xu);
+			Harness.TapCommand(() => G.center);
+			Enter("5000");
+			Harness.Until(() => Said().Contains("Khong du xu"), 10, "the refusal");
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+			Harness.TapCommand(() => G.center);
+			Enter("100");
+			Harness.Until(() => Me.xu == xu - 100 && G.DialogCount >= 1 && G.DialogHeading.Contains("100"), 10, "the bet");
+			Harness.TapCommand(() => G.right);
+			Harness.Until(() => !GameScr.IsScreenLocked, 10, "the wheel closed");
+		}
+
+		// job 26: a flip needs a ticket (340): refused without, with one the nine cards come (-28/-72)
+		// and the chosen one is added to the bag.
+		[Fact]
+		public void CardFlipNeedsATicket()
+		{
+			Harness.NewPlayer();
+			Npc(0, 3);
+			Harness.Until(() => GameScr.IsFetchingFirst, 10, "the cards");
+			Select(1, 0, 4);
+			Harness.TapCommand(() => G.left);
+			Harness.Until(() => Said().Contains("The lat bai"), 10, "no ticket");
+			Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); });
+			Store(0);
+			Buy(9, 1);
+			Assert.Equal(1, Harness.Run(() => G.aG_Renamed_Field));
+			Harness.Run(() => G.ClearState());
+			Npc(0, 3);
+			Harness.Until(() => GameScr.IsFetchingFirst, 10, "the cards");
+			int items = Harness.Run(() => { int n = 0; foreach (var it in Me.bagItems) if (it != null) n += it.numb; return n; });
+			Select(1, 0, 4);
+			Harness.TapCommand(() => G.left);
+			Harness.Until(() => GameScr.ItemCodes != null && Slot(340) == -1, 10, "the cards turned");
+			short card = Harness.Run(() => GameScr.ItemCodes[4]);
+			Harness.Until(() => Slot(card) != -1, 10, "the prize");
+			Assert.Equal(0, Harness.Run(() => G.aG_Renamed_Field));
+		}
+
+		static void Id(int id, object p = null)
+		{
+			Harness.Run(() => new Command("", id, p).Perform());
+			Harness.Frames(2);
+		}
+	}
+}
