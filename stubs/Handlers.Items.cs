@@ -9,6 +9,7 @@
 //   17  b bag index, b box index                              (Char.itemBagToBox)
 //   108 b mount slot, b bag index                             (Char.b(Message))
 //   -30/-124 the stat block after an unequip (readParam, exp, points)
+//   42 / 94 / 104 the item details (MessageHandler.5 requestItemInfo, MessageHandler ReadItemBodyInfo / ReadEquippedItemInfo)
 //   -30/-54 the five mount slots, -30/-69 / -30/-68 the ridden mount (own / another player's)
 using System;
 using System.Linq;
@@ -25,11 +26,12 @@ namespace StubServer
 			InGame(-28, -85, Split);
 			InGame(42, Plain, (s, r) => { int f = r.B(), i = r.UB(); Slot[] a = f == 3 ? s.Me.Bag : f == 4 ? s.Me.Box : f == 5 ? s.Me.Body : null; if (a == null || i >= a.Length || a[i] == null) return; s.Send(Details(new W(42).B(f).B(i).L(-1), a[i])); });
 			InGame(94, Plain, (s, r) => { var o = World.FindOnline(r.I()); int i = r.UB(); if (o == null || i >= o.Me.Body.Length || o.Me.Body[i] == null) { s.Say("Nguoi choi khong truc tuyen."); return; } s.Send(Details(new W(94).B(i).L(-1), o.Me.Body[i])); });
+			InGame(104, Plain, (s, r) => { int id = r.I(); var x = Stalls.FirstOrDefault(t => t.Id == id); if (x == null) { s.Say("Vat pham da duoc ban."); return; } var w = new W(104).I(id).I(Math.Max(1, x.It.T.Price / 4)); if (x.It.T.Kind <= 15) Options(w.B(x.It.Level).B(0), x.It); s.Send(w); });
 			InGame(16, Plain, (s, r) => MoveBox(s, r.B(), false));
 			InGame(17, Plain, (s, r) => MoveBox(s, r.B(), true));
 		}
 
-		// Options shown in the detail panel, from the template (World.OptNames: 0 attack, 1 defence, 2 hp).
+		// Options shown in the detail panels (42, 94, 104, -30/-54), from the template (World.OptNames: 0 attack, 1 defence, 2 hp).
 		static W Options(W w, Slot it)
 		{
 			var t = it.T;

@@ -24,7 +24,7 @@ namespace StubServer
 		static ConnSafety Safe(Session s) { return connSafety.GetOrCreateValue(s); }
 
 		// monsters killed between two code checks; the auto panels' NPC row (village chief, 4th row)
-		public const int KillsPerMa = 3, AutoNpc = 3, AutoRow = 3;
+		public const int KillsPerMa = 10, AutoNpc = 3, AutoRow = 3;
 
 		static partial void RegisterSafety()
 		{

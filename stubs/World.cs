@@ -75,8 +75,9 @@ namespace StubServer
 			new ItemT { Name = "Binh MP vua", Kind = 17, Mp = 150, Price = 60, Stack = true, Lv = 5 },
 			new ItemT { Name = "Yen", Kind = 19, Stack = true },
 			new ItemT { Name = "Da mai", Kind = 26, Price = 30, Stack = true },
-			new ItemT { Name = "Ao lua nu", Kind = 2, Gender = 1, Def = 4, Extra = 3, Price = 200 },
-			new ItemT { Name = "Ngua go", Kind = 33, Lv = 2, Extra = 1, Price = 500 },   // mount: Extra = its monster template
+			new ItemT { Name = "Ao lua nu", Kind = 2, Gender = 0, Def = 4, Extra = 3, Price = 200 },   // Gender: 0 female, 1 male, 2 any
+			new ItemT { Name = "Ngua go", Kind = 33, Extra = 1, Price = 500 },   // mount: Extra = its monster template
+			new ItemT { Name = "Giap nam", Kind = 2, Gender = 1, Def = 5, Extra = 3, Price = 250 },
 		};
 		public static readonly MobT[] MobTs =
 		{
@@ -174,6 +175,8 @@ namespace StubServer
 			c.Bag[5] = new Slot { Tpl = 35, Qty = 3 };
 			c.Bag[6] = new Slot { Tpl = 37 };
 			c.Bag[7] = new Slot { Tpl = 279 };
+			c.Bag[8] = new Slot { Tpl = 15 };
+			c.Bag[9] = new Slot { Tpl = 6 };
 			c.Body[2] = new Slot { Tpl = 2 };
 			c.Body[6] = new Slot { Tpl = 5 };
 			c.Hp = c.HpMax; c.Mp = c.MpMax;

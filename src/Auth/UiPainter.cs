@@ -64,11 +64,11 @@ namespace Auth
 						// work the same way.
 						if (CScreen.SoftKeyFocus == 0)
 						{
-							g.drawImage(GameScr.bA_Renamed_Field, 1, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
+							g.drawImage(GameScr.LeftButtonFocusImage, 1, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
 						}
 						else
 						{
-							g.drawImage(GameScr.bz_Renamed_Field, 1, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
+							g.drawImage(GameScr.LeftButtonImage, 1, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
 						}
 						// Label x sits about 35 px into the button: left button at 1, text at 35;
 						// right button at ScreenWidth-71, text at ScreenWidth-35.
@@ -85,11 +85,11 @@ namespace Auth
 					{
 						if (CScreen.SoftKeyFocus == 1)
 						{
-							g.drawImage(GameScr.bA_Renamed_Field, CCanvas.HalfWidth - 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
+							g.drawImage(GameScr.LeftButtonFocusImage, CCanvas.HalfWidth - 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
 						}
 						else
 						{
-							g.drawImage(GameScr.bz_Renamed_Field, CCanvas.HalfWidth - 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
+							g.drawImage(GameScr.LeftButtonImage, CCanvas.HalfWidth - 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
 						}
 						font.drawString(g, center.Caption, CCanvas.HalfWidth, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
 					}
@@ -103,11 +103,11 @@ namespace Auth
 					}
 					if (CScreen.SoftKeyFocus == 2)
 					{
-						g.drawImage(GameScr.bA_Renamed_Field, CCanvas.ScreenWidth - 71, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
+						g.drawImage(GameScr.LeftButtonFocusImage, CCanvas.ScreenWidth - 71, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
 					}
 					else
 					{
-						g.drawImage(GameScr.bz_Renamed_Field, CCanvas.ScreenWidth - 71, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
+						g.drawImage(GameScr.LeftButtonImage, CCanvas.ScreenWidth - 71, CCanvas.ScreenHeight - CScreen.CmdHeight + 1, 0);
 					}
 					font.drawString(g, right.Caption, CCanvas.ScreenWidth - 35, CCanvas.ScreenHeight - CScreen.CmdHeight + 4 + offset, 2);
 				}
@@ -138,27 +138,27 @@ namespace Auth
 			{
 				// Tiles are 29x27, stacked in one column of the sheet. Unfocused left, middle and
 				// right start at y 0, 27 and 54; the focused ones start at 81, 108 and 135.
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 81, 29, 27, 0, x, y, 0);
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 135, 29, 27, 0, x + w - 29, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 81, 29, 27, 0, x, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 135, 29, 27, 0, x + w - 29, y, 0);
 				// This middle tile sits flush against the right cap, covering any gap the loop's
 				// whole tiles leave. With w=100 the loop draws one tile at x+29 and this one lands
 				// at x+42.
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 108, 29, 27, 0, x + w - 58, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 108, 29, 27, 0, x + w - 58, y, 0);
 				i = 0;
 				for (; i < (w - 58) / 29; i++)
 				{
-					g.drawRegion(GameScr.bx_Renamed_Field, 0, 108, 29, 27, 0, x + 29 + i * 29, y, 0);
+					g.drawRegion(GameScr.TextFieldImage, 0, 108, 29, 27, 0, x + 29 + i * 29, y, 0);
 				}
 			}
 			else
 			{
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 0, 29, 27, 0, x, y, 0);
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 54, 29, 27, 0, x + w - 29, y, 0);
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 27, 29, 27, 0, x + w - 58, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 0, 29, 27, 0, x, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 54, 29, 27, 0, x + w - 29, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 27, 29, 27, 0, x + w - 58, y, 0);
 				i = 0;
 				for (; i < (w - 58) / 29; i++)
 				{
-					g.drawRegion(GameScr.bx_Renamed_Field, 0, 27, 29, 27, 0, x + 29 + i * 29, y, 0);
+					g.drawRegion(GameScr.TextFieldImage, 0, 27, 29, 27, 0, x + 29 + i * 29, y, 0);
 				}
 			}
 			// Clips the text 3 px inside the left edge. The clip is still set when the method
@@ -177,24 +177,24 @@ namespace Auth
 			int i;
 			if (focus)
 			{
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 81, 29, 27, 0, x, y, 0);
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 135, 29, 27, 0, x + w - 29, y, 0);
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 108, 29, 27, 0, x + w - 58, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 81, 29, 27, 0, x, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 135, 29, 27, 0, x + w - 29, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 108, 29, 27, 0, x + w - 58, y, 0);
 				i = 0;
 				for (; i < (w - 58) / 29; i++)
 				{
-					g.drawRegion(GameScr.bx_Renamed_Field, 0, 108, 29, 27, 0, x + 29 + i * 29, y, 0);
+					g.drawRegion(GameScr.TextFieldImage, 0, 108, 29, 27, 0, x + 29 + i * 29, y, 0);
 				}
 			}
 			else
 			{
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 0, 29, 27, 0, x, y, 0);
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 54, 29, 27, 0, x + w - 29, y, 0);
-				g.drawRegion(GameScr.bx_Renamed_Field, 0, 27, 29, 27, 0, x + w - 58, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 0, 29, 27, 0, x, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 54, 29, 27, 0, x + w - 29, y, 0);
+				g.drawRegion(GameScr.TextFieldImage, 0, 27, 29, 27, 0, x + w - 58, y, 0);
 				i = 0;
 				for (; i < (w - 58) / 29; i++)
 				{
-					g.drawRegion(GameScr.bx_Renamed_Field, 0, 27, 29, 27, 0, x + 29 + i * 29, y, 0);
+					g.drawRegion(GameScr.TextFieldImage, 0, 27, 29, 27, 0, x + 29 + i * 29, y, 0);
 				}
 			}
 			mFont.Tahoma8BBold.drawString(g, text, x2, y2, 0);

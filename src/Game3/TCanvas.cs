@@ -73,7 +73,7 @@ namespace Game3
             // With FPS = 25 and a fixed time step, each frame is 1000 / 25 = 40 ms.
             base.TargetElapsedTime = TimeSpan.FromMilliseconds((double)(1000f / (float)TCanvas.FPS));
             base.IsMouseVisible = true;
-            base.Window.Title = "Ninja School Online 143 v5 By Sam Porter";
+            base.Window.Title = "PeltaRa";
             base.Content.RootDirectory = "Content";
             GameMidlet.initGame();
             base.Exiting += exitHandler;

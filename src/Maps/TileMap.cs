@@ -2032,7 +2032,7 @@ namespace Maps
                 Library.CRes.resetTranslate(g);
                 if (Game3.CCanvas.HasPointerEvents)
                 {
-                    g.drawImage(screen.GameScr.by_Renamed_Field, TileMap.MiniMapX - 1, TileMap.MiniMapY, 0);
+                    g.drawImage(screen.GameScr.MapBorderImage, TileMap.MiniMapX - 1, TileMap.MiniMapY, 0);
                 }
             }
         }

@@ -129,8 +129,8 @@ namespace model
 			bh = Lang("Danh sách", "List");
 			gb = Lang("Rời nhóm", "Leave party");
 			gc = Lang("Vào nhóm", "Join party");
-			gd = Lang("Đuổi", "Kick");
-			ge = Lang("Nhường trưởng nhóm", "Make leader");
+			gd = Lang("Khóa nhóm", "Lock party");
+			ge = Lang("Mở khóa nhóm", "Unlock party");
 			at = Lang("Chat", "Chat");
 			S = Lang("Xóa", "Delete");
 			O = Lang("Mở link", "Open link");
@@ -144,7 +144,7 @@ namespace model
 			h = Lang("Xếp hạng", "Ranking");
 			f = Lang("Gửi", "Send");
 			e = Lang("Mã quà tặng", "Gift code");
-			x = Lang("Thêm bạn", "Add friend");
+			x = Lang("Dịch chuyển tới", "Teleport to");
 			gu = Lang("Mời vào nhóm", "Invite to party");
 			R = Lang("Thoát", "Log out");
 			ey = Lang("Tháo ra", "Take off");
@@ -470,7 +470,7 @@ namespace model
 			ga = Lang("Danh sách nhóm", "Party list");
 			gk = new string[] { Lang("Mời tỉ thí", "Invite to match"), Lang("Mời đấu đội", "Team fight"), Lang("Thách đấu", "Duel"), Lang("Cừu sát", "Attack") };
 			fV = new string[] { Lang("Giao dịch", "Trade"), Lang("Thách đấu", "Duel"), Lang("Cừu sát", "Attack"), Lang("Kết bạn", "Add friend"), Lang("Mời vào nhóm", "Invite to party"), Lang("Hồi sinh", "Revive"), Lang("Xem thông tin", "View info"), Lang("Chat riêng", "Whisper"), Lang("Mời vào gia tộc", "Invite to clan"), Lang("Xin vào gia tộc", "Ask to join clan"), Lang("Tự duyệt", "Auto accept"), Lang("Theo sau", "Follow") };
-			gr = new string[] { Lang("Xin vào nhóm", "Ask to join"), Lang("Rời nhóm", "Leave party"), Lang("Mời vào nhóm", "Invite to party") };
+			gr = new string[] { Lang("Đuổi khỏi nhóm", "Kick"), Lang("Nhường trưởng nhóm", "Make leader"), Lang("Kết bạn", "Add friend") };
 			gg = Lang("Tạo nhóm", "New party");
 			gf = Lang("Tìm nhóm", "Find party");
 			gx = Lang("Bạn có muốn mở liên kết này?", "Open this link?");

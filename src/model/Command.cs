@@ -109,13 +109,13 @@ namespace model
 				{
 					if (!this.Highlighted)
 					{
-						g.drawImage(GameScr.bz_Renamed_Field, this.X,
+						g.drawImage(GameScr.LeftButtonImage, this.X,
                                                      this.Y, 
                                                      0);
 					}
 					else
 					{
-						g.drawImage(GameScr.bA_Renamed_Field, this.X, 
+						g.drawImage(GameScr.LeftButtonFocusImage, this.X, 
                                                      this.Y, 
                                                      0);
 					}

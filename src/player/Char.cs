@@ -725,6 +725,10 @@ namespace player
 				}
 				this.UpdateMyMove();
 				this.UpdatePhysics();
+				// The camera (GameScr.update) eases toward the player, leading it in the facing
+				// direction, as GameScr places it when the map loads.
+				GameScr.SkillTargetX = this.x - GameScr.ButtonBaseX + GameScr.SixthScreenWidth * this.moveLR;
+				GameScr.SkillTargetY = this.y - GameScr.TwoThirdsHeight;
 				if (this.state != 5 && this.state != 14 && (this.state == 1 || this.tick % 8 == 0))
 				{
 					this.SendPosition();

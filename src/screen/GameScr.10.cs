@@ -50,7 +50,7 @@ namespace screen
                             {
                                 left = ConfirmCommand;
                             }
-                            else if (TabIndex == 1 && !IsTabbedListOpen && !IsSingleTabOpen && !IsListOpen && !IsAlertOpen && !IsAddingItems && !IsFilterOpen && !IsBagOpen && !IsMenuOpen && !IsPanelOpen && !aR_Renamed_Field && !IsFetchingSecond && !IsCraftOpen)
+                            else if (TabIndex == 1 && !cW_Renamed_Field && !cX_Renamed_Field && !IsListOpen && !IsAlertOpen && !IsAddingItems && !IsFilterOpen && !IsBagOpen && !IsMenuOpen && !IsPanelOpen && !aR_Renamed_Field && !IsFetchingSecond && !aM_Renamed_Field)
                             {
                                 // Tab 1 gets its default command only when none of the panel flags
                                 // is set.
@@ -63,10 +63,10 @@ namespace screen
                                 int secondCount = 0;
                                 int stoneCount = 0;
                                 short stoneIndex = 0;
-                                for (int slot = 0; slot < InputItems.Length; slot++)
+                                for (int slot = 0; slot < ay_Renamed_Field.Length; slot++)
                                 {
                                     model.Item item;
-                                    if ((item = InputItems[slot]) != null)
+                                    if ((item = ay_Renamed_Field[slot]) != null)
                                     {
                                         if (item.info.index == 455)
                                         {
@@ -99,9 +99,9 @@ namespace screen
                             if (IsListOpen && TabIndex == 0)
                             {
                                 int filled = 0;
-                                for (int slot = 0; slot < InputItems.Length; slot++)
+                                for (int slot = 0; slot < ay_Renamed_Field.Length; slot++)
                                 {
-                                    if (InputItems[slot] != null)
+                                    if (ay_Renamed_Field[slot] != null)
                                     {
                                         filled++;
                                         // Two filled input slots are enough, and the scan stops at
@@ -114,7 +114,7 @@ namespace screen
                                     }
                                 }
                             }
-                            if (IsAddingItems && TabIndex == 0 && AddTarget != null)
+                            if (IsAddingItems && TabIndex == 0 && aH_Renamed_Field != null)
                             {
                                 int slot = 0;
                                 while (slot < az_Renamed_Field.Length)
@@ -123,7 +123,7 @@ namespace screen
                                     {
                                         // The center key gets an empty label but the same action
                                         // id as left, so either key starts action 110981. It needs
-                                        // an AddTarget and at least one filled az_Renamed_Field slot.
+                                        // an aH_Renamed_Field and at least one filled az_Renamed_Field slot.
                                         center = new model.Command("", 110981);
                                         left = new model.Command(model.CString.bZ, 110981);
                                         break;
@@ -134,7 +134,7 @@ namespace screen
                             // Crafting needs a CraftItem, an InputField whose text is not empty,
                             // and at least 5000 xu. The InputField null test comes before .Text,
                             // so a missing field skips the check instead of throwing.
-                            if (IsCraftOpen && TabIndex == 0 && CraftItem != null && InputField != null && !InputField.Text.Equals("") && player.Char.myChar().xu >= 5000L)
+                            if (aM_Renamed_Field && TabIndex == 0 && CraftItem != null && InputField != null && !InputField.Text.Equals("") && player.Char.myChar().xu >= 5000L)
                             {
                                 left = new model.Command(model.CString.al, 15002);
                             }
@@ -217,11 +217,11 @@ namespace screen
                                     aE_Renamed_Field = null;
                                     select = -1;
                                 }
-                                else if (!IsSingleTabOpen && !IsNetworkBusy)
+                                else if (!cX_Renamed_Field && !IsNetworkBusy)
                                 {
                                     if (TabIndex < 0)
                                     {
-                                        if (IsTabbedListOpen)
+                                        if (cW_Renamed_Field)
                                         {
                                             // Tabbed lists wrap over the cF tab names. Other
                                             // screens have only tabs 0 and 1.
@@ -242,13 +242,13 @@ namespace screen
                                 // for the new tab.
                                 left = null;
                                 center = null;
-                                if (IsTabbedListOpen)
+                                if (cW_Renamed_Field)
                                 {
                                     RequestTabData();
                                 }
                                 // Bag tab data is requested only while BagTabTwoItems is still
                                 // null, so it is asked for once.
-                                if (IsSingleTabOpen && BagTabTwoItems == null && TabIndex == 0)
+                                if (cX_Renamed_Field && BagTabTwoItems == null && TabIndex == 0)
                                 {
                                     network.GameService.GetInstance().SendByteOpMinus103(35);
                                 }
@@ -270,9 +270,9 @@ namespace screen
                                     aE_Renamed_Field = null;
                                     select = -1;
                                 }
-                                else if (!IsSingleTabOpen && !IsNetworkBusy)
+                                else if (!cX_Renamed_Field && !IsNetworkBusy)
                                 {
-                                    if (IsTabbedListOpen)
+                                    if (cW_Renamed_Field)
                                     {
                                         if (TabIndex > model.CString.cF.Length - 1)
                                         {
@@ -290,11 +290,11 @@ namespace screen
                                 }
                                 left = null;
                                 center = null;
-                                if (IsTabbedListOpen)
+                                if (cW_Renamed_Field)
                                 {
                                     RequestTabData();
                                 }
-                                if (IsSingleTabOpen && BagTabTwoItems == null && TabIndex == 0)
+                                if (cX_Renamed_Field && BagTabTwoItems == null && TabIndex == 0)
                                 {
                                     network.GameService.GetInstance().SendByteOpMinus103(35);
                                 }
@@ -549,7 +549,7 @@ namespace screen
                                 }
                                 clearKeys = !Game3.CCanvas.HasPointerEvents;
                             }
-                            else if (IsCraftOpen && TabIndex == 0)
+                            else if (aM_Renamed_Field && TabIndex == 0)
                             {
                                 if (Game3.CCanvas.keyHold[2])
                                 {
@@ -806,7 +806,7 @@ namespace screen
                                     {
                                         // Wrapping follows the keypad rules for each panel kind,
                                         // applied here in both directions.
-                                        if (IsTabbedListOpen)
+                                        if (cW_Renamed_Field)
                                         {
                                             if (TabIndex < 0)
                                             {
@@ -831,7 +831,7 @@ namespace screen
                                             network.GameService.GetInstance().SendThreeBytesOp29(28, 0, TabIndex);
                                             select = -1;
                                         }
-                                        else if (!IsSingleTabOpen && !IsNetworkBusy)
+                                        else if (!cX_Renamed_Field && !IsNetworkBusy)
                                         {
                                             if (TabIndex < 0)
                                             {
@@ -847,7 +847,7 @@ namespace screen
                                             TabIndex = 0;
                                         }
                                         // A single-tab panel always ends on tab 0.
-                                        if (IsSingleTabOpen)
+                                        if (cX_Renamed_Field)
                                         {
                                             TabIndex = 0;
                                         }
@@ -885,7 +885,7 @@ namespace screen
                                     }
                                 }
                             }
-                            else if (!IsSingleTabOpen && !IsTabbedListOpen && !HasBoxData && !IsCommandOpen && !HasRecipeData && !HasFoodData && !HasQuestData && !HasEventData && !IsScrollListOpen1 && !IsScrollListOpen2 && !IsScrollListOpen3 && !IsScrollListOpen4 && !IsScrollListOpen5 && !IsScrollListOpen6 && !IsScrollListOpen7 && !IsScrollListOpen8 && !IsScrollListOpen9 && !HasPetData && !HasSkillData && !HasMountData && !HasTitleData && !HasFashionData && !HasEffectData)
+                            else if (!cX_Renamed_Field && !cW_Renamed_Field && !HasBoxData && !IsCommandOpen && !HasRecipeData && !HasFoodData && !HasQuestData && !HasEventData && !cY_Renamed_Field && !cZ_Renamed_Field && !da_Renamed_Field && !db_Renamed_Field && !dc_Renamed_Field && !dd_Renamed_Field && !de_Renamed_Field && !df_Renamed_Field && !dg_Renamed_Field && !HasPetData && !HasSkillData && !HasMountData && !HasTitleData && !HasFashionData && !HasEffectData)
                             {
                                 if (aR_Renamed_Field)
                                 {
@@ -914,7 +914,7 @@ namespace screen
                                     {
                                         if (!IsAddingItems && !IsFilterOpen)
                                         {
-                                            if (IsCraftOpen)
+                                            if (aM_Renamed_Field)
                                             {
                                                 if (TabIndex == 0)
                                                 {
@@ -983,9 +983,9 @@ namespace screen
                                                     // gives the center key action 11062.
                                                     if (IsListOpen && TabIndex == 0)
                                                     {
-                                                        for (int slot = 0; slot < InputItems.Length; slot++)
+                                                        for (int slot = 0; slot < ay_Renamed_Field.Length; slot++)
                                                         {
-                                                            if (InputItems[slot] != null)
+                                                            if (ay_Renamed_Field[slot] != null)
                                                             {
                                                                 center = new model.Command(model.CString.bf, 11062);
                                                                 break;

@@ -773,7 +773,7 @@ namespace screen
                     }
                 }
             }
-            else if (IsCraftOpen)
+            else if (aM_Renamed_Field)
             {
                 if (TabIndex == 0)
                 {

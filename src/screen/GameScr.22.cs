@@ -319,6 +319,17 @@ namespace screen {
 			case 110792:
 				ShowInvitePrompt((string) p);
 				break;
+			case 1107921:
+				CCanvas.ResetDialogInput();
+				GameService.GetInstance().SendStringOpMinus83((string) p);
+				break;
+			case 1107931:
+			case 110803:
+				GameService.GetInstance().SendStringOp59((string) p);
+				break;
+			case 110791:
+				GameService.GetInstance().SendStringOp79((string) p);
+				break;
 			case 14021:
 				SendSelectedIdRequest();
 				break;
@@ -352,6 +363,23 @@ namespace screen {
 			case 11080:
 				ShowFriendOptionsMenu((string) p);
 				break;
+			case 110471:
+				SendSecondaryRequest();
+				break;
+			case 11071:
+			case 110701:
+				GameService.GetInstance().SendEmptyOp83();
+				break;
+			case 110702:
+			case 110703:
+				GameService.GetInstance().SendBoolOpMinus76(idAction == 110702);
+				break;
+			case 110801:
+				GameService.GetInstance().SendByteOpMinus86(CursorRow);
+				break;
+			case 110802:
+				GameService.GetInstance().SendByteOpMinus87(CursorRow);
+				break;
 
 			// Clan.
 			case 14004:
@@ -368,6 +396,19 @@ namespace screen {
 				break;
 			case 14009:
 				ShowFriendMenu();
+				break;
+			case 140041:
+				CCanvas.InputDialog.Show(CString.gp[2], new Command(CString.bf, CCanvas.instance, 88832, null), 0);
+				break;
+			case 140042:
+				CCanvas.InputDialog.Show(CString.gp[5], new Command(CString.bf, CCanvas.instance, 88833, null), 1);
+				break;
+			case 140094:
+				GameService.GetInstance().SendStringOpMinus93((string) p);
+				break;
+			case 11000665:
+				AutoSellOn = !AutoSellOn;
+				Rms.saveRMSInt(Char.myChar().name + "vci", AutoSellOn ? 1 : 0);
 				break;
 
 			// Chat tabs and links.
@@ -388,6 +429,16 @@ namespace screen {
 				break;
 			case 12008:
 				ShowOkCancelMenu();
+				break;
+			case 12001:
+				MenuController.GetInstance().SelectIndex((int) p);
+				ShowAlertDetail();
+				break;
+			case 120061:
+				MenuController.c_Renamed_Field = !MenuController.c_Renamed_Field;
+				break;
+			case 120062:
+				MenuController.d_Renamed_Field = !MenuController.d_Renamed_Field;
 				break;
 			case 120072:
 				CCanvas.instance.perform(88816, null);

@@ -378,7 +378,7 @@ namespace screen {
 			g.setColor(-16755227);
 			g.drawImage(dT, layoutHeight - 28, layoutTopY + 13, 0);
 			g.fillRect(layoutHeight, layoutTopY + 16, mpWidth, 7);
-			g.drawImage(dS, 0, layoutTopY - 7, 0);
+			g.drawImage(TopBarImage, 0, layoutTopY - 7, 0);
 			mFont.NumberWhite.drawString(g, string.Concat(Char.myChar().hp), layoutHeight + layoutLeftX / 2 - 30, layoutTopY + 1, 0);
 			mFont.NumberWhite.drawString(g, string.Concat(Char.myChar().mp), layoutHeight + layoutLeftX / 2 - 30, layoutTopY + 15, 0);
 			mFont.Tahoma8BBold.drawString(g, string.Concat(Char.myChar().level), layoutHeight - 27, layoutTopY + 1, 2);

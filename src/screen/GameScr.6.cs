@@ -758,42 +758,42 @@ namespace screen
             if (CCanvas.HasPointerEvents && !(CCanvas.MenuScreen.IsActive && CCanvas.IsSmallScreen) && (CCanvas.ActiveDialog == null && effect.ChatEff.instance == null) && !CCanvas.MenuScreen.IsActive && !HasActivePanel())
             {
                 ApplyCameraClip(g);
-                g.drawImage(dW, sidePanelX + 17, sidePanelY + 17, 3);
+                g.drawImage(ChatImage, sidePanelX + 17, sidePanelY + 17, 3);
                 if (!IsInteractionBlocked())
                 {
                     // aE2 off draws the two images at TouchMapper's positions. aE2 on draws three arrow
-                    // buttons from one image (dU) at different transforms, with a highlighted
+                    // buttons from one image (ArrowImage) at different transforms, with a highlighted
                     // version when SoftKeyFocus points at that button (4, 6, 3).
                     if (!aE2)
                     {
                         TouchKeyMapper keys = TouchMapper;
-                        g.drawImage(bx2, keys.startX, keys.startY, 3);
-                        g.drawImage(by2, keys.targetX, keys.targetY, 3);
+                        g.drawImage(AnalogBaseImage, keys.startX, keys.startY, 3);
+                        g.drawImage(AnalogStickImage, keys.targetX, keys.targetY, 3);
                     }
                     else
                     {
-                        g.drawImage(dZ, ey, ez, 0);
-                        g.drawRegion(dU, 0, 0, mGraphics.getWidth(dU), mGraphics.getHeight(dU), 3, ey + 15, ez + 16, 3);
+                        g.drawImage(ButtonImage, ey, ez, 0);
+                        g.drawRegion(ArrowImage, 0, 0, mGraphics.getWidth(ArrowImage), mGraphics.getHeight(ArrowImage), 3, ey + 15, ez + 16, 3);
                         if (CScreen.SoftKeyFocus == 4)
                         {
-                            g.drawImage(ea, ey, ez, 0);
-                            // dV is cut using dU's width and height, so both images must be the
+                            g.drawImage(ButtonPressedImage, ey, ez, 0);
+                            // ArrowPressedImage is cut using ArrowImage's width and height, so both images must be the
                             // same size.
-                            g.drawRegion(dV, 0, 0, mGraphics.getWidth(dU), mGraphics.getHeight(dU), 3, ey + 15, ez + 16, 3);
+                            g.drawRegion(ArrowPressedImage, 0, 0, mGraphics.getWidth(ArrowImage), mGraphics.getHeight(ArrowImage), 3, ey + 15, ez + 16, 3);
                         }
-                        g.drawImage(dZ, eC, PendingDelay, 0);
-                        g.drawRegion(dU, 0, 0, mGraphics.getWidth(dU), mGraphics.getHeight(dU), 0, eC + 17, PendingDelay + 16, 3);
+                        g.drawImage(ButtonImage, eC, PendingDelay, 0);
+                        g.drawRegion(ArrowImage, 0, 0, mGraphics.getWidth(ArrowImage), mGraphics.getHeight(ArrowImage), 0, eC + 17, PendingDelay + 16, 3);
                         if (CScreen.SoftKeyFocus == 6)
                         {
-                            g.drawImage(ea, eC, PendingDelay, 0);
-                            g.drawRegion(dV, 0, 0, mGraphics.getWidth(dU), mGraphics.getHeight(dU), 0, eC + 17, PendingDelay + 16, 3);
+                            g.drawImage(ButtonPressedImage, eC, PendingDelay, 0);
+                            g.drawRegion(ArrowPressedImage, 0, 0, mGraphics.getWidth(ArrowImage), mGraphics.getHeight(ArrowImage), 0, eC + 17, PendingDelay + 16, 3);
                         }
-                        g.drawImage(dZ, layoutIndex, eH, 0);
-                        g.drawRegion(dU, 0, 0, mGraphics.getWidth(dU), mGraphics.getHeight(dU), 7, layoutIndex + 17, eH + 14, 3);
+                        g.drawImage(ButtonImage, layoutIndex, eH, 0);
+                        g.drawRegion(ArrowImage, 0, 0, mGraphics.getWidth(ArrowImage), mGraphics.getHeight(ArrowImage), 7, layoutIndex + 17, eH + 14, 3);
                         if (CScreen.SoftKeyFocus == 3)
                         {
-                            g.drawImage(ea, layoutIndex, eH, 0);
-                            g.drawRegion(dV, 0, 0, mGraphics.getWidth(dU), mGraphics.getHeight(dU), 7, layoutIndex + 17, eH + 14, 3);
+                            g.drawImage(ButtonPressedImage, layoutIndex, eH, 0);
+                            g.drawRegion(ArrowPressedImage, 0, 0, mGraphics.getWidth(ArrowImage), mGraphics.getHeight(ArrowImage), 7, layoutIndex + 17, eH + 14, 3);
                         }
                     }
                     // The HP, MP and third buttons (focus codes 10, 11, 13) appear only when
@@ -801,31 +801,31 @@ namespace screen
                     // two.
                     if (Char.myChar().s > 1)
                     {
-                        g.drawImage(dZ, eI, RetryCount, 0);
+                        g.drawImage(ButtonImage, eI, RetryCount, 0);
                         if (CScreen.SoftKeyFocus == 10)
                         {
-                            g.drawImage(ea, eI, RetryCount, 0);
+                            g.drawImage(ButtonPressedImage, eI, RetryCount, 0);
                         }
                         g.drawImage(CursorImage, eI + 16, RetryCount + 15, 3);
                         mFont.NumberWhite.drawString(g, nHP + "", eI + 22, RetryCount + 20, 1);
-                        g.drawImage(dZ, eK, eL, 0);
+                        g.drawImage(ButtonImage, eK, eL, 0);
                         if (CScreen.SoftKeyFocus == 11)
                         {
-                            g.drawImage(ea, eK, eL, 0);
+                            g.drawImage(ButtonPressedImage, eK, eL, 0);
                         }
                         g.drawImage(FrameImage, eK + 16, eL + 15, 3);
                         mFont.NumberWhite.drawString(g, nMP + "", eK + 22, eL + 20, 1);
-                        g.drawImage(dZ, eM, eN, 0);
+                        g.drawImage(ButtonImage, eM, eN, 0);
                         if (CScreen.SoftKeyFocus == 13)
                         {
-                            g.drawImage(ea, eM, eN, 0);
+                            g.drawImage(ButtonPressedImage, eM, eN, 0);
                         }
                         g.drawImage(HeaderImage, eM + 16, eN + 16, 3);
                     }
-                    g.drawImage(ed, eE, eF, 0);
+                    g.drawImage(RightImage, eE, eF, 0);
                     if (CScreen.SoftKeyFocus == 5)
                     {
-                        g.drawImage(ee, eE, eF, 0);
+                        g.drawImage(RightPressedImage, eE, eF, 0);
                     }
                 }
             }

@@ -167,7 +167,6 @@ namespace screen
         public static int W_Renamed_Field;
         public static int width;
         public ElementVector<g2> ad2 = new ElementVector<g2>();
-        public object AddTarget;
         public int aG_Renamed_Field;
         public int AreaHeight;
         public string bD_Renamed_Field;
@@ -301,7 +300,6 @@ namespace screen
         public static Item[] x2_Renamed_Field;
         public ElementVector<ListItem> ChatMessages;
         public Item cI_Renamed_Field;
-        public Item[] InputItems;
 
         // Panel and state flags.
         public static bool aM_Renamed_Field;
@@ -345,22 +343,10 @@ namespace screen
         public bool DialogVisible;
         public bool dO;
         public bool isAutoAttacking;
-        public bool IsCraftOpen;
         public bool IsDialogOpen;
         public bool IsItemSelected;
-        public bool IsScrollListOpen1;
-        public bool IsScrollListOpen2;
-        public bool IsScrollListOpen3;
-        public bool IsScrollListOpen4;
-        public bool IsScrollListOpen5;
-        public bool IsScrollListOpen6;
-        public bool IsScrollListOpen7;
-        public bool IsScrollListOpen8;
-        public bool IsScrollListOpen9;
-        public bool IsSingleTabOpen;
         public bool IsSkillPanelOpen;
         public bool IsSwitching;
-        public bool IsTabbedListOpen;
         public bool IsTradeDialogReady;
         public bool ShowingDetail;
         public bool showSkillBar;
@@ -371,7 +357,6 @@ namespace screen
         public static Image AnalogStickImage;
         public static Image ArrowImage;
         public static Image ArrowPressedImage;
-        public static Image bA_Renamed_Field;
         public static Image BackgroundImage;
         public static Image bC1;
         public static Image bD1;
@@ -382,9 +367,6 @@ namespace screen
         public static Image ButtonImage;
         public static Image ButtonPressedImage;
         public static Image bV_Renamed_Field;
-        public static Image bx_Renamed_Field;
-        public static Image by_Renamed_Field;
-        public static Image bz_Renamed_Field;
         public static Image ChatImage;
         public static Image CursorImage;
         public static Image EffectImage10;
@@ -408,18 +390,8 @@ namespace screen
         public static Image TopBarImage;
         public static Image TransparentImage;
         public Image bQ_Renamed_Field;
-        public Image bx2;
-        public Image by2;
         public Image[] cornerImages;
-        public Image dS;
         public Image dT;
-        public Image dU;
-        public Image dV;
-        public Image dW;
-        public Image dZ;
-        public Image ea;
-        public Image ed;
-        public Image ee;
         public Image[] ff;
 
         // Soft-key commands.

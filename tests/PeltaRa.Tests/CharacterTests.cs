@@ -100,8 +100,11 @@ namespace PeltaRa.Tests
 			}
 			Harness.Tap(pos[0], pos[1]);
 			Assert.True(Harness.Run(() => Char.myChar().actNPC == Npc(tpl)), "the tap did not focus NPC " + tpl);
-			Harness.Key(-5);
-			Harness.Until(() => Char.myChar().myMove == null, 30, "the walk to the NPC");
+			if (Harness.Run(() => Math.Abs(Char.myChar().x - Npc(tpl).x) >= 60))
+			{
+				Harness.Key(-5);
+				Harness.Until(() => Char.myChar().myMove == null, 30, "the walk to the NPC");
+			}
 			Harness.Key(-5);
 			Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "the menu of NPC " + tpl);
 		}
@@ -119,6 +122,15 @@ namespace PeltaRa.Tests
 			Harness.Until(() => Char.myChar().s == 1 && Char.myChar().mainNV == null && Char.myChar().G == 5, 10, "the quest done (49), level 2");
 		}
 
+		/// <summary>Taps a row of the points tab: the first tap holds it, a tap on the held row offers one point or many.</summary>
+		static void TapRow(int row)
+		{
+			int[] at = Harness.Run(() => new[] { GameScr.PopupX + 20, GameScr.PopupY + 52 + 16 + (row - 1) * 32 });
+			Harness.Tap(at[0], at[1]);
+			if (!Harness.Run(() => CCanvas.MenuScreen.IsActive)) Harness.Tap(at[0], at[1]);
+			Assert.Equal(row, Harness.Run(() => GameScr.cG_Renamed_Field));
+		}
+
 		static void Close()
 		{
 			Harness.Run(() => { CCanvas.ActiveDialog = null; CCanvas.MenuScreen.IsActive = false; GameScr.gI().ClearState(); });
@@ -133,26 +145,20 @@ namespace PeltaRa.Tests
 			Harness.NewPlayer();
 			MainMenu(110001, 1100013);
 			Assert.True(Harness.Run(() => GameScr.aQ_Renamed_Field && GameScr.TabIndex == 2 && GameScr.CurrentPlayer == Char.myChar()));
-			// the first tap selects row 1, the second offers one point or many
-			int[] row = Harness.Run(() => new[] { GameScr.PopupX + 20, GameScr.PopupY + 52 + 16 });
-			Harness.Tap(row[0], row[1]);
-			Harness.Tap(row[0], row[1]);
+			// row 1 (attack), one point: none yet, so the client refuses without asking
+			TapRow(1);
 			Pick(CString.bb);
-			// no points yet: the client refuses without asking
 			Assert.Contains(CString.ek, Dialog());
 			Close();
 
 			FirstQuest();
 			MainMenu(110001, 1100013);
-			Harness.Tap(row[0], row[1]);
-			Harness.Tap(row[0], row[1]);
+			TapRow(1);
 			Pick(CString.bb);
 			Harness.Until(() => Char.myChar().G == 4 && Char.myChar().ab[0] == 1, 10, "one point in attack (-30/-109)");
-			// three more into row 3 (HP) by the amount dialog
-			int[] hpRow = { row[0], row[1] + 64 };
+			// three into row 3 (HP) by the amount dialog: HP max grows, HP is refilled
 			int hpMax = Harness.Run(() => Char.myChar().hpmax);
-			Harness.Tap(hpRow[0], hpRow[1]);
-			Harness.Tap(hpRow[0], hpRow[1]);
+			TapRow(3);
 			Pick(CString.bc);
 			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 5, "the amount dialog");
 			Harness.Type("3");
@@ -161,7 +167,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(hpMax + 30, Harness.Run(() => Char.myChar().hpmax));
 			Assert.Equal(Harness.Run(() => Char.myChar().hpmax), Harness.Run(() => Char.myChar().hp));
 			// more than is left: refused by the client
-			Harness.Tap(hpRow[0], hpRow[1]);
+			TapRow(3);
 			Pick(CString.bc);
 			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 5, "the amount dialog");
 			Harness.Type("2");

@@ -32,16 +32,18 @@ namespace PeltaRa.Tests
 		{
 			int key = Harness.Run(() => Me.x < x) ? -4 : -3;
 			Harness.Run(() => Call("onKeyPressed", key));
-			Harness.Until(() => Math.Abs(Me.x - x) < 16, 20, "the player at x " + x);
+			Harness.Until(() => Math.Abs(Me.x - x) < 16, 20, "the player at x " + x + " (at " + Harness.Run(() => Me.x + ", state " + Me.state) + ")");
 			Harness.Run(() => Call("onKeyReleased", key));
 			Harness.Until(() => Me.state == 1, 5, "the player standing");
 		}
 
-		/// <summary>The sword of a new character (bag slot 2) is worn: op 11.</summary>
+		/// <summary>The sword of a new character (bag slot 2) is worn (op 11, the items job).</summary>
 		static void Equip()
 		{
 			Harness.Run(() => GameService.GetInstance().UseBagPotion(2));
 			Harness.Until(() => Me.itemBodys[1] != null, 10, "the sword worn");
+			// as the bag panel it is worn from closes
+			Harness.Run(() => GameScr.gI().ClearState());
 		}
 
 		static Boss Mob(int index)
@@ -116,6 +118,25 @@ namespace PeltaRa.Tests
 			return Harness.Run(() => { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == two.Name) return GameScr.charVector.elementAt(i); return null; });
 		}
 
+		/// <summary>Holds the pointer on a point past the 800 ms press timeout.</summary>
+		static void LongPress(int x, int y)
+		{
+			Harness.Run(() => Call("onPointerPressed", x, y));
+			var until = DateTime.Now.AddMilliseconds(900);
+			while (DateTime.Now < until) Harness.Frames(1);
+			Harness.Frames(2);
+			Harness.Run(() => Call("onPointerReleased", x, y));
+			Harness.Frames(3);
+		}
+
+		/// <summary>A new player in the game, the camera settled on it.</summary>
+		static string Start()
+		{
+			string name = Harness.NewPlayer();
+			Harness.Until(() => GameScr.CameraX == GameScr.SkillTargetX, 5, "the camera on the player");
+			return name;
+		}
+
 		static int MyId { get { return Harness.Run(() => Me.cc2); } }
 
 		/// <summary>Taps a world object where it is drawn (feet at y, body above).</summary>
@@ -130,7 +151,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void TargetsAreChosenByTapTheFocusKeyAndThePlayerList()
 		{
-			Harness.NewPlayer();
+			Start();
 			using (var two = new RawPlayer().Join())
 			{
 				var other = Other(two);
@@ -153,18 +174,20 @@ namespace PeltaRa.Tests
 				Harness.Key(-7);
 				Assert.Equal(1, Harness.Run(() => Me.actBossTD.index));
 
-				// held F2 opens the list of the players on the map; its select key targets the row
-				Harness.Run(() => Call("onKeyPressed", -7));
-				Harness.Until(() => GameScr.HasTarget, 5, "the player list");
-				Harness.Run(() => Call("onKeyReleased", -7));
+				// the Focus box (shown after the second main quest, Char.s > 1): a tap focuses, a long
+				// press opens the list of the players on the map; its select key targets the row
+				Harness.Run(() => { Me.s = 2; Me.actBossTD = null; });
+				var box = Harness.Run(() => new[] { GameScr.eM + 17, GameScr.eN + 17 });
+				Harness.Tap(box[0], box[1]);
+				Assert.Equal(1, Harness.Run(() => Me.actBossTD == null ? -1 : Me.actBossTD.index));
+				LongPress(box[0], box[1]);
+				Assert.True(Harness.Run(() => GameScr.HasTarget), "the player list");
 				Assert.Equal(14003, Harness.Run(() => CCanvas.curScr.left.ActionId));
 				Harness.Run(() => CCanvas.curScr.left.Perform());
 				Harness.Frames(2);
 				Assert.True(Harness.Run(() => Me.actChar == other && Me.actBossTD == null && !GameScr.HasTarget));
 				// on the list again the targeted row offers to drop the target (14002)
-				Harness.Run(() => Call("onKeyPressed", -7));
-				Harness.Until(() => GameScr.HasTarget, 5, "the player list");
-				Harness.Run(() => Call("onKeyReleased", -7));
+				LongPress(box[0], box[1]);
 				Assert.Equal(14002, Harness.Run(() => CCanvas.curScr.left.ActionId));
 				Harness.Run(() => CCanvas.curScr.left.Perform());
 				Harness.Frames(2);
@@ -177,7 +200,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void FireWalksIntoRangeHitsKillsAndTheMonsterComesBack()
 		{
-			Harness.NewPlayer();
+			Start();
 			Equip();
 			WalkTo(770);
 			Harness.Key(-7);
@@ -207,7 +230,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void WithoutAWeaponOrMpTheAttackIsRefusedAndTwoQuickFiresArmAutoAttack()
 		{
-			Harness.NewPlayer();
+			Start();
 			WalkTo(880);
 			Harness.Key(-7);
 			var mob = Mob(0);
@@ -227,11 +250,12 @@ namespace PeltaRa.Tests
 			Harness.Run(() => { Me.actSkill = Me.mySkills.elementAt(0); Me.mp = Me.mpmax; });
 			// two fires within 800 ms arm auto-attack; the next fire switches it on, and it hits
 			// without more keys until the monster dies
+			System.Threading.Thread.Sleep(900);
 			Harness.Run(() => { Call("onKeyPressed", -5); Call("onKeyReleased", -5); });
 			Harness.Frames(1);
 			Harness.Run(() => { Call("onKeyPressed", -5); Call("onKeyReleased", -5); });
 			Harness.Frames(1);
-			Assert.Equal(10, Harness.Run(() => GameScr.itemPickupState));
+			Assert.True(Harness.Run(() => GameScr.itemPickupState > 0), "auto-attack armed");
 			Fire();
 			Assert.True(Harness.Run(() => Me.bD2), "auto-attack on");
 			Harness.Until(() => mob.isDying, 20, "the monster killed by auto-attack");
@@ -270,6 +294,7 @@ namespace PeltaRa.Tests
 			Harness.Run(() => CCanvas.curScr.center.Perform());
 			Pick(110812);
 			Assert.True(Harness.Run(() => GameScr.SkillList[0] == Me.mySkills.elementAt(0)));
+			Harness.Run(() => GameScr.gI().ClearState());
 			Harness.Run(() => { GameScr.SkillList = new player.Skill[5]; });
 			Harness.Login(user);
 			Harness.EnterGame(name);

@@ -1,40 +1,266 @@
 using System;
+using System.Reflection;
 using Game3;
+using Library;
+using model;
+using network;
 using screen;
 using Xunit;
-using Xunit.Abstractions;
 using Char = player.Char;
 
 namespace PeltaRa.Tests
 {
+	/// <summary>
+	/// Jobs 16-21 (items): pick up, use, equip and mounts, drop/sort/split, details, storage chest.
+	/// A new character (female) has in the bag (stubs/World.cs NewChar): 0 five HP potions, 1 five MP
+	/// potions, 2 a wooden sword, 3 a women's coat, 4 a mount, 5-7 teleport items, 8 a men's coat,
+	/// 9 a level-5 sword; worn: a coat (body slot 2) and trousers (6).
+	/// </summary>
 	[Collection("Game")]
 	public class ItemsTests
 	{
-		readonly ITestOutputHelper o;
-		public ItemsTests(ITestOutputHelper o) { this.o = o; }
+		static Char Me { get { return Char.myChar(); } }
+
+		static ElementVector<Command> MenuRows()
+		{
+			return (ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
+		}
+
+		/// <summary>Picks the row with this id in the open command menu, as a tap on it does.</summary>
+		static void Pick(int id)
+		{
+			Harness.Until(() => CCanvas.MenuScreen.IsActive, 5, "the menu with " + id);
+			Harness.Run(() =>
+			{
+				var rows = MenuRows();
+				for (int i = 0; i < rows.size(); i++)
+				{
+					if (rows.elementAt(i).ActionId == id)
+					{
+						CCanvas.MenuScreen.IsActive = false;
+						rows.elementAt(i).Perform();
+						return;
+					}
+				}
+				Assert.Fail("no row " + id + " in the menu");
+			});
+		}
+
+		/// <summary>Opens the own panel at a tab (menu "Bản thân") and puts the focus on a cell, as a tap does.</summary>
+		static void Focus(int tab, int cell)
+		{
+			Harness.Run(() =>
+			{
+				if (GameScr.TabIndex != tab || !GameScr.aQ_Renamed_Field) GameScr.gI().b(1100011 + tab, null);
+				GameScr.select = cell;
+				GameScr.cG_Renamed_Field = 1;
+			});
+		}
+
+		/// <summary>The bag item's action menu (the left key on a selected bag cell), then one of its rows.</summary>
+		static void BagAction(int cell, int id)
+		{
+			Focus(0, cell);
+			Harness.Run(() => GameScr.gI().b(11022, null));
+			Pick(id);
+		}
+
+		/// <summary>Closes the own panel with its right key (11086) and the menu that follows.</summary>
+		static void Close()
+		{
+			Harness.Run(() => { GameScr.gI().b(11086, null); CCanvas.MenuScreen.IsActive = false; });
+			Harness.Frames(2);
+		}
+
+		static void Confirm()
+		{
+			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.DialogBox, 5, "the confirm dialog");
+			Harness.Run(() => CCanvas.DialogBox.LeftCommand.Perform());
+		}
+
+		static int Numb(int i) { return Harness.Run(() => Me.bagItems[i] == null ? 0 : Me.bagItems[i].numb); }
+
+		static ItemRoi Ground(Func<ItemRoi, bool> f)
+		{
+			return Harness.Run(() => { for (int i = 0; i < GameScr.itemRoiVector.size(); i++) if (f(GameScr.itemRoiVector.elementAt(i))) return GameScr.itemRoiVector.elementAt(i); return null; });
+		}
+
+		// ---------------- job 16: pick up ----------------
 
 		[Fact]
-		public void Probe()
+		public void ADroppedStackIsPickedBackAndAnotherPlayersPickRemovesIt()
 		{
 			Harness.NewPlayer();
-			Harness.Run(() => GameScr.gI().b(1100011, null));
-			Harness.Frames(5);
-			Harness.Run(() => { GameScr.select = 1; GameScr.cG_Renamed_Field = 1; GameScr.gI().b(11040, null); });
-			Harness.Frames(5);
-			o.WriteLine(Harness.Run(() => "menu=" + CCanvas.MenuScreen.IsActive + " n=" + Char.myChar().bagItems[1].numb + " tab=" + GameScr.TabIndex));
-			o.WriteLine(Harness.Run(() => { var it = Char.myChar().bagItems[1]; return "g=" + it.info.gtinh + " lv=" + it.info.lvRequire + " idx=" + it.info.index + " k=" + it.info.Kind + " my=" + Char.myChar().cd2 + "/" + Char.myChar().level + " sel=" + GameScr.select + " eq=" + it.Eqiup + " pv=" + it.IsPreview; }));
-			Harness.Run(() => { try { GameScr.gI().b(11026, null); } catch (Exception e) { o.WriteLine(e.ToString()); } });
-			Harness.Frames(60);
-			o.WriteLine(Harness.Run(() => " n=" + Char.myChar().bagItems[1].numb));
-			Harness.Run(() => { GameScr.select = 2; GameScr.gI().b(11026, null); });
-			o.WriteLine(Harness.DialogText());
-			Harness.Run(() => { GameScr.gI().b(11051, null); });
-			Harness.Frames(60);
-			o.WriteLine(Harness.Run(() => " body1=" + (Char.myChar().itemBodys[1] == null ? "-" : Char.myChar().itemBodys[1].info.name) + " bag2=" + Char.myChar().bagItems[2]));
-			o.WriteLine(Harness.State());
-			var sl = Harness.ServerLog; o.WriteLine(sl.Substring(Math.Max(0, sl.Length - 3000)));
-			var cl = Harness.ClientLog; o.WriteLine(cl.Substring(Math.Max(0, cl.Length - 6000)));
-			Assert.Fail("probe");
+			using (var two = new RawPlayer().Join())
+			{
+				// the own potions go to the ground (op -12) and come back with the fire key (-14, then 8)
+				BagAction(0, 110244);
+				Harness.Until(() => Me.bagItems[0] == null && Ground(r => r.info.index == 7) != null, 10, "the dropped potions");
+				short id = two.WaitFor(6).reader().readShort();
+				Close();
+				Harness.Run(() => { Me.actItemRoi = Ground(r => r.id == id); });
+				Harness.Key(-5);
+				Harness.Until(() => Numb(0) == 5 && Me.bagItems[0].info.index == 7, 10, "the potions back in the bag");
+				two.WaitFor(-13, 999, m => m.reader().readShort() == id);
+				// the second player drops its MP potions and picks them up: the client sees -13 and drops the item
+				two.Send(-12, o => o.writeByte(1));
+				Harness.Until(() => Ground(r => r.info.index == 9) != null, 10, "the second player's drop");
+				short id2 = (short) Harness.Run(() => Ground(r => r.info.index == 9).id);
+				two.Send(-14, o => o.writeShort(id2));
+				Harness.Until(() => Ground(r => r.id == id2) == null, 10, "the item gone to the other player");
+				Assert.Equal(5, Numb(1));
+			}
+		}
+
+		// ---------------- job 17: use ----------------
+
+		[Fact]
+		public void PotionsAndTheHpKeyTakeOneAndGenderAndLevelAreChecked()
+		{
+			Harness.NewPlayer();
+			// with full HP the '*' key sends nothing
+			Harness.Key(42);
+			Harness.Frames(20);
+			Assert.Equal(5, Numb(0));
+			// the women's coat raises hpmax by 5 (op 11 answers with the new stat block)
+			BagAction(3, 11026);
+			Confirm();
+			Harness.Until(() => Me.itemBodys[2] != null && Me.itemBodys[2].info.index == 13, 10, "the coat worn");
+			Assert.Equal(150, Harness.Run(() => Me.hpmax));
+			Assert.Equal(145, Harness.Run(() => Me.hp));
+			Close();
+			// '*' drinks an HP potion: 18 takes one from the stack, -30/-122 sets hp
+			Harness.Key(42);
+			Harness.Until(() => Numb(0) == 4 && Me.hp == 150, 10, "the HP potion drunk");
+			// an MP potion from the item menu
+			BagAction(1, 11026);
+			Harness.Until(() => Numb(1) == 4, 10, "the MP potion used");
+			// the men's coat and the level-5 sword are refused by the client, nothing is sent
+			BagAction(8, 11026);
+			Assert.Contains(CString.fa, Harness.DialogText());
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+			BagAction(9, 11026);
+			Assert.Contains(CString.fc, Harness.DialogText());
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+			Harness.Frames(20);
+			Assert.True(Harness.Run(() => Me.bagItems[8] != null && Me.bagItems[9] != null && Me.itemBodys[1] == null));
+		}
+
+		// ---------------- job 18: equip, unequip, mount ----------------
+
+		[Fact]
+		public void EquipmentAndMountsMoveBetweenBagAndBody()
+		{
+			Harness.NewPlayer();
+			using (var two = new RawPlayer().Join())
+			{
+				// the sword goes on after the confirm (op 11)
+				BagAction(2, 11026);
+				Confirm();
+				Harness.Until(() => Me.itemBodys[1] != null && Me.bagItems[2] == null, 10, "the sword worn");
+				// the worn coat comes off from the equipment tab (11082 -> 110821 -> op 15): hpmax drops by 15
+				Focus(4, 2);
+				Harness.Run(() => GameScr.gI().UpdateSoftKeys());
+				Assert.Equal(11082, Harness.Run(() => GameScr.gI().left.ActionId));
+				Harness.Run(() => GameScr.gI().left.Perform());
+				Pick(110821);
+				Harness.Until(() => Me.itemBodys[2] == null && Me.bagItems[2] != null && Me.bagItems[2].info.index == 2, 10, "the coat in the bag");
+				Harness.Until(() => Me.hpmax == 130, 10, "hpmax without the coat");
+				// the mount goes into mount slot 4 and is ridden; the other player sees it
+				BagAction(4, 11026);
+				Confirm();
+				Harness.Until(() => Me.am2 != null && Me.am2[4] != null && Me.thuCuoi != null && Me.bagItems[4] == null, 10, "the mount ridden");
+				two.WaitFor(-30, -68, m => m.reader().readInt() == Me.cc2);
+				// and comes off from the mount tab (1516 -> op 108)
+				Focus(5, 4);
+				Harness.Run(() => GameScr.gI().UpdateSoftKeys());
+				Assert.Equal(1516, Harness.Run(() => GameScr.gI().left.ActionId));
+				Harness.Run(() => GameScr.gI().left.Perform());
+				Harness.Until(() => Me.am2[4] == null && Me.thuCuoi == null && Me.bagItems[4] != null && Me.bagItems[4].info.index == 14, 10, "the mount in the bag");
+			}
+		}
+
+		// ---------------- job 19: drop, sort, split ----------------
+
+		[Fact]
+		public void AStackSplitsSortsAndDrops()
+		{
+			Harness.NewPlayer();
+			// split 2 off the HP potions: 7 for the old stack, 8 for the new one in the first free slot
+			BagAction(0, 11024);
+			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "2"; CCanvas.instance.perform(88835, "0"); });
+			Harness.Until(() => Numb(0) == 3 && Numb(10) == 2, 10, "the split stack");
+			// a split of the whole stack is refused by the client
+			BagAction(0, 11024);
+			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "3"; CCanvas.instance.perform(88835, "0"); });
+			Assert.Contains(CString.hs, Harness.DialogText());
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+			// drop the MP potions, then sort: the split stack moves up into the hole
+			BagAction(1, 110244);
+			Harness.Until(() => Me.bagItems[1] == null, 10, "the MP potions dropped");
+			BagAction(0, 110221);
+			Harness.Until(() => Numb(9) == 2 && Me.bagItems[10] == null && Me.bagItems[1] != null, 10, "the sorted bag");
+		}
+
+		// ---------------- job 20: item details ----------------
+
+		[Fact]
+		public void DetailsOfOwnAnotherPlayersAndAStallsItems()
+		{
+			Harness.NewPlayer();
+			using (var two = new RawPlayer().Join())
+			{
+				// own bag item: op 42 fills expiry, price and options
+				Focus(0, 2);
+				Harness.Run(() => GameScr.gI().b(11023, null));
+				Harness.Until(() => Me.bagItems[2].ExpireMillis == -1 && Me.bagItems[2].Options != null, 10, "the sword's details");
+				Assert.Equal(37, Harness.Run(() => Me.bagItems[2].SellYen));
+				Assert.Equal(5, Harness.Run(() => Me.bagItems[2].Options.elementAt(0).Hits));
+				// another player's worn coat: op 93 shows the player, op 94 the item
+				Harness.Run(() => GameService.GetInstance().SendStringAndByteOp93(two.Name, 0));
+				Harness.Until(() => GameScr.CurrentPlayer.name == two.Name && GameScr.CurrentPlayer.itemBodys[2] != null, 10, "the other player's equipment");
+				Harness.Run(() => { GameScr.TabIndex = 4; GameScr.select = 2; GameScr.gI().b(11083, null); });
+				Harness.Until(() => GameScr.CurrentPlayer.itemBodys[2].Options != null, 10, "the other player's coat details");
+				Assert.Equal(30, Harness.Run(() => GameScr.CurrentPlayer.itemBodys[2].SellYen));
+				// a stall's item: the second player puts its sword up (op 102), the list comes with 103, the details with 104
+				two.Send(102, o => { o.writeByte(2); o.writeInt(300); });
+				two.WaitFor(102);
+				for (int tab = 0; tab < 4 && Harness.Run(() => GameScr.aE_Renamed_Field == null || GameScr.aE_Renamed_Field.Length == 0); tab++)
+				{
+					Harness.Run(() => { GameScr.aE_Renamed_Field = null; GameService.GetInstance().SendThreeBytesOp29(28, 0, tab); });
+					Harness.Frames(30);
+				}
+				Harness.Until(() => GameScr.aE_Renamed_Field != null && GameScr.aE_Renamed_Field.Length == 1, 10, "the stall list");
+				Harness.Run(() => GameScr.gI().b(11104, GameScr.aE_Renamed_Field[0].Stored));
+				Harness.Until(() => GameScr.aE_Renamed_Field[0].Stored.SellYen == 37 && GameScr.aE_Renamed_Field[0].Stored.Options != null, 10, "the stall item's details");
+			}
+		}
+
+		// ---------------- job 21: storage chest ----------------
+
+		[Fact]
+		public void TheChestTakesAndGivesItemsAndCoins()
+		{
+			Harness.NewPlayer();
+			Harness.Run(() => GameScr.gI().PerformCommand(4));
+			Harness.Until(() => Me.boxItems != null, 10, "the chest contents");
+			// the sword into the chest (11113 -> op 17) and back (111101 -> op 16)
+			Harness.Run(() => { GameScr.TabIndex = 1; GameScr.select = 2; GameScr.gI().b(11113, null); });
+			Harness.Until(() => Me.bagItems[2] == null && Me.boxItems[0] != null && Me.boxItems[0].info.index == 1, 10, "the sword in the chest");
+			Harness.Run(() => { GameScr.TabIndex = 0; GameScr.select = 0; GameScr.gI().b(111101, null); });
+			Harness.Until(() => Me.boxItems[0] == null && Me.bagItems[2] != null && Me.bagItems[2].info.index == 1, 10, "the sword back in the bag");
+			// 300 xu in from the bag tab's menu (11116 -> 11050 -> 11042, -30/-105), 100 out from the chest tab's (11115 -> 11049 -> 11043, -30/-104)
+			Harness.Run(() => GameScr.gI().b(11116, null));
+			Pick(11050);
+			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "300"; GameScr.gI().b(11042, null); });
+			Harness.Until(() => Me.xu == 700 && Me.xuGui == 300, 10, "the deposit");
+			Harness.Run(() => GameScr.gI().b(11115, null));
+			Pick(11049);
+			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "100"; GameScr.gI().b(11043, null); });
+			Harness.Until(() => Me.xu == 800 && Me.xuGui == 200, 10, "the withdrawal");
+			// more than the chest holds is refused by the client
+			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "500"; GameScr.gI().b(11043, null); });
+			Assert.Contains(CString.eM, Harness.DialogText());
 		}
 	}
 }

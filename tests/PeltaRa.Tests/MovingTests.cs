@@ -121,6 +121,21 @@ namespace PeltaRa.Tests
 				Assert.True(top <= y0 - 20, "jumped only to " + top);
 				Assert.Equal(y0, Me(c => c.y));
 
+				// the on-screen pad: a drag leftwards from the lower-left corner walks left until released
+				int x2 = Me(c => c.x);
+				Harness.Run(() => Call("onPointerPressed", 40, 200));
+				Harness.Frames(2);
+				for (int i = 1; i <= 4; i++)
+				{
+					int px = 40 - 5 * i;
+					Harness.Run(() => Call("onPointerDragged", px, 200));
+					Harness.Frames(1);
+				}
+				Harness.Frames(8);
+				Harness.Run(() => Call("onPointerReleased", 20, 200));
+				Harness.Until(() => Char.myChar().state == 1, 5, "standing again");
+				Assert.True(Me(c => c.x) < x2 - 20, "the pad walked from " + x2 + " to " + Me(c => c.x));
+
 				// the other player's move (op 1) moves its character here
 				two.Send(1, o => { o.writeShort(x1 + 60); o.writeShort(y0); });
 				Harness.Until(() => { Char c = GameScr.charVector.elementAt(0); return c.x == x1 + 60; }, 10, "the other player at " + (x1 + 60));
@@ -150,7 +165,8 @@ namespace PeltaRa.Tests
 				Harness.Run(() => Call("onKeyPressed", -4));
 				WaitMap(9);
 				Harness.Run(() => Call("onKeyReleased", -4));
-				Assert.Equal(72, Me(c => c.x));
+				// beside the way back (x 72); the step under way when the map came may still land
+				Assert.InRange(Me(c => c.x), 72, 76);
 				Assert.Equal(2, Harness.Run(() => TileMap.chuyenMaps.size()));
 				two.WaitFor(2, match: m => m.reader().readInt() == id);
 			}

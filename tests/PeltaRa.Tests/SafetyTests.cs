@@ -140,23 +140,42 @@ namespace PeltaRa.Tests
 			Harness.NewPlayer();
 			int y = Harness.Run(() => Char.myChar().y);
 			Harness.Run(() => GameService.GetInstance().moveTo(1000, y));
+			Harness.Run(() => GameScr.gI().ClearState());
 			Harness.Frames(3);
-			for (int i = 0; i < 40 && !Harness.Run(() => Char.myChar().maAm); i++)
+			// the stand-in asks after ten kills (its monsters come back after 8 s)
+			for (int i = 0; i < 250 && !Harness.Run(() => Char.myChar().maAm); i++)
 			{
 				Harness.Run(() => GameService.GetInstance().SendHitBosses(GameScr.bosses, new ElementVector<Char>(), 1));
 				Harness.Frames(5);
 			}
 			Harness.Until(() => Char.myChar().maAm && GameScr.MaImage != null, 10, "the code check");
 			int[] code = Harness.Run(() => ReadMa(GameScr.MaImage));
-			int[] keys = { -3, -1, -4 };
-			// a wrong sequence leaves the check on; the buffer keeps the last six inputs
-			foreach (int v in code) Harness.Key(keys[(v + 1) % 3]);
-			Harness.Frames(10);
-			Assert.True(Harness.Run(() => Char.myChar().maAm));
-			Assert.Equal(code.Select(v => (sbyte)((v + 1) % 3)).ToArray(), Harness.Run(() => GameScr.gI().MagicCodeBuffer));
-			foreach (int v in code) Harness.Key(keys[v]);
-			Harness.Until(() => !Char.myChar().maAm, 10, "the check to end");
-			WaitSay("thanh cong");
+			try
+			{
+				// a wrong sequence leaves the check on; the buffer keeps the last six inputs
+				foreach (int v in code) MaTap((v + 1) % 3);
+				Harness.Frames(10);
+				Assert.True(Harness.Run(() => Char.myChar().maAm));
+				Assert.Equal(code.Select(v => (sbyte)((v + 1) % 3)).ToArray(), Harness.Run(() => GameScr.gI().MagicCodeBuffer));
+				foreach (int v in code) MaTap(v);
+				Harness.Until(() => !Char.myChar().maAm, 10, "the check to end");
+				WaitSay("thanh cong");
+			}
+			finally
+			{
+				Harness.Run(() => { Char.myChar().maAm = false; });
+			}
+		}
+
+		// The on-screen buttons that answer the check: left (0), jump (1), right (2).
+		static void MaTap(int v)
+		{
+			var p = Harness.Run(() =>
+			{
+				int lx = (int)typeof(GameScr).GetField("layoutIndex", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+				return v == 0 ? new[] { GameScr.ey + 17, GameScr.ez + 17 } : v == 1 ? new[] { lx + 17, GameScr.eH + 17 } : new[] { GameScr.eC + 15, GameScr.PendingDelay + 17 };
+			});
+			Harness.Tap(p[0], p[1]);
 		}
 
 		// The code image: cells of 12 px, a right arrow fills the cell's top-left inner pixel, a left

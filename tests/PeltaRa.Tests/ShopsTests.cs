@@ -21,12 +21,19 @@ namespace PeltaRa.Tests
 		public ShopsTests(ITestOutputHelper o) { this.o = o; }
 
 		static GameScr G { get { return GameScr.gI(); } }
+
+		// A new character in the game with no panel left open by an earlier test.
+		static void Fresh()
+		{
+			Harness.NewPlayer();
+			Harness.Run(() => { G.ClearState(); CCanvas.ActiveDialog = null; });
+		}
 		static Char Me { get { return Char.myChar(); } }
 
 		// What the NPC menu sends (CCanvas 88820-88822): op 29 npc, menu, sub.
 		static void Npc(int npc, int menu, int sub = 0)
 		{
-			Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(npc, menu, sub));
+			Harness.Run(() => { G.ClearState(); GameService.GetInstance().SendThreeBytesOp29(npc, menu, sub); });
 		}
 
 		// Stands next to Ong Ren (x 450) as the walk does (op 1).
@@ -78,7 +85,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void BuyOneAndSeveralFromTheShopPanel()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			Npc(0, 0);
 			Harness.Until(() => GameScr.cW_Renamed_Field && GameScr.BagTabOneItems != null, 10, "the potion shop");
 			Assert.Equal(4, Harness.Run(() => GameScr.BagTabOneItems.Length));
@@ -100,7 +107,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void BuyingMoreThanTheMoneyIsRefused()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			Npc(0, 0);
 			Harness.Until(() => GameScr.BagTabOneItems != null, 10, "the potion shop");
 			int hp = Count(7); long money = Money();
@@ -118,7 +125,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void SellOneAmountAllAndASingleItem()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			Npc(0, 1);
 			Harness.Until(() => GameScr.cY_Renamed_Field && GameScr.ArmorItems != null, 10, "the store");
 			int hp = Count(7); long yen = Harness.Run(() => Me.yen);
@@ -159,7 +166,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void TradeRefusedThenDone()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			using (var two = new RawPlayer().Join())
 			{
 				int other = CharId(two.Name);
@@ -208,7 +215,6 @@ namespace PeltaRa.Tests
 		// 5 Ao da, 6-8 scrolls 269-271, 9 ticket 340, 10 rune 454, 11-13 charms 455-457.
 		static void Store(int npc)
 		{
-			Harness.Run(() => G.ClearState());
 			Npc(npc, 1);
 			Harness.Until(() => GameScr.cY_Renamed_Field && GameScr.ArmorItems != null, 10, "the store");
 		}
@@ -228,10 +234,9 @@ namespace PeltaRa.Tests
 			return Harness.Run(() => { for (int i = 0; i < Me.bagItems.Length; i++) { var it = Me.bagItems[i]; if (it != null && it.info.index == tpl && (level < 0 || it.level == level)) return i; } return -1; });
 		}
 
-		// Opens a crafting panel from Ong Ren's menu and closes the store first.
+		// Opens a crafting panel from Ong Ren's menu.
 		static void Form(int menu, int sub)
 		{
-			Harness.Run(() => G.ClearState());
 			Npc(1, menu, sub);
 			Harness.Frames(10);
 		}
@@ -248,7 +253,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void StallListTabsSortBuyAndPutUp()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			using (var two = new RawPlayer().Join())
 			{
 				two.Send(102, o => { o.writeByte(2); o.writeInt(300); });
@@ -294,7 +299,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void UpgradeOverTheLimitConfirmThenTooPoor()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			ToSmith();
 			Store(1);
 			Buy(4, 1);
@@ -331,7 +336,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void UpgradeProtectedThenNoLuongThenPlain()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			ToSmith();
 			Store(1);
 			Buy(4, 1);
@@ -356,7 +361,6 @@ namespace PeltaRa.Tests
 			Put(Slot(63)); Put(Slot(60));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
-			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
 			Harness.Until(() => GameScr.az_Renamed_Field[0] == null, 10, "the stones used");
 			int level = Harness.Run(() => GameScr.aH_Renamed_Field.level);
 			Assert.True(level == 1 || level == 2);
@@ -368,7 +372,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void CombineStones()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			ToSmith();
 			Store(1);
 			Buy(1, 5);
@@ -400,7 +404,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void DismantleMoveLevelAndCharms()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			ToSmith();
 			Store(1);
 			Buy(5, 2);
@@ -447,7 +451,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void WheelBetRefreshAndClose()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			Npc(0, 4);
 			Harness.Until(() => GameScr.IsScreenLocked && G.center != null, 10, "the wheel");
 			long xu = Harness.Run(() => Me.xu);
@@ -467,7 +471,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void CardFlipNeedsATicket()
 		{
-			Harness.NewPlayer();
+			Fresh();
 			Npc(0, 3);
 			Harness.Until(() => GameScr.IsFetchingFirst, 10, "the cards");
 			Select(1, 0, 4);

@@ -1,33 +1,292 @@
 using System;
 using Game3;
+using model;
+using network;
 using screen;
 using Xunit;
-using Xunit.Abstractions;
 using Char = player.Char;
 
 namespace PeltaRa.Tests
 {
+	/// <summary>
+	/// Jobs 37-42: map chat, channels, private chat, name lists, party, clan. The second player
+	/// is a raw connection (RawPlayer) on the same map.
+	/// </summary>
 	[Collection("Game")]
 	public class SocialTests
 	{
-		readonly ITestOutputHelper o;
-		public SocialTests(ITestOutputHelper o) { this.o = o; }
+		static GameScr G { get { return GameScr.gI(); } }
+
+		static int MyId() { return Harness.Run(() => Char.myChar().cc2); }
+
+		static int IdOf(RawPlayer two) { return Harness.Run(() => IdOfRun(two.Name)); }
+
+		static RawPlayer Second()
+		{
+			var two = new RawPlayer().Join();
+			Harness.Until(() => IdOfRun(two.Name) >= 0, 10, "the second player on the map");
+			return two;
+		}
+
+		static int IdOfRun(string name) { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == name) return GameScr.charVector.elementAt(i).cc2; return -1; }
+
+		static string Text(Message m) { return m.reader().readUTF(); }
+
+		// ---- 37: map chat ----
 
 		[Fact]
-		public void Probe()
+		public void MapChatOpensByTypingAndShowsOverEverySpeaker()
+		{
+			string me = Harness.NewPlayer();
+			using (var two = Second())
+			{
+				Harness.Key('h');
+				Assert.True(Harness.Run(() => ChatScreen.GetInstance().IsOpen), "a typed letter opens the map chat");
+				foreach (char ch in "ello") Harness.Key(ch);
+				Harness.TapCommand(() => ChatScreen.GetInstance().SendCommand);
+				var m = two.WaitFor(-23);
+				Assert.Equal(MyId(), m.reader().readInt());
+				Assert.Equal("hello", Text(m));
+				Harness.Until(() => Char.myChar().bS2 != null, 10, "the bubble over the sender");
+				Assert.False(Harness.Run(() => ChatScreen.GetInstance().IsOpen));
+
+				two.Send(-23, o => o.writeUTF("chao ban"));
+				int id = IdOf(two);
+				Harness.Until(() => GameScr.GetCharById(id).bS2 != null, 10, "the bubble over the other speaker");
+				Assert.Contains("chao ban", Harness.Run(() => string.Join("|", MenuController.GetInstance().FindEntry(CString.gC[0]).Lines.ToArray())));
+			}
+		}
+
+		[Fact]
+		public void EmptyChatTextIsNotSent()
 		{
 			Harness.NewPlayer();
-			o.WriteLine(Harness.Run(() => {
-				byte[] b = Convert.FromHexString("000003e9000000000000000a000442657461000000910000009101ffff00020004ff00c800f000000000000000ffffffffffffffff");
-				var m = new network.Message(3, b); var c = new Char(); c.cc2 = m.reader().readInt();
-				var mi = typeof(network.MessageHandler).GetMethod("ReadPlayerInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-				try { return "ok=" + mi.Invoke(null, new object[] { c, m }); } catch (Exception e) { return e.ToString(); } }));
-			using (var two = new RawPlayer().Join())
+			using (var two = Second())
 			{
-				Harness.Frames(20);
-				two.Send(-23, w => w.writeUTF("hi there"));
-				Harness.Frames(20);
-				o.WriteLine(Harness.ClientLog); o.WriteLine(Harness.Run(() => { string s = "n=" + GameScr.charVector.size(); for (int i = 0; i < GameScr.charVector.size(); i++) { var c = GameScr.charVector.elementAt(i); s += " " + c.name + "/" + c.cc2 + "/" + (c.bS2 != null) + "@" + c.x + "," + c.y; } return s; }));
+				Harness.Run(() => { G.Login("", CString.gC[0]); G.Login("second", CString.gC[0]); });
+				Assert.Equal("second", Text(SkipId(two.WaitFor(-23))));
+			}
+		}
+
+		static Message SkipId(Message m) { m.reader().readInt(); return m; }
+
+		// ---- 38: party, world, clan channels ----
+
+		[Fact]
+		public void ChannelsSendOnlyWhereAllowed()
+		{
+			string me = Harness.NewPlayer();
+			using (var two = Second())
+			{
+				Harness.Run(() => { G.Login("to party", CString.gD[0]); G.Login("to clan", CString.gF[0]); G.Login("to world", CString.gE[0]); });
+				var w = two.WaitFor(-21);
+				Assert.Equal(me, Text(w));
+				Assert.Equal("to world", Text(w));
+				Harness.Run(() =>
+				{
+					Assert.Contains(CString.fA, string.Join("|", MenuController.GetInstance().GetSelected().Lines.ToArray()));
+					Assert.Contains(CString.fF, string.Join("|", MenuController.GetInstance().GetSelected().Lines.ToArray()));
+				});
+				// in a party the party channel reaches the other member
+				Harness.Run(() => G.b(110791, two.Name));
+				int inviter = two.WaitFor(79).reader().readInt();
+				two.Send(80, o => o.writeInt(inviter));
+				Harness.Until(() => GameScr.BagItems.size() == 2, 10, "the party of two");
+				Harness.Run(() => G.Login("to party", CString.gD[0]));
+				var p = two.WaitFor(-20);
+				Assert.Equal(me, Text(p));
+				Assert.Equal("to party", Text(p));
+				Harness.Run(() => G.b(11071, null));
+				Harness.Until(() => GameScr.BagItems.size() == 0, 10, "leaving the party");
+			}
+		}
+
+		// ---- 39: private chat and the tab list ----
+
+		[Fact]
+		public void PrivateChatToANameAndItsTab()
+		{
+			string me = Harness.NewPlayer();
+			using (var two = Second())
+			{
+				Harness.Run(() => G.Login("psst", two.Name));
+				var m = two.WaitFor(-22);
+				Assert.Equal(me, Text(m));
+				Assert.Equal("psst", Text(m));
+				two.Send(-22, o => { o.writeUTF(me); o.writeUTF("answer"); });
+				Harness.Until(() => MenuController.GetInstance().HasLabel(two.Name), 10, "the label of the new private message");
+				// the tab list (110018) and a tab's view (12001)
+				int tab = Harness.Run(() => { G.b(110018, null); return MenuController.GetInstance().MenuItems.indexOf(MenuController.GetInstance().FindEntry(two.Name)); });
+				Assert.True(tab >= 4);
+				Harness.Run(() => { CCanvas.MenuScreen.IsActive = false; G.b(12001, tab); });
+				Assert.Contains("answer", Harness.Run(() => string.Join("|", G.ChatLines.ToArray())));
+				Assert.False(Harness.Run(() => MenuController.GetInstance().HasLabel(two.Name)));
+				Harness.Run(() => G.b(11066, null));
+			}
+			Harness.Run(() => G.Login("anyone there", "Nobody" + Harness.Port));
+			Harness.Until(() => Harness.DialogText().Contains("khong truc tuyen"), 10, "the server's message for a name not online");
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+		}
+
+		// ---- 40: name lists and the op 59 requests ----
+
+		[Fact]
+		public void FriendRequestAnswerListAndDelete()
+		{
+			string me = Harness.NewPlayer();
+			using (var two = Second())
+			{
+				Harness.Run(() => G.b(110803, two.Name));
+				Assert.Equal(me, Text(two.WaitFor(59)));
+				Harness.Until(() => GameScr.PendingInvites.size() == 1 && GameScr.PendingInvites.elementAt(0).Code == 0, 10, "the one-way friend");
+				// the answer: the second player adds back; the list shows a mutual friend online
+				two.Send(59, o => o.writeUTF(me));
+				var a = two.WaitFor(84);
+				Assert.Equal(me, Text(a));
+				Assert.Equal(1, a.reader().readByte());
+				Harness.Run(() => G.b(1100063, null));
+				Harness.Until(() => GameScr.PendingInvites.size() == 1 && GameScr.PendingInvites.elementAt(0).Code == 1, 10, "the friend list (-30/-85)");
+				// delete: the confirm's command sends -30/-83 and the answer removes the name
+				Harness.Run(() => G.b(1107921, two.Name));
+				Harness.Until(() => GameScr.PendingInvites.size() == 0, 10, "the deleted friend");
+				Harness.Run(() => G.ClearState());
+			}
+			Harness.Run(() => G.b(110803, "Nobody" + Harness.Port));
+			Harness.Until(() => Harness.DialogText().Contains("Khong tim thay"), 10, "the answer for an unknown name");
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+		}
+
+		[Fact]
+		public void IncomingFriendRequestIsAcceptedFromTheList()
+		{
+			string me = Harness.NewPlayer();
+			using (var two = Second())
+			{
+				two.Send(59, o => o.writeUTF(me));
+				Harness.Until(() => GameScr.PendingRequests.size() > 0 && GameScr.PendingRequests.lastElement().Name == two.Name, 10, "the request (59)");
+				Harness.Run(() => G.b(1107931, two.Name));
+				Harness.Until(() => GameScr.PendingInvites.size() > 0 && GameScr.PendingInvites.elementAt(0).Code == 3, 10, "the mutual friend (84)");
+			}
+		}
+
+		// ---- 41: party ----
+
+		[Fact]
+		public void PartyInviteAcceptLockKickAndLists()
+		{
+			string me = Harness.NewPlayer();
+			using (var two = Second())
+			{
+				// a player without a party creates one (-30/-88) from the party screen
+				Harness.Run(() => { G.b(1100062, null); G.b(110471, null); });
+				Harness.Until(() => GameScr.BagItems.size() == 1 && GameScr.BagItems.elementAt(0).Name == me, 10, "the new party (82)");
+				// invite (79): a refusal (81) comes back as the server's message, then an accept (80)
+				Harness.Run(() => G.b(110791, two.Name));
+				int inviter = two.WaitFor(79).reader().readInt();
+				two.Send(81, o => o.writeInt(inviter));
+				Harness.Until(() => Harness.DialogText().Contains("tu choi"), 10, "the refusal");
+				Harness.Run(() => { CCanvas.ActiveDialog = null; G.b(110791, two.Name); });
+				two.WaitFor(79);
+				two.Send(80, o => o.writeInt(inviter));
+				Harness.Until(() => GameScr.BagItems.size() == 2, 10, "the party of two");
+				// the nearby party list (-30/-77) shows this party's leader
+				Harness.Run(() => G.b(1100061, null));
+				Harness.Until(() => GameScr.NearbyPlayers.size() > 0 && GameScr.NearbyPlayers.elementAt(0).Name == me, 10, "the party list");
+				// lock (-30/-76): the flag comes back on the leader's entry and keeps joiners out
+				Harness.Run(() => G.b(110702, null));
+				Harness.Until(() => GameScr.BagItems.elementAt(0).IsNew, 10, "the lock");
+				using (var three = new RawPlayer().Join())
+				{
+					three.Send(23, o => o.writeUTF(me));
+					Assert.Contains("khoa", Text(three.WaitFor(-26)));
+				}
+				Harness.Run(() => G.b(110703, null));
+				Harness.Until(() => !GameScr.BagItems.elementAt(0).IsNew, 10, "the unlock");
+				// kick the member under the cursor (-30/-86)
+				Harness.Run(() => { G.b(1100062, null); GameScr.CursorRow = 1; G.b(110801, null); });
+				two.WaitFor(-30, -86);
+				Harness.Until(() => GameScr.BagItems.size() == 0, 10, "the party ended (83)");
+				Harness.Run(() => G.ClearState());
+			}
+		}
+
+		[Fact]
+		public void PartyMemberLeavesAndLeaderPasses()
+		{
+			string me = Harness.NewPlayer();
+			using (var two = Second())
+			{
+				two.Send(79, o => o.writeUTF(me));
+				Harness.Until(() => CCanvas.ActiveDialog == CCanvas.DialogBox, 10, "the invitation dialog (79)");
+				Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+				Harness.Until(() => GameScr.BagItems.size() == 2 && GameScr.BagItems.elementAt(0).Name == two.Name, 10, "the party led by the other");
+				// the leader passes the lead to this player (-30/-87)
+				two.Send(-30, o => o.writeByte(1), -87);
+				Harness.Until(() => GameScr.BagItems.elementAt(0).Name == me, 10, "the new leader");
+				Harness.Run(() => G.b(110701, null));
+				Harness.Until(() => GameScr.BagItems.size() == 0, 10, "leaving (83)");
+				two.WaitFor(83);
+			}
+		}
+
+		// ---- 42: clan ----
+
+		[Fact]
+		public void ClanFoundInviteTabsNoticeAndChat()
+		{
+			string me = Harness.NewPlayer();
+			string clan = "Toc" + Harness.Port % 1000 + me.Length;
+			using (var two = Second())
+			{
+				// the clan screen of a player without a clan asks for a new clan's name
+				Harness.Run(() => G.b(1100033, null));
+				Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 10, "the name prompt (-28/-97)");
+				Harness.Run(() => { CCanvas.InputDialog.Field.Text = "x"; CCanvas.InputDialog.CenterCommand.Perform(); });
+				Harness.Until(() => Harness.DialogText().Contains("Ten gia toc"), 10, "the rule for the clan name");
+				Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); G.b(1100033, null); });
+				Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 10, "the name prompt again");
+				Harness.Run(() => { CCanvas.InputDialog.Field.Text = clan; CCanvas.InputDialog.CenterCommand.Perform(); });
+				Harness.Until(() => Char.myChar().giaToc == clan && Char.myChar().ae == 4, 10, "the founded clan (-28/-96)");
+				// invite the other player (RunCharacterAction 8 -> -30/-63), who accepts (-30/-62)
+				int id = IdOf(two);
+				Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); Char.myChar().actChar = GameScr.GetCharById(id); G.b(110398, null); });
+				var inv = two.WaitFor(-30, -63).reader();
+				int from = inv.readInt();
+				Assert.Equal(clan, inv.readUTF());
+				two.Send(-30, o => o.writeInt(from), -62);
+				Harness.Until(() => GameScr.GetCharById(id).giaToc == clan, 10, "the member's clan on the map");
+				// the clan screen and its tabs
+				Harness.Run(() => G.b(1100033, null));
+				Harness.Until(() => Char.af != null && Char.af.a_Renamed_Field == clan && Char.af.n == 2, 10, "the clan info (-28/-113)");
+				Harness.Key(-4);
+				Harness.Until(() => GameScr.FriendList.size() == 2, 10, "the members tab (-28/-112)");
+				Harness.Key(-4);
+				Harness.Key(-4);
+				Harness.Until(() => Char.af.l.Contains(two.Name), 10, "the log tab (-28/-114)");
+				// notice (140041 -> 88832 -> -28/-95) and the clan channel (-19)
+				Harness.Run(() => { G.ClearState(); G.b(140041, null); CCanvas.InputDialog.Field.Text = "hop luc"; CCanvas.InputDialog.CenterCommand.Perform(); });
+				Harness.Until(() => Char.af.m == "hop luc", 10, "the notice");
+				Assert.Equal("hop luc", Text(two.WaitFor(-28, -95)));
+				Harness.Run(() => G.Login("toc ta", CString.gF[0]));
+				var c = two.WaitFor(-19);
+				Assert.Equal(me, Text(c));
+				Assert.Equal("toc ta", Text(c));
+				// expel (140094 -> -28/-93)
+				Harness.Run(() => G.b(140094, two.Name));
+				Harness.Until(() => GameScr.GetCharById(id).giaToc == "", 10, "the expelled member");
+			}
+		}
+
+		[Fact]
+		public void ClanRequestNeedsAClanOnTheOtherSide()
+		{
+			Harness.NewPlayer();
+			using (var two = Second())
+			{
+				int id = IdOf(two);
+				Harness.Run(() => { Char.myChar().actChar = GameScr.GetCharById(id); G.b(110399, null); });
+				Harness.Until(() => Harness.DialogText().Contains("chua co gia toc"), 10, "the refusal of a request to a player without a clan");
+				Harness.Run(() => { CCanvas.ActiveDialog = null; Char.myChar().actChar = null; });
 			}
 		}
 	}

@@ -18,7 +18,7 @@ namespace javax.microedition.midlet
             // Failures are only logged, so the caller gets no signal that the link failed to open.
             try
             {
-                System.Diagnostics.Process.Start(uri);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(uri) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
