@@ -393,6 +393,8 @@ namespace Game3
         }
         protected override void Draw(GameTime gameTime)
         {
+            // The back buffer keeps no earlier frame here, so each frame starts from black.
+            base.GraphicsDevice.Clear(Color.Black);
             // One Begin/End pair brackets the whole paint pass.
             this.Graphics.Begin();
             this.paint(this.Graphics);

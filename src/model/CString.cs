@@ -215,7 +215,7 @@ namespace model
 			dU = Lang("Trận đấu với # hòa", "The duel with # is a draw");
 			dS = Lang("Bạn đã thua #", "You lost to #");
 			dW = Lang(" đang cừu sát bạn", " is attacking you");
-			ft = Lang("xin vào nhóm của bạn", "asks to join your party");
+			ft = Lang("mời bạn vào nhóm", "invites you to a party");
 			dF = Lang("Đã thêm", "Added");
 			dG = Lang("vào danh sách bạn", "to friends");
 			dH = Lang("Người chơi", "Player");

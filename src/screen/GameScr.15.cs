@@ -576,14 +576,14 @@ namespace screen
 						screen.GameScr.ReceivedCounts[screen.GameScr.select]
 					}), screen.GameScr.PopupX + screen.GameScr.PopupWidth / 2, screen.GameScr.PopupY + screen.GameScr.PopupHeight - 13, 2);
                 }
-                // Row and column of the selected cell in a grid dH cells wide.
-                int num = screen.GameScr.select / screen.GameScr.dH;
-                int num2 = screen.GameScr.select % screen.GameScr.dH;
-                // Rows is the item count divided by dH, rounded up, with a minimum of 5 so the
-                // 5-row viewport is always filled. For example, 23 values with dH 6 give 4 rows,
+                // Row and column of the selected cell in a grid Columns cells wide.
+                int num = screen.GameScr.select / screen.GameScr.Columns;
+                int num2 = screen.GameScr.select % screen.GameScr.Columns;
+                // Rows is the item count divided by Columns, rounded up, with a minimum of 5 so the
+                // 5-row viewport is always filled. For example, 23 values with Columns 6 give 4 rows,
                 // which is raised to 5.
-                screen.GameScr.Rows = screen.GameScr.ReceivedValues.Length / screen.GameScr.dH;
-                if (screen.GameScr.ReceivedValues.Length % screen.GameScr.dH > 0)
+                screen.GameScr.Rows = screen.GameScr.ReceivedValues.Length / screen.GameScr.Columns;
+                if (screen.GameScr.ReceivedValues.Length % screen.GameScr.Columns > 0)
                 {
                     screen.GameScr.Rows++;
                 }
@@ -596,7 +596,7 @@ namespace screen
                 int num3 = 0;
                 for (int i = 0; i < screen.GameScr.Rows; i++)
                 {
-                    for (int j = 0; j < screen.GameScr.dH; j++)
+                    for (int j = 0; j < screen.GameScr.Columns; j++)
                     {
                         g.setColor(12281361);
                         g.drawRect(screen.GameScr.ContentX + j * screen.GameScr.CellSize, screen.GameScr.ContentY + i * screen.GameScr.CellSize, screen.GameScr.CellSize, screen.GameScr.CellSize);

@@ -536,7 +536,7 @@ namespace screen
 						screen.ChatScreen.GetInstance().MenuCommand.Perform();
 					}
 				}
-				// Grid over ReceivedValues. Left/right wrap around. Up/down move by dH and stay
+				// Grid over ReceivedValues. Left/right wrap around. Up/down move by Columns and stay
 				// put at the edges. The scroll target is the row, select / Columns. For example,
 				// select 12 with 5 columns scrolls to row 2.
 				if (IsAwaitingReply && Game3.CCanvas.ActiveDialog == null)
@@ -560,17 +560,17 @@ namespace screen
 					}
 					else if (Game3.CCanvas.keyHold[8])
 					{
-						if (select + dH <= ReceivedValues.Length - 1)
+						if (select + Columns <= ReceivedValues.Length - 1)
 						{
-							select += dH;
+							select += Columns;
 						}
 						moved = true;
 					}
 					else if (Game3.CCanvas.keyHold[2])
 					{
-						if (select - dH >= 0)
+						if (select - Columns >= 0)
 						{
-							select -= dH;
+							select -= Columns;
 						}
 						moved = true;
 					}

@@ -103,7 +103,6 @@ namespace screen
         public static int ContentX;
         public static int ContentY;
         public static int Counter;
-        public static int dH;
         public static int eC;
         public static int eE;
         public static int eF;

@@ -38,23 +38,26 @@ namespace PeltaRa.Tests
 			Harness.Frames(2);
 		}
 
-		/// <summary>The soft key menu (11000), then its entries by dispatcher id.</summary>
+		/// <summary>Picks the row of the open menu that runs dispatcher id.</summary>
+		static void PickId(int id)
+		{
+			Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "the menu with " + id);
+			Harness.Run(() =>
+			{
+				var l = Menu();
+				int row = Enumerable.Range(0, l.size()).First(i => l.elementAt(i).ActionId == id);
+				CCanvas.MenuScreen.indexRow = row;
+				CCanvas.MenuScreen.IsActive = false;
+				l.elementAt(row).Perform();
+			});
+			Harness.Frames(2);
+		}
+
+		/// <summary>The left soft key's menu (11000), then its entries by dispatcher id.</summary>
 		static void MainMenu(params int[] ids)
 		{
 			Harness.Key(-6);
-			foreach (int id in ids)
-			{
-				Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "the menu with " + id);
-				Harness.Run(() =>
-				{
-					var l = Menu();
-					int row = Enumerable.Range(0, l.size()).First(i => l.elementAt(i).ActionId == id);
-					CCanvas.MenuScreen.indexRow = row;
-					CCanvas.MenuScreen.IsActive = false;
-					l.elementAt(row).Perform();
-				});
-				Harness.Frames(2);
-			}
+			foreach (int id in ids) PickId(id);
 		}
 
 		/// <summary>Waits for a message box, returns its text and closes it.</summary>
@@ -174,6 +177,88 @@ namespace PeltaRa.Tests
 			Harness.TapCommand(() => CCanvas.InputDialog.CenterCommand);
 			Assert.Contains(CString.ek, Dialog());
 			Assert.Equal(1, Harness.Run(() => Char.myChar().G));
+		}
+
+		// ---------------- job 31: skill points ----------------
+
+		[Fact]
+		public void SkillPointsRaiseTheSkillChosenOnTheSkillsTab()
+		{
+			Harness.NewPlayer();
+			FirstQuest();
+			// the chief takes the character into a class (its skills at level 1)
+			Talk(3);
+			Pick("Vao truong");
+			Pick("Truong Kiem");
+			Harness.Until(() => Char.myChar().mInfo.clazzId == 1 && Char.myChar().mySkills.size() == 2, 10, "the class skills");
+			MainMenu(110001, 1100012);
+			Assert.True(Harness.Run(() => GameScr.aQ_Renamed_Field && GameScr.TabIndex == 1));
+			// down enters the tab on its first skill, which offers the upgrade
+			Harness.Key(-2);
+			Assert.Equal(0, Harness.Run(() => GameScr.select));
+			Harness.TapCommand(() => GameScr.gI().left);
+			Pick(CString.bb);
+			Harness.Until(() => Char.myChar().H == 0 && Char.myChar().a(Char.myChar().mInfo.skills[0]).level == 2, 10, "the skill at level 2 (-30/-125)");
+			// none left: the amount dialog is refused by the client
+			Harness.TapCommand(() => GameScr.gI().left);
+			Pick(CString.bc);
+			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 5, "the amount dialog");
+			Harness.Type("1");
+			Harness.TapCommand(() => CCanvas.InputDialog.CenterCommand);
+			Assert.Contains(CString.el, Dialog());
+			Assert.Equal(2, Harness.Run(() => Char.myChar().a(Char.myChar().mInfo.skills[0]).level));
+		}
+
+		// ---------------- job 32: the own panels ----------------
+
+		[Fact]
+		public void TheOwnPanelsOpenFromTheMenuAndTheInfoTabAsksTheServer()
+		{
+			Harness.NewPlayer();
+			Assert.Equal(0, Harness.Run(() => Char.myChar().tanCong));
+			System.IO.File.AppendAllText("/tmp/chr_dbg.txt", Harness.Run(() => "\nleft=" + (GameScr.gI().left == null ? "-" : GameScr.gI().left.ActionId + "") + " menu=" + CCanvas.MenuScreen.IsActive + " dlg=" + CCanvas.ActiveDialog + " curScr=" + CCanvas.curScr));
+			Harness.Key(-6);
+			System.IO.File.AppendAllText("/tmp/chr_dbg.txt", Harness.Run(() => "\nleft=" + (GameScr.gI().left == null ? "-" : GameScr.gI().left.ActionId + "") + " menu=" + CCanvas.MenuScreen.IsActive + " dlg=" + CCanvas.ActiveDialog + " curScr=" + CCanvas.curScr));
+			PickId(110001);
+			for (int tab = 0; tab < 6; tab++)
+			{
+				PickId(1100011 + tab);
+				int t = tab;
+				Assert.True(Harness.Run(() => GameScr.aQ_Renamed_Field && GameScr.TabIndex == t && GameScr.CurrentPlayer == Char.myChar()), "tab " + tab);
+				// the info tab asks op 93 for the own character: the reply fills its fighting values
+				if (tab == 3) Harness.Until(() => Char.myChar().tanCong == 11 && Char.myChar().level == 1, 10, "the own info (93)");
+				// the panel's close key (11060) goes back to the own menu
+				Harness.TapCommand(() => GameScr.gI().right);
+				Assert.False(Harness.Run(() => GameScr.aQ_Renamed_Field));
+			}
+		}
+
+		// ---------------- job 33: another player's info ----------------
+
+		[Fact]
+		public void AnotherPlayersInfoFromThePlayerMenuAndByName()
+		{
+			Harness.NewPlayer();
+			using (var two = new RawPlayer().Join())
+			{
+				Harness.Until(() => GameScr.charVector.size() > 0 && GameScr.charVector.elementAt(0).name == two.Name, 10, "the second player");
+				var pos = Harness.Run(() => { var c = GameScr.charVector.elementAt(0); return new[] { c.x - GameScr.CameraX, c.y - GameScr.CameraY - 10 }; });
+				Harness.Tap(pos[0], pos[1]);
+				Assert.True(Harness.Run(() => Char.myChar().actChar != null && Char.myChar().actChar.name == two.Name));
+				Harness.Key(-5);
+				PickId(110397);
+				Harness.Until(() => GameScr.aQ_Renamed_Field && GameScr.CurrentPlayer.name == two.Name && GameScr.TabIndex == 3, 10, "the info panel of " + two.Name);
+				Assert.Equal(1, Harness.Run(() => GameScr.CurrentPlayer.level));
+				// another player's panel keeps to the tabs 3 to 5: left from 3 goes to 5
+				Harness.Key(-3);
+				Assert.Equal(5, Harness.Run(() => GameScr.TabIndex));
+				Close();
+				// by name from a list (1108041): a name that is not online gets the server's answer
+				Harness.Run(() => new Command("", 1108041, "Khongco" + two.Name).Perform());
+				Assert.Contains("khong truc tuyen", Dialog());
+				Harness.Run(() => new Command("", 1108041, two.Name).Perform());
+				Harness.Until(() => GameScr.aQ_Renamed_Field && GameScr.CurrentPlayer.name == two.Name, 10, "the info panel again");
+			}
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace PeltaRa.Tests
 		{
 			int key = Harness.Run(() => Me.x < x) ? -4 : -3;
 			Harness.Run(() => Call("onKeyPressed", key));
-			Harness.Until(() => Math.Abs(Me.x - x) < 16, 20, "the player at x " + x + " (at " + Harness.Run(() => Me.x + ", state " + Me.state) + ")");
+			Harness.Until(() => Math.Abs(Me.x - x) < 16, 20, "the player at x " + x + " (at " + Harness.Run(() => Me.x + ", state " + Me.state + " menu " + CCanvas.MenuScreen.IsActive + " chateff " + (effect.ChatEff.instance != null) + " list " + GameScr.HasTarget + " auto " + Me.bD2 + " bJ2 " + (Me.bJ2 != null) + " w2 " + Char.w2) + ")");
 			Harness.Run(() => Call("onKeyReleased", key));
 			Harness.Until(() => Me.state == 1, 5, "the player standing");
 		}
@@ -51,6 +51,13 @@ namespace PeltaRa.Tests
 			return Harness.Run(() => Boss.getBoss(index));
 		}
 
+		/// <summary>The monster, once it is alive (an earlier test may have killed it: -5 brings it back).</summary>
+		static Boss Living(int index)
+		{
+			Harness.Until(() => Boss.getBoss(index).state == 5 && !Boss.getBoss(index).isDying, 15, "monster " + index + " alive");
+			return Mob(index);
+		}
+
 		static string Banner()
 		{
 			return Harness.Run(() =>
@@ -61,16 +68,6 @@ namespace PeltaRa.Tests
 				string s = cur == null ? "" : cur.a;
 				for (int i = 0; i < q.size(); i++) s += "|" + q.elementAt(i).a;
 				return s;
-			});
-		}
-
-		static void ClearBanner()
-		{
-			Harness.Run(() =>
-			{
-				var t = typeof(ScrollBanner);
-				t.GetField("current", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-				((ElementVector<BannerText>) t.GetField("queue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).removeAllElements();
 			});
 		}
 
@@ -129,6 +126,35 @@ namespace PeltaRa.Tests
 			Harness.Frames(3);
 		}
 
+		/// <summary>Fire at the targeted player near by: the player-action menu opens (a number key
+		/// pressed earlier skips one opening, so a second fire may be needed).</summary>
+		static void OpenPlayerMenu()
+		{
+			Fire();
+			if (!Harness.Run(() => CCanvas.MenuScreen.IsActive)) Fire();
+			Harness.Until(() => CCanvas.MenuScreen.IsActive, 5, "the player-action menu");
+		}
+
+		/// <summary>The second player hits the client's player (op 61) until the condition holds.</summary>
+		static void HitMeUntil(RawPlayer two, Func<bool> done)
+		{
+			int me = MyId;
+			for (int i = 0; i < 60 && !Harness.Run(done); i++)
+			{
+				two.Send(61, o => o.writeInt(me));
+				System.Threading.Thread.Sleep(60);
+			}
+			Harness.Until(done, 5, "the hits of the second player");
+		}
+
+		static string Said()
+		{
+			Harness.Until(() => CCanvas.ActiveDialog != null, 10, "a message");
+			string text = Harness.Run(() => Harness.DialogText());
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+			return text;
+		}
+
 		/// <summary>A new player in the game, the camera settled on it.</summary>
 		static string Start()
 		{
@@ -164,6 +190,7 @@ namespace PeltaRa.Tests
 
 				// the Focus key (right soft key, F2) goes through the monsters on the screen, nearest first
 				WalkTo(1000);
+				Living(0); Living(1); Living(2);
 				Harness.Key(-7);
 				Assert.Equal(1, Harness.Run(() => Me.actBossTD == null ? -1 : Me.actBossTD.index));
 				Assert.Null(Harness.Run(() => Me.actChar));
@@ -203,9 +230,9 @@ namespace PeltaRa.Tests
 			Start();
 			Equip();
 			WalkTo(770);
+			var mob = Living(0);
 			Harness.Key(-7);
-			var mob = Mob(0);
-			Assert.True(Harness.Run(() => Me.actBossTD == mob), "the first monster focused");
+			Assert.True(Harness.Run(() => Me.actBossTD == mob), "the first monster focused (right key " + Harness.Run(() => CCanvas.curScr.right == null ? "none" : CCanvas.curScr.right.ActionId + ", camera " + GameScr.CameraX + ", x " + Me.x) + ")");
 			int hpMax = Harness.Run(() => mob.hpmax);
 			// out of range: the first fire walks up to the monster
 			Fire();
@@ -232,11 +259,11 @@ namespace PeltaRa.Tests
 		{
 			Start();
 			WalkTo(880);
+			var mob = Living(0);
 			Harness.Key(-7);
-			var mob = Mob(0);
 			Assert.True(Harness.Run(() => Me.actBossTD == mob));
 			// no weapon: the banner, no walk, no hit
-			ClearBanner();
+			Assert.DoesNotContain(Harness.Run(() => CString.gw), Banner());
 			Fire();
 			Assert.Contains(Harness.Run(() => CString.gw), Banner());
 			Assert.Null(Harness.Run(() => Me.myMove));
@@ -244,7 +271,7 @@ namespace PeltaRa.Tests
 			// a skill costing more MP than left: CanUseSkill's banner
 			player.Skill costly = Harness.Run(() => Auth.SkillManager.a((short) 10));
 			Harness.Run(() => { Me.actSkill = costly; Me.mp = costly.mpUse - 1; });
-			ClearBanner();
+			Assert.DoesNotContain(Harness.Run(() => CString.dZ), Banner());
 			Fire();
 			Assert.Contains(Harness.Run(() => CString.dZ), Banner());
 			Harness.Run(() => { Me.actSkill = Me.mySkills.elementAt(0); Me.mp = Me.mpmax; });
@@ -256,7 +283,9 @@ namespace PeltaRa.Tests
 			Harness.Run(() => { Call("onKeyPressed", -5); Call("onKeyReleased", -5); });
 			Harness.Frames(1);
 			Assert.True(Harness.Run(() => GameScr.itemPickupState > 0), "auto-attack armed");
-			Fire();
+			// (a key pressed during an attack stroke stays held until the stroke ends)
+			Harness.Until(() => { if (Me.bJ2 != null) return false; Call("onKeyPressed", -5); Call("onKeyReleased", -5); return true; }, 5, "the stroke over");
+			Harness.Frames(1);
 			Assert.True(Harness.Run(() => Me.bD2), "auto-attack on");
 			Harness.Until(() => mob.isDying, 20, "the monster killed by auto-attack");
 		}
@@ -274,8 +303,8 @@ namespace PeltaRa.Tests
 			Assert.Null(Harness.Run(() => GameScr.gI().em[1]));
 			Equip();
 			WalkTo(900);
+			var mob = Living(0);
 			Harness.Key(-7);
-			var mob = Mob(0);
 			int hp = Harness.Run(() => mob.hp);
 			// key 2 holds nothing: no skill, no hit; key 1 chooses its skill (op 41) and fires it
 			Harness.Run(() => { Me.actSkill = null; });
@@ -299,6 +328,128 @@ namespace PeltaRa.Tests
 			Harness.Login(user);
 			Harness.EnterGame(name);
 			Harness.Until(() => GameScr.SkillList[0] != null && GameScr.SkillList[0].info.id == 0, 5, "the bar from the server (-30/-65 \"OSkill\")");
+		}
+
+		// ---------------- job 14: player versus player ----------------
+
+		[Fact]
+		public void ThePlayerMenuChallengesAndAttacksAndIncomingChallengesAreAnswered()
+		{
+			Start();
+			Equip();
+			using (var two = new RawPlayer().Join())
+			{
+				var other = Other(two);
+				int otherId = Harness.Run(() => other.cc2), me = MyId;
+				TapAt(other.x, other.y);
+				Assert.True(Harness.Run(() => Me.actChar == other));
+				// fire at a living player near by: the menu, without the revive entry
+				OpenPlayerMenu();
+				foreach (int id in new[] { 110391, 110392, 110393, 110394, 110396, 110397 }) Assert.True(MenuHas(id), "menu entry " + id);
+				Assert.False(MenuHas(110395));
+				// the challenge (65), accepted by the other side (66): fire now hits (61) until the
+				// loser is left with 1 HP and the result comes (67, the winner first)
+				Pick(110393);
+				two.WaitFor(65, match: m => m.reader().readInt() == me);
+				two.Send(66, o => o.writeInt(me));
+				Harness.Until(() => Me.bi2 == otherId, 5, "the duel (66)");
+				for (int i = 0; i < 40 && Harness.Run(() => Me.bi2 == otherId); i++)
+				{
+					Fire();
+					Harness.Frames(6);
+				}
+				Harness.Until(() => Me.bi2 == -9999, 5, "the end of the duel (67)");
+				var result = two.WaitFor(67);
+				Assert.Equal(me, result.reader().readInt());
+				Assert.Contains(Harness.Run(() => CString.getString(CString.dT, other.name)), Banner());
+
+				// the other side challenges (65): the dialog's accept answers 66, and the other wins
+				two.Send(65, o => o.writeInt(me));
+				Harness.Until(() => CCanvas.ActiveDialog != null, 5, "the challenge dialog");
+				Harness.Run(() => CCanvas.ActiveDialog.LeftCommand.Perform());
+				two.WaitFor(66);
+				Harness.Until(() => Me.bi2 == otherId, 5, "the duel (66)");
+				HitMeUntil(two, () => Me.bi2 == -9999);
+				Assert.Equal(1, Harness.Run(() => Me.hp));
+				Assert.Contains(Harness.Run(() => CString.getString(CString.dS, other.name)), Banner());
+
+				// "Cừu sát" (68) needs fight mode 3 first: the stand-in refuses it
+				TapAt(other.x, other.y);
+				OpenPlayerMenu();
+				Pick(110394);
+				Assert.Contains("cuu sat", Said());
+				Assert.Equal(-9999, Harness.Run(() => Me.bj2));
+				// the fight mode menu (1100065): mode 3 goes out as -30/-93 and comes back as -30/-92
+				Harness.Run(() => GameScr.gI().b(1100065, null));
+				Pick(11000653);
+				Harness.Until(() => Me.aU2 == 3, 5, "fight mode 3 (-30/-92)");
+				OpenPlayerMenu();
+				Pick(110394);
+				Harness.Until(() => Me.bj2 == otherId, 5, "the foe (69)");
+				two.WaitFor(68, match: m => m.reader().readInt() == me);
+				// the other was left with 1 HP: one hit kills it (-11 to it, 0 to the map), 70 ends it
+				Fire();
+				two.WaitFor(-11);
+				Harness.Until(() => Me.bj2 == -9999 && other.hp == 0 && (other.state == 5 || other.state == 14), 5, "the foe dead (0) and the fight over (70)");
+			}
+		}
+
+		[Fact]
+		public void InvitationsToAMatchOrATeamFightAreAcceptedOrRefused()
+		{
+			Start();
+			using (var two = new RawPlayer().Join())
+			{
+				var other = Other(two);
+				int otherId = Harness.Run(() => other.cc2), me = MyId;
+				// a team fight (106) refused: the dialog closes, nothing is answered
+				two.Send(106, o => o.writeInt(me));
+				Harness.Until(() => CCanvas.ActiveDialog != null, 5, "the team fight dialog");
+				Harness.Run(() => CCanvas.ActiveDialog.RightCommand.Perform());
+				Harness.Frames(3);
+				Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
+				Assert.Equal(-9999, Harness.Run(() => Me.bi2));
+				// a match (99) accepted: the answer pairs the two (66)
+				two.Send(99, o => o.writeInt(me));
+				Harness.Until(() => CCanvas.ActiveDialog != null, 5, "the match dialog");
+				Harness.Run(() => CCanvas.ActiveDialog.LeftCommand.Perform());
+				var pair = two.WaitFor(66);
+				Assert.Equal(otherId, pair.reader().readInt());
+				Harness.Until(() => Me.bi2 == otherId, 5, "the match (66)");
+			}
+		}
+
+		// ---------------- job 15: die and revive ----------------
+
+		[Fact]
+		public void APlayerKilledGetsTheReviveMenuAndComesBack()
+		{
+			Start();
+			using (var two = new RawPlayer().Join())
+			{
+				var other = Other(two);
+				int me = MyId, hpMax = Harness.Run(() => Me.hpmax);
+				// the other player turns on fight mode 3 and attacks (68) until the client's player dies (-11)
+				two.Send(-30, o => o.writeByte(3), -93);
+				two.Send(68, o => o.writeInt(me));
+				Harness.Until(() => Me.actChar == other, 5, "the attacker targeted (68)");
+				HitMeUntil(two, () => Me.state == 14);
+				Assert.Equal(0, Harness.Run(() => Me.hp));
+				// dead: the centre key is the revive command, fire opens its menu
+				Assert.Equal(11038, Harness.Run(() => CCanvas.curScr.center.ActionId));
+				Fire();
+				foreach (int id in new[] { 110381, 110382, 110383 }) Assert.True(MenuHas(id), "menu entry " + id);
+				// revive here (-9) costs 1 luong, which a new character lacks
+				Pick(110381);
+				Assert.Contains("luong", Said());
+				Assert.Equal(14, Harness.Run(() => Me.state));
+				// back at the map's entrance (-10): full hp (88), seen by the other player too
+				Fire();
+				Pick(110382);
+				Harness.Until(() => Me.hp == hpMax && Me.state == 1, 5, "the revive (88)");
+				two.WaitFor(88, match: m => m.reader().readInt() == me);
+				Assert.Null(Harness.Run(() => CCanvas.curScr.center));
+			}
 		}
 	}
 }

@@ -80,6 +80,16 @@ namespace PeltaRa.Tests
 
 		static int Numb(int i) { return Harness.Run(() => Me.bagItems[i] == null ? 0 : Me.bagItems[i].numb); }
 
+		/// <summary>Runs act and waits for a ground item of this template that was not there before.</summary>
+		static ItemRoi NewGround(int template, Action act)
+		{
+			var old = Harness.Run(() => { var l = new System.Collections.Generic.List<int>(); for (int i = 0; i < GameScr.itemRoiVector.size(); i++) l.Add(GameScr.itemRoiVector.elementAt(i).id); return l; });
+			act();
+			ItemRoi roi = null;
+			Harness.Until(() => (roi = Ground(r => r.info.index == template && !old.Contains(r.id))) != null, 10, "a new ground item " + template);
+			return roi;
+		}
+
 		static ItemRoi Ground(Func<ItemRoi, bool> f)
 		{
 			return Harness.Run(() => { for (int i = 0; i < GameScr.itemRoiVector.size(); i++) if (f(GameScr.itemRoiVector.elementAt(i))) return GameScr.itemRoiVector.elementAt(i); return null; });
@@ -87,29 +97,72 @@ namespace PeltaRa.Tests
 
 		// ---------------- job 16: pick up ----------------
 
+		/// <summary>Walks the own character there (op 1), as the client's movement does.</summary>
+		static void MoveTo(int x, int y)
+		{
+			Harness.Run(() => { Me.x = (short) x; Me.y = (short) y; GameService.GetInstance().moveTo(x, y); });
+		}
+
+		/// <summary>Selects the ground item as a tap on it does, and presses fire: the client sends op -14.</summary>
+		static void PickUp(ItemRoi roi)
+		{
+			MoveTo(roi.x, roi.y);
+			Harness.Run(() => { Me.actBossTD = null; Me.q2(); Me.actChar = null; Me.actItemRoi = roi; Char.x2 = true; });
+			Harness.Key(-5);
+		}
+
 		[Fact]
-		public void ADroppedStackIsPickedBackAndAnotherPlayersPickRemovesIt()
+		public void GroundItemsGoToTheBagOrToAnotherPlayer()
 		{
 			Harness.NewPlayer();
 			using (var two = new RawPlayer().Join())
 			{
-				// the own potions go to the ground (op -12) and come back with the fire key (-14, then 8)
-				BagAction(0, 110244);
-				Harness.Until(() => Me.bagItems[0] == null && Ground(r => r.info.index == 7) != null, 10, "the dropped potions");
-				short id = two.WaitFor(6).reader().readShort();
+				// the own HP potions go to the ground (op -12); the other player picks them: -13 takes them away
+				var hp = NewGround(7, () => BagAction(0, 110244));
+				Assert.Null(Harness.Run(() => Me.bagItems[0]));
+				two.WaitFor(6, 999, m => m.reader().readShort() == hp.id);
+				two.Send(-14, o => o.writeShort(hp.id));
+				Harness.Until(() => Ground(r => r.id == hp.id) == null, 10, "the potions gone to the other player");
+				// the other player's MP potions (op 6) join the own stack (-14, then 9)
 				Close();
-				Harness.Run(() => { Me.actItemRoi = Ground(r => r.id == id); });
-				Harness.Key(-5);
-				Harness.Until(() => Numb(0) == 5 && Me.bagItems[0].info.index == 7, 10, "the potions back in the bag");
-				two.WaitFor(-13, 999, m => m.reader().readShort() == id);
-				// the second player drops its MP potions and picks them up: the client sees -13 and drops the item
-				two.Send(-12, o => o.writeByte(1));
-				Harness.Until(() => Ground(r => r.info.index == 9) != null, 10, "the second player's drop");
-				short id2 = (short) Harness.Run(() => Ground(r => r.info.index == 9).id);
-				two.Send(-14, o => o.writeShort(id2));
-				Harness.Until(() => Ground(r => r.id == id2) == null, 10, "the item gone to the other player");
-				Assert.Equal(5, Numb(1));
+				PickUp(NewGround(9, () => two.Send(-12, o => o.writeByte(1))));
+				Harness.Until(() => Numb(1) == 10, 10, "ten MP potions");
+				// the sword dropped and picked again comes into a free slot (8)
+				var sword = NewGround(1, () => BagAction(2, 110244));
+				Close();
+				PickUp(sword);
+				Harness.Frames(60);
+				Assert.True(false, Harness.Run(() => { string t = ""; for (int i = 0; i < 12; i++) t += " " + i + ":" + (Me.bagItems[i] == null ? "-" : Me.bagItems[i].info.name); return t; }));
 			}
+		}
+
+		[Fact]
+		public void MoneyFromAMonsterGoesToTheYen()
+		{
+			Harness.NewPlayer();
+			long yen = Harness.Run(() => Me.yen);
+			ItemRoi money = null;
+			for (int k = 0; k < 150 && (money = Ground(r => r.info.Kind == 19)) == null; k++)
+			{
+				// hit the first living monster from where it stands (op 60)
+				Harness.Run(() =>
+				{
+					for (int i = 0; i < GameScr.bosses.size(); i++)
+					{
+						var b = GameScr.bosses.elementAt(i);
+						if (b.hp <= 0 || b.x < 100) continue;
+						Me.x = (short) b.x; Me.y = (short) b.y;
+						GameService.GetInstance().moveTo(b.x, b.y);
+						var l = new ElementVector<Maps.Boss>(); l.addElement(b);
+						GameService.GetInstance().SendHitBosses(l, new ElementVector<Char>(), 1);
+						return;
+					}
+				});
+				Harness.Frames(6);
+			}
+			Assert.True(money != null, Harness.Run(() => { string t = "me " + Me.x + "," + Me.y + " st=" + Me.state; for (int i = 0; i < GameScr.bosses.size(); i++) { var b = GameScr.bosses.elementAt(i); t += " | " + b.index + " " + b.x + "," + b.y + " hp=" + b.hp; } for (int i = 0; i < GameScr.itemRoiVector.size(); i++) t += " roi " + GameScr.itemRoiVector.elementAt(i).info.name; return t; }) + Harness.State());
+			PickUp(money);
+			Harness.Until(() => Me.yen > yen && Ground(r => r.id == money.id && r.state != 2) == null, 10, "the yen picked up");
 		}
 
 		// ---------------- job 17: use ----------------

@@ -205,6 +205,13 @@ namespace PeltaRa.Tests
 				Assert.Equal(10, Harness.Run(() => GameScr.ReceivedValues.Length));
 				Assert.Equal(2, Harness.Run(() => GameScr.ReceivedValues[0]));
 				Assert.Equal(0, Harness.Run(() => GameScr.select));
+				// down and up move a row of the grid (Columns zones)
+				Harness.Run(() => { CCanvas.keyHold[8] = true; });
+				Harness.Frames(2);
+				Assert.Equal(6, Harness.Run(() => GameScr.select));
+				Harness.Run(() => { CCanvas.keyHold[2] = true; });
+				Harness.Frames(2);
+				Assert.Equal(0, Harness.Run(() => GameScr.select));
 				for (int i = 0; i < 3; i++)
 				{
 					Harness.Run(() => { CCanvas.keyHold[6] = true; });
@@ -250,7 +257,16 @@ namespace PeltaRa.Tests
 			int paper = Slot(35);
 			Assert.True(paper >= 0, "no item 35 in the bag");
 			Item item = Harness.Run(() => Char.myChar().bagItems[paper]);
-			Id(11053, item);
+			// from the bag: the cell's action menu, "use", then the go-to menu of item 35
+			Harness.Run(() =>
+			{
+				GameScr.gI().b(1100011, null);
+				GameScr.select = paper;
+				GameScr.cG_Renamed_Field = 1;
+			});
+			Id(11022);
+			PickRow(RowOf(11026), 11026);
+			PickRow(3, 11053);
 			PickRow(2, 110531);
 			WaitMap(9);
 			Harness.Until(() => Char.myChar().bagItems[paper].numb == 2, 5, "one paper used");

@@ -248,34 +248,42 @@ namespace PeltaRa.Tests
 			Harness.TapCommand(() => G.left);
 		}
 
-		// job 24: another player's stall item is listed (103), the tabs ask again (29: 28, 0, tab),
-		// sorting is local, buying (105) pays the seller; own stalls need 5000 xu for the key (102).
+		// job 24: another player's stall items are listed by tab (103; the tabs ask with 29: 28, 0,
+		// tab), sorting by price is local and flips, buying (105) pays the seller; the put-up key
+		// (102) needs 5000 xu.
 		[Fact]
 		public void StallListTabsSortBuyAndPutUp()
 		{
 			Fresh();
 			using (var two = new RawPlayer().Join())
 			{
-				two.Send(102, o => { o.writeByte(2); o.writeInt(300); });
+				two.Send(102, o => { o.writeByte(0); o.writeInt(30); });
 				two.WaitFor(102);
 				two.Send(102, o => { o.writeByte(1); o.writeInt(20); });
 				two.WaitFor(102);
 				Npc(0, 2, 1);
 				Harness.Until(() => GameScr.IsFetchingSecond && GameScr.aE_Renamed_Field != null, 10, "the stall list");
-				Assert.Equal(1, Harness.Run(() => GameScr.aE_Renamed_Field.Length));
+				Assert.Empty(Harness.Run(() => GameScr.aE_Renamed_Field));
 				Harness.Key(-3);
-				Harness.Until(() => GameScr.TabIndex == 3 && GameScr.aE_Renamed_Field != null && GameScr.aE_Renamed_Field.Length == 1 && GameScr.aE_Renamed_Field[0].Price == 20, 10, "the others tab");
-				Harness.Key(-4);
-				Harness.Until(() => GameScr.TabIndex == 0 && GameScr.aE_Renamed_Field != null && GameScr.aE_Renamed_Field.Length == 1, 10, "the weapons tab");
-				long xu = Harness.Run(() => Me.xu); int swords = Count(1);
-				Select(1, 0, 0);
+				Harness.Until(() => GameScr.TabIndex == 3 && GameScr.aE_Renamed_Field != null && GameScr.aE_Renamed_Field.Length == 2, 10, "the others tab");
+				Select(1, 3, 0);
+				Harness.TapCommand(() => G.left);
+				Pick(0);
+				Pick(0);
+				Assert.Equal(30, Harness.Run(() => GameScr.aE_Renamed_Field[0].Price));
+				Select(1, 3, 0);
+				Harness.TapCommand(() => G.left);
+				Pick(0);
+				Pick(0);
+				Assert.Equal(20, Harness.Run(() => GameScr.aE_Renamed_Field[0].Price));
+				long xu = Harness.Run(() => Me.xu); int mp = Count(9);
+				Select(1, 3, 0);
 				Harness.TapCommand(() => G.left);
 				Pick(1);
-				Harness.Until(() => Count(1) == swords + 1, 10, "the bought sword");
-				Assert.Equal(xu - 300, Harness.Run(() => Me.xu));
-				two.WaitFor(13, match: m => m.reader().readInt() == 300);
+				Harness.Until(() => Count(9) == mp + 5, 10, "the bought potions");
+				Assert.Equal(xu - 20, Harness.Run(() => Me.xu));
+				two.WaitFor(13, match: m => m.reader().readInt() == 20);
 
-				Harness.Run(() => G.ClearState());
 				Npc(0, 2, 0);
 				Harness.Until(() => GameScr.aM_Renamed_Field, 10, "the stall form");
 				Put(0);
@@ -288,7 +296,7 @@ namespace PeltaRa.Tests
 				Select(2, 0, 0);
 				Assert.Equal(15002, Harness.Run(() => G.left.ActionId));
 				Harness.TapCommand(() => G.left);
-				Harness.Until(() => GameScr.CraftItem == null && Me.xu == xu - 300 - 500, 10, "the stall put up");
+				Harness.Until(() => GameScr.CraftItem == null && Me.xu == xu - 20 - 500, 10, "the stall put up");
 				Assert.Equal(0, Count(7));
 			}
 		}
