@@ -157,7 +157,6 @@ namespace StubServer
 			Wrap(40, Plain, (s, r, next) =>
 			{
 				int tpl = r.S();
-				Console.WriteLine("[" + (s.Me != null ? s.Me.Name : "?") + "] talk " + tpl + " at " + (s.Me != null ? s.Me.X : -1));
 				Choices.Remove(s);
 				if (s.Me == null || s.Map == null) return;
 				if (NearNpc(s, tpl) == null) { s.Say("Hay lai gan hon."); return; }

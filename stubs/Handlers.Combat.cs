@@ -151,13 +151,16 @@ namespace StubServer
 			if (attacker.Me != null) target.Send(new W(70).I(attacker.Me.Id));
 		}
 
-		// -30/-79: a useType-4 skill revives a player lying dead near the caster.
+		// -30/-79: a caster who knows a useType-4 skill revives a player lying dead near it
+		// (the client sends no op 41 for it); the revived one gets its hp (-30/-122) and -10, the
+		// others -30/-110.
 		static void ReviveOther(Session s, R r)
 		{
 			int id = r.I();
-			var c = s.Me; var sk = ActSkill(c);
+			var c = s.Me;
+			var sk = c.Skills.Select(k => World.Skills[k]).Where(k => k.Info == ReviveInfo).OrderByDescending(k => k.Level).FirstOrDefault();
 			var o = s.Map.Players.FirstOrDefault(p => p.Me.Id == id);
-			if (World.Classes.SelectMany(x => x.Skills).First(x => x.Id == sk.Info).UseType != 4) { s.Say("Chua chon ky nang hoi sinh."); return; }
+			if (sk == null) { s.Say("Ban chua hoc ky nang hoi sinh."); return; }
 			if (o == null || o == s || o.Me.Hp > 0) { s.Say("Nguoi choi khong can hoi sinh."); return; }
 			if (Math.Abs(o.Me.X - c.X) > sk.RangeX + 60) { s.Say("Hay lai gan hon."); return; }
 			if (c.Mp < sk.Mp) { s.Say("Khong du MP."); return; }

@@ -21,7 +21,6 @@ namespace StubServer
 		static partial void RegisterItems()
 		{
 			InGame(11, Plain, UseOrEquip);
-InGame(-14, Plain, (s, r) => { Console.WriteLine("DBG pick " + s.Me.X + "," + s.Me.Y + " " + string.Join(";", s.Map.Items.Select(g => g.Id + ":" + g.X + "," + g.Y))); PickUp(s, r); Console.WriteLine("DBG after " + (s.Me.Bag[0] == null ? "-" : s.Me.Bag[0].T.Name)); });
 			InGame(15, Plain, TakeOff);
 			InGame(108, Plain, TakeOffMount);
 			InGame(-28, -85, Split);

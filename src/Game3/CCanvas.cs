@@ -1328,7 +1328,7 @@ namespace Game3 {
 				break;
 			case 8890:
 				CCanvas.ResetDialogInput();
-				network.GameService.GetInstance().SendByteOp107((int) data);
+				network.GameService.GetInstance().SendByteOp107((sbyte) data);
 				break;
 			// Same request as 1608 with the final byte 1 instead of 0.
 			case 16081:

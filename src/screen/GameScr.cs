@@ -212,7 +212,6 @@ namespace screen
         public Skill[] em;
         public byte[] EquippedSkillIds;
         public int ez2;
-        public int focusArea;
         public int frameIndex;
         public int[] fX2 = { -1, -1 };
         public int[] fY2 = { -1, -1 };
@@ -348,7 +347,6 @@ namespace screen
         public bool IsSwitching;
         public bool IsTradeDialogReady;
         public bool ShowingDetail;
-        public bool showSkillBar;
         public bool UseSecondSlot;
 
         // Images.

@@ -109,7 +109,7 @@ namespace PeltaRa.Tests
 				Harness.Until(() => Char.myChar().myMove == null, 30, "the walk to the NPC");
 			}
 			Harness.Key(-5);
-			Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "the menu of NPC " + tpl);
+			Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "the menu of NPC " + tpl + Harness.Run(() => " me " + Char.myChar().x + " st " + Char.myChar().state + " npc " + Npc(tpl).x + " act " + (Char.myChar().actNPC == null ? "-" : "" + Char.myChar().actNPC.myInfo.id) + " boss " + (Char.myChar().actBossTD != null) + " mv " + (Char.myChar().myMove != null) + " bD2 " + Char.myChar().bD2));
 		}
 
 		/// <summary>Main quest 0 through its NPCs: take it at the chief, meet Ong Do, report: level 2, 5 points, 1 skill point.</summary>
@@ -132,6 +132,46 @@ namespace PeltaRa.Tests
 			Harness.Tap(at[0], at[1]);
 			if (!Harness.Run(() => CCanvas.MenuScreen.IsActive)) Harness.Tap(at[0], at[1]);
 			Assert.Equal(row, Harness.Run(() => GameScr.cG_Renamed_Field));
+		}
+
+		/// <summary>The text of the open input dialog.</summary>
+		static string Asked()
+		{
+			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 10, "the input dialog");
+			return Harness.Run(() => string.Join(" ", (string[]) typeof(InputDialog).GetField("Lines", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.InputDialog)));
+		}
+
+		/// <summary>Types the answer into the open input dialog and taps its OK key.</summary>
+		static void Answer(string text)
+		{
+			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 10, "the input dialog");
+			Harness.Type(text);
+			Harness.TapCommand(() => CCanvas.InputDialog.CenterCommand);
+		}
+
+		static int Xu() { return Harness.Run(() => (int) Char.myChar().xu); }
+
+		/// <summary>Wears the sword, walks to monster index and fires until it dies.</summary>
+		static void Kill(int index)
+		{
+			if (Harness.Run(() => Char.myChar().itemBodys[1] == null))
+			{
+				Harness.Run(() => network.GameService.GetInstance().UseBagPotion(2));
+				Harness.Until(() => Char.myChar().itemBodys[1] != null, 10, "the sword worn");
+				Close();
+			}
+			Harness.Until(() => Maps.Boss.getBoss(index).state == 5 && !Maps.Boss.getBoss(index).isDying, 20, "monster " + index + " alive");
+			Harness.Run(() => { Char.myChar().actNPC = null; Char.myChar().actBossTD = Maps.Boss.getBoss(index); });
+			for (int i = 0; i < 40 && Harness.Run(() => !Maps.Boss.getBoss(index).isDying); i++)
+			{
+				int hp = Harness.Run(() => Maps.Boss.getBoss(index).hp);
+				// fires closer than 800 ms would arm the automatic attack
+				System.Threading.Thread.Sleep(850);
+				Harness.Key(-5);
+				Harness.Until(() => Char.myChar().myMove == null, 10, "the walk to the monster");
+				for (int f = 0; f < 40 && Harness.Run(() => Maps.Boss.getBoss(index).hp == hp); f++) Harness.Frames(2);
+			}
+			Harness.Until(() => Maps.Boss.getBoss(index).isDying, 5, "monster " + index + " dead");
 		}
 
 		static void Close()
@@ -216,9 +256,7 @@ namespace PeltaRa.Tests
 		{
 			Harness.NewPlayer();
 			Assert.Equal(0, Harness.Run(() => Char.myChar().tanCong));
-			System.IO.File.AppendAllText("/tmp/chr_dbg.txt", Harness.Run(() => "\nleft=" + (GameScr.gI().left == null ? "-" : GameScr.gI().left.ActionId + "") + " menu=" + CCanvas.MenuScreen.IsActive + " dlg=" + CCanvas.ActiveDialog + " curScr=" + CCanvas.curScr));
 			Harness.Key(-6);
-			System.IO.File.AppendAllText("/tmp/chr_dbg.txt", Harness.Run(() => "\nleft=" + (GameScr.gI().left == null ? "-" : GameScr.gI().left.ActionId + "") + " menu=" + CCanvas.MenuScreen.IsActive + " dlg=" + CCanvas.ActiveDialog + " curScr=" + CCanvas.curScr));
 			PickId(110001);
 			for (int tab = 0; tab < 6; tab++)
 			{
@@ -258,7 +296,174 @@ namespace PeltaRa.Tests
 				Assert.Contains("khong truc tuyen", Dialog());
 				Harness.Run(() => new Command("", 1108041, two.Name).Perform());
 				Harness.Until(() => GameScr.aQ_Renamed_Field && GameScr.CurrentPlayer.name == two.Name, 10, "the info panel again");
+				Close();
 			}
+		}
+
+		// ---------------- job 34: talking to NPCs ----------------
+
+		[Fact]
+		public void AnNpcsRowsLeadToItsSpeechZonesAndGiftList()
+		{
+			Harness.NewPlayer();
+			Talk(4);
+			Assert.Contains("Ong Do", Said(4));
+			// a row with options (39): the chosen option comes back as op 29 and gets its answer (38)
+			Pick("Hoi chuyen");
+			Pick("Ve quai vat");
+			Harness.Until(() => Said(4).Contains("con quai") || Said(4).Contains("khong con"), 10, "the answer about the monsters");
+			// the zones (36)
+			Talk(4);
+			Pick("Doi khu");
+			Harness.Until(() => GameScr.IsAwaitingReply && GameScr.ReceivedValues.Length == 10, 10, "the zone list");
+			Close();
+			// the gift list (34): the choice goes back with op 34, once per character
+			int yen = Harness.Run(() => (int) Char.myChar().yen);
+			Talk(4);
+			Pick("Phan thuong");
+			Pick("200 yen");
+			Assert.Contains("200 yen", Dialog());
+			Assert.Equal(yen + 200, Harness.Run(() => (int) Char.myChar().yen));
+			Talk(4);
+			Pick("Phan thuong");
+			Pick("3 ");
+			Assert.Contains("da nhan", Dialog());
+			Assert.Equal(yen + 200, Harness.Run(() => (int) Char.myChar().yen));
+		}
+
+		[Fact]
+		public void AnNpcsQuestionsAndTeleportTakeTheAnswers()
+		{
+			Harness.NewPlayer();
+			int xu = Xu();
+			// the puzzle (92): its answer goes back with op 92
+			Talk(4);
+			Pick("Do vui");
+			var nums = System.Text.RegularExpressions.Regex.Matches(Asked(), "[0-9]+");
+			Answer((int.Parse(nums[0].Value) * int.Parse(nums[1].Value)).ToString());
+			Harness.Until(() => Said(4).Contains("Dung roi"), 10, "the right answer");
+			Harness.Until(() => Char.myChar().xu == xu + 50, 5, "the 50 xu");
+			Talk(4);
+			Pick("Do vui");
+			Asked();
+			Answer("0");
+			Harness.Until(() => Said(4).Contains("Sai roi"), 10, "the wrong answer");
+			// the riddle (-28/-97): the answer goes back with its id
+			Talk(4);
+			Pick("Cau do");
+			Asked();
+			Answer("Lang Tre");
+			Harness.Until(() => Said(4).Contains("Dung roi") && Char.myChar().xu == xu + 100, 10, "the riddle answered");
+			Close();
+			// the teleport: a row with choices, then the confirmation (107) and op 107
+			Talk(4);
+			Pick("Dich chuyen");
+			Pick("Nui Da");
+			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.DialogBox, 10, "the confirmation");
+			Assert.Contains("Nui Da", Harness.Run(() => Harness.DialogText()));
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => Maps.TileMap.mapID == 10 && !CCanvas.IsPaused && Char.myChar().xu == xu + 50, 15, "Nui Da, 50 xu paid");
+		}
+
+		// ---------------- job 35: quests ----------------
+
+		[Fact]
+		public void TheMainQuestIsTakenDoneAndReportedThroughItsNpcs()
+		{
+			Harness.NewPlayer();
+			int xu = Xu();
+			// no quest yet: the list tells whom to see (the quest tables bn3/bo)
+			Harness.Run(() => new Command("", 1100032).Perform());
+			Assert.True(Harness.Run(() => GameScr.cQ_Renamed_Field && GameScr.TabIndex == 0 && Char.myChar().mainNV == null));
+			Assert.Equal(3, Harness.Run(() => (int) GameScr.GetNextStepCodeSafe()));
+			Assert.Equal(8, Harness.Run(() => (int) GameScr.GetNextStepCode()));
+			Harness.TapCommand(() => GameScr.gI().center);
+			Assert.Equal(1, Harness.Run(() => GameScr.TabIndex));
+			Close();
+			Talk(3);
+			Pick("Nhiem vu");
+			Harness.Until(() => Char.myChar().mainNV != null && Char.myChar().mainNV.nvStep == 0, 10, "the quest (47)");
+			Assert.Equal(4, Harness.Run(() => (int) GameScr.GetNextStepCodeSafe()));
+			// reporting too early only gets the step named
+			Talk(3);
+			Pick("Nhiem vu");
+			Harness.Until(() => Said(3).Contains("Gap Ong Do"), 10, "the step named");
+			Talk(4);
+			Harness.Until(() => Char.myChar().mainNV.nvStep == 1, 10, "the next step (48)");
+			Talk(3);
+			Pick("Nhiem vu");
+			Harness.Until(() => Char.myChar().s == 1 && Char.myChar().mainNV == null, 10, "the quest done (49)");
+			Harness.Until(() => Char.myChar().level == 2 && Char.myChar().xu == xu + 200, 10, "the reward");
+			// the next one counts the kills (50) and moves on by itself (48)
+			Talk(3);
+			Pick("Nhiem vu");
+			Harness.Until(() => Char.myChar().mainNV != null && Char.myChar().mainNV.require[0] == 5, 10, "the second quest");
+			Kill(0);
+			Harness.Until(() => Char.myChar().mainNV.numHas == 1, 10, "one kill counted (50)");
+		}
+
+		[Fact]
+		public void SideQuestsAreTakenCountedAndDroppedAtBaTin()
+		{
+			Harness.NewPlayer();
+			// Ba Tin sends her rows herself (109)
+			Talk(5);
+			Pick("Nhiem vu phu");
+			Pick("Diet 3 Tho trang");
+			Harness.Until(() => Char.myChar().nvPhus.size() == 1 && Char.myChar().nvPhus.elementAt(0).bossID == 0, 10, "the side quest (96)");
+			Kill(2);
+			Harness.Until(() => Char.myChar().nvPhus.elementAt(0).num == 1, 10, "one kill counted (97)");
+			// not done yet: handing it in only gets the count
+			Talk(5);
+			Pick("Nhiem vu phu");
+			Pick("Tra");
+			Harness.Until(() => Said(5).Contains("1/3"), 10, "the count");
+			Talk(5);
+			Pick("Nhiem vu phu");
+			Pick("Huy");
+			Harness.Until(() => Char.myChar().nvPhus.size() == 0, 10, "the side quest dropped (98)");
+		}
+
+		// ---------------- job 36: server lists and dialogs ----------------
+
+		[Fact]
+		public void BaTinsListsAndRewardDialogs()
+		{
+			string name = Harness.NewPlayer();
+			// the ranking (121)
+			Talk(5);
+			Pick("Xep hang");
+			Harness.Until(() => GameScr.IsTransitioning && GameScr.Entries.size() > 0, 10, "the ranking");
+			Assert.True(Harness.Run(() => Enumerable.Range(0, GameScr.Entries.size()).Any(i => ((Auth.ChatLine) GameScr.Entries.elementAt(i)).b == name)));
+			Close();
+			// the duels running (100): none
+			Talk(5);
+			Pick("Loi dai");
+			Harness.Until(() => GameScr.cT_Renamed_Field, 10, "the duel list");
+			Assert.Equal(0, Harness.Run(() => GameScr.Entries.size()));
+			Close();
+			// the challenge (-28/-83): nothing yet, so no reward key
+			Talk(5);
+			Pick("Thu thach");
+			Harness.Until(() => GameScr.aN_Renamed_Field && GameScr.gI().ChatLines.elementAt(0).Contains(CString.gi), 10, "the empty challenge");
+			Assert.Null(Harness.Run(() => GameScr.gI().left));
+			Close();
+			// the level gift (-28/-80): at level 1 no key; at level 2 the key (2000) claims it (-28/-79)
+			Talk(5);
+			Pick("Qua cap do");
+			Harness.Frames(10);
+			Assert.False(Harness.Run(() => GameScr.gI().left != null && GameScr.gI().left.ActionId == 2000));
+			Close();
+			FirstQuest();
+			int xu = Xu();
+			Talk(5);
+			Pick("Qua cap do");
+			Harness.Until(() => GameScr.gI().left != null && GameScr.gI().left.ActionId == 2000, 10, "the claim key");
+			Harness.TapCommand(() => GameScr.gI().left);
+			Assert.Contains("1000 xu", Dialog());
+			Assert.Equal(xu + 1000, Xu());
+			Harness.Run(() => new Command("", 2000).Perform());
+			Assert.Contains("da nhan", Dialog());
 		}
 	}
 }

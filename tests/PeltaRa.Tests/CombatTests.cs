@@ -451,5 +451,65 @@ namespace PeltaRa.Tests
 				Assert.Null(Harness.Run(() => CCanvas.curScr.center));
 			}
 		}
+
+		[Fact]
+		public void TheReviveSkillBringsADeadPlayerBack()
+		{
+			Start();
+			Equip();
+			using (var two = new RawPlayer().Join())
+			{
+				var other = Other(two);
+				int otherId = Harness.Run(() => other.cc2);
+				// level 2 by the first main quest (the chief, op 29; Ong Do, op 40; the chief again),
+				// then the second class from the chief, whose skills include the revive (useType 4)
+				WalkTo(750);
+				Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(3, 0, 0));
+				WalkTo(130);
+				Harness.Run(() => GameService.GetInstance().SendShortOp40(4));
+				Harness.Frames(10);
+				Harness.Run(() => { CCanvas.MenuScreen.IsActive = false; CCanvas.ActiveDialog = null; });
+				WalkTo(750);
+				Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(3, 0, 0));
+				Harness.Until(() => Me.level >= 2, 5, "level 2");
+				Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(3, 1, 1));
+				Harness.Until(() => Me.mInfo.clazzId == 2, 5, "the second class (-30/115)");
+				// the skill tab puts the revive skill on the first free number key (110811)
+				int row = Harness.Run(() => { for (int k = 0; k < Me.mInfo.skills.Length; k++) if (Me.mInfo.skills[k].useType == 4) return k; return -1; });
+				Harness.Run(() => GameScr.gI().b(1100012, null));
+				Harness.Run(() => { GameScr.cG_Renamed_Field = 1; GameScr.select = row; GameScr.gI().UpdateSoftKeys(); });
+				Harness.Run(() => CCanvas.curScr.center.Perform());
+				Pick(110811);
+				Assert.Equal(4, Harness.Run(() => GameScr.gI().em[1].info.useType));
+				Harness.Run(() => GameScr.gI().ClearState());
+
+				// the client kills the other (fight mode 3, "Cừu sát")
+				WalkTo(220);
+				Harness.Run(() => GameScr.gI().b(1100065, null));
+				Pick(11000653);
+				Harness.Until(() => Me.aU2 == 3, 5, "fight mode 3");
+				TapAt(other.x, other.y);
+				OpenPlayerMenu();
+				Pick(110394);
+				Harness.Until(() => Me.bj2 == otherId, 5, "the foe (69)");
+				for (int i = 0; i < 40 && Harness.Run(() => other.hp > 0); i++)
+				{
+					Fire();
+					Harness.Frames(6);
+				}
+				two.WaitFor(-11);
+				Harness.Until(() => other.state == 14, 5, "the other lying dead");
+				// key 2 chooses the revive skill (the dead one is no longer targeted); with the dead
+				// player targeted, fire opens the menu with the revive entry (110395): -30/-79
+				Assert.Null(Harness.Run(() => Me.actChar));
+				Harness.Key('2');
+				Assert.True(Harness.Run(() => Me.actSkill.info.useType == 4));
+				TapAt(other.x, other.y);
+				OpenPlayerMenu();
+				Pick(110395);
+				two.WaitFor(-10);
+				Harness.Until(() => other.state == 1 && other.hp > 0, 5, "the other revived (-30/-110)");
+			}
+		}
 	}
 }

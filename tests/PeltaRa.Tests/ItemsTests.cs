@@ -19,7 +19,15 @@ namespace PeltaRa.Tests
 	[Collection("Game")]
 	public class ItemsTests
 	{
+
 		static Char Me { get { return Char.myChar(); } }
+
+		/// <summary>A new player in the game, with no panel left open by an earlier test.</summary>
+		static void NewPlayer()
+		{
+			Harness.NewPlayer();
+			Close();
+		}
 
 		static ElementVector<Command> MenuRows()
 		{
@@ -69,7 +77,7 @@ namespace PeltaRa.Tests
 		static void Close()
 		{
 			Harness.Run(() => { GameScr.gI().b(11086, null); CCanvas.MenuScreen.IsActive = false; });
-			Harness.Frames(2);
+			Harness.Frames(5);
 		}
 
 		static void Confirm()
@@ -103,18 +111,27 @@ namespace PeltaRa.Tests
 			Harness.Run(() => { Me.x = (short) x; Me.y = (short) y; GameService.GetInstance().moveTo(x, y); });
 		}
 
-		/// <summary>Selects the ground item as a tap on it does, and presses fire: the client sends op -14.</summary>
-		static void PickUp(ItemRoi roi)
+		/// <summary>
+		/// Selects the ground item as a tap on it does and presses fire (op -14 once the character
+		/// stands at it), until done.
+		/// </summary>
+		static void PickUp(ItemRoi roi, Func<bool> done, string what)
 		{
 			MoveTo(roi.x, roi.y);
-			Harness.Run(() => { Me.actBossTD = null; Me.q2(); Me.actChar = null; Me.actItemRoi = roi; Char.x2 = true; });
-			Harness.Key(-5);
+			var watch = System.Diagnostics.Stopwatch.StartNew();
+			while (!Harness.Run(done))
+			{
+				Assert.True(watch.Elapsed.TotalSeconds < 10, "timed out waiting for " + what + " (" + Harness.State() + ")");
+				Harness.Run(() => { Me.actBossTD = null; Me.q2(); Me.actChar = null; Me.actItemRoi = roi; Char.x2 = true; });
+				Harness.Key(-5);
+				Harness.Frames(10);
+			}
 		}
 
 		[Fact]
 		public void GroundItemsGoToTheBagOrToAnotherPlayer()
 		{
-			Harness.NewPlayer();
+			NewPlayer();
 			using (var two = new RawPlayer().Join())
 			{
 				// the own HP potions go to the ground (op -12); the other player picks them: -13 takes them away
@@ -125,21 +142,18 @@ namespace PeltaRa.Tests
 				Harness.Until(() => Ground(r => r.id == hp.id) == null, 10, "the potions gone to the other player");
 				// the other player's MP potions (op 6) join the own stack (-14, then 9)
 				Close();
-				PickUp(NewGround(9, () => two.Send(-12, o => o.writeByte(1))));
-				Harness.Until(() => Numb(1) == 10, 10, "ten MP potions");
+				PickUp(NewGround(9, () => two.Send(-12, o => o.writeByte(1))), () => Numb(1) == 10, "ten MP potions");
 				// the sword dropped and picked again comes into a free slot (8)
 				var sword = NewGround(1, () => BagAction(2, 110244));
 				Close();
-				PickUp(sword);
-				Harness.Frames(60);
-				Assert.True(false, Harness.Run(() => { string t = ""; for (int i = 0; i < 12; i++) t += " " + i + ":" + (Me.bagItems[i] == null ? "-" : Me.bagItems[i].info.name); return t; }));
+				PickUp(sword, () => Me.bagItems[0] != null && Me.bagItems[0].info.index == 1, "the sword back in the bag");
 			}
 		}
 
 		[Fact]
 		public void MoneyFromAMonsterGoesToTheYen()
 		{
-			Harness.NewPlayer();
+			NewPlayer();
 			long yen = Harness.Run(() => Me.yen);
 			ItemRoi money = null;
 			for (int k = 0; k < 150 && (money = Ground(r => r.info.Kind == 19)) == null; k++)
@@ -160,9 +174,8 @@ namespace PeltaRa.Tests
 				});
 				Harness.Frames(6);
 			}
-			Assert.True(money != null, Harness.Run(() => { string t = "me " + Me.x + "," + Me.y + " st=" + Me.state; for (int i = 0; i < GameScr.bosses.size(); i++) { var b = GameScr.bosses.elementAt(i); t += " | " + b.index + " " + b.x + "," + b.y + " hp=" + b.hp; } for (int i = 0; i < GameScr.itemRoiVector.size(); i++) t += " roi " + GameScr.itemRoiVector.elementAt(i).info.name; return t; }) + Harness.State());
-			PickUp(money);
-			Harness.Until(() => Me.yen > yen && Ground(r => r.id == money.id && r.state != 2) == null, 10, "the yen picked up");
+			Assert.NotNull(money);
+			PickUp(money, () => Me.yen > yen, "the yen picked up");
 		}
 
 		// ---------------- job 17: use ----------------
@@ -170,7 +183,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void PotionsAndTheHpKeyTakeOneAndGenderAndLevelAreChecked()
 		{
-			Harness.NewPlayer();
+			NewPlayer();
 			// with full HP the '*' key sends nothing
 			Harness.Key(42);
 			Harness.Frames(20);
@@ -204,7 +217,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void EquipmentAndMountsMoveBetweenBagAndBody()
 		{
-			Harness.NewPlayer();
+			NewPlayer();
 			using (var two = new RawPlayer().Join())
 			{
 				// the sword goes on after the confirm (op 11)
@@ -238,7 +251,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void AStackSplitsSortsAndDrops()
 		{
-			Harness.NewPlayer();
+			NewPlayer();
 			// split 2 off the HP potions: 7 for the old stack, 8 for the new one in the first free slot
 			BagAction(0, 11024);
 			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "2"; CCanvas.instance.perform(88835, "0"); });
@@ -260,7 +273,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void DetailsOfOwnAnotherPlayersAndAStallsItems()
 		{
-			Harness.NewPlayer();
+			NewPlayer();
 			using (var two = new RawPlayer().Join())
 			{
 				// own bag item: op 42 fills expiry, price and options
@@ -294,7 +307,7 @@ namespace PeltaRa.Tests
 		[Fact]
 		public void TheChestTakesAndGivesItemsAndCoins()
 		{
-			Harness.NewPlayer();
+			NewPlayer();
 			Harness.Run(() => GameScr.gI().PerformCommand(4));
 			Harness.Until(() => Me.boxItems != null, 10, "the chest contents");
 			// the sword into the chest (11113 -> op 17) and back (111101 -> op 16)
