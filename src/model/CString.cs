@@ -99,8 +99,8 @@ namespace model
 			D = Lang("Đóng", "Close");
 			E = Lang("Xem", "View");
 			T = Lang("Chọn", "Select");
-			ap = Lang("Có", "Yes");
-			aq = Lang("Không", "No");
+			ap = Lang("Mua", "Buy");
+			aq = Lang("Mua nhiều", "Buy several");
 			ae = Lang("Đồng ý", "Accept");
 			ar = Lang("Hủy", "Cancel");
 			au = Lang("OK", "OK");

@@ -13,8 +13,21 @@ namespace PeltaRa.Tests
 {
 	/// <summary>Jobs 30-36: points, skill points, own panels, another player's info, NPCs, quests, server lists.</summary>
 	[Collection("Game")]
-	public class CharacterTests
+	public class CharacterTests : IDisposable
 	{
+		/// <summary>Leaves no menu, dialog, panel or target behind for the next test.</summary>
+		public void Dispose()
+		{
+			Harness.Run(() =>
+			{
+				CCanvas.MenuScreen.IsActive = false;
+				CCanvas.ActiveDialog = null;
+				if (CCanvas.curScr is GameScr) GameScr.gI().ClearState();
+				Char.myChar().actNPC = null; Char.myChar().actBossTD = null; Char.myChar().actChar = null;
+			});
+			Harness.Frames(2);
+		}
+
 		// ---------------- helpers: the menus, dialogs and NPCs as a user meets them ----------------
 
 		static ElementVector<Command> Menu()
@@ -96,7 +109,7 @@ namespace PeltaRa.Tests
 			if (pos[0] < 10 || pos[0] > 310)
 			{
 				// off screen: walk there first with the focus on it
-				Harness.Run(() => { Char.myChar().actNPC = Npc(tpl); });
+				Harness.Run(() => { Char.myChar().actBossTD = null; Char.myChar().actChar = null; Char.myChar().actNPC = Npc(tpl); });
 				Harness.Key(-5);
 				Harness.Until(() => Char.myChar().myMove == null, 30, "the walk to the NPC");
 				pos = Harness.Run(() => new[] { Npc(tpl).x - GameScr.CameraX, Npc(tpl).y - GameScr.CameraY - 10 });
@@ -109,7 +122,7 @@ namespace PeltaRa.Tests
 				Harness.Until(() => Char.myChar().myMove == null, 30, "the walk to the NPC");
 			}
 			Harness.Key(-5);
-			Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "the menu of NPC " + tpl + Harness.Run(() => " me " + Char.myChar().x + " st " + Char.myChar().state + " npc " + Npc(tpl).x + " act " + (Char.myChar().actNPC == null ? "-" : "" + Char.myChar().actNPC.myInfo.id) + " boss " + (Char.myChar().actBossTD != null) + " mv " + (Char.myChar().myMove != null) + " bD2 " + Char.myChar().bD2));
+			Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "the menu of NPC " + tpl);
 		}
 
 		/// <summary>Main quest 0 through its NPCs: take it at the chief, meet Ong Do, report: level 2, 5 points, 1 skill point.</summary>

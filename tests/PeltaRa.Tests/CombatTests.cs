@@ -32,7 +32,7 @@ namespace PeltaRa.Tests
 		{
 			int key = Harness.Run(() => Me.x < x) ? -4 : -3;
 			Harness.Run(() => Call("onKeyPressed", key));
-			Harness.Until(() => Math.Abs(Me.x - x) < 16, 20, "the player at x " + x + " (at " + Harness.Run(() => Me.x + ", state " + Me.state + " menu " + CCanvas.MenuScreen.IsActive + " chateff " + (effect.ChatEff.instance != null) + " list " + GameScr.HasTarget + " auto " + Me.bD2 + " bJ2 " + (Me.bJ2 != null) + " w2 " + Char.w2) + ")");
+			Harness.Until(() => Math.Abs(Me.x - x) < 16, 20, "the player at x " + x);
 			Harness.Run(() => Call("onKeyReleased", key));
 			Harness.Until(() => Me.state == 1, 5, "the player standing");
 		}
@@ -232,7 +232,7 @@ namespace PeltaRa.Tests
 			WalkTo(770);
 			var mob = Living(0);
 			Harness.Key(-7);
-			Assert.True(Harness.Run(() => Me.actBossTD == mob), "the first monster focused (right key " + Harness.Run(() => CCanvas.curScr.right == null ? "none" : CCanvas.curScr.right.ActionId + ", camera " + GameScr.CameraX + ", x " + Me.x) + ")");
+			Assert.True(Harness.Run(() => Me.actBossTD == mob), "the first monster focused");
 			int hpMax = Harness.Run(() => mob.hpmax);
 			// out of range: the first fire walks up to the monster
 			Fire();
