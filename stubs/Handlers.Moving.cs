@@ -39,12 +39,12 @@ namespace StubServer
 		{
 			var way = s.Map.Ways.FirstOrDefault(w => Inside(s, w, near));
 			MapI dest;
-			if (way == null || !World.Maps.TryGetValue(way.To, out dest))
+			if (way == null) { s.Say("Khong co loi ra o day."); return; }
+			if (!World.Maps.TryGetValue(way.To, out dest))
 			{
-				var back = way ?? s.Map.Ways.OrderBy(w => Math.Abs((w.L + w.R) / 2 - s.Me.X)).First();
-				s.Me.X = back.L < 100 ? back.R + 40 : back.L - 40;
+				s.Me.X = way.L < 100 ? way.R + 40 : way.L - 40;
 				s.Send(new W(52).S(s.Me.X).S(s.Me.Y));
-				s.Say(way == null ? "Khong co loi ra o day." : "Duong toi ban do " + way.To + " chua mo.");
+				s.Say("Duong toi ban do " + way.To + " chua mo.");
 				return;
 			}
 			var entry = dest.Ways.First(w => w.To == s.Map.Id);
