@@ -18,7 +18,7 @@ namespace StubServer
 		}
 
 		// Char.readParam (player/Char.cs): i hpmax, i mpmax, b speed; the replies below start with it.
-		static W Param(W w, Ch c) { return w.I(c.HpMax).I(c.MpMax).B(4); }
+		static W Param(W w, Ch c) { return w.I(c.HpMax).I(c.MpMax).B(c.Speed); }
 
 		// -30/-109 b stat, s amount: the stat row (0 attack, 1 defence, 2 HP, 3 MP) grows by the
 		// amount, paid from the unspent potential points. Reply -30/-109 (MessageHandler.4.cs):

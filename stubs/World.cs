@@ -52,7 +52,7 @@ namespace StubServer
 	public static class World
 	{
 		public static readonly object Lock = new object();
-		public const int DataVer = 4, MapVer = 3, SkillVer = 4, ItemVer = 4;
+		public const int DataVer = 5, MapVer = 4, SkillVer = 4, ItemVer = 4;
 		public static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
 		public static readonly List<Session> Online = new List<Session>();
 		public static readonly Dictionary<int, MapI> Maps = new Dictionary<int, MapI>();
@@ -122,7 +122,7 @@ namespace StubServer
 			var c1 = new ClassT { Name = "Truong Kiem" }; Info(c1, 1, "Chem gio", 1, 5, 60, 30, 12, 0, 10, 11, 12); Info(c1, 2, "Kien cuong", 0, 0, 0, 0, 3, 1, 20, 21, 22); Classes.Add(c1);
 			var c2 = new ClassT { Name = "Truong Tieu" }; Info(c2, 3, "Phi tieu", 1, 5, 150, 40, 10, 0, 30, 31, 32); Info(c2, 4, "Than toc", 0, 0, 0, 0, 20, 2, 40, 41, 42); Classes.Add(c2);
 			AddMap(8, "Lang Tre", 1, new[] { 7, 9 }, new[] { 0, 1, 2, 3 }, new[] { 0, 0, 0 });
-			Maps[8].Npcs.Add(new NpcI { Tpl = 4, X = 680, Y = Maps[8].GroundY });   // Ong Do, Ba Tin (Handlers.Character.cs)
+			Maps[8].Npcs.Add(new NpcI { Tpl = 4, X = 120, Y = Maps[8].GroundY });   // Ong Do, Ba Tin (Handlers.Character.cs)
 			Maps[8].Npcs.Add(new NpcI { Tpl = 5, X = 825, Y = Maps[8].GroundY });
 			AddMap(9, "Rung Thong", 2, new[] { 8, 10 }, new int[0], new[] { 1, 1, 1, 2, 2 });
 			AddMap(10, "Nui Da", 3, new[] { 9, 11 }, new[] { 3 }, new[] { 3, 3, 1, 1 });

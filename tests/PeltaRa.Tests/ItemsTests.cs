@@ -29,6 +29,13 @@ namespace PeltaRa.Tests
 			Close();
 		}
 
+		/// <summary>Leaves the game screen as a new player finds it: no dialog, no panel.</summary>
+		static void End()
+		{
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+			Close();
+		}
+
 		static ElementVector<Command> MenuRows()
 		{
 			return (ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
@@ -148,6 +155,7 @@ namespace PeltaRa.Tests
 				Close();
 				PickUp(sword, () => Me.bagItems[0] != null && Me.bagItems[0].info.index == 1, "the sword back in the bag");
 			}
+			End();
 		}
 
 		[Fact]
@@ -176,6 +184,7 @@ namespace PeltaRa.Tests
 			}
 			Assert.NotNull(money);
 			PickUp(money, () => Me.yen > yen, "the yen picked up");
+			End();
 		}
 
 		// ---------------- job 17: use ----------------
@@ -210,6 +219,7 @@ namespace PeltaRa.Tests
 			Harness.Run(() => { CCanvas.ActiveDialog = null; });
 			Harness.Frames(20);
 			Assert.True(Harness.Run(() => Me.bagItems[8] != null && Me.bagItems[9] != null && Me.itemBodys[1] == null));
+			End();
 		}
 
 		// ---------------- job 18: equip, unequip, mount ----------------
@@ -244,6 +254,7 @@ namespace PeltaRa.Tests
 				Harness.Run(() => GameScr.gI().left.Perform());
 				Harness.Until(() => Me.am2[4] == null && Me.thuCuoi == null && Me.bagItems[4] != null && Me.bagItems[4].info.index == 14, 10, "the mount in the bag");
 			}
+			End();
 		}
 
 		// ---------------- job 19: drop, sort, split ----------------
@@ -266,6 +277,7 @@ namespace PeltaRa.Tests
 			Harness.Until(() => Me.bagItems[1] == null, 10, "the MP potions dropped");
 			BagAction(0, 110221);
 			Harness.Until(() => Numb(9) == 2 && Me.bagItems[10] == null && Me.bagItems[1] != null, 10, "the sorted bag");
+			End();
 		}
 
 		// ---------------- job 20: item details ----------------
@@ -291,15 +303,18 @@ namespace PeltaRa.Tests
 				// a stall's item: the second player puts its sword up (op 102), the list comes with 103, the details with 104
 				two.Send(102, o => { o.writeByte(2); o.writeInt(300); });
 				two.WaitFor(102);
-				for (int tab = 0; tab < 4 && Harness.Run(() => GameScr.aE_Renamed_Field == null || GameScr.aE_Renamed_Field.Length == 0); tab++)
+				int k = -1;
+				for (int tab = 0; tab < 4 && k < 0; tab++)
 				{
 					Harness.Run(() => { GameScr.aE_Renamed_Field = null; GameService.GetInstance().SendThreeBytesOp29(28, 0, tab); });
-					Harness.Frames(30);
+					Harness.Until(() => GameScr.aE_Renamed_Field != null, 10, "the stall list");
+					k = Harness.Run(() => Array.FindIndex(GameScr.aE_Renamed_Field, x => x.Label == two.Name));
 				}
-				Harness.Until(() => GameScr.aE_Renamed_Field != null && GameScr.aE_Renamed_Field.Length == 1, 10, "the stall list");
-				Harness.Run(() => GameScr.gI().b(11104, GameScr.aE_Renamed_Field[0].Stored));
-				Harness.Until(() => GameScr.aE_Renamed_Field[0].Stored.SellYen == 37 && GameScr.aE_Renamed_Field[0].Stored.Options != null, 10, "the stall item's details");
+				Assert.True(k >= 0, "the second player's stall is listed");
+				Harness.Run(() => GameScr.gI().b(11104, GameScr.aE_Renamed_Field[k].Stored));
+				Harness.Until(() => GameScr.aE_Renamed_Field[k].Stored.SellYen == 37 && GameScr.aE_Renamed_Field[k].Stored.Options != null, 10, "the stall item's details");
 			}
+			End();
 		}
 
 		// ---------------- job 21: storage chest ----------------
@@ -327,6 +342,7 @@ namespace PeltaRa.Tests
 			// more than the chest holds is refused by the client
 			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "500"; GameScr.gI().b(11043, null); });
 			Assert.Contains(CString.eM, Harness.DialogText());
+			End();
 		}
 	}
 }
