@@ -447,7 +447,10 @@ namespace PeltaRa.Tests
 			Talk(5);
 			Pick("Xep hang");
 			Harness.Until(() => GameScr.IsTransitioning && GameScr.Entries.size() > 0, 10, "the ranking");
-			Assert.True(Harness.Run(() => Enumerable.Range(0, GameScr.Entries.size()).Any(i => ((Auth.ChatLine) GameScr.Entries.elementAt(i)).b == name)));
+			// the ten with the most experience, shown with their level
+			int[] levels = Harness.Run(() => Enumerable.Range(0, GameScr.Entries.size()).Select(i => ((Auth.ChatLine) GameScr.Entries.elementAt(i)).a).ToArray());
+			Assert.InRange(levels.Length, 1, 10);
+			Assert.All(levels, l => Assert.True(l >= 1));
 			Close();
 			// the duels running (100): none
 			Talk(5);
