@@ -57,15 +57,11 @@ namespace StubServer
 			// combat
 			InGame(41, Plain, (s, r) => { int info = r.S(); int id = s.Me.Skills.FirstOrDefault(k => World.Skills[k].Info == info); if (World.Skills[id].Info == info) s.Me.ActSkill = id; });
 			InGame(60, Plain, (s, r) => { var l = new List<int>(); while (r.Left > 0) l.Add(r.UB()); Attack(s, l, 60); });
-			InGame(4, Plain, (s, r) => AttackMixed(s, r, 4));
-			InGame(73, Plain, (s, r) => AttackMixed(s, r, 73));
 			InGame(-9, Plain, (s, r) => Revive(s, true));
 			InGame(-10, Plain, (s, r) => Revive(s, false));
 			// items
 			InGame(-14, Plain, PickUp);
 			InGame(-12, Plain, Drop);
-			InGame(11, Plain, UseItem);
-			InGame(15, Plain, Unequip);
 			InGame(-30, -107, (s, r) => { Compact(s.Me.Bag); s.Send(new W(-30, -107)); });
 			InGame(-30, -106, (s, r) => { Compact(s.Me.Box); s.Send(new W(-30, -106)); });
 			InGame(-30, -105, (s, r) => { int n = r.I(); if (n <= 0 || n > s.Me.Xu) { s.Say("Khong du xu."); return; } s.Me.Xu -= n; s.Me.BoxXu += n; s.Send(new W(-30, -105).I(n)); });
@@ -83,7 +79,6 @@ namespace StubServer
 			InGame(44, Plain, TradeAccept);
 			InGame(56, Plain, (s, r) => { foreach (int id in s.TradeAsks) { var o = World.FindOnline(id); if (o != null) o.Say(s.Me.Name + " tu choi giao dich."); } s.TradeAsks.Clear(); });
 			InGame(45, Plain, TradeOffer);
-			InGame(46, Plain, TradeConfirm);
 			InGame(57, Plain, (s, r) => { if (s.Trade != null) EndTrade(s.Trade, true); });
 			// chat
 			InGame(-21, Plain, (s, r) => { var m = new W(-21).U(s.Me.Name).U(r.U()); foreach (var o in World.Online.ToList()) if (o.Me != null) o.Send(m); });
@@ -91,18 +86,13 @@ namespace StubServer
 			InGame(-22, Plain, (s, r) => { string to = r.U(), t = r.U(); var o = World.FindOnline(to); if (o == null) s.Say(to + " khong truc tuyen."); else o.Send(new W(-22).U(s.Me.Name).U(t)); });
 			// party
 			InGame(79, Plain, PartyInvite);
-			InGame(80, Plain, PartyAccept);
 			InGame(81, Plain, (s, r) => { int id = r.I(); s.Invites.Remove(id); var o = World.FindOnline(id); if (o != null) o.Say(s.Me.Name + " tu choi vao nhom."); });
-			InGame(83, Plain, (s, r) => LeaveParty(s));
 			InGame(23, Plain, AskJoin);
-			InGame(24, Plain, AcceptJoin);
 			InGame(-30, -77, (s, r) => { var w = new W(-30, -77); foreach (var o in s.Map.Players) if (o.Party != null && o.Party.Members[0] == o) w.B(o.Me.Cls).B(o.Me.Level).U(o.Me.Name).B(o.Party.Members.Count); s.Send(w); });
 			InGame(-30, -87, (s, r) => { int i = r.B(); var p = s.Party; if (p == null || p.Members[0] != s || i <= 0 || i >= p.Members.Count) return; var t = p.Members[i]; p.Members[i] = p.Members[0]; p.Members[0] = t; foreach (var m in p.Members) m.Send(new W(-30, -87).B(i)); });
-			InGame(-30, -86, (s, r) => { int i = r.B(); var p = s.Party; if (p == null || p.Members[0] != s || i <= 0 || i >= p.Members.Count) return; var k = p.Members[i]; p.Members.RemoveAt(i); k.Party = null; k.Send(new W(-30, -86)); if (p.Members.Count == 1) { s.Party = null; s.Send(new W(83)); } else PartyList(p); });
 			// duel (65 ask, 66 accept) and attacks on characters (61, and the char part of 4/73)
 			InGame(65, Plain, (s, r) => { int id = r.I(); var o = s.Map.Players.FirstOrDefault(p => p.Me.Id == id); if (o == null || o == s || o.Duel != null || s.Duel != null) { s.Say("Khong the thach dau luc nay."); return; } o.DuelAsks.Add(s.Me.Id); o.Send(new W(65).I(s.Me.Id)); });
 			InGame(66, Plain, (s, r) => { int id = r.I(); var o = s.Map.Players.FirstOrDefault(p => p.Me.Id == id); if (!s.DuelAsks.Remove(id) || o == null || o.Duel != null || s.Duel != null) { s.Say("Loi thach dau da het han."); return; } o.Duel = s; s.Duel = o; s.ToMap(new W(66).I(o.Me.Id).I(s.Me.Id)); });
-			InGame(61, Plain, (s, r) => { var l = new List<int>(); while (r.Left >= 4) l.Add(r.I()); HitChars(s, l); });
 			InGame(93, Plain, ViewInfo);
 			// friends
 			InGame(59, Plain, AddFriend);
@@ -112,9 +102,8 @@ namespace StubServer
 		}
 
 		// ---------------- account ----------------
-		// Login: a wrong password gets -26 and no list. The client has no reachable register form
-		// (LoginScr/AccountData missing, the register senders have no caller), so the first login
-		// of an unknown name creates that account.
+		// Login: a wrong password gets -26 and no list; the first login of an unknown name creates
+		// that account, so a new user can play without the register forms.
 		static void Login(Session s, R r)
 		{
 			string user = r.U().Trim(), pass = r.U();
@@ -219,16 +208,6 @@ namespace StubServer
 
 		// ---------------- combat ----------------
 		static SkillT ActSkill(Ch c) { SkillT k; return World.Skills.TryGetValue(c.ActSkill, out k) && c.Skills.Contains(c.ActSkill) ? k : World.Skills[c.Skills[0]]; }
-
-		static void AttackMixed(Session s, R r, int cmd)
-		{
-			int n = r.B(); var l = new List<int>();
-			for (int i = 0; i < n; i++) l.Add(r.B() & 0xFF);
-			var ids = new List<int>();
-			while (r.Left >= 4) ids.Add(r.I());
-			Attack(s, l, cmd);
-			HitChars(s, ids);
-		}
 
 		// Characters can be hit only by their duel opponent; the duel ends when one drops to 1 HP.
 		static void HitChars(Session s, List<int> ids)
@@ -401,43 +380,6 @@ namespace StubServer
 			s.ToOthers(new W(6).S(g.Id).S(g.Tpl).S(g.X).S(g.Y));
 		}
 
-		static void UseItem(Session s, R r)
-		{
-			int i = r.B(); var c = s.Me;
-			if (i < 0 || i >= c.Bag.Length || c.Bag[i] == null) return;
-			var it = c.Bag[i]; var t = it.T;
-			if (c.Level < t.Lv) { s.Say("Can dat cap " + t.Lv + "."); return; }
-			if (t.Kind == 16 || t.Kind == 17)
-			{
-				if (c.Hp <= 0) return;
-				if (--it.Qty <= 0) c.Bag[i] = null;
-				s.Send(new W(18).B(i).S(1));
-				if (t.Kind == 16) { c.Hp = Math.Min(c.HpMax, c.Hp + t.Hp); s.Send(new W(-30, -122).I(c.Hp)); s.ToOthers(new W(-30, -119).I(c.Id).I(c.Hp).I(c.HpMax)); }
-				else { c.Mp = Math.Min(c.MpMax, c.Mp + t.Mp); s.Send(new W(-30, -121).I(c.Mp)); }
-				return;
-			}
-			if (t.Kind <= 15)
-			{
-				c.Bag[i] = c.Body[t.Kind];
-				c.Body[t.Kind] = it;
-				c.Hp = Math.Min(c.Hp, c.HpMax);
-				Restyled(s);
-				return;
-			}
-			s.Say("Khong the dung vat pham nay.");
-		}
-
-		static void Unequip(Session s, R r)
-		{
-			int k = r.B(); var c = s.Me;
-			if (k < 0 || k >= 16 || c.Body[k] == null) return;
-			int i = Array.IndexOf(c.Bag, null);
-			if (i < 0) { s.Say("Hanh trang da day."); return; }
-			c.Bag[i] = c.Body[k]; c.Body[k] = null;
-			c.Hp = Math.Min(c.Hp, c.HpMax);
-			Restyled(s);
-		}
-
 		// Full own refresh (-30/115) after equipment changes, and the new look to the others (116).
 		static void Restyled(Session s)
 		{
@@ -581,24 +523,6 @@ namespace StubServer
 			(a ? t.B : t.A).Send(w);
 		}
 
-		static void TradeConfirm(Session s, R r)
-		{
-			var t = s.Trade; if (t == null || !t.OfferA || !t.OfferB) return;
-			if (t.A == s) t.OkA = true; else t.OkB = true;
-			(t.A == s ? t.B : t.A).Send(new W(46));
-			if (!t.OkA || !t.OkB) return;
-			Ch a = t.A.Me, b = t.B.Me;
-			var ga = t.ItemsA.Select(i => a.Bag[i]).ToList(); var gb = t.ItemsB.Select(i => b.Bag[i]).ToList();
-			if (a.Bag.Count(x => x == null) + ga.Count < gb.Count || b.Bag.Count(x => x == null) + gb.Count < ga.Count || a.Xu < t.XuA || b.Xu < t.XuB)
-			{ t.A.Say("Giao dich that bai: khong du cho hoac tien."); t.B.Say("Giao dich that bai: khong du cho hoac tien."); EndTrade(t, true); return; }
-			foreach (int i in t.ItemsA) { a.Bag[i] = null; t.A.SlotMsg(i); }
-			foreach (int i in t.ItemsB) { b.Bag[i] = null; t.B.SlotMsg(i); }
-			Give(t.A, gb); Give(t.B, ga);
-			a.Xu += t.XuB - t.XuA; b.Xu += t.XuA - t.XuB;
-			t.A.Send(new W(58).I(a.Xu)); t.B.Send(new W(58).I(b.Xu));
-			EndTrade(t, false);
-		}
-
 		static void Give(Session s, List<Slot> items)
 		{
 			foreach (var it in items) { int i = Array.IndexOf(s.Me.Bag, null); s.Me.Bag[i] = it; s.SlotMsg(i); }
@@ -621,18 +545,6 @@ namespace StubServer
 			o.Send(new W(79).I(s.Me.Id).U(s.Me.Name));
 		}
 
-		static void PartyAccept(Session s, R r)
-		{
-			int id = r.I();
-			var o = World.FindOnline(id);
-			if (!s.Invites.Remove(id) || o == null) { s.Say("Loi moi da het han."); return; }
-			if (s.Party != null) { s.Say("Ban da co nhom."); return; }
-			if (o.Party == null) { o.Party = new Party(); o.Party.Members.Add(o); }
-			if (o.Party.Members.Count >= 6) { s.Say("Nhom da du 6 nguoi."); return; }
-			o.Party.Members.Add(s); s.Party = o.Party;
-			PartyList(s.Party);
-		}
-
 		static void AskJoin(Session s, R r)
 		{
 			var o = World.FindOnline(r.U());
@@ -640,17 +552,6 @@ namespace StubServer
 			if (s.Party != null) { s.Say("Ban da co nhom."); return; }
 			o.JoinAsks.Add(s.Me.Id);
 			o.Send(new W(23).U(s.Me.Name));
-		}
-
-		static void AcceptJoin(Session s, R r)
-		{
-			var o = World.FindOnline(r.U());
-			if (o == null || !s.JoinAsks.Remove(o.Me.Id) || o.Party != null) { s.Say("Yeu cau da het han."); return; }
-			var p = s.Party;
-			if (p == null || p.Members[0] != s) { s.Say("Ban khong phai truong nhom."); return; }
-			if (p.Members.Count >= 6) { s.Say("Nhom da du 6 nguoi."); return; }
-			p.Members.Add(o); o.Party = p;
-			PartyList(p);
 		}
 
 		static void PartyList(Party p)
