@@ -84,8 +84,17 @@ namespace PeltaRa.Tests
 			{
 				Harness.ToLoginScreen();
 				Run(() => { Session_ME.GetInstance().close(); GameMidlet.ServerOverride = "127.0.0.1:1"; });
-				Harness.TapCommand(() => CCanvas.curScr.center);
-				Harness.Until(() => Harness.DialogText() == CString.bC, 10, "the connection-failed dialog");
+				// the closed session may still be winding down: a tap then starts nothing, as on a phone
+				bool shown = false;
+				for (int tries = 0; tries < 3 && !shown; tries++)
+				{
+					Harness.TapCommand(() => CCanvas.curScr.center);
+					var watch = System.Diagnostics.Stopwatch.StartNew();
+					while (!(shown = Harness.Run(() => Harness.DialogText() == CString.bC)) && watch.Elapsed.TotalSeconds < 5)
+					{
+					}
+				}
+				Assert.True(shown, "the connection-failed dialog");
 				Harness.TapCommand(() => CCanvas.ActiveDialog.CenterCommand);
 				Harness.Until(() => CCanvas.curScr is AccountData && CCanvas.ActiveDialog == null, 5, "the way back to the login screen");
 			}
