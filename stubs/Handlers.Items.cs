@@ -10,6 +10,7 @@
 //   108 b mount slot, b bag index                             (Char.b(Message))
 //   -30/-124 the stat block after an unequip (readParam, exp, points)
 //   42 / 94 / 104 the item details (MessageHandler.5 requestItemInfo, MessageHandler ReadItemBodyInfo / ReadEquippedItemInfo)
+//   -30/-102 b bag index, s skill id: a skill book teaches its skill
 //   -30/-54 the five mount slots, -30/-69 / -30/-68 the ridden mount (own / another player's)
 using System;
 using System.Linq;
@@ -89,6 +90,17 @@ namespace StubServer
 				s.ToMap(Mounts(s));
 				s.SlotMsg(i);
 				if (k == 4) Ride(s);
+				return;
+			}
+			// a skill book teaches its skill of the own class at level 1: -30/-102 b bag index, s skill id
+			var book = World.Classes.SelectMany(k => k.Skills).FirstOrDefault(k => k.Book == it.Tpl);
+			if (book != null)
+			{
+				if (!World.Classes[c.Cls].Skills.Contains(book)) { s.Say("Sach nay khong danh cho truong cua ban."); return; }
+				if (c.Skills.Any(id => World.Skills[id].Info == book.Id)) { s.Say("Ban da hoc " + book.Name + "."); return; }
+				c.Bag[i] = null;
+				c.Skills.Add(book.Levels[0].Id);
+				s.Send(new W(-30, -102).B(i).S(book.Levels[0].Id));
 				return;
 			}
 			s.Say("Khong the dung vat pham nay.");

@@ -421,9 +421,10 @@ namespace StubServer
 					if (c.Cls != 0) { s.Say("Ban da vao " + World.Classes[c.Cls].Name + "."); break; }
 					if (c.Level < 2) { s.Say("Can dat cap 2 de vao truong."); break; }
 					c.Cls = sub == 1 ? 2 : 1;
-					c.Skills = World.Classes[c.Cls].Skills.Select(k => k.Levels[0].Id).ToList();
+					c.Skills = World.Classes[c.Cls].Skills.Where(k => k.Book == 0).Select(k => k.Levels[0].Id).ToList();
 					c.ActSkill = c.Skills[0];
 					s.Send(s.MeMsg(115));
+					foreach (var k in World.Classes[c.Cls].Skills.Where(k => k.Book != 0)) s.AddItem(k.Book, 1);
 					s.ToOthers(Session.PlayerMsg(116, s));
 					s.Send(new W(38).S(tpl).U("Chuc mung ban gia nhap " + World.Classes[c.Cls].Name + "!"));
 					break;

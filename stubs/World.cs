@@ -10,7 +10,8 @@ namespace StubServer
 {
 	public sealed class ItemT { public string Name, Detail; public int Kind, Lv = 1, Gender = 2, Icon, Extra, Price, Hp, Mp, Atk, Def; public bool Stack; }
 	public sealed class SkillT { public int Id, Info, Level, Req, Mp, Time, RangeX, RangeY, Dmg, Opt; }
-	public sealed class SkillInfoT { public int Id, LvMax, UseType, Icon; public string Name, Detail; public List<SkillT> Levels = new List<SkillT>(); }
+	// Book: the item template that teaches the skill (0: it comes with joining the class)
+	public sealed class SkillInfoT { public int Id, LvMax, UseType, Icon, Book; public string Name, Detail; public List<SkillT> Levels = new List<SkillT>(); }
 	public sealed class ClassT { public string Name; public List<SkillInfoT> Skills = new List<SkillInfoT>(); }
 	public sealed class MobT { public string Name; public int Hp, Lv, Exp, Atk; }
 	public sealed class NpcT { public string Name; public int Body, Head, Leg; public string[][] Menu; }
@@ -52,7 +53,7 @@ namespace StubServer
 	public static class World
 	{
 		public static readonly object Lock = new object();
-		public const int DataVer = 5, MapVer = 4, SkillVer = 4, ItemVer = 4;
+		public const int DataVer = 5, MapVer = 4, SkillVer = 5, ItemVer = 5;
 		public static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
 		public static readonly List<Session> Online = new List<Session>();
 		public static readonly Dictionary<int, MapI> Maps = new Dictionary<int, MapI>();
@@ -102,7 +103,7 @@ namespace StubServer
 		public static readonly long[] Exps = Enumerable.Range(0, 60).Select(i => 50L * i * (i + 1)).ToArray();
 		public static readonly List<ClassT> Classes = new List<ClassT>();
 		public static readonly Dictionary<int, SkillT> Skills = new Dictionary<int, SkillT>();
-		public const int QuestMob = 0, QuestCount = 5, MaMob = 219;
+		public const int QuestMob = 0, QuestCount = 5, MaMob = 219, SkillBook = 16;
 
 		static SkillInfoT Info(ClassT c, int id, string name, int useType, int mp, int rx, int ry, int dmg, int opt, params int[] ids)
 		{
@@ -119,7 +120,7 @@ namespace StubServer
 		static World()
 		{
 			var c0 = new ClassT { Name = "Chua vao truong" }; Info(c0, 0, "Danh thuong", 1, 0, 40, 30, 5, 0, 0); Classes.Add(c0);
-			var c1 = new ClassT { Name = "Truong Kiem" }; Info(c1, 1, "Chem gio", 1, 5, 60, 30, 12, 0, 10, 11, 12); Info(c1, 2, "Kien cuong", 0, 0, 0, 0, 3, 1, 20, 21, 22); Classes.Add(c1);
+			var c1 = new ClassT { Name = "Truong Kiem" }; Info(c1, 1, "Chem gio", 1, 5, 60, 30, 12, 0, 10, 11, 12); Info(c1, 2, "Kien cuong", 0, 0, 0, 0, 3, 1, 20, 21, 22); Info(c1, 6, "Kiem khi", 1, 8, 90, 30, 18, 0, 60, 61).Book = SkillBook; Classes.Add(c1);
 			var c2 = new ClassT { Name = "Truong Tieu" }; Info(c2, 3, "Phi tieu", 1, 5, 150, 40, 10, 0, 30, 31, 32); Info(c2, 4, "Than toc", 0, 0, 0, 0, 20, 2, 40, 41, 42); Classes.Add(c2);
 			AddMap(8, "Lang Tre", 1, new[] { 7, 9 }, new[] { 0, 1, 2, 3 }, new[] { 0, 0, 0 });
 			Maps[8].Npcs.Add(new NpcI { Tpl = 4, X = 120, Y = Maps[8].GroundY });   // Ong Do, Ba Tin (Handlers.Character.cs)
@@ -131,6 +132,7 @@ namespace StubServer
 			Items[35] = new ItemT { Name = "Giay dich chuyen", Kind = 20, Price = 50, Stack = true };
 			Items[37] = new ItemT { Name = "Giay dich chuyen vinh vien", Kind = 20, Price = 500 };
 			Items[279] = new ItemT { Name = "Phu tim ban", Kind = 20, Price = 100, Stack = true };
+			Items[SkillBook] = new ItemT { Name = "Sach Kiem khi", Kind = 20, Price = 300 };   // used (op 11): -30/-102 (Handlers.Items.cs)
 			// the crafting and card-flip templates at the ids the client checks (Craft, Handlers.Shops.cs)
 			Items = Items.Concat(Enumerable.Range(Items.Length, Math.Max(0, 458 - Items.Length)).Select(i => new ItemT { Name = "Vat pham " + i, Kind = 20 })).ToArray();
 			Craft.Templates(Items);

@@ -244,6 +244,14 @@ namespace PeltaRa.Tests
 			Pick("Vao truong");
 			Pick("Truong Kiem");
 			Harness.Until(() => Char.myChar().mInfo.clazzId == 1 && Char.myChar().mySkills.size() == 2, 10, "the class skills");
+			// with the class comes its skill book: used from the bag it teaches the third skill (-30/-102)
+			int book = -1;
+			Harness.Until(() => (book = Array.FindIndex(Char.myChar().bagItems, it => it != null && it.info.index == 16)) >= 0, 10, "the skill book");
+			MainMenu(110001, 1100011);
+			Harness.Run(() => { GameScr.select = book; GameScr.cG_Renamed_Field = 1; GameScr.gI().b(11022, null); });
+			PickId(11026);
+			Harness.Until(() => Char.myChar().mySkills.size() == 3 && Char.myChar().bagItems[book] == null, 10, "the skill learnt from the book");
+			Close();
 			MainMenu(110001, 1100012);
 			Assert.True(Harness.Run(() => GameScr.aQ_Renamed_Field && GameScr.TabIndex == 1));
 			// down enters the tab on its first skill, which offers the upgrade
