@@ -1224,7 +1224,18 @@ namespace player
 
 		public int bL2;
 
-		public bool ak;
+		/// <summary>
+		/// The higher jump (-10 instead of -8) and the one extra jump in the air (GameScr.2/3).
+		/// No message carries it: it goes with a speed above the base 4 that readParam brings
+		/// (a ridden mount), as the fixed-speed states 10 and 11 also jump at -10.
+		/// </summary>
+		public bool ak
+		{
+			get
+			{
+				return this.speed > 4;
+			}
+		}
 
 		public bool aL2;
 

@@ -139,6 +139,27 @@ namespace PeltaRa.Tests
 				// the other player's move (op 1) moves its character here
 				two.Send(1, o => { o.writeShort(x1 + 60); o.writeShort(y0); });
 				Harness.Until(() => { Char c = GameScr.charVector.elementAt(0); return c.x == x1 + 60; }, 10, "the other player at " + (x1 + 60));
+
+				// the ridden mount (bag slot 4) brings a higher speed (11): up again near the top of
+				// the jump jumps once more, higher than the plain jump
+				Harness.Run(() => network.GameService.GetInstance().UseBagPotion(4));
+				Harness.Until(() => Char.myChar().Speed > 4, 10, "the mount's speed");
+				Harness.Run(() => Call("onKeyPressed", -1));
+				Harness.Frames(2);
+				Harness.Run(() => Call("onKeyReleased", -1));
+				Harness.Until(() => Char.myChar().state == 3 && Char.myChar().bY2 > -4, 5, "the top of the jump");
+				Harness.Run(() => Call("onKeyPressed", -1));
+				Harness.Frames(1);
+				Harness.Run(() => Call("onKeyReleased", -1));
+				Assert.Equal(1, Me(c => c.bZ2));
+				int high = y0;
+				for (int i = 0; i < 60 && Me(c => c.state) != 1; i++)
+				{
+					high = Math.Min(high, Me(c => c.y));
+					Harness.Frames(1);
+				}
+				Assert.True(high < top - 20, "the double jump reached " + high + ", the plain jump " + top);
+				Assert.Equal(y0, Me(c => c.y));
 			}
 		}
 
