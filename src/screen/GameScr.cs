@@ -1743,7 +1743,7 @@ namespace screen
                     entry.Primary = dis.readShort();
                     entry.Secondary = dis.readShort();
                     entry.Tertiary = dis.readByte();
-                    ChatBoxes[entry.Primary >= 0 && entry.Primary < count ? entry.Primary : i] = entry;
+                    ChatBoxes[entry.Primary] = entry;
                 }
             }
             catch (Exception ex)

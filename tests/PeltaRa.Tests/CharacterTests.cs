@@ -30,35 +30,15 @@ namespace PeltaRa.Tests
 
 		// ---------------- helpers: the menus, dialogs and NPCs as a user meets them ----------------
 
-		static ElementVector<Command> Menu()
-		{
-			return (ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
-		}
-
 		/// <summary>Picks the row of the open menu whose caption starts with text, as the menu does when it closes on it.</summary>
 		static void Pick(string text)
 		{
 			Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "a menu with " + text);
 			Harness.Run(() =>
 			{
-				var l = Menu();
+				var l = Harness.MenuRows();
 				int row = Enumerable.Range(0, l.size()).FirstOrDefault(i => l.elementAt(i).Caption.StartsWith(text), -1);
 				Assert.True(row >= 0, "no row " + text + " in " + string.Join(", ", Enumerable.Range(0, l.size()).Select(i => l.elementAt(i).Caption)));
-				CCanvas.MenuScreen.indexRow = row;
-				CCanvas.MenuScreen.IsActive = false;
-				l.elementAt(row).Perform();
-			});
-			Harness.Frames(2);
-		}
-
-		/// <summary>Picks the row of the open menu that runs dispatcher id.</summary>
-		static void PickId(int id)
-		{
-			Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "the menu with " + id);
-			Harness.Run(() =>
-			{
-				var l = Menu();
-				int row = Enumerable.Range(0, l.size()).First(i => l.elementAt(i).ActionId == id);
 				CCanvas.MenuScreen.indexRow = row;
 				CCanvas.MenuScreen.IsActive = false;
 				l.elementAt(row).Perform();
@@ -70,7 +50,7 @@ namespace PeltaRa.Tests
 		static void MainMenu(params int[] ids)
 		{
 			Harness.Key(-6);
-			foreach (int id in ids) PickId(id);
+			foreach (int id in ids) Harness.PickMenu(id);
 		}
 
 		/// <summary>Waits for a message box, returns its text and closes it.</summary>
@@ -249,7 +229,7 @@ namespace PeltaRa.Tests
 			Harness.Until(() => (book = Array.FindIndex(Char.myChar().bagItems, it => it != null && it.info.index == 16)) >= 0, 10, "the skill book");
 			MainMenu(110001, 1100011);
 			Harness.Run(() => { GameScr.select = book; GameScr.cG_Renamed_Field = 1; GameScr.gI().b(11022, null); });
-			PickId(11026);
+			Harness.PickMenu(11026);
 			Harness.Until(() => Char.myChar().mySkills.size() == 3 && Char.myChar().bagItems[book] == null, 10, "the skill learnt from the book");
 			Close();
 			MainMenu(110001, 1100012);
@@ -278,10 +258,10 @@ namespace PeltaRa.Tests
 			Harness.NewPlayer();
 			Assert.Equal(0, Harness.Run(() => Char.myChar().tanCong));
 			Harness.Key(-6);
-			PickId(110001);
+			Harness.PickMenu(110001);
 			for (int tab = 0; tab < 6; tab++)
 			{
-				PickId(1100011 + tab);
+				Harness.PickMenu(1100011 + tab);
 				int t = tab;
 				Assert.True(Harness.Run(() => GameScr.aQ_Renamed_Field && GameScr.TabIndex == t && GameScr.CurrentPlayer == Char.myChar()), "tab " + tab);
 				// the info tab asks op 93 for the own character: the reply fills its fighting values
@@ -305,7 +285,7 @@ namespace PeltaRa.Tests
 				Harness.Tap(pos[0], pos[1]);
 				Assert.True(Harness.Run(() => Char.myChar().actChar != null && Char.myChar().actChar.name == two.Name));
 				Harness.Key(-5);
-				PickId(110397);
+				Harness.PickMenu(110397);
 				Harness.Until(() => GameScr.aQ_Renamed_Field && GameScr.CurrentPlayer.name == two.Name && GameScr.TabIndex == 3, 10, "the info panel of " + two.Name);
 				Assert.Equal(1, Harness.Run(() => GameScr.CurrentPlayer.level));
 				// another player's panel keeps to the tabs 3 to 5: left from 3 goes to 5

@@ -71,39 +71,12 @@ namespace PeltaRa.Tests
 			});
 		}
 
-		static ElementVector<Command> MenuRows()
-		{
-			return (ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
-		}
-
-		/// <summary>Picks the row with this id in the open command menu, as the menu does on a tap.</summary>
-		static void Pick(int id)
-		{
-			Harness.Until(() => CCanvas.MenuScreen.IsActive, 5, "the menu with " + id);
-			Harness.Run(() =>
-			{
-				var rows = MenuRows();
-				for (int i = 0; i < rows.size(); i++)
-				{
-					if (rows.elementAt(i).ActionId == id)
-					{
-						CCanvas.MenuScreen.indexRow = i;
-						CCanvas.MenuScreen.IsActive = false;
-						rows.elementAt(i).Perform();
-						return;
-					}
-				}
-				Assert.Fail("no row " + id + " in the menu");
-			});
-			Harness.Frames(2);
-		}
-
 		static bool MenuHas(int id)
 		{
 			return Harness.Run(() =>
 			{
 				if (!CCanvas.MenuScreen.IsActive) return false;
-				var rows = MenuRows();
+				var rows = Harness.MenuRows();
 				for (int i = 0; i < rows.size(); i++) if (rows.elementAt(i).ActionId == id) return true;
 				return false;
 			});
@@ -321,7 +294,7 @@ namespace PeltaRa.Tests
 			Harness.Run(() => { GameScr.cG_Renamed_Field = 1; GameScr.select = 0; GameScr.gI().UpdateSoftKeys(); });
 			Assert.Equal(11081, Harness.Run(() => CCanvas.curScr.center.ActionId));
 			Harness.Run(() => CCanvas.curScr.center.Perform());
-			Pick(110812);
+			Harness.PickMenu(110812);
 			Assert.True(Harness.Run(() => GameScr.SkillList[0] == Me.mySkills.elementAt(0)));
 			Harness.Run(() => GameScr.gI().ClearState());
 			Harness.Run(() => { GameScr.SkillList = new player.Skill[5]; });
@@ -349,7 +322,7 @@ namespace PeltaRa.Tests
 				Assert.False(MenuHas(110395));
 				// the challenge (65), accepted by the other side (66): fire now hits (61) until the
 				// loser is left with 1 HP and the result comes (67, the winner first)
-				Pick(110393);
+				Harness.PickMenu(110393);
 				two.WaitFor(65, match: m => m.reader().readInt() == me);
 				two.Send(66, o => o.writeInt(me));
 				Harness.Until(() => Me.bi2 == otherId, 5, "the duel (66)");
@@ -376,15 +349,15 @@ namespace PeltaRa.Tests
 				// "Cừu sát" (68) needs fight mode 3 first: the stand-in refuses it
 				TapAt(other.x, other.y);
 				OpenPlayerMenu();
-				Pick(110394);
+				Harness.PickMenu(110394);
 				Assert.Contains("cuu sat", Said());
 				Assert.Equal(-9999, Harness.Run(() => Me.bj2));
 				// the fight mode menu (1100065): mode 3 goes out as -30/-93 and comes back as -30/-92
 				Harness.Run(() => GameScr.gI().b(1100065, null));
-				Pick(11000653);
+				Harness.PickMenu(11000653);
 				Harness.Until(() => Me.aU2 == 3, 5, "fight mode 3 (-30/-92)");
 				OpenPlayerMenu();
-				Pick(110394);
+				Harness.PickMenu(110394);
 				Harness.Until(() => Me.bj2 == otherId, 5, "the foe (69)");
 				two.WaitFor(68, match: m => m.reader().readInt() == me);
 				// the other was left with 1 HP: one hit kills it (-11 to it, 0 to the map), 70 ends it
@@ -440,12 +413,12 @@ namespace PeltaRa.Tests
 				Fire();
 				foreach (int id in new[] { 110381, 110382, 110383 }) Assert.True(MenuHas(id), "menu entry " + id);
 				// revive here (-9) costs 1 luong, which a new character lacks
-				Pick(110381);
+				Harness.PickMenu(110381);
 				Assert.Contains("luong", Said());
 				Assert.Equal(14, Harness.Run(() => Me.state));
 				// back at the map's entrance (-10): full hp (88), seen by the other player too
 				Fire();
-				Pick(110382);
+				Harness.PickMenu(110382);
 				Harness.Until(() => Me.hp == hpMax && Me.state == 1, 5, "the revive (88)");
 				two.WaitFor(88, match: m => m.reader().readInt() == me);
 				Assert.Null(Harness.Run(() => CCanvas.curScr.center));
@@ -479,18 +452,18 @@ namespace PeltaRa.Tests
 				Harness.Run(() => GameScr.gI().b(1100012, null));
 				Harness.Run(() => { GameScr.cG_Renamed_Field = 1; GameScr.select = row; GameScr.gI().UpdateSoftKeys(); });
 				Harness.Run(() => CCanvas.curScr.center.Perform());
-				Pick(110811);
+				Harness.PickMenu(110811);
 				Assert.Equal(4, Harness.Run(() => GameScr.gI().em[1].info.useType));
 				Harness.Run(() => GameScr.gI().ClearState());
 
 				// the client kills the other (fight mode 3, "Cừu sát")
 				WalkTo(220);
 				Harness.Run(() => GameScr.gI().b(1100065, null));
-				Pick(11000653);
+				Harness.PickMenu(11000653);
 				Harness.Until(() => Me.aU2 == 3, 5, "fight mode 3");
 				TapAt(other.x, other.y);
 				OpenPlayerMenu();
-				Pick(110394);
+				Harness.PickMenu(110394);
 				Harness.Until(() => Me.bj2 == otherId, 5, "the foe (69)");
 				for (int i = 0; i < 40 && Harness.Run(() => other.hp > 0); i++)
 				{
@@ -506,7 +479,7 @@ namespace PeltaRa.Tests
 				Assert.True(Harness.Run(() => Me.actSkill.info.useType == 4));
 				TapAt(other.x, other.y);
 				OpenPlayerMenu();
-				Pick(110395);
+				Harness.PickMenu(110395);
 				two.WaitFor(-10);
 				Harness.Until(() => other.state == 1 && other.hp > 0, 5, "the other revived (-30/-110)");
 			}

@@ -218,6 +218,29 @@ namespace PeltaRa.Tests
 			return "screen " + scr + ", dialog " + dlg + (LastFrameError != null ? ", last frame error " + LastFrameError.Message : "") + ", stand-in log: " + log.Replace('\n', '|') + "\nclient log: " + client;
 		}
 
+		/// <summary>The rows of the open command menu (its private list).</summary>
+		public static ElementVector<model.Command> MenuRows()
+		{
+			return (ElementVector<model.Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
+		}
+
+		/// <summary>Picks the row of the open command menu that runs dispatcher id, as the menu does when it closes on it.</summary>
+		public static void PickMenu(int id)
+		{
+			Until(() => CCanvas.MenuScreen.IsActive, 10, "the menu with " + id);
+			Run(() =>
+			{
+				var rows = MenuRows();
+				int row = 0;
+				while (row < rows.size() && rows.elementAt(row).ActionId != id) row++;
+				Assert.True(row < rows.size(), "no row " + id + " in the menu");
+				CCanvas.MenuScreen.indexRow = row;
+				CCanvas.MenuScreen.IsActive = false;
+				rows.elementAt(row).Perform();
+			});
+			Frames(2);
+		}
+
 		/// <summary>The text of the open message box (CCanvas.DialogBox), or "".</summary>
 		public static string DialogText()
 		{

@@ -36,31 +36,6 @@ namespace PeltaRa.Tests
 			Close();
 		}
 
-		static ElementVector<Command> MenuRows()
-		{
-			return (ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
-		}
-
-		/// <summary>Picks the row with this id in the open command menu, as a tap on it does.</summary>
-		static void Pick(int id)
-		{
-			Harness.Until(() => CCanvas.MenuScreen.IsActive, 5, "the menu with " + id);
-			Harness.Run(() =>
-			{
-				var rows = MenuRows();
-				for (int i = 0; i < rows.size(); i++)
-				{
-					if (rows.elementAt(i).ActionId == id)
-					{
-						CCanvas.MenuScreen.IsActive = false;
-						rows.elementAt(i).Perform();
-						return;
-					}
-				}
-				Assert.Fail("no row " + id + " in the menu");
-			});
-		}
-
 		/// <summary>Opens the own panel at a tab (menu "Bản thân") and puts the focus on a cell, as a tap does.</summary>
 		static void Focus(int tab, int cell)
 		{
@@ -77,7 +52,7 @@ namespace PeltaRa.Tests
 		{
 			Focus(0, cell);
 			Harness.Run(() => GameScr.gI().b(11022, null));
-			Pick(id);
+			Harness.PickMenu(id);
 		}
 
 		/// <summary>Closes the own panel with its right key (11086) and the menu that follows.</summary>
@@ -239,7 +214,7 @@ namespace PeltaRa.Tests
 				Harness.Run(() => GameScr.gI().UpdateSoftKeys());
 				Assert.Equal(11082, Harness.Run(() => GameScr.gI().left.ActionId));
 				Harness.Run(() => GameScr.gI().left.Perform());
-				Pick(110821);
+				Harness.PickMenu(110821);
 				Harness.Until(() => Me.itemBodys[2] == null && Me.bagItems[2] != null && Me.bagItems[2].info.index == 2, 10, "the coat in the bag");
 				Harness.Until(() => Me.hpmax == 130, 10, "hpmax without the coat");
 				// the mount goes into mount slot 4 and is ridden; the other player sees it
@@ -332,11 +307,11 @@ namespace PeltaRa.Tests
 			Harness.Until(() => Me.boxItems[0] == null && Me.bagItems[2] != null && Me.bagItems[2].info.index == 1, 10, "the sword back in the bag");
 			// 300 xu in from the bag tab's menu (11116 -> 11050 -> 11042, -30/-105), 100 out from the chest tab's (11115 -> 11049 -> 11043, -30/-104)
 			Harness.Run(() => GameScr.gI().b(11116, null));
-			Pick(11050);
+			Harness.PickMenu(11050);
 			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "300"; GameScr.gI().b(11042, null); });
 			Harness.Until(() => Me.xu == 700 && Me.xuGui == 300, 10, "the deposit");
 			Harness.Run(() => GameScr.gI().b(11115, null));
-			Pick(11049);
+			Harness.PickMenu(11049);
 			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "100"; GameScr.gI().b(11043, null); });
 			Harness.Until(() => Me.xu == 800 && Me.xuGui == 200, 10, "the withdrawal");
 			// more than the chest holds is refused by the client

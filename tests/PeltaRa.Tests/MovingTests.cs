@@ -45,7 +45,7 @@ namespace PeltaRa.Tests
 			Harness.Run(() =>
 			{
 				var menu = CCanvas.MenuScreen;
-				var list = (Library.ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+				var list = Harness.MenuRows();
 				Assert.True(menu.IsActive, "no menu open");
 				Assert.Equal(expectedId, list.elementAt(row).ActionId);
 				menu.indexRow = row;
@@ -59,7 +59,7 @@ namespace PeltaRa.Tests
 		{
 			return Harness.Run(() =>
 			{
-				var list = (Library.ElementVector<Command>) typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
+				var list = Harness.MenuRows();
 				for (int i = 0; i < list.size(); i++)
 				{
 					if (list.elementAt(i).ActionId == id) return i;

@@ -49,7 +49,7 @@ namespace PeltaRa.Tests
 			Harness.Until(() => CCanvas.MenuScreen.IsActive, 5, "the menu");
 			Harness.Run(() =>
 			{
-				var l = (ElementVector<Command>)typeof(CommandMenu).GetField("listcmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CCanvas.MenuScreen);
+				var l = Harness.MenuRows();
 				CCanvas.MenuScreen.IsActive = false;
 				l.elementAt(row).Perform();
 			});
