@@ -92,6 +92,11 @@ namespace PeltaRa.Tests
 				Harness.Run(() => { Char.myChar().actBossTD = null; Char.myChar().actChar = null; Char.myChar().actNPC = Npc(tpl); });
 				Harness.Key(-5);
 				Harness.Until(() => Char.myChar().myMove == null, 30, "the walk to the NPC");
+			}
+			// the camera follows the player smoothly: tap once the NPC stands still on the screen
+			for (int[] last = null; last == null || last[0] != pos[0] || last[1] != pos[1]; Harness.Frames(3))
+			{
+				last = pos;
 				pos = Harness.Run(() => new[] { Npc(tpl).x - GameScr.CameraX, Npc(tpl).y - GameScr.CameraY - 10 });
 			}
 			Harness.Tap(pos[0], pos[1]);

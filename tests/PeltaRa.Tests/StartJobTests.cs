@@ -84,7 +84,10 @@ namespace PeltaRa.Tests
 			{
 				Harness.ToLoginScreen();
 				Run(() => { Session_ME.GetInstance().close(); GameMidlet.ServerOverride = "127.0.0.1:1"; });
-				// the closed session may still be winding down: a tap then starts nothing, as on a phone
+				// the closed session may still be winding down (its reader returns to this screen): a
+				// tap then starts nothing, as on a phone
+				Harness.Frames(30);
+				Harness.Until(() => CCanvas.curScr is AccountData && CCanvas.ActiveDialog == null, 5, "the login screen after the close");
 				bool shown = false;
 				for (int tries = 0; tries < 3 && !shown; tries++)
 				{
@@ -94,7 +97,7 @@ namespace PeltaRa.Tests
 					{
 					}
 				}
-				Assert.True(shown, "the connection-failed dialog");
+				Assert.True(shown, "the connection-failed dialog: " + Harness.Run(() => Harness.State()));
 				Harness.TapCommand(() => CCanvas.ActiveDialog.CenterCommand);
 				Harness.Until(() => CCanvas.curScr is AccountData && CCanvas.ActiveDialog == null, 5, "the way back to the login screen");
 			}
