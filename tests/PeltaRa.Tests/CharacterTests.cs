@@ -93,12 +93,7 @@ namespace PeltaRa.Tests
 				Harness.Key(-5);
 				Harness.Until(() => Char.myChar().myMove == null, 30, "the walk to the NPC");
 			}
-			// the camera follows the player smoothly: tap once the NPC stands still on the screen
-			for (int[] last = null; last == null || last[0] != pos[0] || last[1] != pos[1]; Harness.Frames(3))
-			{
-				last = pos;
-				pos = Harness.Run(() => new[] { Npc(tpl).x - GameScr.CameraX, Npc(tpl).y - GameScr.CameraY - 10 });
-			}
+			pos = Harness.StillOnScreen(() => new int[] { Npc(tpl).x, Npc(tpl).y });
 			Harness.Tap(pos[0], pos[1]);
 			Assert.True(Harness.Run(() => Char.myChar().actNPC == Npc(tpl)), "the tap did not focus NPC " + tpl);
 			if (Harness.Run(() => Math.Abs(Char.myChar().x - Npc(tpl).x) >= 60))

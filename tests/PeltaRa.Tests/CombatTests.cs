@@ -100,11 +100,14 @@ namespace PeltaRa.Tests
 		}
 
 		/// <summary>Fire at the targeted player near by: the player-action menu opens (a number key
-		/// pressed earlier skips one opening, so a second fire may be needed).</summary>
+		/// pressed earlier skips an opening, so fire is pressed again until it opens).</summary>
 		static void OpenPlayerMenu()
 		{
-			Fire();
-			if (!Harness.Run(() => CCanvas.MenuScreen.IsActive)) Fire();
+			for (int i = 0; i < 4 && !Harness.Run(() => CCanvas.MenuScreen.IsActive); i++)
+			{
+				Fire();
+				Harness.Frames(10);
+			}
 			Harness.Until(() => CCanvas.MenuScreen.IsActive, 5, "the player-action menu");
 		}
 
@@ -141,7 +144,7 @@ namespace PeltaRa.Tests
 		/// <summary>Taps a world object where it is drawn (feet at y, body above).</summary>
 		static void TapAt(int x, int y)
 		{
-			var p = Harness.Run(() => new[] { x - GameScr.CameraX, y - GameScr.CameraY - 10 });
+			var p = Harness.StillOnScreen(() => new[] { x, y });
 			Harness.Tap(p[0], p[1]);
 		}
 
@@ -283,7 +286,7 @@ namespace PeltaRa.Tests
 			Harness.Run(() => { Me.actSkill = null; });
 			Harness.Key('2');
 			Assert.Null(Harness.Run(() => Me.actSkill));
-			Harness.Key('1');
+			for (int i = 0; i < 3 && !Harness.Run(() => Me.actSkill == GameScr.gI().em[0]); i++) Harness.Key('1');
 			Assert.True(Harness.Run(() => Me.actSkill == GameScr.gI().em[0]));
 			Harness.Until(() => mob.hp < hp, 5, "the hit of key 1");
 

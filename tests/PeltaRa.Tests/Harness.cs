@@ -309,6 +309,23 @@ namespace PeltaRa.Tests
 			}
 		}
 
+		/// <summary>
+		/// Where a map point (x, y - 10) is on the screen once the camera, which follows the player
+		/// smoothly, stands still: a tap there hits what stands at the point.
+		/// </summary>
+		public static int[] StillOnScreen(Func<int[]> point)
+		{
+			int[] pos = null, last;
+			do
+			{
+				last = pos;
+				if (last != null) Frames(3);
+				pos = Run(() => { int[] p = point(); return new[] { p[0] - GameScr.CameraX, p[1] - GameScr.CameraY - 10 }; });
+			}
+			while (last == null || last[0] != pos[0] || last[1] != pos[1]);
+			return pos;
+		}
+
 		/// <summary>Presses and releases one key code (TCanvas codes: -1..-4 arrows, -5 fire, 19 backspace, else a character).</summary>
 		public static void Key(int code)
 		{
