@@ -280,7 +280,7 @@ namespace PeltaRa.Tests
 			using (var two = new RawPlayer().Join())
 			{
 				Harness.Until(() => GameScr.charVector.size() > 0 && GameScr.charVector.elementAt(0).name == two.Name, 10, "the second player");
-				var pos = Harness.Run(() => { var c = GameScr.charVector.elementAt(0); return new[] { c.x - GameScr.CameraX, c.y - GameScr.CameraY - 10 }; });
+				var pos = Harness.StillOnScreen(() => new int[] { GameScr.charVector.elementAt(0).x, GameScr.charVector.elementAt(0).y });
 				Harness.Tap(pos[0], pos[1]);
 				Assert.True(Harness.Run(() => Char.myChar().actChar != null && Char.myChar().actChar.name == two.Name));
 				Harness.Key(-5);

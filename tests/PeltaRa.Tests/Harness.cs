@@ -40,6 +40,7 @@ namespace PeltaRa.Tests
 		static Process server;
 		static Thread thread;
 		static volatile bool stopping;
+		static int frameCount;
 		static Exception startError;
 		public static Exception LastFrameError;
 		static readonly ConcurrentQueue<Action> queue = new ConcurrentQueue<Action>();
@@ -116,6 +117,7 @@ namespace PeltaRa.Tests
 				{
 					LastFrameError = e;
 				}
+				frameCount++;
 			}
 		}
 
@@ -190,9 +192,11 @@ namespace PeltaRa.Tests
 		/// <summary>Lets n frames pass.</summary>
 		public static void Frames(int n)
 		{
-			for (int i = 0; i < n; i++)
+			// Runs queued one after another may fall between the same two frames: count the frames.
+			int end = Run(() => frameCount) + n;
+			while (Run(() => frameCount) < end)
 			{
-				Run(() => { });
+				Thread.Sleep(1);
 			}
 		}
 
