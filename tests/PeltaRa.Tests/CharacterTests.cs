@@ -122,7 +122,8 @@ namespace PeltaRa.Tests
 		static void TapRow(int row)
 		{
 			int[] at = Harness.Run(() => new[] { GameScr.PopupX + 20, GameScr.PopupY + 52 + 16 + (row - 1) * 32 });
-			for (int i = 0; i < 4 && !Harness.Run(() => CCanvas.MenuScreen.IsActive); i++) Harness.Tap(at[0], at[1]);
+			Harness.Tap(at[0], at[1]);
+			if (!Harness.Run(() => CCanvas.MenuScreen.IsActive)) Harness.Tap(at[0], at[1]);
 			Assert.Equal(row, Harness.Run(() => GameScr.cG_Renamed_Field));
 		}
 

@@ -100,14 +100,11 @@ namespace PeltaRa.Tests
 		}
 
 		/// <summary>Fire at the targeted player near by: the player-action menu opens (a number key
-		/// pressed earlier skips an opening, so fire is pressed again until it opens).</summary>
+		/// pressed earlier skips one opening, so a second fire may be needed).</summary>
 		static void OpenPlayerMenu()
 		{
-			for (int i = 0; i < 4 && !Harness.Run(() => CCanvas.MenuScreen.IsActive); i++)
-			{
-				Fire();
-				Harness.Frames(10);
-			}
+			Fire();
+			if (!Harness.Run(() => CCanvas.MenuScreen.IsActive)) Fire();
 			Harness.Until(() => CCanvas.MenuScreen.IsActive, 5, "the player-action menu");
 		}
 
@@ -286,7 +283,7 @@ namespace PeltaRa.Tests
 			Harness.Run(() => { Me.actSkill = null; });
 			Harness.Key('2');
 			Assert.Null(Harness.Run(() => Me.actSkill));
-			for (int i = 0; i < 3 && !Harness.Run(() => Me.actSkill == GameScr.gI().em[0]); i++) Harness.Key('1');
+			Harness.Key('1');
 			Assert.True(Harness.Run(() => Me.actSkill == GameScr.gI().em[0]));
 			Harness.Until(() => mob.hp < hp, 5, "the hit of key 1");
 
