@@ -74,7 +74,7 @@ namespace model
 			ViewText = Lang("Xem", "View");
 			ExecuteText = Lang("Thực hiện", "Start");
 			RemoveText = Lang("Bỏ ra", "Remove");
-			CraftText = Lang("Ghép", "Craft");
+			CraftText = Lang("Bán", "Sell");
 			TakeOutText = Lang("Lấy ra", "Take out");
 			EmptySlotText = Lang("Ô trống", "Empty slot");
 			StoreText = Lang("Cất vào", "Store");
@@ -128,7 +128,7 @@ namespace model
 			ce = Lang("Nhiệm vụ", "Quest");
 			bh = Lang("Danh sách", "List");
 			gb = Lang("Rời nhóm", "Leave party");
-			gc = Lang("Vào nhóm", "Join party");
+			gc = Lang("Quản lý", "Manage");
 			gd = Lang("Khóa nhóm", "Lock party");
 			ge = Lang("Mở khóa nhóm", "Unlock party");
 			at = Lang("Chat", "Chat");
@@ -146,12 +146,12 @@ namespace model
 			e = Lang("Mã quà tặng", "Gift code");
 			x = Lang("Dịch chuyển tới", "Teleport to");
 			gu = Lang("Mời vào nhóm", "Invite to party");
-			R = Lang("Thoát", "Log out");
+			R = Lang("Cài đặt", "Settings");
 			ey = Lang("Tháo ra", "Take off");
 			ai = Lang("Gửi xu", "Put in xu");
 			ah = Lang("Rút xu", "Take out xu");
 			bJ = Lang("Thưởng", "Bonus");
-			hm = new string[] { Lang("Học kỹ năng", "Learn skill"), Lang("Cộng điểm kỹ năng", "Add skill point") };
+			hm = new string[] { Lang("Gán phím 1-5", "Put on keys 1-5"), Lang("Gán thanh kỹ năng", "Put on skill bar") };
 			fY = new string[] { Lang("Hồi sinh", "Revive"), Lang("Hồi sinh tại chỗ", "Revive here"), Lang("Về làng", "Go to town"), Lang("Chờ hồi sinh", "Wait for help") };
 
 			// Dialogs and messages from the canvas.
@@ -170,7 +170,7 @@ namespace model
 			gM = Lang("Mã chỉ gồm chữ số", "Code must be digits only");
 			gN = Lang("Mã quá ngắn hoặc quá nhỏ", "Code is too small");
 			gO = Lang("Mã không hợp lệ", "Invalid code");
-			hu = Lang("Xác nhận đổi mã bảo vệ?", "Change the security code?");
+			hu = Lang("Xác nhận hủy mã bảo vệ?", "Remove the security code?");
 			ht = Lang("Hãy nhập tên nhân vật", "Enter a character name");
 			bC = Lang("Không thể kết nối máy chủ", "Cannot connect to the server");
 			im = Lang("Không đủ nguyên liệu", "Not enough materials");
@@ -195,8 +195,8 @@ namespace model
 			fF = Lang("Bạn chưa có gia tộc", "You have no clan");
 			gG = Lang("Chat thế giới: ", "World chat: ");
 			gH = Lang("Chat riêng: ", "Private chat: ");
-			M = Lang("Bật", "On");
-			N = Lang("Tắt", "Off");
+			M = Lang("Tắt", "Off");
+			N = Lang("Bật", "On");
 
 			// Gains and server messages.
 			eH = Lang("Bạn nhận được", "You got");
@@ -207,7 +207,7 @@ namespace model
 			dk = Lang("lượng", "gold");
 			eO = new string[] { Lang("Nâng cấp thành công +", "Upgrade succeeded +"), Lang("Nâng cấp thất bại +", "Upgrade failed +") };
 			ad = Lang("Bạn nhận được: ", "You got: ");
-			fu = Lang("mời bạn vào nhóm", "invites you to a party");
+			fu = Lang("xin vào nhóm của bạn", "asks to join your party");
 			fo = Lang("muốn giao dịch với bạn", "wants to trade with you");
 			dE = Lang("muốn kết bạn với bạn", "wants to be your friend");
 			fr = Lang("thách đấu bạn", "challenges you to a duel");
@@ -221,7 +221,7 @@ namespace model
 			dH = Lang("Người chơi", "Player");
 			bG = Lang("đã từ chối", "declined");
 			fs = Lang("mời bạn tỉ thí", "invites you to a match");
-			hy = Lang("Luyện thành công", "Refining done");
+			hy = Lang("Vật phẩm đã được bày bán", "The item is on sale");
 			hM = Lang("mời bạn đấu đội", "invites you to a team fight");
 			dA = Lang("Hiếu chiến:", "Aggression:");
 			K = Lang("Số seri:", "Serial:");
@@ -254,7 +254,7 @@ namespace model
 			// Panels and tabs. Shop panels have the shop at 0 and the bag at 1.
 			string bag = Lang("Hành trang", "Bag");
 			ck = new string[] { bag, Lang("Kỹ năng", "Skills"), Lang("Tiềm năng", "Points"), Lang("Thông tin", "Info"), Lang("Trang bị", "Gear"), Lang("Thú cưỡi", "Mount") };
-			cF = new string[] { Lang("Vũ khí", "Weapons"), Lang("Trang phục", "Clothes"), Lang("Trang sức", "Jewels"), Lang("Khác", "Others") };
+			cF = new string[] { Lang("Dược phẩm", "Potions"), Lang("Trang bị", "Equipment"), Lang("Trang sức", "Jewels"), Lang("Khác", "Others") };
 			hH = new string[] { Lang("Vũ khí", "Weapons"), Lang("Trang phục", "Clothes"), Lang("Trang sức", "Jewels"), Lang("Khác", "Others") };
 			cl = new string[] { Lang("Cửa hàng", "Shop"), bag };
 			cm = new string[] { Lang("Vũ khí", "Weapons"), bag };
@@ -273,17 +273,17 @@ namespace model
 			cy = new string[] { Lang("Kỹ năng", "Skills"), bag };
 			cz = new string[] { Lang("Ghép đồ", "Crafting"), bag };
 			cA = new string[] { Lang("Tinh luyện", "Refine"), bag };
-			cB = new string[] { Lang("Ghép đá", "Gem craft"), bag };
+			cB = new string[] { Lang("Bày bán", "Put on sale"), bag };
 			cC = new string[] { Lang("Nâng cấp", "Upgrade"), bag };
 			cH = new string[] { Lang("Cường hóa", "Enhance"), bag };
 			cK = new string[] { Lang("Đặc biệt", "Special"), bag };
 			cL = new string[] { Lang("Hướng dẫn", "Guide"), bag };
 			cI = new string[] { Lang("Giao dịch", "Trade"), bag };
-			cD = new string[] { Lang("Bán", "Sell"), bag };
-			cJ = new string[] { Lang("Bán nhanh", "Quick sell"), bag };
+			cD = new string[] { Lang("Ghép", "Combine"), bag };
+			cJ = new string[] { Lang("Ghép", "Combine"), bag };
 			cE = new string[] { Lang("Rương đồ", "Storage"), bag };
 			cE2 = new string[] { Lang("Nhặt đồ", "Pick-up list"), bag };
-			hK = new string[] { Lang("Luyện đồ", "Refining") };
+			hK = new string[] { Lang("Lật thẻ", "Card flip") };
 			hL = Lang("Còn lại: ", "Left: ");
 
 			// Money lines under the panels.
@@ -308,10 +308,10 @@ namespace model
 			ic = new string[] { Lang("Đặt vật phẩm cần tách", "Put the item to split"), Lang("Vật phẩm phải trên cấp 0", "It must be above level 0"), Lang("Rồi chọn Thực hiện", "Then choose Start") };
 			cN = new string[] { Lang("Đặt trang bị vào ô giữa", "Put gear in the middle slot"), Lang("Đặt đá vào các ô trống", "Put stones in the empty slots"), Lang("Rồi chọn Thực hiện", "Then choose Start"), Lang("Chọn vật phẩm cần luyện", "Choose an item to refine") };
 			bU = new string[] { Lang("Đặt 3 vật phẩm cùng loại", "Put 3 items of one kind"), Lang("vào các ô trống", "in the empty slots"), Lang("Chọn Thực hiện để ghép", "Choose Start to craft") };
-			fP = Lang("Nguyên liệu", "Material");
-			fQ = Lang("Kết quả", "Result");
-			hz = Lang("Cần đủ", "Needs all");
-			hA = Lang("nguyên liệu", "materials");
+			fP = Lang("Vật phẩm", "Item");
+			fQ = Lang("Giá bán", "Price");
+			hz = Lang("Cần có ít nhất", "You need at least");
+			hA = Lang("5000 xu", "5000 xu");
 			u = Lang("Chờ", "Wait");
 			eT = Lang("giây", "sec");
 			cd = Lang("Hãy khóa giao dịch", "Lock the trade first");
@@ -331,13 +331,13 @@ namespace model
 			ij = Lang("Cần ít nhất 3 nguyên liệu", "Needs at least 3 materials");
 			ig = Lang("Nguyên liệu không phù hợp", "Wrong materials");
 			ik = Lang("Đã đủ số lượng", "The slots are full");
-			fh = Lang("Tỉ lệ quá thấp", "The chance is too low");
-			fg = Lang("Đá không phù hợp", "Wrong stones");
+			fh = Lang("Không đủ xu hoặc yên", "Not enough xu or yen");
+			fg = Lang("Không đủ lượng", "Not enough gold");
 			fi = Lang("Tỉ lệ đã vượt quá 100%. Tiếp tục?", "The chance is over 100%. Go on?");
 			fj = Lang("Vật phẩm sẽ bị khóa sau khi nâng. Tiếp tục?", "The item will be locked. Go on?");
 			fk = Lang("Vật phẩm chưa được nâng cấp", "The item is not upgraded");
 			fl = Lang("Hành trang không đủ chỗ", "Not enough room in the bag");
-			fm = Lang("Chuyển cấp cho vật phẩm này?", "Transfer the level to this item?");
+			fm = Lang("Tách vật phẩm này?", "Split this item?");
 
 			// Lists: party, nearby, friends, stands.
 			dz = Lang("Người chơi gần", "Nearby");
@@ -410,7 +410,7 @@ namespace model
 			dN = new string[] { Lang("Điểm hoạt động: ", "Activity: "), Lang("Danh vọng: ", "Fame: "), Lang("Điểm chiến: ", "Battle points: "), Lang("Điểm thắng: ", "Wins: "), Lang("Điểm thua: ", "Losses: "), Lang("Điểm tích lũy: ", "Saved points: "), Lang("Điểm nhiệm vụ: ", "Quest points: "), Lang("Điểm sự kiện: ", "Event points: "), Lang("Điểm đóng góp: ", "Contribution: "), Lang("Điểm gia tộc: ", "Clan points: "), Lang("Điểm thưởng: ", "Bonus points: "), Lang("Nhiệm vụ ngày: ", "Daily quests: "), Lang("Tà thú còn: ", "Beast runs: "), Lang("Xếp hạng: ", "Rank: "), Lang("Hạng cao nhất: ", "Best rank: "), Lang("Gia tộc: ", "Clan: "), Lang("Vào hang còn: ", "Cave runs: "), Lang("Điểm PK: ", "PK points: "), Lang("Lôi đài còn: ", "Arena runs: "), Lang("Chiến trường còn: ", "Battlefield runs: ") };
 
 			// Auto play panel.
-			gl = new string[] { Lang("Tự động", "Auto"), Lang("Danh sách bạn", "Friend list"), Lang("Danh sách thù", "Enemy list"), Lang("Nhóm", "Party"), Lang("Gia tộc", "Clan"), Lang("Cài đặt", "Settings"), Lang("Mã bảo vệ", "Security code"), Lang("Tự động", "Auto play") };
+			gl = new string[] { Lang("Tự động", "Auto"), Lang("Danh sách bạn", "Friend list"), Lang("Danh sách thù", "Enemy list"), Lang("Nhóm", "Party"), Lang("Danh sách nhóm", "Party list"), Lang("Cài đặt", "Settings"), Lang("Mã bảo vệ", "Security code"), Lang("Tự động", "Auto play") };
 			hT = new string[] { Lang("Tự dùng HP", "Auto HP"), Lang("Tự dùng MP", "Auto MP"), Lang("Tự ăn", "Auto food"), Lang("Dùng chiêu hỗ trợ", "Use buffs"), Lang("Dùng phân thân", "Use clone"), Lang("Nhặt yên", "Pick yen"), Lang("Nhặt HP, MP", "Pick HP, MP"), Lang("Nhặt đá", "Pick stones"), Lang("Luyện đá", "Refine stones"), Lang("Nhặt trang bị", "Pick gear"), Lang("Nhặt vật phẩm NV", "Pick quest items"), Lang("Không nhặt", "Pick nothing"), Lang("Hồi sinh", "Revive"), Lang("Tìm khu trống", "Find empty zone"), Lang("Tự mua thức ăn", "Buy food"), Lang("Tự sát khi hết MP", "Quit when out of MP"), Lang("Tự kết nối lại", "Auto reconnect"), Lang("Bỏ qua boss", "Skip bosses"), Lang("Đánh tinh anh", "Hit elites"), Lang("Đánh thủ lĩnh", "Hit leaders"), Lang("Cộng tiềm năng", "Add stat points"), Lang("Cộng kỹ năng", "Add skill points") };
 			hV = Lang("Chạm để bật/tắt", "Tap to switch");
 			hU = Lang("Nhấn 5 để bật/tắt", "Press 5 to switch");
@@ -424,7 +424,7 @@ namespace model
 			bd = Lang("điểm tiềm năng", "stat points");
 			be = Lang("điểm kỹ năng", "skill points");
 			aY = Lang("tin nhắn mới", "new messages");
-			aZ = new string[] { Lang("Hành trang và rương đã đầy", "Bag and storage are full"), Lang("Hành trang đã đầy", "The bag is full"), Lang("Rương đã đầy", "The storage is full") };
+			aZ = new string[] { Lang("Tin nhắn mới của nhóm và gia tộc", "New party and clan messages"), Lang("Tin nhắn mới của gia tộc", "New clan message"), Lang("Tin nhắn mới của nhóm", "New party message") };
 			du = Lang("Đi tới", "Go to");
 			dv = Lang("Phe trắng", "White side");
 			dw = Lang("Phe đen", "Black side");
@@ -462,30 +462,30 @@ namespace model
 			hx = Lang("Xếp theo tên", "Sort by name");
 			hw = Lang("Xếp theo cấp", "Sort by level");
 			gq = Lang("Danh sách nhặt", "Pick-up list");
-			gv = Lang("Danh sách bạn", "Friend list");
+			gv = Lang("Kết bạn", "Add friend");
 			Q = Lang("Tạo mã bảo vệ", "Set security code");
 			J = Lang("Mở khóa", "Unlock");
 			gW = Lang("Đổi mã bảo vệ", "Change code");
 			gV = Lang("Hủy mã bảo vệ", "Remove code");
-			ga = Lang("Danh sách nhóm", "Party list");
+			ga = Lang("Tạo nhóm", "New party");
 			gk = new string[] { Lang("Mời tỉ thí", "Invite to match"), Lang("Mời đấu đội", "Team fight"), Lang("Thách đấu", "Duel"), Lang("Cừu sát", "Attack") };
 			fV = new string[] { Lang("Giao dịch", "Trade"), Lang("Thách đấu", "Duel"), Lang("Cừu sát", "Attack"), Lang("Kết bạn", "Add friend"), Lang("Mời vào nhóm", "Invite to party"), Lang("Hồi sinh", "Revive"), Lang("Xem thông tin", "View info"), Lang("Chat riêng", "Whisper"), Lang("Mời vào gia tộc", "Invite to clan"), Lang("Xin vào gia tộc", "Ask to join clan"), Lang("Tự duyệt", "Auto accept"), Lang("Theo sau", "Follow") };
 			gr = new string[] { Lang("Đuổi khỏi nhóm", "Kick"), Lang("Nhường trưởng nhóm", "Make leader"), Lang("Kết bạn", "Add friend") };
-			gg = Lang("Tạo nhóm", "New party");
-			gf = Lang("Tìm nhóm", "Find party");
-			gx = Lang("Bạn có muốn mở liên kết này?", "Open this link?");
+			gg = Lang("Làm mới", "Refresh");
+			gf = Lang("Xin vào nhóm", "Ask to join");
+			gx = Lang("Xóa người này khỏi danh sách?", "Remove this player from the list?");
 			fH = new string[][]
 			{
-				new string[] { Lang("Dùng", "Use") },
-				new string[] { Lang("Dùng tất cả", "Use all") },
-				new string[] { Lang("Xem", "View") },
+				new string[] { Lang("Về làng", "Go to town") },
+				new string[] { Lang("Về trường", "Go to school") },
+				new string[] { Lang("Tới bản đồ gần nhất", "Go to the nearest map") },
 				new string[] { Lang("Đi tới", "Go to"), Lang("Làng", "Town"), Lang("Trường", "School"), Lang("Bản đồ gần nhất", "Nearest map") },
 				new string[] { Lang("Đóng", "Close") }
 			};
 
 			// Menus of the game screen.
 			gm = new string[] { Lang("Bản đồ", "Map"), Lang("Nhiệm vụ", "Quests"), Lang("Gia tộc", "Clan") };
-			dI = new string[] { Lang("Trò chơi", "Game"), Lang("Bản thân", "Myself"), Lang("Bản đồ", "Map"), Lang("Tổng hợp", "General"), Lang("Thoát", "Log out"), Lang("Tính năng", "Features"), Lang("Tự động", "Auto play"), Lang("Xã hội", "Social"), Lang("Nhóm", "Party"), Lang("Gia tộc", "Clan"), Lang("Bạn bè", "Friends"), Lang("Kẻ thù", "Enemies"), Lang("Cửa hàng", "Shop"), Lang("Sự kiện", "Events"), Lang("Cài đặt", "Settings"), Lang("Trợ giúp", "Help"), Lang("Đổi khu", "Change zone"), Lang("Xếp hạng", "Rankings"), Lang("Tin nhắn", "Messages") };
+			dI = new string[] { Lang("Trò chơi", "Game"), Lang("Bản thân", "Myself"), Lang("Bản đồ", "Map"), Lang("Tổng hợp", "General"), Lang("Thoát", "Log out"), Lang("Tính năng", "Features"), Lang("Tính năng", "Features"), Lang("Xã hội", "Social"), Lang("Nhóm", "Party"), Lang("Gia tộc", "Clan"), Lang("Bạn bè", "Friends"), Lang("Kẻ thù", "Enemies"), Lang("Cửa hàng", "Shop"), Lang("Sự kiện", "Events"), Lang("Cài đặt", "Settings"), Lang("Trợ giúp", "Help"), Lang("Đổi khu", "Change zone"), Lang("Xếp hạng", "Rankings"), Lang("Tin nhắn", "Messages") };
 			bA = Lang("Bạn có muốn thoát?", "Do you want to log out?");
 			gw = Lang("Không thể tấn công mục tiêu này", "You cannot attack this target");
 			io = Lang("Nói chuyện", "Talk");
