@@ -454,7 +454,7 @@ namespace model
 			fB = Lang("xu mỗi ngày", "xu a day");
 			go = new string[] { Lang("Tộc trưởng", "Leader"), Lang("Tộc phó", "Deputy"), Lang("Trưởng lão", "Elder"), Lang("Ưu tú", "Elite") };
 			gn = new string[] { Lang("Quản lý", "Manage"), Lang("Phong chức", "Promote"), Lang("Giáng chức", "Demote"), Lang("Thông tin", "Info"), Lang("Menu", "Menu") };
-			gp = new string[] { Lang("Tự duyệt", "Auto accept"), Lang("Rời gia tộc", "Leave clan"), Lang("Thông báo", "Notice"), Lang("Xin vào", "Apply"), Lang("Giải tán", "Disband"), Lang("Đóng góp", "Donate"), Lang("Mời đi chiến", "Invite to war"), Lang("Mời vào đấu", "Invite to fight"), Lang("Nâng cấp", "Level up") };
+			gp = new string[] { Lang("Chỉ hiện online", "Online only"), Lang("Rời gia tộc", "Leave clan"), Lang("Thông báo", "Notice"), Lang("Xin vào", "Apply"), Lang("Giải tán", "Disband"), Lang("Đóng góp", "Donate"), Lang("Mời đi chiến", "Invite to war"), Lang("Mời vào đấu", "Invite to fight"), Lang("Nâng cấp", "Level up") };
 			gI = Lang("Phong tộc phó", "Make deputy");
 			gJ = Lang("Bãi chức", "Remove rank");
 			gK = Lang("Đuổi khỏi gia tộc", "Expel");
@@ -469,7 +469,7 @@ namespace model
 			gV = Lang("Hủy mã bảo vệ", "Remove code");
 			ga = Lang("Tạo nhóm", "New party");
 			gk = new string[] { Lang("Mời tỉ thí", "Invite to match"), Lang("Mời đấu đội", "Team fight"), Lang("Thách đấu", "Duel"), Lang("Cừu sát", "Attack") };
-			fV = new string[] { Lang("Giao dịch", "Trade"), Lang("Thách đấu", "Duel"), Lang("Cừu sát", "Attack"), Lang("Kết bạn", "Add friend"), Lang("Mời vào nhóm", "Invite to party"), Lang("Hồi sinh", "Revive"), Lang("Xem thông tin", "View info"), Lang("Chat riêng", "Whisper"), Lang("Mời vào gia tộc", "Invite to clan"), Lang("Xin vào gia tộc", "Ask to join clan"), Lang("Tự duyệt", "Auto accept"), Lang("Theo sau", "Follow") };
+			fV = new string[] { Lang("Giao dịch", "Trade"), Lang("Thách đấu", "Duel"), Lang("Cừu sát", "Attack"), Lang("Kết bạn", "Add friend"), Lang("Mời vào nhóm", "Invite to party"), Lang("Hồi sinh", "Revive"), Lang("Xem thông tin", "View info"), Lang("Chat riêng", "Whisper"), Lang("Mời vào gia tộc", "Invite to clan"), Lang("Xin vào gia tộc", "Ask to join clan"), Lang("Nhận đơn xin vào", "Join requests"), Lang("Theo sau", "Follow") };
 			gr = new string[] { Lang("Đuổi khỏi nhóm", "Kick"), Lang("Nhường trưởng nhóm", "Make leader"), Lang("Kết bạn", "Add friend") };
 			gg = Lang("Làm mới", "Refresh");
 			gf = Lang("Xin vào nhóm", "Ask to join");
