@@ -40,6 +40,9 @@ namespace StubServer
 			InGame(4, Plain, (s, r) => AttackBoth(s, r, 4));
 			InGame(73, Plain, (s, r) => AttackBoth(s, r, 73));
 			InGame(-30, -79, ReviveOther);
+			// 119 (GameService.actBoss): talk to the monster at that index, or enter its gate; no
+			// monster of this world has either, so the answer names it
+			InGame(119, Plain, (s, r) => { int i = r.UB(); var b = s.Map.Mobs.FirstOrDefault(m => m.Idx == i); if (b != null) s.Say(World.MobTs[b.Tpl].Name + " khong co gi de noi."); });
 		}
 
 		// ---------------- skill keys and bars ----------------

@@ -11,7 +11,7 @@ namespace StubServer
 	public sealed class Clan
 	{
 		public string Name, Notice = "";
-		public int Xu, Level = 1;
+		public int Xu, Level = 1, Slots;
 		public readonly List<Ch> Members = new List<Ch>();
 		public readonly Dictionary<Ch, int> Roles = new Dictionary<Ch, int>();
 		public readonly List<string> Log = new List<string>();
@@ -135,7 +135,8 @@ namespace StubServer
 			// clan: the screen (-28/-113 info, -112 members, -111 store, -114 log), founding (the
 			// -28/-113 of a player without a clan is answered with the name prompt -28/-97, its
 			// answer with -28/-96), invitations (-30/-63 -> -30/-62), requests (-30/-61 -> -30/-60),
-			// notice (-28/-95), donation (-28/-90), expulsion (-28/-93)
+			// notice (-28/-95), donation (-28/-90), expulsion (-28/-93), the next icon slot of the info
+			// tab (-28/-62, Char.af.e)
 			InGame(-28, -113, (s, r) =>
 			{
 				var k = ClanOf(s.Me);
@@ -148,7 +149,7 @@ namespace StubServer
 				}
 				var lead = k.Members.FirstOrDefault(m => k.Roles[m] == ClanLeader);
 				s.Send(new W(-28, -113).U(k.Name).U(lead != null ? lead.Name : "").U("").S(k.Members.Count).B(0).B(k.Level)
-					.I(0).I(0).I(k.Xu).I(0).I(0).U("").U(k.Notice).I(0).B(0));
+					.I(0).I(0).I(k.Xu).I(0).I(0).U("").U(k.Notice).I(0).B(k.Slots));
 			});
 			Wrap(-28, -97, (s, r, next) =>
 			{
@@ -227,6 +228,15 @@ namespace StubServer
 				if (n <= 0 || n > s.Me.Xu) { s.Say("Khong du xu."); return; }
 				s.Me.Xu -= n; k.Xu += n; k.Log.Add(s.Me.Name + " dong gop " + n + " xu");
 				s.Send(new W(-28, -90).I(s.Me.Xu));
+			});
+			InGame(-28, -62, (s, r) =>
+			{
+				var k = ClanOf(s.Me);
+				if (k == null || k.Roles[s.Me] < 3) { s.Say("Chi toc truong hoac toc pho duoc nang cap."); return; }
+				// the client reads e up to 4 (its five texts of CString.hS on the info tab)
+				if (k.Slots >= 4) { s.Say("Gia toc da mo het o."); return; }
+				k.Slots++; k.Log.Add(s.Me.Name + " mo o thu " + k.Slots);
+				s.Send(new W(-28, -62).B(k.Slots));
 			});
 			InGame(-28, -93, (s, r) =>
 			{

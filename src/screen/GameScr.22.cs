@@ -327,6 +327,9 @@ namespace screen {
 			case 110803:
 				GameService.GetInstance().SendStringOp59((string) p);
 				break;
+			case 1107932:
+				RemoveEntryByName((string) p);
+				break;
 			case 110791:
 				GameService.GetInstance().SendStringOp79((string) p);
 				break;
@@ -406,6 +409,12 @@ namespace screen {
 			case 140094:
 				GameService.GetInstance().SendStringOpMinus93((string) p);
 				break;
+			case 140044:
+				GameService.GetInstance().SendEmptyOpMinus62();
+				break;
+			case 140071:
+				cM_Renamed_Field = !cM_Renamed_Field;
+				break;
 			case 11000665:
 				AutoSellOn = !AutoSellOn;
 				Rms.saveRMSInt(Char.myChar().name + "vci", AutoSellOn ? 1 : 0);
@@ -425,6 +434,7 @@ namespace screen {
 				ShowToggleMenu();
 				break;
 			case 12007:
+			case 120081:
 				ShowMapChangeDialog();
 				break;
 			case 12008:
@@ -440,6 +450,7 @@ namespace screen {
 			case 120062:
 				MenuController.d_Renamed_Field = !MenuController.d_Renamed_Field;
 				break;
+			case 120071:
 			case 120072:
 				CCanvas.instance.perform(88816, null);
 				break;
@@ -481,6 +492,7 @@ namespace screen {
 			case 11053:
 				ShowItemSubMenu((Item) p);
 				break;
+			case 11052:
 			case 110531:
 				GameService.GetInstance().SendByteByteOp12(((Item) p).index, CCanvas.MenuScreen.indexRow);
 				break;
@@ -684,6 +696,9 @@ namespace screen {
 			case 14016:
 				SelectItem(3, CraftIngredients[select]);
 				break;
+			case 140161:
+				SelectItem(3, CraftIngredients[select + 2]);
+				break;
 			case 1501:
 				SelectItem(3, CraftItem);
 				break;
@@ -792,6 +807,7 @@ namespace screen {
 				break;
 			case 111031:
 			case 11105:
+			case 1604:
 				TryTransferItems();
 				break;
 			case 11106:
@@ -857,6 +873,10 @@ namespace screen {
 				break;
 			case 1507:
 				PreviewShopItem();
+				break;
+			// Talk to a boss or enter its gate (GameScr.3.cs).
+			case 151301:
+				GameService.GetInstance().actBoss(Char.myChar().actBossTD.index);
 				break;
 
 			// Trade window: add, lock, ready, view, remove, confirm.

@@ -287,8 +287,7 @@ namespace PeltaRa.Tests
 			});
 			Id(11022);
 			PickRow(RowOf(11026), 11026);
-			PickRow(3, 11053);
-			PickRow(2, 110531);
+			PickRow(2, 11052);
 			WaitMap(9);
 			Harness.Until(() => Char.myChar().bagItems[paper].numb == 2, 5, "one paper used");
 

@@ -213,7 +213,8 @@ namespace PeltaRa.Tests
 			Harness.Run(() => CCanvas.DialogBox.LeftCommand.Perform());
 			Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
 			// a code that is not digits: the web offer, whose link the client ignores
-			Do(12007);
+			Do(12008);
+			Harness.PickMenu(120081);
 			Harness.Type("1234567");
 			Harness.Key(-2);
 			Harness.Type("abc");

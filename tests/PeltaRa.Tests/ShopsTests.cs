@@ -408,7 +408,8 @@ namespace PeltaRa.Tests
 
 		// job 29: taking an upgrade apart (13 -> 22) gives back half its stones and level 0; the
 		// three-slot form (33 -> -28/-88) moves a level onto a level-0 item of the same kind with a
-		// scroll; the rune form (45) takes only items above level 11.
+		// scroll; the rune form (45) takes only items above level 11; the charm form (44)
+		// adds a charm's grade in levels (111).
 		[Fact]
 		public void DismantleMoveLevelAndCharms()
 		{
@@ -452,6 +453,19 @@ namespace PeltaRa.Tests
 			Put(Slot(64));
 			Harness.Until(() => Said().Length > 0, 5, "the refusal");
 			Assert.Null(Harness.Run(() => GameScr.aI_Renamed_Field));
+
+			// the charm form (44): the materials' key (1604) sends the item and its charm (111)
+			Fresh();
+			ToSmith();
+			Store(1);
+			Buy(5, 1);
+			Buy(11, 1);
+			Form(4, 1);
+			Harness.Until(() => GameScr.IsMenuOpen, 10, "the charm form");
+			Put(Slot(64)); Put(Slot(455));
+			Select(2, 0, 0);
+			Harness.TapCommand(() => G.left);
+			Harness.Until(() => Slot(455) == -1 && Slot(64, 1) != -1, 10, "the charm used");
 		}
 
 		// job 26: the wheel (53 "typemoi") takes a bet (92: 100), refreshes (92: 101) and closes

@@ -263,6 +263,9 @@ namespace PeltaRa.Tests
 				Harness.Key(-4);
 				Harness.Key(-4);
 				Harness.Until(() => Char.af.l.Contains(two.Name), 10, "the log tab (-28/-114)");
+				// the next icon slot (140044 -> -28/-62)
+				Harness.Run(() => G.b(140044, null));
+				Harness.Until(() => Char.af.e == 1, 10, "the first icon slot");
 				// notice (140041 -> 88832 -> -28/-95) and the clan channel (-19)
 				Harness.Run(() => { G.ClearState(); G.b(140041, null); CCanvas.InputDialog.Field.Text = "hop luc"; CCanvas.InputDialog.CenterCommand.Perform(); });
 				Harness.Until(() => Char.af.m == "hop luc", 10, "the notice");
