@@ -173,6 +173,10 @@ namespace PeltaRa.Tests
 				Assert.Equal(2, Harness.Run(() => Me.actBossTD.index));
 				Harness.Key(-7);
 				Assert.Equal(1, Harness.Run(() => Me.actBossTD.index));
+				// the talk row of a boss (151301 -> 119) goes to the focused monster
+				Harness.Run(() => GameScr.gI().b(151301, null));
+				Harness.Until(() => Harness.DialogText().Contains("khong co gi de noi"), 10, "the answer to 119");
+				Harness.Run(() => { CCanvas.ActiveDialog = null; });
 
 				// the Focus box (shown after the second main quest, Char.s > 1): a tap focuses, a long
 				// press opens the list of the players on the map; its select key targets the row
