@@ -26,7 +26,7 @@ namespace model
 			bool flag = false;
 			// Checked before the new lines are appended, because the test compares the cursor row
 			// with the last row as it was before this message.
-			if (GameScr.aT_Renamed_Field && object.ReferenceEquals(MenuController.GetInstance().GetSelected(), this) && GameScr.CursorRow == this.Lines.size() - 1)
+			if (GameScr.IsDialogOpen && object.ReferenceEquals(MenuController.GetInstance().GetSelected(), this) && GameScr.CursorRow == this.Lines.size() - 1)
 			{
 				flag = true;
 			}
@@ -58,7 +58,7 @@ namespace model
 		public void AddWrappedText(string text)
 		{
 			bool flag = false;
-			if (GameScr.aT_Renamed_Field && object.ReferenceEquals(MenuController.GetInstance().GetSelected(), this) && GameScr.CursorRow == this.Lines.size() - 1)
+			if (GameScr.IsDialogOpen && object.ReferenceEquals(MenuController.GetInstance().GetSelected(), this) && GameScr.CursorRow == this.Lines.size() - 1)
 			{
 				flag = true;
 			}

@@ -86,7 +86,7 @@ namespace network
                             string sender = mss.reader().readUTF();
                             string content = mss.reader().readUTF();
                             model.MenuController.GetInstance().SetEntryValue(sender, sender, content);
-                            if (!screen.GameScr.aT_Renamed_Field || !model.MenuController.GetInstance().GetSelected().Name.Equals(sender))
+                            if (!screen.GameScr.IsDialogOpen || !model.MenuController.GetInstance().GetSelected().Name.Equals(sender))
                             {
                                 if (!model.MenuController.d_Renamed_Field)
                                 {
@@ -111,7 +111,7 @@ namespace network
                             string sender = mss.reader().readUTF();
                             string text = mss.reader().readUTF();
                             model.MenuController.GetInstance().SetEntryValue(model.CString.gD[0], sender, text);
-                            if (!screen.GameScr.aT_Renamed_Field || (model.MenuController.GetInstance().GetSelected().Id != 1))
+                            if (!screen.GameScr.IsDialogOpen || (model.MenuController.GetInstance().GetSelected().Id != 1))
                             {
                                 model.MenuController.IsNarrowLayout = true;
                             }
@@ -122,7 +122,7 @@ namespace network
                             string sender = mss.reader().readUTF();
                             string text = mss.reader().readUTF();
                             model.MenuController.GetInstance().SetEntryValue(model.CString.gF[0], sender, text);
-                            if (!screen.GameScr.aT_Renamed_Field || (model.MenuController.GetInstance().GetSelected().Id != 4))
+                            if (!screen.GameScr.IsDialogOpen || (model.MenuController.GetInstance().GetSelected().Id != 4))
                             {
                                 model.MenuController.IsWideLayout = true;
                             }

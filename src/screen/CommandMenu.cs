@@ -185,7 +185,7 @@ namespace screen
                 }
                 cmdLoad = null;
                 // Only in keypad mode with an item selected.
-                if (GameScr.isKhiEnd && !Game3.CCanvas.HasPointerEvents && indexRow != -1)
+                if (GameScr.IsListMenuOpen && !Game3.CCanvas.HasPointerEvents && indexRow != -1)
                 {
                     model.Command ct = (model.Command)listcmd.elementAt(indexRow);
                     model.ChatLog entry = model.MenuController.GetInstance().FindEntry(ct.Caption);
@@ -377,7 +377,7 @@ namespace screen
                         int yS = strY + (HCmd - content.Length * 14) / 2 + 1;
                         for (int j = 0; j < content.Length; j++)
                         {
-                            if (GameScr.isKhiEnd)
+                            if (GameScr.IsListMenuOpen)
                             {
                                 if (model.MenuController.GetInstance().HasLabel(content[j]))
                                 {
@@ -426,7 +426,7 @@ namespace screen
                         int yS = strY + (HCmd - content.Length * 14) / 2 + 1 - 23;
                         for (int j = 0; j < content.Length; j++)
                         {
-                            if (GameScr.isKhiEnd)
+                            if (GameScr.IsListMenuOpen)
                             {
                                 if (model.MenuController.GetInstance().HasLabel(content[j]))
                                 {
@@ -516,9 +516,9 @@ namespace screen
             if (cmyLim > 0)
             {
                 cmyLim--;
-                // While counting down, isKhiEnd is cleared every update, which stops the blinking
+                // While counting down, IsListMenuOpen is cleared every update, which stops the blinking
                 // and the cmdLoad lookup.
-                GameScr.isKhiEnd = false;
+                GameScr.IsListMenuOpen = false;
                 if (cmyLim == 0)
                 {
                     IsActive = false;

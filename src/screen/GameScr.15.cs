@@ -1033,7 +1033,7 @@ namespace screen
 		public void ClearMessage()
 		{
 			// ClearState runs after the message fields are cleared.
-			aN_Renamed_Field = false;
+			DialogVisible = false;
 			this.Subtitle = null;
 			this.ChatLines = null;
 			this.center = null;
@@ -1104,8 +1104,8 @@ namespace screen
         public void ShowMessageDialog(string title, string subtitle, bool yesno)
         {
             screen.Notice.Reset();
-            aN_Renamed_Field = true;
-            this.dO = true;
+            DialogVisible = true;
+            this.IsTradeDialogReady = true;
             CursorRow = 0;
             // The height is cut only after SetPopupBounds, because SetPopupBounds sets
             // cf_Renamed_Field.

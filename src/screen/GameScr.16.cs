@@ -29,7 +29,7 @@ namespace screen
 
 		private void DrawChatPanel(mGraphics g)
 		{
-			bool flag = this.ChatLines != null && GameScr.aN_Renamed_Field;
+			bool flag = this.ChatLines != null && GameScr.DialogVisible;
 			if (flag)
 			{
 				ApplyCameraClip(g);
@@ -39,7 +39,7 @@ namespace screen
 				bool flag2 = this.Subtitle != null;
 				if (flag2)
 				{
-					DrawButtonLabel(g, this.Subtitle, GameScr.aT_Renamed_Field);
+					DrawButtonLabel(g, this.Subtitle, GameScr.IsDialogOpen);
 				}
 				GameScr.ContentX = GameScr.PopupX + 15;
 				GameScr.ContentY = GameScr.PopupY + 15;

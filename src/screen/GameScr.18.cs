@@ -339,7 +339,7 @@ namespace screen
 		/// </summary>
 		public void Login(string var1, string var2)
 		{
-			if (!GameScr.aT_Renamed_Field || Game3.CCanvas.HasPointerEvents)
+			if (!GameScr.IsDialogOpen || Game3.CCanvas.HasPointerEvents)
 			{
 				ChatScreen.GetInstance().IsOpen = false;
 			}
@@ -400,10 +400,10 @@ namespace screen
 		/// </summary>
 		public void Logout()
 		{
-			if (GameScr.aT_Renamed_Field)
+			if (GameScr.IsDialogOpen)
 			{
 				this.ClearMessage();
-				GameScr.aT_Renamed_Field = false;
+				GameScr.IsDialogOpen = false;
 				ChatScreen.GetInstance().MenuCommand = null;
 			}
 		}

@@ -1371,9 +1371,9 @@ namespace screen
 					}
 					Game3.CCanvas.keyAsciiPress = 0;
 				}
-				// While dO is set, all keys are consumed here and movement and hotkeys are
+				// While IsTradeDialogReady is set, all keys are consumed here and movement and hotkeys are
 				// skipped.
-				if (dO)
+				if (IsTradeDialogReady)
 				{
 					Game3.CCanvas.ClearKeyPressed();
 					Game3.CCanvas.ClearKeyHold();

@@ -434,6 +434,9 @@ namespace screen {
 				MenuController.GetInstance().SelectIndex((int) p);
 				ShowAlertDetail();
 				break;
+			case 120051:
+				ViewPlayerInfo(((ChatLog) p).Name);
+				break;
 			case 120061:
 				MenuController.c_Renamed_Field = !MenuController.c_Renamed_Field;
 				break;

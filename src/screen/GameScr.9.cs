@@ -621,7 +621,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// </summary>
     private void HandleChatInput()
     {
-        if (aN_Renamed_Field && Game3.CCanvas.ActiveDialog is null)
+        if (DialogVisible && Game3.CCanvas.ActiveDialog is null)
         {
             bool flag = false;
             if (Game3.CCanvas.keyHold[8])
@@ -665,7 +665,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
             // This runs before the row parsing below, which resets MenuCommand to null whenever a
             // row was moved or picked this call.
-            if (aT_Renamed_Field && !Game3.CCanvas.HasPointerEvents)
+            if (IsDialogOpen && !Game3.CCanvas.HasPointerEvents)
             {
                 ChatLog log;
                 if ((log = MenuController.GetInstance().GetSelected()).Id == 2 && CursorRow is 0)
@@ -743,7 +743,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// </summary>
     private void HandleTradeInput()
     {
-        if (!aT_Renamed_Field)
+        if (!IsDialogOpen)
         {
             return;
         }
@@ -902,8 +902,8 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     private static bool HasActivePanel() => IsTransitioning || IsFetchingFirst || aP_Renamed_Field || aQ_Renamed_Field || cW_Renamed_Field || cX_Renamed_Field || IsFetchingSecond || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field
                                  || dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData
                                  || HasEventData || HasRecipeData || HasFoodData || IsAddingItems || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen
-                                 || HasBoxData || IsCommandOpen || aR_Renamed_Field || aN_Renamed_Field || IsAwaitingReply || IsNetworkBusy || cR_Renamed_Field || IsStepActive || cS_Renamed_Field || cQ_Renamed_Field || aO_Renamed_Field
-                                 || cT_Renamed_Field || cU_Renamed_Field || HasTarget || aT_Renamed_Field || IsScreenLocked;
+                                 || HasBoxData || IsCommandOpen || aR_Renamed_Field || DialogVisible || IsAwaitingReply || IsNetworkBusy || cR_Renamed_Field || IsStepActive || cS_Renamed_Field || cQ_Renamed_Field || aO_Renamed_Field
+                                 || cT_Renamed_Field || cU_Renamed_Field || HasTarget || IsDialogOpen || IsScreenLocked;
 
     /// <summary>
     /// Touch is blocked without pointer events. It is also blocked while waiting on the network,
@@ -935,7 +935,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// </summary>
     private static bool IsMenuLocked() => IsTransitioning || (aQ_Renamed_Field && TabIndex is > 0 and < 5) || IsNetworkBusy || IsAwaitingReply ||
                                 (IsStepActive && TabIndex is 0 or 1 or 3 or 4) || HasTarget || cR_Renamed_Field || cS_Renamed_Field || aO_Renamed_Field || cT_Renamed_Field || cU_Renamed_Field
-                                || cQ_Renamed_Field || aT_Renamed_Field || aN_Renamed_Field || IsScreenLocked;
+                                || cQ_Renamed_Field || IsDialogOpen || DialogVisible || IsScreenLocked;
 
     /// <summary>
     /// Asks for a quantity. The answer goes to action 11055 with the item.

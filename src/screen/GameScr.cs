@@ -301,11 +301,9 @@ namespace screen
 
         // Panel and state flags.
         public static bool aM_Renamed_Field;
-        public static bool aN_Renamed_Field;
         public static bool aO_Renamed_Field;
         public static bool aQ_Renamed_Field;
         public static bool aR_Renamed_Field;
-        public static bool aT_Renamed_Field;
         public static bool bi2;
         public static bool bX_Renamed_Field;
         public static bool cK_Renamed_Field;
@@ -328,7 +326,6 @@ namespace screen
         public static bool df_Renamed_Field;
         public static bool dg_Renamed_Field;
         public static bool IsAlertOpen;
-        public static bool isKhiEnd;
         public static bool IsListMenuOpen;
         public static bool IsMenuOpen;
         public static bool IsPanelOpen;
@@ -338,10 +335,9 @@ namespace screen
         public bool cD_Renamed_Field;
         public bool cL_Renamed_Field;
         public static bool cT_Renamed_Field;
-        public bool DialogVisible;
-        public bool dO;
+        public static bool DialogVisible;
         public bool isAutoAttacking;
-        public bool IsDialogOpen;
+        public static bool IsDialogOpen;
         public bool IsItemSelected;
         public bool IsSkillPanelOpen;
         public bool IsSwitching;
@@ -681,7 +677,7 @@ namespace screen
             ClearState();
             cQ_Renamed_Field = true;
             TabIndex = cC_Renamed_Field;
-            dO = true;
+            IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
             left = new Command(CString.dI[2], 110002);
@@ -692,7 +688,7 @@ namespace screen
         {
             ClearState();
             cS_Renamed_Field = true;
-            dO = true;
+            IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
             GameService.GetInstance().SendEmptyOpMinus77();
@@ -715,7 +711,7 @@ namespace screen
             }
 
             HasTarget = true;
-            dO = true;
+            IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
         }
@@ -724,7 +720,7 @@ namespace screen
         {
             ClearState();
             cR_Renamed_Field = true;
-            dO = true;
+            IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
             RefreshTradeCommands();
@@ -734,7 +730,7 @@ namespace screen
         {
             ClearState();
             IsTransitioning = true;
-            dO = true;
+            IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
             left = center = null;
@@ -745,7 +741,7 @@ namespace screen
         {
             ClearState();
             cT_Renamed_Field = true;
-            dO = true;
+            IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
             left = center = null;
@@ -756,7 +752,7 @@ namespace screen
         {
             ClearState();
             aO_Renamed_Field = true;
-            dO = true;
+            IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
             left = new Command(CString.bh, 11044);
@@ -769,7 +765,7 @@ namespace screen
         {
             ClearState();
             cU_Renamed_Field = true;
-            dO = true;
+            IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
             left = new Command(CString.bh, 14017);
@@ -1337,7 +1333,7 @@ namespace screen
 
             aL_Renamed_Field = false;
             BonusActive = false;
-            dO = false;
+            IsTradeDialogReady = false;
 
             IsAwaitingReply = false;
             IsNetworkBusy = false;
@@ -1345,7 +1341,7 @@ namespace screen
             aP_Renamed_Field = false;
             cQ_Renamed_Field = false;
             cR_Renamed_Field = false;
-            aT_Renamed_Field = false;
+            IsDialogOpen = false;
             IsStepActive = false;
             IsFetchingFirst = false;
             IsBusy = false;
@@ -1358,7 +1354,7 @@ namespace screen
             cT_Renamed_Field = false;
             IsTransitioning = false;
             cU_Renamed_Field = false;
-            aN_Renamed_Field = false;
+            DialogVisible = false;
             IsScreenLocked = false;
 
             bg_Renamed_Field = 0;

@@ -52,8 +52,8 @@ namespace screen
 				text = TileMap.PendingText;
 			}
 			// Countdown notices start at 5000 and stay hidden for their first 10 ticks. All
-			// notices are hidden while GameScr.aN_Renamed_Field is set.
-			if (Notice.visible && (!Notice.IsCountingDown || Notice.timer <= 4990) && !GameScr.aN_Renamed_Field)
+			// notices are hidden while GameScr.DialogVisible is set.
+			if (Notice.visible && (!Notice.IsCountingDown || Notice.timer <= 4990) && !GameScr.DialogVisible)
 			{
 				Auth.UiPainter.DrawFrame(CCanvas.HalfWidth - 64, 10, 128, 40, g);
 				if (Notice.IsCountingDown)

@@ -449,7 +449,7 @@ namespace PeltaRa.Tests
 			// the challenge (-28/-83): nothing yet, so no reward key
 			Talk(5);
 			Pick("Thu thach");
-			Harness.Until(() => GameScr.aN_Renamed_Field && GameScr.gI().ChatLines.elementAt(0).Contains(CString.gi), 10, "the empty challenge");
+			Harness.Until(() => GameScr.DialogVisible && GameScr.gI().ChatLines.elementAt(0).Contains(CString.gi), 10, "the empty challenge");
 			Assert.Null(Harness.Run(() => GameScr.gI().left));
 			Close();
 			// the level gift (-28/-80): at level 1 no key; at level 2 the key (2000) claims it (-28/-79)

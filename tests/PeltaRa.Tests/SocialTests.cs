@@ -32,6 +32,11 @@ namespace PeltaRa.Tests
 
 		static string Text(Message m) { return m.reader().readUTF(); }
 
+		// the lines the open chat tab draws (DrawChatPanel), "" while none is drawn
+		static string ShownRun() { return GameScr.DialogVisible && G.ChatLines != null ? string.Join("|", G.ChatLines.ToArray()) : ""; }
+
+		static string Shown() { return Harness.Run(() => ShownRun()); }
+
 		// ---- 37: map chat ----
 
 		[Fact]
@@ -53,7 +58,10 @@ namespace PeltaRa.Tests
 				two.Send(-23, o => o.writeUTF("chao ban"));
 				int id = IdOf(two);
 				Harness.Until(() => GameScr.GetCharById(id).bS2 != null, 10, "the bubble over the other speaker");
-				Assert.Contains("chao ban", Harness.Run(() => string.Join("|", MenuController.GetInstance().FindEntry(CString.gC[0]).Lines.ToArray())));
+				// and in the Map tab (Menu > Messages, row 0)
+				Harness.Run(() => G.b(12001, 0));
+				Assert.Contains("chao ban", Shown());
+				Harness.Run(() => G.b(11066, null));
 			}
 		}
 
@@ -78,15 +86,17 @@ namespace PeltaRa.Tests
 			string me = Harness.NewPlayer();
 			using (var two = Second())
 			{
-				Harness.Run(() => { G.Login("to party", CString.gD[0]); G.Login("to clan", CString.gF[0]); G.Login("to world", CString.gE[0]); });
+				// the Party tab (Menu > Messages, row 1) and its Chat key: without a party the notice fA shows in the tab
+				Harness.Run(() => G.b(12001, 1));
+				Harness.TapCommand(() => G.left);
+				foreach (char ch in "to party") Harness.Key(ch);
+				Harness.TapCommand(() => ChatScreen.GetInstance().SendCommand);
+				Assert.Contains(CString.fA, Shown());
+				Harness.Run(() => { G.Login("to clan", CString.gF[0]); G.Login("to world", CString.gE[0]); });
 				var w = two.WaitFor(-21);
 				Assert.Equal(me, Text(w));
 				Assert.Equal("to world", Text(w));
-				Harness.Run(() =>
-				{
-					Assert.Contains(CString.fA, string.Join("|", MenuController.GetInstance().GetSelected().Lines.ToArray()));
-					Assert.Contains(CString.fF, string.Join("|", MenuController.GetInstance().GetSelected().Lines.ToArray()));
-				});
+				Assert.Contains(CString.fF, Shown());
 				// in a party the party channel reaches the other member
 				Harness.Run(() => G.b(110791, two.Name));
 				int inviter = two.WaitFor(79).reader().readInt();
@@ -96,7 +106,11 @@ namespace PeltaRa.Tests
 				var p = two.WaitFor(-20);
 				Assert.Equal(me, Text(p));
 				Assert.Equal("to party", Text(p));
-				Harness.Run(() => G.b(11071, null));
+				// the other member's line shows in the open Party tab, which raises no alert for it
+				two.Send(-20, o => o.writeUTF("from two"));
+				Harness.Until(() => ShownRun().Contains("from two"), 10, "the party line in the Party tab");
+				Assert.False(Harness.Run(() => MenuController.IsNarrowLayout));
+				Harness.Run(() => { G.b(11066, null); G.b(11071, null); });
 				Harness.Until(() => GameScr.BagItems.size() == 0, 10, "leaving the party");
 			}
 		}
@@ -119,9 +133,15 @@ namespace PeltaRa.Tests
 				int tab = Harness.Run(() => { G.b(110018, null); return MenuController.GetInstance().MenuItems.indexOf(MenuController.GetInstance().FindEntry(two.Name)); });
 				Assert.True(tab >= 4);
 				Harness.Run(() => { CCanvas.MenuScreen.IsActive = false; G.b(12001, tab); });
-				Assert.Contains("answer", Harness.Run(() => string.Join("|", G.ChatLines.ToArray())));
+				Assert.Contains("answer", Shown());
 				Assert.False(Harness.Run(() => MenuController.GetInstance().HasLabel(two.Name)));
-				Harness.Run(() => G.b(11066, null));
+				// a line to the open tab shows there without a label; its View key shows the other's info
+				two.Send(-22, o => { o.writeUTF(me); o.writeUTF("again"); });
+				Harness.Until(() => ShownRun().Contains("again"), 10, "the private line in its open tab");
+				Assert.False(Harness.Run(() => MenuController.GetInstance().HasLabel(two.Name)));
+				Harness.TapCommand(() => G.center);
+				Harness.Until(() => GameScr.aQ_Renamed_Field && GameScr.CurrentPlayer.name == two.Name, 10, "the info of " + two.Name);
+				Harness.Run(() => G.ClearState());
 			}
 			Harness.Run(() => G.Login("anyone there", "Nobody" + Harness.Port));
 			Harness.Until(() => Harness.DialogText().Contains("khong truc tuyen"), 10, "the server's message for a name not online");
@@ -271,6 +291,12 @@ namespace PeltaRa.Tests
 				var c = two.WaitFor(-19);
 				Assert.Equal(me, Text(c));
 				Assert.Equal("toc ta", Text(c));
+				// the other member's line shows in the open Clan tab (row 3), which raises no alert for it
+				Harness.Run(() => G.b(12001, 3));
+				two.Send(-19, o => o.writeUTF("toc ban"));
+				Harness.Until(() => ShownRun().Contains("toc ban"), 10, "the clan line in the Clan tab");
+				Assert.False(Harness.Run(() => MenuController.IsWideLayout));
+				Harness.Run(() => G.b(11066, null));
 				// expel (140094 -> -28/-93)
 				Harness.Run(() => G.b(140094, two.Name));
 				Harness.Until(() => GameScr.GetCharById(id).giaToc == "", 10, "the expelled member");
