@@ -396,7 +396,7 @@ namespace screen
 		}
 
 		/// <summary>
-		/// Only acts while aT is set and clears it, so repeated calls do nothing.
+		/// Only acts while IsDialogOpen is set and clears it, so repeated calls do nothing.
 		/// </summary>
 		public void Logout()
 		{
