@@ -190,7 +190,7 @@ namespace StubServer
 				if (NearNpc(s, tpl) == null) { s.Say("Hay lai gan hon."); return; }
 				if (tpl == Teacher) TeacherRow(s, menu, sub); else HeraldRow(s, menu);
 			});
-			Wrap(34, Plain, (s, r, next) => { if (s.Me == null || s.Map == null) return; int code = r.S(); if (code < 1 || code > 2) { next(s, new R(new W(0).S(code).Data)); return; } Gift(s, code); });
+			Wrap(34, Plain, (s, r, next) => { if (s.Me == null || s.Map == null) return; int code = r.S(); if (code < 1 || code > 3) { next(s, new R(new W(0).S(code).Data)); return; } Gift(s, code); });
 			Wrap(92, Plain, (s, r, next) =>
 			{
 				int code = r.S(); string text = r.U();
@@ -273,7 +273,7 @@ namespace StubServer
 					else s.Send(new W(36).B(1).B(s.Map.Players.Count).B(0));
 					break;
 				case 2:
-					s.Send(new W(34).U("Qua cua Ong Do, moi nguoi mot lan").B(2).U("200 yen").S(1).U("3 " + World.Items[7].Name).S(2));
+					s.Send(new W(34).U("Qua cua Ong Do, moi nguoi mot lan").B(3).U("200 yen").S(1).U("3 " + World.Items[24].Name).S(2).U(World.Items[10].Name).S(3));
 					break;
 				case 3:
 					int a = Rnd.Next(2, 10), b = Rnd.Next(2, 10), id = PuzzleBase + Rnd.Next(100);
@@ -310,10 +310,10 @@ namespace StubServer
 		{
 			var p = Prog(s.Me);
 			if (p.Gift) { s.Say("Ban da nhan qua cua Ong Do roi."); return; }
-			if (code == 2 && !s.AddItem(7, 3)) { s.Say("Hanh trang da day."); return; }
+			if (code > 1 && !s.AddItem(code == 2 ? 24 : 10, code == 2 ? 3 : 1)) { s.Say("Hanh trang da day."); return; }
 			p.Gift = true;
 			if (code == 1) { s.Me.Yen += 200; s.MoneyMsg(); }
-			s.Say("Ban nhan duoc " + (code == 1 ? "200 yen" : "3 " + World.Items[7].Name) + ".");
+			s.Say("Ban nhan duoc " + (code == 1 ? "200 yen" : code == 2 ? "3 " + World.Items[24].Name : World.Items[10].Name) + ".");
 		}
 
 		// Ba Tin: 0 side quests (63 and its options; 96/98), 1 duels running (100), 2 ranking (121),
@@ -332,8 +332,8 @@ namespace StubServer
 						{
 							if (p.SideHas < SideCount) { Speak(s, Herald, "Moi diet " + p.SideHas + "/" + SideCount + " " + name + "."); return; }
 							p.Side = -1; s.Send(new W(98).B(SideId));
-							c.Xu += 300; s.MoneyMsg(); GainExp(s, 50);
-							Speak(s, Herald, "Cam on ban! Thuong 300 xu va 50 kinh nghiem.");
+							c.Xu += 4000; s.MoneyMsg(); GainExp(s, 50);
+							Speak(s, Herald, "Cam on ban! Thuong 4000 xu va 50 kinh nghiem.");
 						});
 						rows.Add("Huy nhiem vu"); acts.Add(() => { p.Side = -1; s.Send(new W(98).B(SideId)); Speak(s, Herald, "Da huy nhiem vu diet " + name + "."); });
 					}

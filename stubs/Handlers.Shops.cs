@@ -14,37 +14,45 @@ namespace StubServer
 	// World's static constructor may call it.
 	public static class Craft
 	{
-		// stones at the top of aW (the client picks the next stone as the entry after the sum's)
-		public const int Stone1 = 60, Stone2 = 61, Stone3 = 62, Sword = 63, Coat = 64;
+		// stones at template ids 0-11: the client reads a stone's tier from its template id (aW and ba
+		// by template id, the combine form's target is the entry after the sum's); the items that
+		// stood there move up by Moved (17-28)
+		public const int Stones = 12, Moved = 17, Sword = 63, Coat = 64, GoldSword = 65;
 		public const int Scroll1 = 269, Scroll3 = 271, Ticket = 340, Rune = 454, Charm1 = 455, Charm3 = 457;
-		public const int Levels = 17, NotStone = 1000000;
+		public const int Levels = 17;
 
 		public static void Templates(ItemT[] items)
 		{
-			items[Stone1] = new ItemT { Name = "Da cap 1", Kind = 26, Price = 30 };
-			items[Stone2] = new ItemT { Name = "Da cap 2", Kind = 26, Price = 120 };
-			items[Stone3] = new ItemT { Name = "Da cap 3", Kind = 26, Price = 480 };
+			for (int i = 0; i < Stones; i++)
+			{
+				items[i + Moved] = items[i];
+				items[i] = new ItemT { Name = "Da cap " + (i + 1), Kind = 26, Price = 30 * Pow3(i) };
+			}
+			items[Stones] = new ItemT { Name = "Vat pham " + Stones, Kind = 20 };
 			items[Sword] = new ItemT { Name = "Kiem bac", Kind = 1, Lv = 10, Atk = 25, Extra = 14, Price = 600 };
 			items[Coat] = new ItemT { Name = "Ao da", Kind = 2, Lv = 10, Def = 8, Extra = 2, Price = 500 };
+			items[GoldSword] = new ItemT { Name = "Kiem vang", Kind = 1, Lv = 50, Atk = 60, Extra = 14, Price = 500 };
 			for (int i = Scroll1; i <= Scroll3; i++) items[i] = new ItemT { Name = "Giay chuyen cap " + (i - Scroll1 + 1), Kind = 20, Price = 200 };
 			items[Ticket] = new ItemT { Name = "The lat bai", Kind = 20, Price = 50, Stack = true };
-			items[Rune] = new ItemT { Name = "Phu luyen", Kind = 20, Price = 100, Stack = true };
-			for (int i = Charm1; i <= Charm3; i++) items[i] = new ItemT { Name = "Bua cap " + (i - Charm1 + 1), Kind = 20, Price = 300 * (i - Charm1 + 1) };
+			// one bag slot a rune: the rune form counts twenty items (GameService op 112)
+			items[Rune] = new ItemT { Name = "Phu luyen", Kind = 20, Price = 10 };
+			for (int i = Charm1; i <= Charm3; i++) items[i] = new ItemT { Name = "Bua cap " + (i - Charm1 + 1), Kind = 20, Price = 50 * (i - Charm1 + 1) };
 		}
 
-		// aW: stone points by template id (every other id is never a stone); ba: the combine price of
-		// the resulting stone; by item level: aX/aY/aZ the points for 100 % (armour, jewel, weapon),
-		// bb/bc/bd the coin cost, be the cap of the chance in %, bf the luong of the protected upgrade.
+		static int Pow3(int k) { int p = 1; while (k-- > 0) p *= 3; return p; }
+
+		// aW: stone points by template id (a stone of tier k is worth three of tier k - 1); ba: the
+		// combine price of the resulting stone; by item level: aX/aY/aZ the points for 100 % (armour,
+		// jewel, weapon), bb/bc/bd the coin cost, be the cap of the chance in %, bf the luong of the
+		// protected upgrade.
 		public static int[] Points()
 		{
-			var w = Enumerable.Repeat(NotStone, Stone3 + 1).ToArray();
-			w[12] = 10; w[Stone1] = 10; w[Stone2] = 40; w[Stone3] = 160;
-			return w;
+			return Enumerable.Range(0, Stones).Select(k => 10 * Pow3(k)).ToArray();
 		}
 
 		public static int[][] Tables()
 		{
-			var ba = new int[Stone3 + 1]; ba[Stone2] = 100; ba[Stone3] = 400;
+			var ba = Enumerable.Range(0, Stones).Select(k => 100 * k * k).ToArray();
 			Func<Func<int, int>, int[]> lv = f => Enumerable.Range(0, Levels).Select(f).ToArray();
 			return new[]
 			{
@@ -80,6 +88,8 @@ namespace StubServer
 		// lucky wheel: one round at a time; bets by character id
 		static long wheelEnd;
 		static readonly Dictionary<int, int> Bets = new Dictionary<int, int>();
+		// the players whose wheel dialog is open (53 sent, 92: 102 not yet)
+		static readonly HashSet<Session> WheelOpen = new HashSet<Session>();
 		static string lastWinner = "";
 		const int WheelSeconds = 60, WheelKind = 1;
 
@@ -125,7 +135,7 @@ namespace StubServer
 			if (menu < 0 || menu >= types.Length || sub < 0 || sub >= types[menu].Length) { s.Say("Chuc nang chua co."); return; }
 			int type = types[menu][sub];
 			if (type == -103) s.Send(StallList(0));
-			else if (type == -53) { WheelRound(); s.Send(WheelMsg(s)); }
+			else if (type == -53) { WheelRound(); WheelOpen.Add(s); s.Send(WheelMsg(s)); }
 			else s.Send(new W(30).B(type));
 		}
 
@@ -211,8 +221,9 @@ namespace StubServer
 		}
 
 		// ---------------- lucky wheel (53 "typemoi", answered by op 92) ----------------
-		// op 92: s code (100 bet / 101 refresh / 102 close), utf text, b kind. Other codes (the
-		// teleport scroll's 279) go to the handler registered before.
+		// op 92: s code (100 bet / 101 refresh / 102 close), utf text, b kind. The General menu's
+		// gift code sends the same 100 (CCanvas 1700): without an open wheel it is a gift code. Other
+		// codes (the teleport scroll's 279) go to the handler registered before.
 		static void Wheel(Session s, R r, Action<Session, R> next)
 		{
 			int code = r.S(); string text = r.U();
@@ -223,8 +234,9 @@ namespace StubServer
 				return;
 			}
 			r.B();
+			if (code == 100 && !WheelOpen.Contains(s)) { s.Say("Ma qua tang " + text.Trim() + " khong hop le hoac da het han."); return; }
 			WheelRound();
-			if (code == 102) { s.Send(new W(57)); return; }
+			if (code == 102) { WheelOpen.Remove(s); s.Send(new W(57)); return; }
 			if (code == 100)
 			{
 				int n;
@@ -276,7 +288,7 @@ namespace StubServer
 			int t = Array.FindIndex(c.Bag, x => x != null && x.Tpl == Craft.Ticket);
 			if (t < 0) { s.Say("Ban khong co " + World.Items[Craft.Ticket].Name + "."); return; }
 			if (pick < 0 || pick > 8) return;
-			int[] pool = { 7, 9, 12, Craft.Stone1, Craft.Stone1, Craft.Stone2, Craft.Stone2, Craft.Stone3, 8, 10 };
+			int[] pool = { 24, 26, 0, 0, 0, 1, 1, 2, 25, 27 };
 			var cards = Enumerable.Range(0, 9).Select(k => pool[Rnd.Next(pool.Length)]).ToArray();
 			if (Array.IndexOf(c.Bag, null) < 0 && !c.Bag.Any(x => x != null && x.Tpl == cards[pick] && x.T.Stack)) { s.Say("Hanh trang da day."); return; }
 			var w = new W(-28, -72);
@@ -327,7 +339,9 @@ namespace StubServer
 		}
 
 		// op 19 (price in xu) / op 20 (price in xu and yen): b stones... The result is the stone after
-		// the highest one whose points the sum exceeds (GameScr TryBuySelectedItems), at price ba[it].
+		// the highest one whose points the sum exceeds (GameScr TryBuySelectedItems), at price ba[it],
+		// with the chance the form shows (sum * 100 / aW[it], GameScr DrawSellPanel); the stones and
+		// the price are used up either way.
 		static void Combine(Session s, R r, bool xuOnly)
 		{
 			var idx = Rest(r); var c = s.Me;
@@ -342,7 +356,8 @@ namespace StubServer
 			if (xuOnly) c.Xu -= price; else Pay(c, price);
 			Consume(s, idx);
 			s.MoneyMsg();
-			s.AddItem(j + 1, 1);
+			if (Rnd.Next(100) < sum * 100 / w[j + 1]) s.AddItem(j + 1, 1);
+			else s.Say("Ghep da that bai.");
 		}
 
 		// Stones an upgraded item is worth: half the points of its levels, in the biggest stones first
@@ -401,16 +416,20 @@ namespace StubServer
 			s.Send(new W(112).B(i).B(it.Level));
 		}
 
-		// op 110: [b stone 10/11], b charms (455/456)...: three charms of one grade make one of the next.
+		// op 110: [b stone 10/11], b charms (455/456)...: nine charms of one grade make one of the
+		// next; with a stone of template 10 (grade 1 charms) or 11 (grade 2; the form takes no other
+		// stone, GameScr TryCraftItems) three do, and the stone is used up.
 		static void CharmCombine(Session s, R r)
 		{
 			var idx = Rest(r); var c = s.Me;
 			if (!Valid(c, idx)) return;
 			var ch = idx.Where(x => c.Bag[x].Tpl == Craft.Charm1 || c.Bag[x].Tpl == Craft.Charm1 + 1).ToList();
-			if (ch.Count < 3 || ch.Count != idx.Count) { s.Say("Can 3 bua cung cap."); return; }
+			var stone = idx.Where(x => c.Bag[x].Tpl == 10 || c.Bag[x].Tpl == 11).ToList();
+			int need = stone.Count > 0 ? 3 : 9;
+			if (ch.Count != need || stone.Count > 1 || ch.Count + stone.Count != idx.Count) { s.Say("Can " + need + " bua cung cap."); return; }
 			int top = ch.Max(x => c.Bag[x].Tpl);
-			if (ch.Any(x => c.Bag[x].Tpl != top)) { s.Say("Can 3 bua cung cap."); return; }
-			Consume(s, ch);
+			if (ch.Any(x => c.Bag[x].Tpl != top) || stone.Count > 0 && c.Bag[stone[0]].Tpl - 10 != top - Craft.Charm1) { s.Say("Can " + need + " bua cung cap" + (stone.Count > 0 ? " hop voi da." : ".")); return; }
+			Consume(s, idx);
 			s.AddItem(top + 1, 1);
 		}
 

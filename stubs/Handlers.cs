@@ -270,8 +270,8 @@ namespace StubServer
 			if (roll < 70)
 			{
 				var g = new Ground { Id = World.NextGroundId++ & 0x7FFF, X = mob.X, Y = mob.Y, Owner = s.Me.Id, Expire = World.Now + 60000 };
-				if (roll < 45) { g.Tpl = 11; g.Qty = 5 * t.Lv + Rnd.Next(10); }
-				else { g.Tpl = roll < 60 ? 7 : 9; g.Qty = 1; }
+				if (roll < 45) { g.Tpl = 28; g.Qty = 5 * t.Lv + Rnd.Next(10); }
+				else { g.Tpl = roll < 60 ? 24 : 26; g.Qty = 1; }
 				s.Map.Items.Add(g);
 				w.S(g.Id).S(g.Tpl).S(g.X).S(g.Y);
 			}

@@ -53,7 +53,7 @@ namespace StubServer
 	public static class World
 	{
 		public static readonly object Lock = new object();
-		public const int DataVer = 5, MapVer = 4, SkillVer = 5, ItemVer = 5;
+		public const int DataVer = 6, MapVer = 4, SkillVer = 5, ItemVer = 6;
 		public static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
 		public static readonly List<Session> Online = new List<Session>();
 		public static readonly Dictionary<int, MapI> Maps = new Dictionary<int, MapI>();
@@ -97,7 +97,7 @@ namespace StubServer
 			new NpcT { Name = "Ba Tin", Body = 12, Head = 10, Leg = 13, Menu = new[] { new[] { "Nhiem vu phu" }, new[] { "Loi dai" }, new[] { "Xep hang" }, new[] { "Thu thach" }, new[] { "Qua cap do" } } },
 		};
 		// shop list type (S->C 33 / C->S -30/-103) -> item template indexes; the position is the shop index
-		public static readonly ShopT[] Shops = { new ShopT { Type = 14, Items = new[] { 7, 8, 9, 10 } }, new ShopT { Type = 15, Items = new[] { 0, 1, 2, 3, 4, 5, 6 } }, new ShopT { Type = 20, Items = new[] { 12, 60, 61, 62, 63, 64, 269, 270, 271, 340, 454, 455, 456, 457 } } };
+		public static readonly ShopT[] Shops = { new ShopT { Type = 14, Items = new[] { 24, 25, 26, 27 } }, new ShopT { Type = 15, Items = new[] { 17, 18, 19, 20, 21, 22, 23 } }, new ShopT { Type = 20, Items = new[] { 0, 1, 2, 3, 63, 64, 269, 270, 271, 340, 454, 455, 456, 457, 65 } } };
 		// body part table (nj_part): type per part id; 0/1/2/3 have 8/18/10/2 frames (model/BodyPart.cs)
 		public static readonly int[] PartTypes = { 2, 0, 1, 1, 2, 0, 1, 2, 1, 2, 0, 0, 1, 2, 3, 3, 3, 3, 1, 2 };
 		public static readonly long[] Exps = Enumerable.Range(0, 60).Select(i => 50L * i * (i + 1)).ToArray();
@@ -133,7 +133,8 @@ namespace StubServer
 			Items[37] = new ItemT { Name = "Giay dich chuyen vinh vien", Kind = 20, Price = 500 };
 			Items[279] = new ItemT { Name = "Phu tim ban", Kind = 20, Price = 100, Stack = true };
 			Items[SkillBook] = new ItemT { Name = "Sach Kiem khi", Kind = 20, Price = 300 };   // used (op 11): -30/-102 (Handlers.Items.cs)
-			// the crafting and card-flip templates at the ids the client checks (Craft, Handlers.Shops.cs)
+			// the crafting and card-flip templates at the ids the client checks (Craft, Handlers.Shops.cs);
+			// the templates 0-11 above move to 17-28 there (Craft.Moved)
 			Items = Items.Concat(Enumerable.Range(Items.Length, Math.Max(0, 458 - Items.Length)).Select(i => new ItemT { Name = "Vat pham " + i, Kind = 20 })).ToArray();
 			Craft.Templates(Items);
 		}
@@ -169,18 +170,18 @@ namespace StubServer
 		{
 			var c = new Ch { Id = NextCharId++, Name = name, Gender = gender, Head = head, Xu = 1000, Yen = 500 };
 			c.Skills.Add(0);
-			c.Bag[0] = new Slot { Tpl = 7, Qty = 5 };
-			c.Bag[1] = new Slot { Tpl = 9, Qty = 5 };
-			c.Bag[2] = new Slot { Tpl = 1 };
+			c.Bag[0] = new Slot { Tpl = 24, Qty = 5 };
+			c.Bag[1] = new Slot { Tpl = 26, Qty = 5 };
+			c.Bag[2] = new Slot { Tpl = 18 };
 			c.Bag[3] = new Slot { Tpl = 13 };
 			c.Bag[4] = new Slot { Tpl = 14 };
 			c.Bag[5] = new Slot { Tpl = 35, Qty = 3 };
 			c.Bag[6] = new Slot { Tpl = 37 };
 			c.Bag[7] = new Slot { Tpl = 279 };
 			c.Bag[8] = new Slot { Tpl = 15 };
-			c.Bag[9] = new Slot { Tpl = 6 };
-			c.Body[2] = new Slot { Tpl = 2 };
-			c.Body[6] = new Slot { Tpl = 5 };
+			c.Bag[9] = new Slot { Tpl = 23 };
+			c.Body[2] = new Slot { Tpl = 19 };
+			c.Body[6] = new Slot { Tpl = 22 };
 			c.Hp = c.HpMax; c.Mp = c.MpMax;
 			return c;
 		}

@@ -31,7 +31,7 @@ namespace PeltaRa.Tests
 		// ---------------- helpers: the menus, dialogs and NPCs as a user meets them ----------------
 
 		/// <summary>Picks the row of the open menu whose caption starts with text, as the menu does when it closes on it.</summary>
-		static void Pick(string text)
+		internal static void Pick(string text)
 		{
 			Harness.Until(() => CCanvas.MenuScreen.IsActive, 10, "a menu with " + text);
 			Harness.Run(() =>
@@ -82,7 +82,7 @@ namespace PeltaRa.Tests
 		}
 
 		/// <summary>Taps the NPC, fire walks to it, fire again talks (op 40); returns when its menu is open.</summary>
-		static void Talk(int tpl)
+		internal static void Talk(int tpl)
 		{
 			Harness.Run(() => { CCanvas.MenuScreen.IsActive = false; CCanvas.ActiveDialog = null; });
 			var pos = Harness.Run(() => new[] { Npc(tpl).x - GameScr.CameraX, Npc(tpl).y - GameScr.CameraY - 10 });
@@ -145,7 +145,7 @@ namespace PeltaRa.Tests
 		static int Xu() { return Harness.Run(() => (int) Char.myChar().xu); }
 
 		/// <summary>Wears the sword, walks to monster index and fires until it dies.</summary>
-		static void Kill(int index)
+		internal static void Kill(int index)
 		{
 			if (Harness.Run(() => Char.myChar().itemBodys[1] == null))
 			{

@@ -117,18 +117,18 @@ namespace PeltaRa.Tests
 			using (var two = new RawPlayer().Join())
 			{
 				// the own HP potions go to the ground (op -12); the other player picks them: -13 takes them away
-				var hp = NewGround(7, () => BagAction(0, 110244));
+				var hp = NewGround(24, () => BagAction(0, 110244));
 				Assert.Null(Harness.Run(() => Me.bagItems[0]));
 				two.WaitFor(6, 999, m => m.reader().readShort() == hp.id);
 				two.Send(-14, o => o.writeShort(hp.id));
 				Harness.Until(() => Ground(r => r.id == hp.id) == null, 10, "the potions gone to the other player");
 				// the other player's MP potions (op 6) join the own stack (-14, then 9)
 				Close();
-				PickUp(NewGround(9, () => two.Send(-12, o => o.writeByte(1))), () => Numb(1) == 10, "ten MP potions");
+				PickUp(NewGround(26, () => two.Send(-12, o => o.writeByte(1))), () => Numb(1) == 10, "ten MP potions");
 				// the sword dropped and picked again comes into a free slot (8)
-				var sword = NewGround(1, () => BagAction(2, 110244));
+				var sword = NewGround(18, () => BagAction(2, 110244));
 				Close();
-				PickUp(sword, () => Me.bagItems[0] != null && Me.bagItems[0].info.index == 1, "the sword back in the bag");
+				PickUp(sword, () => Me.bagItems[0] != null && Me.bagItems[0].info.index == 18, "the sword back in the bag");
 			}
 			End();
 		}
@@ -215,7 +215,7 @@ namespace PeltaRa.Tests
 				Assert.Equal(11082, Harness.Run(() => GameScr.gI().left.ActionId));
 				Harness.Run(() => GameScr.gI().left.Perform());
 				Harness.PickMenu(110821);
-				Harness.Until(() => Me.itemBodys[2] == null && Me.bagItems[2] != null && Me.bagItems[2].info.index == 2, 10, "the coat in the bag");
+				Harness.Until(() => Me.itemBodys[2] == null && Me.bagItems[2] != null && Me.bagItems[2].info.index == 19, 10, "the coat in the bag");
 				Harness.Until(() => Me.hpmax == 130, 10, "hpmax without the coat");
 				// the mount goes into mount slot 4 and is ridden; the other player sees it
 				BagAction(4, 11026);
@@ -302,9 +302,9 @@ namespace PeltaRa.Tests
 			Harness.Until(() => Me.boxItems != null, 10, "the chest contents");
 			// the sword into the chest (11113 -> op 17) and back (111101 -> op 16)
 			Harness.Run(() => { GameScr.TabIndex = 1; GameScr.select = 2; GameScr.gI().b(11113, null); });
-			Harness.Until(() => Me.bagItems[2] == null && Me.boxItems[0] != null && Me.boxItems[0].info.index == 1, 10, "the sword in the chest");
+			Harness.Until(() => Me.bagItems[2] == null && Me.boxItems[0] != null && Me.boxItems[0].info.index == 18, 10, "the sword in the chest");
 			Harness.Run(() => { GameScr.TabIndex = 0; GameScr.select = 0; GameScr.gI().b(111101, null); });
-			Harness.Until(() => Me.boxItems[0] == null && Me.bagItems[2] != null && Me.bagItems[2].info.index == 1, 10, "the sword back in the bag");
+			Harness.Until(() => Me.boxItems[0] == null && Me.bagItems[2] != null && Me.bagItems[2].info.index == 18, 10, "the sword back in the bag");
 			// 300 xu in from the bag tab's menu (11116 -> 11050 -> 11042, -30/-105), 100 out from the chest tab's (11115 -> 11049 -> 11043, -30/-104)
 			Harness.Run(() => GameScr.gI().b(11116, null));
 			Harness.PickMenu(11050);

@@ -89,17 +89,17 @@ namespace PeltaRa.Tests
 			Npc(0, 0);
 			Harness.Until(() => GameScr.cW_Renamed_Field && GameScr.BagTabOneItems != null, 10, "the potion shop");
 			Assert.Equal(4, Harness.Run(() => GameScr.BagTabOneItems.Length));
-			int hp = Count(7); long money = Money();
+			int hp = Count(24); long money = Money();
 			Select(1, 0, 0);
 			Harness.TapCommand(() => G.left);
 			Pick(0);
-			Harness.Until(() => Count(7) == hp + 1, 10, "one potion");
+			Harness.Until(() => Count(24) == hp + 1, 10, "one potion");
 			Assert.Equal(money - 20, Money());
 			Select(1, 0, 0);
 			Harness.TapCommand(() => G.left);
 			Pick(1);
 			Enter("3");
-			Harness.Until(() => Count(7) == hp + 4, 10, "three more potions");
+			Harness.Until(() => Count(24) == hp + 4, 10, "three more potions");
 			Assert.Equal(money - 80, Money());
 		}
 
@@ -110,13 +110,13 @@ namespace PeltaRa.Tests
 			Fresh();
 			Npc(0, 0);
 			Harness.Until(() => GameScr.BagTabOneItems != null, 10, "the potion shop");
-			int hp = Count(7); long money = Money();
+			int hp = Count(24); long money = Money();
 			Select(1, 0, 0);
 			Harness.TapCommand(() => G.left);
 			Pick(1);
 			Enter("100");
 			Harness.Until(() => Said().Contains("Khong du tien"), 10, "the refusal");
-			Assert.Equal(hp, Count(7));
+			Assert.Equal(hp, Count(24));
 			Assert.Equal(money, Money());
 		}
 
@@ -128,30 +128,30 @@ namespace PeltaRa.Tests
 			Fresh();
 			Npc(0, 1);
 			Harness.Until(() => GameScr.cY_Renamed_Field && GameScr.ArmorItems != null, 10, "the store");
-			int hp = Count(7); long yen = Harness.Run(() => Me.yen);
+			int hp = Count(24); long yen = Harness.Run(() => Me.yen);
 			Select(1, 1, 0);
 			Assert.Equal(11072, Harness.Run(() => G.left.ActionId));
 			Harness.TapCommand(() => G.left);
 			Pick(0);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
-			Harness.Until(() => Count(7) == hp - 1, 10, "one sold");
+			Harness.Until(() => Count(24) == hp - 1, 10, "one sold");
 			Select(1, 1, 0);
 			Harness.TapCommand(() => G.left);
 			Pick(2);
 			Enter("9");
 			Harness.Until(() => Said().Length > 0, 5, "the count check");
-			Assert.Equal(hp - 1, Count(7));
+			Assert.Equal(hp - 1, Count(24));
 			Harness.Run(() => { CCanvas.ActiveDialog = null; });
 			Harness.TapCommand(() => G.left);
 			Pick(2);
 			Enter("2");
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
-			Harness.Until(() => Count(7) == hp - 3, 10, "two sold");
+			Harness.Until(() => Count(24) == hp - 3, 10, "two sold");
 			Select(1, 1, 0);
 			Harness.TapCommand(() => G.left);
 			Pick(1);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
-			Harness.Until(() => Count(7) == 0, 10, "the rest sold");
+			Harness.Until(() => Count(24) == 0, 10, "the rest sold");
 			Assert.Equal(yen + hp * 5, Harness.Run(() => Me.yen));
 			Select(1, 1, 2);
 			Assert.Equal(11073, Harness.Run(() => G.left.ActionId));
@@ -182,7 +182,7 @@ namespace PeltaRa.Tests
 				Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
 				Harness.Until(() => GameScr.aR_Renamed_Field, 10, "the trade window");
 				two.WaitFor(37);
-				long xu = Harness.Run(() => Me.xu); int hp = Count(7);
+				long xu = Harness.Run(() => Me.xu); int hp = Count(24);
 				Select(1, 1, 2);
 				Harness.TapCommand(() => G.left);
 				Assert.NotNull(Harness.Run(() => GameScr.aB_Renamed_Field[0]));
@@ -195,24 +195,24 @@ namespace PeltaRa.Tests
 				var offer = two.WaitFor(45).reader();
 				Assert.Equal(100, offer.readInt());
 				Assert.Equal(1, offer.readByte());
-				Assert.Equal(1, offer.readShort());
+				Assert.Equal(18, offer.readShort());
 				two.Send(45, o => { o.writeInt(0); o.writeByte(1); o.writeByte(0); });
 				Harness.Until(() => GameScr.aC_Renamed_Field[0] != null && G.bh_Renamed_Field == 1, 10, "the other offer");
 				Harness.Until(() => { G.BuildSoftKeys(); return G.left != null && G.left.ActionId == 11033; }, 10, "the confirm key");
 				Harness.TapCommand(() => G.left);
 				two.WaitFor(46);
 				Harness.Frames(10);
-				Assert.Equal(hp, Count(7));
+				Assert.Equal(hp, Count(24));
 				two.Send(46, o => { });
-				Harness.Until(() => !GameScr.aR_Renamed_Field && Count(7) == hp + 5, 10, "the goods");
+				Harness.Until(() => !GameScr.aR_Renamed_Field && Count(24) == hp + 5, 10, "the goods");
 				Assert.Equal(xu - 100, Harness.Run(() => Me.xu));
-				Assert.Equal(0, Count(1));
-				two.WaitFor(8, match: m => m.reader().readByte() >= 0 && m.reader().readShort() == 1);
+				Assert.Equal(0, Count(18));
+				two.WaitFor(8, match: m => m.reader().readByte() >= 0 && m.reader().readShort() == 18);
 			}
 		}
 
-		// The store (Ba Hoa / Ong Ren "Ban vat pham", panel 20): 0 Da mai, 1-3 stones 60-62, 4 Kiem bac,
-		// 5 Ao da, 6-8 scrolls 269-271, 9 ticket 340, 10 rune 454, 11-13 charms 455-457.
+		// The store (Ba Hoa / Ong Ren "Ban vat pham", panel 20): 0-3 stones 0-3 (tiers 1-4), 4 Kiem bac,
+		// 5 Ao da, 6-8 scrolls 269-271, 9 ticket 340, 10 rune 454, 11-13 charms 455-457, 14 Kiem vang (level 50).
 		static void Store(int npc)
 		{
 			Npc(npc, 1);
@@ -248,13 +248,34 @@ namespace PeltaRa.Tests
 			Harness.TapCommand(() => G.left);
 		}
 
-		// job 24: another player's stall items are listed by tab (103; the tabs ask with 29: 28, 0,
-		// tab), sorting by price is local and flips, buying (105) pays the seller; the put-up key
-		// (102) needs 5000 xu.
+		// job 24: Ba Tin's side quest (three Tho trang) takes a new character's 1000 xu to the 5000
+		// the put-up key (102) needs. Another player's stall items are listed by tab (103; the tabs
+		// ask with 29: 28, 0, tab), sorting by price is local and flips, buying (105) pays the
+		// seller; the other player buys the own stall the same way.
 		[Fact]
 		public void StallListTabsSortBuyAndPutUp()
 		{
 			Fresh();
+			CharacterTests.Talk(5);
+			CharacterTests.Pick("Nhiem vu phu");
+			CharacterTests.Pick("Diet 3 Tho trang");
+			for (int i = 0; i < 3; i++) CharacterTests.Kill(i);
+			CharacterTests.Talk(5);
+			CharacterTests.Pick("Nhiem vu phu");
+			CharacterTests.Pick("Tra");
+			Harness.Until(() => Me.xu == 5000, 10, "the side quest's 4000 xu");
+			CharacterTests.Talk(0);
+			CharacterTests.Pick("Sap hang");
+			CharacterTests.Pick("Bay ban");
+			Harness.Until(() => GameScr.aM_Renamed_Field, 10, "the stall form");
+			Put(3);
+			Assert.NotNull(Harness.Run(() => GameScr.CraftItem));
+			Harness.Run(() => { G.InputField.Text = "10"; });
+			Select(2, 0, 0);
+			Assert.Equal(15002, Harness.Run(() => G.left.ActionId));
+			Harness.TapCommand(() => G.left);
+			Harness.Until(() => GameScr.CraftItem == null && Me.xu == 5000 - 500, 10, "the stall put up");
+			Assert.Equal(-1, Slot(13));
 			using (var two = new RawPlayer().Join())
 			{
 				two.Send(102, o => { o.writeByte(0); o.writeInt(30); });
@@ -276,28 +297,22 @@ namespace PeltaRa.Tests
 				Pick(0);
 				Pick(0);
 				Assert.Equal(20, Harness.Run(() => GameScr.aE_Renamed_Field[0].Price));
-				long xu = Harness.Run(() => Me.xu); int mp = Count(9);
+				long xu = Harness.Run(() => Me.xu); int mp = Count(26);
 				Select(1, 3, 0);
 				Harness.TapCommand(() => G.left);
 				Pick(1);
-				Harness.Until(() => Count(9) == mp + 5, 10, "the bought potions");
+				Harness.Until(() => Count(26) == mp + 5, 10, "the bought potions");
 				Assert.Equal(xu - 20, Harness.Run(() => Me.xu));
 				two.WaitFor(13, match: m => m.reader().readInt() == 20);
-
-				Npc(0, 2, 0);
-				Harness.Until(() => GameScr.aM_Renamed_Field, 10, "the stall form");
-				Put(0);
-				Assert.NotNull(Harness.Run(() => GameScr.CraftItem));
-				Harness.Run(() => { G.InputField.Text = "50"; });
-				Select(2, 0, 0);
-				Assert.Null(Harness.Run(() => G.left));
-				// the key needs 5000 xu, more than a new character has; the stand-in's fee is 500
-				Harness.Run(() => { Me.xu = 5000; });
-				Select(2, 0, 0);
-				Assert.Equal(15002, Harness.Run(() => G.left.ActionId));
-				Harness.TapCommand(() => G.left);
-				Harness.Until(() => GameScr.CraftItem == null && Me.xu == xu - 20 - 500, 10, "the stall put up");
-				Assert.Equal(0, Count(7));
+				// the clothes tab lists the own coat; the other player buys it with the 20 xu it got
+				string me = Harness.Run(() => Me.name);
+				two.Send(29, o => { o.writeByte(28); o.writeByte(0); o.writeByte(1); });
+				var l = two.WaitFor(103).reader();
+				l.readByte();
+				int n = l.readInt(), id = -1;
+				for (int k = 0; k < n; k++) { int sid = l.readInt(); l.readInt(); l.readUnsignedShort(); if (l.readUTF() == me) id = sid; l.readInt(); l.readShort(); }
+				two.Send(105, o => o.writeInt(id));
+				Harness.Until(() => Me.xu == xu - 20 + 10, 10, "the price of the sold coat");
 			}
 		}
 
@@ -311,11 +326,11 @@ namespace PeltaRa.Tests
 			ToSmith();
 			Store(1);
 			Buy(4, 1);
-			Buy(1, 6);
+			Buy(0, 6);
 			Form(2, 0);
 			Harness.Until(() => GameScr.IsAddingItems, 10, "the upgrade form");
 			Put(Slot(63));
-			for (int k = 0; k < 6; k++) Put(Slot(60));
+			for (int k = 0; k < 6; k++) Put(Slot(0));
 			Select(2, 0, 10);
 			Assert.Equal(110981, Harness.Run(() => G.left.ActionId));
 			Harness.TapCommand(() => G.left);
@@ -324,13 +339,13 @@ namespace PeltaRa.Tests
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
 			Harness.Until(() => GameScr.aH_Renamed_Field.level == 1, 10, "level 1");
 			Assert.Equal(1500 - 600 - 180 - 250, Money());
-			Assert.Equal(-1, Slot(60));
+			Assert.Equal(-1, Slot(0));
 			Harness.Run(() => G.ClearState());
 			Assert.NotEqual(-1, Slot(63, 1));
 			Store(1);
-			Buy(1, 1);
+			Buy(0, 1);
 			Form(2, 0);
-			Put(Slot(63)); Put(Slot(60));
+			Put(Slot(63)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.Frames(5);
@@ -348,25 +363,25 @@ namespace PeltaRa.Tests
 			ToSmith();
 			Store(1);
 			Buy(4, 1);
-			Buy(1, 2);
+			Buy(0, 2);
 			Form(2, 1);
 			Harness.Until(() => GameScr.IsAddingItems && GameScr.BonusActive, 10, "the protected form");
-			Put(Slot(63)); Put(Slot(60)); Put(Slot(60));
+			Put(Slot(63)); Put(Slot(0)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
 			Harness.Until(() => GameScr.aH_Renamed_Field.level == 1, 10, "level 1");
 			Store(1);
-			Buy(1, 1);
+			Buy(0, 1);
 			Form(2, 1);
-			Put(Slot(63)); Put(Slot(60));
+			Put(Slot(63)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.Frames(5);
 			Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
 			Assert.NotNull(Harness.Run(() => GameScr.az_Renamed_Field[0]));
 			Form(2, 0);
-			Put(Slot(63)); Put(Slot(60));
+			Put(Slot(63)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.Until(() => GameScr.az_Renamed_Field[0] == null, 10, "the stones used");
@@ -375,35 +390,38 @@ namespace PeltaRa.Tests
 			Assert.Equal(1500 - 600 - 90 - 250 - 500, Money());
 		}
 
-		// job 28: two stones of grade 1 make one of grade 2 (19, price ba in xu); the xu-and-yen form
-		// (12) asks first and sends 20; with one stone alone the form offers no key.
+		// job 28: three stones of tier 1 (template 0) make one of tier 2 (template 1): the form shows
+		// 30 * 100 / aW[1] = 100 % and the stand-in follows it (19, price ba[1] in xu). Two on the
+		// xu-and-yen form (12 asks first, then 20) show 66 %: the stones and the price go either way.
+		// With one stone alone the form offers no key.
 		[Fact]
 		public void CombineStones()
 		{
 			Fresh();
 			ToSmith();
 			Store(1);
-			Buy(1, 5);
+			Buy(0, 5);
 			Form(3, 0);
 			Harness.Until(() => GameScr.IsListOpen && GameScr.cK_Renamed_Field, 10, "the combine form");
-			Put(Slot(60));
+			Put(Slot(0));
 			Select(1, 0, 5);
 			Assert.Null(Harness.Run(() => G.left));
-			Put(Slot(60));
+			Put(Slot(0)); Put(Slot(0));
 			long xu = Harness.Run(() => Me.xu);
 			Select(1, 0, 5);
 			Harness.TapCommand(() => G.left);
-			Harness.Until(() => Count(61) == 1, 10, "a grade 2 stone");
-			Assert.Equal(3, Count(60));
+			Harness.Until(() => Count(1) == 1, 10, "a tier 2 stone");
+			Assert.Equal(2, Count(0));
 			Assert.Equal(xu - 100, Harness.Run(() => Me.xu));
 			Form(3, 1);
 			Harness.Until(() => GameScr.IsListOpen && !GameScr.cK_Renamed_Field, 10, "the second combine form");
-			Put(Slot(60)); Put(Slot(60));
+			Put(Slot(0)); Put(Slot(0));
+			long money = Money();
 			Select(1, 0, 5);
 			Harness.TapCommand(() => G.left);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
-			Harness.Until(() => Count(61) == 2, 10, "a second grade 2 stone");
-			Assert.Equal(1, Count(60));
+			Harness.Until(() => Money() == money - 100 && (Count(1) == 2 || Said().Contains("that bai")), 10, "the second combine");
+			Assert.Equal(0, Count(0));
 		}
 
 		// job 29: taking an upgrade apart (13 -> 22) gives back half its stones and level 0; the
@@ -416,10 +434,10 @@ namespace PeltaRa.Tests
 			ToSmith();
 			Store(1);
 			Buy(5, 2);
-			Buy(1, 2);
+			Buy(0, 2);
 			Buy(8, 1);
 			Form(2, 0);
-			Put(Slot(64)); Put(Slot(60)); Put(Slot(60));
+			Put(Slot(64)); Put(Slot(0)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
@@ -437,12 +455,12 @@ namespace PeltaRa.Tests
 			Form(4, 0);
 			Harness.Until(() => GameScr.IsBagOpen, 10, "the dismantle form");
 			Put(upgraded);
-			Assert.Equal(60, Harness.Run(() => GameScr.aA_Renamed_Field[0].info.index));
+			Assert.Equal(0, Harness.Run(() => GameScr.aA_Renamed_Field[0].info.index));
 			Select(1, 0, 0);
 			Harness.TapCommand(() => G.left);
 			Pick(1);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
-			Harness.Until(() => Count(60) == 1 && GameScr.aI_Renamed_Field.level == 0, 10, "the stone back");
+			Harness.Until(() => Count(0) == 1 && GameScr.aI_Renamed_Field.level == 0, 10, "the stone back");
 			Harness.Run(() => G.ClearState());
 			Assert.Equal(2, Count(64));
 			Assert.Equal(-1, Slot(64, 1));
@@ -454,8 +472,55 @@ namespace PeltaRa.Tests
 			Assert.Null(Harness.Run(() => GameScr.aI_Renamed_Field));
 		}
 
+		// job 29: Ong Do's gift stone (template 10, tier 11) with three grade 1 charms makes a grade
+		// 2 charm (43 -> 110; the stone is used up); with grade 3 and 1 charms it takes a level 50
+		// sword to +12 (44 -> 111), then twenty runes to +13 (45 -> 112), from a new character's money.
+		[Fact]
+		public void CharmCraftWithAStoneThenCharmsAndRunesToThirteen()
+		{
+			Fresh();
+			CharacterTests.Talk(4);
+			CharacterTests.Pick("Phan thuong");
+			CharacterTests.Pick("Da cap 11");
+			Harness.Until(() => Slot(10) != -1, 10, "Ong Do's stone");
+			ToSmith();
+			Store(1);
+			Buy(11, 4);
+			Form(3, 2);
+			Put(Slot(10));
+			for (int k = 0; k < 3; k++) Put(Slot(455));
+			Select(1, 0, 5);
+			Harness.TapCommand(() => G.left);
+			Harness.Until(() => Count(456) == 1, 10, "a grade 2 charm");
+			Assert.Equal(-1, Slot(10));
+			Assert.Equal(1, Count(455));
+
+			Store(1);
+			Buy(14, 1);
+			Buy(13, 3);
+			Form(4, 1);
+			Put(Slot(65));
+			foreach (int charm in new[] { 455, 456, 457, 457, 457 }) Put(Slot(charm));
+			Select(1, 0, 0);
+			Harness.TapCommand(() => G.left);
+			Pick(1);
+			Harness.Until(() => Slot(65, 12) != -1, 10, "the sword at +12");
+
+			Harness.Run(() => GameService.GetInstance().SendByteOpMinus12(0));
+			Harness.Until(() => Me.bagItems[0] == null, 10, "a free slot");
+			Store(1);
+			Buy(10, 20);
+			Form(4, 2);
+			Put(Slot(65));
+			for (int k = 0; k < 20; k++) Put(Slot(454));
+			Select(1, 0, 0);
+			Harness.TapCommand(() => G.left);
+			Pick(1);
+			Harness.Until(() => Slot(65, 13) != -1, 10, "the sword at +13");
+		}
+
 		// job 26: the wheel (53 "typemoi") takes a bet (92: 100), refreshes (92: 101) and closes
-		// (92: 102 -> 57); a bet over the xu is refused.
+		// (92: 102 -> 57); a bet over the xu is refused. With the wheel closed, 92: 100 is a gift code.
 		[Fact]
 		public void WheelBetRefreshAndClose()
 		{
@@ -472,6 +537,11 @@ namespace PeltaRa.Tests
 			Harness.Until(() => Me.xu == xu - 100 && G.DialogCount >= 1 && G.DialogHeading.Contains("100"), 10, "the bet");
 			Harness.TapCommand(() => G.right);
 			Harness.Until(() => !GameScr.IsScreenLocked, 10, "the wheel closed");
+			// the General menu's gift code sends the same 92: 100, now a gift code
+			Id(1100034);
+			Enter("QUA123");
+			Harness.Until(() => Said().Contains("Ma qua tang"), 10, "the gift code answer");
+			Assert.False(Harness.Run(() => GameScr.IsScreenLocked));
 		}
 
 		// job 26: a flip needs a ticket (340): refused without, with one the nine cards come (-28/-72)
