@@ -765,7 +765,7 @@ namespace screen
                     {
                         // Only a release inside the header strip, the top AreaHeight pixels of the
                         // panel, is handled here.
-                        if (Game3.CCanvas.isPointerJustRelease && Game3.CCanvas.IsPointerInRectStrict(PanelX, PanelY, PanelWidth, AreaHeight))
+                        if (Game3.CCanvas.isPointerJustRelease && Game3.CCanvas.IsPointerInRectStrict(PopupX, PopupY, PopupWidth, AreaHeight))
                         {
                             // With the skill panel open, screens narrower than 320 ignore taps on
                             // the header.
@@ -776,13 +776,13 @@ namespace screen
                                     // There are two 60x40 tab buttons, the left one at ButtonBaseX
                                     // - 80 and the right one at ButtonBaseX + 10. They are tested
                                     // separately.
-                                    if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX - 80, PanelY + 5, 60, 40))
+                                    if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX - 80, PopupY + 5, 60, 40))
                                     {
                                         select = 0;
                                         TabIndex--;
                                         BuildSoftKeys();
                                     }
-                                    if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX + 10, PanelY + 5, 60, 40))
+                                    if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX + 10, PopupY + 5, 60, 40))
                                     {
                                         select = 0;
                                         TabIndex++;
@@ -877,7 +877,7 @@ namespace screen
                                 Auth.Selection selection = Scroller.b();
                                 if (selection.IsVisible || selection.IsEnabled)
                                 {
-                                    if (select != selection.SelectedIndex)
+                                    if (CursorRow != selection.SelectedIndex)
                                     {
                                         cG_Renamed_Field = 1;
                                         CursorRow = selection.SelectedIndex;
@@ -1054,11 +1054,12 @@ namespace screen
                             else
                             {
                                 // For panels that have data or list flags, tapping a list row
-                                // selects it, clears the soft keys and closes the skill panel.
+                                // selects it, clears the soft keys and closes the skill panel; the
+                                // row already selected is taken again while the focus is on the tabs.
                                 Auth.Selection selection = Scroller.b();
                                 if (selection.IsVisible || selection.IsEnabled)
                                 {
-                                    if (select != selection.SelectedIndex)
+                                    if (select != selection.SelectedIndex || cG_Renamed_Field == 0)
                                     {
                                         cG_Renamed_Field = 1;
                                         select = selection.SelectedIndex;

@@ -27,11 +27,10 @@ namespace screen
             {
                 return;
             }
-            // While a network request is pending, only keypad devices (no pointer events) get a
-            // Choose key, and only in focus area 1.
+            // While a network request is pending, the Choose key is given only in focus area 1.
             if (IsNetworkBusy)
             {
-                if (cG_Renamed_Field == 1 && !CCanvas.HasPointerEvents)
+                if (cG_Renamed_Field == 1)
                 {
                     left = new Command(CString.ChooseText, 1510);
                 }

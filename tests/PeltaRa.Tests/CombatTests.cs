@@ -109,7 +109,7 @@ namespace PeltaRa.Tests
 		}
 
 		/// <summary>The second player hits the client's player (op 61) until the condition holds.</summary>
-		static void HitMeUntil(RawPlayer two, Func<bool> done)
+		internal static void HitMeUntil(RawPlayer two, Func<bool> done)
 		{
 			int me = MyId;
 			for (int i = 0; i < 60 && !Harness.Run(done); i++)

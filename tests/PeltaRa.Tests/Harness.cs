@@ -297,6 +297,17 @@ namespace PeltaRa.Tests
 			Frames(3);
 		}
 
+		/// <summary>Drags the pointer from (x, y0) to (x, y1), as a finger scrolls a list.</summary>
+		public static void Drag(int x, int y0, int y1)
+		{
+			Run(() => Call("onPointerPressed", x, y0));
+			Frames(2);
+			Run(() => Call("onPointerDragged", x, y1));
+			Frames(2);
+			Run(() => Call("onPointerReleased", x, y1));
+			Frames(3);
+		}
+
 		/// <summary>Taps a soft key where it is drawn, or performs it when it has no position.</summary>
 		public static void TapCommand(Func<model.Command> command)
 		{

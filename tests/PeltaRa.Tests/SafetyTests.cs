@@ -253,37 +253,81 @@ namespace PeltaRa.Tests
 
 		static void Center0() { Harness.Run(() => CCanvas.curScr.center.Perform()); Harness.Frames(2); }
 
+		// The options panel from the village chief's "Tu dong" row (type 40): a tap on a row, then
+		// the panel's Choose key switches it.
+		static void SwitchOption(int row)
+		{
+			if (!Harness.Run(() => GameScr.IsNetworkBusy))
+			{
+				int y = Harness.Run(() => Char.myChar().y);
+				Harness.Run(() => GameService.GetInstance().moveTo(750, y));
+				Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(3, 3, 0));
+				Harness.Until(() => GameScr.IsNetworkBusy, 10, "the auto play options");
+				Harness.Frames(2);
+			}
+			// drag the list up until the row stands inside it
+			Func<int> at = () => Harness.Run(() => GameScr.ContentY + row * 30 + 15 - GameScr.Scroller.ScrollOffset);
+			while (at() > 170) Harness.Drag(120, 180, 60);
+			while (at() < 60) Harness.Drag(120, 60, 180);
+			Harness.Tap(120, at());
+			Assert.Equal(row, Harness.Run(() => GameScr.CursorRow));
+			Harness.TapCommand(() => GameScr.gI().left);
+		}
+
+		// A cell of the pick-up list (type 46) on either tab.
+		static void TapCell(int i)
+		{
+			Harness.Tap(Harness.Run(() => GameScr.ContentX + i % GameScr.Columns * GameScr.CellSize + GameScr.CellSize / 2), Harness.Run(() => GameScr.ContentY + i / GameScr.Columns * GameScr.CellSize + GameScr.CellSize / 2));
+		}
+
 		[Fact]
 		public void Job48_AutoPanelAndPickupList()
 		{
 			Harness.NewPlayer();
-			int y = Harness.Run(() => Char.myChar().y);
+			int me = Harness.Run(() => Char.myChar().cc2);
 			try
 			{
-				// the village chief's "Tu dong" row: options (type 40) and the pick-up list (46)
-				Harness.Run(() => GameService.GetInstance().moveTo(750, y));
-				Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(3, 3, 0));
-				Harness.Until(() => GameScr.IsNetworkBusy, 10, "the auto play options");
-				Harness.Run(() => { GameScr.CursorRow = 0; });
-				Do(1510);
+				// HP falls: a duel lost down to 1 HP
+				using (var two = new RawPlayer().Join())
+				{
+					two.Send(65, o => o.writeInt(me));
+					Harness.Until(() => CCanvas.ActiveDialog != null, 5, "the challenge dialog");
+					Harness.Run(() => CCanvas.ActiveDialog.LeftCommand.Perform());
+					Harness.Until(() => Char.myChar().bi2 != -9999, 5, "the duel (66)");
+					CombatTests.HitMeUntil(two, () => Char.myChar().bi2 == -9999);
+				}
+				Assert.Equal(1, Harness.Run(() => Char.myChar().hp));
+				// automatic HP on, then automatic play ("auto" in the chat) drinks a potion of the bag
+				SwitchOption(0);
 				Assert.True(Harness.Run(() => Char.tuDungHP));
-				Do(1510);
+				Harness.Run(() => { GameScr.gI().ClearState(); GameScr.gI().Login("auto", CString.gC[0]); });
+				Harness.Until(() => Char.myChar().hp > 1 && Char.myChar().bagItems[0].numb == 4, 10, "the HP potion drunk");
+				Harness.Run(() => AutoMNG.Instance.end());
+				SwitchOption(0);
 				Assert.False(Harness.Run(() => Char.tuDungHP));
 				Harness.Run(() => { GameScr.gI().ClearState(); });
+				// the pick-up list: its tab arrows and cells by tap, the keys they give
 				Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(3, 3, 1));
 				Harness.Until(() => GameScr.IsCommandOpen, 10, "the pick-up list");
-				short tpl = Harness.Run(() => { GameScr.TabIndex = 1; GameScr.select = 0; return Char.myChar().bagItems[0].info.index; });
-				Do(1100079);
-				Do(1100079);
+				Harness.Frames(2);
+				int arrowX = Harness.Run(() => GameScr.ButtonBaseX), arrowY = Harness.Run(() => GameScr.PopupY + 16);
+				Harness.Tap(arrowX + 40, arrowY);
+				Assert.Equal(1, Harness.Run(() => GameScr.TabIndex));
+				short tpl = Harness.Run(() => Char.myChar().bagItems[0].info.index);
+				TapCell(0);
+				Harness.TapCommand(() => GameScr.gI().left);
+				Harness.TapCommand(() => GameScr.gI().left);
 				Assert.Equal(1, Harness.Run(() => AutoMNG.itemNhat.Count(v => v == tpl)));
 				int slot = Harness.Run(() => Array.IndexOf(AutoMNG.itemNhat, tpl));
-				Harness.Run(() => { GameScr.TabIndex = 0; GameScr.select = slot; });
-				Do(1100077);
+				Harness.Tap(arrowX - 50, arrowY);
+				Assert.Equal(0, Harness.Run(() => GameScr.TabIndex));
+				TapCell(slot);
+				Harness.TapCommand(() => GameScr.gI().left);
 				Assert.DoesNotContain(tpl, Harness.Run(() => AutoMNG.itemNhat));
 			}
 			finally
 			{
-				Harness.Run(() => { GameScr.gI().ClearState(); Char.tuDungHP = false; });
+				Harness.Run(() => { AutoMNG.Instance.end(); GameScr.gI().ClearState(); Char.tuDungHP = false; });
 			}
 		}
 
@@ -324,7 +368,9 @@ namespace PeltaRa.Tests
 			{
 				// a dropped connection (the socket goes, the session still counts as connected) with
 				// automatic reconnect: logs in again, enters with the same character
-				Harness.Run(() => { Char.autoReconnect = true; Session_ME.GetInstance().socket.close(); });
+				SwitchOption(16);
+				Assert.True(Harness.Run(() => Char.autoReconnect));
+				Harness.Run(() => { GameScr.gI().ClearState(); Session_ME.GetInstance().socket.close(); });
 				Harness.Until(() => !(CCanvas.curScr is GameScr), 10, "the drop");
 				Harness.Until(() => CCanvas.curScr is GameScr && Char.myChar().name == name && !CCanvas.IsPaused, 30, "the reconnect with " + name);
 			}
