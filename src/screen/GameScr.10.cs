@@ -309,15 +309,15 @@ namespace screen
                             {
                                 if ((CursorRow = CursorRow - 1) < 0)
                                 {
-                                    // Skill rows wrap over 0..RowCount-1. The scroll offset is the
+                                    // Skill rows wrap over 0..ScrollItemCount-1. The scroll offset is the
                                     // row times the row height SkillPanel.h.
-                                    CursorRow = RowCount - 1;
+                                    CursorRow = ScrollItemCount - 1;
                                 }
                                 SkillPanel.a(CursorRow * SkillPanel.h);
                             }
                             else if (Game3.CCanvas.keyHold[8])
                             {
-                                if ((CursorRow = CursorRow + 1) >= RowCount)
+                                if ((CursorRow = CursorRow + 1) >= ScrollItemCount)
                                 {
                                     CursorRow = 0;
                                 }
@@ -333,15 +333,15 @@ namespace screen
                                 {
                                     if ((CursorRow = CursorRow - 1) < 0)
                                     {
-                                        // This list wraps over RowCount + 1 positions, 0 through
-                                        // RowCount, one more than the skill panel rows above.
-                                        CursorRow = RowCount;
+                                        // This list wraps over ScrollItemCount + 1 positions, 0
+                                        // through ScrollItemCount, one more than the skill panel rows above.
+                                        CursorRow = ScrollItemCount;
                                     }
                                     Scroller.a(CursorRow * Scroller.h);
                                 }
                                 else if (Game3.CCanvas.keyHold[8])
                                 {
-                                    if ((CursorRow = CursorRow + 1) > RowCount)
+                                    if ((CursorRow = CursorRow + 1) > ScrollItemCount)
                                     {
                                         CursorRow = 0;
                                     }

@@ -39,11 +39,12 @@ namespace screen
                 DrawButtonLabel(g, CString.gl[7], false);
                 ContentX = PopupX + 17;
                 ContentY = PopupY + 45;
-                ScrollItemCount = 22;
-                Scroller.a(ScrollItemCount, 30, PopupX, PopupY + 39, PopupWidth, PopupHeight - 63, true, 1);
+                ScrollItemCount = 21;
+                Scroller.a(ScrollItemCount + 1, 30, PopupX, PopupY + 39, PopupWidth, PopupHeight - 63, true, 1);
                 Scroller.a(g);
-                // Rows start at ContentY and step 30 px. The scroller above and the cursor marker
-                // below use the same 30 px step, so all three must change together.
+                // Rows 0 to ScrollItemCount start at ContentY and step 30 px. The scroller above
+                // and the cursor marker below use the same 30 px step, so all three must change
+                // together.
                 int rowY = ContentY;
                 DrawStatRow(g, CString.hT[0], Char.tuDungHP, Char.hpMin + "%", ContentX, rowY);
                 rowY += 30;

@@ -250,7 +250,6 @@ namespace screen
         public string[] PromptLines;
         public string[] PromptOptions;
         public string RemainingTimeText;
-        public int RowCount;
         public int SelectedIndex;
         public byte[] SkillIds;
         public int SortByLevel;

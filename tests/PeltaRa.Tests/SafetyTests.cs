@@ -253,18 +253,21 @@ namespace PeltaRa.Tests
 
 		static void Center0() { Harness.Run(() => CCanvas.curScr.center.Perform()); Harness.Frames(2); }
 
-		// The options panel from the village chief's "Tu dong" row (type 40): a tap on a row, then
-		// the panel's Choose key switches it.
+		// The options panel from the village chief's "Tu dong" row (type 40).
+		static void Options()
+		{
+			if (Harness.Run(() => GameScr.IsNetworkBusy)) return;
+			int y = Harness.Run(() => Char.myChar().y);
+			Harness.Run(() => GameService.GetInstance().moveTo(750, y));
+			Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(3, 3, 0));
+			Harness.Until(() => GameScr.IsNetworkBusy, 10, "the auto play options");
+			Harness.Frames(2);
+		}
+
+		// A tap on a row, then the panel's Choose key switches it.
 		static void SwitchOption(int row)
 		{
-			if (!Harness.Run(() => GameScr.IsNetworkBusy))
-			{
-				int y = Harness.Run(() => Char.myChar().y);
-				Harness.Run(() => GameService.GetInstance().moveTo(750, y));
-				Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(3, 3, 0));
-				Harness.Until(() => GameScr.IsNetworkBusy, 10, "the auto play options");
-				Harness.Frames(2);
-			}
+			Options();
 			// drag the list up until the row stands inside it
 			Func<int> at = () => Harness.Run(() => GameScr.ContentY + row * 30 + 15 - GameScr.Scroller.ScrollOffset);
 			while (at() > 170) Harness.Drag(120, 180, 60);
@@ -297,15 +300,18 @@ namespace PeltaRa.Tests
 					CombatTests.HitMeUntil(two, () => Char.myChar().bi2 == -9999);
 				}
 				Assert.Equal(1, Harness.Run(() => Char.myChar().hp));
-				// automatic HP on, then automatic play ("auto" in the chat) drinks a potion of the bag
+				// automatic MP and HP on by taps, MP off again by the keys (down, Choose); then
+				// automatic play ("auto" in the chat) drinks an HP potion of the bag
+				SwitchOption(1);
 				SwitchOption(0);
-				Assert.True(Harness.Run(() => Char.tuDungHP));
+				Assert.True(Harness.Run(() => Char.tuDungMP && Char.tuDungHP));
+				Harness.Key(-2);
+				Assert.Equal(1, Harness.Run(() => GameScr.CursorRow));
+				Harness.TapCommand(() => GameScr.gI().left);
+				Assert.False(Harness.Run(() => Char.tuDungMP));
 				Harness.Run(() => { GameScr.gI().ClearState(); GameScr.gI().Login("auto", CString.gC[0]); });
 				Harness.Until(() => Char.myChar().hp > 1 && Char.myChar().bagItems[0].numb == 4, 10, "the HP potion drunk");
-				Harness.Run(() => AutoMNG.Instance.end());
-				SwitchOption(0);
-				Assert.False(Harness.Run(() => Char.tuDungHP));
-				Harness.Run(() => { GameScr.gI().ClearState(); });
+				Harness.Run(() => { AutoMNG.Instance.end(); GameScr.gI().ClearState(); });
 				// the pick-up list: its tab arrows and cells by tap, the keys they give
 				Harness.Run(() => GameService.GetInstance().SendThreeBytesOp29(3, 3, 1));
 				Harness.Until(() => GameScr.IsCommandOpen, 10, "the pick-up list");
@@ -327,7 +333,7 @@ namespace PeltaRa.Tests
 			}
 			finally
 			{
-				Harness.Run(() => { AutoMNG.Instance.end(); GameScr.gI().ClearState(); Char.tuDungHP = false; });
+				Harness.Run(() => { AutoMNG.Instance.end(); GameScr.gI().ClearState(); Char.tuDungHP = Char.tuDungMP = false; });
 			}
 		}
 
