@@ -9,7 +9,8 @@
 //   17  b bag index, b box index                              (Char.itemBagToBox)
 //   108 b mount slot, b bag index                             (Char.b(Message))
 //   -30/-124 the stat block after an unequip (readParam, exp, points)
-//   42 / 94 / 104 the item details (MessageHandler.5 requestItemInfo, MessageHandler ReadItemBodyInfo / ReadEquippedItemInfo)
+//   42 / 94 / 104 the item details (MessageHandler.5 requestItemInfo, MessageHandler ReadItemBodyInfo / ReadEquippedItemInfo);
+//       42 for a shop's list type (14, 15, 20) answers that shop's stock with its buy prices
 //   -30/-102 b bag index, s skill id: a skill book teaches its skill
 //   -30/-54 the five mount slots, -30/-69 / -30/-68 the ridden mount (own / another player's)
 using System;
@@ -25,7 +26,7 @@ namespace StubServer
 			InGame(15, Plain, TakeOff);
 			InGame(108, Plain, TakeOffMount);
 			InGame(-28, -85, Split);
-			InGame(42, Plain, (s, r) => { int f = r.B(), i = r.UB(); Slot[] a = f == 3 ? s.Me.Bag : f == 4 ? s.Me.Box : f == 5 ? s.Me.Body : null; if (a == null || i >= a.Length || a[i] == null) return; s.Send(Details(new W(42).B(f).B(i).L(-1), a[i])); });
+			InGame(42, Plain, (s, r) => { int f = r.B(), i = r.UB(); var shop = World.Shops.FirstOrDefault(x => x.Type == f); if (shop != null) { if (i < shop.Items.Length) s.Send(Details(new W(42).B(f).B(i).L(-1), new Slot { Tpl = shop.Items[i] }, true)); return; } Slot[] a = f == 3 ? s.Me.Bag : f == 4 ? s.Me.Box : f == 5 ? s.Me.Body : null; if (a == null || i >= a.Length || a[i] == null) return; s.Send(Details(new W(42).B(f).B(i).L(-1), a[i])); });
 			InGame(94, Plain, (s, r) => { var o = World.FindOnline(r.I()); int i = r.UB(); if (o == null || i >= o.Me.Body.Length || o.Me.Body[i] == null) { s.Say("Nguoi choi khong truc tuyen."); return; } s.Send(Details(new W(94).B(i).L(-1), o.Me.Body[i])); });
 			InGame(104, Plain, (s, r) => { int id = r.I(); var x = Stalls.FirstOrDefault(t => t.Id == id); if (x == null) { s.Say("Vat pham da duoc ban."); return; } var w = new W(104).I(id).I(Math.Max(1, x.It.T.Price / 4)); if (x.It.T.Kind <= 15) Options(w.B(x.It.Level).B(0), x.It); s.Send(w); });
 			InGame(16, Plain, (s, r) => MoveBox(s, r.B(), false));
@@ -42,9 +43,11 @@ namespace StubServer
 		}
 
 		// 42 / 94 tail: i sell price (yen), then for equipment and mount items b property and the options.
-		static W Details(W w, Slot it)
+		// A shop's stock (42 with the shop's list type) has the three buy prices instead: i xu, i yen (the price), i luong.
+		static W Details(W w, Slot it, bool shop = false)
 		{
-			w.I(Math.Max(1, it.T.Price / 4));
+			if (shop) w.I(0).I(it.T.Price).I(0);
+			else w.I(Math.Max(1, it.T.Price / 4));
 			if (it.T.Kind <= 15 || it.T.Kind >= 29 && it.T.Kind <= 33) Options(w.B(0), it);
 			return w;
 		}

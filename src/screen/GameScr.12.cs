@@ -362,7 +362,7 @@ namespace screen
                     {
                         // With no item on the tab, the selection flag is cleared so an earlier
                         // preview is not kept.
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -388,7 +388,7 @@ namespace screen
                     }
                     else
                     {
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -414,7 +414,7 @@ namespace screen
                     }
                     else
                     {
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -440,7 +440,7 @@ namespace screen
                     }
                     else
                     {
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -466,7 +466,7 @@ namespace screen
                     }
                     else
                     {
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -628,7 +628,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                         }
                     }
                     else if (cG_Renamed_Field == 2)
@@ -651,7 +651,7 @@ namespace screen
                         else
                         {
                             left = null;
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             if (aH_Renamed_Field != null)
                             {
                                 // With a target chosen, Execute needs at least one non-null
@@ -717,7 +717,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                         }
                     }
                     else if (cG_Renamed_Field == 2)
@@ -756,7 +756,7 @@ namespace screen
                                     break;
                                 }
                             }
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             return;
                         }
                     }
@@ -829,7 +829,7 @@ namespace screen
                     else
                     {
                         left = null;
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
             }
@@ -871,7 +871,7 @@ namespace screen
                             }
                             else
                             {
-                                IsItemSelected = false;
+                                ShowItemInfo = false;
                             }
                             // The preview is requested even when aI_Renamed_Field is null; the
                             // selection flag was already cleared above.
@@ -902,7 +902,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                                 // Execute needs an upgrade item above level 0 even while a
                                 // material is highlighted.
@@ -919,7 +919,7 @@ namespace screen
                         if (player.Char.myChar().bagItems[select] == null)
                         {
                             left = null;
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                         }
                         else
                         {
@@ -944,7 +944,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                                 if (CCanvas.IsHighResolution)
                                 {
@@ -971,7 +971,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                                 // This overwrites the Remove command set just above. Remove
                                 // therefore survives only while no aI_Renamed_Field is chosen.
@@ -986,7 +986,7 @@ namespace screen
                             if (player.Char.myChar().bagItems[select] == null)
                             {
                                 left = null;
-                                IsItemSelected = false;
+                                ShowItemInfo = false;
                             }
                             else
                             {
@@ -1016,7 +1016,7 @@ namespace screen
                             }
                             else
                             {
-                                IsItemSelected = false;
+                                ShowItemInfo = false;
                             }
                             if (CCanvas.IsHighResolution)
                             {
@@ -1044,7 +1044,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                                 // The left key for materials follows the same level-11 threshold
                                 // as the main slot.
@@ -1061,7 +1061,7 @@ namespace screen
                         if (player.Char.myChar().bagItems[select] == null)
                         {
                             left = null;
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                         }
                         else
                         {
@@ -1110,7 +1110,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             // With nothing highlighted, Execute appears once two or more slots are
                             // filled.
                             if (filled >= 2)
@@ -1128,7 +1128,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             left = null;
                         }
                     }
@@ -1197,7 +1197,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             // With no item on the tab, Execute uses the looser ">=" test, and any
                             // key index of 10 or more accepts 3 of either kind.
                             if (firstKindCount >= 9 || secondKindCount >= 9 || (keyIndex >= 10 && (firstKindCount >= 3 || secondKindCount >= 3)))
@@ -1215,7 +1215,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             left = null;
                         }
                     }
@@ -1253,7 +1253,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                     if (bg_Renamed_Field == 0)
                                     {
                                         left = fx;
@@ -1281,7 +1281,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                             }
                         }

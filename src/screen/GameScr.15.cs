@@ -1044,7 +1044,7 @@ namespace screen
 			// A null item leaves every state unchanged.
 			if (item != null)
 			{
-				this.cI_Renamed_Field = item;
+				this.SelectedItem = item;
 				screen.GameScr.ItemTextWidth = 120;
 				screen.GameScr.PanelHeight = 120;
 				// On pointer devices without i_Renamed_Field, the panel gets 18 extra pixels of
@@ -1053,7 +1053,7 @@ namespace screen
 				{
 					screen.GameScr.PanelHeight += 18;
 				}
-				aP_Renamed_Field = true;
+				ShowItemInfo = true;
 				SkillPanel.a();
 				CursorRow = 0;
 				// Details are requested from the server only when ExpireMillis is 0.

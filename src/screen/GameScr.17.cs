@@ -25,22 +25,17 @@ namespace screen
         /// must bump it once, and wrapped lines are added inside DrawWrappedText.
         /// </summary>
         private static int LineCount;
-        Item SelectedItem;
+        public Item SelectedItem;
         public static Item[] CraftIngredients;
         private static bool ShowNextLevel;
         private static bool BlinkOn;
         public static bool ShowItemInfo;
-        public static bool AltLayout;
         public static bool IsWidePanel;
         public static Char CurrentPlayer;
         public String[] AmountTexts;
         private static int layoutIndex;
-        public static int FrameY;
-        public static int FrameX;
         private int index;
         private Command ReturnCommand;
-        public static int FrameWidth;
-        public static int FrameHeight;
         /// <summary>
         /// Pen y of the item panel. Rows are drawn at CenterOffset += 12, so each row lands 12 px
         /// below the one before it.
@@ -76,7 +71,7 @@ namespace screen
                     // 12, startY 40 and ScrollOffset 0, line 2 is tested at 64. y still moves 12
                     // for hidden lines so later lines keep their place. CenterOffset moves only
                     // for lines actually drawn.
-                    if (i * Scroller.h + startY >= Scroller.ScrollOffset - 12 && i * Scroller.h < Scroller.ScrollOffset + FrameHeight - 44) {
+                    if (i * Scroller.h + startY >= Scroller.ScrollOffset - 12 && i * Scroller.h < Scroller.ScrollOffset + PopupHeight - 44) {
                         var line = lines[i];
                         y += 12;
                         font.drawString(g, line, x, y, anchor);
@@ -108,7 +103,7 @@ namespace screen
                 }
                 else
                 {
-                    if (i * Scroller.h + startY >= Scroller.ScrollOffset - 12 && i * Scroller.h < Scroller.ScrollOffset + FrameHeight - 44)
+                    if (i * Scroller.h + startY >= Scroller.ScrollOffset - 12 && i * Scroller.h < Scroller.ScrollOffset + PopupHeight - 44)
                     {
                         String line = lines[i];
                         y += 12;
@@ -912,25 +907,25 @@ namespace screen
         {
             if (CCanvas.IsHighResolution) {
                 if (!GameScr.IsStepActive || GameScr.TabIndex != 0) {
-                    // The default panel sits right of the list. With FrameWidth 400 it is 221 wide
-                    // and ends at FrameX + 396.
-                    GameScr.PanelX = GameScr.FrameX + 175;
-                    GameScr.ItemTextWidth = GameScr.FrameWidth - 179;
-                    GameScr.PanelY = GameScr.FrameY + 33;
+                    // The default panel sits right of the list. With PopupWidth 400 it is 221 wide
+                    // and ends at PopupX + 396.
+                    GameScr.PanelX = GameScr.PopupX + 175;
+                    GameScr.ItemTextWidth = GameScr.PopupWidth - 179;
+                    GameScr.PanelY = GameScr.PopupY + 33;
                     GameScr.PanelHeight = 138;
                     if (GameScr.IsWidePanel && GameScr.TabIndex == 0) {
                         // The wide tab-0 panel is nearly centred: left margin 6 + 3·CellSize,
                         // right margin 5 + 3·CellSize. With CellSize 24 that is 78 and 77.
-                        GameScr.PanelX = GameScr.FrameX + 6 + 3 * GameScr.CellSize;
-                        GameScr.ItemTextWidth = GameScr.FrameWidth - (11 + 6 * GameScr.CellSize);
+                        GameScr.PanelX = GameScr.PopupX + 6 + 3 * GameScr.CellSize;
+                        GameScr.ItemTextWidth = GameScr.PopupWidth - (11 + 6 * GameScr.CellSize);
                     }
-                    // The alternate layout overrides position and size on tab 4 and only the
-                    // height on tab 5. Each returns so nothing later can undo it.
-                    if (GameScr.AltLayout) {
+                    // The character panel (aQ_Renamed_Field) overrides position and size on tab 4
+                    // and only the height on tab 5. Each returns so nothing later can undo it.
+                    if (GameScr.aQ_Renamed_Field) {
                         if (GameScr.TabIndex == 4) {
-                            GameScr.PanelX = GameScr.FrameX + 33;
-                            GameScr.PanelY = GameScr.FrameY + 87;
-                            GameScr.ItemTextWidth = GameScr.FrameWidth - 67;
+                            GameScr.PanelX = GameScr.PopupX + 33;
+                            GameScr.PanelY = GameScr.PopupY + 87;
+                            GameScr.ItemTextWidth = GameScr.PopupWidth - 67;
                             GameScr.PanelHeight = 75;
                             return;
                         }

@@ -917,7 +917,7 @@ namespace screen
 						}
 						UpdateSoftKeys();
 					}
-					else if (aP_Renamed_Field)
+					else if (ShowItemInfo)
 					{
 						if (Game3.CCanvas.keyHold[2])
 						{

@@ -216,7 +216,7 @@ namespace screen {
 
         private void ReloadCharacterScreen() {
             TabIndex = 0;
-            ShowingDetail = false;
+            ShowItemInfo = false;
             left = this.LeftCommand;
             right = this.BackCommand;
             center = null;
@@ -432,7 +432,7 @@ namespace screen {
 
         private void ReloadAfterSelection() {
             TabIndex = 0;
-            ShowingDetail = false;
+            ShowItemInfo = false;
             this.ClearState();
             if (CurrentPlayer.cc2 == Char.myChar().cc2) {
                 this.doBanThan();

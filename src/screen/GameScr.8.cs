@@ -451,10 +451,10 @@ namespace screen
 			// Input is ignored while the menu or a dialog is open.
 			if (!Game3.CCanvas.MenuScreen.IsActive && Game3.CCanvas.ActiveDialog == null)
 			{
-				// On screens narrower than 320 px, tab taps are ignored while aP_Renamed_Field is
+				// On screens narrower than 320 px, tab taps are ignored while ShowItemInfo is
 				// set.
 				if (Game3.CCanvas.isPointerJustRelease
-						&& Game3.CCanvas.IsPointerInRectStrict(PopupX, PopupY, PopupWidth, AreaHeight) && (!aP_Renamed_Field || Game3.CCanvas.ScreenWidth >= 320))
+						&& Game3.CCanvas.IsPointerInRectStrict(PopupX, PopupY, PopupWidth, AreaHeight) && (!ShowItemInfo || Game3.CCanvas.ScreenWidth >= 320))
 				{
 					if (Game3.CCanvas.IsPointerClick)
 					{
@@ -472,7 +472,7 @@ namespace screen
 							TabIndex++;
 							Library.Music.play(1, 10f);
 						}
-						aP_Renamed_Field = false;
+						ShowItemInfo = false;
 						Scroller.a();
 						SkillPanel.a();
 						// When the viewed player is not the local character, tabs cycle only
@@ -509,7 +509,7 @@ namespace screen
 					}
 				}
 				Selection p;
-				if (aP_Renamed_Field)
+				if (ShowItemInfo)
 				{
 					p = SkillPanel.b();
 					if (p.IsEnabled || p.IsVisible)
@@ -517,7 +517,7 @@ namespace screen
 						CursorRow = p.SelectedIndex;
 						cG_Renamed_Field = 1;
 					}
-					// When aP_Renamed_Field and i_Renamed_Field are both set, the skill panel
+					// When ShowItemInfo and i_Renamed_Field are both set, the skill panel
 					// takes the input and the per-tab handling is skipped.
 					if (Game3.CCanvas.IsSmallScreen)
 					{
@@ -546,7 +546,7 @@ namespace screen
 							}
 							else
 							{
-								aP_Renamed_Field = false;
+								ShowItemInfo = false;
 								left = CancelCommand2;
 							}
 						}
@@ -698,7 +698,7 @@ namespace screen
 									if (!Game3.CCanvas.IsSmallScreen)
 									{
 										// The command runs only when that slot of am2 holds
-										// something. An empty slot clears aP_Renamed_Field
+										// something. An empty slot clears ShowItemInfo
 										// instead.
 										if (CurrentPlayer.am2[select] != null)
 										{
@@ -706,7 +706,7 @@ namespace screen
 										}
 										else
 										{
-											aP_Renamed_Field = false;
+											ShowItemInfo = false;
 										}
 									}
 								}

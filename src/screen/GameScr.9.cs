@@ -140,7 +140,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
             RefreshCommands();
         }
-        else if (aP_Renamed_Field)
+        else if (ShowItemInfo)
         {
             if (Game3.CCanvas.keyHold[2])
             {
@@ -329,13 +329,13 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             if (Game3.CCanvas.isPointerJustRelease)
             {
                 // A tap anywhere in the header strip counts. On screens narrower than 320 it is
-                // ignored while aP is set.
-                if (Game3.CCanvas.IsPointerInRectStrict(PopupX, PopupY, PopupWidth, AreaHeight) && (!aP_Renamed_Field || Game3.CCanvas.ScreenWidth >= 320))
+                // ignored while ShowItemInfo is set.
+                if (Game3.CCanvas.IsPointerInRectStrict(PopupX, PopupY, PopupWidth, AreaHeight) && (!ShowItemInfo || Game3.CCanvas.ScreenWidth >= 320))
                 {
                     if (Game3.CCanvas.IsPointerClick)
                     {
                         // The back and forward arrows are 60x40 boxes at ButtonBaseX - 90 and
-                        // ButtonBaseX + 20. A tap elsewhere in the strip still resets aP and the
+                        // ButtonBaseX + 20. A tap elsewhere in the strip still resets ShowItemInfo and the
                         // scrollers and sets cG to 1 without changing tab.
                         if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX - 90,PopupY + 5,60,40))
                         {
@@ -351,7 +351,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                             CursorRow = 0;
                         }
 
-                        aP_Renamed_Field = false;
+                        ShowItemInfo = false;
                         Scroller.a();
                         SkillPanel.a();
                         if (TabIndex < 0)
@@ -417,7 +417,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             }
 
             Selection selection;
-            if (aP_Renamed_Field)
+            if (ShowItemInfo)
             {
                 selection = SkillPanel.b();
                 if (selection.IsEnabled || selection.IsVisible)
@@ -427,8 +427,8 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                 }
             }
 
-            // With aP set, the list scroller still reacts unless Game3.CCanvas.i is set.
-            if (!aP_Renamed_Field || !Game3.CCanvas.IsSmallScreen)
+            // With ShowItemInfo set, the list scroller still reacts unless Game3.CCanvas.i is set.
+            if (!ShowItemInfo || !Game3.CCanvas.IsSmallScreen)
             {
                 switch (TabIndex)
                 {
@@ -467,7 +467,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                             case 0:
                             case 3:
                             {
-                                if (!aP_Renamed_Field)
+                                if (!ShowItemInfo)
                                 {
                                     selection = Scroller.b();
                                     if (selection.IsEnabled || selection.IsVisible)
@@ -517,12 +517,12 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     private static FriendEntry GetSelectedItem() => FriendList.elementAt(CursorRow);
 
     /// <summary>
-    /// Rebuilds the left and center soft keys for the current tab and row. Nothing changes while aP
+    /// Rebuilds the left and center soft keys for the current tab and row. Nothing changes while ShowItemInfo
     /// is set. Both keys are cleared first, so a tab with no match shows none.
     /// </summary>
     private void RefreshCommands()
     {
-        if (aP_Renamed_Field)
+        if (ShowItemInfo)
         {
             return;
         }
@@ -767,7 +767,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
         if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.IsPointerInRectStrict(PopupX,PopupY,PopupWidth,AreaHeight))
         {
-            if (!aP_Renamed_Field || Game3.CCanvas.ScreenWidth >= 320)
+            if (!ShowItemInfo || Game3.CCanvas.ScreenWidth >= 320)
             {
                 if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
                 {
@@ -899,7 +899,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// <summary>
     /// True while any panel, fetch or overlay flag is set.
     /// </summary>
-    private static bool HasActivePanel() => IsTransitioning || IsFetchingFirst || aP_Renamed_Field || aQ_Renamed_Field || cW_Renamed_Field || cX_Renamed_Field || IsFetchingSecond || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field
+    private static bool HasActivePanel() => IsTransitioning || IsFetchingFirst || ShowItemInfo || aQ_Renamed_Field || cW_Renamed_Field || cX_Renamed_Field || IsFetchingSecond || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field
                                  || dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData
                                  || HasEventData || HasRecipeData || HasFoodData || IsAddingItems || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen
                                  || HasBoxData || IsCommandOpen || aR_Renamed_Field || aN_Renamed_Field || IsAwaitingReply || IsNetworkBusy || cR_Renamed_Field || IsStepActive || cS_Renamed_Field || cQ_Renamed_Field || aO_Renamed_Field
@@ -918,14 +918,14 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                                                             || HasActivePanel()));
 
     /// <summary>
-    /// The same flags as HasBlockingOverlay without aP and aQ.
+    /// The same flags as HasBlockingOverlay without ShowItemInfo and aQ.
     /// </summary>
     public static bool HasBlockingDialog() => IsNetworkBusy || cW_Renamed_Field || IsFetchingFirst || cX_Renamed_Field || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field || dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field
                                || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData || HasEventData || HasRecipeData || HasFoodData
                                || IsAddingItems || IsFetchingSecond || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen || HasBoxData || IsCommandOpen
                                || aR_Renamed_Field;
 
-    private static bool HasBlockingOverlay() => IsNetworkBusy || aP_Renamed_Field || IsFetchingFirst || aQ_Renamed_Field || cW_Renamed_Field || cX_Renamed_Field || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field ||
+    private static bool HasBlockingOverlay() => IsNetworkBusy || ShowItemInfo || IsFetchingFirst || aQ_Renamed_Field || cW_Renamed_Field || cX_Renamed_Field || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field ||
                                 dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData ||
                                 HasEventData || HasRecipeData || HasFoodData || IsAddingItems || IsFetchingSecond || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen ||
                                 IsAlertOpen || HasBoxData || IsCommandOpen || aR_Renamed_Field;

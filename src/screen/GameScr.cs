@@ -297,7 +297,6 @@ namespace screen
         public static Item[] TradeItems;
         public static Item[] x2_Renamed_Field;
         public ElementVector<ListItem> ChatMessages;
-        public Item cI_Renamed_Field;
 
         // Panel and state flags.
         public static bool aM_Renamed_Field;
@@ -334,7 +333,6 @@ namespace screen
         public static bool IsPanelOpen;
         public bool aE2;
         public bool aL_Renamed_Field;
-        public static bool aP_Renamed_Field;
         public bool cD_Renamed_Field;
         public bool cL_Renamed_Field;
         public static bool cT_Renamed_Field;
@@ -342,11 +340,9 @@ namespace screen
         public bool dO;
         public bool isAutoAttacking;
         public bool IsDialogOpen;
-        public bool IsItemSelected;
         public bool IsSkillPanelOpen;
         public bool IsSwitching;
         public bool IsTradeDialogReady;
-        public bool ShowingDetail;
         public bool UseSecondSlot;
 
         // Images.
@@ -538,7 +534,7 @@ namespace screen
         }
 
         /// <summary>
-        /// aP stays set only on a touch screen at least 320 wide that is not in either of the two
+        /// ShowItemInfo stays set only on a touch screen at least 320 wide that is not in either of the two
         /// tab states listed. While a blocking dialog is up, the right key is always forced to
         /// ReturnCommand.
         /// </summary>
@@ -547,7 +543,7 @@ namespace screen
             if (!CCanvas.HasPointerEvents || (CCanvas.HasPointerEvents && (CCanvas.ScreenWidth < 320 || ((aQ_Renamed_Field && TabIndex > 0) || (IsStepActive && TabIndex == 0))))
             )
             {
-                aP_Renamed_Field = false;
+                ShowItemInfo = false;
             }
 
             cL_Renamed_Field = false;
@@ -1342,7 +1338,7 @@ namespace screen
             IsAwaitingReply = false;
             IsNetworkBusy = false;
             aQ_Renamed_Field = false;
-            aP_Renamed_Field = false;
+            ShowItemInfo = false;
             cQ_Renamed_Field = false;
             cR_Renamed_Field = false;
             aT_Renamed_Field = false;

@@ -257,6 +257,19 @@ namespace PeltaRa.Tests
 
 		// ---------------- job 20: item details ----------------
 
+		/// <summary>
+		/// Waits until the details panel (GameScr.ShowItemInfo, SelectedItem) holds the item named so
+		/// with the reply's values in (replied), drawn inside the open panel; returns that item.
+		/// </summary>
+		static Item Shown(string name, Func<Item, bool> replied)
+		{
+			Func<string, int> at = f => (int) typeof(GameScr).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			Item it = null;
+			Harness.Until(() => GameScr.ShowItemInfo && (it = GameScr.gI().SelectedItem) != null && it.info.name == name && replied(it) && at("ItemTextWidth") > 0
+				&& at("PanelX") >= GameScr.PopupX && at("PanelX") + at("ItemTextWidth") <= GameScr.PopupX + GameScr.PopupWidth, 10, name + "'s details on the panel");
+			return it;
+		}
+
 		[Fact]
 		public void DetailsOfOwnAnotherPlayersAndAStallsItems()
 		{
@@ -266,17 +279,34 @@ namespace PeltaRa.Tests
 				// own bag item: op 42 fills expiry, price and options
 				Focus(0, 2);
 				Harness.Run(() => GameScr.gI().b(11023, null));
-				Harness.Until(() => Me.bagItems[2].ExpireMillis == -1 && Me.bagItems[2].Options != null, 10, "the sword's details");
-				Assert.Equal(37, Harness.Run(() => Me.bagItems[2].SellYen));
-				Assert.Equal(5, Harness.Run(() => Me.bagItems[2].Options.elementAt(0).Hits));
+				var it = Shown("Kiem go", x => x.ExpireMillis == -1 && x.Options != null);
+				Assert.Equal(new[] { 0, 37, 5 }, Harness.Run(() => new[] { it.level, it.SellYen, it.Options.elementAt(0).Hits }));
+				// the worn coat on the gear tab (op 42, where 5), the sword worn so that the tab draws the figure
+				BagAction(2, 11026);
+				Confirm();
+				Harness.Until(() => Me.itemBodys[1] != null, 10, "the sword worn");
+				Focus(4, 2);
+				Harness.Run(() => GameScr.gI().UpdateSoftKeys());
+				it = Shown("Ao vai", x => x.Options != null);
+				Assert.Equal(new[] { 30, 3, 15 }, Harness.Run(() => new[] { it.SellYen, it.Options.elementAt(0).Hits, it.Options.elementAt(1).Hits }));
+				Close();
+				// Ba Hoa's potion shop: the focus on a stock item asks op 42 with the shop's list type, the buy price comes back
+				Harness.Run(() => { GameScr.gI().ClearState(); GameService.GetInstance().SendThreeBytesOp29(0, 0, 0); });
+				Harness.Until(() => GameScr.cW_Renamed_Field && GameScr.BagTabOneItems != null, 10, "the potion shop");
+				Harness.Run(() => { GameScr.TabIndex = 0; GameScr.cG_Renamed_Field = 1; GameScr.select = 1; GameScr.gI().BuildSoftKeys(); });
+				it = Shown("Binh HP vua", x => x.ExpireMillis == -1);
+				Assert.Equal(60, Harness.Run(() => it.BuyYen));
+				End();
 				// another player's worn coat: op 93 shows the player, op 94 the item
+				two.Send(11, o => o.writeByte(2));
+				two.WaitFor(11);
 				Harness.Run(() => GameService.GetInstance().SendStringAndByteOp93(two.Name, 0));
 				Harness.Until(() => GameScr.CurrentPlayer.name == two.Name && GameScr.CurrentPlayer.itemBodys[2] != null, 10, "the other player's equipment");
 				Harness.Run(() => { GameScr.TabIndex = 4; GameScr.select = 2; GameScr.gI().b(11083, null); });
-				Harness.Until(() => GameScr.CurrentPlayer.itemBodys[2].Options != null, 10, "the other player's coat details");
-				Assert.Equal(30, Harness.Run(() => GameScr.CurrentPlayer.itemBodys[2].SellYen));
-				// a stall's item: the second player puts its sword up (op 102), the list comes with 103, the details with 104
-				two.Send(102, o => { o.writeByte(2); o.writeInt(300); });
+				it = Shown("Ao vai", x => x.Options != null);
+				Assert.True(Harness.Run(() => it == GameScr.CurrentPlayer.itemBodys[2] && it.SellYen == 30));
+				// a stall's item: the second player puts its other sword up (op 102), the list comes with 103, the focus asks 104
+				two.Send(102, o => { o.writeByte(9); o.writeInt(300); });
 				two.WaitFor(102);
 				int k = -1;
 				for (int tab = 0; tab < 4 && k < 0; tab++)
@@ -286,8 +316,9 @@ namespace PeltaRa.Tests
 					k = Harness.Run(() => Array.FindIndex(GameScr.aE_Renamed_Field, x => x.Label == two.Name));
 				}
 				Assert.True(k >= 0, "the second player's stall is listed");
-				Harness.Run(() => GameScr.gI().b(11104, GameScr.aE_Renamed_Field[k].Stored));
-				Harness.Until(() => GameScr.aE_Renamed_Field[k].Stored.SellYen == 37 && GameScr.aE_Renamed_Field[k].Stored.Options != null, 10, "the stall item's details");
+				Harness.Run(() => { GameScr.cG_Renamed_Field = 1; GameScr.select = k; GameScr.gI().BuildSoftKeys(); });
+				it = Shown("Kiem sat", x => x.Options != null);
+				Assert.Equal(new[] { 0, 200, 15 }, Harness.Run(() => new[] { it.level, it.SellYen, it.Options.elementAt(0).Hits }));
 			}
 			End();
 		}
