@@ -361,7 +361,7 @@ namespace screen
                     {
                         // With no item on the tab, the selection flag is cleared so an earlier
                         // preview is not kept.
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -387,7 +387,7 @@ namespace screen
                     }
                     else
                     {
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -413,7 +413,7 @@ namespace screen
                     }
                     else
                     {
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -439,7 +439,7 @@ namespace screen
                     }
                     else
                     {
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -465,7 +465,7 @@ namespace screen
                     }
                     else
                     {
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
                 else if (TabIndex == 1 && player.Char.myChar().bagItems[select] != null)
@@ -627,7 +627,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                         }
                     }
                     else if (cG_Renamed_Field == 2)
@@ -650,7 +650,7 @@ namespace screen
                         else
                         {
                             left = null;
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             if (aH_Renamed_Field != null)
                             {
                                 // With a target chosen, Execute needs at least one non-null
@@ -716,7 +716,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                         }
                     }
                     else if (cG_Renamed_Field == 2)
@@ -755,7 +755,7 @@ namespace screen
                                     break;
                                 }
                             }
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             return;
                         }
                     }
@@ -828,7 +828,7 @@ namespace screen
                     else
                     {
                         left = null;
-                        IsItemSelected = false;
+                        ShowItemInfo = false;
                     }
                 }
             }
@@ -870,7 +870,7 @@ namespace screen
                             }
                             else
                             {
-                                IsItemSelected = false;
+                                ShowItemInfo = false;
                             }
                             // The preview is requested even when aI_Renamed_Field is null; the
                             // selection flag was already cleared above.
@@ -901,7 +901,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                                 // Execute needs an upgrade item above level 0 even while a
                                 // material is highlighted.
@@ -918,7 +918,7 @@ namespace screen
                         if (player.Char.myChar().bagItems[select] == null)
                         {
                             left = null;
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                         }
                         else
                         {
@@ -943,7 +943,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                                 if (CCanvas.IsHighResolution)
                                 {
@@ -970,7 +970,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                                 // This overwrites the Remove command set just above. Remove
                                 // therefore survives only while no aI_Renamed_Field is chosen.
@@ -985,7 +985,7 @@ namespace screen
                             if (player.Char.myChar().bagItems[select] == null)
                             {
                                 left = null;
-                                IsItemSelected = false;
+                                ShowItemInfo = false;
                             }
                             else
                             {
@@ -1015,7 +1015,7 @@ namespace screen
                             }
                             else
                             {
-                                IsItemSelected = false;
+                                ShowItemInfo = false;
                             }
                             if (CCanvas.IsHighResolution)
                             {
@@ -1043,7 +1043,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                                 // The left key for materials follows the same level-11 threshold
                                 // as the main slot.
@@ -1060,7 +1060,7 @@ namespace screen
                         if (player.Char.myChar().bagItems[select] == null)
                         {
                             left = null;
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                         }
                         else
                         {
@@ -1109,7 +1109,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             // With nothing highlighted, Execute appears once two or more slots are
                             // filled.
                             if (filled >= 2)
@@ -1127,7 +1127,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             left = null;
                         }
                     }
@@ -1196,7 +1196,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             // With no item on the tab, Execute uses the looser ">=" test, and any
                             // key index of 10 or more accepts 3 of either kind.
                             if (firstKindCount >= 9 || secondKindCount >= 9 || (keyIndex >= 10 && (firstKindCount >= 3 || secondKindCount >= 3)))
@@ -1214,7 +1214,7 @@ namespace screen
                         }
                         else
                         {
-                            IsItemSelected = false;
+                            ShowItemInfo = false;
                             left = null;
                         }
                     }
@@ -1252,7 +1252,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                     if (bg_Renamed_Field == 0)
                                     {
                                         left = fx;
@@ -1280,7 +1280,7 @@ namespace screen
                                 }
                                 else
                                 {
-                                    IsItemSelected = false;
+                                    ShowItemInfo = false;
                                 }
                             }
                         }
