@@ -140,7 +140,7 @@ namespace screen
 						{
 							screen.TouchKeyMapper.reset();
 						}
-						else if ((this.angle <= 360 && this.angle > 340) || (this.angle > 0 && this.angle <= 90))
+						else if ((this.angle <= 360 && this.angle > 340) || (this.angle >= 0 && this.angle <= 90))
 						{
 							GameScr.gI();
 							GameScr.itemPickupState = 0;

@@ -27,6 +27,24 @@ namespace PeltaRa.Tests
 			Harness.Frames(1);
 		}
 
+		/// <summary>
+		/// Presses the pad at game point (50, 200) and drags it by dx in 2 px steps, then holds it,
+		/// with a drag every frame as TCanvas.Update reports a held mouse button; then releases.
+		/// </summary>
+		static void Pad(int dx)
+		{
+			Harness.Run(() => Call("onPointerPressed", 50, 200));
+			Harness.Frames(1);
+			for (int i = 1; i <= 25; i++)
+			{
+				int px = 50 + Math.Sign(dx) * Math.Min(Math.Abs(dx), 2 * i);
+				Harness.Run(() => Call("onPointerDragged", px, 200));
+				Harness.Frames(1);
+			}
+			Harness.Run(() => Call("onPointerReleased", 50 + dx, 200));
+			Harness.Frames(2);
+		}
+
 		static T Me<T>(Func<Char, T> f)
 		{
 			return Harness.Run(() => f(Char.myChar()));
@@ -121,20 +139,21 @@ namespace PeltaRa.Tests
 				Assert.True(top <= y0 - 20, "jumped only to " + top);
 				Assert.Equal(y0, Me(c => c.y));
 
-				// the on-screen pad: a drag leftwards from the lower-left corner walks left until released
+				// the on-screen pad, held as TCanvas reports a held mouse: a drag right, then left, from
+				// the lower-left corner walks until released; a drag within 4 px does not walk
 				int x2 = Me(c => c.x);
-				Harness.Run(() => Call("onPointerPressed", 40, 200));
-				Harness.Frames(2);
-				for (int i = 1; i <= 4; i++)
-				{
-					int px = 40 - 5 * i;
-					Harness.Run(() => Call("onPointerDragged", px, 200));
-					Harness.Frames(1);
-				}
-				Harness.Frames(8);
-				Harness.Run(() => Call("onPointerReleased", 20, 200));
+				Pad(30);
 				Harness.Until(() => Char.myChar().state == 1, 5, "standing again");
-				Assert.True(Me(c => c.x) < x2 - 20, "the pad walked from " + x2 + " to " + Me(c => c.x));
+				int x3 = Me(c => c.x);
+				Assert.True(x3 > x2 + 20, "the pad walked right from " + x2 + " to " + x3);
+				Harness.Frames(5);
+				Assert.Equal(x3, Me(c => c.x));
+				Pad(-30);
+				Harness.Until(() => Char.myChar().state == 1, 5, "standing again");
+				int x4 = Me(c => c.x);
+				Assert.True(x4 < x3 - 20, "the pad walked left from " + x3 + " to " + x4);
+				Pad(4);
+				Assert.Equal(x4, Me(c => c.x));
 
 				// the other player's move (op 1) moves its character here
 				two.Send(1, o => { o.writeShort(x1 + 60); o.writeShort(y0); });
