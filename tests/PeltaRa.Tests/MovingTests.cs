@@ -28,21 +28,17 @@ namespace PeltaRa.Tests
 		}
 
 		/// <summary>
-		/// Presses the pad at game point (50, 200) and drags it by dx in 2 px steps, then holds it,
-		/// with a drag every frame as TCanvas.Update reports a held mouse button; then releases.
+		/// Drags the held on-screen pad, pressed at game point (50, 200), towards 50 + dx in 2 px steps
+		/// for 25 frames, with a drag every frame as TCanvas.Update reports a held mouse button.
 		/// </summary>
-		static void Pad(int dx)
+		static void Drag(int dx)
 		{
-			Harness.Run(() => Call("onPointerPressed", 50, 200));
-			Harness.Frames(1);
 			for (int i = 1; i <= 25; i++)
 			{
 				int px = 50 + Math.Sign(dx) * Math.Min(Math.Abs(dx), 2 * i);
 				Harness.Run(() => Call("onPointerDragged", px, 200));
 				Harness.Frames(1);
 			}
-			Harness.Run(() => Call("onPointerReleased", 50 + dx, 200));
-			Harness.Frames(2);
 		}
 
 		static T Me<T>(Func<Char, T> f)
@@ -139,21 +135,26 @@ namespace PeltaRa.Tests
 				Assert.True(top <= y0 - 20, "jumped only to " + top);
 				Assert.Equal(y0, Me(c => c.y));
 
-				// the on-screen pad, held as TCanvas reports a held mouse: a drag right, then left, from
-				// the lower-left corner walks until released; a drag within 4 px does not walk
+				// the on-screen pad, held as TCanvas reports a held mouse: a drag within 4 px does not
+				// walk, a longer drag right, then left, from the lower-left corner walks until released
 				int x2 = Me(c => c.x);
-				Pad(30);
+				Harness.Run(() => Call("onPointerPressed", 50, 200));
+				Harness.Frames(1);
+				Drag(4);
+				Assert.Equal(x2, Me(c => c.x));
+				Drag(30);
+				Harness.Run(() => Call("onPointerReleased", 80, 200));
 				Harness.Until(() => Char.myChar().state == 1, 5, "standing again");
 				int x3 = Me(c => c.x);
 				Assert.True(x3 > x2 + 20, "the pad walked right from " + x2 + " to " + x3);
 				Harness.Frames(5);
 				Assert.Equal(x3, Me(c => c.x));
-				Pad(-30);
+				Harness.Run(() => Call("onPointerPressed", 50, 200));
+				Harness.Frames(1);
+				Drag(-30);
+				Harness.Run(() => Call("onPointerReleased", 20, 200));
 				Harness.Until(() => Char.myChar().state == 1, 5, "standing again");
-				int x4 = Me(c => c.x);
-				Assert.True(x4 < x3 - 20, "the pad walked left from " + x3 + " to " + x4);
-				Pad(4);
-				Assert.Equal(x4, Me(c => c.x));
+				Assert.True(Me(c => c.x) < x3 - 20, "the pad walked left from " + x3 + " to " + Me(c => c.x));
 
 				// the other player's move (op 1) moves its character here
 				two.Send(1, o => { o.writeShort(x1 + 60); o.writeShort(y0); });
