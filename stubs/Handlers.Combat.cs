@@ -136,6 +136,7 @@ namespace StubServer
 			o.Hp = Math.Max(0, o.Hp - dmg);
 			s.ToMap(new W(62).I(o.Id).I(o.Hp).I(dmg));
 			if (o.Hp > 0) return;
+			if (!o.Enemies.Contains(c.Name)) o.Enemies.Add(c.Name);
 			foreach (var b in foe.Map.Mobs) if (b.Target == foe) b.Target = null;
 			foe.Send(new W(-11).B(0).S(o.X).S(o.Y));
 			foe.ToOthers(new W(0).I(o.Id).B(0).S(o.X).S(o.Y));

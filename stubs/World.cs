@@ -40,6 +40,8 @@ namespace StubServer
 		public Slot[] Bag = new Slot[30], Body = new Slot[16], Box = new Slot[30], Mounts = new Slot[5];
 		public int BoxXu, QuestStep;
 		public List<string> Friends = new List<string>();
+		// the players who killed this one outside a duel (the enemy list, -30/-84)
+		public List<string> Enemies = new List<string>();
 		public int Level { get { int l = 1; while (l < World.Exps.Length && Exp >= World.Exps[l]) l++; return l; } }
 		public int HpMax { get { return 100 + Level * 20 + Stats[2] * 10 + Body.Where(s => s != null).Sum(s => s.T.Def * 5); } }
 		public int MpMax { get { return 50 + Level * 10 + Stats[3] * 10; } }

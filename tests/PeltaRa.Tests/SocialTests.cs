@@ -169,6 +169,28 @@ namespace PeltaRa.Tests
 			}
 		}
 
+		[Fact]
+		public void EnemyListNamesWhoKilledMe()
+		{
+			Harness.NewPlayer();
+			using (var two = Second())
+			{
+				// the second player kills me outside a duel (fight mode 3, op 68, then hits 61)
+				int id = MyId();
+				two.Send(-30, o => o.writeByte(3), -93);
+				two.Send(68, o => o.writeInt(id));
+				two.WaitFor(69);
+				for (int i = 0; i < 100 && Harness.Run(() => Char.myChar().hp > 0); i++)
+				{
+					two.Send(61, o => o.writeInt(id));
+					Harness.Frames(3);
+				}
+				Harness.Run(() => G.b(1100064, null));
+				Harness.Until(() => GameScr.Records.size() == 1 && GameScr.Records.elementAt(0).Name == two.Name && GameScr.Records.elementAt(0).Code == 1, 10, "the enemy list (-30/-84)");
+				Harness.Run(() => G.ClearState());
+			}
+		}
+
 		// ---- 41: party ----
 
 		[Fact]

@@ -124,6 +124,63 @@ namespace PeltaRa.Tests
 			Harness.Run(() => CCanvas.ActiveDialog = null);
 			Harness.TapCommand(() => CCanvas.curScr.center);
 			Harness.Until(() => CCanvas.curScr is CreateCharScr || CCanvas.curScr is ChoseCharScr, 10, "the list after logging in with the registered pair");
+
+			// the forgotten password goes to the registered e-mail; an unknown name is refused
+			foreach (string name in new[] { user, "x" + user })
+			{
+				Harness.ToLoginScreen();
+				Run(() => ((AccountData)CCanvas.curScr).perform(2008, null));
+				Harness.Type(name, 40);
+				Harness.TapCommand(() => CCanvas.curScr.center);
+				Harness.Until(() => Harness.DialogText().Contains(name == user ? "a@b.c" : "khong ton tai"), 10, "the answer to the forgotten password of " + name);
+			}
+
+			// the ID card form: the second password must differ; then the account is made
+			string card = Harness.NewName("card");
+			foreach (string pass2 in new[] { "pass9", "other9" })
+			{
+				Harness.ToLoginScreen();
+				Run(() => ((AccountData)CCanvas.curScr).perform(2007, null));
+				foreach (string text in new[] { card, "pass9", pass2, "123456789", "Ha Noi" })
+				{
+					Harness.Type(text, 40);
+					Harness.Key(-2);
+				}
+				Harness.TapCommand(() => CCanvas.curScr.center);
+				Harness.Until(() => Harness.DialogText().Contains(pass2 == "pass9" ? "cap 2" : "thanh cong"), 10, "the answer to the ID card form");
+			}
+		}
+
+		/// <summary>
+		/// Play now: a temporary "tmpusr" account (118) that goes on as a login; at level 3 the game
+		/// menu offers its verification (jobs 3, 45), whose form gives the account its own name.
+		/// </summary>
+		[Fact]
+		public void Job3_PlayNowMakesATemporaryAccountThatIsVerifiedInTheGame()
+		{
+			Harness.ToLoginScreen();
+			Run(() => ((AccountData)CCanvas.curScr).perform(2009, null));
+			Harness.Until(() => CCanvas.curScr is CreateCharScr || CCanvas.curScr is ChoseCharScr, 10, "the list after play now");
+			string tmp = Harness.Run(() => AccountData.fa);
+			Assert.StartsWith("tmpusr", tmp);
+			Assert.Equal(tmp, Harness.Run(() => Rms.loadRMSString("acc")));
+			Harness.EnterGame(Harness.CreateChar());
+
+			Harness.Run(() => GameScr.gI().b(11000, null));
+			Assert.False(Harness.Run(() => { var rows = Harness.MenuRows(); for (int i = 0; i < rows.size(); i++) if (rows.elementAt(i).ActionId == 1100181) return true; return false; }), "no verification below level 3");
+			// the level itself comes from playing (the main quests); the row asks for level 3
+			Harness.Run(() => { CCanvas.MenuScreen.IsActive = false; player.Char.myChar().level = 3; GameScr.gI().b(11000, null); });
+			Harness.PickMenu(1100181);
+			Assert.True(Harness.Run(() => CCanvas.curScr is SecondaryScreen));
+			string user = Harness.NewName("ver");
+			foreach (string text in new[] { user, "pass8", "v@b.c" })
+			{
+				Harness.Type(text, 40);
+				Harness.Key(-2);
+			}
+			Harness.TapCommand(() => CCanvas.curScr.center);
+			Harness.Until(() => CCanvas.curScr is GameScr && AccountData.fa == user && !AccountData.b(), 10, "the verified account (118) and the game");
+			Assert.Equal(user, Harness.Run(() => Rms.loadRMSString("acc")));
 		}
 
 		[Fact]
