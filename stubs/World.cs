@@ -210,7 +210,8 @@ namespace StubServer
 				return t;
 			}));
 			Handlers.QuestTables(w);                     // bn3/bo: per main quest and step the NPC and the map (Handlers.Character.cs)
-			w.B(Exps.Length); foreach (long e in Exps) w.L(e);
+			// the client's table holds each level's own experience (GameScr.a sums it); Exps is the running total
+			w.B(Exps.Length); for (int i = 0; i < Exps.Length; i++) w.L(Exps[i] - (i > 0 ? Exps[i - 1] : 0));
 			foreach (int[] t in Craft.Tables()) { w.B(t.Length); foreach (int v in t) w.I(v); }   // aW..bf (Craft, Handlers.Shops.cs)
 			string[] eff = { "Hoi HP", "Hoi MP", "Tang toc" };
 			w.B(eff.Length); for (int i = 0; i < eff.Length; i++) w.B(0).B(i).U(eff[i]).S(30);
