@@ -91,6 +91,7 @@ namespace StubServer
 				World.Accounts[user] = s.Acc;
 				Safe(s.Acc).Verified = true;
 				s.Send(new W(118).U(user).U(pass));
+				s.Say("Xac thuc tai khoan " + user + " thanh cong.");   // in place of the wait notice, as 123 does
 			});
 			On(123, Plain, (s, r) =>
 			{

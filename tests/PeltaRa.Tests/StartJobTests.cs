@@ -180,7 +180,7 @@ namespace PeltaRa.Tests
 				Harness.Key(-2);
 			}
 			Harness.TapCommand(() => CCanvas.curScr.center);
-			Harness.Until(() => CCanvas.curScr is GameScr && AccountData.fa == user && !AccountData.b(), 10, "the verified account (118) and the game");
+			Harness.Until(() => CCanvas.curScr is GameScr && AccountData.fa == user && !AccountData.b() && Harness.DialogText().Contains(user), 10, "the verified account (118), its notice and the game");
 			Assert.Equal(user, Harness.Run(() => Rms.loadRMSString("acc")));
 		}
 
