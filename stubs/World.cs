@@ -40,6 +40,8 @@ namespace StubServer
 		public Slot[] Bag = new Slot[30], Body = new Slot[16], Box = new Slot[30], Mounts = new Slot[5];
 		public int BoxXu, QuestStep;
 		public List<string> Friends = new List<string>();
+		// the players who killed this one outside a duel (the enemy list, -30/-84)
+		public List<string> Enemies = new List<string>();
 		public int Level { get { int l = 1; while (l < World.Exps.Length && Exp >= World.Exps[l]) l++; return l; } }
 		public int HpMax { get { return 100 + Level * 20 + Stats[2] * 10 + Body.Where(s => s != null).Sum(s => s.T.Def * 5); } }
 		public int MpMax { get { return 50 + Level * 10 + Stats[3] * 10; } }
@@ -209,7 +211,8 @@ namespace StubServer
 				return t;
 			}));
 			Handlers.QuestTables(w);                     // bn3/bo: per main quest and step the NPC and the map (Handlers.Character.cs)
-			w.B(Exps.Length); foreach (long e in Exps) w.L(e);
+			// the client's table holds each level's own experience (GameScr.a sums it); Exps is the running total
+			w.B(Exps.Length); for (int i = 0; i < Exps.Length; i++) w.L(Exps[i] - (i > 0 ? Exps[i - 1] : 0));
 			foreach (int[] t in Craft.Tables()) { w.B(t.Length); foreach (int v in t) w.I(v); }   // aW..bf (Craft, Handlers.Shops.cs)
 			string[] eff = { "Hoi HP", "Hoi MP", "Tang toc" };
 			w.B(eff.Length); for (int i = 0; i < eff.Length; i++) w.B(0).B(i).U(eff[i]).S(30);
