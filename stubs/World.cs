@@ -55,7 +55,7 @@ namespace StubServer
 	public static class World
 	{
 		public static readonly object Lock = new object();
-		public const int DataVer = 6, MapVer = 4, SkillVer = 5, ItemVer = 6;
+		public const int DataVer = 7, MapVer = 4, SkillVer = 5, ItemVer = 6;
 		public static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
 		public static readonly List<Session> Online = new List<Session>();
 		public static readonly Dictionary<int, MapI> Maps = new Dictionary<int, MapI>();
