@@ -304,31 +304,31 @@ namespace player
 		}
 
 		/// <summary>
-		/// Weapon layer back to bare hands (no part drawn).
+		/// Weapon layer back to the bare-hands part 15, as the character list takes a weapon of -1.
 		/// </summary>
 		public void l()
 		{
-			this.br2 = -1;
+			this.br2 = 15;
 		}
 
 		/// <summary>
-		/// Head wear layer back to none (no part drawn).
+		/// Head wear layer back to the gender's own part (10 for cd2 0, else 1), as in the character list.
 		/// </summary>
 		public void m()
 		{
-			this.bq2 = -1;
+			this.bq2 = this.cd2 == 0 ? 10 : 1;
 		}
 
 		/// <summary>
-		/// Leg layer back to none (no part drawn).
+		/// Leg layer back to the gender's own part (9 for cd2 0, else 0), as in the character list.
 		/// </summary>
 		public void n()
 		{
-			this.bp2 = -1;
+			this.bp2 = this.cd2 == 0 ? 9 : 0;
 		}
 
 		/// <summary>
-		/// All equipment layers back to none, before the worn items are read.
+		/// All equipment layers back to their bare parts, before the worn items are read.
 		/// </summary>
 		public void k()
 		{

@@ -891,11 +891,11 @@ namespace screen
                                 {
                                     if (TabIndex == 0)
                                     {
-                                        // The left grid starts at PanelX + 4. The right one is
-                                        // aligned to the right edge: PanelWidth - 3 - 3 * CellSize
+                                        // The left grid starts at PopupX + 4. The right one is
+                                        // aligned to the right edge: PopupWidth - 3 - 3 * CellSize
                                         // leaves room for three cells and a 3 px margin.
-                                        this.HandlePointerSelect(PanelX + 4, PanelY + AreaHeight + 15, 3, 4, 1);
-                                        this.HandlePointerSelect(PanelX + PanelWidth - 3 - 3 * CellSize, PanelY + AreaHeight + 15, 3, 4, 2);
+                                        this.HandlePointerSelect(PopupX + 4, PopupY + AreaHeight + 15, 3, 4, 1);
+                                        this.HandlePointerSelect(PopupX + PopupWidth - 3 - 3 * CellSize, PopupY + AreaHeight + 15, 3, 4, 2);
                                     }
                                     else if (TabIndex == 1)
                                     {
@@ -918,7 +918,7 @@ namespace screen
                                             {
                                                 if (TabIndex == 0)
                                                 {
-                                                    if (Game3.CCanvas.IsPointerInRectStrict(PanelX + 75, PanelY + 69, CellSize, CellSize))
+                                                    if (Game3.CCanvas.IsPointerInRectStrict(PopupX + 75, PopupY + 69, CellSize, CellSize))
                                                     {
                                                         if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
                                                         {
@@ -961,9 +961,9 @@ namespace screen
                                         {
                                             // Two 29x29 slots sit on one row, 45 and 100 px from
                                             // the panel's left edge and 32 px below its top.
-                                            int leftSlotX = PanelX + 45;
-                                            int slotY = PanelY + 32;
-                                            int rightSlotX = PanelX + 100;
+                                            int leftSlotX = PopupX + 45;
+                                            int slotY = PopupY + 32;
+                                            int rightSlotX = PopupX + 100;
                                             if (Game3.CCanvas.isPointerJustRelease)
                                             {
                                                 if (Game3.CCanvas.IsPointerInRectStrict(leftSlotX, slotY, 29, 29))
@@ -993,12 +993,12 @@ namespace screen
                                                         }
                                                     }
                                                 }
-                                                // The grid starts below two header rows, at PanelY +
-                                                // 2 * AreaHeight + 5, and is PanelHeight - 3 *
+                                                // The grid starts below two header rows, at PopupY +
+                                                // 2 * AreaHeight + 5, and is PopupHeight - 3 *
                                                 // AreaHeight tall.
-                                                if (Game3.CCanvas.IsPointerInRectStrict(PanelX, PanelY + 2 * AreaHeight + 5, PanelWidth, PanelHeight - AreaHeight * 3))
+                                                if (Game3.CCanvas.IsPointerInRectStrict(PopupX, PopupY + 2 * AreaHeight + 5, PopupWidth, PopupHeight - AreaHeight * 3))
                                                 {
-                                                    this.HandlePointerSelect(PanelX, PanelY + 2 * AreaHeight + 5, 6, 3, 2);
+                                                    this.HandlePointerSelect(PopupX, PopupY + 2 * AreaHeight + 5, 6, 3, 2);
                                                 }
                                             }
                                         }
@@ -1017,13 +1017,13 @@ namespace screen
                                     {
                                         // The single slot sits one cell above ContentY with a 3 px
                                         // gap.
-                                        if (Game3.CCanvas.IsPointerInRectStrict(PanelX + 74, ContentY - CellSize - 3, CellSize, CellSize))
+                                        if (Game3.CCanvas.IsPointerInRectStrict(PopupX + 74, ContentY - CellSize - 3, CellSize, CellSize))
                                         {
                                             cG_Renamed_Field = 1;
                                             select = 0;
                                             BuildSoftKeys();
                                         }
-                                        this.HandlePointerSelect(PanelX + 4, PanelY + 2 * AreaHeight + 5, 6, 4, 2);
+                                        this.HandlePointerSelect(PopupX + 4, PopupY + 2 * AreaHeight + 5, 6, 4, 2);
                                     }
                                     else if (TabIndex == 1)
                                     {
@@ -1038,7 +1038,7 @@ namespace screen
                                 }
                                 else if (TabIndex == 0)
                                 {
-                                    this.HandlePointerSelect(PanelX + 4, PanelY + AreaHeight + 3, 6, 4, 1);
+                                    this.HandlePointerSelect(PopupX + 4, PopupY + AreaHeight + 3, 6, 4, 1);
                                 }
                                 else if (TabIndex == 1)
                                 {

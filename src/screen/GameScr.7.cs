@@ -200,19 +200,19 @@ namespace screen
                 // The translation is reset so that all panel coordinates below are screen
                 // coordinates.
                 g.translate(-g.TranslateX, -g.TranslateY);
-                UiPainter.DrawFrame(PanelX, PanelY, PanelWidth, PanelHeight, g);
+                UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
                 g.setColor(UiPainter.PanelColor);
                 DrawButtonLabel(g, CString.ck[TabIndex], true);
                 // With no worn-item array, only the waiting text is shown and the method returns
                 // before any slot is painted.
                 if (CurrentPlayer.itemBodys == null)
                 {
-                    CCanvas.DrawLoadingIcon(PanelX + 90, PanelY + 75, g, false);
-                    mFont.Tahoma7BWhite.drawString(g, CString.t, PanelX + (PanelWidth / 2), PanelY + 90, 2);
+                    CCanvas.DrawLoadingIcon(PopupX + 90, PopupY + 75, g, false);
+                    mFont.Tahoma7BWhite.drawString(g, CString.t, PopupX + (PopupWidth / 2), PopupY + 90, 2);
                     return;
                 }
                 g.setColor(0xcf9f38);
-                g.drawRect(PanelX + 0x21, PanelY + (CCanvas.IsHighResolution ? 0x57 : 0x22), PanelWidth - 0x43, CCanvas.IsHighResolution ? 0x4c : 0x80);
+                g.drawRect(PopupX + 0x21, PopupY + (CCanvas.IsHighResolution ? 0x57 : 0x22), PopupWidth - 0x43, CCanvas.IsHighResolution ? 0x4c : 0x80);
                 int cell = CellSize - 2;
                 int column = 0;
                 // The 16 slots are laid out this way: even 0..8 in the left column, odd 1..9 in
@@ -228,16 +228,16 @@ namespace screen
                         case 6:
                         case 8:
                             g.setColor(0);
-                            g.fillRect(PanelX + 4 + 1, PanelY + 0x23 + ((i / 2) * cell) + 1, cell - 1, cell - 1);
+                            g.fillRect(PopupX + 4 + 1, PopupY + 0x23 + ((i / 2) * cell) + 1, cell - 1, cell - 1);
                             // Two-part names are drawn as two lines 9 px apart. A single name is
                             // moved down 5 px to sit centered in the cell.
                             if (CString.eE[i].Length > 1)
                             {
-                                mFont.Tahoma7Grey.drawString(g, CString.eE[i][0], ((PanelX + 7) + 11), ((PanelY + 0x24) + ((i / 2) * cell)) + 2, 2);
-                                mFont.Tahoma7Grey.drawString(g, CString.eE[i][1], (PanelX + 7) + 11, ((((PanelY + 0x24) + ((i / 2) * cell)) + 2) + 9), 2);
+                                mFont.Tahoma7Grey.drawString(g, CString.eE[i][0], ((PopupX + 7) + 11), ((PopupY + 0x24) + ((i / 2) * cell)) + 2, 2);
+                                mFont.Tahoma7Grey.drawString(g, CString.eE[i][1], (PopupX + 7) + 11, ((((PopupY + 0x24) + ((i / 2) * cell)) + 2) + 9), 2);
                                 break;
                             }
-                            mFont.Tahoma7Grey.drawString(g, CString.eE[i][0], ((PanelX + 7) + 11), ((((PanelY + 0x24) + ((i / 2) * cell)) + 2) + 5), 2);
+                            mFont.Tahoma7Grey.drawString(g, CString.eE[i][0], ((PopupX + 7) + 11), ((((PopupY + 0x24) + ((i / 2) * cell)) + 2) + 5), 2);
                             break;
 
                         case 1:
@@ -246,14 +246,14 @@ namespace screen
                         case 7:
                         case 9:
                             g.setColor(0);
-                            g.fillRect(((PanelX + PanelWidth) - cell) - 4, ((PanelY + 0x23) + ((i / 2) * cell)) + 1, cell - 1, cell - 1);
+                            g.fillRect(((PopupX + PopupWidth) - cell) - 4, ((PopupY + 0x23) + ((i / 2) * cell)) + 1, cell - 1, cell - 1);
                             if (CString.eE[i].Length > 1)
                             {
-                                mFont.Tahoma7Grey.drawString(g, CString.eE[i][0], (((PanelX + PanelWidth) - (cell / 2)) - 4), ((PanelY + 0x24) + ((i / 2) * cell)) + 2, 2);
-                                mFont.Tahoma7Grey.drawString(g, CString.eE[i][1], (((PanelX + PanelWidth) - (cell / 2)) - 4), ((((PanelY + 0x24) + ((i / 2) * cell)) + 2) + 9), 2);
+                                mFont.Tahoma7Grey.drawString(g, CString.eE[i][0], (((PopupX + PopupWidth) - (cell / 2)) - 4), ((PopupY + 0x24) + ((i / 2) * cell)) + 2, 2);
+                                mFont.Tahoma7Grey.drawString(g, CString.eE[i][1], (((PopupX + PopupWidth) - (cell / 2)) - 4), ((((PopupY + 0x24) + ((i / 2) * cell)) + 2) + 9), 2);
                                 break;
                             }
-                            mFont.Tahoma7Grey.drawString(g, CString.eE[i][0], (((PanelX + PanelWidth) - (cell / 2)) - 4), ((((PanelY + 0x24) + ((i / 2) * cell)) + 2) + 5), 2);
+                            mFont.Tahoma7Grey.drawString(g, CString.eE[i][0], (((PopupX + PopupWidth) - (cell / 2)) - 4), ((((PopupY + 0x24) + ((i / 2) * cell)) + 2) + 5), 2);
                             break;
 
                         case 10:
@@ -263,10 +263,10 @@ namespace screen
                         case 14:
                         case 15:
                             {
-                                int x = ((PanelX + 4) + 1) + (column * (cell + 2));
-                                int y = (PanelY + 0x23) + (cell * 5) + 1;
+                                int x = ((PopupX + 4) + 1) + (column * (cell + 2));
+                                int y = (PopupY + 0x23) + (cell * 5) + 1;
                                 g.setColor(0);
-                                g.fillRect(x, (PanelY + 0x23) + (cell * 5) + 1, cell - 1, cell - 1);
+                                g.fillRect(x, (PopupY + 0x23) + (cell * 5) + 1, cell - 1, cell - 1);
                                 if (CString.eE[i].Length > 1)
                                 {
                                     mFont.Tahoma7Grey.drawString(g, CString.eE[i][0], x + (cell / 2), y + 2, 2);
@@ -298,14 +298,14 @@ namespace screen
                             // / 2 = 5 is the bottom row, so it lands on bottom column 0.
                             if ((item.index == 0) || (item.index == 2) || (item.index == 4) || (item.index == 6) || (item.index == 8) || (item.index == 10))
                             {
-                                int left = PanelX + 4;
-                                int top = (PanelY + 0x22) + ((item.index / 2) * cell);
+                                int left = PopupX + 4;
+                                int top = (PopupY + 0x22) + ((item.index / 2) * cell);
                                 this.DrawItemSlotLevel(g, item, left - 1, top, 0, 1);
                             }
                             else if ((((item.index == 1) || (item.index == 3)) || ((item.index == 5) || (item.index == 7))) || (item.index == 9))
                             {
-                                int slotX = ((PanelX + PanelWidth) - cell) - 5;
-                                int slotY = (PanelY + 0x23) + ((item.index / 2) * cell);
+                                int slotX = ((PopupX + PopupWidth) - cell) - 5;
+                                int slotY = (PopupY + 0x23) + ((item.index / 2) * cell);
                                 this.DrawItemSlotLevel(g, item, slotX - 1, slotY - 1, 0, 1);
                             }
                             else if (((item.index == 11) || (item.index == 12)) || ((item.index == 13) || (item.index == 14)) || (item.index == 15))
@@ -332,10 +332,10 @@ namespace screen
                                 }
                                 // Columns 2..6 for indices 11..15 sit one ahead of the label
                                 // counter. With CellSize 24 (cell 22), index 11 gives rowX =
-                                // PanelX + 3 + 48 - 22 = PanelX + 29, the same x as the label for
+                                // PopupX + 3 + 48 - 22 = PopupX + 29, the same x as the label for
                                 // slot 11, which used counter 1.
-                                int rowX = (((PanelX + 2) + 1) + (column * (cell + 2))) - cell;
-                                int rowY = (PanelY + 0x23) + (cell * 5);
+                                int rowX = (((PopupX + 2) + 1) + (column * (cell + 2))) - cell;
+                                int rowY = (PopupY + 0x23) + (cell * 5);
                                 this.DrawItemSlotLevel(g, item, rowX - 2, rowY - 1, 0, 1);
                             }
                             // Every 4th frame each worn item steps its animation frame and wraps
@@ -364,8 +364,8 @@ namespace screen
                             case 6:
                             case 8:
                                 g.setColor(0xffffff);
-                                g.drawRect(PanelX + 4, PanelY + 0x23 + ((j / 2) * cell), cell, cell);
-                                DrawSelector((PanelX + 5) - 2, ((PanelY + 0x23) + ((j / 2) * cell)) - 1, g);
+                                g.drawRect(PopupX + 4, PopupY + 0x23 + ((j / 2) * cell), cell, cell);
+                                DrawSelector((PopupX + 5) - 2, ((PopupY + 0x23) + ((j / 2) * cell)) - 1, g);
                                 break;
 
                             case 1:
@@ -374,8 +374,8 @@ namespace screen
                             case 7:
                             case 9:
                                 g.setColor(0xffffff);
-                                g.drawRect(((PanelX + PanelWidth) - cell) - 4 - 1, PanelY + 0x23 + ((j / 2) * cell), cell, cell);
-                                DrawSelector((((PanelX + PanelWidth) - cell) - 4) - 2, ((PanelY + 0x23) + ((j / 2) * cell)) - 1, g);
+                                g.drawRect(((PopupX + PopupWidth) - cell) - 4 - 1, PopupY + 0x23 + ((j / 2) * cell), cell, cell);
+                                DrawSelector((((PopupX + PopupWidth) - cell) - 4) - 2, ((PopupY + 0x23) + ((j / 2) * cell)) - 1, g);
                                 break;
 
                             case 10:
@@ -410,8 +410,8 @@ namespace screen
                                 {
                                     column = 6;
                                 }
-                                int boxX = (((PanelX + 2) + 1) + (column * (cell + 2))) - cell;
-                                int boxY = (PanelY + 0x23) + (cell * 5);
+                                int boxX = (((PopupX + 2) + 1) + (column * (cell + 2))) - cell;
+                                int boxY = (PopupY + 0x23) + (cell * 5);
                                 g.setColor(0xffffff);
                                 g.drawRect(boxX - 1, boxY, cell, cell);
                                 DrawSelector((boxX - 2), boxY - 1, g);
@@ -494,29 +494,29 @@ namespace screen
             if (TabIndex == 5)
             {
                 g.translate(-g.TranslateX, -g.TranslateY);
-                UiPainter.DrawFrame(PanelX, PanelY, PanelWidth, PanelHeight, g);
+                UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
                 g.setColor(UiPainter.PanelColor);
                 DrawButtonLabel(g, CString.ck[TabIndex], true);
                 ApplyCameraClip(g);
                 g.setColor(0);
-                g.fillRect(PanelX + 2, PanelY + 0x1f, 0xab, PanelHeight - 0x22);
+                g.fillRect(PopupX + 2, PopupY + 0x1f, 0xab, PopupHeight - 0x22);
                 g.setColor(0xcf9f38);
-                g.drawRect(PanelX + 3, PanelY + 0x20, 0xa8, PanelHeight - 0x25);
+                g.drawRect(PopupX + 3, PopupY + 0x20, 0xa8, PopupHeight - 0x25);
                 g.setColor(UiPainter.PanelColor);
-                g.fillRect(PanelX + 4, PanelY + 0x22, 0xa6, PanelHeight - 0x27);
+                g.fillRect(PopupX + 4, PopupY + 0x22, 0xa6, PopupHeight - 0x27);
                 if (CurrentPlayer.am2[4] != null)
                 {
-                    mFont.Tahoma7BWhite.drawString(g, CurrentPlayer.am2[4].info.name, PanelX + 90, ContentY + 2, 2);
-                    // property + 1 icons, 12 px apart, are centered on PanelX + 90. For example,
-                    // property 2 gives 3 icons at PanelX + 72, 84 and 96.
+                    mFont.Tahoma7BWhite.drawString(g, CurrentPlayer.am2[4].info.name, PopupX + 90, ContentY + 2, 2);
+                    // property + 1 icons, 12 px apart, are centered on PopupX + 90. For example,
+                    // property 2 gives 3 icons at PopupX + 72, 84 and 96.
                     for (int i = 0; i < (CurrentPlayer.am2[4].property + 1); i++)
                     {
-                        BigImage.Draw(g, 0x274, (PanelX + 90) + (i * 12) - (((CurrentPlayer.am2[4].property + 1) * 12) / 2), ContentY + 20, 0, 3);
+                        BigImage.Draw(g, 0x274, (PopupX + 90) + (i * 12) - (((CurrentPlayer.am2[4].property + 1) * 12) / 2), ContentY + 20, 0, 3);
                     }
                 }
                 else
                 {
-                    mFont.Tahoma7BWhite.drawString(g, CString.ib, PanelX + 90, ContentY + 2, 2);
+                    mFont.Tahoma7BWhite.drawString(g, CString.ib, PopupX + 90, ContentY + 2, 2);
                 }
                 // The loop stops one short of am2.Length, so the last entry never gets a cell
                 // here.

@@ -205,13 +205,19 @@ namespace PeltaRa.Tests
 			NewPlayer();
 			using (var two = new RawPlayer().Join())
 			{
+				// the gear tab paints with no weapon worn (the canvas's paint would hide a throw)
+				Focus(4, 0);
+				Harness.Run(() => { var g = CCanvas.instance.Graphics; g.Begin(); try { GameScr.gI().paint(new mGraphics(g)); } finally { g.End(); } });
 				// the sword goes on after the confirm (op 11)
 				BagAction(2, 11026);
 				Confirm();
 				Harness.Until(() => Me.itemBodys[1] != null && Me.bagItems[2] == null, 10, "the sword worn");
-				// the worn coat comes off from the equipment tab (11082 -> 110821 -> op 15): hpmax drops by 15
-				Focus(4, 2);
-				Harness.Run(() => GameScr.gI().UpdateSoftKeys());
+				// the worn coat comes off from the equipment tab: a tap on its cell (left column, second row)
+				// focuses it (11082 -> 110821 -> op 15): hpmax drops by 15
+				Focus(4, 0);
+				var at = Harness.Run(() => new[] { GameScr.PopupX + 4 + GameScr.CellSize / 2, GameScr.PopupY + 35 + GameScr.CellSize * 3 / 2 });
+				Harness.Tap(at[0], at[1]);
+				Assert.Equal(2, Harness.Run(() => GameScr.select));
 				Assert.Equal(11082, Harness.Run(() => GameScr.gI().left.ActionId));
 				Harness.Run(() => GameScr.gI().left.Perform());
 				Harness.PickMenu(110821);
@@ -281,10 +287,7 @@ namespace PeltaRa.Tests
 				Harness.Run(() => GameScr.gI().b(11023, null));
 				var it = Shown("Kiem go", x => x.ExpireMillis == -1 && x.Options != null);
 				Assert.Equal(new[] { 0, 37, 5 }, Harness.Run(() => new[] { it.level, it.SellYen, it.Options.elementAt(0).Hits }));
-				// the worn coat on the gear tab (op 42, where 5), the sword worn so that the tab draws the figure
-				BagAction(2, 11026);
-				Confirm();
-				Harness.Until(() => Me.itemBodys[1] != null, 10, "the sword worn");
+				// the worn coat on the gear tab (op 42, where 5)
 				Focus(4, 2);
 				Harness.Run(() => GameScr.gI().UpdateSoftKeys());
 				it = Shown("Ao vai", x => x.Options != null);
