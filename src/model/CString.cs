@@ -431,7 +431,7 @@ namespace model
 			dx = Lang("Trung lập", "Neutral");
 			dV = new string[] { "", Lang("Tinh anh", "Elite"), Lang("Thủ lĩnh", "Leader"), Lang("Boss", "Boss") };
 
-			// Equipment slots, one or two lines each.
+			// Equipment slots, one or two lines each; the mount slots (16 on) always two, as the mount tab draws both.
 			eE = new string[][]
 			{
 				new string[] { Lang("Nón", "Hat") }, new string[] { Lang("Vũ", "Wea"), Lang("khí", "pon") },
@@ -442,10 +442,10 @@ namespace model
 				new string[] { Lang("Thú", "Mount") }, new string[] { Lang("Mặt", "Mask") },
 				new string[] { Lang("Áo", "Cape"), Lang("choàng", "") }, new string[] { Lang("Danh", "Title"), Lang("hiệu", "") },
 				new string[] { Lang("Thời", "Fash"), Lang("trang", "ion") }, new string[] { Lang("Hiệu", "Effect"), Lang("ứng", "") },
-				new string[] { Lang("Yên", "Saddle") }, new string[] { Lang("Dây", "Rein") },
-				new string[] { Lang("Móng", "Shoes") }, new string[] { Lang("Giáp", "Armour") },
-				new string[] { Lang("Mũ", "Helm") }, new string[] { Lang("Chuông", "Bell") },
-				new string[] { Lang("Đuôi", "Tail") }, new string[] { Lang("Cánh", "Wings") }
+				new string[] { Lang("Yên", "Saddle"), "" }, new string[] { Lang("Dây", "Rein"), "" },
+				new string[] { Lang("Móng", "Shoes"), "" }, new string[] { Lang("Giáp", "Armour"), "" },
+				new string[] { Lang("Mũ", "Helm"), "" }, new string[] { Lang("Chuông", "Bell"), "" },
+				new string[] { Lang("Đuôi", "Tail"), "" }, new string[] { Lang("Cánh", "Wings"), "" }
 			};
 
 			// Clan.

@@ -62,6 +62,12 @@ namespace PeltaRa.Tests
 			Harness.Frames(5);
 		}
 
+		/// <summary>Paints the game screen once; the canvas's own paint would hide what it throws.</summary>
+		static void Paint()
+		{
+			Harness.Run(() => { var g = CCanvas.instance.Graphics; g.Begin(); try { GameScr.gI().paint(new mGraphics(g)); } finally { g.End(); } });
+		}
+
 		static void Confirm()
 		{
 			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.DialogBox, 5, "the confirm dialog");
@@ -205,9 +211,9 @@ namespace PeltaRa.Tests
 			NewPlayer();
 			using (var two = new RawPlayer().Join())
 			{
-				// the gear tab paints with no weapon worn (the canvas's paint would hide a throw)
+				// the gear tab paints with no weapon worn
 				Focus(4, 0);
-				Harness.Run(() => { var g = CCanvas.instance.Graphics; g.Begin(); try { GameScr.gI().paint(new mGraphics(g)); } finally { g.End(); } });
+				Paint();
 				// the sword goes on after the confirm (op 11)
 				BagAction(2, 11026);
 				Confirm();
@@ -228,8 +234,9 @@ namespace PeltaRa.Tests
 				Confirm();
 				Harness.Until(() => Me.am2 != null && Me.am2[4] != null && Me.thuCuoi != null && Me.bagItems[4] == null, 10, "the mount ridden");
 				two.WaitFor(-30, -68, m => m.reader().readInt() == Me.cc2);
-				// and comes off from the mount tab (1516 -> op 108)
+				// and comes off from the mount tab (1516 -> op 108), which paints its empty slots' captions
 				Focus(5, 4);
+				Paint();
 				Harness.Run(() => GameScr.gI().UpdateSoftKeys());
 				Assert.Equal(1516, Harness.Run(() => GameScr.gI().left.ActionId));
 				Harness.Run(() => GameScr.gI().left.Perform());
