@@ -172,6 +172,7 @@ namespace StubServer
 				k.Log.Add(s.Me.Name + " lap gia toc " + name);
 				Clans[name] = k;
 				s.Send(new W(-28, -96).U(name).I(s.Me.Luong));
+				s.Say("Lap gia toc " + name + " thanh cong.");   // in place of the wait notice
 				s.ToOthers(new W(-30, -62).I(s.Me.Id).U(name).B(ClanLeader));
 			});
 			InGame(-28, -112, (s, r) =>

@@ -245,6 +245,8 @@ namespace PeltaRa.Tests
 		static void Put(int i)
 		{
 			Select(1, 1, i);
+			// equipment is taken once its details (42) have come, as a user sees them first
+			Harness.Until(() => !Me.bagItems[i].Eqiup || Me.bagItems[i].Options != null, 10, "the item's details");
 			Harness.TapCommand(() => G.left);
 		}
 
