@@ -70,12 +70,18 @@ namespace StubServer
 				else { s.Say(name + " khong co trong danh sach ban."); return; }
 				s.Send(new W(-30, -83).U(name));
 			});
-			// enemies: -30/-84 the players who killed me (b code: 1 online, 0 not)
+			// enemies: -30/-84 the players who killed me (b code: 1 online, 0 not), -30/-82 delete
 			InGame(-30, -84, (s, r) =>
 			{
 				var w = new W(-30, -84);
 				foreach (var e in s.Me.Enemies) w.U(e).B(World.FindOnline(e) != null ? 1 : 0);
 				s.Send(w);
+			});
+			InGame(-30, -82, (s, r) =>
+			{
+				string name = r.U();
+				if (s.Me.Enemies.RemoveAll(e => e.Equals(name, StringComparison.OrdinalIgnoreCase)) == 0) { s.Say(name + " khong co trong danh sach ke thu."); return; }
+				s.Send(new W(-30, -82).U(name));
 			});
 
 			// party: -30/-88 new party, -30/-76 lock; 82 carries the lock flag, so the senders that

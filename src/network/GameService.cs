@@ -1802,6 +1802,25 @@ namespace network
 			}
 		}
 
+		public void SendStringOpMinus82(string s)
+		{
+			Message msg = null;
+			try
+			{
+				msg = CreateExtendedMessage(unchecked((sbyte) - 82));
+				msg.writer().writeUTF(s);
+				session.sendMessage(msg);
+			}
+			catch (Exception ex)
+			{
+				SupportClass.WriteStackTrace(ex);
+			}
+			finally
+			{
+				msg.cleanup();
+			}
+		}
+
 		public void SendStringOp23(string s)
 		{
 			Message msg = null;

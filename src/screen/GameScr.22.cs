@@ -323,6 +323,10 @@ namespace screen {
 				CCanvas.ResetDialogInput();
 				GameService.GetInstance().SendStringOpMinus83((string) p);
 				break;
+			case 110771:
+				CCanvas.ResetDialogInput();
+				GameService.GetInstance().SendStringOpMinus82((string) p);
+				break;
 			case 1107931:
 			case 110803:
 				GameService.GetInstance().SendStringOp59((string) p);
@@ -330,6 +334,7 @@ namespace screen {
 			case 1107932:
 				RemoveEntryByName((string) p);
 				break;
+			case 11076:
 			case 110791:
 				GameService.GetInstance().SendStringOp79((string) p);
 				break;

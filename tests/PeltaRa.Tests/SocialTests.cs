@@ -207,6 +207,15 @@ namespace PeltaRa.Tests
 				}
 				Harness.Run(() => G.b(1100064, null));
 				Harness.Until(() => GameScr.Records.size() == 1 && GameScr.Records.elementAt(0).Name == two.Name && GameScr.Records.elementAt(0).Code == 1, 10, "the enemy list (-30/-84)");
+				// the row's menu: invite to the party (79), then delete, confirmed (-30/-82)
+				Harness.Run(() => { GameScr.CursorRow = 0; G.b(11078, null); });
+				Harness.PickMenu(11076);
+				Assert.Equal(MyId(), two.WaitFor(79).reader().readInt());
+				Harness.Run(() => G.b(11078, null));
+				Harness.PickMenu(11077);
+				Harness.Until(() => CCanvas.ActiveDialog == CCanvas.DialogBox, 5, "the delete confirm");
+				Harness.Run(() => CCanvas.DialogBox.LeftCommand.Perform());
+				Harness.Until(() => GameScr.Records.size() == 0, 10, "the deleted enemy (-30/-82)");
 				Harness.Run(() => G.ClearState());
 			}
 		}
