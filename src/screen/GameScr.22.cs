@@ -101,6 +101,9 @@ namespace screen {
 			case 11021:
 				ClearState();
 				break;
+			case 11025:
+				UpdateFrame();
+				break;
 			case 11060:
 				ReloadAfterSelection();
 				break;

@@ -294,6 +294,13 @@ namespace PeltaRa.Tests
 				Harness.Run(() => GameScr.gI().b(11023, null));
 				var it = Shown("Kiem go", x => x.ExpireMillis == -1 && x.Options != null);
 				Assert.Equal(new[] { 0, 37, 5 }, Harness.Run(() => new[] { it.level, it.SellYen, it.Options.elementAt(0).Hits }));
+				// without a pointer the details keep only their own key, Close (11025), which closes them
+				Assert.True(Harness.Run(() =>
+				{
+					CCanvas.HasPointerEvents = false;
+					try { GameScr.gI().b(11023, null); var key = GameScr.gI().center; key.Perform(); return key == GameScr.gz && !GameScr.ShowItemInfo; }
+					finally { CCanvas.HasPointerEvents = true; }
+				}));
 				// the worn coat on the gear tab (op 42, where 5)
 				Focus(4, 2);
 				Harness.Run(() => GameScr.gI().UpdateSoftKeys());
