@@ -246,6 +246,13 @@ namespace screen {
 			case 110854:
 				ShowConfirmMenu2();
 				break;
+			case 110851:
+			case 110852:
+				if (ActionCode != idAction - 110851)
+				{
+					ToggleSelectionMode();
+				}
+				break;
 			case 11038:
 				ShowHelpMenu();
 				break;
