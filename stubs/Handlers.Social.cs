@@ -15,6 +15,8 @@ namespace StubServer
 		public readonly List<Ch> Members = new List<Ch>();
 		public readonly Dictionary<Ch, int> Roles = new Dictionary<Ch, int>();
 		public readonly List<string> Log = new List<string>();
+		// the clan store (-28/-111): a new clan holds its founding gift
+		public readonly List<Slot> Store = new List<Slot> { new Slot { Tpl = 24, Qty = 10 }, new Slot { Tpl = 26, Qty = 10 } };
 	}
 
 	public static partial class Handlers
@@ -189,7 +191,7 @@ namespace StubServer
 				foreach (var m in k.Members) w.B(m.Cls).B(m.Level).B(k.Roles[m]).U(m.Name).I(0).Bo(World.FindOnline(m.Id) != null);
 				s.Send(w);
 			});
-			InGame(-28, -111, (s, r) => { if (ClanOf(s.Me) == null) { s.Say("Ban chua co gia toc."); return; } s.Send(new W(-28, -111).B(0).B(0)); });
+			InGame(-28, -111, (s, r) => { var k = ClanOf(s.Me); if (k == null) { s.Say("Ban chua co gia toc."); return; } var w = new W(-28, -111).B(k.Store.Count); foreach (var it in k.Store) w.S(it.Qty).S(it.Tpl); s.Send(w.B(0)); });
 			InGame(-28, -114, (s, r) =>
 			{
 				var k = ClanOf(s.Me);

@@ -723,6 +723,9 @@ namespace screen {
 			case 1602:
 				SelectItem(43, GetItemByTab(43));
 				break;
+			case 1509:
+				SelectItem(39, Char.af.p[select]);
+				break;
 
 			// Storage chest and trade coins.
 			case 11048:

@@ -312,6 +312,10 @@ namespace PeltaRa.Tests
 				Harness.Key(-4);
 				Harness.Until(() => GameScr.FriendList.size() == 2, 10, "the members tab (-28/-112)");
 				Harness.Key(-4);
+				// the store tab (-28/-111) lists what the clan holds; its view key (1509) shows an item's details (42, where 39)
+				Harness.Until(() => Char.af.p != null && Char.af.p[0] != null && Char.af.p[0].numb == 10, 10, "the clan store (-28/-111)");
+				Harness.Run(() => { GameScr.select = 0; G.b(1509, null); });
+				Harness.Until(() => GameScr.ShowItemInfo && G.SelectedItem == Char.af.p[0] && Char.af.p[0].SellYen == 5, 10, "the store item's details (42)");
 				Harness.Key(-4);
 				Harness.Until(() => Char.af.l.Contains(two.Name), 10, "the log tab (-28/-114)");
 				// the next icon slot (140044 -> -28/-62)
