@@ -236,7 +236,7 @@ namespace model
 			br = Lang("Ải", "Stage");
 			bK = Lang("lượng", "gold");
 			bw = Lang("Thông báo", "Notice");
-			hQ = Lang("Gia tộc # mời bạn tham gia. Đồng ý?", "Clan # invites you. Join?");
+			hQ = Lang("# mời bạn đi chiến. Đồng ý?", "# invites you to war. Go?");
 			gZ = Lang("Bạn đã học được", "You learned");
 			fR = Lang("Hiệu ứng đã hết", "The effect has ended");
 			bL = Lang("Hành trang được mở rộng lên", "Bag enlarged to");

@@ -409,6 +409,27 @@ namespace screen {
 			case 140094:
 				GameService.GetInstance().SendStringOpMinus93((string) p);
 				break;
+			case 140091:
+				GameService.GetInstance().SendStringAndByteOpMinus94((string) p, 3);
+				break;
+			case 140092:
+				GameService.GetInstance().SendStringAndByteOpMinus94((string) p, 2);
+				break;
+			case 140093:
+				GameService.GetInstance().SendStringAndByteOpMinus94((string) p, 0);
+				break;
+			case 14008:
+				GameService.GetInstance().SendEmptyOpMinus92();
+				break;
+			case 140043:
+				GameService.GetInstance().SendEmptyOpMinus91();
+				break;
+			case 140095:
+				GameService.GetInstance().SendStringOpMinus70((string) p);
+				break;
+			case 140096:
+				GameService.GetInstance().SendStringOpMinus87((string) p);
+				break;
 			case 140044:
 				GameService.GetInstance().SendEmptyOpMinus62();
 				break;
