@@ -19,7 +19,7 @@ namespace StubServer
 
 	public static partial class Handlers
 	{
-		// the client's ranks (Char.ae): 4 leader, 3 deputy, any other value a member
+		// the client's ranks (Char.ae): 4 leader, 3 deputy, 2 elder, any other value a member
 		const int ClanLeader = 4, ClanMember = 0;
 		static readonly Dictionary<string, Clan> Clans = new Dictionary<string, Clan>(StringComparer.OrdinalIgnoreCase);
 		static readonly HashSet<Party> LockedParties = new HashSet<Party>();
@@ -29,6 +29,8 @@ namespace StubServer
 		// who asked to join whose clan (-30/-61), by the asker's id
 		static readonly Dictionary<Session, HashSet<int>> ClanAsks = new Dictionary<Session, HashSet<int>>();
 		static readonly Dictionary<Session, HashSet<int>> ClanInvites = new Dictionary<Session, HashSet<int>>();
+		// who invited whom to war (-28/-70), by the inviter's id
+		static readonly Dictionary<Session, HashSet<int>> WarInvites = new Dictionary<Session, HashSet<int>>();
 
 		static Clan ClanOf(Ch c) { return Clans.Values.FirstOrDefault(k => k.Members.Contains(c)); }
 		static IEnumerable<Session> OnlineOf(Clan k) { return World.Online.Where(o => o.Me != null && k.Members.Contains(o.Me)).ToList(); }
@@ -143,7 +145,8 @@ namespace StubServer
 			// -28/-113 of a player without a clan is answered with the name prompt -28/-97, its
 			// answer with -28/-96), invitations (-30/-63 -> -30/-62), requests (-30/-61 -> -30/-60),
 			// notice (-28/-95), donation (-28/-90), expulsion (-28/-93), the next icon slot of the info
-			// tab (-28/-62, Char.af.e)
+			// tab (-28/-62, Char.af.e), ranks (-28/-94), leaving (-28/-92), disbanding (-28/-91), the war
+			// invitation (-28/-70 -> -28/-68) and the fight invitation of maps 98 and 104 (-28/-87)
 			InGame(-28, -113, (s, r) =>
 			{
 				var k = ClanOf(s.Me);
@@ -179,9 +182,7 @@ namespace StubServer
 			{
 				var k = ClanOf(s.Me);
 				if (k == null) { s.Say("Ban chua co gia toc."); return; }
-				var w = new W(-28, -112).S(k.Members.Count);
-				foreach (var m in k.Members) w.B(m.Cls).B(m.Level).B(k.Roles[m]).U(m.Name).I(0).Bo(World.FindOnline(m.Id) != null);
-				s.Send(w);
+				s.Send(MemberList(k));
 			});
 			InGame(-28, -111, (s, r) => { if (ClanOf(s.Me) == null) { s.Say("Ban chua co gia toc."); return; } s.Send(new W(-28, -111).B(0).B(0)); });
 			InGame(-28, -114, (s, r) =>
@@ -251,11 +252,68 @@ namespace StubServer
 				string name = r.U(); var k = ClanOf(s.Me); var c = World.FindChar(name);
 				if (k == null || k.Roles[s.Me] < 3) { s.Say("Chi toc truong hoac toc pho duoc duoi thanh vien."); return; }
 				if (c == null || !k.Members.Contains(c) || c == s.Me || k.Roles[c] >= k.Roles[s.Me]) { s.Say("Khong the duoi " + name + "."); return; }
-				k.Members.Remove(c); k.Roles.Remove(c); k.Log.Add(s.Me.Name + " duoi " + c.Name);
-				// the client clears the clan of that character if it is on the map (or itself)
-				var gone = World.FindOnline(c.Id);
-				if (gone != null) gone.ToMap(new W(-28, -93).I(c.Id));
+				k.Log.Add(s.Me.Name + " duoi " + c.Name);
+				Drop(k, c);
 			});
+			// a rank set by the leader: the member's ae (-30/-62, as on joining) and the leader's member list
+			InGame(-28, -94, (s, r) =>
+			{
+				string name = r.U(); int rank = r.B(); var k = ClanOf(s.Me); var c = World.FindChar(name);
+				if (k == null || k.Roles[s.Me] != ClanLeader) { s.Say("Chi toc truong duoc phong chuc."); return; }
+				if (c == null || !k.Members.Contains(c) || c == s.Me || rank < 0 || rank >= ClanLeader) { s.Say("Khong the phong chuc " + name + "."); return; }
+				k.Roles[c] = rank; k.Log.Add(s.Me.Name + " dat chuc " + rank + " cho " + c.Name);
+				var o = World.FindOnline(c.Id);
+				if (o != null) o.ToMap(new W(-30, -62).I(c.Id).U(k.Name).B(rank));
+				s.Send(MemberList(k));
+			});
+			InGame(-28, -92, (s, r) =>
+			{
+				var k = ClanOf(s.Me);
+				if (k == null) { s.Say("Ban chua co gia toc."); return; }
+				if (k.Roles[s.Me] == ClanLeader) { s.Say("Toc truong khong the roi gia toc."); return; }
+				k.Log.Add(s.Me.Name + " roi gia toc");
+				Drop(k, s.Me);
+			});
+			InGame(-28, -91, (s, r) =>
+			{
+				var k = ClanOf(s.Me);
+				if (k == null || k.Roles[s.Me] != ClanLeader) { s.Say("Chi toc truong duoc giai tan gia toc."); return; }
+				foreach (var c in k.Members.ToList()) Drop(k, c);
+				Clans.Remove(k.Name);
+			});
+			InGame(-28, -70, (s, r) =>
+			{
+				string name = r.U(); var k = ClanOf(s.Me); var o = World.FindOnline(name);
+				if (k == null || k.Roles[s.Me] < 3) { s.Say("Chi toc truong hoac toc pho duoc moi."); return; }
+				if (o == null || o == s || !k.Members.Contains(o.Me)) { s.Say(name + " khong truc tuyen trong gia toc."); return; }
+				Set(WarInvites, o).Add(s.Me.Id);
+				o.Send(new W(-28, -70).U(s.Me.Name));
+			});
+			// the war is fought on maps 98 and 104, which this world has not
+			InGame(-28, -68, (s, r) =>
+			{
+				var from = Set(WarInvites, s);
+				if (from.Count == 0) { s.Say("Loi moi da het han."); return; }
+				from.Clear();
+				s.Say("Ban do 98 va 104 chua mo.");
+			});
+			InGame(-28, -87, (s, r) => { r.U(); s.Say("Ban do " + s.Map.Id + " khong co tran dau gia toc."); });
+		}
+
+		// -28/-112: per member b class, b level, b rank, utf name, i, bool online
+		static W MemberList(Clan k)
+		{
+			var w = new W(-28, -112).S(k.Members.Count);
+			foreach (var m in k.Members) w.B(m.Cls).B(m.Level).B(k.Roles[m]).U(m.Name).I(0).Bo(World.FindOnline(m.Id) != null);
+			return w;
+		}
+
+		// the client clears the clan of that character if it is on the map (or itself)
+		static void Drop(Clan k, Ch c)
+		{
+			k.Members.Remove(c); k.Roles.Remove(c);
+			var gone = World.FindOnline(c.Id);
+			if (gone != null) gone.ToMap(new W(-28, -93).I(c.Id));
 		}
 
 		static void JoinClan(Session s, Clan k)
