@@ -340,5 +340,79 @@ namespace PeltaRa.Tests
 				Harness.Run(() => { CCanvas.ActiveDialog = null; Char.myChar().actChar = null; });
 			}
 		}
+
+		// founds a clan (1100033 -> -28/-97 -> -28/-96) with the second player as member (-30/-63 -> -30/-62); its id
+		static int ClanWith(RawPlayer two)
+		{
+			string clan = Harness.NewName("Toc");
+			Harness.Run(() => G.b(1100033, null));
+			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 10, "the name prompt (-28/-97)");
+			Harness.Run(() => { CCanvas.InputDialog.Field.Text = clan; CCanvas.InputDialog.CenterCommand.Perform(); });
+			Harness.Until(() => Char.myChar().giaToc == clan, 10, "the founded clan (-28/-96)");
+			int id = IdOf(two);
+			Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); Char.myChar().actChar = GameScr.GetCharById(id); G.b(110398, null); });
+			two.Send(-30, o => o.writeInt(two.WaitFor(-30, -63).reader().readInt()), -62);
+			Harness.Until(() => GameScr.GetCharById(id).giaToc == clan, 10, "the member's clan on the map");
+			return id;
+		}
+
+		static int ListedRankRun(string name) { for (int i = 0; i < GameScr.FriendList.size(); i++) if (GameScr.FriendList.elementAt(i).Text == name) return GameScr.FriendList.elementAt(i).PosY; return -1; }
+
+		[Fact]
+		public void ClanRanksSetByTheLeader()
+		{
+			Harness.NewPlayer();
+			using (var two = Second())
+			{
+				int id = ClanWith(two);
+				// Make deputy > first row (140091 -> -28/-94 rank 3): the member's ae (-30/-62) and the member list (-28/-112)
+				Harness.Run(() => G.b(140091, two.Name));
+				two.WaitFor(-30, -62, x => x.reader().readInt() == id && Text(x) != null && x.reader().readByte() == 3);
+				Harness.Until(() => GameScr.GetCharById(id).ae == 3 && ListedRankRun(two.Name) == 3, 10, "the deputy");
+				// Remove rank (140093 -> -28/-94 rank 0)
+				Harness.Run(() => G.b(140093, two.Name));
+				Harness.Until(() => GameScr.GetCharById(id).ae == 0 && ListedRankRun(two.Name) == 0, 10, "the rank removed");
+			}
+		}
+
+		[Fact]
+		public void ClanDisbandAndLeave()
+		{
+			Harness.NewPlayer();
+			using (var two = Second())
+			{
+				int id = ClanWith(two);
+				// Disband (140043 -> -28/-91): -28/-93 for every member
+				Harness.Run(() => G.b(140043, null));
+				Harness.Until(() => Char.myChar().giaToc == "" && Char.myChar().ae == -1 && GameScr.GetCharById(id).giaToc == "", 10, "the disbanded clan");
+				// Leave clan (14008 -> -28/-92) from the clan the second player founds and invites to
+				string clan = Harness.NewName("Toc");
+				two.Send(-28, null, -113);
+				int ask = two.WaitFor(-28, -97).reader().readInt();
+				two.Send(-28, o => { o.writeInt(ask); o.writeUTF(clan); }, -97);
+				two.WaitFor(-28, -96);
+				two.Send(-30, o => o.writeInt(MyId()), -63);
+				Harness.Until(() => Harness.DialogText().Contains(clan), 10, "the invitation (-30/-63)");
+				Harness.Run(() => CCanvas.ActiveDialog.LeftCommand.Perform());
+				Harness.Until(() => Char.myChar().giaToc == clan, 10, "the joined clan");
+				Harness.Run(() => G.b(14008, null));
+				Harness.Until(() => Char.myChar().giaToc == "" && Char.myChar().ae == -1, 10, "the clan left (-28/-93)");
+			}
+		}
+
+		[Fact]
+		public void ClanWarInvitation()
+		{
+			string me = Harness.NewPlayer();
+			using (var two = Second())
+			{
+				ClanWith(two);
+				// Invite to war (140095 -> -28/-70): the dialog reaches the member, its accept (-28/-68) is answered
+				Harness.Run(() => G.b(140095, two.Name));
+				Assert.Equal(me, Text(two.WaitFor(-28, -70)));
+				two.Send(-28, null, -68);
+				Assert.Contains("98", Text(two.WaitFor(-26)));
+			}
+		}
 	}
 }
