@@ -45,8 +45,8 @@ namespace StubServer
 				foreach (var o in OnlineOf(k)) o.Send(m);
 			});
 
-			// friends: -30/-85 the list (b code: 0 added by me only, 1 mutual and online, 3 mutual,
-			// 4 asks me), -30/-83 delete
+			// friends: -30/-85 the list (b code: 0 added by me only, 1 mutual and online, 3 mutual;
+			// the client adds the requests it had with op 59 as code 4), -30/-83 delete
 			InGame(-30, -85, (s, r) =>
 			{
 				var w = new W(-30, -85);
@@ -56,8 +56,6 @@ namespace StubServer
 					bool mutual = c != null && c.Friends.Contains(s.Me.Name, StringComparer.OrdinalIgnoreCase);
 					w.U(f).B(!mutual ? 0 : World.FindOnline(f) != null ? 1 : 3);
 				}
-				foreach (var a in World.Accounts.Values) foreach (var c in a.Chars)
-					if (c != s.Me && c.Friends.Contains(s.Me.Name, StringComparer.OrdinalIgnoreCase) && !s.Me.Friends.Contains(c.Name, StringComparer.OrdinalIgnoreCase)) w.U(c.Name).B(4);
 				s.Send(w);
 			});
 			InGame(-30, -83, (s, r) =>

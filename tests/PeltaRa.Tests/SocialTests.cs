@@ -32,6 +32,8 @@ namespace PeltaRa.Tests
 
 		static string Text(Message m) { return m.reader().readUTF(); }
 
+		static int Listed(string name) { int n = 0; for (int i = 0; i < GameScr.PendingInvites.size(); i++) if (GameScr.PendingInvites.elementAt(i).Name == name) n++; return n; }
+
 		// the lines the open chat tab draws (DrawChatPanel), "" while none is drawn
 		static string ShownRun() { return GameScr.DialogVisible && G.ChatLines != null ? string.Join("|", G.ChatLines.ToArray()) : ""; }
 
@@ -184,8 +186,14 @@ namespace PeltaRa.Tests
 			{
 				two.Send(59, o => o.writeUTF(me));
 				Harness.Until(() => GameScr.PendingRequests.size() > 0 && GameScr.PendingRequests.lastElement().Name == two.Name, 10, "the request (59)");
+				// the list (-30/-85) holds the request once
+				Harness.Run(() => G.b(1100063, null));
+				Harness.Until(() => Listed(two.Name) > 0, 10, "the friend list (-30/-85)");
+				Harness.Frames(2);
+				Assert.Equal(1, Harness.Run(() => Listed(two.Name)));
 				Harness.Run(() => G.b(1107931, two.Name));
 				Harness.Until(() => GameScr.PendingInvites.size() > 0 && GameScr.PendingInvites.elementAt(0).Code == 3, 10, "the mutual friend (84)");
+				Harness.Run(() => G.ClearState());
 			}
 		}
 
