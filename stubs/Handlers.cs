@@ -330,7 +330,6 @@ namespace StubServer
 					int dmg = Math.Max(1, t.Atk * (100 + Rnd.Next(51)) / 100 - c.Def);
 					c.Hp = Math.Max(0, c.Hp - dmg);
 					s.Send(new W(-3).B(mob.Idx).I(dmg).I(0).S(-1).B(0).B(0));
-					s.Send(new W(-30, -122).I(c.Hp));
 					s.ToOthers(new W(-2).B(mob.Idx).I(c.Id).I(c.Hp).I(c.Mp).S(-1).B(0).B(0));
 					if (c.Hp == 0)
 					{

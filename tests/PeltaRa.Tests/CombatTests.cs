@@ -219,6 +219,17 @@ namespace PeltaRa.Tests
 			// in range: each fire is a hit (60); the stand-in answers the hp (-1), then the death (-4)
 			Fire();
 			Harness.Until(() => mob.hp < hpMax, 5, "the hit (-1)");
+			// the monster hits back (-3, taken off as its attack lands): the hp drawn is then the
+			// stand-in's, as the others get it (-2)
+			using (var two = new RawPlayer().Join())
+			{
+				var hit = two.WaitFor(-2);
+				hit.reader().readUnsignedByte(); hit.reader().readInt();
+				int hp = hit.reader().readInt();
+				Harness.Until(() => Me.hp == hp, 5, "the monster's hit (-3)");
+				Harness.Until(() => !mob.pendingAttack, 5, "the monster's attack landed");
+				Assert.Equal(hp, Harness.Run(() => Me.hp));
+			}
 			long exp = Harness.Run(() => Me.h);
 			for (int i = 0; i < 20 && Harness.Run(() => !mob.isDying); i++)
 			{
