@@ -345,7 +345,7 @@ namespace model
 			bz = Lang("Cấp", "Lv");
 			dy = Lang("Nhóm", "Party");
 			gh = Lang("Bạn chưa có nhóm", "You have no party");
-			hD = Lang("Số lượng", "Amount");
+			hD = Lang("Người bán", "Seller");
 			ao = Lang("Giá", "Price");
 			hF = Lang("Của bạn", "Yours");
 			hG = Lang("Đang bán", "On sale");
@@ -569,11 +569,11 @@ namespace model
 			VerifyAccountText = Lang("Xác thực tài khoản", "Account verification");
 
 			// Card form and countdown dialog.
-			hh = Lang("Số seri:", "Serial:");
-			hg = Lang("Mã thẻ:", "Card code:");
+			hh = Lang("Số seri", "Serial");
+			hg = Lang("Mã thẻ", "Card code");
 			hd = Lang("Nạp thẻ cào", "Top up by card");
-			hi = Lang("Số seri:", "Serial:");
-			hj = Lang("Mã thẻ:", "Card code:");
+			hi = Lang("Số seri", "Serial");
+			hj = Lang("Mã thẻ", "Card code");
 			he = Lang("Nạp thẻ", "Top up");
 			g = Lang("Điểm", "Points");
 			c = Lang("Phí: ", "Fee: ");
