@@ -33,12 +33,14 @@ namespace StubServer
 			InGame(17, Plain, (s, r) => MoveBox(s, r.B(), true));
 		}
 
-		// Options shown in the detail panels (42, 94, 104, -30/-54), from the template (World.OptNames: 0 attack, 1 defence, 2 hp).
+		// Options shown in the detail panels (42, 94, 104, -30/-54), from the template (World.OptNames: 0 attack, 1 defence, 2 hp)
+		// and, on gear, 85 the charm form's stage.
 		static W Options(W w, Slot it)
 		{
 			var t = it.T;
 			if (t.Atk > 0) w.B(0).S(t.Atk + it.Level);
 			if (t.Def > 0) w.B(1).S(t.Def + it.Level).B(2).S(t.Def * 5);
+			if (t.Kind <= 9) w.B(85).S(it.Stage);
 			return w;
 		}
 

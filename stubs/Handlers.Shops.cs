@@ -16,8 +16,9 @@ namespace StubServer
 	{
 		// stones at template ids 0-11: the client reads a stone's tier from its template id (aW and ba
 		// by template id, the combine form's target is the entry after the sum's); the items that
-		// stood there move up by Moved (17-28)
-		public const int Stones = 12, Moved = 17, Sword = 63, Coat = 64, GoldSword = 65;
+		// stood there move up by Moved (17-28). The gear is above the ids the client reads as a
+		// class's gear (40-93, GameScr DrawItemPanel), as the world's gear is for every class.
+		public const int Stones = 12, Moved = 17, Sword = 94, Coat = 95, GoldSword = 96;
 		public const int Scroll1 = 269, Scroll3 = 271, Ticket = 340, Rune = 454, Charm1 = 455, Charm3 = 457;
 		public const int Levels = 17;
 
@@ -388,19 +389,29 @@ namespace StubServer
 			s.Send(w);
 		}
 
-		// op 111: b item, b charms (455..457)... Each charm adds its grade in levels, up to the tier.
+		// The charm form's offer by the item's option 85 (Slot.Stage, GameScr DrawUpgradePanel): the
+		// chance in %, the fee in yen and the charms of grade stage / 3 + 1 it takes.
+		static readonly int[] CharmRates = { 60, 45, 34, 26, 20, 15, 11, 8, 6 }, CharmFees = { 150000, 247500, 408375, 673819, 1111801, 2056832, 4010822, 7420021, 12243035 }, CharmCounts = { 3, 5, 9, 4, 7, 10, 5, 7, 9 };
+
+		// op 111: b item, b charms (455..457)... The offer of the item's stage: the fee and the charms
+		// are used up either way; success raises the level (up to the tier) and the stage by one.
 		// Reply 112: b slot, b level.
 		static void CharmUp(Session s, R r)
 		{
 			int i = r.B(); var charms = Rest(r); var c = s.Me;
 			if (!Valid(c, charms.Concat(new[] { i }))) return;
-			var it = c.Bag[i];
-			if (it.T.Kind > 9 || Craft.Table(it.T.Kind) < 0 || charms.Count == 0 || charms.Any(x => c.Bag[x].Tpl < Craft.Charm1 || c.Bag[x].Tpl > Craft.Charm3)) { s.Say("Can vat pham va bua."); return; }
-			int tier = Craft.Tier(it.T.Lv);
-			if (it.Level >= tier) { s.Say("Vat pham da dat cap toi da."); return; }
-			it.Level = Math.Min(tier, it.Level + charms.Sum(x => c.Bag[x].Tpl - Craft.Charm1 + 1));
-			Consume(s, charms);
+			var it = c.Bag[i]; int n = it.Stage, grade = Craft.Charm1 + n / 3;
+			if (it.T.Kind > 9 || Craft.Table(it.T.Kind) < 0 || n >= CharmRates.Length) { s.Say("Vat pham nay khong the nang cap."); return; }
+			if (charms.Count < CharmCounts[n] || charms.Any(x => c.Bag[x].Tpl != grade)) { s.Say("Can " + CharmCounts[n] + " " + World.Items[grade].Name + "."); return; }
+			if (it.Level >= Craft.Tier(it.T.Lv)) { s.Say("Vat pham da dat cap toi da."); return; }
+			if (c.Yen < CharmFees[n]) { s.Say("Khong du yen."); return; }
+			c.Yen -= CharmFees[n];
+			bool ok = Rnd.Next(100) < CharmRates[n];
+			if (ok) { it.Level++; it.Stage++; }
+			Consume(s, charms.Take(CharmCounts[n]));
+			s.MoneyMsg();
 			s.Send(new W(112).B(i).B(it.Level));
+			if (!ok) s.Say("Nang cap that bai.");
 		}
 
 		// op 112: b item, b runes (454, at least 20): one level above 11 for twenty runes.

@@ -17,7 +17,7 @@ namespace StubServer
 	public sealed class NpcT { public string Name; public int Body, Head, Leg; public string[][] Menu; }
 	public sealed class ShopT { public int Type; public int[] Items; }
 
-	public sealed class Slot { public int Tpl, Level, Qty = 1; public bool Locked; public ItemT T { get { return World.Items[Tpl]; } } }
+	public sealed class Slot { public int Tpl, Level, Qty = 1, Stage; public bool Locked; public ItemT T { get { return World.Items[Tpl]; } } }
 	public sealed class Way { public int L, T, R, B, To; }
 	public sealed class Mob { public int Idx, Tpl, Hp, HpMax, Lv, X, Y; public long DeadUntil, NextHit; public Session Target; public bool Alive { get { return Hp > 0; } } }
 	public sealed class NpcI { public int Tpl, X, Y; }
@@ -55,14 +55,15 @@ namespace StubServer
 	public static class World
 	{
 		public static readonly object Lock = new object();
-		public const int DataVer = 7, MapVer = 4, SkillVer = 5, ItemVer = 6;
+		public const int DataVer = 7, MapVer = 4, SkillVer = 6, ItemVer = 7;
 		public static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
 		public static readonly List<Session> Online = new List<Session>();
 		public static readonly Dictionary<int, MapI> Maps = new Dictionary<int, MapI>();
 		public static int NextCharId = 1000, NextGroundId = 1;
 		public static long Now { get { return Environment.TickCount64; } }
 
-		public static readonly string[] OptNames = { "Tan cong +#", "Phong thu +#", "HP toi da +#" };
+		// option 85 at the id the charm form reads (Slot.Stage, Craft in Handlers.Shops.cs); fillers between
+		public static readonly string[] OptNames = new[] { "Tan cong +#", "Phong thu +#", "HP toi da +#" }.Concat(Enumerable.Range(3, 82).Select(i => "Thuoc tinh " + i)).Concat(new[] { "Nang cap bang bua: # lan" }).ToArray();
 		public static readonly ItemT[] Items =
 		{
 			new ItemT { Name = "Non vai", Kind = 0, Def = 2, Price = 100 },
@@ -99,7 +100,7 @@ namespace StubServer
 			new NpcT { Name = "Ba Tin", Body = 12, Head = 10, Leg = 13, Menu = new[] { new[] { "Nhiem vu phu" }, new[] { "Loi dai" }, new[] { "Xep hang" }, new[] { "Thu thach" }, new[] { "Qua cap do" } } },
 		};
 		// shop list type (S->C 33 / C->S -30/-103) -> item template indexes; the position is the shop index
-		public static readonly ShopT[] Shops = { new ShopT { Type = 14, Items = new[] { 24, 25, 26, 27 } }, new ShopT { Type = 15, Items = new[] { 17, 18, 19, 20, 21, 22, 23 } }, new ShopT { Type = 20, Items = new[] { 0, 1, 2, 3, 63, 64, 269, 270, 271, 340, 454, 455, 456, 457, 65 } } };
+		public static readonly ShopT[] Shops = { new ShopT { Type = 14, Items = new[] { 24, 25, 26, 27 } }, new ShopT { Type = 15, Items = new[] { 17, 18, 19, 20, 21, 22, 23 } }, new ShopT { Type = 20, Items = new[] { 0, 1, 2, 3, 94, 95, 269, 270, 271, 340, 454, 455, 456, 457, 96 } } };
 		// body part table (nj_part): type per part id; 0/1/2/3 have 8/18/10/2 frames (model/BodyPart.cs)
 		public static readonly int[] PartTypes = { 2, 0, 1, 1, 2, 0, 1, 2, 1, 2, 0, 0, 1, 2, 3, 3, 3, 3, 1, 2 };
 		public static readonly long[] Exps = Enumerable.Range(0, 60).Select(i => 50L * i * (i + 1)).ToArray();

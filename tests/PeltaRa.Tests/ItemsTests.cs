@@ -63,7 +63,7 @@ namespace PeltaRa.Tests
 		}
 
 		/// <summary>Paints the game screen once; the canvas's own paint would hide what it throws.</summary>
-		static void Paint()
+		internal static void Paint()
 		{
 			Harness.Run(() => { var g = CCanvas.instance.Graphics; g.Begin(); try { GameScr.gI().paint(new mGraphics(g)); } finally { g.End(); } });
 		}

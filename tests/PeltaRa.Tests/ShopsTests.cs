@@ -331,7 +331,7 @@ namespace PeltaRa.Tests
 			Buy(0, 6);
 			Form(2, 0);
 			Harness.Until(() => GameScr.IsAddingItems, 10, "the upgrade form");
-			Put(Slot(63));
+			Put(Slot(94));
 			for (int k = 0; k < 6; k++) Put(Slot(0));
 			Select(2, 0, 10);
 			Assert.Equal(110981, Harness.Run(() => G.left.ActionId));
@@ -343,11 +343,11 @@ namespace PeltaRa.Tests
 			Assert.Equal(1500 - 600 - 180 - 250, Money());
 			Assert.Equal(-1, Slot(0));
 			Harness.Run(() => G.ClearState());
-			Assert.NotEqual(-1, Slot(63, 1));
+			Assert.NotEqual(-1, Slot(94, 1));
 			Store(1);
 			Buy(0, 1);
 			Form(2, 0);
-			Put(Slot(63)); Put(Slot(0));
+			Put(Slot(94)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.Frames(5);
@@ -368,7 +368,7 @@ namespace PeltaRa.Tests
 			Buy(0, 2);
 			Form(2, 1);
 			Harness.Until(() => GameScr.IsAddingItems && GameScr.BonusActive, 10, "the protected form");
-			Put(Slot(63)); Put(Slot(0)); Put(Slot(0));
+			Put(Slot(94)); Put(Slot(0)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
@@ -376,14 +376,14 @@ namespace PeltaRa.Tests
 			Store(1);
 			Buy(0, 1);
 			Form(2, 1);
-			Put(Slot(63)); Put(Slot(0));
+			Put(Slot(94)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.Frames(5);
 			Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
 			Assert.NotNull(Harness.Run(() => GameScr.az_Renamed_Field[0]));
 			Form(2, 0);
-			Put(Slot(63)); Put(Slot(0));
+			Put(Slot(94)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.Until(() => GameScr.az_Renamed_Field[0] == null, 10, "the stones used");
@@ -426,10 +426,11 @@ namespace PeltaRa.Tests
 			Assert.Equal(0, Count(0));
 		}
 
-		// job 29: taking an upgrade apart (13 -> 22) gives back half its stones and level 0; the
-		// three-slot form (33 -> -28/-88) moves a level onto a level-0 item of the same kind with a
-		// scroll; the rune form (45) takes only items above level 11; the charm form (44)
-		// adds a charm's grade in levels (111).
+		// job 29: taking an upgrade apart (13 -> 22) gives back half its stones and level 0, and a
+		// level-0 item is refused there with its details drawn whole; the three-slot form (33 ->
+		// -28/-88) moves a level onto a level-0 item of the same kind with a scroll; the rune form
+		// (45) takes only items above level 11; the charm form (44) offers the stage of the item's
+		// option 85 (111, with its charms and fee in yen).
 		[Fact]
 		public void DismantleMoveLevelAndCharms()
 		{
@@ -440,7 +441,7 @@ namespace PeltaRa.Tests
 			Buy(0, 2);
 			Buy(8, 1);
 			Form(2, 0);
-			Put(Slot(64)); Put(Slot(0)); Put(Slot(0));
+			Put(Slot(95)); Put(Slot(0)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
@@ -448,12 +449,12 @@ namespace PeltaRa.Tests
 
 			Form(4, 3);
 			Harness.Until(() => GameScr.IsFilterOpen, 10, "the three-slot form");
-			Put(Slot(64, 1)); Put(Slot(64, 0)); Put(Slot(271));
+			Put(Slot(95, 1)); Put(Slot(95, 0)); Put(Slot(271));
 			Select(1, 0, 0);
 			Harness.TapCommand(() => G.left);
 			Pick(1);
-			Harness.Until(() => Slot(64, 1) != -1 && Slot(64, 0) != -1 && Slot(271) == -1, 10, "the level moved");
-			int upgraded = Slot(64, 1);
+			Harness.Until(() => Slot(95, 1) != -1 && Slot(95, 0) != -1 && Slot(271) == -1, 10, "the level moved");
+			int upgraded = Slot(95, 1);
 
 			Form(4, 0);
 			Harness.Until(() => GameScr.IsBagOpen, 10, "the dismantle form");
@@ -465,34 +466,51 @@ namespace PeltaRa.Tests
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
 			Harness.Until(() => Count(0) == 1 && GameScr.aI_Renamed_Field.level == 0, 10, "the stone back");
 			Harness.Run(() => G.ClearState());
-			Assert.Equal(2, Count(64));
-			Assert.Equal(-1, Slot(64, 1));
+			Assert.Equal(2, Count(95));
+			Assert.Equal(-1, Slot(95, 1));
+			// a level-0 coat, focused on the form's bag tab, shows its details whole; its Choose
+			// key (F1) is refused
+			Form(4, 0);
+			int plain = Slot(95);
+			Select(1, 1, plain);
+			Harness.Until(() => Me.bagItems[plain].Options != null, 10, "the coat's details");
+			ItemsTests.Paint();
+			Harness.TapCommand(() => G.left);
+			Harness.Until(() => Said() == CString.eh, 5, "the refusal");
+			Harness.TapCommand(() => CCanvas.DialogBox.CenterCommand);
+			Assert.NotNull(Harness.Run(() => Me.bagItems[plain]));
 
 			Form(4, 2);
 			Harness.Until(() => GameScr.IsPanelOpen, 10, "the rune form");
-			Put(Slot(64));
+			Put(Slot(95));
 			Harness.Until(() => Said().Length > 0, 5, "the refusal");
 			Assert.Null(Harness.Run(() => GameScr.aI_Renamed_Field));
 
-			// the charm form (44): the materials' key (1604) sends the item and its charm (111)
+			// the charm form (44) draws the new coat's stage 0 (option 85: 60 %, 150,000 yen, three
+			// grade 1 charms); the materials' key (1604) sends the item and its charms (111) and the
+			// stand-in answers from the same stage: a new character's yen is short of the fee
 			Fresh();
 			ToSmith();
 			Store(1);
 			Buy(5, 1);
-			Buy(11, 1);
+			Buy(11, 3);
 			Form(4, 1);
 			Harness.Until(() => GameScr.IsMenuOpen, 10, "the charm form");
-			Put(Slot(64)); Put(Slot(455));
+			Put(Slot(95));
+			for (int k = 0; k < 3; k++) Put(Slot(455));
+			Harness.Until(() => { var o = GameScr.aI_Renamed_Field.Options; return o != null && o.size() > 0 && o.elementAt(o.size() - 1).Value.index == 85; }, 10, "the coat's option 85");
+			Assert.Equal(0, Harness.Run(() => GameScr.aI_Renamed_Field.Options.elementAt(GameScr.aI_Renamed_Field.Options.size() - 1).Hits));
+			ItemsTests.Paint();
 			Select(2, 0, 0);
 			Harness.TapCommand(() => G.left);
-			Harness.Until(() => Slot(455) == -1 && Slot(64, 1) != -1, 10, "the charm used");
+			Harness.Until(() => Said().Contains("Khong du yen"), 10, "the fee refused");
+			Assert.Equal(0, Harness.Run(() => GameScr.aI_Renamed_Field.level));
 		}
 
 		// job 29: Ong Do's gift stone (template 10, tier 11) with three grade 1 charms makes a grade
-		// 2 charm (43 -> 110; the stone is used up); with grade 3 and 1 charms it takes a level 50
-		// sword to +12 (44 -> 111), then twenty runes to +13 (45 -> 112), from a new character's money.
+		// 2 charm (43 -> 110; the stone is used up).
 		[Fact]
-		public void CharmCraftWithAStoneThenCharmsAndRunesToThirteen()
+		public void CharmCraftWithAStone()
 		{
 			Fresh();
 			CharacterTests.Talk(4);
@@ -510,29 +528,6 @@ namespace PeltaRa.Tests
 			Harness.Until(() => Count(456) == 1, 10, "a grade 2 charm");
 			Assert.Equal(-1, Slot(10));
 			Assert.Equal(1, Count(455));
-
-			Store(1);
-			Buy(14, 1);
-			Buy(13, 3);
-			Form(4, 1);
-			Put(Slot(65));
-			foreach (int charm in new[] { 455, 456, 457, 457, 457 }) Put(Slot(charm));
-			Select(1, 0, 0);
-			Harness.TapCommand(() => G.left);
-			Pick(1);
-			Harness.Until(() => Slot(65, 12) != -1, 10, "the sword at +12");
-
-			Harness.Run(() => GameService.GetInstance().SendByteOpMinus12(0));
-			Harness.Until(() => Me.bagItems[0] == null, 10, "a free slot");
-			Store(1);
-			Buy(10, 20);
-			Form(4, 2);
-			Put(Slot(65));
-			for (int k = 0; k < 20; k++) Put(Slot(454));
-			Select(1, 0, 0);
-			Harness.TapCommand(() => G.left);
-			Pick(1);
-			Harness.Until(() => Slot(65, 13) != -1, 10, "the sword at +13");
 		}
 
 		// job 26: the wheel (53 "typemoi") takes a bet (92: 100), refreshes (92: 101) and closes
