@@ -63,7 +63,7 @@ namespace StubServer
 		public static long Now { get { return Environment.TickCount64; } }
 
 		// option 85 at the id the charm form reads (Slot.Stage, Craft in Handlers.Shops.cs); fillers between
-		public static readonly string[] OptNames = new[] { "Tan cong +#", "Phong thu +#", "HP toi da +#" }.Concat(Enumerable.Range(3, 82).Select(i => "Thuoc tinh " + i)).Concat(new[] { "Nang cap bang bua: # lan" }).ToArray();
+		public static readonly string[] OptNames = new[] { "Tan cong +#", "Phong thu +#", "HP toi da +#" }.Concat(Enumerable.Range(3, 82).Select(i => "Thuoc tinh " + i)).Concat(new[] { "Nang bua +#" }).ToArray();
 		public static readonly ItemT[] Items =
 		{
 			new ItemT { Name = "Non vai", Kind = 0, Def = 2, Price = 100 },

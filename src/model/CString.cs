@@ -305,9 +305,9 @@ namespace model
 			cR = Lang("Thêm # lượng", "Plus # gold");
 			cT = Lang("Tỉ lệ thành công", "Success chance");
 			cM = new string[] { Lang("Đặt vật phẩm cần nâng cấp", "Put the item to upgrade"), Lang("Đặt đá vào các ô trống", "Put stones in the empty slots"), Lang("Rồi chọn Thực hiện", "Then choose Start") };
-			ic = new string[] { Lang("Đặt bùa cần ghép vào các ô", "Put the charms to combine"), Lang("Có thể thêm một viên đá", "A stone may go with them"), Lang("Rồi chọn Thực hiện", "Then choose Start") };
+			ic = new string[] { Lang("Đặt bùa cần ghép vào ô", "Put the charms to combine"), Lang("Có thể thêm một viên đá", "A stone may go with them"), Lang("Rồi chọn Thực hiện", "Then choose Start") };
 			cN = new string[] { Lang("Đặt trang bị vào ô giữa", "Put gear in the middle slot"), Lang("Đặt đá vào các ô trống", "Put stones in the empty slots"), Lang("Rồi chọn Thực hiện", "Then choose Start"), Lang("Chọn vật phẩm cần luyện", "Choose an item to refine") };
-			bU = new string[] { Lang("Đặt đồ đã nâng cấp, đồ cấp 0", "Put an upgraded item, one of"), Lang("cùng loại và giấy chuyển cấp", "its kind at level 0 and a scroll"), Lang("Chọn Thực hiện để chuyển cấp", "Choose Start to move the level") };
+			bU = new string[] { Lang("Đặt đồ đã nâng cấp,", "Put an upgraded item,"), Lang("một đồ cùng loại cấp 0 và giấy", "a level-0 one of its kind, a scroll"), Lang("Chọn Thực hiện để chuyển cấp", "Choose Start to move the level") };
 			fP = Lang("Vật phẩm", "Item");
 			fQ = Lang("Giá bán", "Price");
 			hz = Lang("Cần có ít nhất", "You need at least");
