@@ -26,7 +26,7 @@ namespace StubServer
 			InGame(15, Plain, TakeOff);
 			InGame(108, Plain, TakeOffMount);
 			InGame(-28, -85, Split);
-			InGame(42, Plain, (s, r) => { int f = r.B(), i = r.UB(); var shop = World.Shops.FirstOrDefault(x => x.Type == f); if (shop != null) { if (i < shop.Items.Length) s.Send(Details(new W(42).B(f).B(i).L(-1), new Slot { Tpl = shop.Items[i] }, true)); return; } Slot[] a = f == 3 ? s.Me.Bag : f == 4 ? s.Me.Box : f == 5 ? s.Me.Body : f == 39 && ClanOf(s.Me) != null ? ClanOf(s.Me).Store.ToArray() : null; if (a == null || i >= a.Length || a[i] == null) return; s.Send(Details(new W(42).B(f).B(i).L(-1), a[i])); });
+			InGame(42, Plain, (s, r) => { int f = r.B(), i = r.UB(); var shop = World.Shops.FirstOrDefault(x => x.Type == f); if (shop != null) { if (i < shop.Items.Length) s.Send(Details(new W(42).B(f).B(i).L(-1), new Slot { Tpl = shop.Items[i] }, true)); return; } Slot[] a = f == 3 ? s.Me.Bag : f == 4 ? s.Me.Box : f == 5 ? s.Me.Body : f == 39 ? ClanOf(s.Me)?.Store.ToArray() : null; if (a == null || i >= a.Length || a[i] == null) return; s.Send(Details(new W(42).B(f).B(i).L(-1), a[i])); });
 			InGame(94, Plain, (s, r) => { var o = World.FindOnline(r.I()); int i = r.UB(); if (o == null || i >= o.Me.Body.Length || o.Me.Body[i] == null) { s.Say("Nguoi choi khong truc tuyen."); return; } s.Send(Details(new W(94).B(i).L(-1), o.Me.Body[i])); });
 			InGame(104, Plain, (s, r) => { int id = r.I(); var x = Stalls.FirstOrDefault(t => t.Id == id); if (x == null) { s.Say("Vat pham da duoc ban."); return; } var w = new W(104).I(id).I(Math.Max(1, x.It.T.Price / 4)); if (x.It.T.Kind <= 15) Options(w.B(x.It.Level).B(0), x.It); s.Send(w); });
 			InGame(16, Plain, (s, r) => MoveBox(s, r.B(), false));
