@@ -347,9 +347,9 @@ namespace model
 			gh = Lang("Bạn chưa có nhóm", "You have no party");
 			hD = Lang("Người bán", "Seller");
 			ao = Lang("Giá", "Price");
-			hF = Lang("Của bạn", "Yours");
-			hG = Lang("Đang bán", "On sale");
-			hE = Lang("Đã bán", "Sold");
+			hF = Lang("Còn dưới", "Less than");
+			hG = Lang("1 phút", "a minute");
+			hE = Lang("Còn lại", "Time left");
 			dB = new string[] { Lang("Bạn bè", "Friends"), Lang("Kẻ thù", "Enemies") };
 			dD = Lang("Online", "Online");
 			dC = Lang("Chưa có bạn bè", "No friends yet");
@@ -449,7 +449,7 @@ namespace model
 			};
 
 			// Clan.
-			fC = new string[] { Lang("Gia tộc", "Clan"), Lang("Thành viên", "Members"), Lang("Nhật ký", "Log"), Lang("Kỹ năng", "Skills"), Lang("Xin vào", "Requests") };
+			fC = new string[] { Lang("Gia tộc", "Clan"), Lang("Thành viên", "Members"), Lang("Kho", "Store"), Lang("Nhật ký", "Log"), Lang("Xin vào", "Requests") };
 			fD = new string[] { Lang("Gia tộc: ", "Clan: "), Lang("Tộc trưởng: ", "Leader: "), Lang("Thành viên: ", "Members: "), Lang("Cấp: ", "Level: "), Lang("Kinh nghiệm: ", "Exp: "), Lang("Ngân sách: ", "Funds: "), Lang("Ngày lập: ", "Founded: "), Lang("Cống hiến: ", "Given: "), Lang("Thu hôm nay: ", "Income today: "), Lang("Chi hôm nay: ", "Spent today: "), Lang("Phí duy trì: ", "Upkeep: "), Lang("Tuần: ", "Week: "), Lang("Phí sử dụng: ", "Use fee: ") };
 			fB = Lang("xu mỗi ngày", "xu a day");
 			go = new string[] { Lang("Tộc trưởng", "Leader"), Lang("Tộc phó", "Deputy"), Lang("Trưởng lão", "Elder"), Lang("Ưu tú", "Elite") };
@@ -503,7 +503,7 @@ namespace model
 
 			// Bag, storage and use checks.
 			ej = Lang("Không còn ô trống", "No free slot");
-			in_Renamed = Lang("Không thể cất vật phẩm này", "This item cannot be stored");
+			in_Renamed = Lang("Chỉ nhận vật phẩm trên +11", "Only items above +11 can go here");
 			eb = Lang("Không thể di chuyển vật phẩm này", "This item cannot be moved");
 			id = Lang("Không thể dùng ở đây", "Cannot be used here");
 			ie = Lang("Vật phẩm không phù hợp", "Wrong item");

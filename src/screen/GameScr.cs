@@ -1550,7 +1550,7 @@ namespace screen
         /// </summary>
         public void N()
         {
-            UpdateSoftKeys();
+            RefreshCommands();
         }
 
         /// <summary>

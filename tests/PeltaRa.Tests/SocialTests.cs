@@ -329,6 +329,9 @@ namespace PeltaRa.Tests
 				// the next icon slot (140044 -> -28/-62)
 				Harness.Run(() => G.b(140044, null));
 				Harness.Until(() => Char.af.e == 1, 10, "the first icon slot");
+				// the panel's own Close, with the store loaded, closes it
+				Harness.TapCommand(() => G.right);
+				Harness.Until(() => !GameScr.IsStepActive && !CCanvas.MenuScreen.IsActive, 5, "the clan panel closed");
 				// notice (140041 -> 88832 -> -28/-95) and the clan channel (-19)
 				Harness.Run(() => { G.ClearState(); G.b(140041, null); CCanvas.InputDialog.Field.Text = "hop luc"; CCanvas.InputDialog.CenterCommand.Perform(); });
 				Harness.Until(() => Char.af.m == "hop luc", 10, "the notice");
