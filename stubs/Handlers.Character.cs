@@ -190,7 +190,7 @@ namespace StubServer
 				if (NearNpc(s, tpl) == null) { s.Say("Hay lai gan hon."); return; }
 				if (tpl == Teacher) TeacherRow(s, menu, sub); else HeraldRow(s, menu);
 			});
-			Wrap(34, Plain, (s, r, next) => { if (s.Me == null || s.Map == null) return; int code = r.S(); if (code < 1 || code > 3) { next(s, new R(new W(0).S(code).Data)); return; } Gift(s, code); });
+			Wrap(34, Plain, (s, r, next) => { if (s.Me == null || s.Map == null) return; int code = r.S(); if (code < 1 || code > Gifts.Length) { next(s, new R(new W(0).S(code).Data)); return; } Gift(s, code); });
 			Wrap(92, Plain, (s, r, next) =>
 			{
 				int code = r.S(); string text = r.U();
@@ -273,7 +273,9 @@ namespace StubServer
 					else s.Send(new W(36).B(1).B(s.Map.Players.Count).B(0));
 					break;
 				case 2:
-					s.Send(new W(34).U("Qua cua Ong Do, moi nguoi mot lan").B(3).U("200 yen").S(1).U("3 " + World.Items[24].Name).S(2).U(World.Items[10].Name).S(3));
+					w = new W(34).U("Qua cua Ong Do, moi nguoi mot lan").B(Gifts.Length);
+					for (int i = 0; i < Gifts.Length; i++) w.U(GiftName(Gifts[i])).S(i + 1);
+					s.Send(w);
 					break;
 				case 3:
 					int a = Rnd.Next(2, 10), b = Rnd.Next(2, 10), id = PuzzleBase + Rnd.Next(100);
@@ -305,15 +307,27 @@ namespace StubServer
 			Speak(s, Teacher, "Dung roi! Thuong 50 xu.");
 		}
 
+		// Ong Do's gifts (op 34 code = row + 1): yen, an item template (-1 none), its count and level. The
+		// last one serves the crafting forms: the charm form's fee at stage 0, and the level-50 sword at
+		// +12, which the rune form takes (above +11); their charms and runes are in the store.
+		static readonly int[][] Gifts = { new[] { 200, -1, 0, 0 }, new[] { 0, 24, 3, 0 }, new[] { 0, 10, 1, 0 }, new[] { 150000, Craft.GoldSword, 1, 12 } };
+
+		static string GiftName(int[] g)
+		{
+			string item = g[1] < 0 ? "" : (g[2] > 1 ? g[2] + " " : "") + World.Items[g[1]].Name + (g[3] > 0 ? " +" + g[3] : "");
+			return g[0] == 0 ? item : g[0] + " yen" + (item == "" ? "" : ", " + item);
+		}
+
 		// op 34: the gift chosen in Ong Do's list, once per character.
 		static void Gift(Session s, int code)
 		{
-			var p = Prog(s.Me);
+			var p = Prog(s.Me); var g = Gifts[code - 1]; int at = Array.IndexOf(s.Me.Bag, null);
 			if (p.Gift) { s.Say("Ban da nhan qua cua Ong Do roi."); return; }
-			if (code > 1 && !s.AddItem(code == 2 ? 24 : 10, code == 2 ? 3 : 1)) { s.Say("Hanh trang da day."); return; }
+			if (g[1] >= 0 && !s.AddItem(g[1], g[2], g[3] == 0)) { s.Say("Hanh trang da day."); return; }
 			p.Gift = true;
-			if (code == 1) { s.Me.Yen += 200; s.MoneyMsg(); }
-			s.Say("Ban nhan duoc " + (code == 1 ? "200 yen" : code == 2 ? "3 " + World.Items[24].Name : World.Items[10].Name) + ".");
+			if (g[3] > 0) { s.Me.Bag[at].Level = g[3]; s.SlotMsg(at); }
+			if (g[0] > 0) { s.Me.Yen += g[0]; s.MoneyMsg(); }
+			s.Say("Ban nhan duoc " + GiftName(g) + ".");
 		}
 
 		// Ba Tin: 0 side quests (63 and its options; 96/98), 1 duels running (100), 2 ranking (121),

@@ -428,9 +428,9 @@ namespace PeltaRa.Tests
 
 		// job 29: taking an upgrade apart (13 -> 22) gives back half its stones and level 0, and a
 		// level-0 item is refused there with its details drawn whole; the three-slot form (33 ->
-		// -28/-88) moves a level onto a level-0 item of the same kind with a scroll; the rune form
-		// (45) takes only items above level 11; the charm form (44) offers the stage of the item's
-		// option 85 (111, with its charms and fee in yen).
+		// -28/-88) moves a level onto a level-0 item of the same kind with a scroll; the charm form
+		// (44) offers the stage of the item's option 85 (111, with its charms and fee in yen); the
+		// rune form (45) takes only items above level 11 (112, with twenty runes).
 		[Fact]
 		public void DismantleMoveLevelAndCharms()
 		{
@@ -480,31 +480,52 @@ namespace PeltaRa.Tests
 			Harness.TapCommand(() => CCanvas.DialogBox.CenterCommand);
 			Assert.NotNull(Harness.Run(() => Me.bagItems[plain]));
 
-			Form(4, 2);
-			Harness.Until(() => GameScr.IsPanelOpen, 10, "the rune form");
-			Put(Slot(95));
-			Harness.Until(() => Said().Length > 0, 5, "the refusal");
-			Assert.Null(Harness.Run(() => GameScr.aI_Renamed_Field));
-
-			// the charm form (44) draws the new coat's stage 0 (option 85: 60 %, 150,000 yen, three
-			// grade 1 charms); the materials' key (1604) sends the item and its charms (111) and the
-			// stand-in answers from the same stage: a new character's yen is short of the fee
+			// Ong Do's crafting gift (150,000 yen and the level-50 sword at +12): the charm form (44)
+			// draws the sword's stage 0 (option 85: 60 %, 150,000 yen, three grade 1 charms); the
+			// materials' key (1604) sends the item and its charms (111), answered 112 from the same stage
 			Fresh();
+			CharacterTests.Talk(4);
+			CharacterTests.Pick("Phan thuong");
+			CharacterTests.Pick("150000 yen");
+			Harness.Until(() => Slot(96, 12) != -1, 10, "Ong Do's sword");
 			ToSmith();
 			Store(1);
-			Buy(5, 1);
+			// the runes need twenty bag slots: the wooden sword is sold
+			Select(1, 1, 2);
+			Harness.TapCommand(() => G.left);
+			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
+			Harness.Until(() => Me.bagItems[2] == null, 10, "the sword sold");
 			Buy(11, 3);
 			Form(4, 1);
 			Harness.Until(() => GameScr.IsMenuOpen, 10, "the charm form");
-			Put(Slot(95));
+			Put(Slot(96));
 			for (int k = 0; k < 3; k++) Put(Slot(455));
-			Harness.Until(() => { var o = GameScr.aI_Renamed_Field.Options; return o != null && o.size() > 0 && o.elementAt(o.size() - 1).Value.index == 85; }, 10, "the coat's option 85");
+			Harness.Until(() => { var o = GameScr.aI_Renamed_Field.Options; return o != null && o.size() > 0 && o.elementAt(o.size() - 1).Value.index == 85; }, 10, "the sword's option 85");
 			Assert.Equal(0, Harness.Run(() => GameScr.aI_Renamed_Field.Options.elementAt(GameScr.aI_Renamed_Field.Options.size() - 1).Hits));
 			ItemsTests.Paint();
 			Select(2, 0, 0);
 			Harness.TapCommand(() => G.left);
-			Harness.Until(() => Said().Contains("Khong du yen"), 10, "the fee refused");
-			Assert.Equal(0, Harness.Run(() => GameScr.aI_Renamed_Field.level));
+			Harness.Until(() => Slot(96, 13) != -1 || Said().Contains("that bai"), 10, "the charm upgrade (112)");
+			Assert.Equal(0, Count(455));
+			Assert.True(Harness.Run(() => Me.yen) < 1000);
+			int level = Harness.Run(() => Me.bagItems[Slot(96)].level);
+
+			// the rune form (45) refuses an item at +11 or below, then takes the sword with twenty
+			// runes (112): one level up
+			Store(1);
+			Buy(10, 20);
+			Form(4, 2);
+			Harness.Until(() => GameScr.IsPanelOpen, 10, "the rune form");
+			Put(3);
+			Harness.Until(() => Said() == CString.in_Renamed, 5, "the refusal");
+			Assert.Null(Harness.Run(() => GameScr.aI_Renamed_Field));
+			Harness.Run(() => { CCanvas.ActiveDialog = null; });
+			Put(Slot(96));
+			for (int k = 0; k < 20; k++) Put(Slot(454));
+			Select(2, 0, 0);
+			Harness.TapCommand(() => G.left);
+			Harness.Until(() => Slot(96, level + 1) != -1, 10, "the rune upgrade (112)");
+			Assert.Equal(0, Count(454));
 		}
 
 		// job 29: Ong Do's gift stone (template 10, tier 11) with three grade 1 charms makes a grade
