@@ -347,9 +347,9 @@ namespace model
 			gh = Lang("Bạn chưa có nhóm", "You have no party");
 			hD = Lang("Người bán", "Seller");
 			ao = Lang("Giá", "Price");
-			hF = Lang("Còn dưới", "Less than");
-			hG = Lang("1 phút", "a minute");
-			hE = Lang("Còn lại", "Time left");
+			hF = Lang("Dưới", "Under");
+			hG = Lang("1 phút", "1 min");
+			hE = Lang("Còn", "Left");
 			dB = new string[] { Lang("Bạn bè", "Friends"), Lang("Kẻ thù", "Enemies") };
 			dD = Lang("Online", "Online");
 			dC = Lang("Chưa có bạn bè", "No friends yet");
