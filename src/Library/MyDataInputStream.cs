@@ -192,7 +192,7 @@ namespace Library
             bytes = bytearr;
             int count = 0;
             int charCount = 0;
-            read(bytes, 0, utfLength);
+            readFully(bytes, 0, utfLength);
             // This fast path copies plain ASCII until it reaches the first byte above 127.
             while (count < utfLength)
             {
