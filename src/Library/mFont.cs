@@ -100,7 +100,8 @@ namespace Library
 						}
 						if (breakIndex < 0)
 						{
-							breakIndex = line.Length - 1;
+							breakIndex = Math.Max(line.Length - 1, 1);
+							i--;
 						}
 						lines.addElement(line.Substring(0, breakIndex));
 						i = i - (line.Length - breakIndex) + 1;

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Game3;
 using model;
 using network;
@@ -60,6 +61,12 @@ namespace PeltaRa.Tests
 				two.Send(-23, o => o.writeUTF("chao ban"));
 				int id = IdOf(two);
 				Harness.Until(() => GameScr.GetCharById(id).bS2 != null, 10, "the bubble over the other speaker");
+				// a word wider than the bubble is broken across lines with no letter lost
+				string word = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
+				two.Send(-23, o => o.writeUTF(word));
+				FieldInfo lines = typeof(effect.ChatEff).GetField("lines", BindingFlags.Instance | BindingFlags.NonPublic);
+				Harness.Until(() => ((string[]) lines.GetValue(GameScr.GetCharById(id).bS2))[0].StartsWith("abc"), 10, "the long word's bubble");
+				Assert.Equal(word, Harness.Run(() => string.Concat((string[]) lines.GetValue(GameScr.GetCharById(id).bS2))));
 				// and in the Map tab (Menu > Messages, row 0)
 				Harness.Run(() => G.b(12001, 0));
 				Assert.Contains("chao ban", Shown());
