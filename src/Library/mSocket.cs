@@ -7,8 +7,7 @@ namespace Library
 	{
 		
 		/// <summary>
-		/// If the connection fails the exception is only logged, and the client and both streams
-		/// stay null.
+		/// If the connection fails the exception is logged and then rethrown to the caller.
 		/// </summary>
 		public mSocket(System.String host, int port)
 		{
@@ -21,6 +20,7 @@ namespace Library
 			catch (System.Exception e)
 			{
 				SupportClass.WriteStackTrace(e);
+				throw;
 			}
 		}
 		
