@@ -597,7 +597,7 @@ namespace Maps
 										{
 											stepCount = 1;
 										}
-										if (infos[id].Tier != 0 && (!hasWings && isFrozen && isStunned))
+										if (infos[id].Tier != 0 && (!hasWings && !isFrozen && !isStunned))
 										{
 											x += (d - x) / 3;
 										}
@@ -1001,8 +1001,9 @@ namespace Maps
 									else
 									{
 										MoveEffect.SpawnDirected(skillEffectId, d, d2, 1, (sbyte) (facing == 0?- 1:1));
+										stepCount = 1;
 									}
-									if (infos[id].Tier != 0 && (!hasWings && isFrozen && isStunned))
+									if (infos[id].Tier != 0 && (!hasWings && !isFrozen && !isStunned))
 									{
 										x += (d - x) / 3;
 									}
@@ -1256,14 +1257,14 @@ namespace Maps
 			}
 			else
 			{
-				// Launch values are 8 × attacker.moveLR sideways and -5 vertically, the same as in
-				// UpdateIdle.
+				// Launch values are 8 × attacker.moveLR sideways (4 px against facing without an
+				// attacker, as in Die) and -5 vertically, the same as in UpdateIdle.
 				if (attacker == null || !isDying)
 				{
 					if (hp == 0)
 					{
 						state = 1;
-						moveStep = attacker.moveLR * 8;
+						moveStep = (attacker != null)?attacker.moveLR * 8:- facing << 2;
 						stepCount = - 5;
 						bounceDelay = 0;
 					}
@@ -2381,7 +2382,7 @@ namespace Maps
 					}
 					frame = infos[id].FrameSequences[skillSequence][animIndex];
 				}
-				if (infos[id].Tier != 0 && (!hasWings && isFrozen && isStunned))
+				if (infos[id].Tier != 0 && (!hasWings && !isFrozen && !isStunned))
 				{
 					x += (d - x) / 3;
 				}
