@@ -452,13 +452,13 @@ namespace Maps
                     }
                     return 33;
                 case 66:
-                    if (to == 67 || to == 36 || to == 37 || to == 38 || to == 39 || to == 68 || to == 24 || to == 59)
+                    if (to == 67 || to == 36 || to == 37 || to == 38 || to == 68 || to == 24 || to == 59)
                     {
                         return 67;
                     }
                     return 35;
                 case 67:
-                    if (to == 36 || to == 37 || to == 38 || to == 39 || to == 68 || to == 24 || to == 59)
+                    if (to == 36 || to == 37 || to == 38 || to == 68 || to == 24 || to == 59)
                     {
                         return 38;
                     }
@@ -955,9 +955,9 @@ namespace Maps
             int temp = -1;
             // Cave and VDMQ targets are reached through a relay map. The route first walks to the
             // nearest school (for caves) or the nearest village or school (for VDMQ), with the
-            // real target kept in temp. It then continues from the relay. Only start maps below 72
+            // real target kept in temp. It then continues from the relay. Only start maps up to 72
             // are redirected this way.
-            if (from < 72)
+            if (from <= 72)
             {
                 if (isHang(to))
                 {

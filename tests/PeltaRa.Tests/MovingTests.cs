@@ -226,6 +226,9 @@ namespace PeltaRa.Tests
 
 			// no route: the walk does not start
 			Assert.Null(Harness.Run(() => TileMap.findWay(10, 0)));
+			// from beside map 38 to map 39, and from the school map 72 to a cave
+			Assert.NotNull(Harness.Run(() => TileMap.findWay(66, 39)));
+			Assert.NotNull(Harness.Run(() => TileMap.findWay(72, 94)));
 			Harness.Run(() => TileMap.moveMap(0));
 			Harness.Until(() => !TileMap.doMoveMap && CCanvas.ActiveDialog == null, 5, "the walk to end");
 			Assert.Equal(10, Harness.Run(() => (int) TileMap.mapID));
