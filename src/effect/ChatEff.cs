@@ -143,7 +143,7 @@ public sealed class ChatEff : Effect, IActionListener
 				}
 				else
 				{
-					ChatEff chatEff = ChatEff.Create(instance.parts[nextIndex], instance.duration, instance.owner);
+					ChatEff chatEff = ChatEff.Create(instance.parts[nextIndex], 1000, instance.owner);
 					chatEff.partIndex = nextIndex;
 					chatEff.parts = instance.parts;
 					chatEff.ActionCommand = instance.ActionCommand;
