@@ -36,8 +36,9 @@ public sealed class WeatherEffect : Effect
 			switch (type)
 			{
 			case 1:
-				// Leaf weather creates ten particles; the field keeps the passed count.
+				// Leaf weather creates ten particles, and the field keeps that count.
 				count = 10;
+				this.count = count;
 				if (leafSprites == null)
 				{
 					leafSprites = new SpriteBatch2(leafImage, 16, 10);
