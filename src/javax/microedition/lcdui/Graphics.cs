@@ -43,6 +43,7 @@ namespace javax.microedition.lcdui
 		SpriteBatch canvas;
 		Color currColor;
 		Texture2D pixel;
+		RasterizerState scissorState = new RasterizerState { ScissorTestEnable = true };
 		short maxWidth, maxHeight;
 		int transX, transY;
 		Rectangle clip;
@@ -364,7 +365,7 @@ namespace javax.microedition.lcdui
 						// between the two.
 						float outer = (dx * dx) / (rx * rx) + (dy * dy) / (ry * ry) - 1;
 						float inner = (dx * dx) / ((rx + thickness) * (rx + thickness)) + (dy * dy) / ((ry + thickness) * (ry + thickness)) - 1;
-						data [w + width * h] = (fill ? outer <= 0 : outer >= 0 && inner <= 0) ? currColor : Color.Transparent;
+						data [w + width * h] = (fill ? inner <= 0 : outer >= 0 && inner <= 0) ? currColor : Color.Transparent;
 					}
 				}
 			}
@@ -383,12 +384,13 @@ namespace javax.microedition.lcdui
 				for (int h = 0; h < height; ++h) {
 					float dx = rx - w, dy = ry - h;
 					float outer = (dx * dx) / (rx * rx) + (dy * dy) / (ry * ry) - 1;
-					float inner = (dx * dx) / ((rx + thickness) * (rx + thickness)) + (dy * dy) / ((ry + thickness) * (ry + thickness)) - 1;
+					float inner = (dx * dx) / ((rx - thickness) * (rx - thickness)) + (dy * dy) / ((ry - thickness) * (ry - thickness)) - 1;
 					// Degrees counter-clockwise from the positive x axis, with screen y flipped,
-					// so a pixel straight above the centre gives 90. Atan2 keeps the result in
-					// -180..180, so parts of stArg..edArg outside that range select nothing.
+					// so a pixel straight above the centre gives 90. The angle is moved by whole
+					// turns into stArg..stArg + 360 before it is compared with edArg.
 					int arg = (int)((Math.Atan2(ry - h, w - rx) * 180) / Math.PI);
-					data [w + width * h] = (fill ? outer <= 0 : outer >= 0 && inner <= 0) && arg >= stArg && arg <= edArg ? currColor : Color.Transparent;
+					arg = ((arg - stArg) % 360 + 360) % 360 + stArg;
+					data [w + width * h] = (fill ? outer <= 0 : outer <= 0 && inner >= 0) && arg >= stArg && arg <= edArg ? currColor : Color.Transparent;
 				}
 			}
 			shape.SetData (data);
@@ -640,7 +642,12 @@ namespace javax.microedition.lcdui
 			if (argb != null) {
 				Texture2D temp = new Texture2D (graphics, w, h, false, SurfaceFormat.Color);
 				// off and lent select the part of argb that fills the w-by-h texture.
-				temp.SetData (argb, off, lent);
+				Color[] pixels = new Color[lent];
+				for (int i = 0; i < lent; i++) {
+					int c = argb [off + i];
+					pixels [i] = new Color ((c >> 16) & 0xFF, (c >> 8) & 0xFF, c & 0xFF, (c >> 24) & 0xFF);
+				}
+				temp.SetData (pixels, 0, lent);
 				Rectangle rect = new Rectangle (x + transX, y + transY, w, h);
 				Vector2 pos;
 				if (clipped && !clip.Contains (rect)) {
@@ -754,6 +761,17 @@ namespace javax.microedition.lcdui
 				x += -wr + transX;
 				y += -hr + transY;
 
+				// A turned image is trimmed to the clip by the scissor test.
+				if (clipped && angle != 0f) {
+					this.canvas.End ();
+					graphics.ScissorRectangle = clip;
+					this.canvas.Begin (SpriteSortMode.Deferred, null, null, null, scissorState);
+					this.canvas.Draw (img.Texture, new Vector2 (x, y), new Rectangle (xc, yc, wc, hc), Color.White, angle, Vector2.Zero, 1f, flipMode, 1f);
+					this.canvas.End ();
+					this.canvas.Begin ();
+					return;
+				}
+
 				Rectangle rect = new Rectangle (x, y, wc, hc);
 				Vector2 pos;
 
@@ -799,6 +817,9 @@ namespace javax.microedition.lcdui
 				for (int i = 0; i < s.Length; i++) {
 					Microsoft.Xna.Framework.Graphics.SpriteFont.Glyph gly = font.getGlyph (s [i]);
 					if (clip.Contains (X, Y)) {
+						if (newString.Length == 0) {
+							x = X;
+						}
 						newString += s [i];
 					}
 					X += (int)(gly.Width);
