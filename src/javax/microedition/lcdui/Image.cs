@@ -65,21 +65,28 @@ namespace javax.microedition.lcdui
 		public static Image createRGBImage(int[] argb, int width, int height, bool alpha){
 			Image rimg = new Image{ isMultable = false, image = new Texture2D (TCanvas.instance.GraphicsDevice, width, height) };
 			// alpha is not read.
-			rimg.image.SetData (argb);
+			int[] abgr = new int[argb.Length];
+			for (int i = 0; i < argb.Length; i++) {
+				int c = argb [i];
+				abgr [i] = (c & unchecked((int)0xFF00FF00)) | ((c >> 16) & 0xFF) | ((c & 0xFF) << 16);
+			}
+			rimg.image.SetData (abgr);
 			return rimg;
 		}
 
 		public virtual void getRGB(int[] argbs, int offset, int stride, int x, int y, int w, int h){
 			// Out-of-range arguments return without touching argbs. stride is the row length in
-			// argbs, and the whole texture is read on each call.
-			if (offset < 0 || stride < 0 || stride > this.image.Width || x < 0 || y < 0 || (x + w) > this.image.Width || (y + h) > this.image.Height) {
+			// argbs, and the whole texture is read on each call. The texture holds ABGR ints, so
+			// red and blue are swapped back into ARGB.
+			if (offset < 0 || stride < 0 || stride > this.Texture.Width || x < 0 || y < 0 || (x + w) > this.Texture.Width || (y + h) > this.Texture.Height) {
 				return;
 			}
-			int[] data = new int[this.image.Width * this.image.Height];
-			image.GetData (data);
+			int[] data = new int[this.Texture.Width * this.Texture.Height];
+			this.Texture.GetData (data);
 			for (int n = x; n < (x + w); n++) {
 				for (int m = y; m < (y + h); m++) {
-					argbs [offset + (n - x) + ((m - y) * stride)] = data[n + (m * this.image.Width)];
+					int c = data [n + (m * this.Texture.Width)];
+					argbs [offset + (n - x) + ((m - y) * stride)] = (c & unchecked((int)0xFF00FF00)) | ((c >> 16) & 0xFF) | ((c & 0xFF) << 16);
 				}
 			}
 		}
