@@ -1866,7 +1866,7 @@ namespace network
 			{
 				msg = new Message(93);
 				msg.writer().writeUTF(s);
-				msg.writer().writeByte(0);
+				msg.writer().writeByte(index);
 				session.sendMessage(msg);
 			}
 			catch (Exception ex)
