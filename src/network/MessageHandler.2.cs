@@ -2079,7 +2079,10 @@ namespace network
                                 player.Char opponent = screen.GameScr.GetCharById(secondId);
                                 if (hpLeft > 0)
                                 {
-                                    screen.ScrollBanner.Show(model.CString.getString(model.CString.dT, opponent.name));
+                                    if (opponent != null)
+                                    {
+                                        screen.ScrollBanner.Show(model.CString.getString(model.CString.dT, opponent.name));
+                                    }
                                     player.Char.myChar().hp = hpLeft;
                                     player.Char.myChar().bk2 = 0x1d;
                                     if (opponent != null)
@@ -2094,7 +2097,10 @@ namespace network
                                         opponent.bk2 = 0x3b;
                                     }
                                     player.Char.myChar().bk2 = 0x3b;
-                                    screen.ScrollBanner.Show(model.CString.getString(model.CString.dU, opponent.name));
+                                    if (opponent != null)
+                                    {
+                                        screen.ScrollBanner.Show(model.CString.getString(model.CString.dU, opponent.name));
+                                    }
                                 }
                                 player.Char.myChar().bi2 = -9999;
                                 player.Char.myChar().actChar = null;
@@ -2126,7 +2132,10 @@ namespace network
                                         opponent.bk2 = 0x1d;
                                     }
                                     player.Char.myChar().bk2 = 0x59;
-                                    screen.ScrollBanner.Show(model.CString.getString(model.CString.dS, opponent.name));
+                                    if (opponent != null)
+                                    {
+                                        screen.ScrollBanner.Show(model.CString.getString(model.CString.dS, opponent.name));
+                                    }
                                 }
                                 else
                                 {
@@ -2135,7 +2144,10 @@ namespace network
                                         opponent.bk2 = 0x3b;
                                     }
                                     player.Char.myChar().bk2 = 0x3b;
-                                    screen.ScrollBanner.Show(model.CString.getString(model.CString.dU, opponent.name));
+                                    if (opponent != null)
+                                    {
+                                        screen.ScrollBanner.Show(model.CString.getString(model.CString.dU, opponent.name));
+                                    }
                                 }
                                 if (opponent != null)
                                 {
