@@ -722,8 +722,8 @@ namespace network
                                 {
                                     if (status.Template.Mode == 23)
                                     {
-                                        Char.myChar().hp = message.reader().readInt();
-                                        Char.myChar().hpmax = message.reader().readInt();
+                                        effectEndChar.hp = message.reader().readInt();
+                                        effectEndChar.hpmax = message.reader().readInt();
                                     }
                                     else if (status.Template.Mode == 2)
                                     {
