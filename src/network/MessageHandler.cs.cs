@@ -94,7 +94,7 @@ namespace network
                             s2.propertis[k].param = dis.readShort(); //số nguyên nhận từ server
                             // The index points into skillTemplates, so templates must be read
                             // before classes and every index must be below the template count.
-                            s2.propertis[k].Template = screen.GameScr.skillTemplates[dis.readByte()]; //số nguyên nhận từ server
+                            s2.propertis[k].Template = screen.GameScr.skillTemplates[dis.readUnsignedByte()]; //số nguyên nhận từ server
                         }
 
                         Auth.SkillManager.setInfoSkill(s2);
