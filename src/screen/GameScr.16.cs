@@ -570,7 +570,7 @@ namespace screen
 					{
 						for (int i = 0; i < player.Char.myChar().mainNV.currNV.Length; i++)
 						{
-							mFont.Tahoma7BWhite.drawString(g, player.Char.myChar().mainNV.currNV[i], GameScr.ContentX, this.CenterOffset = GameScr.ContentY, 0);
+							mFont.Tahoma7BWhite.drawString(g, player.Char.myChar().mainNV.currNV[i], GameScr.ContentX, (i == 0) ? (this.CenterOffset = GameScr.ContentY) : (this.CenterOffset += 12), 0);
 							GameScr.ScrollItemCount++;
 						}
 						int num = 0;
