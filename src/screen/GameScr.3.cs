@@ -562,6 +562,10 @@ namespace screen
                     network.GameService.GetInstance().SendShortOp41((int)tpS.info.id);
                 }
             }
+            if (tpS == null)
+            {
+                return;
+            }
             // Skills other than useType 2 clear the screen state before becoming active, so old
             // targeting state is not kept.
             if (tpS.info.useType != 2)
