@@ -388,7 +388,7 @@ namespace screen
                         // Category 1 grows to 6, then sets the boss state to 5. Only entries at 6
                         // are removed.
                         s.Extent++;
-                        if (s.Extent > 6)
+                        if (s.Extent >= 6)
                         {
                             s.Extent = 6;
                             HitZone.Boss.state = 5;
