@@ -178,6 +178,7 @@ namespace screen
 							}
 							text3 = text.Substring(i, text.Length - i);
 							MessageBar.current.a = MessageBar.current.a + ", " + text3;
+							MessageBar.textWidth = MessageBar.current.b.getWidth(MessageBar.current.a);
 							MessageBar.state = 2;
 							MessageBar.counter = 0;
 							flag = true;

@@ -187,6 +187,7 @@ namespace screen
 					}
 					suffix = text.Substring(index, text.Length - index);
 					current.a = current.a + ", " + suffix;
+					textWidth = current.b.getWidth(current.a);
 					state = 2;
 					ticks = 0;
 					return true;
