@@ -21,7 +21,7 @@ namespace StubServer
 		static W Param(W w, Ch c) { return w.I(c.HpMax).I(c.MpMax).B(c.Speed); }
 
 		// -30/-109 b stat, s amount: the stat row (0 attack, 1 defence, 2 HP, 3 MP) grows by the
-		// amount, paid from the unspent potential points. Reply -30/-109 (MessageHandler.4.cs):
+		// amount, paid from the unspent potential points. Reply -30/-109 (MessageHandler.InGame.cs):
 		// readParam, s points left, s, s, i, i the four stats; the client then refills HP and MP.
 		static void SpendPotential(Session s, R r)
 		{
@@ -36,7 +36,7 @@ namespace StubServer
 
 		// -30/-108 s skill (SkillInfo id of the class), b amount: the learnt skill goes up that many
 		// levels, at most to its lvMax, paid from the unspent skill points. Reply -30/-125
-		// (MessageHandler.4.cs): readParam, s points left, b n, n x s skill id.
+		// (MessageHandler.InGame.cs): readParam, s points left, b n, n x s skill id.
 		static void SpendSkillPoints(Session s, R r)
 		{
 			int info = r.S(), n = r.B();

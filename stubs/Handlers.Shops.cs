@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace StubServer
 {
-	// The crafting templates and the ten tables of the data blob (network/MessageHandler.cs.cs
+	// The crafting templates and the ten tables of the data blob (network/MessageHandler.GameData.cs
 	// LoadRmsAndTables: aW, aX, aY, aZ, ba, bb, bc, bd, be, bf). No dependency on Handlers, so
 	// World's static constructor may call it.
 	public static class Craft

@@ -142,7 +142,7 @@ namespace StubServer
 
 		static int Part(Ch c, int slot) { return c.Body[slot] != null ? c.Body[slot].T.Extra : -1; }
 
-		// 3 (enter), 116 / -30/-120 (refresh): i charId + ReadPlayerInfo (network/MessageHandler.5.cs)
+		// 3 (enter), 116 / -30/-120 (refresh): i charId + ReadPlayerInfo (network/MessageHandler.Readers.cs)
 		public static W PlayerMsg(int cmd, Session s, int sub = 999)
 		{
 			var c = s.Me;

@@ -1,6 +1,6 @@
 // Stand-in for the game server: the small in-memory world (templates, maps, accounts,
 // characters, monsters, ground items) and the data blobs the client's loaders read
-// (network/MessageHandler.cs.cs LoadRmsAndTables / LoadNpcsAndBosses / LoadClazzInfos /
+// (network/MessageHandler.GameData.cs LoadRmsAndTables / LoadNpcsAndBosses / LoadClazzInfos /
 // LoadHitValuesAndItems).
 using System;
 using System.Collections.Generic;

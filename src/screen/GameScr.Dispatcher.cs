@@ -351,7 +351,7 @@ namespace screen {
 			case 14021:
 				SendSelectedIdRequest();
 				break;
-			// The reward buttons of the -28/-83 and -28/-80 dialogs (MessageHandler.3.cs).
+			// The reward buttons of the -28/-83 and -28/-80 dialogs (MessageHandler.PreGame.cs).
 			case 1000:
 				GameService.GetInstance().SendEmptyOpMinus82();
 				break;
@@ -916,7 +916,7 @@ namespace screen {
 			case 1507:
 				PreviewShopItem();
 				break;
-			// Talk to a boss or enter its gate (GameScr.3.cs).
+			// Talk to a boss or enter its gate (GameScr.Skills.cs).
 			case 151301:
 				GameService.GetInstance().actBoss(Char.myChar().actBossTD.index);
 				break;
