@@ -61,7 +61,7 @@ namespace StubServer
 			s.Send(w);
 		}
 
-		// ================ NPCs and quests (jobs 34-36) ================
+		// ================ NPCs and quests ================
 		// Per character: the main quest in progress, the side quest, the gifts taken, the kills.
 		sealed class Progress { public int Step = -1, Has, Side = -1, SideHas, Kills, Claimed; public bool Gift, LevelGift; }
 		static readonly Dictionary<Ch, Progress> Progresses = new Dictionary<Ch, Progress>();

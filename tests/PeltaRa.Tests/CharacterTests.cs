@@ -11,7 +11,7 @@ using Char = player.Char;
 
 namespace PeltaRa.Tests
 {
-	/// <summary>Jobs 30-36: points, skill points, own panels, another player's info, NPCs, quests, server lists.</summary>
+	/// <summary>Potential points, skill points, own panels, another player's info, NPCs, quests, server lists.</summary>
 	[Collection("Game")]
 	public class CharacterTests : IDisposable
 	{
@@ -173,7 +173,7 @@ namespace PeltaRa.Tests
 			Harness.Frames(2);
 		}
 
-		// ---------------- job 30: potential points ----------------
+		// ---------------- potential points ----------------
 
 		[Fact]
 		public void PotentialPointsGoToTheTappedRowAsTheReplySays()
@@ -212,7 +212,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(1, Harness.Run(() => Char.myChar().G));
 		}
 
-		// ---------------- job 31: skill points ----------------
+		// ---------------- skill points ----------------
 
 		[Fact]
 		public void SkillPointsRaiseTheSkillChosenOnTheSkillsTab()
@@ -250,7 +250,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(2, Harness.Run(() => Char.myChar().a(Char.myChar().mInfo.skills[0]).level));
 		}
 
-		// ---------------- job 32: the own panels ----------------
+		// ---------------- the own panels ----------------
 
 		[Fact]
 		public void TheOwnPanelsOpenFromTheMenuAndTheInfoTabAsksTheServer()
@@ -272,7 +272,7 @@ namespace PeltaRa.Tests
 			}
 		}
 
-		// ---------------- job 33: another player's info ----------------
+		// ---------------- another player's info ----------------
 
 		[Fact]
 		public void AnotherPlayersInfoFromThePlayerMenuAndByName()
@@ -301,7 +301,7 @@ namespace PeltaRa.Tests
 			}
 		}
 
-		// ---------------- job 34: talking to NPCs ----------------
+		// ---------------- talking to NPCs ----------------
 
 		[Fact]
 		public void AnNpcsRowsLeadToItsSpeechZonesAndGiftList()
@@ -366,7 +366,7 @@ namespace PeltaRa.Tests
 			Harness.Until(() => Maps.TileMap.mapID == 10 && !CCanvas.IsPaused && Char.myChar().xu == xu + 50, 15, "Nui Da, 50 xu paid");
 		}
 
-		// ---------------- job 35: quests ----------------
+		// ---------------- quests ----------------
 
 		[Fact]
 		public void TheMainQuestIsTakenDoneAndReportedThroughItsNpcs()
@@ -425,7 +425,7 @@ namespace PeltaRa.Tests
 			Harness.Until(() => Char.myChar().nvPhus.size() == 0, 10, "the side quest dropped (98)");
 		}
 
-		// ---------------- job 36: server lists and dialogs ----------------
+		// ---------------- server lists and dialogs ----------------
 
 		[Fact]
 		public void BaTinsListsAndRewardDialogs()

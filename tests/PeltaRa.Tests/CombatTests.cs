@@ -11,7 +11,7 @@ using Char = player.Char;
 
 namespace PeltaRa.Tests
 {
-	/// <summary>Jobs 11-15: target, attack, skills, player versus player, die and revive.</summary>
+	/// <summary>Target, attack, skills, player versus player, die and revive.</summary>
 	[Collection("Game")]
 	public class CombatTests
 	{
@@ -145,7 +145,7 @@ namespace PeltaRa.Tests
 			Harness.Tap(p[0], p[1]);
 		}
 
-		// ---------------- job 11: select a target ----------------
+		// ---------------- select a target ----------------
 
 		[Fact]
 		public void TargetsAreChosenByTapTheFocusKeyAndThePlayerList()
@@ -199,7 +199,7 @@ namespace PeltaRa.Tests
 			}
 		}
 
-		// ---------------- job 12: attack ----------------
+		// ---------------- attack ----------------
 
 		[Fact]
 		public void FireWalksIntoRangeHitsKillsAndTheMonsterComesBack()
@@ -278,7 +278,7 @@ namespace PeltaRa.Tests
 			Harness.Until(() => mob.isDying, 20, "the monster killed by auto-attack");
 		}
 
-		// ---------------- job 13: skills ----------------
+		// ---------------- skills ----------------
 
 		[Fact]
 		public void TheNumberKeysFireTheirSkillsAndTheSkillPanelPlacesSkillsKeptAtTheServer()
@@ -318,7 +318,7 @@ namespace PeltaRa.Tests
 			Harness.Until(() => GameScr.SkillList[0] != null && GameScr.SkillList[0].info.id == 0, 5, "the bar from the server (-30/-65 \"OSkill\")");
 		}
 
-		// ---------------- job 14: player versus player ----------------
+		// ---------------- player versus player ----------------
 
 		[Fact]
 		public void ThePlayerMenuChallengesAndAttacksAndIncomingChallengesAreAnswered()
@@ -407,7 +407,7 @@ namespace PeltaRa.Tests
 			}
 		}
 
-		// ---------------- job 15: die and revive ----------------
+		// ---------------- die and revive ----------------
 
 		[Fact]
 		public void APlayerKilledGetsTheReviveMenuAndComesBack()

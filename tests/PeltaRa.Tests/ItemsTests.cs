@@ -11,7 +11,7 @@ using Char = player.Char;
 namespace PeltaRa.Tests
 {
 	/// <summary>
-	/// Jobs 16-21 (items): pick up, use, equip and mounts, drop/sort/split, details, storage chest.
+	/// Items: pick up, use, equip and mounts, drop/sort/split, details, storage chest.
 	/// A new character (female) has in the bag (stubs/World.cs NewChar): 0 five HP potions, 1 five MP
 	/// potions, 2 a wooden sword, 3 a women's coat, 4 a mount, 5-7 teleport items, 8 a men's coat,
 	/// 9 a level-5 sword; worn: a coat (body slot 2) and trousers (6).
@@ -91,7 +91,7 @@ namespace PeltaRa.Tests
 			return Harness.Run(() => { for (int i = 0; i < GameScr.itemRoiVector.size(); i++) if (f(GameScr.itemRoiVector.elementAt(i))) return GameScr.itemRoiVector.elementAt(i); return null; });
 		}
 
-		// ---------------- job 16: pick up ----------------
+		// ---------------- pick up ----------------
 
 		/// <summary>Walks the own character there (op 1), as the client's movement does.</summary>
 		static void MoveTo(int x, int y)
@@ -168,7 +168,7 @@ namespace PeltaRa.Tests
 			End();
 		}
 
-		// ---------------- job 17: use ----------------
+		// ---------------- use ----------------
 
 		[Fact]
 		public void PotionsAndTheHpKeyTakeOneAndGenderAndLevelAreChecked()
@@ -203,7 +203,7 @@ namespace PeltaRa.Tests
 			End();
 		}
 
-		// ---------------- job 18: equip, unequip, mount ----------------
+		// ---------------- equip, unequip, mount ----------------
 
 		[Fact]
 		public void EquipmentAndMountsMoveBetweenBagAndBody()
@@ -245,7 +245,7 @@ namespace PeltaRa.Tests
 			End();
 		}
 
-		// ---------------- job 19: drop, sort, split ----------------
+		// ---------------- drop, sort, split ----------------
 
 		[Fact]
 		public void AStackSplitsSortsAndDrops()
@@ -268,7 +268,7 @@ namespace PeltaRa.Tests
 			End();
 		}
 
-		// ---------------- job 20: item details ----------------
+		// ---------------- item details ----------------
 
 		/// <summary>
 		/// Waits until the details panel (GameScr.ShowItemInfo, SelectedItem) holds the item named so
@@ -340,7 +340,7 @@ namespace PeltaRa.Tests
 			End();
 		}
 
-		// ---------------- job 21: storage chest ----------------
+		// ---------------- storage chest ----------------
 
 		[Fact]
 		public void TheChestTakesAndGivesItemsAndCoins()

@@ -9,7 +9,7 @@ using Char = player.Char;
 
 namespace PeltaRa.Tests
 {
-	/// <summary>Jobs 6-10: walk and jump, change map, change zone, the go-to items, the map screen.</summary>
+	/// <summary>Walk and jump, change map, change zone, the go-to items, the map screen.</summary>
 	[Collection("Game")]
 	public class MovingTests
 	{
@@ -104,7 +104,7 @@ namespace PeltaRa.Tests
 			return false;
 		}
 
-		// ---------------- job 6 ----------------
+		// ---------------- walk and jump ----------------
 
 		[Fact]
 		public void ArrowsWalkAndJumpAndTheMovesReachTheOthers()
@@ -193,7 +193,7 @@ namespace PeltaRa.Tests
 			Assert.True(Me(c => c.x) >= 24, "still in the exit");
 		}
 
-		// ---------------- job 7 ----------------
+		// ---------------- change map ----------------
 
 		[Fact]
 		public void WalkingIntoTheExitLoadsTheNextMap()
@@ -234,7 +234,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(10, Harness.Run(() => (int) TileMap.mapID));
 		}
 
-		// ---------------- job 8 ----------------
+		// ---------------- change zone ----------------
 
 		[Fact]
 		public void TheZoneGridBringsTheSameMapBackInTheChosenZone()
@@ -279,7 +279,7 @@ namespace PeltaRa.Tests
 			}
 		}
 
-		// ---------------- job 9 ----------------
+		// ---------------- the go-to items ----------------
 
 		static int Slot(int template)
 		{
@@ -342,7 +342,7 @@ namespace PeltaRa.Tests
 			}
 		}
 
-		// ---------------- job 10 ----------------
+		// ---------------- the map screen ----------------
 
 		[Fact]
 		public void TheMapScreenOpensFromTheMiniMapAndTheMenu()

@@ -12,8 +12,8 @@ using Char = player.Char;
 namespace PeltaRa.Tests
 {
 	/// <summary>
-	/// Account safety and payment prompts (jobs 43-46), local settings, automatic play, log out
-	/// (jobs 47-49), against the stand-in (stubs/Handlers.Safety.cs).
+	/// Account safety and payment prompts, local settings, automatic play, log out,
+	/// against the stand-in (stubs/Handlers.Safety.cs).
 	/// </summary>
 	[Collection("Game")]
 	public class SafetyTests

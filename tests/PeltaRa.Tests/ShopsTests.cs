@@ -11,7 +11,7 @@ using Char = player.Char;
 
 namespace PeltaRa.Tests
 {
-	// Shops and trade (jobs 22-26) and crafting (jobs 27-29) against the stand-in
+	// Shops and trade and crafting against the stand-in
 	// (stubs/Handlers.Shops.cs): Ba Hoa (NPC 0) menus 0 potions, 1 sell, 2 stall, 3 card flip, 4 wheel;
 	// Ong Ren (NPC 1) 0 equipment, 1 sell, 2 upgrade, 3 combine, 4 transfer.
 	[Collection("Game")]
@@ -80,7 +80,7 @@ namespace PeltaRa.Tests
 			return Harness.Run(() => { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == name) return GameScr.charVector.elementAt(i).cc2; return 0; });
 		}
 
-		// job 22: Ba Hoa's first menu opens the potion panel (30 -> -30/-103 -> 33); the left key
+		// Ba Hoa's first menu opens the potion panel (30 -> -30/-103 -> 33); the left key
 		// offers buy one (op 13) or buy several (quantity, op 13 with a count).
 		[Fact]
 		public void BuyOneAndSeveralFromTheShopPanel()
@@ -103,7 +103,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(money - 80, Money());
 		}
 
-		// job 22: more than the money covers is refused with the server's message; nothing changes.
+		// More than the money covers is refused with the server's message; nothing changes.
 		[Fact]
 		public void BuyingMoreThanTheMoneyIsRefused()
 		{
@@ -120,7 +120,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(money, Money());
 		}
 
-		// job 23: the store's bag tab sells one of a stack, a typed amount, the rest of the stack, and
+		// The store's bag tab sells one of a stack, a typed amount, the rest of the stack, and
 		// a single item (op 14); yen grows by a quarter of the price for each.
 		[Fact]
 		public void SellOneAmountAllAndASingleItem()
@@ -161,7 +161,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(yen + hp * 5 + 37, Harness.Run(() => Me.yen));
 		}
 
-		// job 25: a request (43) the other side refuses (56), then one it accepts (44): both offer,
+		// A request (43) the other side refuses (56), then one it accepts (44): both offer,
 		// lock (45) and confirm (46); the bags change only after the second confirm (58).
 		[Fact]
 		public void TradeRefusedThenDone()
@@ -250,7 +250,7 @@ namespace PeltaRa.Tests
 			Harness.TapCommand(() => G.left);
 		}
 
-		// job 24: Ba Tin's side quest (three Tho trang) takes a new character's 1000 xu to the 5000
+		// Ba Tin's side quest (three Tho trang) takes a new character's 1000 xu to the 5000
 		// the put-up key (102) needs. Another player's stall items are listed by tab (103; the tabs
 		// ask with 29: 28, 0, tab), sorting by price is local and flips, buying (105) pays the
 		// seller; the other player buys the own stall the same way.
@@ -318,7 +318,7 @@ namespace PeltaRa.Tests
 			}
 		}
 
-		// job 27: the stones' points against the level's table give the chance the form shows;
+		// The stones' points against the level's table give the chance the form shows;
 		// over 250 % asks first, and the stand-in answers 21 from the same chance (100 % here).
 		// Then the coins of the next level are short: the form sends nothing.
 		[Fact]
@@ -355,7 +355,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(440, Money());
 		}
 
-		// job 27: the gold-protected choice (panel 31) multiplies the chance by 1.5 and costs the
+		// The gold-protected choice (panel 31) multiplies the chance by 1.5 and costs the
 		// level's luong: free at level 0, refused at level 1 with no luong. Unprotected, the result
 		// the stand-in sends decides the level.
 		[Fact]
@@ -392,7 +392,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(1500 - 600 - 90 - 250 - 500, Money());
 		}
 
-		// job 28: three stones of tier 1 (template 0) make one of tier 2 (template 1): the form shows
+		// Three stones of tier 1 (template 0) make one of tier 2 (template 1): the form shows
 		// 30 * 100 / aW[1] = 100 % and the stand-in follows it (19, price ba[1] in xu). Two on the
 		// xu-and-yen form (12 asks first, then 20) show 66 %: the stones and the price go either way.
 		// With one stone alone the form offers no key.
@@ -426,7 +426,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(0, Count(0));
 		}
 
-		// job 29: taking an upgrade apart (13 -> 22) gives back half its stones and level 0, and a
+		// Taking an upgrade apart (13 -> 22) gives back half its stones and level 0, and a
 		// level-0 item is refused there with its details drawn whole; the three-slot form (33 ->
 		// -28/-88) moves a level onto a level-0 item of the same kind with a scroll; the charm form
 		// (44) offers the stage of the item's option 85 (111, with its charms and fee in yen); the
@@ -528,7 +528,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(0, Count(454));
 		}
 
-		// job 29: Ong Do's gift stone (template 10, tier 11) with three grade 1 charms makes a grade
+		// Ong Do's gift stone (template 10, tier 11) with three grade 1 charms makes a grade
 		// 2 charm (43 -> 110; the stone is used up).
 		[Fact]
 		public void CharmCraftWithAStone()
@@ -551,7 +551,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(1, Count(455));
 		}
 
-		// job 26: the wheel (53 "typemoi") takes a bet (92: 100), refreshes (92: 101) and closes
+		// The wheel (53 "typemoi") takes a bet (92: 100), refreshes (92: 101) and closes
 		// (92: 102 -> 57); a bet over the xu is refused. With the wheel closed, 92: 100 is a gift code.
 		[Fact]
 		public void WheelBetRefreshAndClose()
@@ -576,7 +576,7 @@ namespace PeltaRa.Tests
 			Assert.False(Harness.Run(() => GameScr.IsScreenLocked));
 		}
 
-		// job 26: a flip needs a ticket (340): refused without, with one the nine cards come (-28/-72)
+		// A flip needs a ticket (340): refused without, with one the nine cards come (-28/-72)
 		// and the chosen one is added to the bag.
 		[Fact]
 		public void CardFlipNeedsATicket()

@@ -10,7 +10,7 @@ using Char = player.Char;
 namespace PeltaRa.Tests
 {
 	/// <summary>
-	/// Jobs 37-42: map chat, channels, private chat, name lists, party, clan. The second player
+	/// Map chat, channels, private chat, name lists, party, clan. The second player
 	/// is a raw connection (RawPlayer) on the same map.
 	/// </summary>
 	[Collection("Game")]

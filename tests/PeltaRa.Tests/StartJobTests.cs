@@ -11,7 +11,7 @@ using Xunit;
 
 namespace PeltaRa.Tests
 {
-	/// <summary>Jobs 1-5: language, log in, account messages, create, select and enter, through the client's screens.</summary>
+	/// <summary>Language, log in, account messages, create, select and enter, through the client's screens.</summary>
 	[Collection("Game")]
 	public class StartJobTests
 	{
@@ -153,7 +153,7 @@ namespace PeltaRa.Tests
 
 		/// <summary>
 		/// Play now: a temporary "tmpusr" account (118) that goes on as a login; at level 3 the game
-		/// menu offers its verification (jobs 3, 45), whose form gives the account its own name.
+		/// menu offers its verification, whose form gives the account its own name.
 		/// </summary>
 		[Fact]
 		public void Job3_PlayNowMakesATemporaryAccountThatIsVerifiedInTheGame()
