@@ -1350,7 +1350,7 @@ namespace Game3 {
 				character = (player.Char) data;
 				CCanvas.ResetDialogInput();
 
-				network.GameService.GetInstance().SendIntOp66(character.cc2);
+				network.GameService.GetInstance().SendIntOp66(character.playerId);
 				break;
 			case 88813:
 				CCanvas.ResetDialogInput();
@@ -1580,12 +1580,12 @@ namespace Game3 {
 			case 88840:
 				character = (player.Char) data;
 				ResetDialogInput();
-				network.GameService.GetInstance().SendIntOp99(character.cc2);
+				network.GameService.GetInstance().SendIntOp99(character.playerId);
 				break;
 			case 88841:
 				character = (player.Char) data;
 				ResetDialogInput();
-				network.GameService.GetInstance().SendIntOp106(character.cc2);
+				network.GameService.GetInstance().SendIntOp106(character.playerId);
 				break;
 			case 88842:
 				network.GameService.GetInstance().SendEmptyOpMinus68();

@@ -693,9 +693,9 @@ namespace Maps
 														{
 															MoveEffect.moveEff(88, x, y - (h_Renamed_Field / 2) + 5, 1);
 														}
-														MoveEffect.moveEff(87, target.x, target.y - (target.aG2 / 2), 2);
-														MoveEffect.moveEff(87, target.x - 40, target.y - (target.aG2 / 2), 2);
-														MoveEffect.moveEff(87, target.x + 40, target.y - (target.aG2 / 2), 2);
+														MoveEffect.moveEff(87, target.x, target.y - (target.bodyHeight / 2), 2);
+														MoveEffect.moveEff(87, target.x - 40, target.y - (target.bodyHeight / 2), 2);
+														MoveEffect.moveEff(87, target.x + 40, target.y - (target.bodyHeight / 2), 2);
 													}
 													else if (Info.index == 138)
 													{

@@ -75,8 +75,8 @@ public sealed class ChatEff : Effect, IActionListener
 			chatEff.x = owner.x;
 			chatEff.y = owner.y;
 			// The owner keeps only its latest bubble. Older bubbles remove themselves in update
-			// once bS2 points elsewhere.
-			owner.bS2 = chatEff;
+			// once chatBubble points elsewhere.
+			owner.chatBubble = chatEff;
 			chatEff.bounce = 7;
 			Effect.ActiveEffects.addElement(chatEff);
 			return chatEff;
@@ -92,7 +92,7 @@ public sealed class ChatEff : Effect, IActionListener
 			{
 				this.x = this.owner.x;
 				this.y = this.owner.y;
-				this.offsetY = this.owner.aG2 + 10;
+				this.offsetY = this.owner.bodyHeight + 10;
 			}
 
 			if (this.duration > 0)
@@ -104,7 +104,7 @@ public sealed class ChatEff : Effect, IActionListener
 			{
 				this.bounce--;
 			}
-			if ((this.owner != null && this.owner.bS2 != null && this.owner.bS2 != this) || (this.owner != null && this.owner.bS2 == null) || this.duration == 0)
+			if ((this.owner != null && this.owner.chatBubble != null && this.owner.chatBubble != this) || (this.owner != null && this.owner.chatBubble == null) || this.duration == 0)
 			{
 				Effect.OverlayEffects.removeElement(this);
 				Effect.ActiveEffects.removeElement(this);
@@ -137,8 +137,8 @@ public sealed class ChatEff : Effect, IActionListener
 				int nextIndex = instance.partIndex + 1;
 				if (nextIndex >= instance.parts.Length)
 				{
-					// Clearing bS2 makes the last bubble remove itself on its next update.
-					instance.owner.bS2 = null;
+					// Clearing chatBubble makes the last bubble remove itself on its next update.
+					instance.owner.chatBubble = null;
 					instance = null;
 				}
 				else

@@ -191,8 +191,8 @@ public sealed class Projectile : Effect
 			if (this.target != null)
 			{
 				dx = this.target.x - this.posX;
-				// Aims above target.y by half of aG2.
-				dy = this.target.y - (this.target.aG2 >> 1) - this.posY;
+				// Aims above target.y by half of bodyHeight.
+				dy = this.target.y - (this.target.bodyHeight >> 1) - this.posY;
 				this.ticks += 1;
 				// Steering only runs while the target is 16 px or more away on some axis and for
 				// at most 60 ticks.

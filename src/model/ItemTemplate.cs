@@ -87,7 +87,7 @@ namespace model
 				if (this.Life < 0)
 				{
 					this.X = this.Owner.x;
-					this.Y = this.Owner.y - this.Owner.aG2 / 2;
+					this.Y = this.Owner.y - this.Owner.bodyHeight / 2;
 					if (this.Life < - 5)
 					{
 						GameScr.FxList.removeElement(this);

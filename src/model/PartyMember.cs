@@ -92,7 +92,7 @@ namespace model
 			this.Name = name;
 			// The player's own entry is bound to Char.myChar(). Other entries come from
 			// GameScr.GetCharById.
-			if (charId == Char.myChar().cc2)
+			if (charId == Char.myChar().playerId)
 			{
 				this.Character = Char.myChar();
 			}
@@ -112,7 +112,7 @@ namespace model
 			for (int h = 0; h < GameScr.BagItems.size(); h++)
 			{
 				PartyMember i;
-				if ((i = GameScr.BagItems.elementAt(h)).CharId != Char.myChar().cc2)
+				if ((i = GameScr.BagItems.elementAt(h)).CharId != Char.myChar().playerId)
 				{
 					i.Character = GameScr.GetCharById(i.CharId);
 				}

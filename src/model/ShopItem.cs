@@ -65,7 +65,7 @@ namespace model
 				// Frame wraps at FrameCounts[0], which is 4.
 				Char k = GameScr.charVector.elementAt(0);
 				this.TargetX = k.x;
-				this.TargetY = k.y - k.aI2;
+				this.TargetY = k.y - k.bodyHalfHeight;
 				this.X += this.SpeedX;
 				this.Y += this.SpeedY;
 				this.Speed++;
@@ -76,7 +76,7 @@ namespace model
 				{
 					this.Frame = 0;
 				}
-				if (this.X < this.TargetX + k.aH2 && this.X > this.TargetX - k.aH2 && this.Y < this.TargetY + k.aI2 && this.Y > this.TargetY - k.aI2)
+				if (this.X < this.TargetX + k.bodyHalfWidth && this.X > this.TargetX - k.bodyHalfWidth && this.Y < this.TargetY + k.bodyHalfHeight && this.Y > this.TargetY - k.bodyHalfHeight)
 				{
 					GameScr.ActiveEffects.removeElement(this);
 				}

@@ -1123,7 +1123,7 @@ namespace network
 						for (type = 0; type < chars.size(); type++) {
 					        if ((char_ = chars.elementAt(type)) != null)
 					        {
-					          message.writer().writeInt(char_.cc2);
+					          message.writer().writeInt(char_.playerId);
 					        }
 					        else
 					        {
@@ -1156,7 +1156,7 @@ namespace network
 						{
 							char_ = chars.elementAt(type);
 							type++;
-							message.writer().writeInt(char_.cc2);
+							message.writer().writeInt(char_.playerId);
 						}
 					}
 					// Nothing is sent when both lists are empty, and every exception in this
@@ -1751,7 +1751,7 @@ namespace network
 				for (int i = 0; i < chars.size(); i++)
 				{
 					player.Char c = chars.elementAt(i);
-					msg.writer().writeInt(c.cc2);
+					msg.writer().writeInt(c.playerId);
 				}
 				session.sendMessage(msg);
 			}

@@ -37,19 +37,19 @@ namespace network
                         GameScr.charVector.removeAllElements();
                         GameScr.itemRoiVector.removeAllElements();
                         GameScr.CurrentPlayer = Char.myChar();
-                        Char.myChar().cc2 = message.reader().readInt();
+                        Char.myChar().playerId = message.reader().readInt();
                         Char.myChar().giaToc = message.reader().readUTF();
                         if (!Char.myChar().giaToc.Equals(""))
                         {
                             Char.myChar().ae = message.reader().readByte();
                         }
                         Char.myChar().s = message.reader().readByte();
-                        Char.myChar().cd2 = message.reader().readByte();
-                        Char.myChar().bo2 = message.reader().readShort();
+                        Char.myChar().sex = message.reader().readByte();
+                        Char.myChar().bodyPartId = message.reader().readShort();
                         Char.myChar().speed = message.reader().readByte();
                         Char.myChar().name = message.reader().readUTF();
                         Char.myChar().hchien = message.reader().readByte();
-                        Char.myChar().aU2 = message.reader().readByte();
+                        Char.myChar().fightMode = message.reader().readByte();
                         Char.myChar().hpmax = message.reader().readInt();
                         Char.myChar().hp = message.reader().readInt();
                         Char.myChar().mpmax = message.reader().readInt();
@@ -175,15 +175,15 @@ namespace network
                                 Char.myChar().itemBodys[id].property = message.reader().readByte();
                                 if (id == 1)
                                 {
-                                    Char.myChar().br2 = Char.myChar().itemBodys[id].info.Extra;
+                                    Char.myChar().weaponPartId = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 else if (id == 2)
                                 {
-                                    Char.myChar().bq2 = Char.myChar().itemBodys[id].info.Extra;
+                                    Char.myChar().headPartId = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 else if (id == 6)
                                 {
-                                    Char.myChar().bp2 = Char.myChar().itemBodys[id].info.Extra;
+                                    Char.myChar().legPartId = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 
                             }
@@ -197,19 +197,19 @@ namespace network
                         short[] partIds1 = { message.reader().readShort(), message.reader().readShort(), message.reader().readShort(), message.reader().readShort() };
                         if (partIds1[0] >= 0)
                         {
-                            Char.myChar().bo2 = partIds1[0];
+                            Char.myChar().bodyPartId = partIds1[0];
                         }
                         if (partIds1[1] >= 0)
                         {
-                            Char.myChar().br2 = partIds1[1];
+                            Char.myChar().weaponPartId = partIds1[1];
                         }
                         if (partIds1[2] >= 0)
                         {
-                            Char.myChar().bq2 = partIds1[2];
+                            Char.myChar().headPartId = partIds1[2];
                         }
                         if (partIds1[3] >= 0)
                         {
-                            Char.myChar().bp2 = partIds1[3];
+                            Char.myChar().legPartId = partIds1[3];
                         }
                         if (Char.myChar().c_Renamed_Field)
                         {
@@ -350,7 +350,7 @@ namespace network
                             partChar1.hpmax = message.reader().readInt();
                             partChar1.J2_Renamed_Field = message.reader().readShort();
                             partChar1.K2_Renamed_Field = message.reader().readShort();
-                            if ((partChar1.br2 = message.reader().readShort()) == -1)
+                            if ((partChar1.weaponPartId = message.reader().readShort()) == -1)
                             {
                                 partChar1.l();
                             }
@@ -365,7 +365,7 @@ namespace network
                             partChar2.hpmax = message.reader().readInt();
                             partChar2.J2_Renamed_Field = message.reader().readShort();
                             partChar2.K2_Renamed_Field = message.reader().readShort();
-                            if ((partChar2.bq2 = message.reader().readShort()) == -1)
+                            if ((partChar2.headPartId = message.reader().readShort()) == -1)
                             {
                                 partChar2.m();
                             }
@@ -380,7 +380,7 @@ namespace network
                             partChar3.hpmax = message.reader().readInt();
                             partChar3.J2_Renamed_Field = message.reader().readShort();
                             partChar3.K2_Renamed_Field = message.reader().readShort();
-                            if ((partChar3.bp2 = message.reader().readShort()) == -1)
+                            if ((partChar3.legPartId = message.reader().readShort()) == -1)
                             {
                                 partChar3.n();
                             }
@@ -412,8 +412,8 @@ namespace network
                         {
                             reviveChar.hp = message.reader().readInt();
                             reviveChar.hpmax = message.reader().readInt();
-                            reviveChar.x = (reviveChar.bA2 = message.reader().readShort());
-                            reviveChar.y = (reviveChar.bB2 = message.reader().readShort());
+                            reviveChar.x = (reviveChar.destX = message.reader().readShort());
+                            reviveChar.y = (reviveChar.destY = message.reader().readShort());
                             reviveChar.state = (sbyte)1;
                             MoveEffect.SpawnFollowing(20, reviveChar, 2);
                         }
@@ -472,7 +472,7 @@ namespace network
                         break;
                     case -101:
                         StatusEffect status = new StatusEffect(message.reader().readByte(), (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L - message.reader().readInt()), message.reader().readInt(), message.reader().readShort());
-                        Char.myChar().ag2.addElement(status);
+                        Char.myChar().statusEffects.addElement(status);
                         if (status.Template.Mode == 7)
                         {
                             Char.myChar().knNe += status.Slot;
@@ -517,16 +517,16 @@ namespace network
                         }
                         else
                         {
-                            Char.myChar().aN2 = true;
+                            Char.myChar().invisible = true;
                             effect.MoveEffect.moveEff((sbyte)60, Char.myChar().x, Char.myChar().y, (sbyte)1);
                         }
                         break;
                     case -100:
                         Slot template = StatusEffect.Templates[(int)message.reader().readByte()];
-                        for (int i2 = 0; i2 < Char.myChar().ag2.size(); i2++)
+                        for (int i2 = 0; i2 < Char.myChar().statusEffects.size(); i2++)
                         {
                             StatusEffect active;
-                            if ((active = Char.myChar().ag2.elementAt(i2)).Template.Mode == template.Mode)
+                            if ((active = Char.myChar().statusEffects.elementAt(i2)).Template.Mode == template.Mode)
                             {
                                 if (active.Template.Mode == 7)
                                 {
@@ -554,15 +554,15 @@ namespace network
                         sbyte myEffectId;
                         myEffectId = message.reader().readByte();
                         status = null;
-                        for (int i3 = 0; i3 < Char.myChar().ag2.size(); i3++)
+                        for (int i3 = 0; i3 < Char.myChar().statusEffects.size(); i3++)
                         {
-                            if ((status = Char.myChar().ag2.elementAt(i3)).Template.Id == myEffectId)
+                            if ((status = Char.myChar().statusEffects.elementAt(i3)).Template.Id == myEffectId)
                             {
                                 if (status.Template.Mode == 7)
                                 {
                                     Char.myChar().knNe -= status.Slot;
                                 }
-                                Char.myChar().ag2.removeElementAt(i3);
+                                Char.myChar().statusEffects.removeElementAt(i3);
                                 break;
                             }
                         }
@@ -577,7 +577,7 @@ namespace network
                                 }
                                 else if (status.Template.Mode == 11)
                                 {
-                                    Char.myChar().aN2 = false;
+                                    Char.myChar().invisible = false;
                                     effect.MoveEffect.moveEff((sbyte)60, Char.myChar().x, Char.myChar().y, (sbyte)1);
                                 }
                                 else if (status.Template.Mode == 14)
@@ -610,7 +610,7 @@ namespace network
                             }
                             else if (status.Template.Mode == 12)
                             {
-                                Char.myChar().aN2 = false;
+                                Char.myChar().invisible = false;
                                 effect.MoveEffect.moveEff((sbyte)60, Char.myChar().x, Char.myChar().y, (sbyte)1);
                             }
                         }
@@ -622,13 +622,13 @@ namespace network
                             if ((effectChar = GameScr.GetCharById(message.reader().readInt())) != null)
                             {
                                 status = new StatusEffect(message.reader().readByte(), (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L - message.reader().readInt()), message.reader().readInt(), message.reader().readShort());
-                                effectChar.ag2.addElement(status);
+                                effectChar.statusEffects.addElement(status);
                                 if (status.Template.Mode != 12 && status.Template.Mode != 11)
                                 {
                                     if (status.Template.Mode == 14)
                                     {
-                                        effectChar.x = (effectChar.bA2 = message.reader().readShort());
-                                        effectChar.y = (effectChar.bB2 = message.reader().readShort());
+                                        effectChar.x = (effectChar.destX = message.reader().readShort());
+                                        effectChar.y = (effectChar.destY = message.reader().readShort());
                                         effectChar.state = (sbyte)1;
                                         effect.MoveEffect.SpawnTimed(76, effectChar, status.Seconds);
                                     }
@@ -638,22 +638,22 @@ namespace network
                                     }
                                     else if (status.Template.Mode == 2)
                                     {
-                                        effectChar.x = (effectChar.bA2 = message.reader().readShort());
-                                        effectChar.y = (effectChar.bB2 = message.reader().readShort());
+                                        effectChar.x = (effectChar.destX = message.reader().readShort());
+                                        effectChar.y = (effectChar.destY = message.reader().readShort());
                                         effectChar.state = (sbyte)1;
                                         effectChar.bE2 = true;
                                     }
                                     else if (status.Template.Mode == 3)
                                     {
-                                        effectChar.x = (effectChar.bA2 = message.reader().readShort());
-                                        effectChar.y = (effectChar.bB2 = message.reader().readShort());
+                                        effectChar.x = (effectChar.destX = message.reader().readShort());
+                                        effectChar.y = (effectChar.destY = message.reader().readShort());
                                         effectChar.state = (sbyte)1;
                                         effect.MoveEffect.SpawnTimed(43, effectChar, status.Seconds);
                                     }
                                 }
                                 else
                                 {
-                                    effectChar.aN2 = true;
+                                    effectChar.invisible = true;
                                     effect.MoveEffect.moveEff((sbyte)60, effectChar.x, effectChar.y, (sbyte)1);
                                 }
                             }
@@ -670,7 +670,7 @@ namespace network
                             if ((effectUpdateChar = GameScr.GetCharById(message.reader().readInt())) != null)
                             {
                                 Slot newTemplate = StatusEffect.Templates[(int)message.reader().readByte()];
-                                status = effectUpdateChar.ag2.elementAt(0);
+                                status = effectUpdateChar.statusEffects.elementAt(0);
                                 status.Template = newTemplate;
                                 status.Amount = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L - message.reader().readInt());
                                 status.Seconds = message.reader().readInt() / 1000;
@@ -689,11 +689,11 @@ namespace network
                         {
                             effectId = message.reader().readByte();
                             status = null;
-                            for (int i4 = 0; i4 < effectEndChar.ag2.size(); i4++)
+                            for (int i4 = 0; i4 < effectEndChar.statusEffects.size(); i4++)
                             {
-                                if ((status = effectEndChar.ag2.elementAt(i4)).Template.Id == effectId)
+                                if ((status = effectEndChar.statusEffects.elementAt(i4)).Template.Id == effectId)
                                 {
-                                    effectEndChar.ag2.removeElementAt(i4);
+                                    effectEndChar.statusEffects.removeElementAt(i4);
                                     break;
                                 }
                             }
@@ -706,16 +706,16 @@ namespace network
                                 }
                                 else if (status.Template.Mode == 11)
                                 {
-                                    effectEndChar.x = (effectEndChar.bA2 = message.reader().readUnsignedShort());
-                                    effectEndChar.y = (effectEndChar.bB2 = message.reader().readUnsignedShort());
-                                    effectEndChar.aN2 = false;
+                                    effectEndChar.x = (effectEndChar.destX = message.reader().readUnsignedShort());
+                                    effectEndChar.y = (effectEndChar.destY = message.reader().readUnsignedShort());
+                                    effectEndChar.invisible = false;
                                     MoveEffect.moveEff((sbyte)60, effectEndChar.x, effectEndChar.y, (sbyte)1);
                                 }
                                 else if (status.Template.Mode == 12)
                                 {
                                     effectEndChar.hp = message.reader().readInt();
                                     effectEndChar.mp = message.reader().readInt();
-                                    effectEndChar.aN2 = false;
+                                    effectEndChar.invisible = false;
                                     MoveEffect.moveEff((sbyte)60, effectEndChar.x, effectEndChar.y, (sbyte)1);
                                 }
                                 else if (status.Template.Mode != 4 && status.Template.Mode != 13 && status.Template.Mode != 17)
@@ -758,7 +758,7 @@ namespace network
                     case -92:
                         Char typeChar;
                         int typeCharId;
-                        if ((typeCharId = message.reader().readInt()) == Char.myChar().cc2)
+                        if ((typeCharId = message.reader().readInt()) == Char.myChar().playerId)
                         {
                             typeChar = Char.myChar();
                         }
@@ -768,7 +768,7 @@ namespace network
                         }
                         if (typeChar != null)
                         {
-                            typeChar.aU2 = message.reader().readByte();
+                            typeChar.fightMode = message.reader().readByte();
                         }
                         break;
                     case -91:
@@ -942,7 +942,7 @@ namespace network
                         int goldGain;
                         goldGain = message.reader().readInt();
                         Char.myChar().luong += (long)goldGain;
-                        GameScr.AddLabel("+" + goldGain, Char.myChar().x, Char.myChar().y - Char.myChar().aG2 - 10, (sbyte)0, (sbyte)-2, (sbyte)6);
+                        GameScr.AddLabel("+" + goldGain, Char.myChar().x, Char.myChar().y - Char.myChar().bodyHeight - 10, (sbyte)0, (sbyte)-2, (sbyte)6);
                         ScrollBanner.ShowWithFont(CString.eH + " " + goldGain + " " + CString.dk, 20, mFont.Tahoma7Yellow);
                         break;
                     case -70:
@@ -1023,7 +1023,7 @@ namespace network
                             partChar0.hpmax = message.reader().readInt();
                             partChar0.J2_Renamed_Field = message.reader().readShort();
                             partChar0.K2_Renamed_Field = message.reader().readShort();
-                            partChar0.bo2 = message.reader().readShort();
+                            partChar0.bodyPartId = message.reader().readShort();
                         }
                         break;
                     case -63:
@@ -1040,7 +1040,7 @@ namespace network
                     case -62:
                         Char clanChar;
                         int clanCharId;
-                        if ((clanCharId = message.reader().readInt()) == Char.myChar().cc2)
+                        if ((clanCharId = message.reader().readInt()) == Char.myChar().playerId)
                         {
                             Char.myChar().giaToc = message.reader().readUTF();
                             Char.myChar().ae = message.reader().readByte();
@@ -1069,7 +1069,7 @@ namespace network
                     case -59:
                         int hpCharId;
                         Char hpMaxChar;
-                        if ((hpCharId = message.reader().readInt()) == Char.myChar().cc2)
+                        if ((hpCharId = message.reader().readInt()) == Char.myChar().playerId)
                         {
                             hpMaxChar = Char.myChar();
                         }
@@ -1111,7 +1111,7 @@ namespace network
                     case -54:
                         int equipCharId = message.reader().readInt();
                         Char equipChar;
-                        if (Char.myChar().cc2 == equipCharId)
+                        if (Char.myChar().playerId == equipCharId)
                         {
                             equipChar = Char.myChar();
                         }
@@ -1121,28 +1121,28 @@ namespace network
                         }
                         if (equipChar != null)
                         {
-                            equipChar.am2 = new Item[5];
+                            equipChar.mountItems = new Item[5];
                             equipChar.X2_Renamed_Field = equipChar.W2 = equipChar.Y2 = false;
-                            for (int slotIndex = 0; slotIndex < equipChar.am2.Length; slotIndex++)
+                            for (int slotIndex = 0; slotIndex < equipChar.mountItems.Length; slotIndex++)
                             {
                                 short itemId;
                                 if ((itemId = message.reader().readShort()) == -1)
                                 {
                                     continue;
                                 }
-                                equipChar.am2[slotIndex] = new Item();
-                                equipChar.am2[slotIndex].KindCode = 41;
-                                equipChar.am2[slotIndex].index = slotIndex;
-                                equipChar.am2[slotIndex].info = ItemManager.Find(itemId);
-                                equipChar.am2[slotIndex].level = message.reader().readByte();
-                                equipChar.am2[slotIndex].ExpireMillis = message.reader().readLong();
-                                equipChar.am2[slotIndex].property = message.reader().readByte();
-                                equipChar.am2[slotIndex].IsPreview = true;
+                                equipChar.mountItems[slotIndex] = new Item();
+                                equipChar.mountItems[slotIndex].KindCode = 41;
+                                equipChar.mountItems[slotIndex].index = slotIndex;
+                                equipChar.mountItems[slotIndex].info = ItemManager.Find(itemId);
+                                equipChar.mountItems[slotIndex].level = message.reader().readByte();
+                                equipChar.mountItems[slotIndex].ExpireMillis = message.reader().readLong();
+                                equipChar.mountItems[slotIndex].property = message.reader().readByte();
+                                equipChar.mountItems[slotIndex].IsPreview = true;
                                 if (slotIndex == 4)
                                 {
-                                    if (equipChar.am2[slotIndex].info.index != 485 && equipChar.am2[slotIndex].info.index != 524)
+                                    if (equipChar.mountItems[slotIndex].info.index != 485 && equipChar.mountItems[slotIndex].info.index != 524)
                                     {
-                                        if (equipChar.am2[slotIndex].info.index == 443 || equipChar.am2[slotIndex].info.index == 523)
+                                        if (equipChar.mountItems[slotIndex].info.index == 443 || equipChar.mountItems[slotIndex].info.index == 523)
                                         {
                                             equipChar.X2_Renamed_Field = true;
                                         }
@@ -1153,10 +1153,10 @@ namespace network
                                     }
                                 }
                                 sbyte optionCount = message.reader().readByte();
-                                equipChar.am2[slotIndex].Options = new ElementVector<HitLabel>();
+                                equipChar.mountItems[slotIndex].Options = new ElementVector<HitLabel>();
                                 for (int optionIndex = 0; optionIndex < optionCount; optionIndex++)
                                 {
-                                    equipChar.am2[slotIndex].Options.addElement(new HitLabel(message.reader().readByte(), message.reader().readShort()));
+                                    equipChar.mountItems[slotIndex].Options.addElement(new HitLabel(message.reader().readByte(), message.reader().readShort()));
                                 }
                             }
                         }
@@ -1164,20 +1164,20 @@ namespace network
                     case 115:
                         SupportClass.WriteLine("UPDATE INFO ME");
                         GameScr.CurrentPlayer = Char.myChar();
-                        Char.myChar().bM2 = null;
-                        Char.myChar().cc2 = message.reader().readInt();
+                        Char.myChar().lastSkill = null;
+                        Char.myChar().playerId = message.reader().readInt();
                         Char.myChar().giaToc = message.reader().readUTF();
                         if (!Char.myChar().giaToc.Equals(""))
                         {
                             Char.myChar().ae = (sbyte)message.reader().readByte();
                         }
                         Char.myChar().s = (sbyte)message.reader().readByte();
-                        Char.myChar().cd2 = (sbyte)message.reader().readByte();
-                        Char.myChar().bo2 = (short)message.reader().readShort();
+                        Char.myChar().sex = (sbyte)message.reader().readByte();
+                        Char.myChar().bodyPartId = (short)message.reader().readShort();
                         Char.myChar().speed = (sbyte)message.reader().readByte();
                         Char.myChar().name = message.reader().readUTF();
                         Char.myChar().hchien = (sbyte)message.reader().readByte();
-                        Char.myChar().aU2 = (sbyte)message.reader().readByte();
+                        Char.myChar().fightMode = (sbyte)message.reader().readByte();
                         Char.myChar().hpmax = (int)message.reader().readInt();
                         Char.myChar().hp = (int)message.reader().readInt();
                         Char.myChar().mpmax = (int)message.reader().readInt();
@@ -1297,15 +1297,15 @@ namespace network
                                 Char.myChar().itemBodys[id].property = message.reader().readByte();
                                 if (id == 1)
                                 {
-                                    Char.myChar().br2 = Char.myChar().itemBodys[id].info.Extra;
+                                    Char.myChar().weaponPartId = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 else if (id == 2)
                                 {
-                                    Char.myChar().bq2 = Char.myChar().itemBodys[id].info.Extra;
+                                    Char.myChar().headPartId = Char.myChar().itemBodys[id].info.Extra;
                                 }
                                 else if (id == 6)
                                 {
-                                    Char.myChar().bp2 = Char.myChar().itemBodys[id].info.Extra;
+                                    Char.myChar().legPartId = Char.myChar().itemBodys[id].info.Extra;
                                 }
 
                             }
@@ -1319,19 +1319,19 @@ namespace network
                         short[] partIds2;
                         if ((partIds2 = new short[] { message.reader().readShort(), message.reader().readShort(), message.reader().readShort(), message.reader().readShort() })[0] >= 0)
                         {
-                            Char.myChar().bo2 = partIds2[0];
+                            Char.myChar().bodyPartId = partIds2[0];
                         }
                         if (partIds2[1] >= 0)
                         {
-                            Char.myChar().br2 = partIds2[1];
+                            Char.myChar().weaponPartId = partIds2[1];
                         }
                         if (partIds2[2] >= 0)
                         {
-                            Char.myChar().bq2 = partIds2[2];
+                            Char.myChar().headPartId = partIds2[2];
                         }
                         if (partIds2[3] >= 0)
                         {
-                            Char.myChar().bp2 = partIds2[3];
+                            Char.myChar().legPartId = partIds2[3];
                         }
                         GameScr.SortSkillsById();
                         if (Char.myChar().c_Renamed_Field)

@@ -65,7 +65,7 @@ namespace network
                             int charId = mss.reader().readInt();
                             string text = mss.reader().readUTF();
                             player.Char speaker;
-                            if (player.Char.myChar().cc2 == charId)
+                            if (player.Char.myChar().playerId == charId)
                             {
                                 speaker = player.Char.myChar();
                             }
@@ -162,7 +162,7 @@ namespace network
                         }
                     case -16:
                         player.Char.w2 = true;
-                        player.Char.v2_Renamed_Field = true;
+                        player.Char.isLoadingMap = true;
                         screen.GameScr.gI().bG_Renamed_Field = 0;
                         screen.GameScr.gI().bF_Renamed_Field = 0;
                         player.Char.myChar().actBossTD = null;
@@ -170,8 +170,8 @@ namespace network
                         player.Char.myChar().actChar = null;
                         player.Char.myChar().actItemRoi = null;
                         player.Char.myChar().be2.removeAllElements();
-                        player.Char.myChar().bi2 = -9999;
-                        player.Char.myChar().bj2 = -9999;
+                        player.Char.myChar().duelOpponentId = -9999;
+                        player.Char.myChar().foeId = -9999;
                         screen.GameScr.b();
                         Game3.CCanvas.ReleaseImages();
                         if (screen.GameScr.BagItems.size() <= 1)
@@ -288,7 +288,7 @@ namespace network
                             int amount = mss.reader().readInt();
                             player.Char.myChar().yen += amount;
                             screen.GameScr.gI().bK_Renamed_Field = amount;
-                            screen.GameScr.AddLabel((amount > 0 ? ("+" + amount) : ("" + amount)), player.Char.myChar().x, (player.Char.myChar().y - player.Char.myChar().aG2) - 10, 0, -2, 1);
+                            screen.GameScr.AddLabel((amount > 0 ? ("+" + amount) : ("" + amount)), player.Char.myChar().x, (player.Char.myChar().y - player.Char.myChar().bodyHeight) - 10, 0, -2, 1);
                             break;
                         }
                     case -7:
@@ -296,7 +296,7 @@ namespace network
                             int amount = mss.reader().readInt();
                             player.Char.myChar().xu += amount;
                             player.Char.myChar().yen -= amount;
-                            screen.GameScr.AddLabel("+" + amount, player.Char.myChar().x, (player.Char.myChar().y - player.Char.myChar().aG2) - 10, 0, -2, 1);
+                            screen.GameScr.AddLabel("+" + amount, player.Char.myChar().x, (player.Char.myChar().y - player.Char.myChar().bodyHeight) - 10, 0, -2, 1);
                             break;
                         }
                     case -6:
@@ -442,7 +442,7 @@ namespace network
                             }
                             int hpLeft = mss.reader().readInt();
                             boss.attackPowerMin = target.hp - hpLeft;
-                            target.G2_Renamed_Field = hpLeft;
+                            target.pendingHp = hpLeft;
                             try
                             {
                                 target.mp = mss.reader().readInt();
@@ -510,7 +510,7 @@ namespace network
                             if (target != null)
                             {
                                 target.hchien = mss.reader().readByte();
-                                if (target.cc2 == player.Char.q2_Renamed_Field)
+                                if (target.playerId == player.Char.followTargetId)
                                 {
                                     player.Char.m2_Renamed_Field = true;
                                 }
@@ -540,11 +540,11 @@ namespace network
                                 {
                                     break;
                                 }
-                                if (other.cc2 == charId)
+                                if (other.playerId == charId)
                                 {
-                                    other.bA2 = mss.reader().readShort();
-                                    other.bB2 = mss.reader().readShort();
-                                    other.a(other.bA2, other.bB2);
+                                    other.destX = mss.reader().readShort();
+                                    other.destY = mss.reader().readShort();
+                                    other.a(other.destX, other.destY);
                                     other.f = (DateTime.Now.Ticks - 621355968000000000L) / 10000L;
                                     break;
                                 }
@@ -557,13 +557,13 @@ namespace network
                             for (int index = 0; index < screen.GameScr.charVector.size(); index++)
                             {
                                 player.Char other = screen.GameScr.charVector.elementAt(index);
-                                if ((other != null) && (other.cc2 == charId))
+                                if ((other != null) && (other.playerId == charId))
                                 {
-                                    if ((!other.aN2 && other.c_Renamed_Field) && !other.bP2)
+                                    if ((!other.invisible && other.c_Renamed_Field) && !other.bP2)
                                     {
                                         effect.MoveEffect.moveEff(60, other.x, other.y, 1);
                                     }
-                                    else if ((!other.aN2 && other.v2()) && !other.c_Renamed_Field)
+                                    else if ((!other.invisible && other.v2()) && !other.c_Renamed_Field)
                                     {
                                         effect.MoveEffect.moveEff(0x8d, other.x, other.y, 0);
                                     }
@@ -577,7 +577,7 @@ namespace network
                     case 3:
                         {
                             player.Char newChar = new player.Char();
-                            newChar.cc2 = mss.reader().readInt();
+                            newChar.playerId = mss.reader().readInt();
                             if (ReadPlayerInfo(newChar, mss))
                             {
                                 screen.GameScr.charVector.addElement(newChar);
@@ -611,11 +611,11 @@ namespace network
                                 caster.Y2 = true;
                             }
                             sbyte bossCount = mss.reader().readByte();
-                            caster.bf2 = new Maps.Boss[bossCount];
-                            for (int index = 0; index < caster.bf2.Length; index++)
+                            caster.targetBosses = new Maps.Boss[bossCount];
+                            for (int index = 0; index < caster.targetBosses.Length; index++)
                             {
                                 Maps.Boss targetBoss = Maps.Boss.getBoss(mss.reader().readUnsignedByte());
-                                caster.bf2[index] = targetBoss;
+                                caster.targetBosses[index] = targetBoss;
                                 if (index == 0)
                                 {
                                     if (caster.x <= targetBoss.x)
@@ -628,7 +628,7 @@ namespace network
                                     }
                                 }
                             }
-                            caster.actBossTD = caster.bf2[0];
+                            caster.actBossTD = caster.targetBosses[0];
                             player.Char[] targets = new player.Char[10];
                             int count = 0;
                             try
@@ -637,7 +637,7 @@ namespace network
                                 {
                                     player.Char targetChar;
                                     int targetId = mss.reader().readInt();
-                                    if (targetId == player.Char.myChar().cc2)
+                                    if (targetId == player.Char.myChar().playerId)
                                     {
                                         targetChar = player.Char.myChar();
                                     }
@@ -664,12 +664,12 @@ namespace network
                             }
                             if (count > 0)
                             {
-                                caster.bg2 = new player.Char[count];
-                                for (int index = 0; index < caster.bg2.Length; index++)
+                                caster.targetChars = new player.Char[count];
+                                for (int index = 0; index < caster.targetChars.Length; index++)
                                 {
-                                    caster.bg2[index] = targets[index];
+                                    caster.targetChars[index] = targets[index];
                                 }
-                                caster.actChar = caster.bg2[0];
+                                caster.actChar = caster.targetChars[0];
                             }
                             break;
                         }
@@ -684,7 +684,7 @@ namespace network
                             {
                                 effect.MoveEffect.SpawnFollowing(0x3a, player.Char.myChar(), 1);
                             }
-                            screen.GameScr.AddLabel("+" + exp, player.Char.myChar().x, player.Char.myChar().y - player.Char.myChar().aG2, 0, -2, 2);
+                            screen.GameScr.AddLabel("+" + exp, player.Char.myChar().x, player.Char.myChar().y - player.Char.myChar().bodyHeight, 0, -2, 2);
                             if (exp >= 0xf4240L)
                             {
                                 screen.ScrollBanner.ShowWithFont(model.CString.eH + " " + exp + " " + model.CString.cW, 20, Library.mFont.Tahoma7Yellow);
@@ -1120,7 +1120,7 @@ namespace network
                             Maps.Boss boss = Maps.Boss.getBoss(mss.reader().readUnsignedByte());
                             int charId = mss.reader().readInt();
                             player.Char other;
-                            if (charId == player.Char.myChar().cc2)
+                            if (charId == player.Char.myChar().playerId)
                             {
                                 other = player.Char.myChar();
                             }
@@ -1128,10 +1128,10 @@ namespace network
                             {
                                 other = screen.GameScr.GetCharById(charId);
                             }
-                            other.bh2 = new short[3];
-                            other.bh2[0] = 0;
-                            other.bh2[1] = (short)boss.x;
-                            other.bh2[2] = (short)boss.y;
+                            other.pullTo = new short[3];
+                            other.pullTo[0] = 0;
+                            other.pullTo[1] = (short)boss.x;
+                            other.pullTo[2] = (short)boss.y;
                             other.bF2 = false;
                             break;
                         }
@@ -1619,9 +1619,9 @@ namespace network
                             Game3.CCanvas.ShakeFrames = 100;
                             player.Char.myChar().mainNV.nvStep++;
                             player.Char.myChar().mainNV.numHas = 0;
-                            if (((player.Char.myChar().actNPC != null) && (player.Char.myChar().actNPC.bS2 != null)) && (player.Char.myChar().mainNV.nvStep >= 2))
+                            if (((player.Char.myChar().actNPC != null) && (player.Char.myChar().actNPC.chatBubble != null)) && (player.Char.myChar().mainNV.nvStep >= 2))
                             {
-                                player.Char.myChar().actNPC.bS2 = null;
+                                player.Char.myChar().actNPC.chatBubble = null;
                             }
                             if (player.Char.myChar().mainNV.nvStep >= (player.Char.myChar().mainNV.nvSteps.Length - 1))
                             {
@@ -1668,7 +1668,7 @@ namespace network
                             break;
                         }
                     case 0x34:
-                        player.Char.v2_Renamed_Field = false;
+                        player.Char.isLoadingMap = false;
                         player.Char.w2 = false;
                         player.Char.myChar().x = mss.reader().readShort();
                         player.Char.myChar().y = mss.reader().readShort();
@@ -1719,7 +1719,7 @@ namespace network
                             {
                                 screen.GameScr gameScr = screen.GameScr.gI();
                                 gameScr.bE_Renamed_Field = gameScr.bE_Renamed_Field + ", " + screen.GameScr.gI().bj_Renamed_Field + " " + model.CString.ev;
-                                screen.GameScr.AddLabel("+" + screen.GameScr.gI().bj_Renamed_Field, player.Char.myChar().x, player.Char.myChar().y - player.Char.myChar().aG2 - 10, 0, -2, 6);
+                                screen.GameScr.AddLabel("+" + screen.GameScr.gI().bj_Renamed_Field, player.Char.myChar().x, player.Char.myChar().y - player.Char.myChar().bodyHeight - 10, 0, -2, 6);
                             }
                             screen.GameScr.gI().bi_Renamed_Field = screen.GameScr.gI().bj_Renamed_Field = 0;
                             screen.GameScr.gI().ClearState();
@@ -1819,12 +1819,12 @@ namespace network
                             }
                             if (count > 0)
                             {
-                                caster.bf2 = new Maps.Boss[count];
-                                for (int index = 0; index < caster.bf2.Length; index++)
+                                caster.targetBosses = new Maps.Boss[count];
+                                for (int index = 0; index < caster.targetBosses.Length; index++)
                                 {
-                                    caster.bf2[index] = targets[index];
+                                    caster.targetBosses[index] = targets[index];
                                 }
-                                caster.actBossTD = caster.bf2[0];
+                                caster.actBossTD = caster.targetBosses[0];
                             }
                             break;
                         }
@@ -1866,7 +1866,7 @@ namespace network
                                 {
                                     player.Char targetChar;
                                     int targetId = mss.reader().readInt();
-                                    if (targetId == player.Char.myChar().cc2)
+                                    if (targetId == player.Char.myChar().playerId)
                                     {
                                         targetChar = player.Char.myChar();
                                     }
@@ -1893,19 +1893,19 @@ namespace network
                             }
                             if (count > 0)
                             {
-                                caster.bg2 = new player.Char[count];
-                                for (int index = 0; index < caster.bg2.Length; index++)
+                                caster.targetChars = new player.Char[count];
+                                for (int index = 0; index < caster.targetChars.Length; index++)
                                 {
-                                    caster.bg2[index] = targets[index];
+                                    caster.targetChars[index] = targets[index];
                                 }
-                                caster.actChar = caster.bg2[0];
+                                caster.actChar = caster.targetChars[0];
                             }
                             break;
                         }
                     case 0x3e:
                         {
                             int charId = mss.reader().readInt();
-                            if (charId == player.Char.myChar().cc2)
+                            if (charId == player.Char.myChar().playerId)
                             {
                                 player.Char target = player.Char.myChar();
                                 target.hp = mss.reader().readInt();
@@ -1922,16 +1922,16 @@ namespace network
                                 damage += extra;
                                 if (damage == 0)
                                 {
-                                    screen.GameScr.AddLabel("", target.x, target.y - target.aG2, 0, -2, 7);
+                                    screen.GameScr.AddLabel("", target.x, target.y - target.bodyHeight, 0, -2, 7);
                                 }
                                 else if (damage < 0)
                                 {
                                     damage = -damage;
-                                    screen.GameScr.AddLabel("-" + damage, target.x, target.y - target.aG2, 0, -2, 8);
+                                    screen.GameScr.AddLabel("-" + damage, target.x, target.y - target.bodyHeight, 0, -2, 8);
                                 }
                                 else
                                 {
-                                    screen.GameScr.AddLabel("-" + damage, target.x, target.y - target.aG2, 0, -2, 0);
+                                    screen.GameScr.AddLabel("-" + damage, target.x, target.y - target.bodyHeight, 0, -2, 0);
                                 }
                             }
                             else
@@ -1955,16 +1955,16 @@ namespace network
                                 damage += extra;
                                 if (damage == 0)
                                 {
-                                    screen.GameScr.AddLabel("", target.x, target.y - target.aG2, 0, -2, 4);
+                                    screen.GameScr.AddLabel("", target.x, target.y - target.bodyHeight, 0, -2, 4);
                                 }
                                 else if (damage < 0)
                                 {
                                     damage = -damage;
-                                    screen.GameScr.AddLabel("-" + damage, target.x, target.y - target.aG2, 0, -2, 3);
+                                    screen.GameScr.AddLabel("-" + damage, target.x, target.y - target.bodyHeight, 0, -2, 3);
                                 }
                                 else
                                 {
-                                    screen.GameScr.AddLabel("-" + damage, target.x, target.y - target.aG2, 0, -2, 5);
+                                    screen.GameScr.AddLabel("-" + damage, target.x, target.y - target.bodyHeight, 0, -2, 5);
                                 }
                             }
                             break;
@@ -1983,7 +1983,7 @@ namespace network
                         {
                             int charId = mss.reader().readInt();
                             player.Char other;
-                            if (charId == player.Char.myChar().cc2)
+                            if (charId == player.Char.myChar().playerId)
                             {
                                 other = player.Char.myChar();
                             }
@@ -1991,17 +1991,17 @@ namespace network
                             {
                                 other = screen.GameScr.GetCharById(charId);
                             }
-                            other.bh2 = new short[3];
-                            other.bh2[0] = 0;
+                            other.pullTo = new short[3];
+                            other.pullTo[0] = 0;
                             short targetX = mss.reader().readShort();
                             short targetY = mss.reader().readShort();
-                            other.bh2[1] = targetX;
-                            other.bh2[2] = targetY;
+                            other.pullTo[1] = targetX;
+                            other.pullTo[2] = targetY;
                             other.bF2 = false;
                             try
                             {
                                 charId = mss.reader().readInt();
-                                if (charId == player.Char.myChar().cc2)
+                                if (charId == player.Char.myChar().playerId)
                                 {
                                     other = player.Char.myChar();
                                 }
@@ -2031,31 +2031,31 @@ namespace network
                         {
                             int firstId = mss.reader().readInt();
                             int secondId = mss.reader().readInt();
-                            if ((firstId != player.Char.myChar().cc2) && (secondId != player.Char.myChar().cc2))
+                            if ((firstId != player.Char.myChar().playerId) && (secondId != player.Char.myChar().playerId))
                             {
-                                screen.GameScr.GetCharById(firstId).bi2 = secondId;
-                                screen.GameScr.GetCharById(secondId).bi2 = firstId;
+                                screen.GameScr.GetCharById(firstId).duelOpponentId = secondId;
+                                screen.GameScr.GetCharById(secondId).duelOpponentId = firstId;
                             }
-                            else if (firstId == player.Char.myChar().cc2)
+                            else if (firstId == player.Char.myChar().playerId)
                             {
-                                player.Char.myChar().bi2 = secondId;
+                                player.Char.myChar().duelOpponentId = secondId;
                                 player.Char.myChar().actNPC = null;
                                 player.Char.myChar().actBossTD = null;
                                 player.Char.myChar().actItemRoi = null;
-                                player.Char.myChar().actChar = screen.GameScr.GetCharById(player.Char.myChar().bi2);
-                                player.Char.myChar().actChar.bi2 = player.Char.myChar().cc2;
+                                player.Char.myChar().actChar = screen.GameScr.GetCharById(player.Char.myChar().duelOpponentId);
+                                player.Char.myChar().actChar.duelOpponentId = player.Char.myChar().playerId;
                                 screen.GameScr.gI().bm_Renamed_Field = screen.GameScr.gI().ActiveCharIndex;
                                 screen.GameScr.gI().ActiveCharIndex = secondId;
                                 player.Char.x2 = true;
                             }
-                            else if (secondId == player.Char.myChar().cc2)
+                            else if (secondId == player.Char.myChar().playerId)
                             {
-                                player.Char.myChar().bi2 = firstId;
+                                player.Char.myChar().duelOpponentId = firstId;
                                 player.Char.myChar().actNPC = null;
                                 player.Char.myChar().actBossTD = null;
                                 player.Char.myChar().actItemRoi = null;
-                                player.Char.myChar().actChar = screen.GameScr.GetCharById(player.Char.myChar().bi2);
-                                player.Char.myChar().actChar.bi2 = player.Char.myChar().cc2;
+                                player.Char.myChar().actChar = screen.GameScr.GetCharById(player.Char.myChar().duelOpponentId);
+                                player.Char.myChar().actChar.duelOpponentId = player.Char.myChar().playerId;
                                 screen.GameScr.gI().bm_Renamed_Field = screen.GameScr.gI().ActiveCharIndex;
                                 screen.GameScr.gI().ActiveCharIndex = firstId;
                                 player.Char.x2 = true;
@@ -2074,7 +2074,7 @@ namespace network
                             catch (Exception)
                             {
                             }
-                            if (firstId == player.Char.myChar().cc2)
+                            if (firstId == player.Char.myChar().playerId)
                             {
                                 player.Char opponent = screen.GameScr.GetCharById(secondId);
                                 if (hpLeft > 0)
@@ -2084,25 +2084,25 @@ namespace network
                                         screen.ScrollBanner.Show(model.CString.getString(model.CString.dT, opponent.name));
                                     }
                                     player.Char.myChar().hp = hpLeft;
-                                    player.Char.myChar().bk2 = 0x1d;
+                                    player.Char.myChar().duelResult = 0x1d;
                                     if (opponent != null)
                                     {
-                                        opponent.bk2 = 0x59;
+                                        opponent.duelResult = 0x59;
                                     }
                                 }
                                 else
                                 {
                                     if (opponent != null)
                                     {
-                                        opponent.bk2 = 0x3b;
+                                        opponent.duelResult = 0x3b;
                                     }
-                                    player.Char.myChar().bk2 = 0x3b;
+                                    player.Char.myChar().duelResult = 0x3b;
                                     if (opponent != null)
                                     {
                                         screen.ScrollBanner.Show(model.CString.getString(model.CString.dU, opponent.name));
                                     }
                                 }
-                                player.Char.myChar().bi2 = -9999;
+                                player.Char.myChar().duelOpponentId = -9999;
                                 player.Char.myChar().actChar = null;
                                 if (screen.GameScr.gI().bm_Renamed_Field >= 0)
                                 {
@@ -2115,10 +2115,10 @@ namespace network
                                 }
                                 if (opponent != null)
                                 {
-                                    opponent.bi2 = -9999;
+                                    opponent.duelOpponentId = -9999;
                                 }
                             }
-                            else if (secondId == player.Char.myChar().cc2)
+                            else if (secondId == player.Char.myChar().playerId)
                             {
                                 player.Char opponent = screen.GameScr.GetCharById(firstId);
                                 if (hpLeft > 0)
@@ -2129,9 +2129,9 @@ namespace network
                                     }
                                     if (opponent != null)
                                     {
-                                        opponent.bk2 = 0x1d;
+                                        opponent.duelResult = 0x1d;
                                     }
-                                    player.Char.myChar().bk2 = 0x59;
+                                    player.Char.myChar().duelResult = 0x59;
                                     if (opponent != null)
                                     {
                                         screen.ScrollBanner.Show(model.CString.getString(model.CString.dS, opponent.name));
@@ -2141,9 +2141,9 @@ namespace network
                                 {
                                     if (opponent != null)
                                     {
-                                        opponent.bk2 = 0x3b;
+                                        opponent.duelResult = 0x3b;
                                     }
-                                    player.Char.myChar().bk2 = 0x3b;
+                                    player.Char.myChar().duelResult = 0x3b;
                                     if (opponent != null)
                                     {
                                         screen.ScrollBanner.Show(model.CString.getString(model.CString.dU, opponent.name));
@@ -2151,9 +2151,9 @@ namespace network
                                 }
                                 if (opponent != null)
                                 {
-                                    opponent.bi2 = -9999;
+                                    opponent.duelOpponentId = -9999;
                                 }
-                                player.Char.myChar().bi2 = -9999;
+                                player.Char.myChar().duelOpponentId = -9999;
                                 player.Char.myChar().actChar = null;
                                 if (screen.GameScr.gI().bm_Renamed_Field >= 0)
                                 {
@@ -2177,31 +2177,31 @@ namespace network
                                     }
                                     if (winner != null)
                                     {
-                                        winner.bk2 = 0x1d;
+                                        winner.duelResult = 0x1d;
                                     }
                                     if (loser != null)
                                     {
-                                        loser.bk2 = 0x59;
+                                        loser.duelResult = 0x59;
                                     }
                                 }
                                 else
                                 {
                                     if (winner != null)
                                     {
-                                        winner.bk2 = 0x3b;
+                                        winner.duelResult = 0x3b;
                                     }
                                     if (loser != null)
                                     {
-                                        loser.bk2 = 0x3b;
+                                        loser.duelResult = 0x3b;
                                     }
                                 }
                                 if (winner != null)
                                 {
-                                    winner.bi2 = -9999;
+                                    winner.duelOpponentId = -9999;
                                 }
                                 if (loser != null)
                                 {
-                                    loser.bi2 = -9999;
+                                    loser.duelOpponentId = -9999;
                                 }
                             }
                             break;
@@ -2211,7 +2211,7 @@ namespace network
                             player.Char attacker = screen.GameScr.GetCharById(mss.reader().readInt());
                             if (attacker != null)
                             {
-                                attacker.bj2 = player.Char.myChar().cc2;
+                                attacker.foeId = player.Char.myChar().playerId;
                                 player.Char.myChar().actNPC = null;
                                 player.Char.myChar().actBossTD = null;
                                 player.Char.myChar().actItemRoi = null;
@@ -2222,11 +2222,11 @@ namespace network
                             break;
                         }
                     case 0x45:
-                        player.Char.myChar().bj2 = mss.reader().readInt();
+                        player.Char.myChar().foeId = mss.reader().readInt();
                         player.Char.myChar().actNPC = null;
                         player.Char.myChar().actBossTD = null;
                         player.Char.myChar().actItemRoi = null;
-                        player.Char.myChar().actChar = screen.GameScr.GetCharById(player.Char.myChar().bj2);
+                        player.Char.myChar().actChar = screen.GameScr.GetCharById(player.Char.myChar().foeId);
                         player.Char.x2 = true;
                         break;
 
@@ -2240,14 +2240,14 @@ namespace network
                             catch (Exception)
                             {
                             }
-                            other.bj2 = -9999;
+                            other.foeId = -9999;
                             break;
                         }
                     case 0x47:
                         {
                             long tien = mss.reader().readLong();
                             player.Char.myChar().i -= tien;
-                            screen.GameScr.AddLabel("+" + tien, player.Char.myChar().x, player.Char.myChar().y - player.Char.myChar().aG2, 0, -2, 2);
+                            screen.GameScr.AddLabel("+" + tien, player.Char.myChar().x, player.Char.myChar().y - player.Char.myChar().bodyHeight, 0, -2, 2);
                             break;
                         }
                     case 0x48:
@@ -2387,7 +2387,7 @@ namespace network
                         {
                             int charId = mss.reader().readInt();
                             player.Char owner;
-                            if (charId == player.Char.myChar().cc2)
+                            if (charId == player.Char.myChar().playerId)
                             {
                                 owner = player.Char.myChar();
                             }
@@ -2436,7 +2436,7 @@ namespace network
                         {
                             int charId = mss.reader().readInt();
                             player.Char target;
-                            if (charId == player.Char.myChar().cc2)
+                            if (charId == player.Char.myChar().playerId)
                             {
                                 target = player.Char.myChar();
                             }
@@ -2489,7 +2489,7 @@ namespace network
                         {
                             int charId = mss.reader().readInt();
                             screen.GameScr.CurrentPlayer = new player.Char();
-                            if (player.Char.myChar().cc2 == charId)
+                            if (player.Char.myChar().playerId == charId)
                             {
                                 screen.GameScr.CurrentPlayer = player.Char.myChar();
                             }
@@ -2504,13 +2504,13 @@ namespace network
                                 {
                                     screen.GameScr.CurrentPlayer = other;
                                 }
-                                screen.GameScr.CurrentPlayer.cc2 = charId;
+                                screen.GameScr.CurrentPlayer.playerId = charId;
                                 screen.GameScr.CurrentPlayer.state = 1;
                                 screen.GameScr.gI().K();
                             }
                             screen.GameScr.CurrentPlayer.name = mss.reader().readUTF();
-                            screen.GameScr.CurrentPlayer.bo2 = mss.reader().readShort();
-                            screen.GameScr.CurrentPlayer.cd2 = mss.reader().readByte();
+                            screen.GameScr.CurrentPlayer.bodyPartId = mss.reader().readShort();
+                            screen.GameScr.CurrentPlayer.sex = mss.reader().readByte();
                             screen.GameScr.CurrentPlayer.mInfo = screen.GameScr.clazzInfos[mss.reader().readByte()];
                             screen.GameScr.CurrentPlayer.hchien = mss.reader().readByte();
                             screen.GameScr.CurrentPlayer.hp = mss.reader().readInt();
@@ -2569,15 +2569,15 @@ namespace network
                                     screen.GameScr.CurrentPlayer.itemBodys[slot].property = mss.reader().readByte();
                                     if (slot == 1)
                                     {
-                                        screen.GameScr.CurrentPlayer.br2 = screen.GameScr.CurrentPlayer.itemBodys[slot].info.Extra;
+                                        screen.GameScr.CurrentPlayer.weaponPartId = screen.GameScr.CurrentPlayer.itemBodys[slot].info.Extra;
                                     }
                                     else if (slot == 2)
                                     {
-                                        screen.GameScr.CurrentPlayer.bq2 = screen.GameScr.CurrentPlayer.itemBodys[slot].info.Extra;
+                                        screen.GameScr.CurrentPlayer.headPartId = screen.GameScr.CurrentPlayer.itemBodys[slot].info.Extra;
                                     }
                                     else if (slot == 6)
                                     {
-                                        screen.GameScr.CurrentPlayer.bp2 = screen.GameScr.CurrentPlayer.itemBodys[slot].info.Extra;
+                                        screen.GameScr.CurrentPlayer.legPartId = screen.GameScr.CurrentPlayer.itemBodys[slot].info.Extra;
                                     }
                                 }
                             }
@@ -2594,7 +2594,7 @@ namespace network
                         {
                             int amount = mss.reader().readInt();
                             player.Char.myChar().xu += amount;
-                            screen.GameScr.AddLabel((amount > 0 ? ("+" + amount) : ("" + amount)), player.Char.myChar().x, (player.Char.myChar().y - player.Char.myChar().aG2) - 10, 0, -2, 1);
+                            screen.GameScr.AddLabel((amount > 0 ? ("+" + amount) : ("" + amount)), player.Char.myChar().x, (player.Char.myChar().y - player.Char.myChar().bodyHeight) - 10, 0, -2, 1);
                             break;
                         }
                     case 0x60:
@@ -2924,9 +2924,9 @@ namespace network
                                 {
                                     effect.MoveEffect.moveEff(0x8d, other.x, other.y, 2);
                                     short targetX = mss.reader().readShort();
-                                    other.bA2 = targetX;
+                                    other.destX = targetX;
                                     short targetY = mss.reader().readShort();
-                                    other.bB2 = targetY;
+                                    other.destY = targetY;
                                     effect.MoveEffect.moveEff(0x8d, other.x, other.y, 2);
                                 }
                             }

@@ -18,22 +18,22 @@ public sealed partial class MessageHandler : IMessageHandler {
 				pl.giaToc = mss.reader().readUTF();
 				if (!pl.giaToc.Equals(""))
 				pl.ae = mss.reader().readByte();
-				pl.aN2 = mss.reader().readBoolean();
-				pl.aU2 = mss.reader().readByte();
+				pl.invisible = mss.reader().readBoolean();
+				pl.fightMode = mss.reader().readByte();
 				pl.mInfo = GameScr.clazzInfos[(int)mss.reader().readByte()];
-				pl.cd2 = mss.reader().readByte();
-				pl.bo2 = mss.reader().readShort();
+				pl.sex = mss.reader().readByte();
+				pl.bodyPartId = mss.reader().readShort();
 				pl.name = mss.reader().readUTF();
 				pl.hp = mss.reader().readInt();
 				pl.hpmax = mss.reader().readInt();
 				pl.level = mss.reader().readUnsignedByte();
-				pl.br2 = mss.reader().readShort();
-				pl.bq2 = mss.reader().readShort();
-				pl.bp2 = mss.reader().readShort();
+				pl.weaponPartId = mss.reader().readShort();
+				pl.headPartId = mss.reader().readShort();
+				pl.legPartId = mss.reader().readShort();
 				sbyte f = mss.reader().readByte();
-				if (pl.br2 == -1) pl.l();
-				if (pl.bq2 == -1) pl.m();
-				if (pl.bp2 == -1) pl.n();
+				if (pl.weaponPartId == -1) pl.l();
+				if (pl.headPartId == -1) pl.m();
+				if (pl.legPartId == -1) pl.n();
 				if (f == -1) pl.thuCuoi = null;
 				else
 				{
@@ -43,10 +43,10 @@ public sealed partial class MessageHandler : IMessageHandler {
 					pl.thuCuoi.state = 5;
 				}
 				Char s = pl;
-				int m = (pl.bA2 = mss.reader().readShort());
+				int m = (pl.destX = mss.reader().readShort());
 				s.x = m;
 				Char v = pl;
-				m = (pl.bB2 = mss.reader().readShort());
+				m = (pl.destY = mss.reader().readShort());
 				v.y = m;
 				pl.J2_Renamed_Field = mss.reader().readShort();
 				pl.K2_Renamed_Field = mss.reader().readShort();
@@ -55,17 +55,17 @@ public sealed partial class MessageHandler : IMessageHandler {
 				while (i < h)
 				{
 					StatusEffect n = new StatusEffect(mss.reader().readByte(), mss.reader().readInt(), mss.reader().readInt(), mss.reader().readShort());
-					pl.ag2.addElement(n);
-					if (n.Template.Mode == 12 || n.Template.Mode == 11) pl.aN2 = true;
+					pl.statusEffects.addElement(n);
+					if (n.Template.Mode == 12 || n.Template.Mode == 11) pl.invisible = true;
 					i++;
 				}
-				if (!pl.aN2) MoveEffect.SpawnFollowing(60, pl, 1);
+				if (!pl.invisible) MoveEffect.SpawnFollowing(60, pl, 1);
 				if (pl.hp == 0)
 				{
 					pl.state = 14;
-					if (Char.myChar().cc2 == pl.cc2) GameScr.gI().ClearState();
+					if (Char.myChar().playerId == pl.playerId) GameScr.gI().ClearState();
 				}
-				if (pl.cc2 == -Char.myChar().cc2)
+				if (pl.playerId == -Char.myChar().playerId)
 				{
 					for (i = 0; i < GameScr.npcVector.size(); i++)
 					{
@@ -73,7 +73,7 @@ public sealed partial class MessageHandler : IMessageHandler {
 						if ((o = GameScr.npcVector.elementAt(i)).myInfo.name.Equals(pl.name))
 						{
 							o.state = 15;
-							o.bS2 = null;
+							o.chatBubble = null;
 							break;
 						}
 					}
@@ -84,14 +84,14 @@ public sealed partial class MessageHandler : IMessageHandler {
 				short[] j;
 				short[] z = new short[]{mss.reader().readShort(), mss.reader().readShort(), mss.reader().readShort(), mss.reader().readShort()};
 				j = z;
-				if (z[0] >= 0) pl.bo2 = j[0];
-				if (j[1] >= 0) pl.br2 = j[1];
-				if (j[2] >= 0) pl.bq2 = j[2];
-				if (j[3] >= 0) pl.bp2 = j[3];
+				if (z[0] >= 0) pl.bodyPartId = j[0];
+				if (j[1] >= 0) pl.weaponPartId = j[1];
+				if (j[2] >= 0) pl.headPartId = j[2];
+				if (j[3] >= 0) pl.legPartId = j[3];
 				for (int p = 0; p < GameScr.BagItems.size(); p++)
 				{
 					PartyMember q;
-					if ((q = GameScr.BagItems.elementAt(p)).CharId == pl.cc2)
+					if ((q = GameScr.BagItems.elementAt(p)).CharId == pl.playerId)
 					{
 						q.Character = pl;
 						break;

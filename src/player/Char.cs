@@ -40,7 +40,7 @@ namespace player
 			Char.myCharz = null;
 			Char.x2 = false;
 			Char.w2 = false;
-			Char.v2_Renamed_Field = false;
+			Char.isLoadingMap = false;
 		}
 
 		/// <summary>
@@ -59,7 +59,7 @@ namespace player
 			for (int i = 0; i < GameScr.charVector.size(); i++)
 			{
 				Char c = GameScr.charVector.elementAt(i);
-				if (c != null && c.cc2 == charId)
+				if (c != null && c.playerId == charId)
 				{
 					return i;
 				}
@@ -85,7 +85,7 @@ namespace player
 		}
 
 		/// <summary>
-		/// The default body for a gender or class (cd2): the first body parts of nj_part. Used when
+		/// The default body for a gender or class (sex): the first body parts of nj_part. Used when
 		/// the worn body is not loaded.
 		/// </summary>
 		public static BodyPart c2(int gender)
@@ -143,14 +143,14 @@ namespace player
 
 		/// <summary>
 		/// S→C 108, the answer to C→S 108 (take a mount item off, from the mount tab): b mount
-		/// slot, b bag index. The item in am2 goes into the bag, as 15 does for itemBodys.
+		/// slot, b bag index. The item in mountItems goes into the bag, as 15 does for itemBodys.
 		/// </summary>
 		public void b(Message msg)
 		{
 			int slot = msg.reader().readByte();
 			int bagIndex = msg.reader().readByte();
-			Item item = this.am2[slot];
-			this.am2[slot] = null;
+			Item item = this.mountItems[slot];
+			this.mountItems[slot] = null;
 			if (item != null)
 			{
 				item.index = bagIndex;
@@ -308,23 +308,23 @@ namespace player
 		/// </summary>
 		public void l()
 		{
-			this.br2 = 15;
+			this.weaponPartId = 15;
 		}
 
 		/// <summary>
-		/// Head wear layer back to the gender's own part (10 for cd2 0, else 1), as in the character list.
+		/// Head wear layer back to the gender's own part (10 for sex 0, else 1), as in the character list.
 		/// </summary>
 		public void m()
 		{
-			this.bq2 = this.cd2 == 0 ? 10 : 1;
+			this.headPartId = this.sex == 0 ? 10 : 1;
 		}
 
 		/// <summary>
-		/// Leg layer back to the gender's own part (9 for cd2 0, else 0), as in the character list.
+		/// Leg layer back to the gender's own part (9 for sex 0, else 0), as in the character list.
 		/// </summary>
 		public void n()
 		{
-			this.bp2 = this.cd2 == 0 ? 9 : 0;
+			this.legPartId = this.sex == 0 ? 9 : 0;
 		}
 
 		/// <summary>
@@ -349,15 +349,15 @@ namespace player
 			}
 			if (this.itemBodys[1] != null)
 			{
-				this.br2 = this.itemBodys[1].info.Extra;
+				this.weaponPartId = this.itemBodys[1].info.Extra;
 			}
 			if (this.itemBodys[2] != null)
 			{
-				this.bq2 = this.itemBodys[2].info.Extra;
+				this.headPartId = this.itemBodys[2].info.Extra;
 			}
 			if (this.itemBodys[6] != null)
 			{
-				this.bp2 = this.itemBodys[6].info.Extra;
+				this.legPartId = this.itemBodys[6].info.Extra;
 			}
 		}
 
@@ -382,7 +382,7 @@ namespace player
 		/// </summary>
 		public bool l2()
 		{
-			return this.am2 != null && this.am2[4] != null && (this.am2[4].info.index == 485 || this.am2[4].info.index == 524);
+			return this.mountItems != null && this.mountItems[4] != null && (this.mountItems[4].info.index == 485 || this.mountItems[4].info.index == 524);
 		}
 
 		/// <summary>
@@ -390,7 +390,7 @@ namespace player
 		/// </summary>
 		public bool p()
 		{
-			return this.am2 != null && this.am2[4] != null && (this.am2[4].info.index == 443 || this.am2[4].info.index == 523);
+			return this.mountItems != null && this.mountItems[4] != null && (this.mountItems[4].info.index == 443 || this.mountItems[4].info.index == 523);
 		}
 
 		/// <summary>
@@ -414,7 +414,7 @@ namespace player
 		/// </summary>
 		public bool m2()
 		{
-			return this.x >= GameScr.CameraX - this.ag && this.x <= GameScr.CameraX + GameScr.ScreenWidth + this.ag && this.y >= GameScr.CameraY && this.y <= GameScr.CameraY + GameScr.ScreenHeight + this.aG2;
+			return this.x >= GameScr.CameraX - this.ag && this.x <= GameScr.CameraX + GameScr.ScreenWidth + this.ag && this.y >= GameScr.CameraY && this.y <= GameScr.CameraY + GameScr.ScreenHeight + this.bodyHeight;
 		}
 
 		/// <summary>
@@ -422,7 +422,7 @@ namespace player
 		/// </summary>
 		public bool b2(Char c)
 		{
-			return c != null && ((this.bi2 != -9999 && c.cc2 == this.bi2) || (this.bj2 != -9999 && c.cc2 == this.bj2) || (c.bj2 != -9999 && c.bj2 == this.cc2));
+			return c != null && ((this.duelOpponentId != -9999 && c.playerId == this.duelOpponentId) || (this.foeId != -9999 && c.playerId == this.foeId) || (c.foeId != -9999 && c.foeId == this.playerId));
 		}
 
 		/// <summary>
@@ -436,7 +436,7 @@ namespace player
 			}
 			for (int i = 0; i < GameScr.BagItems.size(); i++)
 			{
-				if (GameScr.BagItems.elementAt(i).CharId == this.cc2)
+				if (GameScr.BagItems.elementAt(i).CharId == this.playerId)
 				{
 					return 65280;
 				}
@@ -449,11 +449,11 @@ namespace player
 		/// </summary>
 		public int[] n2()
 		{
-			if (this.am2 == null || this.am2[4] == null)
+			if (this.mountItems == null || this.mountItems[4] == null)
 			{
 				return null;
 			}
-			return new int[] { this.am2[4].info.idBigImg };
+			return new int[] { this.mountItems[4].info.idBigImg };
 		}
 
 		/// <summary>
@@ -550,8 +550,8 @@ namespace player
 			this.myMove = null;
 			this.x = toX;
 			this.y = toY;
-			this.bX2 = 0;
-			this.bY2 = 0;
+			this.speedX = 0;
+			this.speedY = 0;
 			this.state = ((TileMap.GetFlagsAtPixel(this.x, this.y) & 2) == 2) ? 1 : 4;
 			this.SendPosition();
 		}
@@ -578,14 +578,14 @@ namespace player
 		/// </summary>
 		public void a2(short deadX, short deadY)
 		{
-			this.x = this.bA2 = deadX;
-			this.y = this.bB2 = deadY;
+			this.x = this.destX = deadX;
+			this.y = this.destY = deadY;
 			this.hp = 0;
 			this.walking = false;
 			this.myMove = null;
-			this.bX2 = 0;
-			this.bY2 = 0;
-			this.bJ2 = null;
+			this.speedX = 0;
+			this.speedY = 0;
+			this.attackEffect = null;
 			this.bD2 = false;
 			this.state = 5;
 			if (this == Char.myCharz)
@@ -600,11 +600,11 @@ namespace player
 		/// </summary>
 		public void mx()
 		{
-			this.bA2 = this.x;
-			this.bB2 = this.y;
+			this.destX = this.x;
+			this.destY = this.y;
 			this.walking = false;
-			this.bX2 = 0;
-			this.bY2 = 0;
+			this.speedX = 0;
+			this.speedY = 0;
 			this.state = ((TileMap.GetFlagsAtPixel(this.x, this.y) & 2) == 2) ? 1 : 4;
 			if (this == Char.myCharz)
 			{
@@ -616,16 +616,16 @@ namespace player
 
 		/// <summary>
 		/// Takes a hit: damage + extra is taken off hp and shown over the head. For other players
-		/// the hp the server sent (G2_Renamed_Field) is used when there is one.
+		/// the hp the server sent (pendingHp) is used when there is one.
 		/// </summary>
 		public void a(int damage, int extra, bool isSkill, int skillId)
 		{
 			int total = damage + extra;
 			bool isMe = this == Char.myCharz;
-			if (!isMe && this.G2_Renamed_Field >= 0)
+			if (!isMe && this.pendingHp >= 0)
 			{
-				this.hp = this.G2_Renamed_Field;
-				this.G2_Renamed_Field = -1;
+				this.hp = this.pendingHp;
+				this.pendingHp = -1;
 			}
 			else
 			{
@@ -637,11 +637,11 @@ namespace player
 			}
 			if (total == 0)
 			{
-				GameScr.AddLabel("", this.x, this.y - this.aG2, 0, -2, isMe ? 7 : 4);
+				GameScr.AddLabel("", this.x, this.y - this.bodyHeight, 0, -2, isMe ? 7 : 4);
 			}
 			else
 			{
-				GameScr.AddLabel("-" + total, this.x, this.y - this.aG2, 0, -2, isMe ? 0 : 5);
+				GameScr.AddLabel("-" + total, this.x, this.y - this.bodyHeight, 0, -2, isMe ? 0 : 5);
 			}
 			if (isMe && isSkill)
 			{
@@ -658,10 +658,10 @@ namespace player
 		/// </summary>
 		public void useSkill(object skillEffect, int mode)
 		{
-			this.bJ2 = skillEffect;
+			this.attackEffect = skillEffect;
 			this.attackMode = mode;
 			this.attackTicks = 6;
-			this.bX2 = 0;
+			this.speedX = 0;
 			if (this != Char.myCharz || this.actSkill == null)
 			{
 				return;
@@ -690,8 +690,8 @@ namespace player
 			{
 				return;
 			}
-			this.bf2 = hitBosses.ToArray();
-			this.bg2 = hitChars.ToArray();
+			this.targetBosses = hitBosses.ToArray();
+			this.targetChars = hitChars.ToArray();
 			this.actSkill.lastTimeUse = (DateTime.Now.Ticks - 621355968000000000L) / 10000L;
 			this.actSkill.isUse = true;
 			GameService.GetInstance().SendHitBosses(hitBosses, hitChars, 1);
@@ -709,12 +709,12 @@ namespace player
 				this.attackTicks--;
 				if (this.attackTicks == 0)
 				{
-					this.bJ2 = null;
+					this.attackEffect = null;
 				}
 			}
 			if (this is NonPlayerCharacter)
 			{
-				this.aM2 = (this.tick / 8) % 2;
+				this.currentPose = (this.tick / 8) % 2;
 				return;
 			}
 			if (this == Char.myCharz)
@@ -738,22 +738,22 @@ namespace player
 			{
 				this.UpdateOther();
 			}
-			if (this.bh2 != null)
+			if (this.pullTo != null)
 			{
-				// Pulled to the point (bh2[1], bh2[2]) within a few ticks.
-				this.bh2[0]++;
-				this.x += (this.bh2[1] - this.x) / 2;
-				this.y += (this.bh2[2] - this.y) / 2;
-				if (this.bh2[0] >= 6)
+				// Pulled to the point (pullTo[1], pullTo[2]) within a few ticks.
+				this.pullTo[0]++;
+				this.x += (this.pullTo[1] - this.x) / 2;
+				this.y += (this.pullTo[2] - this.y) / 2;
+				if (this.pullTo[0] >= 6)
 				{
-					this.x = this.bh2[1];
-					this.y = this.bh2[2];
-					this.bh2 = null;
+					this.x = this.pullTo[1];
+					this.y = this.pullTo[2];
+					this.pullTo = null;
 				}
 			}
-			if (this.attackTicks > 0 && this.bf2 != null && this.bf2.Length > 0 && this.bf2[0] != null)
+			if (this.attackTicks > 0 && this.targetBosses != null && this.targetBosses.Length > 0 && this.targetBosses[0] != null)
 			{
-				this.moveLR = (this.bf2[0].x < this.x) ? -1 : 1;
+				this.moveLR = (this.targetBosses[0].x < this.x) ? -1 : 1;
 			}
 			if (this.thuCuoi != null)
 			{
@@ -767,7 +767,7 @@ namespace player
 					this.thuCuoi.facing = this.moveLR;
 				}
 			}
-			this.aM2 = this.Pose();
+			this.currentPose = this.Pose();
 		}
 
 		/// <summary>
@@ -782,7 +782,7 @@ namespace player
 			int dx = this.myMove.x - this.x;
 			if (Math.Abs(dx) <= this.Speed)
 			{
-				this.bX2 = 0;
+				this.speedX = 0;
 				if (this.state == 1 || this.state == 2)
 				{
 					this.x = this.myMove.x;
@@ -792,7 +792,7 @@ namespace player
 				return;
 			}
 			this.moveLR = (dx < 0) ? -1 : 1;
-			this.bX2 = this.moveLR * this.Speed;
+			this.speedX = this.moveLR * this.Speed;
 			if (this.state == 1)
 			{
 				this.state = 2;
@@ -800,8 +800,8 @@ namespace player
 			// Blocked by a wall on the last tick: jump over it.
 			if (this.state == 2 && this.blocked)
 			{
-				this.bY2 = this.ak ? -10 : -8;
-				this.bZ2 = 0;
+				this.speedY = this.ak ? -10 : -8;
+				this.airJumps = 0;
 				this.state = 3;
 			}
 		}
@@ -820,7 +820,7 @@ namespace player
 				case 11:
 					if (!this.OnGround())
 					{
-						this.bY2 = 0;
+						this.speedY = 0;
 						this.state = 4;
 					}
 					break;
@@ -829,28 +829,28 @@ namespace player
 					this.MoveSideways(true);
 					if (!this.OnGround())
 					{
-						this.bY2 = 0;
+						this.speedY = 0;
 						this.state = 4;
 					}
 					else if (this.myMove == null)
 					{
-						// Walking goes on only while a direction key sets bX2 again.
-						if (this.bX2 == 0)
+						// Walking goes on only while a direction key sets speedX again.
+						if (this.speedX == 0)
 						{
 							this.state = 1;
 						}
-						this.bX2 = 0;
+						this.speedX = 0;
 					}
 					break;
 				case 3:
 					this.MoveSideways(false);
-					this.y += this.bY2;
+					this.y += this.speedY;
 					if (this.y < 0)
 					{
 						this.y = 0;
 					}
-					this.bY2++;
-					if (this.bY2 >= 0)
+					this.speedY++;
+					if (this.speedY >= 0)
 					{
 						this.state = 4;
 					}
@@ -872,15 +872,15 @@ namespace player
 		}
 
 		/// <summary>
-		/// Moves by bX2 within the map. On the ground a ground tile at body height is a wall.
+		/// Moves by speedX within the map. On the ground a ground tile at body height is a wall.
 		/// </summary>
 		private void MoveSideways(bool onGround)
 		{
-			if (this.bX2 == 0)
+			if (this.speedX == 0)
 			{
 				return;
 			}
-			int newX = this.x + this.bX2;
+			int newX = this.x + this.speedX;
 			if (newX < TileMap.TileSize / 2 || newX > TileMap.rWidth - TileMap.TileSize / 2 || (onGround && (TileMap.GetFlagsAtPixel(newX + this.moveLR * (this.ag / 2), this.y - 1) & 2) == 2))
 			{
 				this.blocked = true;
@@ -890,7 +890,7 @@ namespace player
 		}
 
 		/// <summary>
-		/// Falls by bY2 pixels (gravity adds one a tick up to 10) and lands on the first ground
+		/// Falls by speedY pixels (gravity adds one a tick up to 10) and lands on the first ground
 		/// tile top it reaches. State 5 (dying) becomes 14 (lying dead) on landing.
 		/// </summary>
 		private void Fall()
@@ -903,11 +903,11 @@ namespace player
 				this.Land();
 				return;
 			}
-			if (this.bY2 < 10)
+			if (this.speedY < 10)
 			{
-				this.bY2++;
+				this.speedY++;
 			}
-			for (int i = 0; i < this.bY2; i++)
+			for (int i = 0; i < this.speedY; i++)
 			{
 				this.y++;
 				if (this.y >= TileMap.rHeight - 1)
@@ -926,15 +926,15 @@ namespace player
 
 		private void Land()
 		{
-			this.bY2 = 0;
-			this.bZ2 = 0;
+			this.speedY = 0;
+			this.airJumps = 0;
 			if (this.state == 5)
 			{
 				this.state = 14;
 				return;
 			}
-			this.state = (this.bX2 != 0 && this.myMove != null) ? 2 : 1;
-			this.bX2 = 0;
+			this.state = (this.speedX != 0 && this.myMove != null) ? 2 : 1;
+			this.speedX = 0;
 		}
 
 		/// <summary>
@@ -952,7 +952,7 @@ namespace player
 		}
 
 		/// <summary>
-		/// Another player walks toward the last point the server sent (bA2, bB2).
+		/// Another player walks toward the last point the server sent (destX, destY).
 		/// </summary>
 		private void UpdateOther()
 		{
@@ -966,8 +966,8 @@ namespace player
 			{
 				return;
 			}
-			int dx = this.bA2 - this.x;
-			int dy = this.bB2 - this.y;
+			int dx = this.destX - this.x;
+			int dy = this.destY - this.y;
 			if (dx != 0)
 			{
 				this.moveLR = (dx < 0) ? -1 : 1;
@@ -989,7 +989,7 @@ namespace player
 			{
 				this.state = 2;
 			}
-			if (this.x == this.bA2 && this.y == this.bB2)
+			if (this.x == this.destX && this.y == this.destY)
 			{
 				this.walking = false;
 				this.state = 1;
@@ -997,7 +997,7 @@ namespace player
 		}
 
 		/// <summary>
-		/// Row of t2 for the current state: 0-1 standing, 2-5 walking, 6 jumping, 7 falling, 8-10
+		/// Row of poseTable for the current state: 0-1 standing, 2-5 walking, 6 jumping, 7 falling, 8-10
 		/// attacking on the ground, 11 attacking in the air, 12 lying dead.
 		/// </summary>
 		private int Pose()
@@ -1026,7 +1026,7 @@ namespace player
 
 		public virtual void paint(mGraphics g)
 		{
-			if (this.state == 15 || (this.aN2 && this != Char.myCharz))
+			if (this.state == 15 || (this.invisible && this != Char.myCharz))
 			{
 				return;
 			}
@@ -1038,9 +1038,9 @@ namespace player
 			if (this.hurtTicks > 0 && this.hurtTicks % 2 == 0)
 			{
 				g.setColor(16711680);
-				g.drawRect(this.x - this.ag / 2, this.y - this.aG2, this.ag, this.aG2);
+				g.drawRect(this.x - this.ag / 2, this.y - this.bodyHeight, this.ag, this.bodyHeight);
 			}
-			int top = this.y - this.aG2;
+			int top = this.y - this.bodyHeight;
 			if (this != Char.myCharz)
 			{
 				if (this.hp < this.hpmax)
@@ -1064,27 +1064,27 @@ namespace player
 		/// <summary>
 		/// The figure alone, without name, bars or marks: weapon, body, legs, then head wear on
 		/// top. A costume in body slot 11 replaces the body; a body that is not fully loaded is
-		/// drawn as the default body of the gender (c2(cd2)), as in the equipment preview.
+		/// drawn as the default body of the gender (c2(sex)), as in the equipment preview.
 		/// </summary>
 		public void c2(mGraphics g)
 		{
-			int pose = this.aM2;
-			BodyPart body = Char.PartOf((this.itemBodys != null && this.itemBodys[11] != null) ? (int)this.itemBodys[11].info.Extra : this.bo2);
+			int pose = this.currentPose;
+			BodyPart body = Char.PartOf((this.itemBodys != null && this.itemBodys[11] != null) ? (int)this.itemBodys[11].info.Extra : this.bodyPartId);
 			if (body != null && body.Slots != null)
 			{
 				for (int i = 0; i < body.Slots.Length; i++)
 				{
 					if (body.Slots[i] == null || !BigImage.IsReady(body.Slots[i].ImageId))
 					{
-						body = Char.PartOf(this.cd2);
+						body = Char.PartOf(this.sex);
 						break;
 					}
 				}
 			}
-			this.DrawLayer(g, Char.PartOf(this.br2), 3, pose);
+			this.DrawLayer(g, Char.PartOf(this.weaponPartId), 3, pose);
 			this.DrawLayer(g, body, 0, pose);
-			this.DrawLayer(g, Char.PartOf(this.bp2), 1, pose);
-			this.DrawLayer(g, Char.PartOf(this.bq2), 2, pose);
+			this.DrawLayer(g, Char.PartOf(this.legPartId), 1, pose);
+			this.DrawLayer(g, Char.PartOf(this.headPartId), 2, pose);
 		}
 
 		/// <summary>
@@ -1101,12 +1101,12 @@ namespace player
 		}
 
 		/// <summary>
-		/// One layer of t2[pose]: [0] picks the piece of the part, [1] is added to x and [2] is
+		/// One layer of poseTable[pose]: [0] picks the piece of the part, [1] is added to x and [2] is
 		/// taken from y. Facing left mirrors the piece and its offsets.
 		/// </summary>
 		private void DrawLayer(mGraphics g, BodyPart part, int layer, int pose)
 		{
-			int[] frame = Char.t2[pose][layer];
+			int[] frame = Char.poseTable[pose][layer];
 			if (part == null || part.Slots == null || frame[0] >= part.Slots.Length || part.Slots[frame[0]] == null)
 			{
 				return;
@@ -1143,7 +1143,7 @@ namespace player
 			{
 				return;
 			}
-			this.a(g, this.x - 13, this.y - this.aG2 - 4);
+			this.a(g, this.x - 13, this.y - this.bodyHeight - 4);
 		}
 
 		/// <summary>
@@ -1151,15 +1151,15 @@ namespace player
 		/// </summary>
 		public void b2(mGraphics g, int drawX, int drawY)
 		{
-			if (this.am2 == null)
+			if (this.mountItems == null)
 			{
 				return;
 			}
 			for (int i = 0; i < 4; i++)
 			{
-				if (this.am2[i] != null)
+				if (this.mountItems[i] != null)
 				{
-					BigImage.Draw(g, this.am2[i].info.idBigImg, drawX, drawY, 0, 3);
+					BigImage.Draw(g, this.mountItems[i].info.idBigImg, drawX, drawY, 0, 3);
 				}
 			}
 		}
@@ -1169,9 +1169,9 @@ namespace player
 		/// </summary>
 		public void c2(mGraphics g, int drawX, int drawY)
 		{
-			if (this.am2 != null && this.am2[4] != null)
+			if (this.mountItems != null && this.mountItems[4] != null)
 			{
-				BigImage.Draw(g, this.am2[4].info.idBigImg, drawX, drawY, 0, 3);
+				BigImage.Draw(g, this.mountItems[4].info.idBigImg, drawX, drawY, 0, 3);
 			}
 		}
 
@@ -1210,15 +1210,15 @@ namespace player
 
 		public int preY;
 
-		public int bA2;
+		public int destX;
 
-		public int bB2;
+		public int destY;
 
-		public int bX2;
+		public int speedX;
 
-		public int bY2;
+		public int speedY;
 
-		public int bZ2;
+		public int airJumps;
 
 		public int bK2;
 
@@ -1243,25 +1243,25 @@ namespace player
 
 		public MoveAct myMove;
 
-		public short[] bh2;
+		public short[] pullTo;
 
-		public object bJ2;
+		public object attackEffect;
 
 		// Size of the body box.
 		public int ag = 24;
 
-		public int aG2 = 46;
+		public int bodyHeight = 46;
 
-		public int aH2 = 12;
+		public int bodyHalfWidth = 12;
 
-		public int aI2 = 23;
+		public int bodyHalfHeight = 23;
 
 		// Identity and stats.
-		public int cc2;
+		public int playerId;
 
 		public string name = "";
 
-		public int cd2;
+		public int sex;
 
 		public int School;
 
@@ -1277,7 +1277,7 @@ namespace player
 
 		public int mpmax;
 
-		public int G2_Renamed_Field = -1;
+		public int pendingHp = -1;
 
 		public long h;
 
@@ -1293,7 +1293,7 @@ namespace player
 
 		public sbyte hchien;
 
-		public int aU2;
+		public int fightMode;
 
 		public int statusMe;
 
@@ -1381,16 +1381,16 @@ namespace player
 
 		public Item[] itemBodys = new Item[16];
 
-		public Item[] am2;
+		public Item[] mountItems;
 
 		// Body parts: body, weapon, head wear, legs, and two extra part ids.
-		public int bo2;
+		public int bodyPartId;
 
-		public int br2 = -1;
+		public int weaponPartId = -1;
 
-		public int bq2 = -1;
+		public int headPartId = -1;
 
-		public int bp2 = -1;
+		public int legPartId = -1;
 
 		public short bs2;
 
@@ -1398,11 +1398,11 @@ namespace player
 
 		public int bn2;
 
-		public int aM2;
+		public int currentPose;
 
-		public int bu2 = -1;
+		public int questMarkFrame = -1;
 
-		public ItemGroup2 bv2;
+		public ItemGroup2 questMark;
 
 		public Boss thuCuoi;
 
@@ -1413,7 +1413,7 @@ namespace player
 
 		public Skill actSkill;
 
-		public Skill bM2;
+		public Skill lastSkill;
 
 		public bool cb;
 
@@ -1425,9 +1425,9 @@ namespace player
 
 		public ItemRoi actItemRoi;
 
-		public Boss[] bf2;
+		public Boss[] targetBosses;
 
-		public Char[] bg2;
+		public Char[] targetChars;
 
 		public bool bD2;
 
@@ -1448,11 +1448,11 @@ namespace player
 		public bool Y2;
 
 		// Effects and flags.
-		public ElementVector<StatusEffect> ag2 = new ElementVector<StatusEffect>();
+		public ElementVector<StatusEffect> statusEffects = new ElementVector<StatusEffect>();
 
 		public ElementVector<object> be2 = new ElementVector<object>();
 
-		public bool aN2;
+		public bool invisible;
 
 		public bool c_Renamed_Field;
 
@@ -1464,14 +1464,14 @@ namespace player
 
 		public long f;
 
-		public ChatEff bS2;
+		public ChatEff chatBubble;
 
 		// Duel and fight partners (-9999 for none) and the duel result effect.
-		public int bi2 = -9999;
+		public int duelOpponentId = -9999;
 
-		public int bj2 = -9999;
+		public int foeId = -9999;
 
-		public int bk2;
+		public int duelResult;
 
 		// Clan and quests.
 		public string giaToc = "";
@@ -1491,13 +1491,13 @@ namespace player
 
 		public static bool w2;
 
-		public static bool v2_Renamed_Field;
+		public static bool isLoadingMap;
 
-		public static bool l2_Renamed_Field;
+		public static bool isFollowing;
 
 		public static bool m2_Renamed_Field;
 
-		public static int q2_Renamed_Field;
+		public static int followTargetId;
 
 		public static bool isNhanban;
 
@@ -1572,10 +1572,10 @@ namespace player
 		public static bool nhatVPNV;
 
 		/// <summary>
-		/// Pose table: t2[pose][layer] = { piece of the part, x offset, y lift }. Layers: 0 body
-		/// (bo2), 1 legs (bp2), 2 head wear (bq2), 3 weapon (br2). Poses: see Pose().
+		/// Pose table: poseTable[pose][layer] = { piece of the part, x offset, y lift }. Layers: 0 body
+		/// (bodyPartId), 1 legs (legPartId), 2 head wear (headPartId), 3 weapon (weaponPartId). Poses: see Pose().
 		/// </summary>
-		public static int[][][] t2 = new int[][][]
+		public static int[][][] poseTable = new int[][][]
 		{
 			new int[][] { new int[] { 0, 0, 21 }, new int[] { 0, 0, 10 }, new int[] { 0, 0, 33 }, new int[] { 0, 8, 17 } },
 			new int[][] { new int[] { 0, 0, 20 }, new int[] { 0, 0, 10 }, new int[] { 0, 0, 32 }, new int[] { 0, 8, 16 } },

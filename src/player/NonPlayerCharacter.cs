@@ -30,8 +30,8 @@ namespace player
 			for (int i = 0; i < GameScr.npcVector.size(); i++)
 			{
 				NonPlayerCharacter npc = GameScr.npcVector.elementAt(i);
-				npc.bv2 = null;
-				npc.bu2 = -1;
+				npc.questMark = null;
+				npc.questMarkFrame = -1;
 			}
 		}
 
@@ -39,7 +39,7 @@ namespace player
 		{
 			// The icon is chosen only while none is set, so it persists until ResetNpcTargets
 			// runs.
-			if (this.bv2 == null)
+			if (this.questMark == null)
 			{
 				sbyte[] array = new sbyte[]
 				{
@@ -57,13 +57,13 @@ namespace player
 				{
 					if (Char.myChar().mainNV == null)
 					{
-						this.bv2 = GameScr.ItemImages[57];
-						this.bu2 = 0;
+						this.questMark = GameScr.ItemImages[57];
+						this.questMarkFrame = 0;
 					}
 					else if ((int)Char.myChar().mainNV.nvStep + 1 == Char.myChar().mainNV.nvSteps.Length)
 					{
-						this.bv2 = GameScr.ItemImages[62];
-						this.bu2 = 0;
+						this.questMark = GameScr.ItemImages[62];
+						this.questMarkFrame = 0;
 					}
 				}
 				else
@@ -76,13 +76,13 @@ namespace player
 					{
 						if (Char.myChar().mainNV != null && (int)Char.myChar().mainNV.nvStep + 1 == Char.myChar().mainNV.nvSteps.Length)
 						{
-							this.bv2 = GameScr.ItemImages[62];
+							this.questMark = GameScr.ItemImages[62];
 						}
 						else
 						{
-							this.bv2 = GameScr.ItemImages[57];
+							this.questMark = GameScr.ItemImages[57];
 						}
-						this.bu2 = 0;
+						this.questMarkFrame = 0;
 					}
 				}
 			}
@@ -100,7 +100,7 @@ namespace player
 			{
 				return;
 			}
-			if (this.aU2 != 0)
+			if (this.fightMode != 0)
 			{
 				base.paint(g);
 				return;
@@ -113,7 +113,7 @@ namespace player
 				{
 					if (Char.myChar().actNPC != null && Char.myChar().actNPC.Equals(this))
 					{
-						BigImage.Draw(g, 988, this.x, this.y - (int)this.aG2 - 1, 0, 33);
+						BigImage.Draw(g, 988, this.x, this.y - (int)this.bodyHeight - 1, 0, 33);
 					}
 					BigImage.Draw(g, 1060, this.x, this.y, 0, 33);
 					// The byte cast wraps the counter into 0..255, e.g. 300 shows as 44.
@@ -124,7 +124,7 @@ namespace player
 				{
 					if (Char.myChar().actNPC != null && Char.myChar().actNPC.Equals(this))
 					{
-						BigImage.Draw(g, 988, this.x, this.y - (int)this.aG2 - 1, 0, 33);
+						BigImage.Draw(g, 988, this.x, this.y - (int)this.bodyHeight - 1, 0, 33);
 					}
 					BigImage.Draw(g, 1291, this.x, this.y, 0, 33);
 					return;
@@ -133,7 +133,7 @@ namespace player
 				{
 					if (Char.myChar().actNPC != null && Char.myChar().actNPC.Equals(this))
 					{
-						BigImage.Draw(g, 988, this.x, this.y - (int)this.aG2 - 1, 0, 33);
+						BigImage.Draw(g, 988, this.x, this.y - (int)this.bodyHeight - 1, 0, 33);
 					}
 					BigImage.Draw(g, 1224, this.x, this.y, 0, 33);
 					return;
@@ -146,27 +146,27 @@ namespace player
 				// the third lifts y; the other facing subtracts the horizontal offsets.
 				if (this.moveLR == 1)
 				{
-					BigImage.Draw(g, (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].ImageId, this.x + (int)Char.t2[(int)this.aM2][0][1] + (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][0][2] + (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].Dy, 0, 0);
-					BigImage.Draw(g, (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].ImageId, this.x + (int)Char.t2[(int)this.aM2][1][1] + (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][1][2] + (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].Dy, 0, 0);
-					BigImage.Draw(g, (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].ImageId, this.x + (int)Char.t2[(int)this.aM2][2][1] + (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][2][2] + (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].Dy, 0, 0);
+					BigImage.Draw(g, (int)body.Slots[(int)Char.poseTable[(int)this.currentPose][0][0]].ImageId, this.x + (int)Char.poseTable[(int)this.currentPose][0][1] + (int)body.Slots[(int)Char.poseTable[(int)this.currentPose][0][0]].Dx, this.y - (int)Char.poseTable[(int)this.currentPose][0][2] + (int)body.Slots[(int)Char.poseTable[(int)this.currentPose][0][0]].Dy, 0, 0);
+					BigImage.Draw(g, (int)leg.Slots[(int)Char.poseTable[(int)this.currentPose][1][0]].ImageId, this.x + (int)Char.poseTable[(int)this.currentPose][1][1] + (int)leg.Slots[(int)Char.poseTable[(int)this.currentPose][1][0]].Dx, this.y - (int)Char.poseTable[(int)this.currentPose][1][2] + (int)leg.Slots[(int)Char.poseTable[(int)this.currentPose][1][0]].Dy, 0, 0);
+					BigImage.Draw(g, (int)head.Slots[(int)Char.poseTable[(int)this.currentPose][2][0]].ImageId, this.x + (int)Char.poseTable[(int)this.currentPose][2][1] + (int)head.Slots[(int)Char.poseTable[(int)this.currentPose][2][0]].Dx, this.y - (int)Char.poseTable[(int)this.currentPose][2][2] + (int)head.Slots[(int)Char.poseTable[(int)this.currentPose][2][0]].Dy, 0, 0);
 				}
 				else
 				{
-					BigImage.Draw(g, (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].ImageId, this.x - (int)Char.t2[(int)this.aM2][0][1] - (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][0][2] + (int)body.Slots[(int)Char.t2[(int)this.aM2][0][0]].Dy, 2, 24);
-					BigImage.Draw(g, (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].ImageId, this.x - (int)Char.t2[(int)this.aM2][1][1] - (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][1][2] + (int)leg.Slots[(int)Char.t2[(int)this.aM2][1][0]].Dy, 2, 24);
-					BigImage.Draw(g, (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].ImageId, this.x - (int)Char.t2[(int)this.aM2][2][1] - (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].Dx, this.y - (int)Char.t2[(int)this.aM2][2][2] + (int)head.Slots[(int)Char.t2[(int)this.aM2][2][0]].Dy, 2, 24);
+					BigImage.Draw(g, (int)body.Slots[(int)Char.poseTable[(int)this.currentPose][0][0]].ImageId, this.x - (int)Char.poseTable[(int)this.currentPose][0][1] - (int)body.Slots[(int)Char.poseTable[(int)this.currentPose][0][0]].Dx, this.y - (int)Char.poseTable[(int)this.currentPose][0][2] + (int)body.Slots[(int)Char.poseTable[(int)this.currentPose][0][0]].Dy, 2, 24);
+					BigImage.Draw(g, (int)leg.Slots[(int)Char.poseTable[(int)this.currentPose][1][0]].ImageId, this.x - (int)Char.poseTable[(int)this.currentPose][1][1] - (int)leg.Slots[(int)Char.poseTable[(int)this.currentPose][1][0]].Dx, this.y - (int)Char.poseTable[(int)this.currentPose][1][2] + (int)leg.Slots[(int)Char.poseTable[(int)this.currentPose][1][0]].Dy, 2, 24);
+					BigImage.Draw(g, (int)head.Slots[(int)Char.poseTable[(int)this.currentPose][2][0]].ImageId, this.x - (int)Char.poseTable[(int)this.currentPose][2][1] - (int)head.Slots[(int)Char.poseTable[(int)this.currentPose][2][0]].Dx, this.y - (int)Char.poseTable[(int)this.currentPose][2][2] + (int)head.Slots[(int)Char.poseTable[(int)this.currentPose][2][0]].Dy, 2, 24);
 				}
-				if ((int)this.bu2 >= 0 && this.bv2 != null && this.aU2 == 0)
+				if ((int)this.questMarkFrame >= 0 && this.questMark != null && this.fightMode == 0)
 				{
-					BigImage.Draw(g, this.bv2.Items[(int)this.bu2].Tertiary, this.x + this.bv2.Items[(int)this.bu2].Primary, this.y + this.bv2.Items[(int)this.bu2].Secondary, 0, 3);
+					BigImage.Draw(g, this.questMark.Items[(int)this.questMarkFrame].Tertiary, this.x + this.questMark.Items[(int)this.questMarkFrame].Primary, this.y + this.questMark.Items[(int)this.questMarkFrame].Secondary, 0, 3);
 					// The icon frame advances on every other tick and wraps to 0 after the last
 					// frame.
 					if (CCanvas.nRun % 2 == 0)
 					{
-						this.bu2 += 1;
-						if ((int)this.bu2 >= this.bv2.Items.Length)
+						this.questMarkFrame += 1;
+						if ((int)this.questMarkFrame >= this.questMark.Items.Length)
 						{
-							this.bu2 = 0;
+							this.questMarkFrame = 0;
 						}
 					}
 				}
@@ -174,11 +174,11 @@ namespace player
 				// name is drawn.
 				if (Char.myChar().actNPC != null && Char.myChar().actNPC.Equals(this))
 				{
-					mFont.Tahoma7Yellow.drawString(g, this.myInfo.name, this.x, this.y - (int)this.aG2 - (int)mFont.Tahoma7.Height - 7, 2, mFont.Tahoma7Grey);
-					BigImage.Draw(g, 988, this.x, this.y - (int)this.aG2 - 2, 0, 33);
+					mFont.Tahoma7Yellow.drawString(g, this.myInfo.name, this.x, this.y - (int)this.bodyHeight - (int)mFont.Tahoma7.Height - 7, 2, mFont.Tahoma7Grey);
+					BigImage.Draw(g, 988, this.x, this.y - (int)this.bodyHeight - 2, 0, 33);
 					return;
 				}
-				mFont.Tahoma7Yellow.drawString(g, this.myInfo.name, this.x, this.y - (int)this.aG2 - 3 - (int)mFont.Tahoma7.Height, 2, mFont.Tahoma7Grey);
+				mFont.Tahoma7Yellow.drawString(g, this.myInfo.name, this.x, this.y - (int)this.bodyHeight - 3 - (int)mFont.Tahoma7.Height, 2, mFont.Tahoma7Grey);
 			}
 		}
 

@@ -225,7 +225,7 @@ namespace screen
         /// </summary>
         private static void DrawPart(mGraphics g, BodyPart part, int frame, int x, int y)
         {
-            var info = player.Char.t2[0][frame];
+            var info = player.Char.poseTable[0][frame];
             var piece = part.Slots[info[0]];
             BigImage.Draw(g, piece.ImageId, x + info[1] + piece.Dx, y - info[2] + piece.Dy, 0, 0);
         }

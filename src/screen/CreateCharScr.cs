@@ -74,7 +74,7 @@ namespace screen
 
 		private static void DrawPart(mGraphics g, BodyPart part, int frame, int px, int py)
 		{
-			var info = player.Char.t2[0][frame];
+			var info = player.Char.poseTable[0][frame];
 			var piece = part.Slots[info[0]];
 			BigImage.Draw(g, piece.ImageId, px + info[1] + piece.Dx, py - info[2] + piece.Dy, 0, 0);
 		}

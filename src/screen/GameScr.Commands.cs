@@ -871,8 +871,8 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
     /// <summary>
     /// Needs a non-empty BagItems with CursorRow inside it. -1 means no row. When the first entry
-    /// carries this character's cc2, other rows get action 11080; otherwise they get 12009. Rows
-    /// with this character's cc2 never get one.
+    /// carries this character's playerId, other rows get action 11080; otherwise they get 12009. Rows
+    /// with this character's playerId never get one.
     /// </summary>
     private void RefreshMemberCommand()
     {
@@ -883,14 +883,14 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
         }
 
         PartyMember member;
-        if (BagItems.elementAt(0).CharId == Char.myChar().cc2)
+        if (BagItems.elementAt(0).CharId == Char.myChar().playerId)
         {
-            if ((member = BagItems.elementAt(CursorRow)).CharId != Char.myChar().cc2)
+            if ((member = BagItems.elementAt(CursorRow)).CharId != Char.myChar().playerId)
             {
                 center = new Command(CString.bs, 11080, member.Name);
             }
         }
-        else if ((member = BagItems.elementAt(CursorRow)).CharId != Char.myChar().cc2)
+        else if ((member = BagItems.elementAt(CursorRow)).CharId != Char.myChar().playerId)
         {
             center = new Command(CString.bs, 12009, member.Name);
         }
@@ -910,7 +910,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// while chat or a dialog is open, or while any panel is active. On high resolution it is
     /// blocked when ci is the center command.
     /// </summary>
-    private bool IsInteractionBlocked() => !Game3.CCanvas.HasPointerEvents || Char.v2_Renamed_Field || IsAwaitingReply || IsNetworkBusy
+    private bool IsInteractionBlocked() => !Game3.CCanvas.HasPointerEvents || Char.isLoadingMap || IsAwaitingReply || IsNetworkBusy
                          || ChatScreen.GetInstance().IsOpen
                          || ((ci_Renamed_Field == center && Game3.CCanvas.IsHighResolution)
                              || (Game3.CCanvas.ActiveDialog is not null || effect.ChatEff.instance is not null

@@ -960,7 +960,7 @@ namespace screen {
 				GameService.GetInstance().SendByteOp108(select);
 				break;
 			case 1515:
-				SelectItem(41, CurrentPlayer.am2[select]);
+				SelectItem(41, CurrentPlayer.mountItems[select]);
 				break;
 			}
 		}

@@ -434,7 +434,7 @@ namespace screen {
             TabIndex = 0;
             ShowItemInfo = false;
             this.ClearState();
-            if (CurrentPlayer.cc2 == Char.myChar().cc2) {
+            if (CurrentPlayer.playerId == Char.myChar().playerId) {
                 this.doBanThan();
             }
         }
@@ -780,16 +780,16 @@ namespace screen {
                     GameService.GetInstance().SendStringOp79(Char.myChar().actChar.name);
                     return;
                 case 2:
-                    GameService.GetInstance().SendIntOp43(Char.myChar().actChar.cc2);
+                    GameService.GetInstance().SendIntOp43(Char.myChar().actChar.playerId);
                     return;
                 case 3:
-                    GameService.GetInstance().SendIntOp65(Char.myChar().actChar.cc2);
+                    GameService.GetInstance().SendIntOp65(Char.myChar().actChar.playerId);
                     return;
                 case 4:
-                    GameService.GetInstance().SendIntOp68(Char.myChar().actChar.cc2);
+                    GameService.GetInstance().SendIntOp68(Char.myChar().actChar.playerId);
                     return;
                 case 5:
-                    this.UseSkillOnTarget(Char.myChar().actChar.cc2);
+                    this.UseSkillOnTarget(Char.myChar().actChar.playerId);
                     return;
                 case 6:
                     GameService.GetInstance().SendStringOp59(Char.myChar().actChar.name);
@@ -799,15 +799,15 @@ namespace screen {
                     gI().ClearState();
                     return;
                 case 8:
-                    GameService.GetInstance().SendIntOpMinus63(Char.myChar().actChar.cc2);
+                    GameService.GetInstance().SendIntOpMinus63(Char.myChar().actChar.playerId);
                     return;
                 case 9:
-                    GameService.GetInstance().SendIntOpMinus61(Char.myChar().actChar.cc2);
+                    GameService.GetInstance().SendIntOpMinus61(Char.myChar().actChar.playerId);
                     return;
                 case 10:
-                    // Toggles the flag and records the current target's cc2 alongside it.
-                    Char.l2_Renamed_Field = !Char.l2_Renamed_Field;
-                    Char.q2_Renamed_Field = Char.myChar().actChar.cc2;
+                    // Toggles the flag and records the current target's playerId alongside it.
+                    Char.isFollowing = !Char.isFollowing;
+                    Char.followTargetId = Char.myChar().actChar.playerId;
                     return;
                 }
             }
@@ -970,9 +970,9 @@ namespace screen {
             try {
                 Item item = GetItemByTab(3);
                 Item item2 = item;
-                // gtinh 2 fits any character. Any other gtinh must equal cd2. The level check
+                // gtinh 2 fits any character. Any other gtinh must equal sex. The level check
                 // comes only after this test passes.
-                if (item.info.gtinh != 2 && item2.info.gtinh != Char.myChar().cd2) {
+                if (item.info.gtinh != 2 && item2.info.gtinh != Char.myChar().sex) {
                     CCanvas.DialogBox.SetContent(CString.fa, null, new Command(CString.D, 1), null);
                     CCanvas.ActiveDialog = CCanvas.DialogBox;
                 } else if (item2.info.lvRequire > Char.myChar().level) {

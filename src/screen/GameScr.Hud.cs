@@ -259,10 +259,10 @@ namespace screen
                             g.drawRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
                         }
                         BigImage.Draw(g, 647, ContentX + 12, ContentY + i * CellSize + CellSize / 2, 0, 3);
-                        // A positive ActiveCharIndex that equals cc2 marks the row yellow, so
+                        // A positive ActiveCharIndex that equals playerId marks the row yellow, so
                         // index 0 never highlights. Otherwise state 14 is grey and every other
                         // state is green.
-                        if (ActiveCharIndex > 0 && ActiveCharIndex == character.cc2)
+                        if (ActiveCharIndex > 0 && ActiveCharIndex == character.playerId)
                         {
                             mFont.Tahoma7Yellow.drawString(g, character.name + " - " + CString.bz + ": " + character.level, ContentX + 22, ContentY + i * CellSize + CellSize / 2 - 6, 0);
                         }
@@ -311,9 +311,9 @@ namespace screen
                 {
                     int remaining;
                     int slot = 0;
-                    for (; slot < Char.myChar().ag2.size(); slot++)
+                    for (; slot < Char.myChar().statusEffects.size(); slot++)
                     {
-                        StatusEffect status = Char.myChar().ag2.elementAt(slot);
+                        StatusEffect status = Char.myChar().statusEffects.elementAt(slot);
                         // `*` binds tighter than `<<`, so the offset is slot * 26. Example: slot 2
                         // is drawn at ScreenWidth - 65.
                         BigImage.Draw(g, status.Template.IconId, CCanvas.ScreenWidth - 13 - (slot * 13 << 1), y + 14, 0, 33);
@@ -356,7 +356,7 @@ namespace screen
                     // remaining is reused here for the bF/bG countdown, which is drawn only while
                     // it is above zero.
                     remaining = bF_Renamed_Field - (now - bG_Renamed_Field);
-                    if (Char.myChar().ag2.size() > 0)
+                    if (Char.myChar().statusEffects.size() > 0)
                     {
                         // The text lines drop below the icon row only when at least one effect is
                         // shown.
@@ -474,9 +474,9 @@ namespace screen
                     {
                         int now = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
                         int slot = 0;
-                        for (; slot < Char.myChar().ag2.size(); slot++)
+                        for (; slot < Char.myChar().statusEffects.size(); slot++)
                         {
-                            StatusEffect status = Char.myChar().ag2.elementAt(slot);
+                            StatusEffect status = Char.myChar().statusEffects.elementAt(slot);
                             // Same slot * 26 spacing as the right-edge icons, but growing
                             // rightwards from x+13.
                             BigImage.Draw(g, status.Template.IconId, x + 13 + (slot * 13 << 1), y + 27, 0, 33);
@@ -513,7 +513,7 @@ namespace screen
                             slot++;
                         }
                         num = bF_Renamed_Field - (now - bG_Renamed_Field);
-                        if (Char.myChar().ag2.size() > 0)
+                        if (Char.myChar().statusEffects.size() > 0)
                         {
                             y += 27;
                         }
@@ -651,12 +651,12 @@ namespace screen
                     {
                         // In the SignedDirection 3 branch, actChar is checked before actBossTD, so
                         // a selected character hides the boss line here.
-                        if (Char.myChar().actChar.aU2 == 4)
+                        if (Char.myChar().actChar.fightMode == 4)
                         {
                             y += 12;
                             mFont.Tahoma7White.drawString(g, CString.dv, x, y, 0, mFont.Tahoma7Grey);
                         }
-                        else if (Char.myChar().actChar.aU2 == 5)
+                        else if (Char.myChar().actChar.fightMode == 5)
                         {
                             y += 12;
                             mFont.Tahoma7White.drawString(g, CString.dw, x, y, 0, mFont.Tahoma7Grey);

@@ -315,7 +315,7 @@ namespace screen
 								while (i < npcVector.size())
 								{
 									player.NonPlayerCharacter npc = npcVector.elementAt(i);
-									if (npc.m2() && Game3.CCanvas.IsPointerInRect(npc.x - npc.ag / 2, npc.y - npc.aG2, npc.ag, npc.aG2) && Game3.CCanvas.isPointerJustRelease)
+									if (npc.m2() && Game3.CCanvas.IsPointerInRect(npc.x - npc.ag / 2, npc.y - npc.bodyHeight, npc.ag, npc.bodyHeight) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = null;
 										player.Char.myChar().q2();
@@ -331,7 +331,7 @@ namespace screen
 								while (i < charVector.size())
 								{
 									player.Char character = charVector.elementAt(i);
-									if (character.m2() && !character.v2() && Game3.CCanvas.IsPointerInRect(character.x - character.ag / 2, character.y - character.aG2, character.ag, character.aG2) && Game3.CCanvas.isPointerJustRelease)
+									if (character.m2() && !character.v2() && Game3.CCanvas.IsPointerInRect(character.x - character.ag / 2, character.y - character.bodyHeight, character.ag, character.bodyHeight) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = null;
 										player.Char.myChar().q2();
@@ -848,7 +848,7 @@ namespace screen
 				HandleInput();
 				// Tabbed panel. When cG_Renamed_Field is 0, focus is on the tab strip: left/right
 				// switch tabs, and down enters the tab. When CurrentPlayer is not our own
-				// character (cc2 differs), only tabs 3 to 5 are reachable and they wrap among
+				// character (playerId differs), only tabs 3 to 5 are reachable and they wrap among
 				// themselves. Example: left from 3 goes to 5. For our own character, all tabs in
 				// CString.ck wrap.
 				if (aQ_Renamed_Field && TabIndex != -1 && Game3.CCanvas.ActiveDialog == null)
@@ -876,7 +876,7 @@ namespace screen
 							TabIndex--;
 							Scroller.a();
 							SkillPanel.a();
-							if (CurrentPlayer.cc2 != player.Char.myChar().cc2)
+							if (CurrentPlayer.playerId != player.Char.myChar().playerId)
 							{
 								if (TabIndex < 3)
 								{
@@ -899,7 +899,7 @@ namespace screen
 							TabIndex++;
 							Scroller.a();
 							SkillPanel.a();
-							if (CurrentPlayer.cc2 != player.Char.myChar().cc2)
+							if (CurrentPlayer.playerId != player.Char.myChar().playerId)
 							{
 								if (TabIndex > 5)
 								{
@@ -1410,8 +1410,8 @@ namespace screen
 							Game3.CCanvas.ClearKeyHold();
 						}
 					}
-					// When bJ2 is set, none of the movement or hotkey handling below runs.
-					if (player.Char.myChar().bJ2 == null)
+					// When attackEffect is set, none of the movement or hotkey handling below runs.
+					if (player.Char.myChar().attackEffect == null)
 					{
 						if (!player.Char.myChar().maAm)
 						{
@@ -1457,7 +1457,7 @@ namespace screen
 									else if (!player.Char.myChar().bD2 && !player.Char.myChar().bF2)
 									{
 										player.Char.myChar().state = 2;
-										player.Char.myChar().bX2 = -player.Char.myChar().Speed;
+										player.Char.myChar().speedX = -player.Char.myChar().Speed;
 									}
 								}
 								else if (Game3.CCanvas.keyPressed[6])
@@ -1470,7 +1470,7 @@ namespace screen
 									else if (!player.Char.myChar().bD2 && !player.Char.myChar().bF2)
 									{
 										player.Char.myChar().state = 2;
-										player.Char.myChar().bX2 = player.Char.myChar().Speed;
+										player.Char.myChar().speedX = player.Char.myChar().Speed;
 									}
 								}
 							}
@@ -1483,25 +1483,25 @@ namespace screen
 								}
 								else if (Game3.CCanvas.keyPressed[2])
 								{
-									player.Char.myChar().bY2 = (player.Char.myChar().ak ? (-10) : (-8));
+									player.Char.myChar().speedY = (player.Char.myChar().ak ? (-10) : (-8));
 									player.Char.myChar().state = 3;
-									player.Char.myChar().bZ2 = 0;
+									player.Char.myChar().airJumps = 0;
 								}
 								else if (Game3.CCanvas.keyPressed[1])
 								{
 									player.Char.myChar().moveLR = -1;
-									player.Char.myChar().bY2 = (player.Char.myChar().ak ? (-10) : (-8));
-									player.Char.myChar().bX2 = -4;
+									player.Char.myChar().speedY = (player.Char.myChar().ak ? (-10) : (-8));
+									player.Char.myChar().speedX = -4;
 									player.Char.myChar().state = 3;
-									player.Char.myChar().bZ2 = 0;
+									player.Char.myChar().airJumps = 0;
 								}
 								else if (Game3.CCanvas.keyPressed[3])
 								{
 									player.Char.myChar().moveLR = 1;
-									player.Char.myChar().bY2 = (player.Char.myChar().ak ? (-10) : (-8));
-									player.Char.myChar().bX2 = 4;
+									player.Char.myChar().speedY = (player.Char.myChar().ak ? (-10) : (-8));
+									player.Char.myChar().speedX = 4;
 									player.Char.myChar().state = 3;
-									player.Char.myChar().bZ2 = 0;
+									player.Char.myChar().airJumps = 0;
 								}
 								else
 								{
@@ -1513,7 +1513,7 @@ namespace screen
 										}
 										else
 										{
-											player.Char.myChar().bX2 = -player.Char.myChar().Speed;
+											player.Char.myChar().speedX = -player.Char.myChar().Speed;
 										}
 									}
 									else if (Game3.CCanvas.keyPressed[6])
@@ -1524,7 +1524,7 @@ namespace screen
 										}
 										else
 										{
-											player.Char.myChar().bX2 = player.Char.myChar().Speed;
+											player.Char.myChar().speedX = player.Char.myChar().Speed;
 										}
 									}
 								}
@@ -1547,7 +1547,7 @@ namespace screen
 									}
 									else
 									{
-										player.Char.myChar().bX2 = -player.Char.myChar().Speed;
+										player.Char.myChar().speedX = -player.Char.myChar().Speed;
 									}
 								}
 								else if (Game3.CCanvas.keyPressed[6] || Game3.CCanvas.keyPressed[3])
@@ -1558,17 +1558,17 @@ namespace screen
 									}
 									else
 									{
-										player.Char.myChar().bX2 = player.Char.myChar().Speed;
+										player.Char.myChar().speedX = player.Char.myChar().Speed;
 									}
 								}
 								// This is a double jump, and only when ak is set: one extra jump
-								// per airborne phase (bZ2 counts it). It is allowed only after the
+								// per airborne phase (airJumps counts it). It is allowed only after the
 								// upward speed has decayed above -4. The first jump starts at -10
 								// or -8 and the second at -7.
-								if ((Game3.CCanvas.keyPressed[2] || Game3.CCanvas.keyPressed[1] || Game3.CCanvas.keyPressed[3]) && (player.Char.myChar().ak && player.Char.myChar().bZ2 == 0 && player.Char.myChar().bY2 > -4))
+								if ((Game3.CCanvas.keyPressed[2] || Game3.CCanvas.keyPressed[1] || Game3.CCanvas.keyPressed[3]) && (player.Char.myChar().ak && player.Char.myChar().airJumps == 0 && player.Char.myChar().speedY > -4))
 								{
-									player.Char.myChar().bZ2++;
-									player.Char.myChar().bY2 = -7;
+									player.Char.myChar().airJumps++;
+									player.Char.myChar().speedY = -7;
 								}
 							}
 							else if (player.Char.myChar().state == 4)
@@ -1590,7 +1590,7 @@ namespace screen
 									}
 									else
 									{
-										player.Char.myChar().bX2 = -player.Char.myChar().Speed;
+										player.Char.myChar().speedX = -player.Char.myChar().Speed;
 									}
 								}
 								else if (Game3.CCanvas.keyPressed[6])
@@ -1601,7 +1601,7 @@ namespace screen
 									}
 									else
 									{
-										player.Char.myChar().bX2 = player.Char.myChar().Speed;
+										player.Char.myChar().speedX = player.Char.myChar().Speed;
 									}
 								}
 							}
@@ -1616,9 +1616,9 @@ namespace screen
 								{
 									// States 10 and 11 always jump at -10, whatever ak is, and
 									// state 10 walks at a fixed 5 instead of Speed.
-									player.Char.myChar().bY2 = -10;
+									player.Char.myChar().speedY = -10;
 									player.Char.myChar().state = 3;
-									player.Char.myChar().bZ2 = 0;
+									player.Char.myChar().airJumps = 0;
 								}
 								else if (Game3.CCanvas.keyPressed[4])
 								{
@@ -1628,7 +1628,7 @@ namespace screen
 									}
 									else
 									{
-										player.Char.myChar().bX2 = -5;
+										player.Char.myChar().speedX = -5;
 									}
 								}
 								else if (Game3.CCanvas.keyPressed[6])
@@ -1639,7 +1639,7 @@ namespace screen
 									}
 									else
 									{
-										player.Char.myChar().bX2 = 5;
+										player.Char.myChar().speedX = 5;
 									}
 								}
 							}
@@ -1659,7 +1659,7 @@ namespace screen
 									{
 										// State 7 moves 2 px slower than Speed, and its fire press
 										// is swallowed without attacking.
-										player.Char.myChar().bX2 = -player.Char.myChar().Speed + 2;
+										player.Char.myChar().speedX = -player.Char.myChar().Speed + 2;
 									}
 								}
 								else if (Game3.CCanvas.keyPressed[6])
@@ -1670,7 +1670,7 @@ namespace screen
 									}
 									else
 									{
-										player.Char.myChar().bX2 = player.Char.myChar().Speed - 2;
+										player.Char.myChar().speedX = player.Char.myChar().Speed - 2;
 									}
 								}
 							}
@@ -1683,9 +1683,9 @@ namespace screen
 								}
 								if (Game3.CCanvas.keyPressed[2])
 								{
-									player.Char.myChar().bY2 = -10;
+									player.Char.myChar().speedY = -10;
 									player.Char.myChar().state = 3;
-									player.Char.myChar().bZ2 = 0;
+									player.Char.myChar().airJumps = 0;
 								}
 							}
 							// A held down key cycles to the next skill, unless the typed character

@@ -1072,14 +1072,14 @@ namespace screen
 					else
 					{
 						// Own items are requested by idShop. Another player's items are requested
-						// through their cc2.
-						if (screen.GameScr.CurrentPlayer.cc2 == player.Char.myChar().cc2)
+						// through their playerId.
+						if (screen.GameScr.CurrentPlayer.playerId == player.Char.myChar().playerId)
 						{
 							network.GameService.GetInstance().SendByteAndByteOp42(idShop, (int)item.index);
 						}
 						else
 						{
-							network.GameService.GetInstance().SendIntAndByteOp94((int)screen.GameScr.CurrentPlayer.cc2, (int)item.index);
+							network.GameService.GetInstance().SendIntAndByteOp94((int)screen.GameScr.CurrentPlayer.playerId, (int)item.index);
 						}
 					}
 				}

@@ -434,10 +434,10 @@ namespace screen
                             }
                         }
                     }
-                    else if (item.IsSpecialGroup() && Char.myChar().am2[4] != null)
+                    else if (item.IsSpecialGroup() && Char.myChar().mountItems[4] != null)
                     {
                         CenterOffset += 12;
-                        starCount = Char.myChar().am2[4].property + 1;
+                        starCount = Char.myChar().mountItems[4].property + 1;
                         for (star = 0; star < starCount; ++star)
                         {
                             BigImage.Draw(g, 633, GameScr.PanelX + 12 + star * 10, CenterOffset + 5, 0, AnchorFlags.g);
@@ -477,10 +477,10 @@ namespace screen
                         }
                     }
                     // Only gtinh 0 or 1 shows a gender row, since it indexes CString.fw directly.
-                    // It is red when it differs from the player's cd2.
+                    // It is red when it differs from the player's sex.
                     if (item.info.gtinh == 0 || item.info.gtinh == 1)
                     {
-                        if (item.info.gtinh == Char.myChar().cd2)
+                        if (item.info.gtinh == Char.myChar().sex)
                         {
                             mFont.Tahoma7White.drawString(g, CString.fw[(int)item.info.gtinh], GameScr.PanelX + 8, CenterOffset += 12, 0);
                             ++GameScr.LineCount;
@@ -1014,7 +1014,7 @@ namespace screen
                             // Only the player's own character gets the left command on tab 4. High
                             // resolution selects the item directly instead of offering a centre
                             // command.
-                            if (CurrentPlayer.cc2 == Char.myChar().cc2) {
+                            if (CurrentPlayer.playerId == Char.myChar().playerId) {
                                 left = new Command(CString.bs, 11082);
                                 if (CCanvas.IsHighResolution) {
                                     this.SelectItem(5, item);
@@ -1039,10 +1039,10 @@ namespace screen
                 }
                 case 5: {
                     left = null;
-                    // Tab 5 needs a focused, non-empty am2 slot. The left command is only for the
+                    // Tab 5 needs a focused, non-empty mountItems slot. The left command is only for the
                     // own character, and the centre label is empty on high resolution.
-                    if (cG_Renamed_Field == 1 && select >= 0 && CurrentPlayer.am2[select] != null) {
-                        if (Char.myChar().cc2 == CurrentPlayer.cc2) {
+                    if (cG_Renamed_Field == 1 && select >= 0 && CurrentPlayer.mountItems[select] != null) {
+                        if (Char.myChar().playerId == CurrentPlayer.playerId) {
                             left = new Command(CString.ag, 1516);
                         }
                         center = new Command(((CCanvas.IsHighResolution) ? "" : CString.T), 1515);
@@ -1053,7 +1053,7 @@ namespace screen
             }
             // CurrentPlayer must be set. The own character gets command 11086 on the right; anyone
             // else gets ReturnCommand.
-            if (CurrentPlayer.cc2 == Char.myChar().cc2) {
+            if (CurrentPlayer.playerId == Char.myChar().playerId) {
                 right = new Command(CString.bI, 11086);
                 return;
             }

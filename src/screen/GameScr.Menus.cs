@@ -729,7 +729,7 @@ namespace screen
 			// If v2() is true the target is left unchanged, but the state is cleared either way.
 			if (!@char.v2())
 			{
-				this.ActiveCharIndex = @char.cc2;
+				this.ActiveCharIndex = @char.playerId;
 				Char.myChar().actBossTD = null;
 				Char.myChar().q2();
 				Char.myChar().actItemRoi = null;

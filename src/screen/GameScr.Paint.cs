@@ -20,7 +20,7 @@ namespace screen {
         public override void paint(mGraphics g) {
         // In this state only the black screen, the text and CCanvas.a are drawn, and the rest of
         // the frame is skipped.
-        if (Char.v2_Renamed_Field){
+        if (Char.isLoadingMap){
 			g.setColor(0);
 			g.fillRect(0, 0, CCanvas.ScreenWidth, CCanvas.ScreenHeight);
 			mFont.Tahoma7BYellow.drawString(g, CString.bH, CCanvas.HalfWidth, CCanvas.HalfHeight + 20, 2);

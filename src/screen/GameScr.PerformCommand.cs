@@ -306,14 +306,14 @@ namespace screen
 		}
 
 		/// <summary>
-		/// Scans in order and returns the first char whose cc2 matches, or null if none does.
+		/// Scans in order and returns the first char whose playerId matches, or null if none does.
 		/// </summary>
 		public static player.Char GetCharById(int var0)
 		{
 			for (int ab = 0; ab < GameScr.charVector.size(); ab++)
 			{
 				player.Char ac;
-				if ((ac = GameScr.charVector.elementAt(ab)).cc2 == var0)
+				if ((ac = GameScr.charVector.elementAt(ab)).playerId == var0)
 				{
 					return ac;
 				}

@@ -479,7 +479,7 @@ namespace screen
 						// through 3 to ck.Length - 1. With ck.Length 6 that gives 3, 4 and 5, and
 						// moving below 3 wraps to the last tab. The local character cycles through
 						// every tab.
-						if (CurrentPlayer.cc2 != player.Char.myChar().cc2)
+						if (CurrentPlayer.playerId != player.Char.myChar().playerId)
 						{
 							if (TabIndex < 3)
 							{
@@ -697,10 +697,10 @@ namespace screen
 									UpdateSoftKeys();
 									if (!Game3.CCanvas.IsSmallScreen)
 									{
-										// The command runs only when that slot of am2 holds
+										// The command runs only when that slot of mountItems holds
 										// something. An empty slot clears ShowItemInfo
 										// instead.
-										if (CurrentPlayer.am2[select] != null)
+										if (CurrentPlayer.mountItems[select] != null)
 										{
 											this.b(center.ActionId, center.Data);
 										}

@@ -419,15 +419,15 @@ namespace screen
                         }
                     }
                 }
-                // The pose index (bZ2 % 15) < 5 ? 0 : 1 keeps pose 0 for 5 of every 15 ticks and
-                // pose 1 for the other 10; for example bZ2 = 17 gives 2, so pose 0. In
-                // t2[pose][layer], [0] picks the frame, [1] is added to x and [2] is subtracted
+                // The pose index (airJumps % 15) < 5 ? 0 : 1 keeps pose 0 for 5 of every 15 ticks and
+                // pose 1 for the other 10; for example airJumps = 17 gives 2, so pose 0. In
+                // poseTable[pose][layer], [0] picks the frame, [1] is added to x and [2] is subtracted
                 // from y.
                 int offsetY = CCanvas.IsHighResolution ? -25 : 0x10;
-                BodyPart mainPart = BodyParts[CurrentPlayer.bo2];
-                BodyPart secondPart = BodyParts[CurrentPlayer.bp2];
-                BodyPart thirdPart = BodyParts[CurrentPlayer.bq2];
-                BodyPart fourthPart = BodyParts[CurrentPlayer.br2];
+                BodyPart mainPart = BodyParts[CurrentPlayer.bodyPartId];
+                BodyPart secondPart = BodyParts[CurrentPlayer.legPartId];
+                BodyPart thirdPart = BodyParts[CurrentPlayer.headPartId];
+                BodyPart fourthPart = BodyParts[CurrentPlayer.weaponPartId];
                 // An item in body slot 11 replaces the main part with the part named by its
                 // info.h.
                 if ((CurrentPlayer.itemBodys != null) && (CurrentPlayer.itemBodys[11] != null))
@@ -436,21 +436,21 @@ namespace screen
                 }
                 // The main part is used only if it has at least 8 frames, none of them null, and
                 // every frame image is ready. Otherwise it falls back to Char.c2 of the own
-                // character's cd2, so the preview never draws a missing frame.
+                // character's sex, so the preview never draws a missing frame.
                 if ((mainPart.Slots != null) && (mainPart.Slots.Length >= 8))
                 {
                     for (int k = 0; k < mainPart.Slots.Length; k++)
                     {
                         if ((mainPart.Slots[k] == null) || !BigImage.IsReady(mainPart.Slots[k].ImageId))
                         {
-                            mainPart = Char.c2(Char.myChar().cd2);
+                            mainPart = Char.c2(Char.myChar().sex);
                             break;
                         }
                     }
                 }
                 else
                 {
-                    mainPart = Char.c2(Char.myChar().cd2);
+                    mainPart = Char.c2(Char.myChar().sex);
                 }
                 int[] colors = CurrentPlayer.n2();
                 if (colors != null)
@@ -461,31 +461,31 @@ namespace screen
                         // colors is indexed by bn2, so it needs at least bn2 + 1 entries. Its x
                         // shift depends on bn2: 0 gives -2, 1 gives -9, 2 gives -12, and any other
                         // value gives -9.
-                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx) - 2, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
+                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dx) - 2, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
                     }
                     else if (Char.myChar().bn2 == 1)
                     {
-                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx) - 9, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
+                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dx) - 9, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
                     }
                     else if (Char.myChar().bn2 == 2)
                     {
-                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx) - 12, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
+                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dx) - 12, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
             }
             else
             {
-                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx) - 9, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
+                        BigImage.Draw(g, colors[Char.myChar().bn2], ((ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dx) - 9, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dy + 0x10, 0, 0);
                     }
                 }
                 // The preview is painted back to front: the colour overlay, then b2 at +18, then
                 // the fourth, main, second and third parts, then b2 at +5 and c2 at +22.
                 // Reordering these calls changes which layer covers which.
-                CurrentPlayer.b2(g, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dx + 0x12, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dy + 5);
-                BigImage.Draw(g, fourthPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][0]].ImageId, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][1]) + fourthPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][0]].Dx, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][2] + fourthPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][3][0]].Dy, 0, 0);
-                BigImage.Draw(g, mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].ImageId, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dx, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][0][0]].Dy, 0, 0);
-                BigImage.Draw(g, secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].ImageId, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][1]) + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dx, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dy, 0, 0);
-                BigImage.Draw(g, thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].ImageId, (ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dx, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][2] + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dy, 0, 0);
-                CurrentPlayer.b2(g, ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dx) + 5, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dy + 5);
-                CurrentPlayer.c2(g, ((ButtonBaseX + Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][2][0]].Dx) + 0x16, (HalfScreenHeight + offsetY) - Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.t2[(CurrentPlayer.bZ2 % 15) < 5 ? 0 : 1][1][0]].Dy + 5);
+                CurrentPlayer.b2(g, (ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][0]].Dx + 0x12, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][0]].Dy + 5);
+                BigImage.Draw(g, fourthPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][3][0]].ImageId, (ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][3][1]) + fourthPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][3][0]].Dx, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][3][2] + fourthPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][3][0]].Dy, 0, 0);
+                BigImage.Draw(g, mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].ImageId, (ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][1]) + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dx, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][2] + mainPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][0][0]].Dy, 0, 0);
+                BigImage.Draw(g, secondPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][0]].ImageId, (ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][1]) + secondPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][0]].Dx, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][0]].Dy, 0, 0);
+                BigImage.Draw(g, thirdPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][0]].ImageId, (ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][0]].Dx, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][2] + thirdPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][0]].Dy, 0, 0);
+                CurrentPlayer.b2(g, ((ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][0]].Dx) + 5, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][0]].Dy + 5);
+                CurrentPlayer.c2(g, ((ButtonBaseX + Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][1]) + thirdPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][2][0]].Dx) + 0x16, (HalfScreenHeight + offsetY) - Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][2] + secondPart.Slots[Char.poseTable[(CurrentPlayer.airJumps % 15) < 5 ? 0 : 1][1][0]].Dy + 5);
             }
         }
 
@@ -504,27 +504,27 @@ namespace screen
                 g.drawRect(PopupX + 3, PopupY + 0x20, 0xa8, PopupHeight - 0x25);
                 g.setColor(UiPainter.PanelColor);
                 g.fillRect(PopupX + 4, PopupY + 0x22, 0xa6, PopupHeight - 0x27);
-                if (CurrentPlayer.am2[4] != null)
+                if (CurrentPlayer.mountItems[4] != null)
                 {
-                    mFont.Tahoma7BWhite.drawString(g, CurrentPlayer.am2[4].info.name, PopupX + 90, ContentY + 2, 2);
+                    mFont.Tahoma7BWhite.drawString(g, CurrentPlayer.mountItems[4].info.name, PopupX + 90, ContentY + 2, 2);
                     // property + 1 icons, 12 px apart, are centered on PopupX + 90. For example,
                     // property 2 gives 3 icons at PopupX + 72, 84 and 96.
-                    for (int i = 0; i < (CurrentPlayer.am2[4].property + 1); i++)
+                    for (int i = 0; i < (CurrentPlayer.mountItems[4].property + 1); i++)
                     {
-                        BigImage.Draw(g, 0x274, (PopupX + 90) + (i * 12) - (((CurrentPlayer.am2[4].property + 1) * 12) / 2), ContentY + 20, 0, 3);
+                        BigImage.Draw(g, 0x274, (PopupX + 90) + (i * 12) - (((CurrentPlayer.mountItems[4].property + 1) * 12) / 2), ContentY + 20, 0, 3);
                     }
                 }
                 else
                 {
                     mFont.Tahoma7BWhite.drawString(g, CString.ib, PopupX + 90, ContentY + 2, 2);
                 }
-                // The loop stops one short of am2.Length, so the last entry never gets a cell
+                // The loop stops one short of mountItems.Length, so the last entry never gets a cell
                 // here.
-                for (int j = 0; j < (CurrentPlayer.am2.Length -1); j++)
+                for (int j = 0; j < (CurrentPlayer.mountItems.Length -1); j++)
                 {
-                    if (CurrentPlayer.am2[j] != null)
+                    if (CurrentPlayer.mountItems[j] != null)
                     {
-                        this.DrawItemSlot(g, CurrentPlayer.am2[j], buttonXs[j], buttonYs[j]);
+                        this.DrawItemSlot(g, CurrentPlayer.mountItems[j], buttonXs[j], buttonYs[j]);
                     }
                     else
                     {
@@ -616,13 +616,13 @@ namespace screen
                 int firstBar = 0;
                 int secondBar = 0;
                 int level = 0;
-                if (CurrentPlayer.am2[4] != null)
+                if (CurrentPlayer.mountItems[4] != null)
                 {
                     if (CurrentPlayer.l2())
                     {
-                        if (CurrentPlayer.am2[4].info.index == 0x1e5)
+                        if (CurrentPlayer.mountItems[4].info.index == 0x1e5)
                         {
-                            if (CurrentPlayer.am2[4].property < 2)
+                            if (CurrentPlayer.mountItems[4].property < 2)
                             {
                                 BigImage.Draw(g, 0x708, x + 0x2d, y + 0x23, 0, 3);
                             }
@@ -631,9 +631,9 @@ namespace screen
                                 BigImage.Draw(g, 0x80f, x + 0x2d, y + 0x23, 0, 3);
                             }
                         }
-                        else if (CurrentPlayer.am2[4].info.index == 0x20c)
+                        else if (CurrentPlayer.mountItems[4].info.index == 0x20c)
                         {
-                            if (CurrentPlayer.am2[4].property < 2)
+                            if (CurrentPlayer.mountItems[4].property < 2)
                             {
                                 BigImage.Draw(g, 0x813, x + 0x2d, y + 0x23, 0, 3);
                             }
@@ -645,9 +645,9 @@ namespace screen
                     }
                     else if (CurrentPlayer.p())
                     {
-                        if (CurrentPlayer.am2[4].info.index == 0x1bb)
+                        if (CurrentPlayer.mountItems[4].info.index == 0x1bb)
                         {
-                            if (CurrentPlayer.am2[4].property < 2)
+                            if (CurrentPlayer.mountItems[4].property < 2)
                             {
                                 // The two images alternate, with the first shown on 4 of every 20
                                 // frames.
@@ -669,7 +669,7 @@ namespace screen
                                 BigImage.Draw(g, 0x821, x + 0x2d, y + 0x23, 0, 3);
                             }
                         }
-                        else if (CurrentPlayer.am2[4].info.index == 0x20b)
+                        else if (CurrentPlayer.mountItems[4].info.index == 0x20b)
                         {
                             if ((CCanvas.nRun % 20) > 15)
                             {
@@ -681,11 +681,11 @@ namespace screen
                             }
                         }
                     }
-                    if (CurrentPlayer.am2[4].Options != null)
+                    if (CurrentPlayer.mountItems[4].Options != null)
                     {
-                        for (int k = 0; k < CurrentPlayer.am2[4].Options.size(); k++)
+                        for (int k = 0; k < CurrentPlayer.mountItems[4].Options.size(); k++)
                         {
-                            HitLabel hit = (HitLabel)CurrentPlayer.am2[4].Options.elementAt(k);
+                            HitLabel hit = (HitLabel)CurrentPlayer.mountItems[4].Options.elementAt(k);
                             // If several entries carry the same index, the last one wins. Both
                             // values stay 0 when b2 is null or holds neither index.
                             if (hit.Value.index == 0x41)
@@ -705,7 +705,7 @@ namespace screen
                     secondBar = (secondValue * 0x55) / 0x3e8;
                     // The level is shown 1-based; with no mount in slot 4 it shows 0 and both bars
                     // stay empty.
-                    level = CurrentPlayer.am2[4].level + 1;
+                    level = CurrentPlayer.mountItems[4].level + 1;
                 }
                 x = ContentX + 5;
                 y = ContentY + 0x70;

@@ -49,9 +49,9 @@ namespace screen
             // ms, then 1,500 s. The result is cast to int to match the int arithmetic below.
             int now = (int)((System.DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
             int i;
-            for (i = 0; i < player.Char.myChar().ag2.size(); i++)
+            for (i = 0; i < player.Char.myChar().statusEffects.size(); i++)
             {
-                model.StatusEffect effect = (model.StatusEffect)player.Char.myChar().ag2.elementAt(i);
+                model.StatusEffect effect = (model.StatusEffect)player.Char.myChar().statusEffects.elementAt(i);
                 // The arithmetic treats Amount as a start time on the same seconds scale as now,
                 // so Seconds - (now - Amount) is the time left. Example: Seconds 30 with Amount 25
                 // s ago leaves 5, which is at least 2, so the warning is skipped. With 1 s left
@@ -81,9 +81,9 @@ namespace screen
 
         private static bool IsBossSkillReady()
         {
-            // The boss index and aU2 must pair exactly: 142 with 4, or 143 with 5. Any other
+            // The boss index and fightMode must pair exactly: 142 with 4, or 143 with 5. Any other
             // combination is false, and so is having no boss selected.
-            return player.Char.myChar().actBossTD != null && ((player.Char.myChar().actBossTD.Info.index == 142 && player.Char.myChar().aU2 == 4) || (player.Char.myChar().actBossTD.Info.index == 143 && player.Char.myChar().aU2 == 5));
+            return player.Char.myChar().actBossTD != null && ((player.Char.myChar().actBossTD.Info.index == 142 && player.Char.myChar().fightMode == 4) || (player.Char.myChar().actBossTD.Info.index == 143 && player.Char.myChar().fightMode == 5));
         }
 
         private void RunAutoAttack(bool isNewSkill)
@@ -92,10 +92,10 @@ namespace screen
             {
                 bool canAttack = false;
                 // Auto-attack is blocked outright during a notice countdown, while bE2, w2 or bF2
-                // is set, or for boss ids 97/98 when aU2 is 4 and ids 96/99 when aU2 is 5. This
+                // is set, or for boss ids 97/98 when fightMode is 4 and ids 96/99 when fightMode is 5. This
                 // test uses the boss id. IsBossSkillReady tests Info.index, so the two number sets
                 // are separate.
-                if (!screen.Notice.IsCountingDown && !player.Char.myChar().bE2 && !player.Char.w2 && !player.Char.myChar().bF2 && !(player.Char.myChar().actBossTD != null && ((player.Char.myChar().actBossTD.id == 97 && player.Char.myChar().aU2 == 4) || (player.Char.myChar().actBossTD.id == 98 && player.Char.myChar().aU2 == 4) || (player.Char.myChar().actBossTD.id == 96 && player.Char.myChar().aU2 == 5) || (player.Char.myChar().actBossTD.id == 99 && player.Char.myChar().aU2 == 5))))
+                if (!screen.Notice.IsCountingDown && !player.Char.myChar().bE2 && !player.Char.w2 && !player.Char.myChar().bF2 && !(player.Char.myChar().actBossTD != null && ((player.Char.myChar().actBossTD.id == 97 && player.Char.myChar().fightMode == 4) || (player.Char.myChar().actBossTD.id == 98 && player.Char.myChar().fightMode == 4) || (player.Char.myChar().actBossTD.id == 96 && player.Char.myChar().fightMode == 5) || (player.Char.myChar().actBossTD.id == 99 && player.Char.myChar().fightMode == 5))))
                 {
                     // A skill with useType 2 and no NPC selected only asks CanUseSkill. No walking
                     // or facing is done, and whichever target is selected is ignored here.
@@ -103,7 +103,7 @@ namespace screen
                     {
                         canAttack = CanUseSkill();
                     }
-                    else if (player.Char.myChar().bJ2 == null && (player.Char.myChar().actChar == null || !player.Char.myChar().actChar.v2()) && (player.Char.myChar().actBossTD != null || player.Char.myChar().actNPC != null || player.Char.myChar().actChar != null || player.Char.myChar().actItemRoi != null))
+                    else if (player.Char.myChar().attackEffect == null && (player.Char.myChar().actChar == null || !player.Char.myChar().actChar.v2()) && (player.Char.myChar().actBossTD != null || player.Char.myChar().actNPC != null || player.Char.myChar().actChar != null || player.Char.myChar().actItemRoi != null))
                     {
                         if (player.Char.myChar().actBossTD != null)
                         {
@@ -125,7 +125,7 @@ namespace screen
                                     }
                                     int dx = System.Math.Abs((int)player.Char.myChar().x - player.Char.myChar().actBossTD.x);
                                     int dy = System.Math.Abs((int)player.Char.myChar().y - player.Char.myChar().actBossTD.y);
-                                    player.Char.myChar().bX2 = 0;
+                                    player.Char.myChar().speedX = 0;
                                     // With NoiCong set, the player walks straight to the boss x
                                     // when out of range. There is no vertical-position test and no
                                     // facing offset.
@@ -153,7 +153,7 @@ namespace screen
                                         {
                                             CCanvas.ClearKeyPressed();
                                             CCanvas.ClearKeyHold();
-                                            player.Char.myChar().bX2 = 0;
+                                            player.Char.myChar().speedX = 0;
                                             canAttack = true;
                                         }
                                         else
@@ -172,7 +172,7 @@ namespace screen
                                             {
                                                 CCanvas.ClearKeyPressed();
                                                 CCanvas.ClearKeyHold();
-                                                player.Char.myChar().bX2 = 0;
+                                                player.Char.myChar().speedX = 0;
                                                 canAttack = true;
                                             }
                                         }
@@ -248,8 +248,8 @@ namespace screen
                                 if (!player.Char.myChar().b2(player.Char.myChar().actChar))
                                 {
                                     // The menu needs the target within 60 px horizontally and 40
-                                    // px vertically, and a cc2 of 0 or more.
-                                    if (dx < 60 && dy < 40 && player.Char.myChar().actChar.cc2 >= 0)
+                                    // px vertically, and a playerId of 0 or more.
+                                    if (dx < 60 && dy < 40 && player.Char.myChar().actChar.playerId >= 0)
                                     {
                                         CCanvas.ClearKeyPressed();
                                         // The menu opens for targets in state 14 or 5, or whenever
@@ -284,10 +284,10 @@ namespace screen
                                                 commands.addElement(new Command(CString.fV[7], 12004, (object)player.Char.myChar().actChar.name));
                                                 // Only clazzId 6 gets this toggle entry. Its label
                                                 // shows CString.M or CString.N depending on
-                                                // Char.l2_Renamed_Field.
+                                                // Char.isFollowing.
                                                 if (player.Char.myChar().mInfo.clazzId == 6)
                                                 {
-                                                    commands.addElement(new Command(CString.fV[11] + ": " + (!player.Char.l2_Renamed_Field ? CString.M : CString.N), 1103991));
+                                                    commands.addElement(new Command(CString.fV[11] + ": " + (!player.Char.isFollowing ? CString.M : CString.N), 1103991));
                                                 }
                                                 // Targets in state 14 or 5 lose the three fV[0..2]
                                                 // entries. They instead get fV[5], but only if the
@@ -334,7 +334,7 @@ namespace screen
                                         {
                                             player.Char.myChar().moveLR = -1;
                                         }
-                                        player.Char.myChar().bX2 = 0;
+                                        player.Char.myChar().speedX = 0;
                                         if (player.Char.myChar().NoiCong)
                                         {
                                             if (dx > player.Char.myChar().actSkill.RangeX || dy > player.Char.myChar().actSkill.RangeY)
@@ -356,7 +356,7 @@ namespace screen
                                             {
                                                 CCanvas.ClearKeyPressed();
                                                 CCanvas.ClearKeyHold();
-                                                player.Char.myChar().bX2 = 0;
+                                                player.Char.myChar().speedX = 0;
                                                 canAttack = true;
                                             }
                                             else
@@ -375,7 +375,7 @@ namespace screen
                                                 {
                                                     CCanvas.ClearKeyPressed();
                                                     CCanvas.ClearKeyHold();
-                                                    player.Char.myChar().bX2 = 0;
+                                                    player.Char.myChar().speedX = 0;
                                                     canAttack = true;
                                                 }
                                             }
@@ -422,7 +422,7 @@ namespace screen
                 }
                 if (canAttack)
                 {
-                    // Even when a skill is in range, boss index 142 with aU2 4, or 143 with aU2 5,
+                    // Even when a skill is in range, boss index 142 with fightMode 4, or 143 with fightMode 5,
                     // shows a single-command menu instead of attacking, and returns early.
                     if (GameScr.IsBossSkillReady())
                     {
@@ -467,11 +467,11 @@ namespace screen
                     }
                 }
             }
-            // This runs even when state 14 skipped everything above. Unless the skill is new, bM2
+            // This runs even when state 14 skipped everything above. Unless the skill is new, lastSkill
             // keeps a copy of the active skill.
             if (!isNewSkill)
             {
-                player.Char.myChar().bM2 = player.Char.myChar().actSkill;
+                player.Char.myChar().lastSkill = player.Char.myChar().actSkill;
             }
         }
 
@@ -544,7 +544,7 @@ namespace screen
                     }
                     if (player.Char.myChar().actChar.state == 14 || player.Char.myChar().actChar.state == 5)
                     {
-                        network.GameService.GetInstance().SendIntOpMinus79(player.Char.myChar().actChar.cc2);
+                        network.GameService.GetInstance().SendIntOpMinus79(player.Char.myChar().actChar.playerId);
                         // Bit 2 of the tile flags under the player's pixel picks the second
                         // argument, 0 or 1, for the ChatBoxes[49] skill.
                         if ((TileMap.GetFlagsAtPixel((int)player.Char.myChar().x, (int)player.Char.myChar().y) & 2) == 2)
@@ -937,12 +937,12 @@ namespace screen
 
         private static void ResetMoveState(int direct)
         {
-            // The starting bY2 is -10 when ak is set and -8 otherwise. bZ2 is reset to 0 and the
+            // The starting speedY is -10 when ak is set and -8 otherwise. airJumps is reset to 0 and the
             // state becomes 3.
-            player.Char.myChar().bY2 = ((!player.Char.myChar().ak) ? -8 : -10);
-            player.Char.myChar().bX2 = direct;
+            player.Char.myChar().speedY = ((!player.Char.myChar().ak) ? -8 : -10);
+            player.Char.myChar().speedX = direct;
             player.Char.myChar().state = 3;
-            player.Char.myChar().bZ2 = 0;
+            player.Char.myChar().airJumps = 0;
         }
     }
 }

@@ -26,7 +26,7 @@ namespace screen
             }
             else if (CameraX != SkillTargetX || CameraY != SkillTargetY)
             {
-                // When bi2 is set, the horizontal gain is halved, so the camera follows sideways
+                // When duelOpponentId is set, the horizontal gain is halved, so the camera follows sideways
                 // more slowly than vertically.
                 if (!bi2)
                 {
@@ -332,7 +332,7 @@ namespace screen
                 g.b2 = obj.x;
                 g.c2 = obj.y - obj.h_Renamed_Field / 2;
                 g.d2 = charVector.elementAt(0).x;
-                g.e2 = charVector.elementAt(0).y - player.Char.myChar().aI2;
+                g.e2 = charVector.elementAt(0).y - player.Char.myChar().bodyHalfHeight;
 
             }
             if (TileMap.width * TileMap.MiniScale >= TileMap.MiniMapWidth || TileMap.height * TileMap.MiniScale >= TileMap.MiniMapHeight)
@@ -433,7 +433,7 @@ namespace screen
             ScrollBanner.Update();
             // myChar was already updated above, so CurrentPlayer is updated only when it is a
             // different char.
-            if (CurrentPlayer != null && CurrentPlayer.cc2 != player.Char.myChar().cc2)
+            if (CurrentPlayer != null && CurrentPlayer.playerId != player.Char.myChar().playerId)
             {
                 CurrentPlayer.update();
             }

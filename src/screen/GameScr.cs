@@ -584,8 +584,8 @@ namespace screen
             SetPopupBounds(175, 200);
             UpdateSoftKeys();
             // Op93 is sent only on tab 3, and only when CurrentPlayer shares the local player's
-            // cc2.
-            if (TabIndex == 3 && CurrentPlayer.cc2 == Char.myChar().cc2)
+            // playerId.
+            if (TabIndex == 3 && CurrentPlayer.playerId == Char.myChar().playerId)
             {
                 GameService.GetInstance().SendStringAndByteOp93(CurrentPlayer.name, 0);
             }
@@ -797,7 +797,7 @@ namespace screen
 
         /// <summary>
         /// This runs only under cR. It always resets the cursor to row 0. An empty list gets
-        /// command 11047, and otherwise the first entry's a2, compared against the local cc2, picks
+        /// command 11047, and otherwise the first entry's a2, compared against the local playerId, picks
         /// between the two left commands.
         /// </summary>
         public void RefreshTradeCommands()
@@ -817,7 +817,7 @@ namespace screen
             }
 
             PartyMember leader;
-            if ((leader = BagItems.firstElement()).CharId == Char.myChar().cc2)
+            if ((leader = BagItems.firstElement()).CharId == Char.myChar().playerId)
             {
                 left = new Command(CString.gc, 11070, leader);
             }

@@ -102,7 +102,7 @@ namespace PeltaRa.Tests
 			{
 				c.moveLR = 1;
 				c.state = 2;
-				c.bX2 = c.Speed;
+				c.speedX = c.Speed;
 			}
 			c.update();
 		}
@@ -130,8 +130,8 @@ namespace PeltaRa.Tests
 			OnTestMap(100, 120, (c, sent) =>
 			{
 				// the jump key: ResetMoveState(0)
-				c.bY2 = -8;
-				c.bX2 = 0;
+				c.speedY = -8;
+				c.speedX = 0;
 				c.state = 3;
 				int top = c.y;
 				for (int i = 0; i < 40 && c.state != 1; i++)
@@ -143,8 +143,8 @@ namespace PeltaRa.Tests
 
 				// a jump forward from beside the block lands on its top
 				c.x = 140;
-				c.bY2 = -8;
-				c.bX2 = 4;
+				c.speedY = -8;
+				c.speedX = 4;
 				c.state = 3;
 				for (int i = 0; i < 40 && c.state != 1; i++) c.update();
 				Assert.Equal(new[] { 192, 96, 1 }, new[] { c.x, c.y, c.state });
@@ -197,14 +197,14 @@ namespace PeltaRa.Tests
 					c.actBossTD = mob;
 
 					attack.Invoke(GameScr.gI(), new object[] { false });
-					Assert.Null(c.bJ2);
+					Assert.Null(c.attackEffect);
 					Assert.DoesNotContain(sent.ToArray(), m => m.command == 60);
 					Assert.Equal(132, c.myMove.x);
 					for (int i = 0; i < 40 && c.myMove != null; i++) c.update();
 					Assert.Equal(new[] { 132, 120, 1 }, new[] { c.x, c.y, c.state });
 
 					attack.Invoke(GameScr.gI(), new object[] { false });
-					Assert.Same(effect, c.bJ2);
+					Assert.Same(effect, c.attackEffect);
 					Assert.Null(c.myMove);
 					Assert.Equal(-1, c.moveLR);
 					Message hit = Array.Find(sent.ToArray(), m => m.command == 60);

@@ -76,7 +76,7 @@ namespace PeltaRa.Tests
 		{
 			return Harness.Run(() =>
 			{
-				var b = Npc(tpl).bS2;
+				var b = Npc(tpl).chatBubble;
 				return b == null ? "" : string.Join(" ", (string[]) typeof(effect.ChatEff).GetField("lines", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b));
 			});
 		}

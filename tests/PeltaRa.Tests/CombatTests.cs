@@ -136,7 +136,7 @@ namespace PeltaRa.Tests
 			return name;
 		}
 
-		static int MyId { get { return Harness.Run(() => Me.cc2); } }
+		static int MyId { get { return Harness.Run(() => Me.playerId); } }
 
 		/// <summary>Taps a world object where it is drawn (feet at y, body above).</summary>
 		static void TapAt(int x, int y)
@@ -272,7 +272,7 @@ namespace PeltaRa.Tests
 			Harness.Frames(1);
 			Assert.True(Harness.Run(() => GameScr.itemPickupState > 0), "auto-attack armed");
 			// (a key pressed during an attack stroke stays held until the stroke ends)
-			Harness.Until(() => { if (Me.bJ2 != null) return false; Call("onKeyPressed", -5); Call("onKeyReleased", -5); return true; }, 5, "the stroke over");
+			Harness.Until(() => { if (Me.attackEffect != null) return false; Call("onKeyPressed", -5); Call("onKeyReleased", -5); return true; }, 5, "the stroke over");
 			Harness.Frames(1);
 			Assert.True(Harness.Run(() => Me.bD2), "auto-attack on");
 			Harness.Until(() => mob.isDying, 20, "the monster killed by auto-attack");
@@ -328,7 +328,7 @@ namespace PeltaRa.Tests
 			using (var two = new RawPlayer().Join())
 			{
 				var other = Other(two);
-				int otherId = Harness.Run(() => other.cc2), me = MyId;
+				int otherId = Harness.Run(() => other.playerId), me = MyId;
 				TapAt(other.x, other.y);
 				Assert.True(Harness.Run(() => Me.actChar == other));
 				// fire at a living player near by: the menu, without the revive entry
@@ -340,13 +340,13 @@ namespace PeltaRa.Tests
 				Harness.PickMenu(110393);
 				two.WaitFor(65, match: m => m.reader().readInt() == me);
 				two.Send(66, o => o.writeInt(me));
-				Harness.Until(() => Me.bi2 == otherId, 5, "the duel (66)");
-				for (int i = 0; i < 40 && Harness.Run(() => Me.bi2 == otherId); i++)
+				Harness.Until(() => Me.duelOpponentId == otherId, 5, "the duel (66)");
+				for (int i = 0; i < 40 && Harness.Run(() => Me.duelOpponentId == otherId); i++)
 				{
 					Fire();
 					Harness.Frames(6);
 				}
-				Harness.Until(() => Me.bi2 == -9999, 5, "the end of the duel (67)");
+				Harness.Until(() => Me.duelOpponentId == -9999, 5, "the end of the duel (67)");
 				var result = two.WaitFor(67);
 				Assert.Equal(me, result.reader().readInt());
 				Assert.Contains(Harness.Run(() => CString.getString(CString.dT, other.name)), Banner());
@@ -356,8 +356,8 @@ namespace PeltaRa.Tests
 				Harness.Until(() => CCanvas.ActiveDialog != null, 5, "the challenge dialog");
 				Harness.Run(() => CCanvas.ActiveDialog.LeftCommand.Perform());
 				two.WaitFor(66);
-				Harness.Until(() => Me.bi2 == otherId, 5, "the duel (66)");
-				HitMeUntil(two, () => Me.bi2 == -9999);
+				Harness.Until(() => Me.duelOpponentId == otherId, 5, "the duel (66)");
+				HitMeUntil(two, () => Me.duelOpponentId == -9999);
 				Assert.Equal(1, Harness.Run(() => Me.hp));
 				Assert.Contains(Harness.Run(() => CString.getString(CString.dS, other.name)), Banner());
 
@@ -366,19 +366,19 @@ namespace PeltaRa.Tests
 				OpenPlayerMenu();
 				Harness.PickMenu(110394);
 				Assert.Contains("cuu sat", Said());
-				Assert.Equal(-9999, Harness.Run(() => Me.bj2));
+				Assert.Equal(-9999, Harness.Run(() => Me.foeId));
 				// the fight mode menu (1100065): mode 3 goes out as -30/-93 and comes back as -30/-92
 				Harness.Run(() => GameScr.gI().b(1100065, null));
 				Harness.PickMenu(11000653);
-				Harness.Until(() => Me.aU2 == 3, 5, "fight mode 3 (-30/-92)");
+				Harness.Until(() => Me.fightMode == 3, 5, "fight mode 3 (-30/-92)");
 				OpenPlayerMenu();
 				Harness.PickMenu(110394);
-				Harness.Until(() => Me.bj2 == otherId, 5, "the foe (69)");
+				Harness.Until(() => Me.foeId == otherId, 5, "the foe (69)");
 				two.WaitFor(68, match: m => m.reader().readInt() == me);
 				// the other was left with 1 HP: one hit kills it (-11 to it, 0 to the map), 70 ends it
 				Fire();
 				two.WaitFor(-11);
-				Harness.Until(() => Me.bj2 == -9999 && other.hp == 0 && (other.state == 5 || other.state == 14), 5, "the foe dead (0) and the fight over (70)");
+				Harness.Until(() => Me.foeId == -9999 && other.hp == 0 && (other.state == 5 || other.state == 14), 5, "the foe dead (0) and the fight over (70)");
 			}
 		}
 
@@ -389,21 +389,21 @@ namespace PeltaRa.Tests
 			using (var two = new RawPlayer().Join())
 			{
 				var other = Other(two);
-				int otherId = Harness.Run(() => other.cc2), me = MyId;
+				int otherId = Harness.Run(() => other.playerId), me = MyId;
 				// a team fight (106) refused: the dialog closes, nothing is answered
 				two.Send(106, o => o.writeInt(me));
 				Harness.Until(() => CCanvas.ActiveDialog != null, 5, "the team fight dialog");
 				Harness.Run(() => CCanvas.ActiveDialog.RightCommand.Perform());
 				Harness.Frames(3);
 				Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
-				Assert.Equal(-9999, Harness.Run(() => Me.bi2));
+				Assert.Equal(-9999, Harness.Run(() => Me.duelOpponentId));
 				// a match (99) accepted: the answer pairs the two (66)
 				two.Send(99, o => o.writeInt(me));
 				Harness.Until(() => CCanvas.ActiveDialog != null, 5, "the match dialog");
 				Harness.Run(() => CCanvas.ActiveDialog.LeftCommand.Perform());
 				var pair = two.WaitFor(66);
 				Assert.Equal(otherId, pair.reader().readInt());
-				Harness.Until(() => Me.bi2 == otherId, 5, "the match (66)");
+				Harness.Until(() => Me.duelOpponentId == otherId, 5, "the match (66)");
 			}
 		}
 
@@ -448,7 +448,7 @@ namespace PeltaRa.Tests
 			using (var two = new RawPlayer().Join())
 			{
 				var other = Other(two);
-				int otherId = Harness.Run(() => other.cc2);
+				int otherId = Harness.Run(() => other.playerId);
 				// level 2 by the first main quest (the chief, op 29; Ong Do, op 40; the chief again),
 				// then the second class from the chief, whose skills include the revive (useType 4)
 				WalkTo(750);
@@ -475,11 +475,11 @@ namespace PeltaRa.Tests
 				WalkTo(220);
 				Harness.Run(() => GameScr.gI().b(1100065, null));
 				Harness.PickMenu(11000653);
-				Harness.Until(() => Me.aU2 == 3, 5, "fight mode 3");
+				Harness.Until(() => Me.fightMode == 3, 5, "fight mode 3");
 				TapAt(other.x, other.y);
 				OpenPlayerMenu();
 				Harness.PickMenu(110394);
-				Harness.Until(() => Me.bj2 == otherId, 5, "the foe (69)");
+				Harness.Until(() => Me.foeId == otherId, 5, "the foe (69)");
 				for (int i = 0; i < 40 && Harness.Run(() => other.hp > 0); i++)
 				{
 					Fire();

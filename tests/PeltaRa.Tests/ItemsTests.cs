@@ -232,15 +232,15 @@ namespace PeltaRa.Tests
 				// the mount goes into mount slot 4 and is ridden; the other player sees it
 				BagAction(4, 11026);
 				Confirm();
-				Harness.Until(() => Me.am2 != null && Me.am2[4] != null && Me.thuCuoi != null && Me.bagItems[4] == null, 10, "the mount ridden");
-				two.WaitFor(-30, -68, m => m.reader().readInt() == Me.cc2);
+				Harness.Until(() => Me.mountItems != null && Me.mountItems[4] != null && Me.thuCuoi != null && Me.bagItems[4] == null, 10, "the mount ridden");
+				two.WaitFor(-30, -68, m => m.reader().readInt() == Me.playerId);
 				// and comes off from the mount tab (1516 -> op 108), which paints its empty slots' captions
 				Focus(5, 4);
 				Paint();
 				Harness.Run(() => GameScr.gI().UpdateSoftKeys());
 				Assert.Equal(1516, Harness.Run(() => GameScr.gI().left.ActionId));
 				Harness.Run(() => GameScr.gI().left.Perform());
-				Harness.Until(() => Me.am2[4] == null && Me.thuCuoi == null && Me.bagItems[4] != null && Me.bagItems[4].info.index == 14, 10, "the mount in the bag");
+				Harness.Until(() => Me.mountItems[4] == null && Me.thuCuoi == null && Me.bagItems[4] != null && Me.bagItems[4].info.index == 14, 10, "the mount in the bag");
 			}
 			End();
 		}

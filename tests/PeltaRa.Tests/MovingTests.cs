@@ -84,7 +84,7 @@ namespace PeltaRa.Tests
 
 		static void WaitMap(int map, int zone = -1)
 		{
-			Harness.Until(() => TileMap.mapID == map && (zone < 0 || TileMap.SignedCounter == zone) && !Char.v2_Renamed_Field && !CCanvas.IsPaused && CCanvas.curScr is GameScr, 15, "map " + map + (zone >= 0 ? " zone " + zone : ""));
+			Harness.Until(() => TileMap.mapID == map && (zone < 0 || TileMap.SignedCounter == zone) && !Char.isLoadingMap && !CCanvas.IsPaused && CCanvas.curScr is GameScr, 15, "map " + map + (zone >= 0 ? " zone " + zone : ""));
 		}
 
 		static string Dialog()
@@ -112,7 +112,7 @@ namespace PeltaRa.Tests
 			Harness.NewPlayer();
 			using (var two = new RawPlayer().Join())
 			{
-				int id = Me(c => c.cc2);
+				int id = Me(c => c.playerId);
 				Harness.Until(() => Sees(two.Name), 10, "the second player on the map");
 				int x0 = Me(c => c.x);
 				Hold(-4, 12);
@@ -167,11 +167,11 @@ namespace PeltaRa.Tests
 				Harness.Run(() => Call("onKeyPressed", -1));
 				Harness.Frames(2);
 				Harness.Run(() => Call("onKeyReleased", -1));
-				Harness.Until(() => Char.myChar().state == 3 && Char.myChar().bY2 > -4, 5, "the top of the jump");
+				Harness.Until(() => Char.myChar().state == 3 && Char.myChar().speedY > -4, 5, "the top of the jump");
 				Harness.Run(() => Call("onKeyPressed", -1));
 				Harness.Frames(1);
 				Harness.Run(() => Call("onKeyReleased", -1));
-				Assert.Equal(1, Me(c => c.bZ2));
+				Assert.Equal(1, Me(c => c.airJumps));
 				int high = y0;
 				for (int i = 0; i < 60 && Me(c => c.state) != 1; i++)
 				{
@@ -201,7 +201,7 @@ namespace PeltaRa.Tests
 			Harness.NewPlayer();
 			using (var two = new RawPlayer().Join())
 			{
-				int id = Me(c => c.cc2);
+				int id = Me(c => c.playerId);
 				Harness.Run(() => Char.myChar().moveTo(TileMap.rWidth - 60, Char.myChar().y));
 				Harness.Run(() => Call("onKeyPressed", -4));
 				WaitMap(9);
@@ -242,7 +242,7 @@ namespace PeltaRa.Tests
 			Harness.NewPlayer();
 			using (var two = new RawPlayer().Join())
 			{
-				int id = Me(c => c.cc2);
+				int id = Me(c => c.playerId);
 				Harness.Until(() => Sees(two.Name), 10, "the second player on the map");
 				Id(110016);
 				Harness.Until(() => GameScr.IsAwaitingReply, 10, "the zone grid");

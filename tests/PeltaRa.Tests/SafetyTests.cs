@@ -288,7 +288,7 @@ namespace PeltaRa.Tests
 		public void Job48_AutoPanelAndPickupList()
 		{
 			Harness.NewPlayer();
-			int me = Harness.Run(() => Char.myChar().cc2);
+			int me = Harness.Run(() => Char.myChar().playerId);
 			try
 			{
 				// HP falls: a duel lost down to 1 HP
@@ -297,8 +297,8 @@ namespace PeltaRa.Tests
 					two.Send(65, o => o.writeInt(me));
 					Harness.Until(() => CCanvas.ActiveDialog != null, 5, "the challenge dialog");
 					Harness.Run(() => CCanvas.ActiveDialog.LeftCommand.Perform());
-					Harness.Until(() => Char.myChar().bi2 != -9999, 5, "the duel (66)");
-					CombatTests.HitMeUntil(two, () => Char.myChar().bi2 == -9999);
+					Harness.Until(() => Char.myChar().duelOpponentId != -9999, 5, "the duel (66)");
+					CombatTests.HitMeUntil(two, () => Char.myChar().duelOpponentId == -9999);
 				}
 				Assert.Equal(1, Harness.Run(() => Char.myChar().hp));
 				// automatic MP and HP on by taps, MP off again by the keys (down, Choose); then

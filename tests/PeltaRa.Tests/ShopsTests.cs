@@ -77,7 +77,7 @@ namespace PeltaRa.Tests
 		static int CharId(string name)
 		{
 			Harness.Until(() => { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == name) return true; return false; }, 10, name + " on the map");
-			return Harness.Run(() => { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == name) return GameScr.charVector.elementAt(i).cc2; return 0; });
+			return Harness.Run(() => { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == name) return GameScr.charVector.elementAt(i).playerId; return 0; });
 		}
 
 		// Ba Hoa's first menu opens the potion panel (30 -> -30/-103 -> 33); the left key

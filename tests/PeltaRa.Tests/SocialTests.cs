@@ -18,7 +18,7 @@ namespace PeltaRa.Tests
 	{
 		static GameScr G { get { return GameScr.gI(); } }
 
-		static int MyId() { return Harness.Run(() => Char.myChar().cc2); }
+		static int MyId() { return Harness.Run(() => Char.myChar().playerId); }
 
 		static int IdOf(RawPlayer two) { return Harness.Run(() => IdOfRun(two.Name)); }
 
@@ -29,7 +29,7 @@ namespace PeltaRa.Tests
 			return two;
 		}
 
-		static int IdOfRun(string name) { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == name) return GameScr.charVector.elementAt(i).cc2; return -1; }
+		static int IdOfRun(string name) { for (int i = 0; i < GameScr.charVector.size(); i++) if (GameScr.charVector.elementAt(i).name == name) return GameScr.charVector.elementAt(i).playerId; return -1; }
 
 		static string Text(Message m) { return m.reader().readUTF(); }
 
@@ -55,18 +55,18 @@ namespace PeltaRa.Tests
 				var m = two.WaitFor(-23);
 				Assert.Equal(MyId(), m.reader().readInt());
 				Assert.Equal("hello", Text(m));
-				Harness.Until(() => Char.myChar().bS2 != null, 10, "the bubble over the sender");
+				Harness.Until(() => Char.myChar().chatBubble != null, 10, "the bubble over the sender");
 				Assert.False(Harness.Run(() => ChatScreen.GetInstance().IsOpen));
 
 				two.Send(-23, o => o.writeUTF("chao ban"));
 				int id = IdOf(two);
-				Harness.Until(() => GameScr.GetCharById(id).bS2 != null, 10, "the bubble over the other speaker");
+				Harness.Until(() => GameScr.GetCharById(id).chatBubble != null, 10, "the bubble over the other speaker");
 				// a word wider than the bubble is broken across lines with no letter lost
 				string word = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
 				two.Send(-23, o => o.writeUTF(word));
 				FieldInfo lines = typeof(effect.ChatEff).GetField("lines", BindingFlags.Instance | BindingFlags.NonPublic);
-				Harness.Until(() => ((string[]) lines.GetValue(GameScr.GetCharById(id).bS2))[0].StartsWith("abc"), 10, "the long word's bubble");
-				Assert.Equal(word, Harness.Run(() => string.Concat((string[]) lines.GetValue(GameScr.GetCharById(id).bS2))));
+				Harness.Until(() => ((string[]) lines.GetValue(GameScr.GetCharById(id).chatBubble))[0].StartsWith("abc"), 10, "the long word's bubble");
+				Assert.Equal(word, Harness.Run(() => string.Concat((string[]) lines.GetValue(GameScr.GetCharById(id).chatBubble))));
 				// and in the Map tab (Menu > Messages, row 0)
 				Harness.Run(() => G.b(12001, 0));
 				Assert.Contains("chao ban", Shown());
