@@ -447,19 +447,19 @@ public sealed class Projectile : Effect
 				{
 					// Only power above 100 picks a row: frameRow * 23 within 31x23 cells. Lower
 					// powers draw a fixed corner region.
-					g.drawRegion(GameScr.bR_Renamed_Field, 0, this.frameRow * 23, 31, 23, transform, this.posX, this.posY, 0);
+					g.drawRegion(GameScr.ProjectileImage, 0, this.frameRow * 23, 31, 23, transform, this.posX, this.posY, 0);
 				}
 				else if (power > 50 && power <= 100)
 				{
-					g.drawRegion(GameScr.bR_Renamed_Field, 0, 0, 14, 14, transform, this.posX, this.posY, 0);
+					g.drawRegion(GameScr.ProjectileImage, 0, 0, 14, 14, transform, this.posX, this.posY, 0);
 				}
 				else if (power > 30 && power <= 50)
 				{
-					g.drawRegion(GameScr.bR_Renamed_Field, 0, 0, 8, 8, transform, this.posX, this.posY, 0);
+					g.drawRegion(GameScr.ProjectileImage, 0, 0, 8, 8, transform, this.posX, this.posY, 0);
 				}
 				else if (power > 0 && power <= 30)
 				{
-					g.drawRegion(GameScr.bR_Renamed_Field, 0, 0, 8, 8, transform, this.posX, this.posY, 0);
+					g.drawRegion(GameScr.ProjectileImage, 0, 0, 8, 8, transform, this.posX, this.posY, 0);
 				}
 
 				// Trails are drawn only by non-skill projectiles, though every projectile updates

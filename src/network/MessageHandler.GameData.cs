@@ -172,15 +172,15 @@ namespace network
             // The main-quest tables (GameScr.GetNextStepCodeSafe / GetNextStepCode): per quest s,
             // per step, the NPC (bn3) and the map (bo) to go to. They share the outer length, and
             // each inner pair is read interleaved, one byte to each per step.
-            screen.GameScr.bo_Renamed_Field = new sbyte[(screen.GameScr.bn3 = new sbyte[dis.readByte()][]).Length][];
+            screen.GameScr.QuestStepMaps = new sbyte[(screen.GameScr.bn3 = new sbyte[dis.readByte()][]).Length][];
             for (int i = 0; i < screen.GameScr.bn3.Length; i++)
             {
                 screen.GameScr.bn3[i] = new sbyte[dis.readByte()];
-                screen.GameScr.bo_Renamed_Field[i] = new sbyte[screen.GameScr.bn3[i].Length];
+                screen.GameScr.QuestStepMaps[i] = new sbyte[screen.GameScr.bn3[i].Length];
                 for (int j = 0; j < screen.GameScr.bn3[i].Length; j++)
                 {
                     screen.GameScr.bn3[i][j] = dis.readByte();
-                    screen.GameScr.bo_Renamed_Field[i][j] = dis.readByte();
+                    screen.GameScr.QuestStepMaps[i][j] = dis.readByte();
 
                 }
             }
@@ -194,65 +194,65 @@ namespace network
 
             }
 
-            screen.GameScr.aW_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.aW_Renamed_Field.Length; i++)
+            screen.GameScr.StoneValues = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.StoneValues.Length; i++)
             {
-                screen.GameScr.aW_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.StoneValues[i] = dis.readInt();
 
             }
 
-            screen.GameScr.aX_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.aX_Renamed_Field.Length; i++)
+            screen.GameScr.ArmorUpgradePoints = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.ArmorUpgradePoints.Length; i++)
             {
-                screen.GameScr.aX_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.ArmorUpgradePoints[i] = dis.readInt();
 
             }
-            screen.GameScr.aY_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.aY_Renamed_Field.Length; i++)
+            screen.GameScr.AccessoryUpgradePoints = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.AccessoryUpgradePoints.Length; i++)
             {
-                screen.GameScr.aY_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.AccessoryUpgradePoints[i] = dis.readInt();
 
             }
-            screen.GameScr.aZ_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.aZ_Renamed_Field.Length; i++)
+            screen.GameScr.HelmetUpgradePoints = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.HelmetUpgradePoints.Length; i++)
             {
-                screen.GameScr.aZ_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.HelmetUpgradePoints[i] = dis.readInt();
 
             }
-            screen.GameScr.ba_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.ba_Renamed_Field.Length; i++)
+            screen.GameScr.StoneCombineCosts = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.StoneCombineCosts.Length; i++)
             {
-                screen.GameScr.ba_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.StoneCombineCosts[i] = dis.readInt();
 
             }
-            screen.GameScr.bb_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.bb_Renamed_Field.Length; i++)
+            screen.GameScr.ArmorUpgradeCosts = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.ArmorUpgradeCosts.Length; i++)
             {
-                screen.GameScr.bb_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.ArmorUpgradeCosts[i] = dis.readInt();
 
             }
-            screen.GameScr.bc_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.bc_Renamed_Field.Length; i++)
+            screen.GameScr.AccessoryUpgradeCosts = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.AccessoryUpgradeCosts.Length; i++)
             {
-                screen.GameScr.bc_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.AccessoryUpgradeCosts[i] = dis.readInt();
 
             }
-            screen.GameScr.bd_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.bd_Renamed_Field.Length; i++)
+            screen.GameScr.HelmetUpgradeCosts = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.HelmetUpgradeCosts.Length; i++)
             {
-                screen.GameScr.bd_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.HelmetUpgradeCosts[i] = dis.readInt();
 
             }
-            screen.GameScr.be_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.be_Renamed_Field.Length; i++)
+            screen.GameScr.UpgradeChanceCaps = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.UpgradeChanceCaps.Length; i++)
             {
-                screen.GameScr.be_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.UpgradeChanceCaps[i] = dis.readInt();
 
             }
-            screen.GameScr.bf_Renamed_Field = new int[dis.readByte()];
-            for (int i = 0; i < screen.GameScr.bf_Renamed_Field.Length; i++)
+            screen.GameScr.UpgradeBonusGold = new int[dis.readByte()];
+            for (int i = 0; i < screen.GameScr.UpgradeBonusGold.Length; i++)
             {
-                screen.GameScr.bf_Renamed_Field[i] = dis.readInt();
+                screen.GameScr.UpgradeBonusGold[i] = dis.readInt();
 
             }
             model.StatusEffect.Templates = new Auth.Slot[dis.readByte()];

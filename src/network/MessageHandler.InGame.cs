@@ -150,7 +150,7 @@ namespace network
                             }
                             if (Char.myChar().bagItems[slot].info.index == 340)
                             {
-                                GameScr.gI().aG_Renamed_Field += Char.myChar().bagItems[slot].numb;
+                                GameScr.gI().FlipTicketCount += Char.myChar().bagItems[slot].numb;
                             }
                         }
                         Char.myChar().itemBodys = new Item[16];
@@ -276,7 +276,7 @@ namespace network
                                 }
                             }
                             GameScr.SortSkillsById();
-                            if (GameScr.aQ_Renamed_Field)
+                            if (GameScr.IsCharPanelOpen)
                             {
                                 GameScr.CursorRow = (sbyte)-1;
                                 GameScr.gI().UpdateSoftKeys();
@@ -544,7 +544,7 @@ namespace network
                                 break;
                             }
                         }
-                        if (!GameScr.aQ_Renamed_Field)
+                        if (!GameScr.IsCharPanelOpen)
                         {
                             GameScr.gI().ClearState();
                         }
@@ -742,8 +742,8 @@ namespace network
 
                         break;
                     case -95:
-                        GameScr.gI().bF_Renamed_Field = message.reader().readInt();
-                        GameScr.gI().bG_Renamed_Field = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
+                        GameScr.gI().TimeLeftSeconds = message.reader().readInt();
+                        GameScr.gI().TimeLeftStart = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
                         return;
                     case -94:
                         sbyte npcIndex;
@@ -875,7 +875,7 @@ namespace network
                                 break;
                             }
                         }
-                        if (GameScr.aO_Renamed_Field)
+                        if (GameScr.IsFriendListOpen)
                         {
                             GameScr.gI();
                             GameScr.SortCandidates(0);
@@ -1272,7 +1272,7 @@ namespace network
                             }
                             if (Char.myChar().bagItems[k1].info.index == 340)
                             {
-                                GameScr.gI().aG_Renamed_Field += Char.myChar().bagItems[k1].numb;
+                                GameScr.gI().FlipTicketCount += Char.myChar().bagItems[k1].numb;
                             }
                         }
                         Char.myChar().itemBodys = new Item[16];

@@ -163,8 +163,8 @@ namespace network
                     case -16:
                         player.Char.w2 = true;
                         player.Char.isLoadingMap = true;
-                        screen.GameScr.gI().bG_Renamed_Field = 0;
-                        screen.GameScr.gI().bF_Renamed_Field = 0;
+                        screen.GameScr.gI().TimeLeftStart = 0;
+                        screen.GameScr.gI().TimeLeftSeconds = 0;
                         player.Char.myChar().actBossTD = null;
                         player.Char.myChar().actNPC = null;
                         player.Char.myChar().actChar = null;
@@ -287,7 +287,7 @@ namespace network
                         {
                             int amount = mss.reader().readInt();
                             player.Char.myChar().yen += amount;
-                            screen.GameScr.gI().bK_Renamed_Field = amount;
+                            screen.GameScr.gI().LastYenGain = amount;
                             screen.GameScr.AddLabel((amount > 0 ? ("+" + amount) : ("" + amount)), player.Char.myChar().x, (player.Char.myChar().y - player.Char.myChar().bodyHeight) - 10, 0, -2, 1);
                             break;
                         }
@@ -746,19 +746,19 @@ namespace network
                             }
                             if (player.Char.myChar().bagItems[bagIndex].info.index == 340)
                             {
-                                screen.GameScr.gI().aG_Renamed_Field += player.Char.myChar().bagItems[bagIndex].numb;
+                                screen.GameScr.gI().FlipTicketCount += player.Char.myChar().bagItems[bagIndex].numb;
                             }
-                            if (screen.GameScr.aR_Renamed_Field)
+                            if (screen.GameScr.IsTradeWindowOpen)
                             {
-                                if (screen.GameScr.gI().bE_Renamed_Field.Equals(""))
+                                if (screen.GameScr.gI().TradeReceivedText.Equals(""))
                                 {
                                     screen.GameScr gameScr = screen.GameScr.gI();
-                                    gameScr.bE_Renamed_Field += player.Char.myChar().bagItems[bagIndex].info.name;
+                                    gameScr.TradeReceivedText += player.Char.myChar().bagItems[bagIndex].info.name;
                                 }
                                 else
                                 {
                                     screen.GameScr gameScr = screen.GameScr.gI();
-                                    gameScr.bE_Renamed_Field += ", " + player.Char.myChar().bagItems[bagIndex].info.name;
+                                    gameScr.TradeReceivedText += ", " + player.Char.myChar().bagItems[bagIndex].info.name;
                                 }
                             }
                             else if (player.Char.myChar().bagItems[bagIndex].info.Kind != 20)
@@ -806,20 +806,20 @@ namespace network
                             }
                             if (item.info.index == 340)
                             {
-                                screen.GameScr.gI().aG_Renamed_Field += amount;
+                                screen.GameScr.gI().FlipTicketCount += amount;
                             }
                             Game3.CCanvas.ResetDialogInput();
-                            if (screen.GameScr.aR_Renamed_Field)
+                            if (screen.GameScr.IsTradeWindowOpen)
                             {
-                                if (screen.GameScr.gI().bE_Renamed_Field.Equals(""))
+                                if (screen.GameScr.gI().TradeReceivedText.Equals(""))
                                 {
                                     screen.GameScr gameScr = screen.GameScr.gI();
-                                    gameScr.bE_Renamed_Field += item.info.name;
+                                    gameScr.TradeReceivedText += item.info.name;
                                 }
                                 else
                                 {
                                     screen.GameScr gameScr = screen.GameScr.gI();
-                                    gameScr.bE_Renamed_Field += ", " + item.info.name;
+                                    gameScr.TradeReceivedText += ", " + item.info.name;
                                 }
                             }
                             else if (item.info.Kind != 20)
@@ -995,7 +995,7 @@ namespace network
                             {
                                 player.Char.myChar().bagItems[bagIndex] = null;
                             }
-                            if (screen.GameScr.aQ_Renamed_Field)
+                            if (screen.GameScr.IsCharPanelOpen)
                             {
                                 screen.GameScr.gI().UpdateSoftKeys();
                             }
@@ -1017,22 +1017,22 @@ namespace network
                             player.Char.myChar().luong = mss.reader().readInt();
                             player.Char.myChar().xu = mss.reader().readInt();
                             player.Char.myChar().yen = mss.reader().readInt();
-                            if (screen.GameScr.aH_Renamed_Field != null)
+                            if (screen.GameScr.UpgradeItem != null)
                             {
-                                screen.GameScr.aH_Renamed_Field.level = mss.reader().readByte();
-                                screen.GameScr.aH_Renamed_Field.IsPreview = true;
-                                screen.GameScr.aH_Renamed_Field.ClearExpiryIfInvalid();
+                                screen.GameScr.UpgradeItem.level = mss.reader().readByte();
+                                screen.GameScr.UpgradeItem.IsPreview = true;
+                                screen.GameScr.UpgradeItem.ClearExpiryIfInvalid();
                                 if (result == 1)
                                 {
                                     screen.GameScr.Animation = screen.GameScr.ItemImages[0x35];
-                                    screen.GameScr.cg_Renamed_Field = 0;
+                                    screen.GameScr.AnimationFrame = 0;
                                 }
                             }
-                            if (screen.GameScr.az_Renamed_Field != null)
+                            if (screen.GameScr.UpgradeMaterials != null)
                             {
-                                for (int index = 0; index < screen.GameScr.az_Renamed_Field.Length; index++)
+                                for (int index = 0; index < screen.GameScr.UpgradeMaterials.Length; index++)
                                 {
-                                    screen.GameScr.az_Renamed_Field[index] = null;
+                                    screen.GameScr.UpgradeMaterials[index] = null;
                                 }
                             }
                             screen.GameScr.gI().center = null;
@@ -1041,11 +1041,11 @@ namespace network
                             Game3.CCanvas.ResetDialogInput();
                             if (result == 1)
                             {
-                                screen.ScrollBanner.ShowWithFont(model.CString.eO[0] + screen.GameScr.aH_Renamed_Field.level, 20, Library.mFont.Tahoma7White);
+                                screen.ScrollBanner.ShowWithFont(model.CString.eO[0] + screen.GameScr.UpgradeItem.level, 20, Library.mFont.Tahoma7White);
                             }
                             else
                             {
-                                screen.ScrollBanner.ShowWithFont(model.CString.eO[1] + screen.GameScr.aH_Renamed_Field.level, 20, Library.mFont.Tahoma7Red);
+                                screen.ScrollBanner.ShowWithFont(model.CString.eO[1] + screen.GameScr.UpgradeItem.level, 20, Library.mFont.Tahoma7Red);
                             }
                             break;
                         }
@@ -1081,7 +1081,7 @@ namespace network
                             Game3.CCanvas.ResetDialogInput();
                             screen.ScrollBanner.Show(str);
                             screen.GameScr.Animation = screen.GameScr.ItemImages[0x42];
-                            screen.GameScr.cg_Renamed_Field = 0;
+                            screen.GameScr.AnimationFrame = 0;
                             break;
                         }
                     case 0x17:
@@ -1178,24 +1178,24 @@ namespace network
                             }
                             else if (type == 15)
                             {
-                                screen.GameScr.aw_Renamed_Field = new model.Item[mss.reader().readByte()];
-                                for (int num = 0; num < screen.GameScr.aw_Renamed_Field.Length; num++)
+                                screen.GameScr.EquipmentShopItems = new model.Item[mss.reader().readByte()];
+                                for (int num = 0; num < screen.GameScr.EquipmentShopItems.Length; num++)
                                 {
-                                    screen.GameScr.aw_Renamed_Field[num] = new model.Item();
-                                    screen.GameScr.aw_Renamed_Field[num].KindCode = 15;
-                                    screen.GameScr.aw_Renamed_Field[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.aw_Renamed_Field[num].info = model.ItemManager.Find(mss.reader().readShort());
+                                    screen.GameScr.EquipmentShopItems[num] = new model.Item();
+                                    screen.GameScr.EquipmentShopItems[num].KindCode = 15;
+                                    screen.GameScr.EquipmentShopItems[num].index = mss.reader().readUnsignedByte();
+                                    screen.GameScr.EquipmentShopItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x20)
                             {
-                                screen.GameScr.ax_Renamed_Field = new model.Item[mss.reader().readByte()];
-                                for (int num = 0; num < screen.GameScr.ax_Renamed_Field.Length; num++)
+                                screen.GameScr.JewelShopItems = new model.Item[mss.reader().readByte()];
+                                for (int num = 0; num < screen.GameScr.JewelShopItems.Length; num++)
                                 {
-                                    screen.GameScr.ax_Renamed_Field[num] = new model.Item();
-                                    screen.GameScr.ax_Renamed_Field[num].KindCode = 0x20;
-                                    screen.GameScr.ax_Renamed_Field[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.ax_Renamed_Field[num].info = model.ItemManager.Find(mss.reader().readShort());
+                                    screen.GameScr.JewelShopItems[num] = new model.Item();
+                                    screen.GameScr.JewelShopItems[num].KindCode = 0x20;
+                                    screen.GameScr.JewelShopItems[num].index = mss.reader().readUnsignedByte();
+                                    screen.GameScr.JewelShopItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x22)
@@ -1343,13 +1343,13 @@ namespace network
                             }
                             else if (type == 0x11)
                             {
-                                screen.GameScr.G2_Renamed_Field = new model.Item[mss.reader().readByte()];
-                                for (int num = 0; num < screen.GameScr.G2_Renamed_Field.Length; num++)
+                                screen.GameScr.TitleItems = new model.Item[mss.reader().readByte()];
+                                for (int num = 0; num < screen.GameScr.TitleItems.Length; num++)
                                 {
-                                    screen.GameScr.G2_Renamed_Field[num] = new model.Item();
-                                    screen.GameScr.G2_Renamed_Field[num].KindCode = type;
-                                    screen.GameScr.G2_Renamed_Field[num].index = mss.reader().readUnsignedByte();
-                                    screen.GameScr.G2_Renamed_Field[num].info = model.ItemManager.Find(mss.reader().readShort());
+                                    screen.GameScr.TitleItems[num] = new model.Item();
+                                    screen.GameScr.TitleItems[num].KindCode = type;
+                                    screen.GameScr.TitleItems[num].index = mss.reader().readUnsignedByte();
+                                    screen.GameScr.TitleItems[num].info = model.ItemManager.Find(mss.reader().readShort());
                                 }
                             }
                             else if (type == 0x12)
@@ -1457,7 +1457,7 @@ namespace network
                         break;
 
                     case 0x25:
-                        screen.GameScr.gI().bD_Renamed_Field = mss.reader().readUTF();
+                        screen.GameScr.gI().TradePartnerName = mss.reader().readUTF();
                         screen.GameScr.gI().ResetScreen();
                         break;
 
@@ -1541,35 +1541,35 @@ namespace network
                         }
                     case 0x2d:
                         {
-                            screen.GameScr.gI().bh_Renamed_Field = 1;
-                            screen.GameScr.gI().bj_Renamed_Field = mss.reader().readInt();
-                            screen.GameScr.aC_Renamed_Field = new model.Item[12];
+                            screen.GameScr.gI().PartnerTradeStage = 1;
+                            screen.GameScr.gI().PartnerTradeXu = mss.reader().readInt();
+                            screen.GameScr.PartnerTradeItems = new model.Item[12];
                             sbyte count = mss.reader().readByte();
                             for (int index = 0; index < count; index++)
                             {
-                                screen.GameScr.aC_Renamed_Field[index] = new model.Item();
-                                screen.GameScr.aC_Renamed_Field[index].KindCode = 3;
-                                screen.GameScr.aC_Renamed_Field[index].index = index;
-                                screen.GameScr.aC_Renamed_Field[index].info = model.ItemManager.Find(mss.reader().readShort());
-                                screen.GameScr.aC_Renamed_Field[index].IsPreview = false;
-                                if (screen.GameScr.aC_Renamed_Field[index].Eqiup)
+                                screen.GameScr.PartnerTradeItems[index] = new model.Item();
+                                screen.GameScr.PartnerTradeItems[index].KindCode = 3;
+                                screen.GameScr.PartnerTradeItems[index].index = index;
+                                screen.GameScr.PartnerTradeItems[index].info = model.ItemManager.Find(mss.reader().readShort());
+                                screen.GameScr.PartnerTradeItems[index].IsPreview = false;
+                                if (screen.GameScr.PartnerTradeItems[index].Eqiup)
                                 {
-                                    screen.GameScr.aC_Renamed_Field[index].level = mss.reader().readByte();
+                                    screen.GameScr.PartnerTradeItems[index].level = mss.reader().readByte();
                                 }
-                                screen.GameScr.aC_Renamed_Field[index].IsLocked = mss.reader().readBoolean();
-                                screen.GameScr.aC_Renamed_Field[index].numb = mss.reader().readShort();
+                                screen.GameScr.PartnerTradeItems[index].IsLocked = mss.reader().readBoolean();
+                                screen.GameScr.PartnerTradeItems[index].numb = mss.reader().readShort();
                             }
-                            if ((screen.GameScr.gI().bg_Renamed_Field == 1) && (screen.GameScr.gI().bh_Renamed_Field == 1))
+                            if ((screen.GameScr.gI().OwnTradeStage == 1) && (screen.GameScr.gI().PartnerTradeStage == 1))
                             {
                                 screen.GameScr gameScr = screen.GameScr.gI();
                                 long ticks = DateTime.Now.Ticks;
-                                gameScr.bk_Renamed_Field = (int)((((ticks - 621355968000000000L) / 10000L) / 1000L) + 5L);
+                                gameScr.TradeConfirmTime = (int)((((ticks - 621355968000000000L) / 10000L) / 1000L) + 5L);
                             }
                             break;
                         }
                     case 0x2e:
-                        screen.GameScr.gI().bh_Renamed_Field = 2;
-                        if ((screen.GameScr.gI().bg_Renamed_Field >= 2) && (screen.GameScr.gI().bh_Renamed_Field >= 2))
+                        screen.GameScr.gI().PartnerTradeStage = 2;
+                        if ((screen.GameScr.gI().OwnTradeStage >= 2) && (screen.GameScr.gI().PartnerTradeStage >= 2))
                         {
                             screen.Notice.ShowDefault();
                         }
@@ -1713,21 +1713,21 @@ namespace network
 
                     case 0x3a:
                         {
-                            screen.GameScr.aB_Renamed_Field = null;
-                            screen.GameScr.aC_Renamed_Field = null;
-                            if (screen.GameScr.gI().bj_Renamed_Field > 0)
+                            screen.GameScr.OwnTradeItems = null;
+                            screen.GameScr.PartnerTradeItems = null;
+                            if (screen.GameScr.gI().PartnerTradeXu > 0)
                             {
                                 screen.GameScr gameScr = screen.GameScr.gI();
-                                gameScr.bE_Renamed_Field = gameScr.bE_Renamed_Field + ", " + screen.GameScr.gI().bj_Renamed_Field + " " + model.CString.ev;
-                                screen.GameScr.AddLabel("+" + screen.GameScr.gI().bj_Renamed_Field, player.Char.myChar().x, player.Char.myChar().y - player.Char.myChar().bodyHeight - 10, 0, -2, 6);
+                                gameScr.TradeReceivedText = gameScr.TradeReceivedText + ", " + screen.GameScr.gI().PartnerTradeXu + " " + model.CString.ev;
+                                screen.GameScr.AddLabel("+" + screen.GameScr.gI().PartnerTradeXu, player.Char.myChar().x, player.Char.myChar().y - player.Char.myChar().bodyHeight - 10, 0, -2, 6);
                             }
-                            screen.GameScr.gI().bi_Renamed_Field = screen.GameScr.gI().bj_Renamed_Field = 0;
+                            screen.GameScr.gI().OwnTradeXu = screen.GameScr.gI().PartnerTradeXu = 0;
                             screen.GameScr.gI().ClearState();
                             player.Char.myChar().xu = mss.reader().readInt();
                             screen.Notice.Reset();
-                            if (!screen.GameScr.gI().bE_Renamed_Field.Equals(""))
+                            if (!screen.GameScr.gI().TradeReceivedText.Equals(""))
                             {
-                                screen.ScrollBanner.Show(model.CString.eH + " " + screen.GameScr.gI().bE_Renamed_Field);
+                                screen.ScrollBanner.Show(model.CString.eH + " " + screen.GameScr.gI().TradeReceivedText);
                             }
                             break;
                         }
@@ -1737,7 +1737,7 @@ namespace network
                             model.NamedCode request = new model.NamedCode(name, 4);
                             screen.GameScr.PendingRequests.addElement(request);
                             screen.ScrollBanner.ShowWithFont(name + " " + model.CString.dE, 20, Library.mFont.Tahoma7White);
-                            if (screen.GameScr.aO_Renamed_Field)
+                            if (screen.GameScr.IsFriendListOpen)
                             {
                                 bool found = false;
                                 for (int index = 0; index < screen.GameScr.PendingInvites.size(); index++)
@@ -2044,7 +2044,7 @@ namespace network
                                 player.Char.myChar().actItemRoi = null;
                                 player.Char.myChar().actChar = screen.GameScr.GetCharById(player.Char.myChar().duelOpponentId);
                                 player.Char.myChar().actChar.duelOpponentId = player.Char.myChar().playerId;
-                                screen.GameScr.gI().bm_Renamed_Field = screen.GameScr.gI().ActiveCharIndex;
+                                screen.GameScr.gI().SavedActiveCharIndex = screen.GameScr.gI().ActiveCharIndex;
                                 screen.GameScr.gI().ActiveCharIndex = secondId;
                                 player.Char.x2 = true;
                             }
@@ -2056,7 +2056,7 @@ namespace network
                                 player.Char.myChar().actItemRoi = null;
                                 player.Char.myChar().actChar = screen.GameScr.GetCharById(player.Char.myChar().duelOpponentId);
                                 player.Char.myChar().actChar.duelOpponentId = player.Char.myChar().playerId;
-                                screen.GameScr.gI().bm_Renamed_Field = screen.GameScr.gI().ActiveCharIndex;
+                                screen.GameScr.gI().SavedActiveCharIndex = screen.GameScr.gI().ActiveCharIndex;
                                 screen.GameScr.gI().ActiveCharIndex = firstId;
                                 player.Char.x2 = true;
                             }
@@ -2104,10 +2104,10 @@ namespace network
                                 }
                                 player.Char.myChar().duelOpponentId = -9999;
                                 player.Char.myChar().actChar = null;
-                                if (screen.GameScr.gI().bm_Renamed_Field >= 0)
+                                if (screen.GameScr.gI().SavedActiveCharIndex >= 0)
                                 {
-                                    screen.GameScr.gI().ActiveCharIndex = screen.GameScr.gI().bm_Renamed_Field;
-                                    screen.GameScr.gI().bm_Renamed_Field = -1;
+                                    screen.GameScr.gI().ActiveCharIndex = screen.GameScr.gI().SavedActiveCharIndex;
+                                    screen.GameScr.gI().SavedActiveCharIndex = -1;
                                 }
                                 else
                                 {
@@ -2155,10 +2155,10 @@ namespace network
                                 }
                                 player.Char.myChar().duelOpponentId = -9999;
                                 player.Char.myChar().actChar = null;
-                                if (screen.GameScr.gI().bm_Renamed_Field >= 0)
+                                if (screen.GameScr.gI().SavedActiveCharIndex >= 0)
                                 {
-                                    screen.GameScr.gI().ActiveCharIndex = screen.GameScr.gI().bm_Renamed_Field;
-                                    screen.GameScr.gI().bm_Renamed_Field = -1;
+                                    screen.GameScr.gI().ActiveCharIndex = screen.GameScr.gI().SavedActiveCharIndex;
+                                    screen.GameScr.gI().SavedActiveCharIndex = -1;
                                 }
                                 else
                                 {
@@ -2366,7 +2366,7 @@ namespace network
                                 item.Code = 3;
                                 screen.GameScr.PendingInvites.insertElementAt(item, 0);
                             }
-                            if (screen.GameScr.aO_Renamed_Field)
+                            if (screen.GameScr.IsFriendListOpen)
                             {
                                 screen.GameScr.gI();
                                 screen.GameScr.SortCandidates(0);
@@ -2730,18 +2730,18 @@ namespace network
                             {
                                 throw new System.IO.EndOfStreamException();
                             }
-                            screen.GameScr.aE_Renamed_Field = new model.ItemStand[length];
-                            for (int i = 0; i < screen.GameScr.aE_Renamed_Field.Length; i++)
+                            screen.GameScr.StallListings = new model.ItemStand[length];
+                            for (int i = 0; i < screen.GameScr.StallListings.Length; i++)
                             {
-                                screen.GameScr.aE_Renamed_Field[i] = new model.ItemStand();
-                                screen.GameScr.aE_Renamed_Field[i].Stored = new model.Item();
-                                screen.GameScr.aE_Renamed_Field[i].Stored.Position = mss.reader().readInt();
-                                screen.GameScr.aE_Renamed_Field[i].StartTime = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
-                                screen.GameScr.aE_Renamed_Field[i].Duration = mss.reader().readInt();
-                                screen.GameScr.aE_Renamed_Field[i].Stored.numb = mss.reader().readUnsignedShort();
-                                screen.GameScr.aE_Renamed_Field[i].Label = mss.reader().readUTF();
-                                screen.GameScr.aE_Renamed_Field[i].Price = mss.reader().readInt();
-                                screen.GameScr.aE_Renamed_Field[i].Stored.info = model.ItemManager.Find(mss.reader().readShort());
+                                screen.GameScr.StallListings[i] = new model.ItemStand();
+                                screen.GameScr.StallListings[i].Stored = new model.Item();
+                                screen.GameScr.StallListings[i].Stored.Position = mss.reader().readInt();
+                                screen.GameScr.StallListings[i].StartTime = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
+                                screen.GameScr.StallListings[i].Duration = mss.reader().readInt();
+                                screen.GameScr.StallListings[i].Stored.numb = mss.reader().readUnsignedShort();
+                                screen.GameScr.StallListings[i].Label = mss.reader().readUTF();
+                                screen.GameScr.StallListings[i].Price = mss.reader().readInt();
+                                screen.GameScr.StallListings[i].Stored.info = model.ItemManager.Find(mss.reader().readShort());
                             }
                             screen.GameScr.gI().PerformCommand(0x25);
                             break;
@@ -2806,7 +2806,7 @@ namespace network
                             break;
                         }
                     case 0x72:
-                        screen.GameScr.gI().bL_Renamed_Field = mss.reader().readByte();
+                        screen.GameScr.gI().MysteryQuestType = mss.reader().readByte();
                         break;
 
                     case 0x74:

@@ -138,23 +138,23 @@ public sealed partial class MessageHandler : IMessageHandler {
 				  {
 					  i = GameScr.aI_Renamed_Field;
 				  }
-				  if (GameScr.aH_Renamed_Field != null && GameScr.aH_Renamed_Field.index == h)
+				  if (GameScr.UpgradeItem != null && GameScr.UpgradeItem.index == h)
 				  {
-					  i = GameScr.aH_Renamed_Field;
+					  i = GameScr.UpgradeItem;
 				  }
 				  if (GameScr.CraftItem != null && GameScr.CraftItem.index == h)
 				  {
 					  i = GameScr.CraftItem;
 				  }
 				  int j;
-				  if (i == null && GameScr.az_Renamed_Field != null)
+				  if (i == null && GameScr.UpgradeMaterials != null)
 				  {
 					  j = 0;
-					  while (j < GameScr.az_Renamed_Field.Length)
+					  while (j < GameScr.UpgradeMaterials.Length)
 					  {
-						  if (GameScr.az_Renamed_Field[j] != null && GameScr.az_Renamed_Field[j].index == h)
+						  if (GameScr.UpgradeMaterials[j] != null && GameScr.UpgradeMaterials[j].index == h)
 						  {
-							  i = GameScr.az_Renamed_Field[j];
+							  i = GameScr.UpgradeMaterials[j];
 							  break;
 						  }
 						  j++;
@@ -173,27 +173,27 @@ public sealed partial class MessageHandler : IMessageHandler {
 						  j++;
 					  }
 				  }
-				  if (i == null && GameScr.ay_Renamed_Field != null)
+				  if (i == null && GameScr.CombineItems != null)
 				  {
 					  j = 0;
-					  while (j < GameScr.ay_Renamed_Field.Length)
+					  while (j < GameScr.CombineItems.Length)
 					  {
-						  if (GameScr.ay_Renamed_Field[j] != null && GameScr.ay_Renamed_Field[j].index == h)
+						  if (GameScr.CombineItems[j] != null && GameScr.CombineItems[j].index == h)
 						  {
-							  i = GameScr.ay_Renamed_Field[j];
+							  i = GameScr.CombineItems[j];
 							  break;
 						  }
 						  j++;
 					  }
 				  }
-				  if (i == null && GameScr.aB_Renamed_Field != null)
+				  if (i == null && GameScr.OwnTradeItems != null)
 				  {
 					  j = 0;
-					  while (j < GameScr.aB_Renamed_Field.Length)
+					  while (j < GameScr.OwnTradeItems.Length)
 					  {
-						  if (GameScr.aB_Renamed_Field[j] != null && GameScr.aB_Renamed_Field[j].index == h)
+						  if (GameScr.OwnTradeItems[j] != null && GameScr.OwnTradeItems[j].index == h)
 						  {
-							  i = GameScr.aB_Renamed_Field[j];
+							  i = GameScr.OwnTradeItems[j];
 							  break;
 						  }
 						  j++;
@@ -236,13 +236,13 @@ public sealed partial class MessageHandler : IMessageHandler {
 			  i = GameScr.BagTabOneItems[h];
 			  break;
 		  case 15:
-			  i = GameScr.aw_Renamed_Field[h];
+			  i = GameScr.EquipmentShopItems[h];
 			  break;
 		  case 16:
 			  i = GameScr.MountItems[h];
 			  break;
 		  case 17:
-			  i = GameScr.G2_Renamed_Field[h];
+			  i = GameScr.TitleItems[h];
 			  break;
 		  case 18:
 			  i = GameScr.FashionItems[h];
@@ -281,10 +281,10 @@ public sealed partial class MessageHandler : IMessageHandler {
 			  i = GameScr.PetItems[h];
 			  break;
 		  case 30:
-			  i = GameScr.aC_Renamed_Field[h];
+			  i = GameScr.PartnerTradeItems[h];
 			  break;
 		  case 32:
-			  i = GameScr.ax_Renamed_Field[h];
+			  i = GameScr.JewelShopItems[h];
 			  break;
 		  case 34:
 			  i = GameScr.TradeItems[h];

@@ -78,11 +78,11 @@ namespace network
 			{
 				Item item = null;
 				int num = message.reader().readInt();
-				for (int i = 0; i < GameScr.aE_Renamed_Field.Length; i++)
+				for (int i = 0; i < GameScr.StallListings.Length; i++)
 				{
-					if (GameScr.aE_Renamed_Field[i].Stored.Position == num)
+					if (GameScr.StallListings[i].Stored.Position == num)
 					{
-						item = GameScr.aE_Renamed_Field[i].Stored;
+						item = GameScr.StallListings[i].Stored;
 						break;
 					}
 				}

@@ -25,7 +25,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             return;
         }
 
-        if (cG_Renamed_Field is 0)
+        if (FocusDepth is 0)
         {
             // Down from the header enters the tab only when Char.af exists. Otherwise focus stays
             // on the header.
@@ -33,11 +33,11 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             {
                 if (Char.af is null)
                 {
-                    cG_Renamed_Field = 0;
+                    FocusDepth = 0;
                 }
                 else
                 {
-                    cG_Renamed_Field = 1;
+                    FocusDepth = 1;
                 }
 
                 select = 0;
@@ -207,7 +207,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                             // instead of wrapping.
                             if (select >= 0 && select < Columns)
                             {
-                                cG_Renamed_Field = 0;
+                                FocusDepth = 0;
                                 select = 0;
                             }
                             else if (select - Columns >= 0)
@@ -225,15 +225,15 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                 }
 
                 // Tab 0 with cG other than 1 falls through to the default row handling.
-                case 0 when cG_Renamed_Field is 1:
+                case 0 when FocusDepth is 1:
                 {
                     if (Game3.CCanvas.keyHold[8])
                     {
-                        cG_Renamed_Field++;
+                        FocusDepth++;
                     }
                     else if (Game3.CCanvas.keyHold[2])
                     {
-                        cG_Renamed_Field--;
+                        FocusDepth--;
                     }
 
                     break;
@@ -246,7 +246,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                         // Up from row 0 returns focus to the header and marks no row as selected.
                         if (CursorRow is 0)
                         {
-                            cG_Renamed_Field--;
+                            FocusDepth--;
                             CursorRow = -1;
                         }
                         else
@@ -291,7 +291,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                     {
                         if (CursorRow is 0)
                         {
-                            cG_Renamed_Field--;
+                            FocusDepth--;
                             CursorRow = -1;
                         }
                         else
@@ -364,7 +364,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                             TabIndex = 0;
                         }
 
-                        cG_Renamed_Field = 1;
+                        FocusDepth = 1;
                         if (TabIndex is 1 && IsBusy)
                         {
                             network.GameService.GetInstance().SendEmptyOpMinus112();
@@ -423,7 +423,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                 if (selection.IsEnabled || selection.IsVisible)
                 {
                     CursorRow = selection.SelectedIndex;
-                    cG_Renamed_Field = 1;
+                    FocusDepth = 1;
                 }
             }
 
@@ -438,7 +438,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                         if (selection.IsEnabled || selection.IsVisible)
                         {
                             select = selection.SelectedIndex;
-                            cG_Renamed_Field = 1;
+                            FocusDepth = 1;
                             // A touch pick in the grid runs action 1509 at once, the same action
                             // the tab 2 center command carries.
                             this.b(1509, null);
@@ -455,7 +455,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                         if (Char.af is not null)
                         {
                             select = Char.af.e;
-                            cG_Renamed_Field = 1;
+                            FocusDepth = 1;
                         }
 
                         break;
@@ -475,7 +475,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                                         CursorRow = selection.SelectedIndex;
                                         // On tab 0 a picked row puts focus at level 2, on tab 3 at
                                         // level 1.
-                                        cG_Renamed_Field = TabIndex is 0 ? 2 : 1;
+                                        FocusDepth = TabIndex is 0 ? 2 : 1;
                                         if (selection.IsVisible)
                                         {
                                             Scroller.a(CursorRow * Scroller.h);
@@ -551,7 +551,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
             // otherwise 14010.
             if (!Char.myChar().giaToc.Equals(""))
             {
-                center = cG_Renamed_Field is 1
+                center = FocusDepth is 1
                              ? new Command(CString.T, 140101)
                              : new Command(CString.gp[3], 14010);
                 return;
@@ -586,7 +586,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
                         // There is no command on this character's own entry. While cM is set it
                         // appears only on pages other than 0.
-                        if (!friend.Text.Equals(Char.myChar().name) && (!cM_Renamed_Field || PageIndex is not 0))
+                        if (!friend.Text.Equals(Char.myChar().name) && (!ShowOnlineOnly || PageIndex is not 0))
                         {
                             center = new Command(CString.bs, 14006, friend.Text);
                         }
@@ -594,7 +594,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
 
                     break;
                 }
-                case 2 when cG_Renamed_Field is 1:
+                case 2 when FocusDepth is 1:
                 {
                     if (Char.af is null || Char.af.p is null)
                     {
@@ -899,11 +899,11 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// <summary>
     /// True while any panel, fetch or overlay flag is set.
     /// </summary>
-    private static bool HasActivePanel() => IsTransitioning || IsFetchingFirst || ShowItemInfo || aQ_Renamed_Field || cW_Renamed_Field || cX_Renamed_Field || IsFetchingSecond || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field
+    private static bool HasActivePanel() => IsTransitioning || IsFetchingFirst || ShowItemInfo || IsCharPanelOpen || cW_Renamed_Field || cX_Renamed_Field || IsFetchingSecond || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field
                                  || dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData
-                                 || HasEventData || HasRecipeData || HasFoodData || IsAddingItems || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen
-                                 || HasBoxData || IsCommandOpen || aR_Renamed_Field || DialogVisible || IsAwaitingReply || IsNetworkBusy || cR_Renamed_Field || IsStepActive || cS_Renamed_Field || cQ_Renamed_Field || aO_Renamed_Field
-                                 || cT_Renamed_Field || cU_Renamed_Field || HasTarget || IsDialogOpen || IsScreenLocked;
+                                 || HasEventData || HasRecipeData || HasFoodData || IsAddingItems || IsStallFormOpen || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen
+                                 || HasBoxData || IsCommandOpen || IsTradeWindowOpen || DialogVisible || IsAwaitingReply || IsNetworkBusy || IsPartyListOpen || IsStepActive || IsNearbyListOpen || IsQuestPanelOpen || IsFriendListOpen
+                                 || IsDuelListOpen || IsEnemyListOpen || HasTarget || IsDialogOpen || IsScreenLocked;
 
     /// <summary>
     /// Touch is blocked without pointer events. It is also blocked while waiting on the network,
@@ -912,7 +912,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// </summary>
     private bool IsInteractionBlocked() => !Game3.CCanvas.HasPointerEvents || Char.isLoadingMap || IsAwaitingReply || IsNetworkBusy
                          || ChatScreen.GetInstance().IsOpen
-                         || ((ci_Renamed_Field == center && Game3.CCanvas.IsHighResolution)
+                         || ((ReviveCommand == center && Game3.CCanvas.IsHighResolution)
                              || (Game3.CCanvas.ActiveDialog is not null || effect.ChatEff.instance is not null
                                                             || Game3.CCanvas.MenuScreen.IsActive
                                                             || HasActivePanel()));
@@ -922,20 +922,20 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// </summary>
     public static bool HasBlockingDialog() => IsNetworkBusy || cW_Renamed_Field || IsFetchingFirst || cX_Renamed_Field || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field || dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field
                                || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData || HasEventData || HasRecipeData || HasFoodData
-                               || IsAddingItems || IsFetchingSecond || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen || HasBoxData || IsCommandOpen
-                               || aR_Renamed_Field;
+                               || IsAddingItems || IsFetchingSecond || IsStallFormOpen || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen || IsAlertOpen || HasBoxData || IsCommandOpen
+                               || IsTradeWindowOpen;
 
-    private static bool HasBlockingOverlay() => IsNetworkBusy || ShowItemInfo || IsFetchingFirst || aQ_Renamed_Field || cW_Renamed_Field || cX_Renamed_Field || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field ||
+    private static bool HasBlockingOverlay() => IsNetworkBusy || ShowItemInfo || IsFetchingFirst || IsCharPanelOpen || cW_Renamed_Field || cX_Renamed_Field || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field ||
                                 dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData ||
-                                HasEventData || HasRecipeData || HasFoodData || IsAddingItems || IsFetchingSecond || aM_Renamed_Field || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen ||
-                                IsAlertOpen || HasBoxData || IsCommandOpen || aR_Renamed_Field;
+                                HasEventData || HasRecipeData || HasFoodData || IsAddingItems || IsFetchingSecond || IsStallFormOpen || IsFilterOpen || IsBagOpen || IsMenuOpen || IsPanelOpen || IsListOpen ||
+                                IsAlertOpen || HasBoxData || IsCommandOpen || IsTradeWindowOpen;
 
     /// <summary>
     /// aQ locks only tabs 1 to 4. IsStepActive locks every tab but 2.
     /// </summary>
-    private static bool IsMenuLocked() => IsTransitioning || (aQ_Renamed_Field && TabIndex is > 0 and < 5) || IsNetworkBusy || IsAwaitingReply ||
-                                (IsStepActive && TabIndex is 0 or 1 or 3 or 4) || HasTarget || cR_Renamed_Field || cS_Renamed_Field || aO_Renamed_Field || cT_Renamed_Field || cU_Renamed_Field
-                                || cQ_Renamed_Field || IsDialogOpen || DialogVisible || IsScreenLocked;
+    private static bool IsMenuLocked() => IsTransitioning || (IsCharPanelOpen && TabIndex is > 0 and < 5) || IsNetworkBusy || IsAwaitingReply ||
+                                (IsStepActive && TabIndex is 0 or 1 or 3 or 4) || HasTarget || IsPartyListOpen || IsNearbyListOpen || IsFriendListOpen || IsDuelListOpen || IsEnemyListOpen
+                                || IsQuestPanelOpen || IsDialogOpen || DialogVisible || IsScreenLocked;
 
     /// <summary>
     /// Asks for a quantity. The answer goes to action 11055 with the item.

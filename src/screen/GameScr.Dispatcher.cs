@@ -449,7 +449,7 @@ namespace screen {
 				GameService.GetInstance().SendEmptyOpMinus62();
 				break;
 			case 140071:
-				cM_Renamed_Field = !cM_Renamed_Field;
+				ShowOnlineOnly = !ShowOnlineOnly;
 				break;
 			case 11000665:
 				AutoSellOn = !AutoSellOn;
@@ -724,7 +724,7 @@ namespace screen {
 				SelectItem(3, GetItemByTab(11));
 				break;
 			case 11110:
-				SelectItem(30, aC_Renamed_Field[select]);
+				SelectItem(30, PartnerTradeItems[select]);
 				break;
 			case 11111:
 				SelectItem(4, GetItemByTab(4));
@@ -789,11 +789,11 @@ namespace screen {
 				break;
 			case 11099:
 				UseSecondSlot = false;
-				SelectItem(3, aH_Renamed_Field);
+				SelectItem(3, UpgradeItem);
 				break;
 			case 110991:
 				UseSecondSlot = true;
-				SelectItem(3, aH_Renamed_Field);
+				SelectItem(3, UpgradeItem);
 				break;
 			case 11098:
 				ShowPackMenu();
@@ -906,7 +906,7 @@ namespace screen {
 				PutUpStandItem();
 				break;
 			case 1505:
-				SelectItem(37, aE_Renamed_Field[select].Stored);
+				SelectItem(37, StallListings[select].Stored);
 				break;
 
 			// Card flip.

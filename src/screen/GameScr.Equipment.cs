@@ -11,7 +11,7 @@ namespace screen {
     public sealed partial class GameScr : CScreen, IActionListener, IAccountClient {
         /// <summary>
         /// Moves the selected bag item into the refine area. Equipment with lvRequire &gt;= 10 and
-        /// info.id &lt; 10 becomes aH_Renamed_Field. Items with info.id 26 or 28 go to az_Renamed_Field.
+        /// info.id &lt; 10 becomes UpgradeItem. Items with info.id 26 or 28 go to UpgradeMaterials.
         /// Anything else gets a dialog. Every item keeps its bag index, so it can go back to
         /// bagItems[item.index].
         /// </summary>
@@ -25,14 +25,14 @@ namespace screen {
                         CCanvas.ActiveDialog = CCanvas.DialogBox;
                         return;
                     }
-                    if (aH_Renamed_Field == null) {
-                        aH_Renamed_Field = Char.myChar().bagItems[select];
+                    if (UpgradeItem == null) {
+                        UpgradeItem = Char.myChar().bagItems[select];
                         Char.myChar().bagItems[select] = null;
                     } else {
                         Item item = Char.myChar().bagItems[select];
                         Char.myChar().bagItems[select] = null;
-                        Char.myChar().bagItems[aH_Renamed_Field.index] = aH_Renamed_Field;
-                        aH_Renamed_Field = item;
+                        Char.myChar().bagItems[UpgradeItem.index] = UpgradeItem;
+                        UpgradeItem = item;
                     }
                     this.left = (this.center = null);
                     this.BuildSoftKeys();
@@ -50,12 +50,12 @@ namespace screen {
             // which goes back to its bag slot. This path returns without rebuilding the soft keys.
             if (Char.myChar().bagItems[select].info.Kind == 28) {
                 int i = 0;
-                while (i < az_Renamed_Field.Length) {
-                    if (az_Renamed_Field[i] != null && az_Renamed_Field[i].info.Kind == 28) {
+                while (i < UpgradeMaterials.Length) {
+                    if (UpgradeMaterials[i] != null && UpgradeMaterials[i].info.Kind == 28) {
                         Item item2 = Char.myChar().bagItems[select];
                         Char.myChar().bagItems[select] = null;
-                        Char.myChar().bagItems[az_Renamed_Field[i].index] = az_Renamed_Field[i];
-                        az_Renamed_Field[i] = item2;
+                        Char.myChar().bagItems[UpgradeMaterials[i].index] = UpgradeMaterials[i];
+                        UpgradeMaterials[i] = item2;
                         return;
                     }
                     i++;
@@ -63,9 +63,9 @@ namespace screen {
             }
             // Other materials take the first empty slot. When every slot is full, dialog ej is
             // shown and the bag is left unchanged.
-            for (int j = 0; j < az_Renamed_Field.Length; j++) {
-                if (az_Renamed_Field[j] == null) {
-                    az_Renamed_Field[j] = Char.myChar().bagItems[select];
+            for (int j = 0; j < UpgradeMaterials.Length; j++) {
+                if (UpgradeMaterials[j] == null) {
+                    UpgradeMaterials[j] = Char.myChar().bagItems[select];
                     Char.myChar().bagItems[select] = null;
                     this.left = (this.center = null);
                     this.BuildSoftKeys();
@@ -143,7 +143,7 @@ namespace screen {
 
         private void UnequipItemFromPack() {
             Item item = GetItemByTab(10);
-            az_Renamed_Field[select] = null;
+            UpgradeMaterials[select] = null;
             Char.myChar().bagItems[item.index] = item;
             left = center = null;
             BuildSoftKeys();
@@ -154,9 +154,9 @@ namespace screen {
             vt.addElement(new Command(CString.ag, 111001));
             // The second command is offered only when a main item is set and at least one material
             // is present. The break keeps it to a single entry.
-            if (aH_Renamed_Field != null) {
-                for (int i = 0; i < az_Renamed_Field.Length; i++) {
-                    if (az_Renamed_Field[i] != null) {
+            if (UpgradeItem != null) {
+                for (int i = 0; i < UpgradeMaterials.Length; i++) {
+                    if (UpgradeMaterials[i] != null) {
                         vt.addElement(new Command(CString.bZ, 110981));
                         break;
                     }
@@ -186,8 +186,8 @@ namespace screen {
         private void ShowPackMenu() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(fz);
-            for (int i = 0; i < az_Renamed_Field.Length; i++) {
-                if (az_Renamed_Field[i] != null) {
+            for (int i = 0; i < UpgradeMaterials.Length; i++) {
+                if (UpgradeMaterials[i] != null) {
                     vt.addElement(new Command(CString.bZ, 110981));
                     break;
                 }
@@ -409,7 +409,7 @@ namespace screen {
 
         private static void SubmitCurrentTrade() {
             CCanvas.ResetDialogInput();
-            GameService.GetInstance().SendItemWithListAndFlag(aH_Renamed_Field, az_Renamed_Field, BonusActive);
+            GameService.GetInstance().SendItemWithListAndFlag(UpgradeItem, UpgradeMaterials, BonusActive);
         }
 
         private static void ConfirmDropItem(Item item, int amount) {
@@ -680,9 +680,9 @@ namespace screen {
         }
 
         /// <summary>
-        /// This only moves coins locally from xu into bi_Renamed_Field, and sends nothing. The total
+        /// This only moves coins locally from xu into OwnTradeXu, and sends nothing. The total
         /// reaches the server later, in SendReadyRequest. For example, xu 500 and input 200 leave
-        /// xu 300 and add 200 to bi_Renamed_Field.
+        /// xu 300 and add 200 to OwnTradeXu.
         /// </summary>
         private void DepositXu() {
             string text = CCanvas.InputDialog.Field.Text;
@@ -702,7 +702,7 @@ namespace screen {
                 return;
             }
             if (Char.myChar().xu != 0L && (long) num <= Char.myChar().xu) {
-                bi_Renamed_Field += num;
+                OwnTradeXu += num;
                 Char.myChar().xu -= num;
                 CCanvas.ResetDialogInput();
                 return;
@@ -860,8 +860,8 @@ namespace screen {
         }
 
         private void RestoreSelectedItem() {
-            Item item = aB_Renamed_Field[select];
-            aB_Renamed_Field[select] = null;
+            Item item = OwnTradeItems[select];
+            OwnTradeItems[select] = null;
             Char.myChar().bagItems[item.index] = item;
             left = center = null;
             BuildSoftKeys();
@@ -883,9 +883,9 @@ namespace screen {
         }
 
         private void RestoreCurrentItem() {
-            Item item = aH_Renamed_Field;
+            Item item = UpgradeItem;
             Char.myChar().bagItems[item.index] = item;
-            aH_Renamed_Field = null;
+            UpgradeItem = null;
             left = center = null;
             BuildSoftKeys();
         }
@@ -900,44 +900,44 @@ namespace screen {
 
         private void ConfirmReadyState() {
             GameService.GetInstance().SendEmptyOp46();
-            bg_Renamed_Field = 2;
+            OwnTradeStage = 2;
             // The notice shows only once both this side and the partner have reached state 2. The
             // side that confirms second is the one that sees it.
-            if (gI().bg_Renamed_Field >= 2 && gI().bh_Renamed_Field >= 2) {
+            if (gI().OwnTradeStage >= 2 && gI().PartnerTradeStage >= 2) {
                 Notice.ShowDefault();
             }
         }
 
         private void SendReadyRequest() {
-            // bi_Renamed_Field and the trade items go out together before this side is marked ready,
+            // OwnTradeXu and the trade items go out together before this side is marked ready,
             // state 1. The left key then becomes the confirm command.
-            GameService.GetInstance().SendIntAndItemIndexes((int) bi_Renamed_Field, aB_Renamed_Field);
-            bg_Renamed_Field = 1;
-            if (gI().bg_Renamed_Field == 1 && gI().bh_Renamed_Field == 1) {
-                // When both sides are at bg_Renamed_Field 1, bk_Renamed_Field is set to the current Unix second
+            GameService.GetInstance().SendIntAndItemIndexes((int) OwnTradeXu, OwnTradeItems);
+            OwnTradeStage = 1;
+            if (gI().OwnTradeStage == 1 && gI().PartnerTradeStage == 1) {
+                // When both sides are at OwnTradeStage 1, TradeConfirmTime is set to the current Unix second
                 // plus 5. ShowConditionalMenu holds back the confirm command until that time has
                 // passed.
-                gI().bk_Renamed_Field = (int) ((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L + 5L);
+                gI().TradeConfirmTime = (int) ((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L + 5L);
             }
             left = this.fy;
         }
 
         private void StashSelectedItem() {
-            Item item = aB_Renamed_Field[select];
+            Item item = OwnTradeItems[select];
             this.SelectItem(3, item);
         }
 
         private void MoveItemToStorage() {
-            // Items with IsPreview cannot be traded. Others fill the first free aB_Renamed_Field
+            // Items with IsPreview cannot be traded. Others fill the first free OwnTradeItems
             // slot. When all slots are full, dialog ei is shown.
             if (Char.myChar().bagItems[select].IsPreview) {
                 CCanvas.DialogBox.SetContent(CString.ea, null, new Command(CString.D, 2), null);
                 CCanvas.ActiveDialog = CCanvas.DialogBox;
                 return;
             }
-            for (int i = 0; i < aB_Renamed_Field.Length; i++) {
-                if (aB_Renamed_Field[i] == null) {
-                    aB_Renamed_Field[i] = Char.myChar().bagItems[select];
+            for (int i = 0; i < OwnTradeItems.Length; i++) {
+                if (OwnTradeItems[i] == null) {
+                    OwnTradeItems[i] = Char.myChar().bagItems[select];
                     Char.myChar().bagItems[select] = null;
                     left = center = null;
                     BuildSoftKeys();
@@ -958,9 +958,9 @@ namespace screen {
         private void ShowConditionalMenu() {
             ElementVector<Command> vt = new ElementVector<Command>();
             vt.addElement(this.thirdCommand);
-            if (bg_Renamed_Field == 0) {
+            if (OwnTradeStage == 0) {
                 vt.addElement(this.centerCommand);
-            } else if (bg_Renamed_Field == 1 && bh_Renamed_Field > 0 && bk_Renamed_Field - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L) {
+            } else if (OwnTradeStage == 1 && PartnerTradeStage > 0 && TradeConfirmTime - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L) {
                 vt.addElement(this.fy);
             }
             CCanvas.MenuScreen.Open(vt);
@@ -1033,9 +1033,9 @@ namespace screen {
         }
 
         private void ShowSelectedItemMenu() {
-            // Works only while the focus is inside the tab (cG_Renamed_Field 1). The left key
+            // Works only while the focus is inside the tab (FocusDepth 1). The left key
             // is offered only on high-resolution screens.
-            if (cG_Renamed_Field == 1) {
+            if (FocusDepth == 1) {
                 Item item = GetItemByTab(3);
                 if (CCanvas.IsHighResolution) {
                     this.ShowItemMenu(3, item, dropCommand, null);

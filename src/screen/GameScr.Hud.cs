@@ -23,9 +23,9 @@ namespace screen
                 // coordinates.
                 ApplyCameraClip(g);
                 UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
-                // When cG_Renamed_Field is 1 the content box is filled and outlined in one colour;
+                // When FocusDepth is 1 the content box is filled and outlined in one colour;
                 // otherwise it gets only an outline, in another colour.
-                if (cG_Renamed_Field == 1)
+                if (FocusDepth == 1)
                 {
                     g.setColor(UiPainter.DarkPanelColor);
                     g.fillRect(PopupX + 7, PopupY + 32, PopupWidth - 14, PopupHeight - 55);
@@ -91,7 +91,7 @@ namespace screen
                 DrawStatRow(g, CString.hT[21], Char.kiNang, "", ContentX, rowY);
                 // The keyboard cursor marker is drawn only on devices without pointer events, and
                 // only when CursorRow is 0 or more.
-                if (cG_Renamed_Field == 1 && CursorRow >= 0 && !CCanvas.HasPointerEvents)
+                if (FocusDepth == 1 && CursorRow >= 0 && !CCanvas.HasPointerEvents)
                 {
                     BigImage.Draw(g, 942, ContentX - 8, ContentY + 2 + CursorRow * 30, 0, AnchorFlags.b);
                 }
@@ -139,7 +139,7 @@ namespace screen
         /// </summary>
         private void DrawTeamList(mGraphics g)
         {
-            if (cT_Renamed_Field)
+            if (IsDuelListOpen)
             {
                 UiPainter.DrawFrame(PopupX, PopupY, PopupWidth, PopupHeight, g);
                 DrawButtonLabel(g, CString.bh, false);
@@ -290,7 +290,7 @@ namespace screen
             try
             {
                 // Whole seconds since the Unix epoch, read from the local clock (DateTime.Now, not
-                // UtcNow). status.Amount and bG_Renamed_Field are subtracted from this, so they
+                // UtcNow). status.Amount and TimeLeftStart are subtracted from this, so they
                 // must be on the same clock and unit.
                 int now = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
                 int y = 5;
@@ -355,7 +355,7 @@ namespace screen
                     }
                     // remaining is reused here for the bF/bG countdown, which is drawn only while
                     // it is above zero.
-                    remaining = bF_Renamed_Field - (now - bG_Renamed_Field);
+                    remaining = TimeLeftSeconds - (now - TimeLeftStart);
                     if (Char.myChar().statusEffects.size() > 0)
                     {
                         // The text lines drop below the icon row only when at least one effect is
@@ -453,9 +453,9 @@ namespace screen
                     // Starts at -7, so the first line's +12 puts it at y 5.
                     int y = -7;
                     int x = 3;
-                    // Equal to: cV_Renamed_Field and (no pointer events, or h_Renamed_Field
+                    // Equal to: SkillBarVisible and (no pointer events, or h_Renamed_Field
                     // unset). In that case the text moves 30 px right.
-                    if ((!CCanvas.HasPointerEvents || (CCanvas.HasPointerEvents && !CCanvas.IsLargeScreen)) && cV_Renamed_Field)
+                    if ((!CCanvas.HasPointerEvents || (CCanvas.HasPointerEvents && !CCanvas.IsLargeScreen)) && SkillBarVisible)
                     {
                         x += 30;
                     }
@@ -512,7 +512,7 @@ namespace screen
                             mFont.Tahoma7White.drawString(g, Convert.ToString(nTTV), x + 13 + (slot * 13 << 1), y + 28, 2, mFont.Tahoma7Grey);
                             slot++;
                         }
-                        num = bF_Renamed_Field - (now - bG_Renamed_Field);
+                        num = TimeLeftSeconds - (now - TimeLeftStart);
                         if (Char.myChar().statusEffects.size() > 0)
                         {
                             y += 27;

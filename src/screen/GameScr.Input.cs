@@ -272,7 +272,7 @@ namespace screen
 									}
 									handled = true;
 									useSkill(SkillList[cycleIndex], false);
-									cD_Renamed_Field = true;
+									SkipPlayerMenu = true;
 								}
 							}
 							// On release all movement buttons drop, so the character stops when
@@ -596,7 +596,7 @@ namespace screen
 				// Only one list panel is driven per frame. IsFetchingSecond is handled first, then
 				// cR, cS, aO, cU, HasTarget, cT and IsTransitioning, in that order. When the cR
 				// list is empty, navigation and key clearing are skipped.
-				if (IsTransitioning || cR_Renamed_Field || cS_Renamed_Field || aO_Renamed_Field || cU_Renamed_Field || HasTarget || cT_Renamed_Field || IsFetchingSecond)
+				if (IsTransitioning || IsPartyListOpen || IsNearbyListOpen || IsFriendListOpen || IsEnemyListOpen || HasTarget || IsDuelListOpen || IsFetchingSecond)
 				{
 					if (IsFetchingSecond)
 					{
@@ -606,23 +606,23 @@ namespace screen
 							if (selection.IsEnabled || selection.IsVisible)
 							{
 								select = selection.SelectedIndex;
-								// A pointer selection past the end of aE_Renamed_Field counts as
+								// A pointer selection past the end of StallListings counts as
 								// no selection (-1). A valid one moves focus into the list.
-								if (selection.SelectedIndex >= aE_Renamed_Field.Length)
+								if (selection.SelectedIndex >= StallListings.Length)
 								{
 									select = -1;
 								}
 								if (select >= 0)
 								{
-									cG_Renamed_Field = 1;
+									FocusDepth = 1;
 								}
 								BuildSoftKeys();
 							}
 						}
 					}
-					else if (!cR_Renamed_Field || BagItems.size() != 0)
+					else if (!IsPartyListOpen || BagItems.size() != 0)
 					{
-						if (cR_Renamed_Field)
+						if (IsPartyListOpen)
 						{
 							// The bag, nearby-player, character and entry lists stop at their
 							// ends. The aO and cU lists (length cH_Renamed_Field) wrap around.
@@ -644,7 +644,7 @@ namespace screen
 							}
 							RefreshMemberCommand();
 						}
-						else if (cS_Renamed_Field)
+						else if (IsNearbyListOpen)
 						{
 							if (Game3.CCanvas.keyHold[8])
 							{
@@ -664,7 +664,7 @@ namespace screen
 							}
 							RefreshPartyCommands();
 						}
-						else if (aO_Renamed_Field)
+						else if (IsFriendListOpen)
 						{
 							if (Game3.CCanvas.keyHold[8])
 							{
@@ -684,7 +684,7 @@ namespace screen
 							}
 							RefreshStockCommand();
 						}
-						else if (cU_Renamed_Field)
+						else if (IsEnemyListOpen)
 						{
 							if (Game3.CCanvas.keyHold[8])
 							{
@@ -728,7 +728,7 @@ namespace screen
 							}
 							RefreshCharCommands();
 						}
-						else if (cT_Renamed_Field)
+						else if (IsDuelListOpen)
 						{
 							if (Game3.CCanvas.keyHold[8])
 							{
@@ -771,19 +771,19 @@ namespace screen
 						if (Game3.CCanvas.HasPointerEvents && Game3.CCanvas.ActiveDialog == null && !Game3.CCanvas.MenuScreen.IsActive)
 						{
 							int itemCount = 0;
-							if (cR_Renamed_Field)
+							if (IsPartyListOpen)
 							{
 								itemCount = BagItems.size();
 							}
-							else if (aO_Renamed_Field)
+							else if (IsFriendListOpen)
 							{
 								itemCount = PendingInvites.size();
 							}
-							else if (cU_Renamed_Field)
+							else if (IsEnemyListOpen)
 							{
 								itemCount = Records.size();
 							}
-							else if (cS_Renamed_Field)
+							else if (IsNearbyListOpen)
 							{
 								itemCount = NearbyPlayers.size();
 							}
@@ -791,7 +791,7 @@ namespace screen
 							{
 								itemCount = charVector.size();
 							}
-							else if (cT_Renamed_Field)
+							else if (IsDuelListOpen)
 							{
 								itemCount = Entries.size();
 							}
@@ -813,15 +813,15 @@ namespace screen
 								{
 									Library.Music.play(1, 10f);
 								}
-								if (cR_Renamed_Field)
+								if (IsPartyListOpen)
 								{
 									RefreshMemberCommand();
 								}
-								else if (aO_Renamed_Field)
+								else if (IsFriendListOpen)
 								{
 									RefreshStockCommand();
 								}
-								else if (cU_Renamed_Field)
+								else if (IsEnemyListOpen)
 								{
 									RefreshLotCommand();
 								}
@@ -829,7 +829,7 @@ namespace screen
 								{
 									RefreshCharCommands();
 								}
-								else if (cT_Renamed_Field)
+								else if (IsDuelListOpen)
 								{
 									RefreshSellCommand();
 								}
@@ -846,14 +846,14 @@ namespace screen
 					}
 				}
 				HandleInput();
-				// Tabbed panel. When cG_Renamed_Field is 0, focus is on the tab strip: left/right
+				// Tabbed panel. When FocusDepth is 0, focus is on the tab strip: left/right
 				// switch tabs, and down enters the tab. When CurrentPlayer is not our own
 				// character (playerId differs), only tabs 3 to 5 are reachable and they wrap among
 				// themselves. Example: left from 3 goes to 5. For our own character, all tabs in
 				// CString.ck wrap.
-				if (aQ_Renamed_Field && TabIndex != -1 && Game3.CCanvas.ActiveDialog == null)
+				if (IsCharPanelOpen && TabIndex != -1 && Game3.CCanvas.ActiveDialog == null)
 				{
-					if (cG_Renamed_Field == 0)
+					if (FocusDepth == 0)
 					{
 						GameScr gameScr;
 						left = (gameScr = this).center = null;
@@ -863,7 +863,7 @@ namespace screen
 						}
 						if (Game3.CCanvas.keyHold[8])
 						{
-							cG_Renamed_Field = 1;
+							FocusDepth = 1;
 							select = 0;
 							CursorRow = 0;
 							Scroller.a();
@@ -981,7 +981,7 @@ namespace screen
 						{
 							if (select >= 0 && select < Columns)
 							{
-								cG_Renamed_Field = 0;
+								FocusDepth = 0;
 								select = 0;
 							}
 							else if (select - Columns >= 0)
@@ -1002,11 +1002,11 @@ namespace screen
 						// 0. Down enters the detail list or cycles its rows.
 						if (Game3.CCanvas.keyHold[2])
 						{
-							if (cG_Renamed_Field == 1 && CursorRow == -1)
+							if (FocusDepth == 1 && CursorRow == -1)
 							{
-								cG_Renamed_Field--;
+								FocusDepth--;
 							}
-							else if (cG_Renamed_Field == 1 && CursorRow >= 0)
+							else if (FocusDepth == 1 && CursorRow >= 0)
 							{
 								CursorRow--;
 							}
@@ -1017,7 +1017,7 @@ namespace screen
 							if (Game3.CCanvas.keyHold[4])
 							{
 								CursorRow = -1;
-								if (cG_Renamed_Field == 1 && --select < 0)
+								if (FocusDepth == 1 && --select < 0)
 								{
 									select = player.Char.myChar().mInfo.skills.Length - 1;
 								}
@@ -1032,7 +1032,7 @@ namespace screen
 							else if (Game3.CCanvas.keyHold[6])
 							{
 								CursorRow = -1;
-								if (cG_Renamed_Field == 1 && ++select >= player.Char.myChar().mInfo.skills.Length)
+								if (FocusDepth == 1 && ++select >= player.Char.myChar().mInfo.skills.Length)
 								{
 									select = 0;
 								}
@@ -1047,11 +1047,11 @@ namespace screen
 						}
 						else
 						{
-							if (cG_Renamed_Field == 0)
+							if (FocusDepth == 0)
 							{
-								cG_Renamed_Field++;
+								FocusDepth++;
 							}
-							else if (cG_Renamed_Field == 1)
+							else if (FocusDepth == 1)
 							{
 								if (++CursorRow >= ScrollItemCount)
 								{
@@ -1067,17 +1067,17 @@ namespace screen
 					}
 					else if (TabIndex == 2)
 					{
-						// This tab moves cG_Renamed_Field itself over rows 1 to 4, and down wraps
+						// This tab moves FocusDepth itself over rows 1 to 4, and down wraps
 						// from 4 back to 1. Up from row 1 reaches 0, which is the tab strip.
 						if (Game3.CCanvas.keyHold[2])
 						{
-							cG_Renamed_Field--;
+							FocusDepth--;
 						}
 						else if (Game3.CCanvas.keyHold[8])
 						{
-							if (++cG_Renamed_Field >= 5)
+							if (++FocusDepth >= 5)
 							{
-								cG_Renamed_Field = 1;
+								FocusDepth = 1;
 							}
 							GameScr gameScr;
 							(gameScr = this).center = null;
@@ -1095,7 +1095,7 @@ namespace screen
 						{
 							if (CursorRow == 0)
 							{
-								cG_Renamed_Field--;
+								FocusDepth--;
 								CursorRow = -1;
 							}
 							else
@@ -1177,7 +1177,7 @@ namespace screen
 								if (select <= 1)
 								{
 									select = 0;
-									cG_Renamed_Field = 0;
+									FocusDepth = 0;
 								}
 								else
 								{
@@ -1234,12 +1234,12 @@ namespace screen
 							if (select == 4)
 							{
 								select = 0;
-								cG_Renamed_Field--;
+								FocusDepth--;
 							}
 							else if (--select < 0)
 							{
 								select = 0;
-								cG_Renamed_Field--;
+								FocusDepth--;
 							}
 							UpdateSoftKeys();
 						}
@@ -1286,13 +1286,13 @@ namespace screen
 					Game3.CCanvas.ClearKeyHold();
 				}
 				HandleTabInput();
-				if (cQ_Renamed_Field)
+				if (IsQuestPanelOpen)
 				{
-					if (cG_Renamed_Field == 0)
+					if (FocusDepth == 0)
 					{
-						if (cG_Renamed_Field == 0 && Game3.CCanvas.keyHold[8])
+						if (FocusDepth == 0 && Game3.CCanvas.keyHold[8])
 						{
-							cG_Renamed_Field = 1;
+							FocusDepth = 1;
 							CursorRow = -1;
 							Scroller.a();
 							SkillPanel.a();
@@ -1308,7 +1308,7 @@ namespace screen
 						{
 							if (CursorRow == 0)
 							{
-								cG_Renamed_Field--;
+								FocusDepth--;
 								CursorRow = -1;
 							}
 							else
@@ -1332,7 +1332,7 @@ namespace screen
 						if (selection.IsEnabled || selection.IsVisible)
 						{
 							CursorRow = selection.SelectedIndex;
-							cG_Renamed_Field = 1;
+							FocusDepth = 1;
 						}
 					}
 				}
@@ -1701,13 +1701,13 @@ namespace screen
 							HandleMagicCodeKeys();
 						}
 						// Typed '1' to '5' (ASCII 49 to 53) fire hotkey slots em[0] to em[4]. An
-						// empty slot does nothing but still sets cD_Renamed_Field. Any other
+						// empty slot does nothing but still sets SkipPlayerMenu. Any other
 						// character opens chat with that character as the first input.
 						if (Game3.CCanvas.keyAsciiPress != 0)
 						{
 							if (Game3.CCanvas.keyAsciiPress == 49)
 							{
-								cD_Renamed_Field = true;
+								SkipPlayerMenu = true;
 								if (em[0] != null)
 								{
 									useSkill(em[0], true);
@@ -1715,7 +1715,7 @@ namespace screen
 							}
 							else if (Game3.CCanvas.keyAsciiPress == 50)
 							{
-								cD_Renamed_Field = true;
+								SkipPlayerMenu = true;
 								if (em[1] != null)
 								{
 									useSkill(em[1], true);
@@ -1723,7 +1723,7 @@ namespace screen
 							}
 							else if (Game3.CCanvas.keyAsciiPress == 51)
 							{
-								cD_Renamed_Field = true;
+								SkipPlayerMenu = true;
 								if (em[2] != null)
 								{
 									useSkill(em[2], true);
@@ -1731,7 +1731,7 @@ namespace screen
 							}
 							else if (Game3.CCanvas.keyAsciiPress == 52)
 							{
-								cD_Renamed_Field = true;
+								SkipPlayerMenu = true;
 								if (em[3] != null)
 								{
 									useSkill(em[3], true);
@@ -1739,7 +1739,7 @@ namespace screen
 							}
 							else if (Game3.CCanvas.keyAsciiPress == 53)
 							{
-								cD_Renamed_Field = true;
+								SkipPlayerMenu = true;
 								if (em[4] != null)
 								{
 									useSkill(em[4], true);

@@ -10,7 +10,7 @@ namespace screen
     {
 		private void PaintItemBoard(mGraphics g)
         {
-			if (aR_Renamed_Field)
+			if (IsTradeWindowOpen)
             {
 				if (TabIndex == 0)
                 {
@@ -25,7 +25,7 @@ namespace screen
 						int labelX = screen.GameScr.ContentX;
 						for (int i = 0; i < 3; i++)
 						{
-							if (i == (int)this.bg_Renamed_Field)
+							if (i == (int)this.OwnTradeStage)
 							{
 								// The labels sit 8 pixels below the grid's height plus 3 pixels of
 								// spacing per row.
@@ -40,16 +40,16 @@ namespace screen
 								model.BigImage.Draw(g, 942, labelX + 14 + i * 20, screen.GameScr.ContentY + screen.GameScr.Rows * (screen.GameScr.CellSize + 3) + 13, 0, Auth.AnchorFlags.g);
 							}
 						}
-						mFont.Tahoma7White.drawString(g, NinjaUtil.FormatThousands(Convert.ToString(this.bi_Renamed_Field)) + " " + model.CString.ev, screen.GameScr.ContentX, screen.GameScr.ContentY + screen.GameScr.Rows * screen.GameScr.CellSize + 4, 0);
-						if (this.bg_Renamed_Field == 0)
+						mFont.Tahoma7White.drawString(g, NinjaUtil.FormatThousands(Convert.ToString(this.OwnTradeXu)) + " " + model.CString.ev, screen.GameScr.ContentX, screen.GameScr.ContentY + screen.GameScr.Rows * screen.GameScr.CellSize + 4, 0);
+						if (this.OwnTradeStage == 0)
 						{
 							g.setColor(0);
 						}
-						if (this.bg_Renamed_Field == 1)
+						if (this.OwnTradeStage == 1)
 						{
 							g.setColor(210986);
 						}
-						if (this.bg_Renamed_Field == 2)
+						if (this.OwnTradeStage == 2)
 						{
 							g.setColor(805690);
 						}
@@ -65,9 +65,9 @@ namespace screen
 								g.drawRect(screen.GameScr.ContentX + j * screen.GameScr.CellSize, screen.GameScr.ContentY + i * screen.GameScr.CellSize, screen.GameScr.CellSize, screen.GameScr.CellSize);
 							}
 						}
-						// cG_Renamed_Field 1 highlights the left grid and 2 the right grid (line
+						// FocusDepth 1 highlights the left grid and 2 the right grid (line
 						// 143), using the same select index.
-						if (screen.GameScr.cG_Renamed_Field == 1)
+						if (screen.GameScr.FocusDepth == 1)
 						{
 							// Splits select into a 3-wide grid position. For example, select 7
 							// gives row 2, column 1.
@@ -76,11 +76,11 @@ namespace screen
 							g.setColor(16777215);
 							g.drawRect(screen.GameScr.ContentX + col * screen.GameScr.CellSize, screen.GameScr.ContentY + row * screen.GameScr.CellSize, screen.GameScr.CellSize, screen.GameScr.CellSize);
 						}
-						if (screen.GameScr.aB_Renamed_Field != null)
+						if (screen.GameScr.OwnTradeItems != null)
 						{
-							for (int i = 0; i < screen.GameScr.aB_Renamed_Field.Length; i++)
+							for (int i = 0; i < screen.GameScr.OwnTradeItems.Length; i++)
 							{
-								model.Item item = screen.GameScr.aB_Renamed_Field[i];
+								model.Item item = screen.GameScr.OwnTradeItems[i];
 								if (item != null)
 								{
 									int row = i / 3;
@@ -107,13 +107,13 @@ namespace screen
 						// Places the right grid flush with the panel's right edge, 2 pixels in.
 						screen.GameScr.ContentX = screen.GameScr.PopupX + screen.GameScr.PopupWidth - 2 - screen.GameScr.CellSize * 3;
 						screen.GameScr.Rows = 4;
-						mFont.Tahoma7Yellow.drawString(g, this.bD_Renamed_Field, screen.GameScr.PopupX + screen.GameScr.PopupWidth - 2, screen.GameScr.ContentY - 12, 1);
+						mFont.Tahoma7Yellow.drawString(g, this.TradePartnerName, screen.GameScr.PopupX + screen.GameScr.PopupWidth - 2, screen.GameScr.ContentY - 12, 1);
 						// Three labels 20 pixels apart, starting 63 pixels left of the panel's
 						// right edge.
 						int rightLabelX = screen.GameScr.PopupX + screen.GameScr.PopupWidth - 3 - 60;
 						for (int i = 0; i < 3; i++)
 						{
-							if (i == (int)this.bh_Renamed_Field)
+							if (i == (int)this.PartnerTradeStage)
 							{
 								mFont.Tahoma7Blue1.drawString(g, Convert.ToString(i + 1), rightLabelX + 2 + i * 20, screen.GameScr.ContentY + screen.GameScr.Rows * (screen.GameScr.CellSize + 3) + 8, 0);
 							}
@@ -126,16 +126,16 @@ namespace screen
 								model.BigImage.Draw(g, 942, rightLabelX + 14 + i * 20, screen.GameScr.ContentY + screen.GameScr.Rows * (screen.GameScr.CellSize + 3) + 13, 0, Auth.AnchorFlags.g);
 							}
 						}
-						mFont.Tahoma7White.drawString(g, NinjaUtil.FormatThousands(Convert.ToString(this.bj_Renamed_Field)) + " " + model.CString.ev, screen.GameScr.PopupX + screen.GameScr.PopupWidth - 2, screen.GameScr.ContentY + screen.GameScr.Rows * screen.GameScr.CellSize + 4, 1);
-						if (this.bh_Renamed_Field == 0)
+						mFont.Tahoma7White.drawString(g, NinjaUtil.FormatThousands(Convert.ToString(this.PartnerTradeXu)) + " " + model.CString.ev, screen.GameScr.PopupX + screen.GameScr.PopupWidth - 2, screen.GameScr.ContentY + screen.GameScr.Rows * screen.GameScr.CellSize + 4, 1);
+						if (this.PartnerTradeStage == 0)
 						{
 							g.setColor(0);
 						}
-						if (this.bh_Renamed_Field == 1)
+						if (this.PartnerTradeStage == 1)
 						{
 							g.setColor(210986);
 						}
-						if (this.bh_Renamed_Field == 2)
+						if (this.PartnerTradeStage == 2)
 						{
 							g.setColor(805690);
 						}
@@ -149,18 +149,18 @@ namespace screen
 								g.drawRect(screen.GameScr.ContentX + j * screen.GameScr.CellSize, screen.GameScr.ContentY + i * screen.GameScr.CellSize, screen.GameScr.CellSize, screen.GameScr.CellSize);
 							}
 						}
-						if (screen.GameScr.cG_Renamed_Field == 2)
+						if (screen.GameScr.FocusDepth == 2)
 						{
 							int row = screen.GameScr.select / 3;
 							int col = screen.GameScr.select - row * 3;
 							g.setColor(16777215);
 							g.drawRect(screen.GameScr.ContentX + col * screen.GameScr.CellSize, screen.GameScr.ContentY + row * screen.GameScr.CellSize, screen.GameScr.CellSize, screen.GameScr.CellSize);
 						}
-						if (screen.GameScr.aC_Renamed_Field != null)
+						if (screen.GameScr.PartnerTradeItems != null)
 						{
-							for (int i = 0; i < screen.GameScr.aC_Renamed_Field.Length; i++)
+							for (int i = 0; i < screen.GameScr.PartnerTradeItems.Length; i++)
 							{
-								model.Item item = screen.GameScr.aC_Renamed_Field[i];
+								model.Item item = screen.GameScr.PartnerTradeItems[i];
 								if (item != null)
 								{
 									int row = i / 3;
@@ -185,18 +185,18 @@ namespace screen
 						// Converts local clock ticks to whole seconds since the Unix epoch.
 						// 621355968000000000 is the tick count at 1970-01-01, there are 10,000
 						// ticks per millisecond, and 1000 milliseconds per second.
-						// bk_Renamed_Field is compared in that same unit.
+						// TradeConfirmTime is compared in that same unit.
 						long now = (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L;
-						long remaining = this.bk_Renamed_Field - now;
+						long remaining = this.TradeConfirmTime - now;
 						// The countdown shows only while time remains and both sides' choice
-						// values are 1. It returns early, so the bg_Renamed_Field == 0 text below
+						// values are 1. It returns early, so the OwnTradeStage == 0 text below
 						// never shows in the same frame.
-						if (remaining > 0L && this.bg_Renamed_Field == 1 && this.bh_Renamed_Field == 1)
+						if (remaining > 0L && this.OwnTradeStage == 1 && this.PartnerTradeStage == 1)
 						{
 							mFont.Tahoma7White.drawString(g, model.CString.u + " " + remaining + " " + model.CString.eT, screen.GameScr.PopupX + screen.GameScr.PopupWidth / 2, screen.GameScr.PopupY + screen.GameScr.PopupHeight - 13, 2);
 							return;
 						}
-						if (this.bg_Renamed_Field == 0)
+						if (this.OwnTradeStage == 0)
 						{
 							mFont.Tahoma7White.drawString(g, model.CString.cd, screen.GameScr.PopupX + screen.GameScr.PopupWidth / 2, screen.GameScr.PopupY + screen.GameScr.PopupHeight - 13, 2);
 							return;
@@ -315,8 +315,8 @@ namespace screen
                 for (int i = 0; i < player.Char.myChar().ab.Length; i++)
                 {
                     g.setColor(UiPainter.AccentColor);
-                    // cG_Renamed_Field is a 1-based row selection; 0 means no row is selected.
-                    if (screen.GameScr.cG_Renamed_Field > 0 && (int)(screen.GameScr.cG_Renamed_Field - 1) == i)
+                    // FocusDepth is a 1-based row selection; 0 means no row is selected.
+                    if (screen.GameScr.FocusDepth > 0 && (int)(screen.GameScr.FocusDepth - 1) == i)
                     {
                         g.setColor(UiPainter.DarkPanelColor);
                         g.fillRect(screen.GameScr.PopupX + 5, screen.GameScr.PopupY + 52 + i * (num + 4), screen.GameScr.PopupWidth - 10, num);
@@ -326,7 +326,7 @@ namespace screen
                     mFont.Tahoma7BWhite.drawString(g, player.Char.myChar().ab[i] + "", screen.GameScr.PopupX + screen.GameScr.PopupWidth - 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + i * (num + 4), 1);
                     mFont.Tahoma7BWhite.drawString(g, model.CString.dQ[i], screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + i * (num + 4), 0);
                 }
-                if (screen.GameScr.cG_Renamed_Field > 0)
+                if (screen.GameScr.FocusDepth > 0)
                 {
                     // The description goes in slot 4, below the stat rows. Class 0 has one fixed
                     // text, classes 1, 3 and 5 read gz, and classes 2, 4 and 6 read gA, indexed by
@@ -339,12 +339,12 @@ namespace screen
                         case 1:
                         case 3:
                         case 5:
-                            mFont.Tahoma7Green.drawString(g, model.CString.gz[screen.GameScr.cG_Renamed_Field - 1], screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
+                            mFont.Tahoma7Green.drawString(g, model.CString.gz[screen.GameScr.FocusDepth - 1], screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
                             return;
                         case 2:
                         case 4:
                         case 6:
-                            mFont.Tahoma7Green.drawString(g, model.CString.gA[screen.GameScr.cG_Renamed_Field - 1], screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
+                            mFont.Tahoma7Green.drawString(g, model.CString.gA[screen.GameScr.FocusDepth - 1], screen.GameScr.PopupX + 10, screen.GameScr.PopupY + 52 + (num - 10) / 2 + 4 * (num + 4), 0);
                             return;
                         default:
                             return;
@@ -404,9 +404,9 @@ namespace screen
                         }
                         break;
                     case 10:
-                        return screen.GameScr.az_Renamed_Field[screen.GameScr.select];
+                        return screen.GameScr.UpgradeMaterials[screen.GameScr.select];
                     case 11:
-                        return screen.GameScr.ay_Renamed_Field[screen.GameScr.select];
+                        return screen.GameScr.CombineItems[screen.GameScr.select];
                     case 14:
                         if (screen.GameScr.BagTabOneItems.Length > screen.GameScr.select)
                         {
@@ -414,9 +414,9 @@ namespace screen
                         }
                         break;
                     case 15:
-                        if (screen.GameScr.aw_Renamed_Field.Length > screen.GameScr.select)
+                        if (screen.GameScr.EquipmentShopItems.Length > screen.GameScr.select)
                         {
-                            return screen.GameScr.aw_Renamed_Field[screen.GameScr.select];
+                            return screen.GameScr.EquipmentShopItems[screen.GameScr.select];
                         }
                         break;
                     case 16:
@@ -426,9 +426,9 @@ namespace screen
                         }
                         break;
                     case 17:
-                        if (screen.GameScr.G2_Renamed_Field.Length > screen.GameScr.select)
+                        if (screen.GameScr.TitleItems.Length > screen.GameScr.select)
                         {
-                            return screen.GameScr.G2_Renamed_Field[screen.GameScr.select];
+                            return screen.GameScr.TitleItems[screen.GameScr.select];
                         }
                         break;
                     case 18:
@@ -504,9 +504,9 @@ namespace screen
                         }
                         break;
                     case 32:
-                        if (screen.GameScr.ax_Renamed_Field.Length > screen.GameScr.select)
+                        if (screen.GameScr.JewelShopItems.Length > screen.GameScr.select)
                         {
-                            return screen.GameScr.ax_Renamed_Field[screen.GameScr.select];
+                            return screen.GameScr.JewelShopItems[screen.GameScr.select];
                         }
                         break;
                     case 34:
@@ -524,7 +524,7 @@ namespace screen
                     // Id 43 reads the same array as id 11, and ids 44 and 45 share
                     // aA_Renamed_Field.
                     case 43:
-                        return screen.GameScr.ay_Renamed_Field[screen.GameScr.select];
+                        return screen.GameScr.CombineItems[screen.GameScr.select];
                     case 44:
                     case 45:
                         return screen.GameScr.aA_Renamed_Field[screen.GameScr.select];
@@ -544,13 +544,13 @@ namespace screen
 			g.fillRoundRect(hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 12, screen.GameScr.PopupY + 4, mFont.Tahoma8BBold.getWidth(title) + 22, 24, 6, 6);
 			// Arrows show only when the arrow flag is set and either nothing is selected or
 			// pointer input is available. They shift 2 pixels outward for 4 of every 8 frames.
-			if ((screen.GameScr.cG_Renamed_Field == 0 || Game3.CCanvas.HasPointerEvents) & arrow)
+			if ((screen.GameScr.FocusDepth == 0 || Game3.CCanvas.HasPointerEvents) & arrow)
 			{
 				model.BigImage.Draw(g, 989, hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 15 - 7 - ((Game3.CCanvas.nRun % 8 <= 3) ? 2 : 0), screen.GameScr.PopupY + 16, 2, Auth.AnchorFlags.g);
 				model.BigImage.Draw(g, 989, hw + mFont.Tahoma8BBold.getWidth(title) / 2 + 15 + 5 + ((Game3.CCanvas.nRun % 8 <= 3) ? 2 : 0), screen.GameScr.PopupY + 16, 0, Auth.AnchorFlags.g);
 			}
-			// A white outline marks that no item is selected (cG_Renamed_Field 0).
-			g.setColor((screen.GameScr.cG_Renamed_Field == 0) ? UiPainter.WhiteColor : UiPainter.AccentColor);
+			// A white outline marks that no item is selected (FocusDepth 0).
+			g.setColor((screen.GameScr.FocusDepth == 0) ? UiPainter.WhiteColor : UiPainter.AccentColor);
 			g.drawRoundRect(hw - mFont.Tahoma8BBold.getWidth(title) / 2 - 12, screen.GameScr.PopupY + 4, mFont.Tahoma8BBold.getWidth(title) + 22, 24, 6, 6);
 			mFont.Tahoma8BBold.drawString(g, title, hw, screen.GameScr.PopupY + 9, 2);
 		}
@@ -640,26 +640,26 @@ namespace screen
             int num2 = 0;
             bool anyFlagged = false;
             bool anyUnflagged = false;
-            for (int i = 0; i < screen.GameScr.ay_Renamed_Field.Length; i++)
+            for (int i = 0; i < screen.GameScr.CombineItems.Length; i++)
             {
-                if (screen.GameScr.ay_Renamed_Field[i] != null)
+                if (screen.GameScr.CombineItems[i] != null)
                 {
                     num++;
-                    num2 += screen.GameScr.aW_Renamed_Field[(int)screen.GameScr.ay_Renamed_Field[i].info.index];
+                    num2 += screen.GameScr.StoneValues[(int)screen.GameScr.CombineItems[i].info.index];
                     // An item with info.index 11 aborts the whole purchase at once. Items after it
                     // are not counted.
-                    if ((int)screen.GameScr.ay_Renamed_Field[i].info.index == 11)
+                    if ((int)screen.GameScr.CombineItems[i].info.index == 11)
                     {
                         Game3.CCanvas.DialogBox.SetContent(model.CString.fd, null, new model.Command(model.CString.D, 1), null);
                         Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
                         return;
                     }
                 }
-                if (screen.GameScr.ay_Renamed_Field[i] != null && screen.GameScr.ay_Renamed_Field[i].IsPreview)
+                if (screen.GameScr.CombineItems[i] != null && screen.GameScr.CombineItems[i].IsPreview)
                 {
                     anyFlagged = true;
                 }
-                if (screen.GameScr.ay_Renamed_Field[i] != null && !screen.GameScr.ay_Renamed_Field[i].IsPreview)
+                if (screen.GameScr.CombineItems[i] != null && !screen.GameScr.CombineItems[i].IsPreview)
                 {
                     anyUnflagged = true;
                 }
@@ -676,24 +676,24 @@ namespace screen
             // exceeds; j ends at -1 when the sum exceeds none. For example, with aW =
             // {0,10,20,40}: a sum of 25 gives j = 2, a sum of 0 gives j = -1, and a sum of 50
             // gives j = 3.
-            for (j = screen.GameScr.aW_Renamed_Field.Length - 1; j >= 0; j--)
+            for (j = screen.GameScr.StoneValues.Length - 1; j >= 0; j--)
             {
-                if (num2 > (int)screen.GameScr.aW_Renamed_Field[j])
+                if (num2 > (int)screen.GameScr.StoneValues[j])
                 {
                     break;
                 }
             }
             // Clamps j to Length - 2 so that j + 1 never passes the last threshold index. A sum of
             // 50 in the example above therefore prices at ba[3], the same as a sum of 25.
-            if (j >= screen.GameScr.aW_Renamed_Field.Length - 1)
+            if (j >= screen.GameScr.StoneValues.Length - 1)
             {
-                j = screen.GameScr.aW_Renamed_Field.Length - 2;
+                j = screen.GameScr.StoneValues.Length - 2;
             }
-            if (screen.GameScr.cK_Renamed_Field)
+            if (screen.GameScr.CombineXuOnly)
             {
-                // With cK_Renamed_Field set, only xu counts toward the price. The other branch
+                // With CombineXuOnly set, only xu counts toward the price. The other branch
                 // lets xu and yen together cover it.
-                if (screen.GameScr.ba_Renamed_Field[j + 1] > player.Char.myChar().xu)
+                if (screen.GameScr.StoneCombineCosts[j + 1] > player.Char.myChar().xu)
                 {
                     Game3.CCanvas.DialogBox.SetContent(model.CString.ff, null, new model.Command(model.CString.D, 1), null);
                     Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
@@ -703,15 +703,15 @@ namespace screen
                 // sending it directly. The other branch confirms on any unflagged item instead.
                 if (anyFlagged)
                 {
-                    Game3.CCanvas.ShowAcceptDialog(model.CString.fe, 88813, screen.GameScr.ay_Renamed_Field, 8882, null);
+                    Game3.CCanvas.ShowAcceptDialog(model.CString.fe, 88813, screen.GameScr.CombineItems, 8882, null);
                     return;
                 }
-                network.GameService.GetInstance().SendItemIndexesOp19(screen.GameScr.ay_Renamed_Field);
+                network.GameService.GetInstance().SendItemIndexesOp19(screen.GameScr.CombineItems);
                 return;
             }
             else
             {
-                if (screen.GameScr.ba_Renamed_Field[j + 1] > player.Char.myChar().xu + player.Char.myChar().yen)
+                if (screen.GameScr.StoneCombineCosts[j + 1] > player.Char.myChar().xu + player.Char.myChar().yen)
                 {
                     Game3.CCanvas.DialogBox.SetContent(model.CString.ff, null, new model.Command(model.CString.D, 1), null);
                     Game3.CCanvas.ActiveDialog = Game3.CCanvas.DialogBox;
@@ -719,10 +719,10 @@ namespace screen
                 }
                 if (anyUnflagged)
                 {
-                    Game3.CCanvas.ShowAcceptDialog(model.CString.fe, 88814, screen.GameScr.ay_Renamed_Field, 8882, null);
+                    Game3.CCanvas.ShowAcceptDialog(model.CString.fe, 88814, screen.GameScr.CombineItems, 8882, null);
                     return;
                 }
-                network.GameService.GetInstance().SendItemIndexesOp20(screen.GameScr.ay_Renamed_Field);
+                network.GameService.GetInstance().SendItemIndexesOp20(screen.GameScr.CombineItems);
                 return;
             }
         }
@@ -732,10 +732,10 @@ namespace screen
             int num2 = 0;
             int num3 = 0;
             short num4 = 0;
-            for (int i = 0; i < screen.GameScr.ay_Renamed_Field.Length; i++)
+            for (int i = 0; i < screen.GameScr.CombineItems.Length; i++)
             {
                 model.Item item;
-                if ((item = screen.GameScr.ay_Renamed_Field[i]) != null)
+                if ((item = screen.GameScr.CombineItems[i]) != null)
                 {
                     if (item.info.index == 455)
                     {
@@ -783,7 +783,7 @@ namespace screen
                     {
                         if (num4 != 11 || num != 3)
                         {
-                            network.GameService.GetInstance().SendSpecialItemsOp110(screen.GameScr.ay_Renamed_Field);
+                            network.GameService.GetInstance().SendSpecialItemsOp110(screen.GameScr.CombineItems);
                             return;
                         }
                     }
@@ -803,13 +803,13 @@ namespace screen
             sbyte b;
             if (player.Char.myChar().mainNV == null)
             {
-                b = screen.GameScr.bo_Renamed_Field[(int)player.Char.myChar().s][0];
+                b = screen.GameScr.QuestStepMaps[(int)player.Char.myChar().s][0];
             }
             else
             {
                 // Column 0 is used when there is no main quest. Otherwise the column is nvStep +
                 // 1.
-                b = screen.GameScr.bo_Renamed_Field[(int)player.Char.myChar().s][player.Char.myChar().mainNV.nvStep + 1];
+                b = screen.GameScr.QuestStepMaps[(int)player.Char.myChar().s][player.Char.myChar().mainNV.nvStep + 1];
             }
             // An entry of -1 is replaced by a class-based code. Class 0 at s 9 gives -2, and class
             // ids outside 0 to 6 keep -1.
@@ -887,11 +887,11 @@ namespace screen
         private void TryUpgradeEnhancement()
         {
             int num = 0;
-            for (int i = 0; i < screen.GameScr.az_Renamed_Field.Length; i++)
+            for (int i = 0; i < screen.GameScr.UpgradeMaterials.Length; i++)
             {
-                if (screen.GameScr.az_Renamed_Field[i] != null && screen.GameScr.az_Renamed_Field[i].info.Kind == 26)
+                if (screen.GameScr.UpgradeMaterials[i] != null && screen.GameScr.UpgradeMaterials[i].info.Kind == 26)
                 {
-                    num += screen.GameScr.aW_Renamed_Field[(int)screen.GameScr.az_Renamed_Field[i].info.index];
+                    num += screen.GameScr.StoneValues[(int)screen.GameScr.UpgradeMaterials[i].info.index];
                 }
             }
             bool flag = false;
@@ -900,35 +900,35 @@ namespace screen
             // Only one of q, r and s picks the price and requirement tables for aH's level. If
             // none holds, flag stays false and num2 stays 0, so the request goes straight to
             // sending.
-            if (screen.GameScr.aH_Renamed_Field.IsArmorSlot())
+            if (screen.GameScr.UpgradeItem.IsArmorSlot())
             {
-                if (screen.GameScr.bb_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level] > player.Char.myChar().xu + player.Char.myChar().yen)
+                if (screen.GameScr.ArmorUpgradeCosts[(int)screen.GameScr.UpgradeItem.level] > player.Char.myChar().xu + player.Char.myChar().yen)
                 {
                     flag = true;
                 }
                 // Percentage of the required amount. For example, a sum of 30 against a
                 // requirement of 12 gives 250. Above 250 the player must confirm first (line 868).
-                num2 = num * 100 / screen.GameScr.aX_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level];
+                num2 = num * 100 / screen.GameScr.ArmorUpgradePoints[(int)screen.GameScr.UpgradeItem.level];
             }
             else
             {
-                if (screen.GameScr.aH_Renamed_Field.IsAccessorySlot())
+                if (screen.GameScr.UpgradeItem.IsAccessorySlot())
                 {
-                    if (screen.GameScr.bc_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level] > player.Char.myChar().xu + player.Char.myChar().yen)
+                    if (screen.GameScr.AccessoryUpgradeCosts[(int)screen.GameScr.UpgradeItem.level] > player.Char.myChar().xu + player.Char.myChar().yen)
                     {
                         flag = true;
                     }
-                    num2 = num * 100 / screen.GameScr.aY_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level];
+                    num2 = num * 100 / screen.GameScr.AccessoryUpgradePoints[(int)screen.GameScr.UpgradeItem.level];
                 }
                 else
                 {
-                    if (screen.GameScr.aH_Renamed_Field.IsHelmetSlot())
+                    if (screen.GameScr.UpgradeItem.IsHelmetSlot())
                     {
-                        if (screen.GameScr.bd_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level] > player.Char.myChar().xu + player.Char.myChar().yen)
+                        if (screen.GameScr.HelmetUpgradeCosts[(int)screen.GameScr.UpgradeItem.level] > player.Char.myChar().xu + player.Char.myChar().yen)
                         {
                             flag = true;
                         }
-                        num2 = num * 100 / screen.GameScr.aZ_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level];
+                        num2 = num * 100 / screen.GameScr.HelmetUpgradePoints[(int)screen.GameScr.UpgradeItem.level];
                     }
                 }
             }
@@ -936,7 +936,7 @@ namespace screen
             // reported before a shortage of luong.
             if (screen.GameScr.BonusActive)
             {
-                if (screen.GameScr.bf_Renamed_Field[(int)screen.GameScr.aH_Renamed_Field.level] > player.Char.myChar().luong)
+                if (screen.GameScr.UpgradeBonusGold[(int)screen.GameScr.UpgradeItem.level] > player.Char.myChar().luong)
                 {
                     flag2 = true;
                 }
@@ -963,12 +963,12 @@ namespace screen
         {
             // An item whose g_Renamed_Field is false needs confirmation through command 11063
             // before anything is sent.
-            if (!screen.GameScr.aH_Renamed_Field.IsPreview)
+            if (!screen.GameScr.UpgradeItem.IsPreview)
             {
                 Game3.CCanvas.ShowMenuDialog(model.CString.fj, new model.Command(model.CString.ae, 11063), new model.Command(model.CString.ar, 1));
                 return;
             }
-            network.GameService.GetInstance().SendItemWithListAndFlag(screen.GameScr.aH_Renamed_Field, screen.GameScr.az_Renamed_Field, screen.GameScr.BonusActive);
+            network.GameService.GetInstance().SendItemWithListAndFlag(screen.GameScr.UpgradeItem, screen.GameScr.UpgradeMaterials, screen.GameScr.BonusActive);
         }
 
         private static void TryTransferItems()
@@ -1089,7 +1089,7 @@ namespace screen
 				}
 				// Without pointer input, or in the listed pointer cases, only the centre command
 				// is left active.
-				if (!Game3.CCanvas.HasPointerEvents || (Game3.CCanvas.HasPointerEvents && (Game3.CCanvas.IsSmallScreen || (aQ_Renamed_Field && TabIndex > 0 && TabIndex < 4) || (IsStepActive && TabIndex == 0))))
+				if (!Game3.CCanvas.HasPointerEvents || (Game3.CCanvas.HasPointerEvents && (Game3.CCanvas.IsSmallScreen || (IsCharPanelOpen && TabIndex > 0 && TabIndex < 4) || (IsStepActive && TabIndex == 0))))
 				{
 					this.center = screen.GameScr.gz;
 					this.right = null;

@@ -146,7 +146,7 @@ namespace screen
                 // When both craft slots hold the same id and slot 1 needs at least slot 0's level,
                 // a level-0 equipment piece is previewed at slot 0's upgrade level.
                 // CraftIngredients[1] is read without its own null check.
-                if (GameScr.IsFilterOpen && TabIndex == 0 && GameScr.cG_Renamed_Field == 1 && item.Eqiup && item.level == 0 && GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[0].info.Kind == GameScr.CraftIngredients[1].info.Kind && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
+                if (GameScr.IsFilterOpen && TabIndex == 0 && GameScr.FocusDepth == 1 && item.Eqiup && item.level == 0 && GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[0].info.Kind == GameScr.CraftIngredients[1].info.Kind && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
                 {
                     item = SelectedItem.Upgrade(GameScr.CraftIngredients[0].level);
                 }
@@ -919,9 +919,9 @@ namespace screen
                         GameScr.PanelX = GameScr.PopupX + 6 + 3 * GameScr.CellSize;
                         GameScr.ItemTextWidth = GameScr.PopupWidth - (11 + 6 * GameScr.CellSize);
                     }
-                    // The character panel (aQ_Renamed_Field) overrides position and size on tab 4
+                    // The character panel (IsCharPanelOpen) overrides position and size on tab 4
                     // and only the height on tab 5. Each returns so nothing later can undo it.
-                    if (GameScr.aQ_Renamed_Field) {
+                    if (GameScr.IsCharPanelOpen) {
                         if (GameScr.TabIndex == 4) {
                             GameScr.PanelX = GameScr.PopupX + 33;
                             GameScr.PanelY = GameScr.PopupY + 87;
@@ -939,9 +939,9 @@ namespace screen
         }
         public void UpdateSoftKeys() {
             center = null;
-            // With cG_Renamed_Field 0, tabs 1, 3 and 4 clear left and return before right is set, so
+            // With FocusDepth 0, tabs 1, 3 and 4 clear left and return before right is set, so
             // right keeps its previous command. Tabs 0 and 2 in that state leave left as it was.
-            if (cG_Renamed_Field == 0) {
+            if (FocusDepth == 0) {
                 if(TabIndex == 1 || TabIndex == 3 || TabIndex == 4) {
                     left = null;
                     return;
@@ -949,7 +949,7 @@ namespace screen
             }
             switch (TabIndex) {
                 case 0: {
-                    if (cG_Renamed_Field == 1) {
+                    if (FocusDepth == 1) {
                         if (GetItemByTab(3) != null) {
                             left = ConfirmCommand3;
                             // The centre action is offered only where the cursor arrow is drawn:
@@ -968,7 +968,7 @@ namespace screen
                     break;
                 }
                 case 1: {
-                    if (cG_Renamed_Field == 1) {
+                    if (FocusDepth == 1) {
                         left = null;
                         // select indexes mInfo.skills, so it must be within that array. Left stays
                         // null when the player lacks the skill.
@@ -994,7 +994,7 @@ namespace screen
                     break;
                 }
                 case 2: {
-                    if ((cG_Renamed_Field) > 0) {
+                    if ((FocusDepth) > 0) {
                         // Left and centre both send 11084; the centre has an empty label.
                         left = new Command(CString.bb, 11084);
                         center = new Command("", 11084);
@@ -1007,7 +1007,7 @@ namespace screen
                     break;
                 }
                 case 4: {
-                    if (cG_Renamed_Field == 1) {
+                    if (FocusDepth == 1) {
                         left = null;
                         Item item;
                         if ((item = GetItemByTab(5)) != null) {
@@ -1041,7 +1041,7 @@ namespace screen
                     left = null;
                     // Tab 5 needs a focused, non-empty mountItems slot. The left command is only for the
                     // own character, and the centre label is empty on high resolution.
-                    if (cG_Renamed_Field == 1 && select >= 0 && CurrentPlayer.mountItems[select] != null) {
+                    if (FocusDepth == 1 && select >= 0 && CurrentPlayer.mountItems[select] != null) {
                         if (Char.myChar().playerId == CurrentPlayer.playerId) {
                             left = new Command(CString.ag, 1516);
                         }

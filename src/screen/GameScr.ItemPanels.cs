@@ -20,7 +20,7 @@ namespace screen
                 g.fillRect((int) (PopupX + 4), (int) (PopupY + 0x2c), (int) (PopupWidth - 7), (int) ((CellSize + 3)));
                 g.setColor(0xbb6611);
                 g.drawRect((int) (PopupX + 5), (int) (PopupY + 0x2d), (int) (PopupWidth - 10), (int) (CellSize));
-                if (cG_Renamed_Field > 0)
+                if (FocusDepth > 0)
                 {
                     g.setColor(UiPainter.AccentColor);
                     g.drawRect((int) (PopupX + 5), (int) (((PopupY + 0x30) + CellSize)), (int) (PopupWidth - 10), (int) ((((PopupHeight - 0x40) - CellSize))));
@@ -35,7 +35,7 @@ namespace screen
                     // Skills sit in one row, each cell CellSize + 2 pixels after the previous one,
                     // with the icon drawn at the cell center.
                     model.BigImage.Draw(g, player.Char.myChar().mInfo.skills[i].isBigImg, ContentX + (i * (CellSize + 2)) + (CellSize / 2), ContentY + (CellSize / 2), 0, 3);
-                    if ((cG_Renamed_Field == 1) && (i == select))
+                    if ((FocusDepth == 1) && (i == select))
                     {
                         g.setColor(0xffffff);
                         g.drawRect((ContentX + (i * (CellSize + 2))) + 2, ContentY + 2, CellSize - 4, (CellSize - 4));
@@ -46,7 +46,7 @@ namespace screen
                 // uses the unshifted values.
                 ContentX += 8;
                 ContentY += 6;
-                if ((cG_Renamed_Field == 1) && (select >= 0))
+                if ((FocusDepth == 1) && (select >= 0))
                 {
                     ApplyCameraClip(g);
                     player.SkillInfo info = player.Char.myChar().mInfo.skills[select];
@@ -181,7 +181,7 @@ namespace screen
                     }
                 }
             }
-            if ((cG_Renamed_Field > 0) && (select >= 0))
+            if ((FocusDepth > 0) && (select >= 0))
             {
                 // Row and column of the selected cell; col equals select % Columns.
                 int row = select / Columns;
@@ -223,7 +223,7 @@ namespace screen
                     }
                 }
             }
-            if ((cG_Renamed_Field > 0) && (select >= 0))
+            if ((FocusDepth > 0) && (select >= 0))
             {
                 int row = select / Columns;
                 int col = select - (row * Columns);
@@ -350,7 +350,7 @@ namespace screen
                             model.BigImage.Draw(g, item.info.idBigImg, (ContentX + (col * CellSize)) + (CellSize / 2), (ContentY + (row * CellSize)) + (CellSize / 2), 0, 3);
                         }
                     }
-                    if ((cG_Renamed_Field > 0) && (select >= 0))
+                    if ((FocusDepth > 0) && (select >= 0))
                     {
                         int row = select / Columns;
                         int col = select - (row * Columns);
@@ -372,9 +372,9 @@ namespace screen
             {
                 mFont.Tahoma7White.drawString(g, model.CString.ev + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().xu)), PopupX + 6, (PopupY + PopupHeight) - 26, 0);
                 mFont.Tahoma7White.drawString(g, model.CString.ew + ": " + NinjaUtil.FormatThousands(Convert.ToString(player.Char.myChar().yen)), (PopupX + PopupWidth) - 6, (PopupY + PopupHeight) - 26, 1);
-                // Only one bottom line shows, by priority: aR_Renamed_Field, then IsListOpen, then
+                // Only one bottom line shows, by priority: IsTradeWindowOpen, then IsListOpen, then
                 // IsBagOpen, else the luong total.
-                if (aR_Renamed_Field)
+                if (IsTradeWindowOpen)
                 {
                     // Blinks: drawn on 5 of every 10 frames, when nRun % 10 is 5 to 9.
                     if ((Game3.CCanvas.nRun % 10) > 4)
@@ -620,14 +620,14 @@ namespace screen
                         model.BigImage.Draw(g, item.info.idBigImg, (ContentX + (col * CellSize)) + (CellSize / 2), (ContentY + (row * CellSize)) + (CellSize / 2), 0, 3);
                     }
                 }
-                // cG_Renamed_Field 1 highlights the upgrade slot; 2 highlights the grid cell at
+                // FocusDepth 1 highlights the upgrade slot; 2 highlights the grid cell at
                 // select.
-                if (cG_Renamed_Field == 1)
+                if (FocusDepth == 1)
                 {
                     g.setColor(0xffffff);
                     g.drawRect(slotX, slotY, CellSize, CellSize);
                 }
-                else if (cG_Renamed_Field == 2)
+                else if (FocusDepth == 2)
                 {
                     int row = select / Columns;
                     int col = select - (row * Columns);
@@ -636,18 +636,18 @@ namespace screen
                 }
                 if (Animation != null)
                 {
-                    // cg_Renamed_Field, not cG_Renamed_Field, is the frame index into
+                    // AnimationFrame, not FocusDepth, is the frame index into
                     // Animation.Items. Each item supplies image c2 and offsets a2 and b2 from the
                     // slot center.
-                    model.BigImage.Draw(g, Animation.Items[cg_Renamed_Field].Tertiary, (slotX + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].Primary, (slotY + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].Secondary, 0, 3);
+                    model.BigImage.Draw(g, Animation.Items[AnimationFrame].Tertiary, (slotX + (CellSize / 2)) + Animation.Items[AnimationFrame].Primary, (slotY + (CellSize / 2)) + Animation.Items[AnimationFrame].Secondary, 0, 3);
                     // Advances one frame every second tick. After the last frame the index resets
                     // to 0 and Animation is cleared, which ends the effect.
                     if (Game3.CCanvas.nRun % 2 == 0)
                     {
-                        cg_Renamed_Field++;
-                        if (cg_Renamed_Field >= Animation.Items.Length)
+                        AnimationFrame++;
+                        if (AnimationFrame >= Animation.Items.Length)
                         {
-                            cg_Renamed_Field = 0;
+                            AnimationFrame = 0;
                             Animation = null;
                         }
                     }
@@ -709,19 +709,19 @@ namespace screen
                     int count = 0;
                     int tier = 0;
                     bool anyFlagged = false;
-                    for (int i = 0; i < ay_Renamed_Field.Length; i++)
+                    for (int i = 0; i < CombineItems.Length; i++)
                     {
-                        if (ay_Renamed_Field[i] == null)
+                        if (CombineItems[i] == null)
                         {
                             continue;
                         }
-                        if (ay_Renamed_Field[i].IsPreview)
+                        if (CombineItems[i].IsPreview)
                         {
                             anyFlagged = true;
                         }
                         // Each item adds the aW entry at its info.index; the same array holds the
                         // tier thresholds used below.
-                        total += aW_Renamed_Field[ay_Renamed_Field[i].info.index];
+                        total += StoneValues[CombineItems[i].info.index];
                         count++;
                     }
                     if (total > 0)
@@ -729,37 +729,37 @@ namespace screen
                         // Walks down from the top tier while total is at most aW[tier]. It stops
                         // at the highest tier whose threshold total exceeds, or at -1. If aW were
                         // {10, 40, 100} and total were 50, tier would end at 1.
-                        tier = aW_Renamed_Field.Length - 1;
-                        while ((tier >= 0) && (total <= aW_Renamed_Field[tier]))
+                        tier = StoneValues.Length - 1;
+                        while ((tier >= 0) && (total <= StoneValues[tier]))
                         {
                             tier--;
                         }
                     }
                     // Clamped to Length - 2 so tier + 1 stays a valid index into aW and ba. When
                     // total is 0, tier stays 0.
-                    if (tier >= (aW_Renamed_Field.Length - 1))
+                    if (tier >= (StoneValues.Length - 1))
                     {
-                        tier = aW_Renamed_Field.Length - 2;
+                        tier = StoneValues.Length - 2;
                     }
-                    if (cK_Renamed_Field)
+                    if (CombineXuOnly)
                     {
                         if (count > 1)
                         {
                             // Shows tier + 2 as the target, which is 3 in the example. The fee
                             // check here uses xu only.
                             mFont.Tahoma7Yellow.drawString(g, model.CString.cP + " " + (tier + 2) + " " + (anyFlagged ? model.CString.I : ""), ContentX + 3, (ContentY + (Rows * CellSize)) + 9, 0);
-                            if (ba_Renamed_Field[tier + 1] > player.Char.myChar().xu)
+                            if (StoneCombineCosts[tier + 1] > player.Char.myChar().xu)
                             {
-                                mFont.Tahoma7Red.drawString(g, model.CString.getString(model.CString.cS, NinjaUtil.FormatThousands(Convert.ToString(ba_Renamed_Field[tier + 1]))), ContentX + 3, (ContentY + (Rows * CellSize)) + 0x15, 0);
+                                mFont.Tahoma7Red.drawString(g, model.CString.getString(model.CString.cS, NinjaUtil.FormatThousands(Convert.ToString(StoneCombineCosts[tier + 1]))), ContentX + 3, (ContentY + (Rows * CellSize)) + 0x15, 0);
                             }
                             else
                             {
-                                mFont.Tahoma7Yellow.drawString(g, model.CString.getString(model.CString.cS, NinjaUtil.FormatThousands(Convert.ToString(ba_Renamed_Field[tier + 1]))), ContentX + 3, (ContentY + (Rows * CellSize)) + 0x15, 0);
+                                mFont.Tahoma7Yellow.drawString(g, model.CString.getString(model.CString.cS, NinjaUtil.FormatThousands(Convert.ToString(StoneCombineCosts[tier + 1]))), ContentX + 3, (ContentY + (Rows * CellSize)) + 0x15, 0);
                             }
                             // Progress toward the next threshold. In the example above this is 50
                             // * 100 / aW[2] = 50%. A total above the top threshold yields more
                             // than 100%.
-                            mFont.Tahoma7Yellow.drawString(g, model.CString.cT + ": " + ((total * 100) / aW_Renamed_Field[tier + 1]) + "%", ContentX + 3, (ContentY + (Rows * CellSize)) + 0x21, 0);
+                            mFont.Tahoma7Yellow.drawString(g, model.CString.cT + ": " + ((total * 100) / StoneValues[tier + 1]) + "%", ContentX + 3, (ContentY + (Rows * CellSize)) + 0x21, 0);
                         }
                         else
                         {
@@ -774,17 +774,17 @@ namespace screen
                     else if (count > 1)
                     {
                         mFont.Tahoma7Yellow.drawString(g, model.CString.cP + " " + (tier + 2) + " " + model.CString.I, ContentX + 3, (ContentY + (Rows * CellSize)) + 9, 0);
-                        // Without cK_Renamed_Field, the fee is compared against xu plus yen, and
+                        // Without CombineXuOnly, the fee is compared against xu plus yen, and
                         // the CString.I note is always added.
-                        if (ba_Renamed_Field[tier + 1] > (player.Char.myChar().xu + player.Char.myChar().yen))
+                        if (StoneCombineCosts[tier + 1] > (player.Char.myChar().xu + player.Char.myChar().yen))
                         {
-                            mFont.Tahoma7Red.drawString(g, model.CString.getString(model.CString.cQ, NinjaUtil.FormatThousands(Convert.ToString(ba_Renamed_Field[tier + 1]))), ContentX + 3, (ContentY + (Rows * CellSize)) + 0x15, 0);
+                            mFont.Tahoma7Red.drawString(g, model.CString.getString(model.CString.cQ, NinjaUtil.FormatThousands(Convert.ToString(StoneCombineCosts[tier + 1]))), ContentX + 3, (ContentY + (Rows * CellSize)) + 0x15, 0);
                         }
                         else
                         {
-                            mFont.Tahoma7Yellow.drawString(g, model.CString.getString(model.CString.cQ, NinjaUtil.FormatThousands(Convert.ToString(ba_Renamed_Field[tier + 1]))), ContentX + 3, (ContentY + (Rows * CellSize)) + 0x15, 0);
+                            mFont.Tahoma7Yellow.drawString(g, model.CString.getString(model.CString.cQ, NinjaUtil.FormatThousands(Convert.ToString(StoneCombineCosts[tier + 1]))), ContentX + 3, (ContentY + (Rows * CellSize)) + 0x15, 0);
                         }
-                        mFont.Tahoma7Yellow.drawString(g, model.CString.cT + ": " + ((total * 100) / aW_Renamed_Field[tier + 1]) + "%", ContentX + 3, (ContentY + (Rows * CellSize)) + 0x21, 0);
+                        mFont.Tahoma7Yellow.drawString(g, model.CString.cT + ": " + ((total * 100) / StoneValues[tier + 1]) + "%", ContentX + 3, (ContentY + (Rows * CellSize)) + 0x21, 0);
                     }
                     else
                     {
@@ -811,10 +811,10 @@ namespace screen
                         g.drawRect(ContentX + (m * CellSize), ContentY + (row * CellSize), CellSize, CellSize);
                     }
                 }
-                for (int n = 0; n < ay_Renamed_Field.Length; n++)
+                for (int n = 0; n < CombineItems.Length; n++)
                 {
                     model.Item item;
-                    if ((item = ay_Renamed_Field[n]) != null)
+                    if ((item = CombineItems[n]) != null)
                     {
                         // Cells follow the array position n.
                         int row = n / Columns;
@@ -827,7 +827,7 @@ namespace screen
                         model.BigImage.Draw(g, item.info.idBigImg, (ContentX + (col * CellSize)) + (CellSize / 2), (ContentY + (row * CellSize)) + (CellSize / 2), 0, 3);
                     }
                 }
-                if (cG_Renamed_Field > 0)
+                if (FocusDepth > 0)
                 {
                     int row = select / Columns;
                     int col = select - (row * Columns);
@@ -836,13 +836,13 @@ namespace screen
                 }
                 if (Animation != null)
                 {
-                    model.BigImage.Draw(g, Animation.Items[cg_Renamed_Field].Tertiary, ((ContentX + (CellSize / 2)) + Animation.Items[cg_Renamed_Field].Primary) + 1, ((ContentY + (CellSize / 2)) + 9) + Animation.Items[cg_Renamed_Field].Secondary, 0, 3);
+                    model.BigImage.Draw(g, Animation.Items[AnimationFrame].Tertiary, ((ContentX + (CellSize / 2)) + Animation.Items[AnimationFrame].Primary) + 1, ((ContentY + (CellSize / 2)) + 9) + Animation.Items[AnimationFrame].Secondary, 0, 3);
                     if (Game3.CCanvas.nRun % 2 == 0)
                     {
-                        cg_Renamed_Field++;
-                        if (cg_Renamed_Field >= Animation.Items.Length)
+                        AnimationFrame++;
+                        if (AnimationFrame >= Animation.Items.Length)
                         {
-                            cg_Renamed_Field = 0;
+                            AnimationFrame = 0;
                             Animation = null;
                         }
                     }

@@ -254,60 +254,60 @@ namespace screen
 			// so a later key can undo an earlier swap. Mode 1 gives descending order for value and
 			// level and ascending for name; mode 2 reverses each. Every entry and its a.info.name
 			// must be non-null.
-			for (int i = 0; i < GameScr.aE_Renamed_Field.Length - 1; i++)
+			for (int i = 0; i < GameScr.StallListings.Length - 1; i++)
 			{
-				for (int j = i + 1; j < GameScr.aE_Renamed_Field.Length; j++)
+				for (int j = i + 1; j < GameScr.StallListings.Length; j++)
 				{
 					if (this.SortByValue == 1)
 					{
-						if (GameScr.aE_Renamed_Field[i].Price < GameScr.aE_Renamed_Field[j].Price)
+						if (GameScr.StallListings[i].Price < GameScr.StallListings[j].Price)
 						{
-							ItemStand itemStand = GameScr.aE_Renamed_Field[i];
-							GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
-							GameScr.aE_Renamed_Field[j] = itemStand;
+							ItemStand itemStand = GameScr.StallListings[i];
+							GameScr.StallListings[i] = GameScr.StallListings[j];
+							GameScr.StallListings[j] = itemStand;
 						}
 					}
 					else if (this.SortByValue == 2)
 					{
-						if (GameScr.aE_Renamed_Field[i].Price > GameScr.aE_Renamed_Field[j].Price)
+						if (GameScr.StallListings[i].Price > GameScr.StallListings[j].Price)
 						{
-							ItemStand itemStand = GameScr.aE_Renamed_Field[i];
-							GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
-							GameScr.aE_Renamed_Field[j] = itemStand;
+							ItemStand itemStand = GameScr.StallListings[i];
+							GameScr.StallListings[i] = GameScr.StallListings[j];
+							GameScr.StallListings[j] = itemStand;
 						}
 					}
 					if (this.SortByName == 1)
 					{
-						if (!GameScr.aE_Renamed_Field[i].Stored.info.name.Equals(GameScr.aE_Renamed_Field[j].Stored.info.name))
+						if (!GameScr.StallListings[i].Stored.info.name.Equals(GameScr.StallListings[j].Stored.info.name))
 						{
-							if (string.CompareOrdinal(GameScr.aE_Renamed_Field[i].Stored.info.name, GameScr.aE_Renamed_Field[j].Stored.info.name) > 0)
+							if (string.CompareOrdinal(GameScr.StallListings[i].Stored.info.name, GameScr.StallListings[j].Stored.info.name) > 0)
 							{
-								ItemStand itemStand = GameScr.aE_Renamed_Field[i];
-								GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
-								GameScr.aE_Renamed_Field[j] = itemStand;
+								ItemStand itemStand = GameScr.StallListings[i];
+								GameScr.StallListings[i] = GameScr.StallListings[j];
+								GameScr.StallListings[j] = itemStand;
 							}
 						}
 					}
-					else if (this.SortByName == 2 && !GameScr.aE_Renamed_Field[i].Stored.info.name.Equals(GameScr.aE_Renamed_Field[j].Stored.info.name) && string.CompareOrdinal(GameScr.aE_Renamed_Field[i].Stored.info.name, GameScr.aE_Renamed_Field[j].Stored.info.name) < 0)
+					else if (this.SortByName == 2 && !GameScr.StallListings[i].Stored.info.name.Equals(GameScr.StallListings[j].Stored.info.name) && string.CompareOrdinal(GameScr.StallListings[i].Stored.info.name, GameScr.StallListings[j].Stored.info.name) < 0)
 					{
-						ItemStand itemStand = GameScr.aE_Renamed_Field[i];
-						GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
-						GameScr.aE_Renamed_Field[j] = itemStand;
+						ItemStand itemStand = GameScr.StallListings[i];
+						GameScr.StallListings[i] = GameScr.StallListings[j];
+						GameScr.StallListings[j] = itemStand;
 					}
 					if (this.SortByLevel == 1)
 					{
-						if (GameScr.aE_Renamed_Field[i].Stored.info.lvRequire < GameScr.aE_Renamed_Field[j].Stored.info.lvRequire)
+						if (GameScr.StallListings[i].Stored.info.lvRequire < GameScr.StallListings[j].Stored.info.lvRequire)
 						{
-							ItemStand itemStand = GameScr.aE_Renamed_Field[i];
-							GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
-							GameScr.aE_Renamed_Field[j] = itemStand;
+							ItemStand itemStand = GameScr.StallListings[i];
+							GameScr.StallListings[i] = GameScr.StallListings[j];
+							GameScr.StallListings[j] = itemStand;
 						}
 					}
-					else if (this.SortByLevel == 2 && GameScr.aE_Renamed_Field[i].Stored.info.lvRequire > GameScr.aE_Renamed_Field[j].Stored.info.lvRequire)
+					else if (this.SortByLevel == 2 && GameScr.StallListings[i].Stored.info.lvRequire > GameScr.StallListings[j].Stored.info.lvRequire)
 					{
-						ItemStand itemStand = GameScr.aE_Renamed_Field[i];
-						GameScr.aE_Renamed_Field[i] = GameScr.aE_Renamed_Field[j];
-						GameScr.aE_Renamed_Field[j] = itemStand;
+						ItemStand itemStand = GameScr.StallListings[i];
+						GameScr.StallListings[i] = GameScr.StallListings[j];
+						GameScr.StallListings[j] = itemStand;
 					}
 				}
 			}
@@ -352,7 +352,7 @@ namespace screen
 
 		private static void BuyStandItem()
 		{
-			network.GameService.GetInstance().SendIntOp105(GameScr.aE_Renamed_Field[GameScr.select].Stored.Position);
+			network.GameService.GetInstance().SendIntOp105(GameScr.StallListings[GameScr.select].Stored.Position);
 		}
 
 		/// <summary>
@@ -446,7 +446,7 @@ namespace screen
 		private static void ShowAutoPickMenu()
 		{
 			ElementVector<Command> v = new ElementVector<Command>();
-			v.addElement(new Command(CString.gp[0] + ": " + (GameScr.cM_Renamed_Field ? CString.N : CString.M), 140071));
+			v.addElement(new Command(CString.gp[0] + ": " + (GameScr.ShowOnlineOnly ? CString.N : CString.M), 140071));
 			v.addElement(new Command(CString.gq, 140072));
 			CCanvas.MenuScreen.Open(v);
 		}
@@ -454,7 +454,7 @@ namespace screen
 		private static void ShowAutoPickToggle()
 		{
 			ElementVector<Command> myVT = new ElementVector<Command>();
-			myVT.addElement(new Command(CString.gp[0] + ": " + (GameScr.cM_Renamed_Field ? CString.N : CString.M), 140071));
+			myVT.addElement(new Command(CString.gp[0] + ": " + (GameScr.ShowOnlineOnly ? CString.N : CString.M), 140071));
 			CCanvas.MenuScreen.Open(myVT);
 		}
 
@@ -462,7 +462,7 @@ namespace screen
 		{
 			ElementVector<Command> myVT = new ElementVector<Command>();
 			myVT.addElement(new Command(CString.gv, 110441));
-			myVT.addElement(new Command(CString.gp[0] + ": " + (GameScr.cM_Renamed_Field ? CString.N : CString.M), 140071));
+			myVT.addElement(new Command(CString.gp[0] + ": " + (GameScr.ShowOnlineOnly ? CString.N : CString.M), 140071));
 			CCanvas.MenuScreen.Open(myVT);
 		}
 
@@ -528,7 +528,7 @@ namespace screen
 			// empty menu.
 			if (Char.myChar().ae == 3 || Char.myChar().ae == 4)
 			{
-				if (GameScr.cG_Renamed_Field == 1)
+				if (GameScr.FocusDepth == 1)
 				{
 					myVT.addElement(new Command(CString.gp[8], 140044));
 				}
@@ -752,7 +752,7 @@ namespace screen
 			}
 			// Reset so the cursor cannot point past the end of the other tab's list.
 			GameScr.CursorRow = 0;
-			this.cC_Renamed_Field = GameScr.TabIndex;
+			this.QuestTabIndex = GameScr.TabIndex;
 		}
 
 		private static void InviteMember()
@@ -764,7 +764,7 @@ namespace screen
 				return;
 			}
 			network.GameService.GetInstance().SendStringAndByteOp93(member.Character.name, 0);
-			GameScr.cR_Renamed_Field = false;
+			GameScr.IsPartyListOpen = false;
 			GameScr.gI().ClearState();
 		}
 
@@ -810,35 +810,35 @@ namespace screen
 				int num2 = 0;
 				// Read before any change, so the limit check counts the chest as it was when the
 				// method started.
-				bool flag = GameScr.ay_Renamed_Field[12] != null;
+				bool flag = GameScr.CombineItems[12] != null;
 				// id 26 items are left out of both the template match and the count.
-				for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+				for (int i = 0; i < GameScr.CombineItems.Length; i++)
 				{
-					if (GameScr.ay_Renamed_Field[i] != null && GameScr.ay_Renamed_Field[i].info.Kind != 26)
+					if (GameScr.CombineItems[i] != null && GameScr.CombineItems[i].info.Kind != 26)
 					{
-						num = GameScr.ay_Renamed_Field[i].info.index;
+						num = GameScr.CombineItems[i].info.index;
 						num2++;
 					}
 				}
-				for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+				for (int i = 0; i < GameScr.CombineItems.Length; i++)
 				{
-					if (GameScr.ay_Renamed_Field[i] == null)
+					if (GameScr.CombineItems[i] == null)
 					{
 						// Items with id 26 always go to slot 12, whichever empty slot was found.
 						// An item already there goes back to the bag slot given by its own index.
 						if (Char.myChar().bagItems[GameScr.select].info.Kind == 26)
 						{
-							if (GameScr.ay_Renamed_Field[12] == null)
+							if (GameScr.CombineItems[12] == null)
 							{
-								GameScr.ay_Renamed_Field[12] = Char.myChar().bagItems[GameScr.select];
+								GameScr.CombineItems[12] = Char.myChar().bagItems[GameScr.select];
 								Char.myChar().bagItems[GameScr.select] = null;
 							}
 							else
 							{
 								Item item = Char.myChar().bagItems[GameScr.select];
 								Char.myChar().bagItems[GameScr.select] = null;
-								Char.myChar().bagItems[GameScr.ay_Renamed_Field[12].index] = GameScr.ay_Renamed_Field[12];
-								GameScr.ay_Renamed_Field[12] = item;
+								Char.myChar().bagItems[GameScr.CombineItems[12].index] = GameScr.CombineItems[12];
+								GameScr.CombineItems[12] = item;
 							}
 						}
 						else if (num > 0 && Char.myChar().bagItems[GameScr.select].info.index != num)
@@ -851,7 +851,7 @@ namespace screen
 						}
 						else
 						{
-							GameScr.ay_Renamed_Field[i] = Char.myChar().bagItems[GameScr.select];
+							GameScr.CombineItems[i] = Char.myChar().bagItems[GameScr.select];
 							Char.myChar().bagItems[GameScr.select] = null;
 						}
 						this.left = (this.center = null);
@@ -876,11 +876,11 @@ namespace screen
 				CCanvas.ActiveDialog = CCanvas.DialogBox;
 				return;
 			}
-			for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+			for (int i = 0; i < GameScr.CombineItems.Length; i++)
 			{
-				if (GameScr.ay_Renamed_Field[i] == null)
+				if (GameScr.CombineItems[i] == null)
 				{
-					GameScr.ay_Renamed_Field[i] = Char.myChar().bagItems[GameScr.select];
+					GameScr.CombineItems[i] = Char.myChar().bagItems[GameScr.select];
 					Char.myChar().bagItems[GameScr.select] = null;
 					this.left = (this.center = null);
 					this.BuildSoftKeys();
@@ -896,7 +896,7 @@ namespace screen
 			// Same order as RetrieveStoredItem: read first, then clear the chest slot, then
 			// restore the item to its own bag index.
 			Item item = GetItemByTab(11);
-			GameScr.ay_Renamed_Field[GameScr.select] = null;
+			GameScr.CombineItems[GameScr.select] = null;
 			Char.myChar().bagItems[item.index] = item;
 			this.left = (this.center = null);
 			this.BuildSoftKeys();
@@ -906,9 +906,9 @@ namespace screen
 		{
 			ElementVector<Command> myVT = new ElementVector<Command>();
 			myVT.addElement(new Command(CString.ag, 111071));
-			for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+			for (int i = 0; i < GameScr.CombineItems.Length; i++)
 			{
-				if (GameScr.ay_Renamed_Field[i] != null)
+				if (GameScr.CombineItems[i] != null)
 				{
 					// The second entry is added only when at least one chest slot holds an item;
 					// the break keeps it to one entry.
@@ -923,9 +923,9 @@ namespace screen
 		{
 			ElementVector<Command> myVT = new ElementVector<Command>();
 			myVT.addElement(new Command(CString.ag, 111071));
-			for (int i = 0; i < GameScr.ay_Renamed_Field.Length; i++)
+			for (int i = 0; i < GameScr.CombineItems.Length; i++)
 			{
-				if (GameScr.ay_Renamed_Field[i] != null)
+				if (GameScr.CombineItems[i] != null)
 				{
 					myVT.addElement(new Command(CString.bZ, 11062));
 					break;
@@ -1027,21 +1027,21 @@ namespace screen
 							// length throws and ends in the il dialog.
 							for (int j = 0; j < GameScr.aI_Renamed_Field.level; j++)
 							{
-								num += GameScr.aX_Renamed_Field[j];
+								num += GameScr.ArmorUpgradePoints[j];
 							}
 						}
 						else if (GameScr.aI_Renamed_Field.IsAccessorySlot())
 						{
 							for (int k = 0; k < GameScr.aI_Renamed_Field.level; k++)
 							{
-								num += GameScr.aY_Renamed_Field[k];
+								num += GameScr.AccessoryUpgradePoints[k];
 							}
 						}
 						else if (GameScr.aI_Renamed_Field.IsHelmetSlot())
 						{
 							for (int l = 0; l < GameScr.aI_Renamed_Field.level; l++)
 							{
-								num += GameScr.aZ_Renamed_Field[l];
+								num += GameScr.HelmetUpgradePoints[l];
 							}
 						}
 						// The summed cost is halved before it is split into pieces, so a total of
@@ -1050,9 +1050,9 @@ namespace screen
 						int num2 = 0;
 						// A fresh array replaces aA, so it holds only the pieces computed below.
 						GameScr.aA_Renamed_Field = new Item[24];
-						for (int num3 = GameScr.aW_Renamed_Field.Length - 1; num3 >= 0; num3--)
+						for (int num3 = GameScr.StoneValues.Length - 1; num3 >= 0; num3--)
 						{
-							if (num >= GameScr.aW_Renamed_Field[num3])
+							if (num >= GameScr.StoneValues[num3])
 							{
 								// Only 24 pieces fit; a value needing more makes this write throw,
 								// and the catch below shows the il dialog.
@@ -1061,7 +1061,7 @@ namespace screen
 								GameScr.aA_Renamed_Field[num2].info = ItemManager.Find((short)num3);
 								GameScr.aA_Renamed_Field[num2].IsPreview = GameScr.aI_Renamed_Field.IsPreview;
 								GameScr.aA_Renamed_Field[num2].ExpireMillis = -1L;
-								num -= GameScr.aW_Renamed_Field[num3];
+								num -= GameScr.StoneValues[num3];
 								num3++;
 								num2++;
 							}

@@ -486,7 +486,7 @@ namespace screen {
 				g.fillRect(0, ChatBoxY + 35, CCanvas.ScreenWidth, 1);
 			}
 		if (CCanvas.HasPointerEvents){
-			cV_Renamed_Field = true;
+			SkillBarVisible = true;
 		}
 		ApplyCameraClip(g);
 		PaintSkillBar(g);
@@ -498,7 +498,7 @@ namespace screen {
 			effect.Effect.OverlayEffects.elementAt(i).paint(g);
 		}
 		ApplyCameraClip(g);
-		if (aQ_Renamed_Field){
+		if (IsCharPanelOpen){
 			if (TabIndex == 0){
 				DrawBagPanel(g, CString.ck);
 			}
@@ -507,7 +507,7 @@ namespace screen {
 			if (TabIndex == 3){
 				ApplyCameraClip(g);
 				Auth.UiPainter.DrawFrame((int) PopupX, (int) PopupY, (int) PopupWidth, (int) PopupHeight, g);
-				if (cG_Renamed_Field == 1){
+				if (FocusDepth == 1){
 					g.setColor(Auth.UiPainter.DarkPanelColor);
 					g.fillRect(PopupX + 7, PopupY + 32, PopupWidth - 14, PopupHeight - 40);
 					g.setColor(16777215);
@@ -656,7 +656,7 @@ namespace screen {
 				}
 				// The cursor sits 12 px per row below ContentY. Pages 0 and 1 need CurrentPlayer,
 				// and other pages do not.
-				if (cG_Renamed_Field == 1 && CursorRow >= 0 && (CurrentPlayer != null || (ActionCode != 0 && ActionCode != 1))){
+				if (FocusDepth == 1 && CursorRow >= 0 && (CurrentPlayer != null || (ActionCode != 0 && ActionCode != 1))){
                     BigImage.Draw(g, 942, ContentX - 8, ContentY + 2 + CursorRow * 12, 0, Auth.AnchorFlags.b);
 				}
 			}
@@ -667,9 +667,9 @@ namespace screen {
 				if (TabIndex == 0){
 					DrawShopPanel(g, CString.cF, BagTabOneItems);
 				} else if (TabIndex == 1){
-					DrawShopPanel(g, CString.cF, aw_Renamed_Field);
+					DrawShopPanel(g, CString.cF, EquipmentShopItems);
 				} else if (TabIndex == 2){
-					DrawShopPanel(g, CString.cF, ax_Renamed_Field);
+					DrawShopPanel(g, CString.cF, JewelShopItems);
 				} else if (TabIndex == 3){
 					DrawShopPanel(g, CString.cF, TradeItems);
 				}
@@ -753,7 +753,7 @@ namespace screen {
 			}
 			if (HasTitleData){
 				if (TabIndex == 0){
-					DrawShopPanel(g, CString.cs, G2_Renamed_Field);
+					DrawShopPanel(g, CString.cs, TitleItems);
 				} else if (TabIndex == 1){
 					DrawBagPanel(g, CString.cs);
 				}
@@ -826,7 +826,7 @@ namespace screen {
 		PaintEntryList(g);
 		ApplyCameraClip(g);
 		// On pointer screens at least 320 wide, the three soft keys are spread around the centre.
-		// Example: at 480 wide they sit at x 80, 205 and 328. LeftCommand and cB_Renamed_Field
+		// Example: at 480 wide they sit at x 80, 205 and 328. LeftCommand and FocusCommand
 		// keep their own positions.
 		if (CCanvas.HasPointerEvents && CCanvas.ScreenWidth >= 320){
 			if (left != null && left != LeftCommand){
@@ -837,7 +837,7 @@ namespace screen {
 				center.X = (int) (CCanvas.ScreenWidth / 2 - 35);
 				center.Y = (int) (CCanvas.ScreenHeight - 26);
 			}
-			if (right != null && right != cB_Renamed_Field){
+			if (right != null && right != FocusCommand){
 				right.X = (int) (CCanvas.ScreenWidth / 2 + 88);
 				right.Y = (int) (CCanvas.ScreenHeight - 26);
 			}
@@ -848,7 +848,7 @@ namespace screen {
 		base.paint(g);
 		if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen){
 			DrawHeroHud(g);
-			cV_Renamed_Field = true;
+			SkillBarVisible = true;
 		}
 		ApplyCameraClip(g);
 		DrawChatPanel(g);

@@ -71,7 +71,7 @@ namespace screen
 					// Ticks minus the 1970-01-01 tick offset, divided by 10000, gives milliseconds
 					// on the Unix scale. For the first 1000 ms after the stored time, only slot W
 					// shows its item and every other slot shows the placeholder image.
-					if ((System.DateTime.Now.Ticks - 621355968000000000L) / 10000L - this.bI_Renamed_Field < 1000L)
+					if ((System.DateTime.Now.Ticks - 621355968000000000L) / 10000L - this.CardFlipTime < 1000L)
 					{
 						if (i == GameScr.W_Renamed_Field)
 						{
@@ -92,13 +92,13 @@ namespace screen
 					}
 					// Painting also writes state. Whenever bK is positive, the bM entry for slot W
 					// is replaced by bK's text on every frame.
-					if (GameScr.W_Renamed_Field == i && this.bK_Renamed_Field > 0)
+					if (GameScr.W_Renamed_Field == i && this.LastYenGain > 0)
 					{
-						this.bM_Renamed_Field[i] = System.Convert.ToString(this.bK_Renamed_Field);
+						this.CardAmounts[i] = System.Convert.ToString(this.LastYenGain);
 					}
 					// Cell borders are drawn only when cG is 1; otherwise continue skips the
 					// drawRect at the end of the loop.
-					if (GameScr.cG_Renamed_Field != 1)
+					if (GameScr.FocusDepth != 1)
 					{
 						continue;
 					}
@@ -120,7 +120,7 @@ namespace screen
 				}
 				else
 				{
-					if (GameScr.cG_Renamed_Field != 1)
+					if (GameScr.FocusDepth != 1)
 					{
 						continue;
 					}
@@ -129,7 +129,7 @@ namespace screen
 				g.drawRect(GameScr.ContentX + col * 40, GameScr.ContentY + 10 + row * 40, 29, 29);
 			}
 			// This footer is centred horizontally, 20 px above the bottom edge of the frame.
-			Library.mFont.Tahoma7Yellow.drawString(g, string.Concat(CString.hL, this.aG_Renamed_Field), GameScr.PopupX + GameScr.PopupWidth / 2, GameScr.PopupY + GameScr.PopupHeight - 20, 2);
+			Library.mFont.Tahoma7Yellow.drawString(g, string.Concat(CString.hL, this.FlipTicketCount), GameScr.PopupX + GameScr.PopupWidth / 2, GameScr.PopupY + GameScr.PopupHeight - 20, 2);
 		}
 
 		/// <summary>
@@ -210,15 +210,15 @@ namespace screen
 					int leftX = GameScr.PopupX + 45;
 					int rightX = GameScr.PopupX + 100;
 					int slotY = GameScr.ContentY - GameScr.CellSize - 3;
-					if (GameScr.aH_Renamed_Field != null)
+					if (GameScr.UpgradeItem != null)
 					{
-						self.DrawItemSlot(mGraphics, GameScr.aH_Renamed_Field, leftX, slotY);
+						self.DrawItemSlot(mGraphics, GameScr.UpgradeItem, leftX, slotY);
 						mGraphics.setColor(12281361);
 						mGraphics.drawRect(leftX, slotY, GameScr.CellSize, GameScr.CellSize);
 						Library.mFont.Tahoma7Yellow.drawString(mGraphics, string.Concat(new object[]
 						{
 							"(+",
-							GameScr.aH_Renamed_Field.level,
+							GameScr.UpgradeItem.level,
 							")"
 						}), leftX - 5, slotY + GameScr.CellSize / 2 - 5, 1);
 					}
@@ -233,15 +233,15 @@ namespace screen
 					BigImage.Draw(mGraphics, 942, leftX + 43, GameScr.ContentY - 15, 0, AnchorFlags.g);
 					// The right slot previews level + 1 only when o() is false. When o() is true,
 					// the placeholder is drawn and message cN[3] appears below instead.
-					if (GameScr.aH_Renamed_Field != null && !GameScr.aH_Renamed_Field.IsAtLevel())
+					if (GameScr.UpgradeItem != null && !GameScr.UpgradeItem.IsAtLevel())
 					{
-						self.DrawItemSlotLevel(mGraphics, GameScr.aH_Renamed_Field, rightX, slotY, 1, 0);
+						self.DrawItemSlotLevel(mGraphics, GameScr.UpgradeItem, rightX, slotY, 1, 0);
 						mGraphics.setColor(12281361);
 						mGraphics.drawRect(rightX, slotY, GameScr.CellSize, GameScr.CellSize);
 						Library.mFont.Tahoma7Yellow.drawString(mGraphics, string.Concat(new object[]
 						{
 							"(+",
-							GameScr.aH_Renamed_Field.level + 1,
+							GameScr.UpgradeItem.level + 1,
 							")"
 						}), rightX + GameScr.CellSize + 10, slotY + GameScr.CellSize / 2 - 5, 0);
 					}
@@ -255,7 +255,7 @@ namespace screen
 					}
 					// cG of 1 highlights one of the two top slots. cG of 2 highlights a grid cell
 					// further down.
-					if (GameScr.cG_Renamed_Field == 1)
+					if (GameScr.FocusDepth == 1)
 					{
 						if (GameScr.select == 0)
 						{
@@ -268,9 +268,9 @@ namespace screen
 							mGraphics.drawRect(rightX, slotY, GameScr.CellSize, GameScr.CellSize);
 						}
 					}
-					if (GameScr.aH_Renamed_Field != null)
+					if (GameScr.UpgradeItem != null)
 					{
-						if (GameScr.aH_Renamed_Field.IsAtLevel())
+						if (GameScr.UpgradeItem.IsAtLevel())
 						{
 							if (!Game3.CCanvas.IsHighResolution)
 							{
@@ -286,26 +286,26 @@ namespace screen
 							// Only items whose info.id is 26 count. Each adds aW indexed by its
 							// info.index; an empty grid gives 0 and therefore 0%.
 							int stoneTotal = 0;
-							for (int j = 0; j < GameScr.az_Renamed_Field.Length; j++)
+							for (int j = 0; j < GameScr.UpgradeMaterials.Length; j++)
 							{
-								if (GameScr.az_Renamed_Field[j] != null && GameScr.az_Renamed_Field[j].info.Kind == 26)
+								if (GameScr.UpgradeMaterials[j] != null && GameScr.UpgradeMaterials[j].info.Kind == 26)
 								{
-									stoneTotal += GameScr.aW_Renamed_Field[(int)GameScr.az_Renamed_Field[j].info.index];
+									stoneTotal += GameScr.StoneValues[(int)GameScr.UpgradeMaterials[j].info.index];
 								}
 							}
 							int extraCost = 0;
 							// q(), r() and s() choose the divisor table (aX, aY, aZ) and the coin
 							// table (bb, bc, bd). If none of them is true, no cost or chance lines
 							// are drawn.
-							if (GameScr.aH_Renamed_Field.IsArmorSlot())
+							if (GameScr.UpgradeItem.IsArmorSlot())
 							{
 								// Integer division truncates, and the result is capped by be at
 								// the same level. For example, 25 * 100 / 60 = 41; with a cap of
 								// 40 it becomes 40.
-								int chance = stoneTotal * 100 / GameScr.aX_Renamed_Field[GameScr.aH_Renamed_Field.level];
-								if (chance > GameScr.be_Renamed_Field[GameScr.aH_Renamed_Field.level])
+								int chance = stoneTotal * 100 / GameScr.ArmorUpgradePoints[GameScr.UpgradeItem.level];
+								if (chance > GameScr.UpgradeChanceCaps[GameScr.UpgradeItem.level])
 								{
-									chance = GameScr.be_Renamed_Field[GameScr.aH_Renamed_Field.level];
+									chance = GameScr.UpgradeChanceCaps[GameScr.UpgradeItem.level];
 								}
 								if (GameScr.BonusActive)
 								{
@@ -313,17 +313,17 @@ namespace screen
 									// can exceed be. For example, 41 becomes 61, because 61.5 is
 									// truncated.
 									chance = (int)((double)chance * 1.5);
-									extraCost = GameScr.bf_Renamed_Field[GameScr.aH_Renamed_Field.level];
+									extraCost = GameScr.UpgradeBonusGold[GameScr.UpgradeItem.level];
 								}
 								// The coin cost is compared against xu and yen combined, and turns
 								// red only when their sum is smaller.
-								if (GameScr.bb_Renamed_Field[GameScr.aH_Renamed_Field.level] > player.Char.myChar().xu + player.Char.myChar().yen)
+								if (GameScr.ArmorUpgradeCosts[GameScr.UpgradeItem.level] > player.Char.myChar().xu + player.Char.myChar().yen)
 								{
-									Library.mFont.Tahoma7Red.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.bb_Renamed_Field[GameScr.aH_Renamed_Field.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
+									Library.mFont.Tahoma7Red.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.ArmorUpgradeCosts[GameScr.UpgradeItem.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
 								}
 								else
 								{
-									Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.bb_Renamed_Field[GameScr.aH_Renamed_Field.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
+									Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.ArmorUpgradeCosts[GameScr.UpgradeItem.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
 								}
 								// Without the bonus, extraCost stays 0, so the gold line reads 0
 								// and stays yellow for any non-negative luong.
@@ -343,25 +343,25 @@ namespace screen
 									"%"
 								}), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 29, 0);
 							}
-							else if (GameScr.aH_Renamed_Field.IsAccessorySlot())
+							else if (GameScr.UpgradeItem.IsAccessorySlot())
 							{
-								int chance = stoneTotal * 100 / GameScr.aY_Renamed_Field[GameScr.aH_Renamed_Field.level];
-								if (chance > GameScr.be_Renamed_Field[GameScr.aH_Renamed_Field.level])
+								int chance = stoneTotal * 100 / GameScr.AccessoryUpgradePoints[GameScr.UpgradeItem.level];
+								if (chance > GameScr.UpgradeChanceCaps[GameScr.UpgradeItem.level])
 								{
-									chance = GameScr.be_Renamed_Field[GameScr.aH_Renamed_Field.level];
+									chance = GameScr.UpgradeChanceCaps[GameScr.UpgradeItem.level];
 								}
 								if (GameScr.BonusActive)
 								{
 									chance = (int)((double)chance * 1.5);
-									extraCost = GameScr.bf_Renamed_Field[GameScr.aH_Renamed_Field.level];
+									extraCost = GameScr.UpgradeBonusGold[GameScr.UpgradeItem.level];
 								}
-								if (GameScr.bc_Renamed_Field[GameScr.aH_Renamed_Field.level] > player.Char.myChar().xu + player.Char.myChar().yen)
+								if (GameScr.AccessoryUpgradeCosts[GameScr.UpgradeItem.level] > player.Char.myChar().xu + player.Char.myChar().yen)
 								{
-									Library.mFont.Tahoma7Red.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.bc_Renamed_Field[GameScr.aH_Renamed_Field.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
+									Library.mFont.Tahoma7Red.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.AccessoryUpgradeCosts[GameScr.UpgradeItem.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
 								}
 								else
 								{
-									Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.bc_Renamed_Field[GameScr.aH_Renamed_Field.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
+									Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.AccessoryUpgradeCosts[GameScr.UpgradeItem.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
 								}
 								if (extraCost > player.Char.myChar().luong)
 								{
@@ -379,25 +379,25 @@ namespace screen
 									"%"
 								}), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 29, 0);
 							}
-							else if (GameScr.aH_Renamed_Field.IsHelmetSlot())
+							else if (GameScr.UpgradeItem.IsHelmetSlot())
 							{
-								int chance = stoneTotal * 100 / GameScr.aZ_Renamed_Field[GameScr.aH_Renamed_Field.level];
-								if (chance > GameScr.be_Renamed_Field[GameScr.aH_Renamed_Field.level])
+								int chance = stoneTotal * 100 / GameScr.HelmetUpgradePoints[GameScr.UpgradeItem.level];
+								if (chance > GameScr.UpgradeChanceCaps[GameScr.UpgradeItem.level])
 								{
-									chance = GameScr.be_Renamed_Field[GameScr.aH_Renamed_Field.level];
+									chance = GameScr.UpgradeChanceCaps[GameScr.UpgradeItem.level];
 								}
 								if (GameScr.BonusActive)
 								{
 									chance = (int)((double)chance * 1.5);
-									extraCost = GameScr.bf_Renamed_Field[GameScr.aH_Renamed_Field.level];
+									extraCost = GameScr.UpgradeBonusGold[GameScr.UpgradeItem.level];
 								}
-								if (GameScr.bd_Renamed_Field[GameScr.aH_Renamed_Field.level] > player.Char.myChar().xu + player.Char.myChar().yen)
+								if (GameScr.HelmetUpgradeCosts[GameScr.UpgradeItem.level] > player.Char.myChar().xu + player.Char.myChar().yen)
 								{
-									Library.mFont.Tahoma7Red.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.bd_Renamed_Field[GameScr.aH_Renamed_Field.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
+									Library.mFont.Tahoma7Red.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.HelmetUpgradeCosts[GameScr.UpgradeItem.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
 								}
 								else
 								{
-									Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.bd_Renamed_Field[GameScr.aH_Renamed_Field.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
+									Library.mFont.Tahoma7Yellow.drawString(mGraphics, CString.getString(CString.cQ, NinjaUtil.FormatThousands(System.Convert.ToString(GameScr.HelmetUpgradeCosts[GameScr.UpgradeItem.level]))), GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 5, 0);
 								}
 								if (extraCost > player.Char.myChar().luong)
 								{
@@ -437,7 +437,7 @@ namespace screen
 							mGraphics.drawRect(GameScr.ContentX + j * GameScr.CellSize, GameScr.ContentY + i * GameScr.CellSize, GameScr.CellSize, GameScr.CellSize);
 						}
 					}
-					if (GameScr.cG_Renamed_Field == 2)
+					if (GameScr.FocusDepth == 2)
 					{
 						// Converts select to a grid cell. For example, with 6 columns, select 8
 						// gives row 1, column 2.
@@ -446,10 +446,10 @@ namespace screen
 						mGraphics.setColor(16777215);
 						mGraphics.drawRect(GameScr.ContentX + j * GameScr.CellSize, GameScr.ContentY + i * GameScr.CellSize, GameScr.CellSize, GameScr.CellSize);
 					}
-					for (int i = 0; i < GameScr.az_Renamed_Field.Length; i++)
+					for (int i = 0; i < GameScr.UpgradeMaterials.Length; i++)
 					{
 						Item item;
-						if ((item = GameScr.az_Renamed_Field[i]) != null)
+						if ((item = GameScr.UpgradeMaterials[i]) != null)
 						{
 							int row = i / GameScr.Columns;
 							int col = i - row * GameScr.Columns;
@@ -467,10 +467,10 @@ namespace screen
 					// frame the index resets and Animation is cleared, so the sequence plays once.
 					if (GameScr.Animation != null)
 					{
-						BigImage.Draw(mGraphics, GameScr.Animation.Items[GameScr.cg_Renamed_Field].Tertiary, leftX + GameScr.CellSize / 2 + GameScr.Animation.Items[GameScr.cg_Renamed_Field].Primary + 1, slotY + GameScr.CellSize / 2 + 9 + GameScr.Animation.Items[GameScr.cg_Renamed_Field].Secondary, 0, 3);
-						if (Game3.CCanvas.nRun % 2 == 0 && ++GameScr.cg_Renamed_Field >= GameScr.Animation.Items.Length)
+						BigImage.Draw(mGraphics, GameScr.Animation.Items[GameScr.AnimationFrame].Tertiary, leftX + GameScr.CellSize / 2 + GameScr.Animation.Items[GameScr.AnimationFrame].Primary + 1, slotY + GameScr.CellSize / 2 + 9 + GameScr.Animation.Items[GameScr.AnimationFrame].Secondary, 0, 3);
+						if (Game3.CCanvas.nRun % 2 == 0 && ++GameScr.AnimationFrame >= GameScr.Animation.Items.Length)
 						{
-							GameScr.cg_Renamed_Field = 0;
+							GameScr.AnimationFrame = 0;
 							GameScr.Animation = null;
 						}
 					}
@@ -489,7 +489,7 @@ namespace screen
 		/// </summary>
 		private void PaintCraftTab(mGraphics g)
 		{
-			if (!GameScr.aM_Renamed_Field)
+			if (!GameScr.IsStallFormOpen)
 			{
 				return;
 			}
@@ -530,7 +530,7 @@ namespace screen
 						{
 							Library.mFont.NumberYellow.drawString(graphics, System.Convert.ToString((int)GameScr.CraftItem.numb), slotX + GameScr.CellSize, slotY + GameScr.CellSize / 2 + 6, 1);
 						}
-						graphics.setColor((GameScr.cG_Renamed_Field == 1) ? 16777215 : 12281361);
+						graphics.setColor((GameScr.FocusDepth == 1) ? 16777215 : 12281361);
 						graphics.drawRect(slotX, slotY, GameScr.CellSize, GameScr.CellSize);
 					}
 					else
@@ -655,7 +655,7 @@ namespace screen
 						mGraphics.setColor(12281361);
 						mGraphics.drawRect(rightX, slotY, GameScr.CellSize, GameScr.CellSize);
 					}
-					if (GameScr.cG_Renamed_Field == 1)
+					if (GameScr.FocusDepth == 1)
 					{
 						if (GameScr.select == 0)
 						{
@@ -698,7 +698,7 @@ namespace screen
 					Library.mFont.Tahoma7White.drawString(mGraphics, "- " + CString.bU[0], GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 10, 0);
 					Library.mFont.Tahoma7White.drawString(mGraphics, "  " + CString.bU[1], GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 22, 0);
 					Library.mFont.Tahoma7White.drawString(mGraphics, "- " + CString.bU[2], GameScr.ContentX, GameScr.ContentY + GameScr.Rows * GameScr.CellSize + 34, 0);
-					if (GameScr.cG_Renamed_Field == 2)
+					if (GameScr.FocusDepth == 2)
 					{
 						int row = GameScr.select / GameScr.Columns;
 						int col = GameScr.select - row * GameScr.Columns;

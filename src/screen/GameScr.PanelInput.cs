@@ -12,7 +12,7 @@ namespace screen
 	{
 		/// <summary>
 		/// This runs once per frame. Keypad input comes first: soft keys and tab switching at
-		/// cG_Renamed_Field 0, and navigation inside the content at cG_Renamed_Field 1 and 2. Pointer input
+		/// FocusDepth 0, and navigation inside the content at FocusDepth 1 and 2. Pointer input
 		/// follows, then all key and pointer state is cleared.
 		/// </summary>
 		public void HandleInput()
@@ -23,7 +23,7 @@ namespace screen
             {
                 if (HasBlockingDialog())
                 {
-                    if (cG_Renamed_Field == 0)
+                    if (FocusDepth == 0)
                     {
                         GameScr self = this;
                         // Soft keys are rebuilt from scratch each frame at focus level 0. The
@@ -46,11 +46,11 @@ namespace screen
                                     left = new model.Command(model.CString.v, 11116);
                                 }
                             }
-                            else if (TabIndex == 1 && aR_Renamed_Field && bg_Renamed_Field == 0)
+                            else if (TabIndex == 1 && IsTradeWindowOpen && OwnTradeStage == 0)
                             {
                                 left = ConfirmCommand;
                             }
-                            else if (TabIndex == 1 && !cW_Renamed_Field && !cX_Renamed_Field && !IsListOpen && !IsAlertOpen && !IsAddingItems && !IsFilterOpen && !IsBagOpen && !IsMenuOpen && !IsPanelOpen && !aR_Renamed_Field && !IsFetchingSecond && !aM_Renamed_Field)
+                            else if (TabIndex == 1 && !cW_Renamed_Field && !cX_Renamed_Field && !IsListOpen && !IsAlertOpen && !IsAddingItems && !IsFilterOpen && !IsBagOpen && !IsMenuOpen && !IsPanelOpen && !IsTradeWindowOpen && !IsFetchingSecond && !IsStallFormOpen)
                             {
                                 // Tab 1 gets its default command only when none of the panel flags
                                 // is set.
@@ -63,10 +63,10 @@ namespace screen
                                 int secondCount = 0;
                                 int stoneCount = 0;
                                 short stoneIndex = 0;
-                                for (int slot = 0; slot < ay_Renamed_Field.Length; slot++)
+                                for (int slot = 0; slot < CombineItems.Length; slot++)
                                 {
                                     model.Item item;
-                                    if ((item = ay_Renamed_Field[slot]) != null)
+                                    if ((item = CombineItems[slot]) != null)
                                     {
                                         if (item.info.index == 455)
                                         {
@@ -99,9 +99,9 @@ namespace screen
                             if (IsListOpen && TabIndex == 0)
                             {
                                 int filled = 0;
-                                for (int slot = 0; slot < ay_Renamed_Field.Length; slot++)
+                                for (int slot = 0; slot < CombineItems.Length; slot++)
                                 {
-                                    if (ay_Renamed_Field[slot] != null)
+                                    if (CombineItems[slot] != null)
                                     {
                                         filled++;
                                         // Two filled input slots are enough, and the scan stops at
@@ -114,16 +114,16 @@ namespace screen
                                     }
                                 }
                             }
-                            if (IsAddingItems && TabIndex == 0 && aH_Renamed_Field != null)
+                            if (IsAddingItems && TabIndex == 0 && UpgradeItem != null)
                             {
                                 int slot = 0;
-                                while (slot < az_Renamed_Field.Length)
+                                while (slot < UpgradeMaterials.Length)
                                 {
-                                    if (az_Renamed_Field[slot] != null)
+                                    if (UpgradeMaterials[slot] != null)
                                     {
                                         // The center key gets an empty label but the same action
                                         // id as left, so either key starts action 110981. It needs
-                                        // an aH_Renamed_Field and at least one filled az_Renamed_Field slot.
+                                        // an UpgradeItem and at least one filled UpgradeMaterials slot.
                                         center = new model.Command("", 110981);
                                         left = new model.Command(model.CString.bZ, 110981);
                                         break;
@@ -134,11 +134,11 @@ namespace screen
                             // Crafting needs a CraftItem, an InputField whose text is not empty,
                             // and at least 5000 xu. The InputField null test comes before .Text,
                             // so a missing field skips the check instead of throwing.
-                            if (aM_Renamed_Field && TabIndex == 0 && CraftItem != null && InputField != null && !InputField.Text.Equals("") && player.Char.myChar().xu >= 5000L)
+                            if (IsStallFormOpen && TabIndex == 0 && CraftItem != null && InputField != null && !InputField.Text.Equals("") && player.Char.myChar().xu >= 5000L)
                             {
                                 left = new model.Command(model.CString.al, 15002);
                             }
-                            if (IsFilterOpen && TabIndex == 0 && cG_Renamed_Field == 0)
+                            if (IsFilterOpen && TabIndex == 0 && FocusDepth == 0)
                             {
                                 int slot = 0;
                                 // Every CraftIngredients slot must be filled: a null slot clears
@@ -164,21 +164,21 @@ namespace screen
                                 // Only a bag item with a level above zero offers the action.
                                 self.left = new model.Command(model.CString.bZ, 11105);
                             }
-                            if (aR_Renamed_Field && TabIndex == 0)
+                            if (IsTradeWindowOpen && TabIndex == 0)
                             {
-                                if (self.bg_Renamed_Field == 0)
+                                if (self.OwnTradeStage == 0)
                                 {
                                     self.left = self.fx;
                                 }
-                                else if (self.bg_Renamed_Field == 1 && self.bh_Renamed_Field > 0 && self.bk_Renamed_Field - (System.DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L)
+                                else if (self.OwnTradeStage == 1 && self.PartnerTradeStage > 0 && self.TradeConfirmTime - (System.DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L)
                                 {
-                                    // bk_Renamed_Field is compared in whole seconds since
+                                    // TradeConfirmTime is compared in whole seconds since
                                     // 1970-01-01. DateTime ticks are 100 ns, and
                                     // 621355968000000000 is the tick count of that date, so
                                     // subtracting it and dividing by 10,000 (to ms) and then by
                                     // 1,000 gives seconds: 10,000,000 ticks become 1,000 ms, which
                                     // become 1 s. The claim key appears only in state 1, with a
-                                    // positive bh_Renamed_Field, once the end time is reached (the
+                                    // positive PartnerTradeStage, once the end time is reached (the
                                     // difference is zero or less).
                                     self.left = self.fy;
                                 }
@@ -188,7 +188,7 @@ namespace screen
                                 // Down from the tab header enters the content on the first cell.
                                 // CursorRow -1 means no row is under the cursor, and both scroll
                                 // positions are reset.
-                                cG_Renamed_Field = 1;
+                                FocusDepth = 1;
                                 select = 0;
                                 CursorRow = -1;
                                 Scroller.a();
@@ -214,7 +214,7 @@ namespace screen
                                         TabIndex = model.CString.hH.Length - 1;
                                     }
                                     network.GameService.GetInstance().SendThreeBytesOp29(28, 0, TabIndex);
-                                    aE_Renamed_Field = null;
+                                    StallListings = null;
                                     select = -1;
                                 }
                                 else if (!cX_Renamed_Field && !IsNetworkBusy)
@@ -267,7 +267,7 @@ namespace screen
                                         TabIndex = 0;
                                     }
                                     network.GameService.GetInstance().SendThreeBytesOp29(28, 0, TabIndex);
-                                    aE_Renamed_Field = null;
+                                    StallListings = null;
                                     select = -1;
                                 }
                                 else if (!cX_Renamed_Field && !IsNetworkBusy)
@@ -301,7 +301,7 @@ namespace screen
                             }
                         }
                     }
-                    else if (cG_Renamed_Field > 0)
+                    else if (FocusDepth > 0)
                     {
                         if (IsSkillPanelOpen)
                         {
@@ -353,12 +353,12 @@ namespace screen
                                 // also acts on them.
                                 clearKeys = !Game3.CCanvas.HasPointerEvents;
                             }
-                            else if (aR_Renamed_Field && TabIndex == 0)
+                            else if (IsTradeWindowOpen && TabIndex == 0)
                             {
                                 // Tab 0 of the timed panel is two side-by-side grids of 3 columns
-                                // and 4 rows (select 0..11, row = select / 3). cG_Renamed_Field 1 is the
-                                // left grid and cG_Renamed_Field 2 the right.
-                                if (cG_Renamed_Field == 1)
+                                // and 4 rows (select 0..11, row = select / 3). FocusDepth 1 is the
+                                // left grid and FocusDepth 2 the right.
+                                if (FocusDepth == 1)
                                 {
                                     if (Game3.CCanvas.keyHold[4])
                                     {
@@ -377,27 +377,27 @@ namespace screen
                                         // cell steps right and wraps at 12 to 0.
                                         if (select == 2)
                                         {
-                                            cG_Renamed_Field = 2;
+                                            FocusDepth = 2;
                                             select = 0;
                                         }
                                         else if (select == 5)
                                         {
-                                            cG_Renamed_Field = 2;
+                                            FocusDepth = 2;
                                             select = 3;
                                         }
                                         else if (select == 8)
                                         {
-                                            cG_Renamed_Field = 2;
+                                            FocusDepth = 2;
                                             select = 6;
                                         }
                                         else if (select == 11)
                                         {
-                                            cG_Renamed_Field = 2;
+                                            FocusDepth = 2;
                                             select = 9;
                                         }
                                         else if (select == 14)
                                         {
-                                            cG_Renamed_Field = 2;
+                                            FocusDepth = 2;
                                             select = 12;
                                         }
                                         else if ((select = select + 1) >= 12)
@@ -426,7 +426,7 @@ namespace screen
                                         // header.
                                         if (select >= 0 && select < 3)
                                         {
-                                            cG_Renamed_Field = 0;
+                                            FocusDepth = 0;
                                             select = 0;
                                         }
                                         else if (select - 3 >= 0)
@@ -438,7 +438,7 @@ namespace screen
                                         BuildSoftKeys();
                                     }
                                 }
-                                else if (cG_Renamed_Field == 2)
+                                else if (FocusDepth == 2)
                                 {
                                     if (Game3.CCanvas.keyHold[4])
                                     {
@@ -446,27 +446,27 @@ namespace screen
                                         // returns to the same row's last cell in the left grid.
                                         if (select == 0)
                                         {
-                                            cG_Renamed_Field = 1;
+                                            FocusDepth = 1;
                                             select = 2;
                                         }
                                         else if (select == 3)
                                         {
-                                            cG_Renamed_Field = 1;
+                                            FocusDepth = 1;
                                             select = 5;
                                         }
                                         else if (select == 6)
                                         {
-                                            cG_Renamed_Field = 1;
+                                            FocusDepth = 1;
                                             select = 8;
                                         }
                                         else if (select == 9)
                                         {
-                                            cG_Renamed_Field = 1;
+                                            FocusDepth = 1;
                                             select = 11;
                                         }
                                         else if (select == 12)
                                         {
-                                            cG_Renamed_Field = 1;
+                                            FocusDepth = 1;
                                             select = 14;
                                         }
                                         else if ((select = select - 1) < 0)
@@ -503,7 +503,7 @@ namespace screen
                                     {
                                         if (select >= 0 && select < 3)
                                         {
-                                            cG_Renamed_Field = 0;
+                                            FocusDepth = 0;
                                             select = 0;
                                         }
                                         else if (select - 3 >= 0)
@@ -549,20 +549,20 @@ namespace screen
                                 }
                                 clearKeys = !Game3.CCanvas.HasPointerEvents;
                             }
-                            else if (aM_Renamed_Field && TabIndex == 0)
+                            else if (IsStallFormOpen && TabIndex == 0)
                             {
                                 if (Game3.CCanvas.keyHold[2])
                                 {
-                                    // The craft panel's cG_Renamed_Field is clamped to 0..2. Up from
+                                    // The craft panel's FocusDepth is clamped to 0..2. Up from
                                     // level 1 returns to the tab header.
-                                    if ((cG_Renamed_Field = cG_Renamed_Field - 1) < 0)
+                                    if ((FocusDepth = FocusDepth - 1) < 0)
                                     {
-                                        cG_Renamed_Field = 0;
+                                        FocusDepth = 0;
                                     }
                                 }
-                                else if (Game3.CCanvas.keyHold[8] && (cG_Renamed_Field = cG_Renamed_Field + 1) > 2)
+                                else if (Game3.CCanvas.keyHold[8] && (FocusDepth = FocusDepth + 1) > 2)
                                 {
-                                    cG_Renamed_Field = 2;
+                                    FocusDepth = 2;
                                 }
                                 BuildSoftKeys();
                             }
@@ -570,14 +570,14 @@ namespace screen
                             {
                                 if (Game3.CCanvas.keyHold[4])
                                 {
-                                    if (aE_Renamed_Field != null)
+                                    if (StallListings != null)
                                     {
                                         // Left and right page by 5 entries. Below 0 jumps to the
                                         // last entry and past the end jumps to the first; with 12
                                         // entries, select 9 plus 5 is 14, which becomes 0.
                                         if ((select = select - 5) < 0)
                                         {
-                                            select = aE_Renamed_Field.Length - 1;
+                                            select = StallListings.Length - 1;
                                         }
                                         Scroller.a(select * Scroller.h);
                                         BuildSoftKeys();
@@ -585,9 +585,9 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[6])
                                 {
-                                    if (aE_Renamed_Field != null)
+                                    if (StallListings != null)
                                     {
-                                        if ((select = select + 5) >= aE_Renamed_Field.Length)
+                                        if ((select = select + 5) >= StallListings.Length)
                                         {
                                             select = 0;
                                         }
@@ -597,9 +597,9 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[8])
                                 {
-                                    if (aE_Renamed_Field != null)
+                                    if (StallListings != null)
                                     {
-                                        if ((select = select + 1) >= aE_Renamed_Field.Length)
+                                        if ((select = select + 1) >= StallListings.Length)
                                         {
                                             select = 0;
                                         }
@@ -607,13 +607,13 @@ namespace screen
                                         BuildSoftKeys();
                                     }
                                 }
-                                else if (Game3.CCanvas.keyHold[2] && aE_Renamed_Field != null)
+                                else if (Game3.CCanvas.keyHold[2] && StallListings != null)
                                 {
                                     if ((select = select - 1) < 0)
                                     {
                                         // Up from the first entry hands focus back to the tab
                                         // header.
-                                        cG_Renamed_Field = 0;
+                                        FocusDepth = 0;
                                     }
                                     Scroller.a(select * Scroller.h);
                                     BuildSoftKeys();
@@ -623,7 +623,7 @@ namespace screen
                                 Game3.CCanvas.ClearKeyPressed();
                                 Game3.CCanvas.ClearKeyHold();
                             }
-                            else if ((IsAddingItems || IsFilterOpen) && cG_Renamed_Field == 1 && TabIndex == 0)
+                            else if ((IsAddingItems || IsFilterOpen) && FocusDepth == 1 && TabIndex == 0)
                             {
                                 if (Game3.CCanvas.keyHold[4])
                                 {
@@ -650,7 +650,7 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[8])
                                 {
-                                    cG_Renamed_Field = 2;
+                                    FocusDepth = 2;
                                     select = 0;
                                     left = null;
                                     center = null;
@@ -658,7 +658,7 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[2])
                                 {
-                                    cG_Renamed_Field = 0;
+                                    FocusDepth = 0;
                                     select = 0;
                                     left = null;
                                     center = null;
@@ -666,11 +666,11 @@ namespace screen
                                 }
                                 clearKeys = !Game3.CCanvas.HasPointerEvents;
                             }
-                            else if ((IsBagOpen || IsMenuOpen || IsPanelOpen) && cG_Renamed_Field == 1 && TabIndex == 0)
+                            else if ((IsBagOpen || IsMenuOpen || IsPanelOpen) && FocusDepth == 1 && TabIndex == 0)
                             {
                                 if (Game3.CCanvas.keyHold[8])
                                 {
-                                    cG_Renamed_Field = 2;
+                                    FocusDepth = 2;
                                     select = 0;
                                     left = null;
                                     center = null;
@@ -678,7 +678,7 @@ namespace screen
                                 }
                                 else if (Game3.CCanvas.keyHold[2])
                                 {
-                                    cG_Renamed_Field = 0;
+                                    FocusDepth = 0;
                                     select = 0;
                                     left = null;
                                     center = null;
@@ -741,11 +741,11 @@ namespace screen
                                 // panels with a row at focus level 1 above the grid, to that row.
                                 if (select >= 0 && select < Columns)
                                 {
-                                    cG_Renamed_Field = 0;
+                                    FocusDepth = 0;
                                     select = 0;
                                     if ((IsAddingItems || IsBagOpen || IsMenuOpen || IsPanelOpen || IsFilterOpen) && TabIndex == 0)
                                     {
-                                        cG_Renamed_Field = 1;
+                                        FocusDepth = 1;
                                     }
                                 }
                                 else if (select - Columns >= 0)
@@ -790,7 +790,7 @@ namespace screen
                                     }
                                     // Any click in the header moves focus to the header. It also
                                     // closes the skill panel and resets the scroll, further down.
-                                    cG_Renamed_Field = 0;
+                                    FocusDepth = 0;
                                     if (!HasBlockingDialog())
                                     {
                                         if (TabIndex < 0)
@@ -865,7 +865,7 @@ namespace screen
                             if (skillSelection.IsEnabled || skillSelection.IsVisible)
                             {
                                 CursorRow = skillSelection.SelectedIndex;
-                                cG_Renamed_Field = 1;
+                                FocusDepth = 1;
                             }
                         }
                         // While the skill panel is open, the rest of the pointer handling runs
@@ -879,7 +879,7 @@ namespace screen
                                 {
                                     if (CursorRow != selection.SelectedIndex)
                                     {
-                                        cG_Renamed_Field = 1;
+                                        FocusDepth = 1;
                                         CursorRow = selection.SelectedIndex;
                                         BuildSoftKeys();
                                     }
@@ -887,7 +887,7 @@ namespace screen
                             }
                             else if (!cX_Renamed_Field && !cW_Renamed_Field && !HasBoxData && !IsCommandOpen && !HasRecipeData && !HasFoodData && !HasQuestData && !HasEventData && !cY_Renamed_Field && !cZ_Renamed_Field && !da_Renamed_Field && !db_Renamed_Field && !dc_Renamed_Field && !dd_Renamed_Field && !de_Renamed_Field && !df_Renamed_Field && !dg_Renamed_Field && !HasPetData && !HasSkillData && !HasMountData && !HasTitleData && !HasFashionData && !HasEffectData)
                             {
-                                if (aR_Renamed_Field)
+                                if (IsTradeWindowOpen)
                                 {
                                     if (TabIndex == 0)
                                     {
@@ -902,7 +902,7 @@ namespace screen
                                         Auth.Selection selection = Scroller.b();
                                         if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                         {
-                                            cG_Renamed_Field = 1;
+                                            FocusDepth = 1;
                                             select = selection.SelectedIndex;
                                             BuildSoftKeys();
                                         }
@@ -914,7 +914,7 @@ namespace screen
                                     {
                                         if (!IsAddingItems && !IsFilterOpen)
                                         {
-                                            if (aM_Renamed_Field)
+                                            if (IsStallFormOpen)
                                             {
                                                 if (TabIndex == 0)
                                                 {
@@ -922,13 +922,13 @@ namespace screen
                                                     {
                                                         if (Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
                                                         {
-                                                            cG_Renamed_Field = 1;
+                                                            FocusDepth = 1;
                                                             BuildSoftKeys();
                                                         }
                                                     }
                                                     else if (Game3.CCanvas.IsPointerInRectStrict(InputField.x, InputField.y, InputField.width, InputField.height) && Game3.CCanvas.IsPointerClick && Game3.CCanvas.isPointerJustRelease)
                                                     {
-                                                        cG_Renamed_Field = 2;
+                                                        FocusDepth = 2;
                                                         InputField.doChangeToTextBox();
                                                         BuildSoftKeys();
                                                     }
@@ -938,7 +938,7 @@ namespace screen
                                                     Auth.Selection selection = Scroller.b();
                                                     if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                                     {
-                                                        cG_Renamed_Field = 1;
+                                                        FocusDepth = 1;
                                                         select = selection.SelectedIndex;
                                                         BuildSoftKeys();
                                                     }
@@ -952,7 +952,7 @@ namespace screen
                                                 // press position, and acts only on a click released
                                                 // inside the area.
                                                 select = (Game3.CCanvas.PressX - ContentX) / 40 + (Game3.CCanvas.PressY - ContentY) / 40 * 3;
-                                                cG_Renamed_Field = 1;
+                                                FocusDepth = 1;
                                                 BuildSoftKeys();
                                                 PreviewShopItem();
                                             }
@@ -968,14 +968,14 @@ namespace screen
                                             {
                                                 if (Game3.CCanvas.IsPointerInRectStrict(leftSlotX, slotY, 29, 29))
                                                 {
-                                                    cG_Renamed_Field = 1;
+                                                    FocusDepth = 1;
                                                     select = 0;
                                                     Library.Music.play(1, 10f);
                                                     BuildSoftKeys();
                                                 }
                                                 if (Game3.CCanvas.IsPointerInRectStrict(rightSlotX, slotY, 29, 29))
                                                 {
-                                                    cG_Renamed_Field = 1;
+                                                    FocusDepth = 1;
                                                     select = 1;
                                                     Library.Music.play(1, 10f);
                                                     BuildSoftKeys();
@@ -983,9 +983,9 @@ namespace screen
                                                     // gives the center key action 11062.
                                                     if (IsListOpen && TabIndex == 0)
                                                     {
-                                                        for (int slot = 0; slot < ay_Renamed_Field.Length; slot++)
+                                                        for (int slot = 0; slot < CombineItems.Length; slot++)
                                                         {
-                                                            if (ay_Renamed_Field[slot] != null)
+                                                            if (CombineItems[slot] != null)
                                                             {
                                                                 center = new model.Command(model.CString.bf, 11062);
                                                                 break;
@@ -1007,7 +1007,7 @@ namespace screen
                                             Auth.Selection selection = Scroller.b();
                                             if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                             {
-                                                cG_Renamed_Field = 1;
+                                                FocusDepth = 1;
                                                 select = selection.SelectedIndex;
                                                 BuildSoftKeys();
                                             }
@@ -1019,7 +1019,7 @@ namespace screen
                                         // gap.
                                         if (Game3.CCanvas.IsPointerInRectStrict(PopupX + 74, ContentY - CellSize - 3, CellSize, CellSize))
                                         {
-                                            cG_Renamed_Field = 1;
+                                            FocusDepth = 1;
                                             select = 0;
                                             BuildSoftKeys();
                                         }
@@ -1030,7 +1030,7 @@ namespace screen
                                         Auth.Selection selection = Scroller.b();
                                         if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                         {
-                                            cG_Renamed_Field = 1;
+                                            FocusDepth = 1;
                                             select = selection.SelectedIndex;
                                             BuildSoftKeys();
                                         }
@@ -1045,7 +1045,7 @@ namespace screen
                                     Auth.Selection selection = Scroller.b();
                                     if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                     {
-                                        cG_Renamed_Field = 1;
+                                        FocusDepth = 1;
                                         select = selection.SelectedIndex;
                                         BuildSoftKeys();
                                     }
@@ -1059,9 +1059,9 @@ namespace screen
                                 Auth.Selection selection = Scroller.b();
                                 if (selection.IsVisible || selection.IsEnabled)
                                 {
-                                    if (select != selection.SelectedIndex || cG_Renamed_Field == 0)
+                                    if (select != selection.SelectedIndex || FocusDepth == 0)
                                     {
-                                        cG_Renamed_Field = 1;
+                                        FocusDepth = 1;
                                         select = selection.SelectedIndex;
                                         left = null;
                                         center = null;

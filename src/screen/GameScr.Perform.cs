@@ -129,7 +129,7 @@ namespace screen {
             // slot sent is one less than the selected row cG (rows are numbered from 1).
             if (Char.myChar().G != 0 && amount <= Char.myChar().G)
             {
-                GameService.GetInstance().SendByteAndShortOp109(cG_Renamed_Field - 1, amount);
+                GameService.GetInstance().SendByteAndShortOp109(FocusDepth - 1, amount);
                 CCanvas.ResetDialogInput();
                 return;
             }
@@ -144,7 +144,7 @@ namespace screen {
         {
             if (Char.myChar().G != 0 && 1 <= Char.myChar().G)
             {
-                GameService.GetInstance().SendByteAndShortOp109(cG_Renamed_Field - 1, 1);
+                GameService.GetInstance().SendByteAndShortOp109(FocusDepth - 1, 1);
                 return;
             }
             CCanvas.ShowMessage(CString.ek);

@@ -13,7 +13,7 @@ namespace screen
 		/// </summary>
 		public void PerformCommand(int var1)
 		{
-			GameScr.cG_Renamed_Field = 0;
+			GameScr.FocusDepth = 0;
 			this.right = this.ReturnCommand;
 			switch (var1)
 			{
@@ -71,19 +71,19 @@ namespace screen
 				GameScr.TabIndex = 0;
 				GameScr.IsAddingItems = true;
 				// 18 empty slots. Cases 11, 12, 43, 44 and 45 use 24, and case 33 uses 3.
-				GameScr.az_Renamed_Field = new model.Item[18];
+				GameScr.UpgradeMaterials = new model.Item[18];
 				break;
 			case 11:
 				GameScr.TabIndex = 0;
 				GameScr.IsListOpen = true;
-				GameScr.cK_Renamed_Field = true;
-				GameScr.ay_Renamed_Field = new model.Item[24];
+				GameScr.CombineXuOnly = true;
+				GameScr.CombineItems = new model.Item[24];
 				break;
 			case 12:
 				GameScr.TabIndex = 0;
 				GameScr.IsListOpen = true;
-				GameScr.cK_Renamed_Field = false;
-				GameScr.ay_Renamed_Field = new model.Item[24];
+				GameScr.CombineXuOnly = false;
+				GameScr.CombineItems = new model.Item[24];
 				break;
 			case 13:
 				GameScr.TabIndex = 0;
@@ -103,7 +103,7 @@ namespace screen
 			case 15:
 				GameScr.cW_Renamed_Field = true;
 				GameScr.TabIndex = 1;
-				if (GameScr.aw_Renamed_Field == null)
+				if (GameScr.EquipmentShopItems == null)
 				{
 					network.GameService.GetInstance().SendByteOpMinus103(15);
 				}
@@ -119,7 +119,7 @@ namespace screen
 			case 17:
 				GameScr.TabIndex = 0;
 				GameScr.HasTitleData = true;
-				if (GameScr.G2_Renamed_Field == null)
+				if (GameScr.TitleItems == null)
 				{
 					network.GameService.GetInstance().SendByteOpMinus103(17);
 				}
@@ -224,12 +224,12 @@ namespace screen
 				GameScr.TabIndex = 0;
 				GameScr.IsAddingItems = true;
 				GameScr.BonusActive = true;
-				GameScr.az_Renamed_Field = new model.Item[18];
+				GameScr.UpgradeMaterials = new model.Item[18];
 				break;
 			case 32:
 				GameScr.cW_Renamed_Field = true;
 				GameScr.TabIndex = 2;
-				if (GameScr.ax_Renamed_Field == null)
+				if (GameScr.JewelShopItems == null)
 				{
 					network.GameService.GetInstance().SendByteOpMinus103(32);
 				}
@@ -257,7 +257,7 @@ namespace screen
 				break;
 			case 36:
 				GameScr.TabIndex = 0;
-				GameScr.aM_Renamed_Field = true;
+				GameScr.IsStallFormOpen = true;
 				GameScr.CraftItem = null;
 				this.InputField = new Library.TField();
 				// The input field is limited to nine characters.
@@ -273,19 +273,19 @@ namespace screen
 			case 38:
 				GameScr.ItemCodes = null;
 				GameScr.IsFetchingFirst = true;
-				GameScr.cG_Renamed_Field = 1;
+				GameScr.FocusDepth = 1;
 				this.BuildSoftKeys();
 				break;
 			case 40:
 				GameScr.IsNetworkBusy = true;
-				GameScr.cG_Renamed_Field = 1;
+				GameScr.FocusDepth = 1;
 				GameScr.CursorRow = 0;
 				this.BuildSoftKeys();
 				break;
 			case 43:
 				GameScr.TabIndex = 0;
 				GameScr.IsAlertOpen = true;
-				GameScr.ay_Renamed_Field = new model.Item[24];
+				GameScr.CombineItems = new model.Item[24];
 				break;
 			case 44:
 				GameScr.TabIndex = 0;
@@ -414,14 +414,14 @@ namespace screen
 		/// </summary>
 		private void HandlePointerSelect(int var1, int var2, int var3, int var4, int var5)
 		{
-			if (GameScr.IsListOpen || GameScr.IsAlertOpen || GameScr.IsMenuOpen || GameScr.IsPanelOpen || GameScr.IsBagOpen || GameScr.aR_Renamed_Field || GameScr.IsAddingItems || GameScr.IsFilterOpen || GameScr.aM_Renamed_Field)
+			if (GameScr.IsListOpen || GameScr.IsAlertOpen || GameScr.IsMenuOpen || GameScr.IsPanelOpen || GameScr.IsBagOpen || GameScr.IsTradeWindowOpen || GameScr.IsAddingItems || GameScr.IsFilterOpen || GameScr.IsStallFormOpen)
 			{
 				int ab = var3 * GameScr.CellSize;
 				var4 *= GameScr.CellSize;
 				GameScr.Scroller.a();
 				if (Game3.CCanvas.IsPointerInRectStrict(var1, var2, ab, var4))
 				{
-					GameScr.cG_Renamed_Field = var5;
+					GameScr.FocusDepth = var5;
 					if (Game3.CCanvas.IsPointerClick)
 					{
 						// The cell index is column + row × var3. Example: with CellSize 20, var3 6
@@ -434,7 +434,7 @@ namespace screen
 						// Left and center are cleared so BuildSoftKeys rebuilds them for the new
 						// selection.
 						this.left = (this.center = null);
-						if (GameScr.aR_Renamed_Field)
+						if (GameScr.IsTradeWindowOpen)
 						{
 							// With aR set, select is kept at or below 11, and a negative value
 							// also becomes 11.

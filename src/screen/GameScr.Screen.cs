@@ -32,9 +32,9 @@ namespace screen
 							g.setColor(0x1919);
 							g.fillRect(PopupX + j * CellSize + 18, PopupY + 32, CellSize - 2,
 									CellSize - 2);
-							// cG_Renamed_Field 1 highlights the avatar slot at select. A value of
+							// FocusDepth 1 highlights the avatar slot at select. A value of
 							// 2 highlights the detail box below.
-							if (cG_Renamed_Field == 1 && j == select)
+							if (FocusDepth == 1 && j == select)
 							{
 								g.setColor(0xffffff);
 							}
@@ -59,7 +59,7 @@ namespace screen
 							}
 
 						}
-						if (cG_Renamed_Field == 2)
+						if (FocusDepth == 2)
 						{
 							g.setColor(UiPainter.DarkPanelColor);
 							g.fillRect(PopupX + 7, PopupY + 60, PopupWidth - 14, PopupHeight - 68);
@@ -120,7 +120,7 @@ namespace screen
 							PromptLines = WrapToPanelWidth(mFont.Tahoma7Yellow, player.Char.af.m);
 						}
 						DrawColorCodedLines(g, mFont.Tahoma7Yellow, PromptLines, ContentX, ContentY += 12, 0);
-						if (cG_Renamed_Field == 2 && CursorRow >= 0)
+						if (FocusDepth == 2 && CursorRow >= 0)
 						{
 							// The arrow is placed from the fixed top of the box, 12 px per row,
 							// not from ContentY, which has already moved down by this point.
@@ -157,10 +157,10 @@ namespace screen
 					for (int i = 0; i < FriendList.size(); i++)
 					{
 						FriendEntry mess = FriendList.elementAt(i);
-						// When cM_Renamed_Field is set, only entries with e true are listed.
+						// When ShowOnlineOnly is set, only entries with e true are listed.
 						// PageIndex counts only the listed entries, so it gives both the on-screen
 						// row and the final row count.
-						if ((!cM_Renamed_Field || mess.IsActive))
+						if ((!ShowOnlineOnly || mess.IsActive))
 						{
 							// Each row is CellSize + CellSize / 2 tall. With CellSize 24 that is
 							// 36, and a row is drawn only if its offset lies in [scroll - 36,
@@ -385,7 +385,7 @@ namespace screen
 							PromptOptions = WrapToPanelWidth(mFont.Tahoma7White, player.Char.af.l);
 						}
 						DrawColorCodedLines(g, mFont.Tahoma7White, PromptOptions, ContentX, ContentY, 0);
-						if (cG_Renamed_Field == 1 && CursorRow >= 0)
+						if (FocusDepth == 1 && CursorRow >= 0)
 						{
 							BigImage.Draw(g, 942, ContentX - 8, PopupY + 34 + 2 + CursorRow * 12, 0, AnchorFlags.b);
 						}
@@ -503,7 +503,7 @@ namespace screen
 						}
 						// This reset runs for any click inside the panel, not only for clicks on
 						// the two tab buttons.
-						cG_Renamed_Field = 1;
+						FocusDepth = 1;
 						select = -1;
 						StartBattle();
 					}
@@ -515,7 +515,7 @@ namespace screen
 					if (p.IsEnabled || p.IsVisible)
 					{
 						CursorRow = p.SelectedIndex;
-						cG_Renamed_Field = 1;
+						FocusDepth = 1;
 					}
 					// When ShowItemInfo and i_Renamed_Field are both set, the skill panel
 					// takes the input and the per-tab handling is skipped.
@@ -530,7 +530,7 @@ namespace screen
 					if (p.IsEnabled || p.IsVisible)
 					{
 						// Reacts only when the scroller's selection changes. Repeated events on
-						// the same row just keep cG_Renamed_Field at 1.
+						// the same row just keep FocusDepth at 1.
 						if (select != p.SelectedIndex)
 						{
 							select = p.SelectedIndex;
@@ -550,7 +550,7 @@ namespace screen
 								left = CancelCommand2;
 							}
 						}
-						cG_Renamed_Field = 1;
+						FocusDepth = 1;
 						return;
 					}
 				}
@@ -577,7 +577,7 @@ namespace screen
 								Library.Music.play(1, 10f);
 							}
 						}
-						cG_Renamed_Field = 1;
+						FocusDepth = 1;
 						return;
 					}
 					p = SkillPanel.b();
@@ -604,7 +604,7 @@ namespace screen
 							v.addElement(new Command(CString.bc, 11065));
 							Game3.CCanvas.MenuScreen.Open(v);
 						}
-						cG_Renamed_Field = row;
+						FocusDepth = row;
 						index = row;
 						Library.Music.play(1, 10f);
 						UpdateSoftKeys();
@@ -617,7 +617,7 @@ namespace screen
 					if (p.IsEnabled || p.IsVisible)
 					{
 						CursorRow = p.SelectedIndex;
-						cG_Renamed_Field = 1;
+						FocusDepth = 1;
 						return;
 					}
 				}
@@ -625,7 +625,7 @@ namespace screen
 				{
 					if (Game3.CCanvas.isPointerJustRelease)
 					{
-						cG_Renamed_Field = 1;
+						FocusDepth = 1;
 						if (Game3.CCanvas.IsPointerInRectStrict(PopupX + 4, PopupY + 35, CellSize, 130))
 						{
 							// The left column gives even slots, because / binds before <<. With
@@ -671,7 +671,7 @@ namespace screen
 							{
 								if (Game3.CCanvas.IsPointerInRectStrict(buttonXs[l], buttonYs[l], 84, 75) && Game3.CCanvas.IsPointerClick)
 								{
-									cG_Renamed_Field = 1;
+									FocusDepth = 1;
 									select = 4;
 									UpdateSoftKeys();
 									// When i_Renamed_Field is set, a tap only selects the button,
@@ -692,7 +692,7 @@ namespace screen
 										CellSize)
 										&& Game3.CCanvas.IsPointerClick)
 								{
-									cG_Renamed_Field = 1;
+									FocusDepth = 1;
 									select = l;
 									UpdateSoftKeys();
 									if (!Game3.CCanvas.IsSmallScreen)

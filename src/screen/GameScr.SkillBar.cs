@@ -20,7 +20,7 @@ namespace screen
             {
                         if (!CCanvas.HasPointerEvents || (Char.myChar().mySkills.size() >= 2))
                         {
-                            if (!cV_Renamed_Field)
+                            if (!SkillBarVisible)
                             {
                                 return;
                             }
@@ -354,7 +354,7 @@ namespace screen
                 }
                 for (int j = 0; j < 0x10; j++)
                 {
-                    if ((cG_Renamed_Field == 1) && (j == select))
+                    if ((FocusDepth == 1) && (j == select))
                     {
                         switch (j)
                         {
@@ -585,9 +585,9 @@ namespace screen
                             }
                         }
                     }
-                    // A cell outline turns white only when it is selected, cG_Renamed_Field is 1 and the
+                    // A cell outline turns white only when it is selected, FocusDepth is 1 and the
                     // selection is below 4.
-                    if (((select == j) && (cG_Renamed_Field == 1)) && (select < 4))
+                    if (((select == j) && (FocusDepth == 1)) && (select < 4))
                     {
                         g.setColor(0xffffff);
                     }
@@ -601,7 +601,7 @@ namespace screen
                 int y = buttonYs[0] - 5;
                 g.setColor(0x1919);
                 g.fillRect(x, y, 0x54, 0x4b);
-                // The preview box highlights for select 4 whatever cG_Renamed_Field holds.
+                // The preview box highlights for select 4 whatever FocusDepth holds.
                 if (select == 4)
                 {
                     g.setColor(0xffffff);

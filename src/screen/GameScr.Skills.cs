@@ -256,10 +256,10 @@ namespace screen
                                         // TileMap.SignedDirection is not 1.
                                         if (player.Char.myChar().actChar.state == 14 || player.Char.myChar().actChar.state == 5 || TileMap.SignedDirection != 1)
                                         {
-                                            // cD_Renamed_Field works as a one-shot skip. When it
+                                            // SkipPlayerMenu works as a one-shot skip. When it
                                             // is set, one menu opening is suppressed, and the flag
                                             // is cleared either way.
-                                            if (!this.cD_Renamed_Field)
+                                            if (!this.SkipPlayerMenu)
                                             {
                                                 ElementVector<Command> commands = new ElementVector<Command>();
                                                 commands.addElement(new Command(CString.fV[6], 110397));
@@ -308,7 +308,7 @@ namespace screen
                                                 commands.addElement(new Command(CString.fV[3], 110396));
                                                 CCanvas.MenuScreen.Open(commands);
                                             }
-                                            this.cD_Renamed_Field = false;
+                                            this.SkipPlayerMenu = false;
                                         }
                                     }
                                     else
@@ -498,9 +498,9 @@ namespace screen
             // On the first cycle, or after useSkill reset cycleIndex to -1, the start is the
             // active skill's slot. If the active skill is not in SkillList, cycleIndex keeps its
             // old value, so -1 becomes slot 0 after the increment.
-            if (!GameScr.cV_Renamed_Field || this.cycleIndex == -1)
+            if (!GameScr.SkillBarVisible || this.cycleIndex == -1)
             {
-                GameScr.cV_Renamed_Field = true;
+                GameScr.SkillBarVisible = true;
                 for (int i = 0; i < GameScr.SkillList.Length; i++)
                 {
                     if ((object)GameScr.SkillList[i] == (object)player.Char.myChar().actSkill)
@@ -625,7 +625,7 @@ namespace screen
             }
         }
         /// <summary>
-        /// Sorts FriendList in one of three modes set by cM_Renamed_Field and cN_Renamed_Field. The
+        /// Sorts FriendList in one of three modes set by ShowOnlineOnly and cN_Renamed_Field. The
         /// keys are e, c, f, g and b, all descending, and then d by ascending ordinal.
         /// </summary>
         public static void SortRankEntries()
@@ -638,7 +638,7 @@ namespace screen
                     model.FriendEntry other = (model.FriendEntry)GameScr.FriendList.elementAt(j);
                     // With cM set and cN clear, entries with e come first. Among them the order is
                     // c, f, g, b, then d. Two entries without e are never swapped with each other.
-                    if (GameScr.cM_Renamed_Field && !GameScr.cN_Renamed_Field)
+                    if (GameScr.ShowOnlineOnly && !GameScr.cN_Renamed_Field)
                     {
                         if (other.IsActive && !current.IsActive)
                         {
@@ -723,7 +723,7 @@ namespace screen
                             // With both flags set, e entries come first, then g, f, c. d breaks
                             // ties only when b is equal. b itself is never a sort key in this
                             // mode, so an equal-c pair with different b stays as it is.
-                            if (GameScr.cM_Renamed_Field)
+                            if (GameScr.ShowOnlineOnly)
                             {
                                 if (other.IsActive && !current.IsActive)
                                 {

@@ -182,7 +182,7 @@ namespace screen
 
 		private void DrawNearbyPlayers(mGraphics g)
 		{
-			bool cS = GameScr.cS_Renamed_Field;
+			bool cS = GameScr.IsNearbyListOpen;
 			if (cS)
 			{
 				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
@@ -237,7 +237,7 @@ namespace screen
 
 		private void DrawPartyList(mGraphics g)
 		{
-			bool cR = GameScr.cR_Renamed_Field;
+			bool cR = GameScr.IsPartyListOpen;
 			if (cR)
 			{
 				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
@@ -318,19 +318,19 @@ namespace screen
 					i = GameScr.PopupWidth / 2 + 20;
 				}
 				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
-				DrawButtonLabel(g, CString.hH[GameScr.TabIndex], CCanvas.HasPointerEvents || GameScr.cG_Renamed_Field == 0);
+				DrawButtonLabel(g, CString.hH[GameScr.TabIndex], CCanvas.HasPointerEvents || GameScr.FocusDepth == 0);
 				g.setColor(6425);
 				g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, i - 6, GameScr.CellSize * 5 + 4);
 				// While the stand array is null, a loading indicator is shown and the method
 				// returns before DrawPageCounter.
-				bool flag2 = GameScr.aE_Renamed_Field == null;
+				bool flag2 = GameScr.StallListings == null;
 				if (flag2)
 				{
 					CCanvas.DrawLoadingIcon(GameScr.PopupX + 90, GameScr.PopupY + 75, g, false);
 					mFont.Tahoma7BWhite.drawString(g, CString.t, GameScr.PopupX + 90, GameScr.PopupY + 90, 2);
 					return;
 				}
-				ItemStand[] array = GameScr.aE_Renamed_Field;
+				ItemStand[] array = GameScr.StallListings;
 				GameScr.ContentX = GameScr.PopupX + 5;
 				GameScr.ContentY = GameScr.PopupY + 33;
 				bool flag3 = array.Length != 0;
@@ -435,13 +435,13 @@ namespace screen
 
 		private void DrawFriendList(mGraphics g)
 		{
-			// aO_Renamed_Field takes precedence: it selects dB[0] with PendingInvites. Otherwise
-			// cU_Renamed_Field selects dB[1] with Records.
-			bool flag = GameScr.aO_Renamed_Field || GameScr.cU_Renamed_Field;
+			// IsFriendListOpen takes precedence: it selects dB[0] with PendingInvites. Otherwise
+			// IsEnemyListOpen selects dB[1] with Records.
+			bool flag = GameScr.IsFriendListOpen || GameScr.IsEnemyListOpen;
 			if (flag)
 			{
-				string text = GameScr.aO_Renamed_Field ? CString.dB[0] : CString.dB[1];
-				ElementVector<NamedCode> entries = GameScr.aO_Renamed_Field ? GameScr.PendingInvites : GameScr.Records;
+				string text = GameScr.IsFriendListOpen ? CString.dB[0] : CString.dB[1];
+				ElementVector<NamedCode> entries = GameScr.IsFriendListOpen ? GameScr.PendingInvites : GameScr.Records;
 				UiPainter.DrawFrame(GameScr.PopupX, GameScr.PopupY, GameScr.PopupWidth, GameScr.PopupHeight, g);
 				DrawButtonLabel(g, text, false);
 				bool flag2 = entries.size() > 0;
@@ -459,9 +459,9 @@ namespace screen
 					for (int i = 0; i < entries.size(); i++)
 					{
 						NamedCode entry = entries.elementAt(i);
-						// When cM_Renamed_Field is set, only entries with Code 3 are drawn and
+						// When ShowOnlineOnly is set, only entries with Code 3 are drawn and
 						// counted.
-						bool flag3 = !GameScr.cM_Renamed_Field || entry.Code == 3;
+						bool flag3 = !GameScr.ShowOnlineOnly || entry.Code == 3;
 						if (flag3)
 						{
 							mFont mFont = mFont.Tahoma7Grey;
@@ -539,7 +539,7 @@ namespace screen
 				}
 				else
 				{
-					mFont.Tahoma7White.drawString(g, GameScr.aO_Renamed_Field ? CString.dC : CString.dR, GameScr.PopupX + GameScr.PopupWidth / 2, GameScr.PopupY + 40, 2);
+					mFont.Tahoma7White.drawString(g, GameScr.IsFriendListOpen ? CString.dC : CString.dR, GameScr.PopupX + GameScr.PopupWidth / 2, GameScr.PopupY + 40, 2);
 				}
 				DrawPageCounter(g);
 			}
@@ -547,7 +547,7 @@ namespace screen
 
 		private void DrawQuestPanel(mGraphics g)
 		{
-			bool cQ = GameScr.cQ_Renamed_Field;
+			bool cQ = GameScr.IsQuestPanelOpen;
 			if (cQ)
 			{
 				// The count starts at 0 each frame, and the first Scroller.a call below sees that
@@ -728,9 +728,9 @@ namespace screen
 							GameScr.ScrollItemCount++;
 						}
 					}
-					// The cursor arrow is only drawn when cG_Renamed_Field is 1 and there is at
+					// The cursor arrow is only drawn when FocusDepth is 1 and there is at
 					// least one counted row.
-					bool flag18 = GameScr.cG_Renamed_Field == 1 && GameScr.CursorRow >= 0 && GameScr.ScrollItemCount > 0;
+					bool flag18 = GameScr.FocusDepth == 1 && GameScr.CursorRow >= 0 && GameScr.ScrollItemCount > 0;
 					if (flag18)
 					{
 						BigImage.Draw(g, 942, GameScr.ContentX - 8, GameScr.ContentY + 2 + GameScr.CursorRow * 12, 0, AnchorFlags.b);
@@ -828,11 +828,11 @@ namespace screen
 						// Values 1 to 8 each add one fixed line under the heading. Any other
 						// positive value shows the heading alone. None of these lines add to the
 						// row count.
-						bool flag23 = this.bL_Renamed_Field > 0;
+						bool flag23 = this.MysteryQuestType > 0;
 						if (flag23)
 						{
 							mFont.Tahoma7White.drawString(g, "Nhiệm vụ bí ẩn", GameScr.ContentX + 5, this.CenterOffset += 12, 0);
-							int num2 = this.bL_Renamed_Field;
+							int num2 = this.MysteryQuestType;
 							int num3 = num2;
 							switch (num3)
 							{
@@ -862,7 +862,7 @@ namespace screen
 								break;
 							}
 						}
-						bool flag24 = GameScr.cG_Renamed_Field == 1 && GameScr.CursorRow >= 0 && GameScr.ScrollItemCount > 0;
+						bool flag24 = GameScr.FocusDepth == 1 && GameScr.CursorRow >= 0 && GameScr.ScrollItemCount > 0;
 						if (flag24)
 						{
 							BigImage.Draw(g, 942, GameScr.ContentX - 8, GameScr.ContentY + 2 + GameScr.CursorRow * 12, 0, AnchorFlags.b);

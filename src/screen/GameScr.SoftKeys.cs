@@ -30,7 +30,7 @@ namespace screen
             // While a network request is pending, the Choose key is given only in focus area 1.
             if (IsNetworkBusy)
             {
-                if (cG_Renamed_Field == 1)
+                if (FocusDepth == 1)
                 {
                     left = new Command(CString.ChooseText, 1510);
                 }
@@ -38,7 +38,7 @@ namespace screen
             }
             if (IsFetchingFirst)
             {
-                if (cG_Renamed_Field == 1)
+                if (FocusDepth == 1)
                 {
                     left = new Command(CString.ChooseText, 1506);
                     // The center key is bound to action 1507 but has an empty label.
@@ -595,9 +595,9 @@ namespace screen
             {
                 if (TabIndex == 0)
                 {
-                    if (cG_Renamed_Field == 1)
+                    if (FocusDepth == 1)
                     {
-                        if (aH_Renamed_Field != null)
+                        if (UpgradeItem != null)
                         {
                             if (select == 0)
                             {
@@ -607,18 +607,18 @@ namespace screen
                                     // UseSecondSlot records which of the two target slots is being
                                     // previewed, and it has to be set before SelectItem is called.
                                     UseSecondSlot = false;
-                                    SelectItem(3, aH_Renamed_Field);
+                                    SelectItem(3, UpgradeItem);
                                     return;
                                 }
                                 center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11099);
                                 return;
                             }
-                            else if (select == 1 && !aH_Renamed_Field.IsLocked)
+                            else if (select == 1 && !UpgradeItem.IsLocked)
                             {
                                 if (CCanvas.IsHighResolution)
                                 {
                                     UseSecondSlot = true;
-                                    SelectItem(3, aH_Renamed_Field);
+                                    SelectItem(3, UpgradeItem);
                                     return;
                                 }
                                 center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 110991);
@@ -630,7 +630,7 @@ namespace screen
                             ShowItemInfo = false;
                         }
                     }
-                    else if (cG_Renamed_Field == 2)
+                    else if (FocusDepth == 2)
                     {
                         var item = GetItemByTab(10);
                         // Items in the second list are never the second slot, so the flag is reset
@@ -651,13 +651,13 @@ namespace screen
                         {
                             left = null;
                             ShowItemInfo = false;
-                            if (aH_Renamed_Field != null)
+                            if (UpgradeItem != null)
                             {
                                 // With a target chosen, Execute needs at least one non-null
-                                // az_Renamed_Field entry. Without a target, no left key is offered.
-                                for (int i = 0; i < az_Renamed_Field.Length; i++)
+                                // UpgradeMaterials entry. Without a target, no left key is offered.
+                                for (int i = 0; i < UpgradeMaterials.Length; i++)
                                 {
-                                    if (az_Renamed_Field[i] != null)
+                                    if (UpgradeMaterials[i] != null)
                                     {
                                         left = new Command(CString.ExecuteText, 110981);
                                         break;
@@ -684,7 +684,7 @@ namespace screen
             {
                 if (TabIndex == 0)
                 {
-                    if (cG_Renamed_Field == 1)
+                    if (FocusDepth == 1)
                     {
                         if (select == 0)
                         {
@@ -719,7 +719,7 @@ namespace screen
                             ShowItemInfo = false;
                         }
                     }
-                    else if (cG_Renamed_Field == 2)
+                    else if (FocusDepth == 2)
                     {
                         Item item = null;
                         int index;
@@ -772,13 +772,13 @@ namespace screen
                     }
                 }
             }
-            else if (aM_Renamed_Field)
+            else if (IsStallFormOpen)
             {
                 if (TabIndex == 0)
                 {
                     // Only this screen changes the right key. While the amount field has focus,
                     // the right key clears the text; otherwise it returns.
-                    if (cG_Renamed_Field == 2)
+                    if (FocusDepth == 2)
                     {
                         InputField.isFocus = true;
                         right = InputField.cmdClear;
@@ -806,7 +806,7 @@ namespace screen
                     }
                     // This runs after the Craft check, so with focus 1 on a chosen item the Choose
                     // command replaces Craft. Craft therefore shows only while focus is elsewhere.
-                    if (cG_Renamed_Field == 1 && CraftItem != null)
+                    if (FocusDepth == 1 && CraftItem != null)
                     {
                         left = new Command(CString.ChooseText, 1500);
                         if (CCanvas.IsHighResolution)
@@ -836,9 +836,9 @@ namespace screen
             {
                 if (IsFetchingSecond)
                 {
-                    // aE_Renamed_Field may be null or shorter than the list, so select is
+                    // StallListings may be null or shorter than the list, so select is
                     // range-checked before indexing.
-                    if (cG_Renamed_Field == 1 && aE_Renamed_Field != null && select >= 0 && select < aE_Renamed_Field.Length && aE_Renamed_Field[select] != null)
+                    if (FocusDepth == 1 && StallListings != null && select >= 0 && select < StallListings.Length && StallListings[select] != null)
                     {
                         left = new Command(CString.ChooseText, 1504);
                         if (CCanvas.IsHighResolution)
@@ -856,7 +856,7 @@ namespace screen
                 {
                     if (TabIndex == 0)
                     {
-                        if (cG_Renamed_Field == 1)
+                        if (FocusDepth == 1)
                         {
                             // Choose appears only for an upgrade item above level 0. A level-0
                             // item gets CloseCommand instead.
@@ -885,7 +885,7 @@ namespace screen
                         else
                         {
                             Item item;
-                            if (cG_Renamed_Field == 2)
+                            if (FocusDepth == 2)
                             {
                                 item = aA_Renamed_Field[select];
                                 if (item != null)
@@ -935,7 +935,7 @@ namespace screen
                     {
                         if (TabIndex == 0)
                         {
-                            if (cG_Renamed_Field == 1)
+                            if (FocusDepth == 1)
                             {
                                 if (aI_Renamed_Field != null)
                                 {
@@ -953,7 +953,7 @@ namespace screen
                                 center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 11104, aI_Renamed_Field);
                                 return;
                             }
-                            else if (cG_Renamed_Field == 2)
+                            else if (FocusDepth == 2)
                             {
                                 var item = aA_Renamed_Field[select];
                                 if (item != null)
@@ -1001,7 +1001,7 @@ namespace screen
                 {
                     if (TabIndex == 0)
                     {
-                        if (cG_Renamed_Field == 1)
+                        if (FocusDepth == 1)
                         {
                             // This screen accepts only items above level 11. Lower levels get
                             // CloseCommand, unlike the bag screen, where the threshold is 0.
@@ -1027,7 +1027,7 @@ namespace screen
                         }
                         else
                         {
-                            if (cG_Renamed_Field == 2)
+                            if (FocusDepth == 2)
                             {
                                 var item = aA_Renamed_Field[select];
                                 if (item != null)
@@ -1075,9 +1075,9 @@ namespace screen
                         // Only "at least two filled" matters, so the count stops at 2 instead of
                         // scanning every slot.
                         int filled = 0;
-                        for (int i = 0; i < ay_Renamed_Field.Length; i++)
+                        for (int i = 0; i < CombineItems.Length; i++)
                         {
-                            if (ay_Renamed_Field[i] != null)
+                            if (CombineItems[i] != null)
                             {
                                 filled++;
                                 if (filled >= 2)
@@ -1140,10 +1140,10 @@ namespace screen
                         int secondKindCount = 0;
                         int keyCount = 0;
                         short keyIndex = 0;
-                        for (int i = 0; i < ay_Renamed_Field.Length; i++)
+                        for (int i = 0; i < CombineItems.Length; i++)
                         {
                             Item entry;
-                            if ((entry = ay_Renamed_Field[i]) != null)
+                            if ((entry = CombineItems[i]) != null)
                             {
                                 if (entry.info.index == 455)
                                 {
@@ -1221,28 +1221,28 @@ namespace screen
                 }
                 else
                 {
-                    if (aR_Renamed_Field)
+                    if (IsTradeWindowOpen)
                     {
                         if (TabIndex == 0)
                         {
-                            if (cG_Renamed_Field == 1)
+                            if (FocusDepth == 1)
                             {
-                                var item = aB_Renamed_Field[select];
+                                var item = OwnTradeItems[select];
                                 if (item != null)
                                 {
                                     // In state 0 the left key locks the offer. In state 1 it
                                     // becomes accept, and only after the unlock time.
-                                    if (bg_Renamed_Field == 0)
+                                    if (OwnTradeStage == 0)
                                     {
                                         left = ffG;
                                     }
-                                    else if (bg_Renamed_Field == 1 && bh_Renamed_Field > 0 && (bk_Renamed_Field - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L))
+                                    else if (OwnTradeStage == 1 && PartnerTradeStage > 0 && (TradeConfirmTime - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L))
                                     {
                                         left = fy;
                                     }
                                     if (CCanvas.IsHighResolution)
                                     {
-                                        item = aB_Renamed_Field[select];
+                                        item = OwnTradeItems[select];
                                         SelectItem(3, item);
                                     }
                                     else
@@ -1253,24 +1253,24 @@ namespace screen
                                 else
                                 {
                                     ShowItemInfo = false;
-                                    if (bg_Renamed_Field == 0)
+                                    if (OwnTradeStage == 0)
                                     {
                                         left = fx;
                                     }
-                                    else if (bg_Renamed_Field == 1 && bh_Renamed_Field > 0 && (bk_Renamed_Field - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L))
+                                    else if (OwnTradeStage == 1 && PartnerTradeStage > 0 && (TradeConfirmTime - (DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L <= 0L))
                                     {
                                         left = fy;
                                     }
                                 }
                             }
-                            if (cG_Renamed_Field == 2)
+                            if (FocusDepth == 2)
                             {
-                                var item = aC_Renamed_Field[select];
+                                var item = PartnerTradeItems[select];
                                 if (item != null)
                                 {
                                     if (CCanvas.IsHighResolution)
                                     {
-                                        item = aC_Renamed_Field[select];
+                                        item = PartnerTradeItems[select];
                                         SelectItem(30, item);
                                     }
                                     else
@@ -1284,7 +1284,7 @@ namespace screen
                                 }
                             }
                         }
-                        else if (TabIndex == 1 && bg_Renamed_Field == 0)
+                        else if (TabIndex == 1 && OwnTradeStage == 0)
                         {
                             if (player.Char.myChar().bagItems[select] != null)
                             {

@@ -47,24 +47,24 @@ namespace screen
 					}
 					else if (GameScr.TabIndex == 1)
 					{
-						if (GameScr.aw_Renamed_Field.Length % GameScr.Columns == 0)
+						if (GameScr.EquipmentShopItems.Length % GameScr.Columns == 0)
 						{
-							ab = GameScr.aw_Renamed_Field.Length;
+							ab = GameScr.EquipmentShopItems.Length;
 						}
 						else
 						{
-							ab = (GameScr.aw_Renamed_Field.Length / GameScr.Columns + 1) * GameScr.Columns;
+							ab = (GameScr.EquipmentShopItems.Length / GameScr.Columns + 1) * GameScr.Columns;
 						}
 					}
 					else if (GameScr.TabIndex == 2)
 					{
-						if (GameScr.ax_Renamed_Field.Length % GameScr.Columns == 0)
+						if (GameScr.JewelShopItems.Length % GameScr.Columns == 0)
 						{
-							ab = GameScr.ax_Renamed_Field.Length;
+							ab = GameScr.JewelShopItems.Length;
 						}
 						else
 						{
-							ab = (GameScr.ax_Renamed_Field.Length / GameScr.Columns + 1) * GameScr.Columns;
+							ab = (GameScr.JewelShopItems.Length / GameScr.Columns + 1) * GameScr.Columns;
 						}
 					}
 				}
@@ -191,13 +191,13 @@ namespace screen
 				}
 				else if (HasTitleData)
 				{
-					if (GameScr.G2_Renamed_Field.Length % GameScr.Columns == 0)
+					if (GameScr.TitleItems.Length % GameScr.Columns == 0)
 					{
-						ab = GameScr.G2_Renamed_Field.Length;
+						ab = GameScr.TitleItems.Length;
 					}
 					else
 					{
-						ab = (GameScr.G2_Renamed_Field.Length / GameScr.Columns + 1) * GameScr.Columns;
+						ab = (GameScr.TitleItems.Length / GameScr.Columns + 1) * GameScr.Columns;
 					}
 				}
 				else if (HasFashionData)

@@ -30,7 +30,7 @@ namespace screen
         public int ActiveCharIndex = -1;
 
         // The target index kept aside while ActiveCharIndex is replaced; -1 when none is kept.
-        public int bm_Renamed_Field = -1;
+        public int SavedActiveCharIndex = -1;
 
         public int pendingIndex = -1;
 
@@ -69,31 +69,31 @@ namespace screen
 
         // Members the other GameScr pieces share.
         // Layout, camera, tables and other state.
-        public static int[] aW_Renamed_Field;
-        public static int[] aX_Renamed_Field;
-        public static int[] aY_Renamed_Field;
-        public static int[] aZ_Renamed_Field;
-        public static int[] ba_Renamed_Field;
-        public static int[] bb_Renamed_Field;
-        public static int[] bc_Renamed_Field;
-        public static int[] bd_Renamed_Field;
-        public static int[] be_Renamed_Field;
-        public static int[] bf_Renamed_Field;
+        public static int[] StoneValues;
+        public static int[] ArmorUpgradePoints;
+        public static int[] AccessoryUpgradePoints;
+        public static int[] HelmetUpgradePoints;
+        public static int[] StoneCombineCosts;
+        public static int[] ArmorUpgradeCosts;
+        public static int[] AccessoryUpgradeCosts;
+        public static int[] HelmetUpgradeCosts;
+        public static int[] UpgradeChanceCaps;
+        public static int[] UpgradeBonusGold;
         public static sbyte[][] bn3;
-        public static sbyte[][] bo_Renamed_Field;
+        public static sbyte[][] QuestStepMaps;
         public static BodyPart[] BodyParts;
         public static int bT2;
-        public static byte bt_Renamed_Field;
-        public static byte bu_Renamed_Field;
+        public static byte ServerDataVersion;
+        public static byte ServerMapVersion;
         public static int ButtonBaseX;
-        public static byte bv_Renamed_Field;
-        public static byte bw_Renamed_Field;
+        public static byte ServerSkillVersion;
+        public static byte ServerItemVersion;
         public static int CameraX2;
         public static int CameraX;
         public static int CameraY2;
         public static int CameraY;
-        public static int cG_Renamed_Field;
-        public static int cg_Renamed_Field;
+        public static int FocusDepth;
+        public static int AnimationFrame;
         public static object[] ChatBoxes;
         public static int ChatBoxWidth;
         public static int ChatBoxY;
@@ -166,28 +166,28 @@ namespace screen
         public static int W_Renamed_Field;
         public static int width;
         public ElementVector<g2> ad2 = new ElementVector<g2>();
-        public int aG_Renamed_Field;
+        public int FlipTicketCount;
         public int AreaHeight;
-        public string bD_Renamed_Field;
-        public string bE_Renamed_Field;
-        public int bF_Renamed_Field;
-        public long bg_Renamed_Field;
-        public int bG_Renamed_Field;
-        public long bh_Renamed_Field;
-        public long bi_Renamed_Field;
-        public long bI_Renamed_Field;
-        public int bj_Renamed_Field;
-        public long bk_Renamed_Field;
-        public int bK_Renamed_Field;
-        public int bL_Renamed_Field;
-        public string[] bM_Renamed_Field;
+        public string TradePartnerName;
+        public string TradeReceivedText;
+        public int TimeLeftSeconds;
+        public long OwnTradeStage;
+        public int TimeLeftStart;
+        public long PartnerTradeStage;
+        public long OwnTradeXu;
+        public long CardFlipTime;
+        public int PartnerTradeXu;
+        public long TradeConfirmTime;
+        public int LastYenGain;
+        public int MysteryQuestType;
+        public string[] CardAmounts;
         public int[] buttonXs;
         public int[] buttonYs;
         public int camAccelX;
         public int camAccelY;
         public int camVelX;
         public int camVelY;
-        public int cC_Renamed_Field;
+        public int QuestTabIndex;
         public ElementVector<string> ChatLines;
         public int ClickSize;
         public int ClickX;
@@ -260,18 +260,18 @@ namespace screen
         // Item lists and the items being worked on.
         public static Item[] A2_Renamed_Field;
         public static Item[] aA_Renamed_Field;
-        public static Item[] aB_Renamed_Field;
-        public static Item[] aC_Renamed_Field;
-        public static ItemStand[] aE_Renamed_Field;
-        public static Item aH_Renamed_Field;
+        public static Item[] OwnTradeItems;
+        public static Item[] PartnerTradeItems;
+        public static ItemStand[] StallListings;
+        public static Item UpgradeItem;
         public static Item aI_Renamed_Field;
         public static ItemGroup2 Animation;
         public static Item[] ArmorItems2;
         public static Item[] ArmorItems;
-        public static Item[] aw_Renamed_Field;
-        public static Item[] ax_Renamed_Field;
-        public static Item[] ay_Renamed_Field;
-        public static Item[] az_Renamed_Field;
+        public static Item[] EquipmentShopItems;
+        public static Item[] JewelShopItems;
+        public static Item[] CombineItems;
+        public static Item[] UpgradeMaterials;
         public static Item[] BagTabOneItems;
         public static Item[] BagTabTwoItems;
         public static Item[] BeltItems;
@@ -282,7 +282,7 @@ namespace screen
         public static Item[] EffectItems;
         public static Item[] EventItems;
         public static Item[] FashionItems;
-        public static Item[] G2_Renamed_Field;
+        public static Item[] TitleItems;
         public static Item[] Inventory;
         public static ItemGroup2[] ItemImages;
         public static ItemGroup2[] Arrows;
@@ -298,20 +298,20 @@ namespace screen
         public ElementVector<ListItem> ChatMessages;
 
         // Panel and state flags.
-        public static bool aM_Renamed_Field;
-        public static bool aO_Renamed_Field;
-        public static bool aQ_Renamed_Field;
-        public static bool aR_Renamed_Field;
+        public static bool IsStallFormOpen;
+        public static bool IsFriendListOpen;
+        public static bool IsCharPanelOpen;
+        public static bool IsTradeWindowOpen;
         public static bool bi2;
         public static bool bX_Renamed_Field;
-        public static bool cK_Renamed_Field;
-        public static bool cM_Renamed_Field;
+        public static bool CombineXuOnly;
+        public static bool ShowOnlineOnly;
         public static bool cN_Renamed_Field;
-        public static bool cQ_Renamed_Field;
-        public static bool cR_Renamed_Field;
-        public static bool cS_Renamed_Field;
-        public static bool cU_Renamed_Field;
-        public static bool cV_Renamed_Field;
+        public static bool IsQuestPanelOpen;
+        public static bool IsPartyListOpen;
+        public static bool IsNearbyListOpen;
+        public static bool IsEnemyListOpen;
+        public static bool SkillBarVisible;
         public static bool cW_Renamed_Field;
         public static bool cX_Renamed_Field;
         public static bool cY_Renamed_Field;
@@ -329,9 +329,9 @@ namespace screen
         public static bool IsPanelOpen;
         public bool aE2;
         public bool aL_Renamed_Field;
-        public bool cD_Renamed_Field;
+        public bool SkipPlayerMenu;
         public bool cL_Renamed_Field;
-        public static bool cT_Renamed_Field;
+        public static bool IsDuelListOpen;
         public static bool DialogVisible;
         public bool isAutoAttacking;
         public static bool IsDialogOpen;
@@ -348,7 +348,7 @@ namespace screen
         public static Image BackgroundImage;
         public static Image bC1;
         public static Image bD1;
-        public static Image bR_Renamed_Field;
+        public static Image ProjectileImage;
         public static Image bS_Renamed_Field;
         public static Image bT_Renamed_Field;
         public static Image bU_Renamed_Field;
@@ -387,18 +387,18 @@ namespace screen
         public Command BackCommand;
         public Command buyHpCommand;
         public Command buyItemCommand;
-        public Command cA_Renamed_Field;
+        public Command InfoTabCommand;
         public Command CancelCommand;
-        public Command cB_Renamed_Field;
+        public Command FocusCommand;
         public Command centerCommand;
-        public Command ci_Renamed_Field;
+        public Command ReviveCommand;
         public Command CloseCommand;
         public Command ConfirmCommand2;
         public Command ConfirmCommand;
-        public Command cw_Renamed_Field;
-        public Command cx_Renamed_Field;
-        public Command cy_Renamed_Field;
-        public Command cz_Renamed_Field;
+        public Command BagTabCommand;
+        public Command SkillsTabCommand;
+        public Command PointsTabCommand;
+        public Command GearTabCommand;
         public Command ep;
         public Command eq;
         public Command er;
@@ -438,7 +438,7 @@ namespace screen
         {
             // ci is the center key shown after a reset while the player is dead or in state 14 or
             // 5, as set in ClearState.
-            ci_Renamed_Field = new Command(CString.fY[0], 11038);
+            ReviveCommand = new Command(CString.fY[0], 11038);
             AreaHeight = 30;
             MapMode = 0;
             PendingText = string.Empty;
@@ -496,7 +496,7 @@ namespace screen
             ffE = new Command(CCanvas.HasPointerEvents ? CString.T : string.Empty, 11030);
             new Command(CString.bI, 11021);
             LeftCommand = new Command(CString.v, 11000);
-            cB_Renamed_Field = new Command("Focus", 11001);
+            FocusCommand = new Command("Focus", 11001);
             fx = new Command(CString.cO, 11032);
             fy = new Command(CString.bf, 11033);
             fz = new Command(CString.ag, 11034);
@@ -514,8 +514,8 @@ namespace screen
                 LeftCommand.X = ScreenWidth - 135;
                 LeftCommand.Y = 6;
                 LeftCommand.Icon = BackgroundImage;
-                cB_Renamed_Field.X = ScreenWidth;
-                cB_Renamed_Field.Y = ScreenHeight;
+                FocusCommand.X = ScreenWidth;
+                FocusCommand.Y = ScreenHeight;
                 if (CCanvas.IsSmallScreen)
                 {
                     LeftCommand.X = (ScreenWidth / 2) - 38;
@@ -523,9 +523,9 @@ namespace screen
                 }
             }
 
-            cB_Renamed_Field.Icon = CCanvas.loadImage("/u/fc.png");
+            FocusCommand.Icon = CCanvas.loadImage("/u/fc.png");
             left = LeftCommand;
-            right = cB_Renamed_Field;
+            right = FocusCommand;
         }
 
         /// <summary>
@@ -535,7 +535,7 @@ namespace screen
         /// </summary>
         private void UpdateFrame()
         {
-            if (!CCanvas.HasPointerEvents || (CCanvas.HasPointerEvents && (CCanvas.ScreenWidth < 320 || ((aQ_Renamed_Field && TabIndex > 0) || (IsStepActive && TabIndex == 0))))
+            if (!CCanvas.HasPointerEvents || (CCanvas.HasPointerEvents && (CCanvas.ScreenWidth < 320 || ((IsCharPanelOpen && TabIndex > 0) || (IsStepActive && TabIndex == 0))))
             )
             {
                 ShowItemInfo = false;
@@ -556,7 +556,7 @@ namespace screen
         {
             // The attack prompt appears for cG values 1 to 4, or always on touch screens. The
             // defend prompt below needs 1 to 4 on every device.
-            if ((cG_Renamed_Field > 0 && cG_Renamed_Field <= 4) || CCanvas.HasPointerEvents)
+            if ((FocusDepth > 0 && FocusDepth <= 4) || CCanvas.HasPointerEvents)
             {
                 CCanvas.InputDialog.Show(CString.er, ep, 1);
             }
@@ -564,7 +564,7 @@ namespace screen
 
         private void ShowDefendCommand()
         {
-            if (cG_Renamed_Field > 0 && cG_Renamed_Field <= 4)
+            if (FocusDepth > 0 && FocusDepth <= 4)
             {
                 CCanvas.InputDialog.Show(CString.er, eq, 1);
             }
@@ -572,7 +572,7 @@ namespace screen
 
         private void ShowDialogCommand()
         {
-            if (aO_Renamed_Field)
+            if (IsFriendListOpen)
             {
                 CCanvas.InputDialog.Show(CString.bF, er, 0);
             }
@@ -580,7 +580,7 @@ namespace screen
 
         private void StartBattle()
         {
-            aQ_Renamed_Field = true;
+            IsCharPanelOpen = true;
             SetPopupBounds(175, 200);
             UpdateSoftKeys();
             // Op93 is sent only on tab 3, and only when CurrentPlayer shares the local player's
@@ -619,17 +619,17 @@ namespace screen
             Scroller.a();
             SkillPanel.a();
             cL_Renamed_Field = false;
-            cw_Renamed_Field = new Command(CString.ck[0], 1100011);
-            cx_Renamed_Field = new Command(CString.ck[1], 1100012);
-            cy_Renamed_Field = new Command(CString.ck[2], 1100013);
-            cA_Renamed_Field = new Command(CString.ck[3], 1100014);
-            cz_Renamed_Field = new Command(CString.ck[4], 1100015);
+            BagTabCommand = new Command(CString.ck[0], 1100011);
+            SkillsTabCommand = new Command(CString.ck[1], 1100012);
+            PointsTabCommand = new Command(CString.ck[2], 1100013);
+            InfoTabCommand = new Command(CString.ck[3], 1100014);
+            GearTabCommand = new Command(CString.ck[4], 1100015);
             var commands = new ElementVector<Command>();
-            commands.addElement(cw_Renamed_Field);
-            commands.addElement(cx_Renamed_Field);
-            commands.addElement(cy_Renamed_Field);
-            commands.addElement(cA_Renamed_Field);
-            commands.addElement(cz_Renamed_Field);
+            commands.addElement(BagTabCommand);
+            commands.addElement(SkillsTabCommand);
+            commands.addElement(PointsTabCommand);
+            commands.addElement(InfoTabCommand);
+            commands.addElement(GearTabCommand);
             commands.addElement(new Command(CString.ck[5], 1100016));
             CCanvas.MenuScreen.Open(commands);
         }
@@ -670,8 +670,8 @@ namespace screen
             // Every Show method calls ClearState first, because it returns held items and resets
             // TabIndex, left and right. Only after that are this screen's own flag and keys set.
             ClearState();
-            cQ_Renamed_Field = true;
-            TabIndex = cC_Renamed_Field;
+            IsQuestPanelOpen = true;
+            TabIndex = QuestTabIndex;
             IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
@@ -682,7 +682,7 @@ namespace screen
         private void ShowTradeScreen()
         {
             ClearState();
-            cS_Renamed_Field = true;
+            IsNearbyListOpen = true;
             IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
@@ -714,7 +714,7 @@ namespace screen
         private void ShowPartyScreen()
         {
             ClearState();
-            cR_Renamed_Field = true;
+            IsPartyListOpen = true;
             IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
@@ -735,7 +735,7 @@ namespace screen
         public void ShowInviteScreen()
         {
             ClearState();
-            cT_Renamed_Field = true;
+            IsDuelListOpen = true;
             IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
@@ -746,7 +746,7 @@ namespace screen
         private void ShowLeaveScreen()
         {
             ClearState();
-            aO_Renamed_Field = true;
+            IsFriendListOpen = true;
             IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
@@ -759,7 +759,7 @@ namespace screen
         private void ShowDisbandScreen()
         {
             ClearState();
-            cU_Renamed_Field = true;
+            IsEnemyListOpen = true;
             IsTradeDialogReady = true;
             SetPopupBounds(175, 200);
             right = ReturnCommand;
@@ -776,7 +776,7 @@ namespace screen
         /// </summary>
         public void RefreshPartyCommands()
         {
-            if (!cS_Renamed_Field)
+            if (!IsNearbyListOpen)
             {
                 return;
             }
@@ -802,7 +802,7 @@ namespace screen
         /// </summary>
         public void RefreshTradeCommands()
         {
-            if (!cR_Renamed_Field)
+            if (!IsPartyListOpen)
             {
                 return;
             }
@@ -875,11 +875,11 @@ namespace screen
                 // offers and sends op57.
                 ClearState();
                 tradeText = string.Empty;
-                bg_Renamed_Field = 0;
-                bg_Renamed_Field = bh_Renamed_Field = bi_Renamed_Field = bj_Renamed_Field = 0;
-                aR_Renamed_Field = true;
-                aB_Renamed_Field = new Item[12];
-                aC_Renamed_Field = new Item[12];
+                OwnTradeStage = 0;
+                OwnTradeStage = PartnerTradeStage = OwnTradeXu = PartnerTradeXu = 0;
+                IsTradeWindowOpen = true;
+                OwnTradeItems = new Item[12];
+                PartnerTradeItems = new Item[12];
                 TabIndex = 0;
                 SetPopupBounds(175, 200);
                 right = ReturnCommand;
@@ -1195,14 +1195,14 @@ namespace screen
                 int i;
                 if (IsListOpen || IsAlertOpen)
                 {
-                    if (ay_Renamed_Field != null)
+                    if (CombineItems != null)
                     {
-                        for (i = 0; i < ay_Renamed_Field.Length; i++)
+                        for (i = 0; i < CombineItems.Length; i++)
                         {
-                            if (ay_Renamed_Field[i] != null)
+                            if (CombineItems[i] != null)
                             {
-                                Char.myChar().bagItems[ay_Renamed_Field[i].index] = ay_Renamed_Field[i];
-                                ay_Renamed_Field[i] = null;
+                                Char.myChar().bagItems[CombineItems[i].index] = CombineItems[i];
+                                CombineItems[i] = null;
                             }
                         }
                     }
@@ -1210,26 +1210,26 @@ namespace screen
 
                 if (IsAddingItems)
                 {
-                    if (aH_Renamed_Field != null)
+                    if (UpgradeItem != null)
                     {
-                        Char.myChar().bagItems[aH_Renamed_Field.index] = aH_Renamed_Field;
-                        aH_Renamed_Field = null;
+                        Char.myChar().bagItems[UpgradeItem.index] = UpgradeItem;
+                        UpgradeItem = null;
                     }
 
-                    if (az_Renamed_Field != null)
+                    if (UpgradeMaterials != null)
                     {
-                        for (i = 0; i < az_Renamed_Field.Length; i++)
+                        for (i = 0; i < UpgradeMaterials.Length; i++)
                         {
-                            if (az_Renamed_Field[i] != null)
+                            if (UpgradeMaterials[i] != null)
                             {
-                                Char.myChar().bagItems[az_Renamed_Field[i].index] = az_Renamed_Field[i];
-                                az_Renamed_Field[i] = null;
+                                Char.myChar().bagItems[UpgradeMaterials[i].index] = UpgradeMaterials[i];
+                                UpgradeMaterials[i] = null;
                             }
                         }
                     }
                 }
 
-                if (aM_Renamed_Field && CraftItem != null)
+                if (IsStallFormOpen && CraftItem != null)
                 {
                     Char.myChar().bagItems[CraftItem.index] = CraftItem;
                     CraftItem = null;
@@ -1277,31 +1277,31 @@ namespace screen
 
                 // Only a positive bi amount is credited back to xu. aB items return to their
                 // slots, while aC entries are only cleared and never written into the bag.
-                if (aR_Renamed_Field)
+                if (IsTradeWindowOpen)
                 {
                     Notice.Reset();
-                    if (bi_Renamed_Field > 0)
+                    if (OwnTradeXu > 0)
                     {
-                        Char.myChar().xu += bi_Renamed_Field;
+                        Char.myChar().xu += OwnTradeXu;
                     }
 
-                    if (aB_Renamed_Field != null)
+                    if (OwnTradeItems != null)
                     {
-                        for (i = 0; i < aB_Renamed_Field.Length; i++)
+                        for (i = 0; i < OwnTradeItems.Length; i++)
                         {
-                            if (aB_Renamed_Field[i] != null)
+                            if (OwnTradeItems[i] != null)
                             {
-                                Char.myChar().bagItems[aB_Renamed_Field[i].index] = aB_Renamed_Field[i];
-                                aB_Renamed_Field[i] = null;
+                                Char.myChar().bagItems[OwnTradeItems[i].index] = OwnTradeItems[i];
+                                OwnTradeItems[i] = null;
                             }
                         }
                     }
 
-                    if (aC_Renamed_Field != null)
+                    if (PartnerTradeItems != null)
                     {
-                        for (i = 0; i < aC_Renamed_Field.Length; i++)
+                        for (i = 0; i < PartnerTradeItems.Length; i++)
                         {
-                            aC_Renamed_Field[i] = null;
+                            PartnerTradeItems[i] = null;
                         }
                     }
                 }
@@ -1310,7 +1310,7 @@ namespace screen
             // This reads aR before it is cleared further down, so op57 goes out once for each
             // close of a screen opened by ResetScreen. Moving the reset above this check would
             // stop the message.
-            if (aR_Renamed_Field)
+            if (IsTradeWindowOpen)
             {
                 GameService.GetInstance().SendEmptyOp57();
             }
@@ -1323,7 +1323,7 @@ namespace screen
             ChatScreen.GetInstance().MenuCommand = null;
             if (!CCanvas.HasPointerEvents)
             {
-                cV_Renamed_Field = false;
+                SkillBarVisible = false;
             }
 
             aL_Renamed_Field = false;
@@ -1332,27 +1332,27 @@ namespace screen
 
             IsAwaitingReply = false;
             IsNetworkBusy = false;
-            aQ_Renamed_Field = false;
+            IsCharPanelOpen = false;
             ShowItemInfo = false;
-            cQ_Renamed_Field = false;
-            cR_Renamed_Field = false;
+            IsQuestPanelOpen = false;
+            IsPartyListOpen = false;
             IsDialogOpen = false;
             IsStepActive = false;
             IsFetchingFirst = false;
             IsBusy = false;
             HasTarget = false;
 
-            cS_Renamed_Field = false;
-            aO_Renamed_Field = false;
+            IsNearbyListOpen = false;
+            IsFriendListOpen = false;
             IsFetchingSecond = false;
 
-            cT_Renamed_Field = false;
+            IsDuelListOpen = false;
             IsTransitioning = false;
-            cU_Renamed_Field = false;
+            IsEnemyListOpen = false;
             DialogVisible = false;
             IsScreenLocked = false;
 
-            bg_Renamed_Field = 0;
+            OwnTradeStage = 0;
             cW_Renamed_Field = false;
             cX_Renamed_Field = false;
             cY_Renamed_Field = false;
@@ -1375,12 +1375,12 @@ namespace screen
             HasRecipeData = false;
             HasFoodData = false;
             IsAddingItems = false;
-            aM_Renamed_Field = false;
+            IsStallFormOpen = false;
             IsFilterOpen = false;
             IsPanelOpen = false;
             IsMenuOpen = false;
             IsBagOpen = false;
-            aR_Renamed_Field = false;
+            IsTradeWindowOpen = false;
             IsAlertOpen = false;
             IsListOpen = false;
             HasBoxData = false;
@@ -1390,10 +1390,10 @@ namespace screen
             LastZoneIndex = -1;
             CursorRow = -1;
             ScrollItemCount = 0;
-            cG_Renamed_Field = 0;
-            bg_Renamed_Field = bh_Renamed_Field = 0;
+            FocusDepth = 0;
+            OwnTradeStage = PartnerTradeStage = 0;
             left = LeftCommand;
-            right = cB_Renamed_Field;
+            right = FocusCommand;
             buttonXs = buttonYs = null;
             center = null;
             // A dead player, or one in state 14 or 5, always gets ci as the center key after a
@@ -1402,10 +1402,10 @@ namespace screen
             {
                 if (CCanvas.IsSmallScreen)
                 {
-                    ci_Renamed_Field.Caption = string.Empty;
+                    ReviveCommand.Caption = string.Empty;
                 }
 
-                center = ci_Renamed_Field;
+                center = ReviveCommand;
             }
 
             Scroller.a();
@@ -1497,9 +1497,9 @@ namespace screen
         /// </summary>
         public static void o()
         {
-            aA_Renamed_Field = aB_Renamed_Field = aC_Renamed_Field = null;
-            ay_Renamed_Field = az_Renamed_Field = null;
-            aH_Renamed_Field = aI_Renamed_Field = null;
+            aA_Renamed_Field = OwnTradeItems = PartnerTradeItems = null;
+            CombineItems = UpgradeMaterials = null;
+            UpgradeItem = aI_Renamed_Field = null;
             CraftItem = null;
             TradeItems = MaterialItems = CraftItems = EventItems = null;
             ActiveEffects.removeAllElements();
@@ -1526,7 +1526,7 @@ namespace screen
             Scroller.a();
             SkillPanel.a();
             TabIndex = 3;
-            cG_Renamed_Field = 0;
+            FocusDepth = 0;
             StartBattle();
         }
 
@@ -1540,7 +1540,7 @@ namespace screen
             Scroller.a();
             SkillPanel.a();
             TabIndex = tab;
-            cG_Renamed_Field = 0;
+            FocusDepth = 0;
             StartBattle();
         }
 

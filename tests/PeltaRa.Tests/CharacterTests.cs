@@ -124,7 +124,7 @@ namespace PeltaRa.Tests
 			int[] at = Harness.Run(() => new[] { GameScr.PopupX + 20, GameScr.PopupY + 52 + 16 + (row - 1) * 32 });
 			Harness.Tap(at[0], at[1]);
 			if (!Harness.Run(() => CCanvas.MenuScreen.IsActive)) Harness.Tap(at[0], at[1]);
-			Assert.Equal(row, Harness.Run(() => GameScr.cG_Renamed_Field));
+			Assert.Equal(row, Harness.Run(() => GameScr.FocusDepth));
 		}
 
 		/// <summary>The text of the open input dialog.</summary>
@@ -180,7 +180,7 @@ namespace PeltaRa.Tests
 		{
 			Harness.NewPlayer();
 			MainMenu(110001, 1100013);
-			Assert.True(Harness.Run(() => GameScr.aQ_Renamed_Field && GameScr.TabIndex == 2 && GameScr.CurrentPlayer == Char.myChar()));
+			Assert.True(Harness.Run(() => GameScr.IsCharPanelOpen && GameScr.TabIndex == 2 && GameScr.CurrentPlayer == Char.myChar()));
 			// row 1 (attack), one point: none yet, so the client refuses without asking
 			TapRow(1);
 			Pick(CString.bb);
@@ -228,12 +228,12 @@ namespace PeltaRa.Tests
 			int book = -1;
 			Harness.Until(() => (book = Array.FindIndex(Char.myChar().bagItems, it => it != null && it.info.index == 16)) >= 0, 10, "the skill book");
 			MainMenu(110001, 1100011);
-			Harness.Run(() => { GameScr.select = book; GameScr.cG_Renamed_Field = 1; GameScr.gI().b(11022, null); });
+			Harness.Run(() => { GameScr.select = book; GameScr.FocusDepth = 1; GameScr.gI().b(11022, null); });
 			Harness.PickMenu(11026);
 			Harness.Until(() => Char.myChar().mySkills.size() == 3 && Char.myChar().bagItems[book] == null, 10, "the skill learnt from the book");
 			Close();
 			MainMenu(110001, 1100012);
-			Assert.True(Harness.Run(() => GameScr.aQ_Renamed_Field && GameScr.TabIndex == 1));
+			Assert.True(Harness.Run(() => GameScr.IsCharPanelOpen && GameScr.TabIndex == 1));
 			// down enters the tab on its first skill, which offers the upgrade
 			Harness.Key(-2);
 			Assert.Equal(0, Harness.Run(() => GameScr.select));
@@ -263,12 +263,12 @@ namespace PeltaRa.Tests
 			{
 				Harness.PickMenu(1100011 + tab);
 				int t = tab;
-				Assert.True(Harness.Run(() => GameScr.aQ_Renamed_Field && GameScr.TabIndex == t && GameScr.CurrentPlayer == Char.myChar()), "tab " + tab);
+				Assert.True(Harness.Run(() => GameScr.IsCharPanelOpen && GameScr.TabIndex == t && GameScr.CurrentPlayer == Char.myChar()), "tab " + tab);
 				// the info tab asks op 93 for the own character: the reply fills its fighting values
 				if (tab == 3) Harness.Until(() => Char.myChar().tanCong == 11 && Char.myChar().level == 1, 10, "the own info (93)");
 				// the panel's close key (11060) goes back to the own menu
 				Harness.TapCommand(() => GameScr.gI().right);
-				Assert.False(Harness.Run(() => GameScr.aQ_Renamed_Field));
+				Assert.False(Harness.Run(() => GameScr.IsCharPanelOpen));
 			}
 		}
 
@@ -286,7 +286,7 @@ namespace PeltaRa.Tests
 				Assert.True(Harness.Run(() => Char.myChar().actChar != null && Char.myChar().actChar.name == two.Name));
 				Harness.Key(-5);
 				Harness.PickMenu(110397);
-				Harness.Until(() => GameScr.aQ_Renamed_Field && GameScr.CurrentPlayer.name == two.Name && GameScr.TabIndex == 3, 10, "the info panel of " + two.Name);
+				Harness.Until(() => GameScr.IsCharPanelOpen && GameScr.CurrentPlayer.name == two.Name && GameScr.TabIndex == 3, 10, "the info panel of " + two.Name);
 				Assert.Equal(1, Harness.Run(() => GameScr.CurrentPlayer.level));
 				// another player's panel keeps to the tabs 3 to 5: left from 3 goes to 5
 				Harness.Key(-3);
@@ -296,7 +296,7 @@ namespace PeltaRa.Tests
 				Harness.Run(() => new Command("", 1108041, "Khongco" + two.Name).Perform());
 				Assert.Contains("khong truc tuyen", Dialog());
 				Harness.Run(() => new Command("", 1108041, two.Name).Perform());
-				Harness.Until(() => GameScr.aQ_Renamed_Field && GameScr.CurrentPlayer.name == two.Name, 10, "the info panel again");
+				Harness.Until(() => GameScr.IsCharPanelOpen && GameScr.CurrentPlayer.name == two.Name, 10, "the info panel again");
 				Close();
 			}
 		}
@@ -375,7 +375,7 @@ namespace PeltaRa.Tests
 			int xu = Xu();
 			// no quest yet: the list tells whom to see (the quest tables bn3/bo)
 			Harness.Run(() => new Command("", 1100032).Perform());
-			Assert.True(Harness.Run(() => GameScr.cQ_Renamed_Field && GameScr.TabIndex == 0 && Char.myChar().mainNV == null));
+			Assert.True(Harness.Run(() => GameScr.IsQuestPanelOpen && GameScr.TabIndex == 0 && Char.myChar().mainNV == null));
 			Assert.Equal(3, Harness.Run(() => (int) GameScr.GetNextStepCodeSafe()));
 			Assert.Equal(8, Harness.Run(() => (int) GameScr.GetNextStepCode()));
 			Harness.TapCommand(() => GameScr.gI().center);
@@ -443,7 +443,7 @@ namespace PeltaRa.Tests
 			// the duels running (100): none
 			Talk(5);
 			Pick("Loi dai");
-			Harness.Until(() => GameScr.cT_Renamed_Field, 10, "the duel list");
+			Harness.Until(() => GameScr.IsDuelListOpen, 10, "the duel list");
 			Assert.Equal(0, Harness.Run(() => GameScr.Entries.size()));
 			Close();
 			// the challenge (-28/-83): nothing yet, so no reward key

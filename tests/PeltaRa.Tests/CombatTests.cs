@@ -306,7 +306,7 @@ namespace PeltaRa.Tests
 			// which is saved at the server (-30/-67) and comes back at the next login
 			Assert.Null(Harness.Run(() => GameScr.SkillList[0]));
 			Harness.Run(() => GameScr.gI().b(1100012, null));
-			Harness.Run(() => { GameScr.cG_Renamed_Field = 1; GameScr.select = 0; GameScr.gI().UpdateSoftKeys(); });
+			Harness.Run(() => { GameScr.FocusDepth = 1; GameScr.select = 0; GameScr.gI().UpdateSoftKeys(); });
 			Assert.Equal(11081, Harness.Run(() => CCanvas.curScr.center.ActionId));
 			Harness.Run(() => CCanvas.curScr.center.Perform());
 			Harness.PickMenu(110812);
@@ -465,7 +465,7 @@ namespace PeltaRa.Tests
 				// the skill tab puts the revive skill on the first free number key (110811)
 				int row = Harness.Run(() => { for (int k = 0; k < Me.mInfo.skills.Length; k++) if (Me.mInfo.skills[k].useType == 4) return k; return -1; });
 				Harness.Run(() => GameScr.gI().b(1100012, null));
-				Harness.Run(() => { GameScr.cG_Renamed_Field = 1; GameScr.select = row; GameScr.gI().UpdateSoftKeys(); });
+				Harness.Run(() => { GameScr.FocusDepth = 1; GameScr.select = row; GameScr.gI().UpdateSoftKeys(); });
 				Harness.Run(() => CCanvas.curScr.center.Perform());
 				Harness.PickMenu(110811);
 				Assert.Equal(4, Harness.Run(() => GameScr.gI().em[1].info.useType));

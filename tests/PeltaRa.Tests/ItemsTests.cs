@@ -41,9 +41,9 @@ namespace PeltaRa.Tests
 		{
 			Harness.Run(() =>
 			{
-				if (GameScr.TabIndex != tab || !GameScr.aQ_Renamed_Field) GameScr.gI().b(1100011 + tab, null);
+				if (GameScr.TabIndex != tab || !GameScr.IsCharPanelOpen) GameScr.gI().b(1100011 + tab, null);
 				GameScr.select = cell;
-				GameScr.cG_Renamed_Field = 1;
+				GameScr.FocusDepth = 1;
 			});
 		}
 
@@ -310,7 +310,7 @@ namespace PeltaRa.Tests
 				// Ba Hoa's potion shop: the focus on a stock item asks op 42 with the shop's list type, the buy price comes back
 				Harness.Run(() => { GameScr.gI().ClearState(); GameService.GetInstance().SendThreeBytesOp29(0, 0, 0); });
 				Harness.Until(() => GameScr.cW_Renamed_Field && GameScr.BagTabOneItems != null, 10, "the potion shop");
-				Harness.Run(() => { GameScr.TabIndex = 0; GameScr.cG_Renamed_Field = 1; GameScr.select = 1; GameScr.gI().BuildSoftKeys(); });
+				Harness.Run(() => { GameScr.TabIndex = 0; GameScr.FocusDepth = 1; GameScr.select = 1; GameScr.gI().BuildSoftKeys(); });
 				it = Shown("Binh HP vua", x => x.ExpireMillis == -1);
 				Assert.Equal(60, Harness.Run(() => it.BuyYen));
 				End();
@@ -328,12 +328,12 @@ namespace PeltaRa.Tests
 				int k = -1;
 				for (int tab = 0; tab < 4 && k < 0; tab++)
 				{
-					Harness.Run(() => { GameScr.aE_Renamed_Field = null; GameService.GetInstance().SendThreeBytesOp29(28, 0, tab); });
-					Harness.Until(() => GameScr.aE_Renamed_Field != null, 10, "the stall list");
-					k = Harness.Run(() => Array.FindIndex(GameScr.aE_Renamed_Field, x => x.Label == two.Name));
+					Harness.Run(() => { GameScr.StallListings = null; GameService.GetInstance().SendThreeBytesOp29(28, 0, tab); });
+					Harness.Until(() => GameScr.StallListings != null, 10, "the stall list");
+					k = Harness.Run(() => Array.FindIndex(GameScr.StallListings, x => x.Label == two.Name));
 				}
 				Assert.True(k >= 0, "the second player's stall is listed");
-				Harness.Run(() => { GameScr.cG_Renamed_Field = 1; GameScr.select = k; GameScr.gI().BuildSoftKeys(); });
+				Harness.Run(() => { GameScr.FocusDepth = 1; GameScr.select = k; GameScr.gI().BuildSoftKeys(); });
 				it = Shown("Kiem sat", x => x.Options != null);
 				Assert.Equal(new[] { 0, 200, 15 }, Harness.Run(() => new[] { it.level, it.SellYen, it.Options.elementAt(0).Hits }));
 			}

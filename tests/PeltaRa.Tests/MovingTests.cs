@@ -306,7 +306,7 @@ namespace PeltaRa.Tests
 			{
 				GameScr.gI().b(1100011, null);
 				GameScr.select = paper;
-				GameScr.cG_Renamed_Field = 1;
+				GameScr.FocusDepth = 1;
 			});
 			Id(11022);
 			PickRow(RowOf(11026), 11026);

@@ -66,7 +66,7 @@ namespace PeltaRa.Tests
 
 		static void Select(int focus, int tab, int slot)
 		{
-			Harness.Run(() => { GameScr.TabIndex = tab; GameScr.cG_Renamed_Field = focus; GameScr.select = slot; G.BuildSoftKeys(); });
+			Harness.Run(() => { GameScr.TabIndex = tab; GameScr.FocusDepth = focus; GameScr.select = slot; G.BuildSoftKeys(); });
 		}
 
 		static int Count(int tpl) { return Harness.Run(() => { int n = 0; foreach (var it in Me.bagItems) if (it != null && it.info.index == tpl) n += it.numb; return n; }); }
@@ -180,12 +180,12 @@ namespace PeltaRa.Tests
 				two.Send(43, o => o.writeInt(me));
 				Harness.Until(() => Said().Length > 0, 10, "the request");
 				Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
-				Harness.Until(() => GameScr.aR_Renamed_Field, 10, "the trade window");
+				Harness.Until(() => GameScr.IsTradeWindowOpen, 10, "the trade window");
 				two.WaitFor(37);
 				long xu = Harness.Run(() => Me.xu); int hp = Count(24);
 				Select(1, 1, 2);
 				Harness.TapCommand(() => G.left);
-				Assert.NotNull(Harness.Run(() => GameScr.aB_Renamed_Field[0]));
+				Assert.NotNull(Harness.Run(() => GameScr.OwnTradeItems[0]));
 				Select(1, 1, 20);
 				Harness.TapCommand(() => G.left);
 				Enter("100");
@@ -197,14 +197,14 @@ namespace PeltaRa.Tests
 				Assert.Equal(1, offer.readByte());
 				Assert.Equal(18, offer.readShort());
 				two.Send(45, o => { o.writeInt(0); o.writeByte(1); o.writeByte(0); });
-				Harness.Until(() => GameScr.aC_Renamed_Field[0] != null && G.bh_Renamed_Field == 1, 10, "the other offer");
+				Harness.Until(() => GameScr.PartnerTradeItems[0] != null && G.PartnerTradeStage == 1, 10, "the other offer");
 				Harness.Until(() => { G.BuildSoftKeys(); return G.left != null && G.left.ActionId == 11033; }, 10, "the confirm key");
 				Harness.TapCommand(() => G.left);
 				two.WaitFor(46);
 				Harness.Frames(10);
 				Assert.Equal(hp, Count(24));
 				two.Send(46, o => { });
-				Harness.Until(() => !GameScr.aR_Renamed_Field && Count(24) == hp + 5, 10, "the goods");
+				Harness.Until(() => !GameScr.IsTradeWindowOpen && Count(24) == hp + 5, 10, "the goods");
 				Assert.Equal(xu - 100, Harness.Run(() => Me.xu));
 				Assert.Equal(0, Count(18));
 				two.WaitFor(8, match: m => m.reader().readByte() >= 0 && m.reader().readShort() == 18);
@@ -269,7 +269,7 @@ namespace PeltaRa.Tests
 			CharacterTests.Talk(0);
 			CharacterTests.Pick("Sap hang");
 			CharacterTests.Pick("Bay ban");
-			Harness.Until(() => GameScr.aM_Renamed_Field, 10, "the stall form");
+			Harness.Until(() => GameScr.IsStallFormOpen, 10, "the stall form");
 			Put(3);
 			Assert.NotNull(Harness.Run(() => GameScr.CraftItem));
 			Harness.Run(() => { G.InputField.Text = "10"; });
@@ -285,20 +285,20 @@ namespace PeltaRa.Tests
 				two.Send(102, o => { o.writeByte(1); o.writeInt(20); });
 				two.WaitFor(102);
 				Npc(0, 2, 1);
-				Harness.Until(() => GameScr.IsFetchingSecond && GameScr.aE_Renamed_Field != null, 10, "the stall list");
-				Assert.Empty(Harness.Run(() => GameScr.aE_Renamed_Field));
+				Harness.Until(() => GameScr.IsFetchingSecond && GameScr.StallListings != null, 10, "the stall list");
+				Assert.Empty(Harness.Run(() => GameScr.StallListings));
 				Harness.Key(-3);
-				Harness.Until(() => GameScr.TabIndex == 3 && GameScr.aE_Renamed_Field != null && GameScr.aE_Renamed_Field.Length == 2, 10, "the others tab");
+				Harness.Until(() => GameScr.TabIndex == 3 && GameScr.StallListings != null && GameScr.StallListings.Length == 2, 10, "the others tab");
 				Select(1, 3, 0);
 				Harness.TapCommand(() => G.left);
 				Pick(0);
 				Pick(0);
-				Assert.Equal(30, Harness.Run(() => GameScr.aE_Renamed_Field[0].Price));
+				Assert.Equal(30, Harness.Run(() => GameScr.StallListings[0].Price));
 				Select(1, 3, 0);
 				Harness.TapCommand(() => G.left);
 				Pick(0);
 				Pick(0);
-				Assert.Equal(20, Harness.Run(() => GameScr.aE_Renamed_Field[0].Price));
+				Assert.Equal(20, Harness.Run(() => GameScr.StallListings[0].Price));
 				long xu = Harness.Run(() => Me.xu); int mp = Count(26);
 				Select(1, 3, 0);
 				Harness.TapCommand(() => G.left);
@@ -339,7 +339,7 @@ namespace PeltaRa.Tests
 			Harness.Until(() => Said().Length > 0, 5, "the over-250 % question");
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
-			Harness.Until(() => GameScr.aH_Renamed_Field.level == 1, 10, "level 1");
+			Harness.Until(() => GameScr.UpgradeItem.level == 1, 10, "level 1");
 			Assert.Equal(1500 - 600 - 180 - 250, Money());
 			Assert.Equal(-1, Slot(0));
 			Harness.Run(() => G.ClearState());
@@ -372,7 +372,7 @@ namespace PeltaRa.Tests
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
-			Harness.Until(() => GameScr.aH_Renamed_Field.level == 1, 10, "level 1");
+			Harness.Until(() => GameScr.UpgradeItem.level == 1, 10, "level 1");
 			Store(1);
 			Buy(0, 1);
 			Form(2, 1);
@@ -381,13 +381,13 @@ namespace PeltaRa.Tests
 			Harness.TapCommand(() => G.left);
 			Harness.Frames(5);
 			Assert.Null(Harness.Run(() => CCanvas.ActiveDialog));
-			Assert.NotNull(Harness.Run(() => GameScr.az_Renamed_Field[0]));
+			Assert.NotNull(Harness.Run(() => GameScr.UpgradeMaterials[0]));
 			Form(2, 0);
 			Put(Slot(94)); Put(Slot(0));
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
-			Harness.Until(() => GameScr.az_Renamed_Field[0] == null, 10, "the stones used");
-			int level = Harness.Run(() => GameScr.aH_Renamed_Field.level);
+			Harness.Until(() => GameScr.UpgradeMaterials[0] == null, 10, "the stones used");
+			int level = Harness.Run(() => GameScr.UpgradeItem.level);
 			Assert.True(level == 1 || level == 2);
 			Assert.Equal(1500 - 600 - 90 - 250 - 500, Money());
 		}
@@ -404,7 +404,7 @@ namespace PeltaRa.Tests
 			Store(1);
 			Buy(0, 5);
 			Form(3, 0);
-			Harness.Until(() => GameScr.IsListOpen && GameScr.cK_Renamed_Field, 10, "the combine form");
+			Harness.Until(() => GameScr.IsListOpen && GameScr.CombineXuOnly, 10, "the combine form");
 			Put(Slot(0));
 			Select(1, 0, 5);
 			Assert.Null(Harness.Run(() => G.left));
@@ -416,7 +416,7 @@ namespace PeltaRa.Tests
 			Assert.Equal(2, Count(0));
 			Assert.Equal(xu - 100, Harness.Run(() => Me.xu));
 			Form(3, 1);
-			Harness.Until(() => GameScr.IsListOpen && !GameScr.cK_Renamed_Field, 10, "the second combine form");
+			Harness.Until(() => GameScr.IsListOpen && !GameScr.CombineXuOnly, 10, "the second combine form");
 			Put(Slot(0)); Put(Slot(0));
 			long money = Money();
 			Select(1, 0, 5);
@@ -445,7 +445,7 @@ namespace PeltaRa.Tests
 			Select(2, 0, 10);
 			Harness.TapCommand(() => G.left);
 			Harness.TapCommand(() => CCanvas.DialogBox.LeftCommand);
-			Harness.Until(() => GameScr.aH_Renamed_Field.level == 1, 10, "level 1");
+			Harness.Until(() => GameScr.UpgradeItem.level == 1, 10, "level 1");
 
 			Form(4, 3);
 			Harness.Until(() => GameScr.IsFilterOpen, 10, "the three-slot form");
@@ -590,7 +590,7 @@ namespace PeltaRa.Tests
 			Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); });
 			Store(0);
 			Buy(9, 1);
-			Assert.Equal(1, Harness.Run(() => G.aG_Renamed_Field));
+			Assert.Equal(1, Harness.Run(() => G.FlipTicketCount));
 			Harness.Run(() => G.ClearState());
 			Npc(0, 3);
 			Harness.Until(() => GameScr.IsFetchingFirst, 10, "the cards");
@@ -600,7 +600,7 @@ namespace PeltaRa.Tests
 			Harness.Until(() => GameScr.ItemCodes != null && Slot(340) == -1, 10, "the cards turned");
 			short card = Harness.Run(() => GameScr.ItemCodes[4]);
 			Harness.Until(() => Slot(card) != -1, 10, "the prize");
-			Assert.Equal(0, Harness.Run(() => G.aG_Renamed_Field));
+			Assert.Equal(0, Harness.Run(() => G.FlipTicketCount));
 		}
 
 		static void Id(int id, object p = null)

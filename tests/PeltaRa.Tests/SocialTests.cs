@@ -149,7 +149,7 @@ namespace PeltaRa.Tests
 				Harness.Until(() => ShownRun().Contains("again"), 10, "the private line in its open tab");
 				Assert.False(Harness.Run(() => MenuController.GetInstance().HasLabel(two.Name)));
 				Harness.TapCommand(() => G.center);
-				Harness.Until(() => GameScr.aQ_Renamed_Field && GameScr.CurrentPlayer.name == two.Name, 10, "the info of " + two.Name);
+				Harness.Until(() => GameScr.IsCharPanelOpen && GameScr.CurrentPlayer.name == two.Name, 10, "the info of " + two.Name);
 				Harness.Run(() => G.ClearState());
 			}
 			Harness.Run(() => G.Login("anyone there", "Nobody" + Harness.Port));
