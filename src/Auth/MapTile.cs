@@ -6,13 +6,13 @@ using Maps;
 namespace Auth
 {
 	/// <summary>
-	/// An extra image placed on a map tile by the server: a_Renamed_Field is the id of the image
+	/// An extra image placed on a map tile by the server: ScrollOffsetX is the id of the image
 	/// that the same message stored in TileMap.ImageCache, and the tile column and row give where
 	/// it is drawn.
 	/// </summary>
 	public class MapTile
 	{
-		public int a_Renamed_Field;
+		public int TileImageId;
 
 		private int tileX;
 
@@ -29,7 +29,7 @@ namespace Auth
 		/// </summary>
 		public void a(mGraphics g)
 		{
-			Image image = TileMap.ImageCache.get(Convert.ToString(this.a_Renamed_Field));
+			Image image = TileMap.ImageCache.get(Convert.ToString(this.TileImageId));
 			g.drawImage(image, this.tileX * TileMap.TileSize, this.tileY * TileMap.TileSize, 20);
 		}
 	}

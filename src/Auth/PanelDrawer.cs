@@ -6,7 +6,7 @@ namespace Auth
 	/// <summary>
 	/// A scrolling list or grid inside a window of the screen. The window is set every frame by
 	/// a(count, rowHeight, x, y, width, height, vertical, perLine); a(g) then clips to it and
-	/// shifts the drawing by the scroll offsets (a_Renamed_Field across, ScrollOffset down), so
+	/// shifts the drawing by the scroll offsets (ScrollOffsetX across, ScrollOffset down), so
 	/// rows are drawn at their unscrolled positions. Keys move it with a(offset), the pointer with
 	/// b(), and mc() eases the offset toward its target once per frame.
 	/// </summary>
@@ -20,7 +20,7 @@ namespace Auth
 		/// <summary>
 		/// Horizontal scroll offset in pixels.
 		/// </summary>
-		public int a_Renamed_Field;
+		public int ScrollOffsetX;
 
 		/// <summary>
 		/// Vertical scroll offset in pixels.
@@ -98,7 +98,7 @@ namespace Auth
 		/// </summary>
 		public void a()
 		{
-			this.a_Renamed_Field = 0;
+			this.ScrollOffsetX = 0;
 			this.ScrollOffset = 0;
 			this.target = 0;
 			this.tracking = false;
@@ -130,7 +130,7 @@ namespace Auth
 		{
 			g.translate(-g.TranslateX, -g.TranslateY);
 			g.setClip(x, y, width, height);
-			g.translate(-this.a_Renamed_Field, -this.ScrollOffset);
+			g.translate(-this.ScrollOffsetX, -this.ScrollOffset);
 		}
 
 		/// <summary>
@@ -153,7 +153,7 @@ namespace Auth
 				this.tracking = true;
 				this.pressX = CCanvas.PressX;
 				this.pressY = CCanvas.PressY;
-				this.pressOffset = this.vertical ? this.ScrollOffset : this.a_Renamed_Field;
+				this.pressOffset = this.vertical ? this.ScrollOffset : this.ScrollOffsetX;
 			}
 			if (CCanvas.IsPointerDown)
 			{
@@ -187,7 +187,7 @@ namespace Auth
 		public void mc()
 		{
 			this.target = this.Clamp(this.target);
-			int current = this.vertical ? this.ScrollOffset : this.a_Renamed_Field;
+			int current = this.vertical ? this.ScrollOffset : this.ScrollOffsetX;
 			if (current == this.target)
 			{
 				return;
@@ -208,7 +208,7 @@ namespace Auth
 			}
 			else
 			{
-				this.a_Renamed_Field = offset;
+				this.ScrollOffsetX = offset;
 			}
 		}
 
@@ -234,7 +234,7 @@ namespace Auth
 		{
 			if (!this.vertical)
 			{
-				return (px - this.x + this.a_Renamed_Field) / this.h;
+				return (px - this.x + this.ScrollOffsetX) / this.h;
 			}
 			int row = (py - this.y + this.ScrollOffset) / this.h;
 			if (this.perLine <= 1)

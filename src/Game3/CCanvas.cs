@@ -991,7 +991,7 @@ namespace Game3 {
 		}
 
 		public static bool IsPointerInRectOffset(int px, int py, int pw, int ph, Auth.PanelDrawer pos) {
-			int real_x = PointerX + pos.a_Renamed_Field;
+			int real_x = PointerX + pos.ScrollOffsetX;
 			int real_y = pos.ScrollOffset + PointerY;
 			return (IsPointerDown || isPointerJustRelease) && (real_x >= px && real_x <= px + pw) && (real_y >= py)
 					&& (real_y <= py + ph);
@@ -1077,7 +1077,7 @@ namespace Game3 {
 			CCanvas.DialogBox.SetContent(message, null, new model.Command(model.CString.bg, CCanvas.instance, 8882, null), null);
 			CCanvas.ActiveDialog = CCanvas.DialogBox;
 
-			CCanvas.DialogBox.a_Renamed_Field = true;
+			CCanvas.DialogBox.ShowLoadingIcon = true;
 		}
 		public static void ShowDefaultMessage() {
 			CCanvas.ShowMessageWithClose(model.CString.t);
@@ -1086,7 +1086,7 @@ namespace Game3 {
 			CCanvas.DialogBox.CloseCountdown = 500;
 			CCanvas.DialogBox.SetContent(model.CString.t, null, null, null);
 			CCanvas.ActiveDialog = CCanvas.DialogBox;
-			CCanvas.DialogBox.a_Renamed_Field = true;
+			CCanvas.DialogBox.ShowLoadingIcon = true;
 		}
 
 		public void ShowConfirmDialog(string okLabel, string cancelLabel, string url, string message) {

@@ -73,7 +73,7 @@ namespace Maps
 		public int curX;
 		public int curY;
 		public int width;
-		public int h_Renamed_Field;
+		public int spriteHeight;
 		private int hurtTime;
 		public short index;
 		public bool hasMarker;
@@ -687,11 +687,11 @@ namespace Maps
 														}
 														if (target.x > x)
 														{
-															MoveEffect.moveEff(86, x, y - (h_Renamed_Field / 2) + 5, 1);
+															MoveEffect.moveEff(86, x, y - (spriteHeight / 2) + 5, 1);
 														}
 														else
 														{
-															MoveEffect.moveEff(88, x, y - (h_Renamed_Field / 2) + 5, 1);
+															MoveEffect.moveEff(88, x, y - (spriteHeight / 2) + 5, 1);
 														}
 														MoveEffect.moveEff(87, target.x, target.y - (target.bodyHeight / 2), 2);
 														MoveEffect.moveEff(87, target.x - 40, target.y - (target.bodyHeight / 2), 2);
@@ -701,11 +701,11 @@ namespace Maps
 													{
 														if (target.x > x)
 														{
-															MoveEffect.moveEff(89, x + width / 2, y - (h_Renamed_Field / 2) - 5, 1);
+															MoveEffect.moveEff(89, x + width / 2, y - (spriteHeight / 2) - 5, 1);
 														}
 														else
 														{
-															MoveEffect.SpawnDirected(89, x - width / 2, y - (h_Renamed_Field / 2) - 5, 1, - 1);
+															MoveEffect.SpawnDirected(89, x - width / 2, y - (spriteHeight / 2) - 5, 1, - 1);
 														}
 														MoveEffect.SpawnFollowing(90, target, 2);
 													}
@@ -1624,15 +1624,15 @@ namespace Maps
 					{
 						width = mGraphics.getWidth(info.Images[0]);
 					}
-					if (h_Renamed_Field == 0)
+					if (spriteHeight == 0)
 					{
-						h_Renamed_Field = mGraphics.getHeight(info.Images[0]);
+						spriteHeight = mGraphics.getHeight(info.Images[0]);
 					}
 				}
 				else
 				{
 					width = 40;
-					h_Renamed_Field = 40;
+					spriteHeight = 40;
 				}
 				try
 				{
@@ -1754,15 +1754,15 @@ namespace Maps
 						if (id != 142 && id != 143)
 						{
 							g.setColor(16777215);
-							g.fillRect(x - d6 / 2 - 1, d2 - h_Renamed_Field - 12, d6, b3);
+							g.fillRect(x - d6 / 2 - 1, d2 - spriteHeight - 12, d6, b3);
 							g.setColor(HPColor);
-							g.fillRect(x - d6 / 2 - 1, d2 - h_Renamed_Field - 12, d5, b3);
+							g.fillRect(x - d6 / 2 - 1, d2 - spriteHeight - 12, d5, b3);
 							g.setColor(0);
-							g.drawRect(x - d6 / 2 - 1, d2 - h_Renamed_Field - 12, d6, b3);
+							g.drawRect(x - d6 / 2 - 1, d2 - spriteHeight - 12, d6, b3);
 						}
 						else
 						{
-							BigImage.Draw(g, 988, x, d2 - h_Renamed_Field, 0, 33);
+							BigImage.Draw(g, 988, x, d2 - spriteHeight, 0, 33);
 						}
 					}
 					else
@@ -1797,15 +1797,15 @@ namespace Maps
 						if (id != 142 && id != 143)
 						{
 							g.setColor(16777215);
-							g.fillRect(x - d6 / 2 - 1, d2 - h_Renamed_Field - 12, d6, b3);
+							g.fillRect(x - d6 / 2 - 1, d2 - spriteHeight - 12, d6, b3);
 							g.setColor(HPColor);
-							g.fillRect(x - d6 / 2 - 1, d2 - h_Renamed_Field - 12, d5, b3);
+							g.fillRect(x - d6 / 2 - 1, d2 - spriteHeight - 12, d5, b3);
 							g.setColor(0);
-							g.drawRect(x - d6 / 2 - 1, d2 - h_Renamed_Field - 12, d6, b3);
+							g.drawRect(x - d6 / 2 - 1, d2 - spriteHeight - 12, d6, b3);
 						}
 						else
 						{
-							BigImage.Draw(g, 988, x, d2 - h_Renamed_Field, 0, 33);
+							BigImage.Draw(g, 988, x, d2 - spriteHeight, 0, 33);
 						}
 					}
 					// typeBoss 1-3 get a label from CString.dV above the bar, and the marker moves
@@ -1814,24 +1814,24 @@ namespace Maps
 					{
 						if (typeBoss == 1)
 						{
-							mFont.Tahoma7Yellow.drawString(g, CString.dV[typeBoss], x, d2 - h_Renamed_Field - 26, 2, mFont.Tahoma7Grey);
+							mFont.Tahoma7Yellow.drawString(g, CString.dV[typeBoss], x, d2 - spriteHeight - 26, 2, mFont.Tahoma7Grey);
 						}
 						else if (typeBoss == 2)
 						{
-							mFont.Tahoma7Yellow.drawString(g, CString.dV[typeBoss], x, d2 - h_Renamed_Field - 26, 2, mFont.Tahoma7Grey);
+							mFont.Tahoma7Yellow.drawString(g, CString.dV[typeBoss], x, d2 - spriteHeight - 26, 2, mFont.Tahoma7Grey);
 						}
 						else if (typeBoss == 3)
 						{
-							mFont.Tahoma7Blue1.drawString(g, CString.dV[typeBoss], x, d2 - h_Renamed_Field - 26, 2, mFont.Tahoma7Grey);
+							mFont.Tahoma7Blue1.drawString(g, CString.dV[typeBoss], x, d2 - spriteHeight - 26, 2, mFont.Tahoma7Grey);
 						}
 						if (hasMarker)
 						{
-							BigImage.Draw(g, 494, x, d2 - h_Renamed_Field - 28, 0, 33);
+							BigImage.Draw(g, 494, x, d2 - spriteHeight - 28, 0, 33);
 						}
 					}
 					else if (hasMarker)
 					{
-						BigImage.Draw(g, 494, x, d2 - h_Renamed_Field - 15, 0, 33);
+						BigImage.Draw(g, 494, x, d2 - spriteHeight - 15, 0, 33);
 					}
 				}
 				else if (typeBoss > 0)
@@ -1840,34 +1840,34 @@ namespace Maps
 					// the top.
 					if (typeBoss == 1)
 					{
-						mFont.Tahoma7Yellow.drawString(g, CString.dV[typeBoss], x, d - h_Renamed_Field - 20, 2, mFont.Tahoma7Grey);
+						mFont.Tahoma7Yellow.drawString(g, CString.dV[typeBoss], x, d - spriteHeight - 20, 2, mFont.Tahoma7Grey);
 					}
 					else if (typeBoss == 2)
 					{
-						mFont.Tahoma7Yellow.drawString(g, CString.dV[typeBoss], x, d - h_Renamed_Field - 20, 2, mFont.Tahoma7Grey);
+						mFont.Tahoma7Yellow.drawString(g, CString.dV[typeBoss], x, d - spriteHeight - 20, 2, mFont.Tahoma7Grey);
 					}
 					else if (typeBoss == 3)
 					{
-						mFont.Tahoma7Blue1.drawString(g, CString.dV[typeBoss], x, d - h_Renamed_Field - 20, 2, mFont.Tahoma7Grey);
+						mFont.Tahoma7Blue1.drawString(g, CString.dV[typeBoss], x, d - spriteHeight - 20, 2, mFont.Tahoma7Grey);
 					}
 					if (hasMarker)
 					{
-						BigImage.Draw(g, 494, x, d - h_Renamed_Field - 22, 0, 33);
+						BigImage.Draw(g, 494, x, d - spriteHeight - 22, 0, 33);
 					}
 				}
 				else if (hasMarker)
 				{
-					BigImage.Draw(g, 494, x, d - h_Renamed_Field - 5, 0, 33);
+					BigImage.Draw(g, 494, x, d - spriteHeight - 5, 0, 33);
 				}
 				if (hasWings)
 				{
 					if ((CCanvas.nRun % 2) == 0)
 					{
-						BigImage.Draw(g, 1082, x, d - h_Renamed_Field / 2, 0, 3);
+						BigImage.Draw(g, 1082, x, d - spriteHeight / 2, 0, 3);
 					}
 					else
 					{
-						BigImage.Draw(g, 1084, x, d - h_Renamed_Field / 2, 0, 3);
+						BigImage.Draw(g, 1084, x, d - spriteHeight / 2, 0, 3);
 					}
 				}
 				if (isFrozen)
@@ -1881,17 +1881,17 @@ namespace Maps
 						
 						case 0: 
 						case 1: 
-							BigImage.Draw(g, 998, x, d - h_Renamed_Field - 5, 0, 3);
+							BigImage.Draw(g, 998, x, d - spriteHeight - 5, 0, 3);
 							break;
 						
 						case 2: 
 						case 3: 
-							BigImage.Draw(g, 999, x, d - h_Renamed_Field - 5, 0, 3);
+							BigImage.Draw(g, 999, x, d - spriteHeight - 5, 0, 3);
 							break;
 						
 						case 4: 
 						case 5: 
-							BigImage.Draw(g, 1000, x, d - h_Renamed_Field - 5, 0, 3);
+							BigImage.Draw(g, 1000, x, d - spriteHeight - 5, 0, 3);
 							break;
 						
 					}
@@ -1904,35 +1904,35 @@ namespace Maps
 					{
 						
 						case 0: 
-							BigImage.Draw(g, 1013, x - width / 2, d - h_Renamed_Field + h_Renamed_Field / 4, 0, 3);
+							BigImage.Draw(g, 1013, x - width / 2, d - spriteHeight + spriteHeight / 4, 0, 3);
 							break;
 						
 						case 1: 
-							BigImage.Draw(g, 1014, x - width / 2, d - h_Renamed_Field + h_Renamed_Field / 4, 0, 3);
+							BigImage.Draw(g, 1014, x - width / 2, d - spriteHeight + spriteHeight / 4, 0, 3);
 							break;
 						
 						case 2: 
-							BigImage.Draw(g, 1015, x - width / 2, d - h_Renamed_Field + h_Renamed_Field / 4, 0, 3);
+							BigImage.Draw(g, 1015, x - width / 2, d - spriteHeight + spriteHeight / 4, 0, 3);
 							break;
 						
 						case 3: 
-							BigImage.Draw(g, 1016, x - width / 2, d - h_Renamed_Field + h_Renamed_Field / 4, 0, 3);
+							BigImage.Draw(g, 1016, x - width / 2, d - spriteHeight + spriteHeight / 4, 0, 3);
 							break;
 						
 						case 4: 
-							BigImage.Draw(g, 1013, x + width / 2, d - h_Renamed_Field, 0, 3);
+							BigImage.Draw(g, 1013, x + width / 2, d - spriteHeight, 0, 3);
 							break;
 						
 						case 5: 
-							BigImage.Draw(g, 1014, x + width / 2, d - h_Renamed_Field, 0, 3);
+							BigImage.Draw(g, 1014, x + width / 2, d - spriteHeight, 0, 3);
 							break;
 						
 						case 6: 
-							BigImage.Draw(g, 1015, x + width / 2, d - h_Renamed_Field, 0, 3);
+							BigImage.Draw(g, 1015, x + width / 2, d - spriteHeight, 0, 3);
 							break;
 						
 						case 7: 
-							BigImage.Draw(g, 1016, x + width / 2, d - h_Renamed_Field, 0, 3);
+							BigImage.Draw(g, 1016, x + width / 2, d - spriteHeight, 0, 3);
 							break;
 						
 						case 8: 
@@ -1952,19 +1952,19 @@ namespace Maps
 							break;
 						
 						case 12: 
-							BigImage.Draw(g, 1013, x + width / 2, d - h_Renamed_Field / 4, 0, 3);
+							BigImage.Draw(g, 1013, x + width / 2, d - spriteHeight / 4, 0, 3);
 							break;
 						
 						case 13: 
-							BigImage.Draw(g, 1014, x + width / 2, d - h_Renamed_Field / 4, 0, 3);
+							BigImage.Draw(g, 1014, x + width / 2, d - spriteHeight / 4, 0, 3);
 							break;
 						
 						case 14: 
-							BigImage.Draw(g, 1015, x + width / 2, d - h_Renamed_Field / 4, 0, 3);
+							BigImage.Draw(g, 1015, x + width / 2, d - spriteHeight / 4, 0, 3);
 							break;
 						
 						case 15: 
-							BigImage.Draw(g, 1016, x + width / 2, d - h_Renamed_Field / 4, 0, 3);
+							BigImage.Draw(g, 1016, x + width / 2, d - spriteHeight / 4, 0, 3);
 							break;
 						
 					}

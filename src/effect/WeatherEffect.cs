@@ -107,7 +107,7 @@ public sealed class WeatherEffect : Effect
 							PanelDrawer.g = new PanelDrawer();
 						}
 						// Layer 2 gets no parallax shift; lower layers shift more.
-						int offsetX = PanelDrawer.g.a_Renamed_Field * (2 - point.Layer) * 20 / 120 - GameScr.CameraX;
+						int offsetX = PanelDrawer.g.ScrollOffsetX * (2 - point.Layer) * 20 / 120 - GameScr.CameraX;
 						snowSprites.a(point.Layer, offsetX + point.X / 10, point.Y / 10 - GameScr.CameraY, 2, 0, g);
 					}
 				}

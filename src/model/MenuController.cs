@@ -149,9 +149,9 @@ public sealed class MenuController
 
   public int SelectedIndex;
 
-  public static bool c_Renamed_Field;
+  public static bool IsWorldChatOff;
 
-  public static bool d_Renamed_Field;
+  public static bool IsPrivateChatOff;
 
   public static bool IsWideLayout;
 

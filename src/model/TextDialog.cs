@@ -54,7 +54,7 @@ public sealed class TextDialog : Dialog
         this.RightCommand.Y = CCanvas.ScreenHeight - 26;
       }
     }
-    this.a_Renamed_Field = false;
+    this.ShowLoadingIcon = false;
     this.height = 80;
     if (this.lines.Length >= 5)
     {
@@ -67,7 +67,7 @@ public sealed class TextDialog : Dialog
     int var2 = CCanvas.ScreenHeight - this.height - 38;
     Auth.UiPainter.DrawFrame(this.margin, var2, CCanvas.ScreenWidth - (this.margin << 1), this.height, var1);
     var2 += (this.height - this.lines.Length * mFont.Tahoma8BBold.Height) / 2 - 2;
-    if (this.a_Renamed_Field)
+    if (this.ShowLoadingIcon)
     {
       var2 += 8;
       CCanvas.DrawLoadingIcon(CCanvas.HalfWidth, var2 - 12, var1, false);
@@ -97,7 +97,7 @@ public sealed class TextDialog : Dialog
   }
 
   private string[] lines;
-    public bool a_Renamed_Field;
+    public bool ShowLoadingIcon;
     public int CloseCountdown;
   private int height;
   private int margin = 30;

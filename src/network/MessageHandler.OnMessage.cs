@@ -88,7 +88,7 @@ namespace network
                             model.MenuController.GetInstance().SetEntryValue(sender, sender, content);
                             if (!screen.GameScr.IsDialogOpen || !model.MenuController.GetInstance().GetSelected().Name.Equals(sender))
                             {
-                                if (!model.MenuController.d_Renamed_Field)
+                                if (!model.MenuController.IsPrivateChatOff)
                                 {
                                     model.MenuController.GetInstance().AddLabel(sender);
                                 }
@@ -100,7 +100,7 @@ namespace network
                             string sender = mss.reader().readUTF();
                             string text = mss.reader().readUTF();
                             model.MenuController.GetInstance().SetEntryValue(model.CString.gE[0], sender, text);
-                            if (!model.MenuController.c_Renamed_Field)
+                            if (!model.MenuController.IsWorldChatOff)
                             {
                                 screen.MessageBar.Enqueue(sender + ": " + text, 80, Library.mFont.Tahoma7BYellow);
                             }
@@ -361,11 +361,11 @@ namespace network
                                     }
                                     if (mss.reader().readBoolean())
                                     {
-                                        screen.GameScr.AddLabel("-" + damage, boss.x, boss.y - boss.h_Renamed_Field, 0, -2, 3);
+                                        screen.GameScr.AddLabel("-" + damage, boss.x, boss.y - boss.spriteHeight, 0, -2, 3);
                                     }
                                     else
                                     {
-                                        screen.GameScr.AddLabel("-" + damage, boss.x, boss.y - boss.h_Renamed_Field, 0, -2, 5);
+                                        screen.GameScr.AddLabel("-" + damage, boss.x, boss.y - boss.spriteHeight, 0, -2, 5);
                                     }
                                     model.ItemRoi drop = new model.ItemRoi(mss.reader().readShort(), mss.reader().readShort(), boss.x, boss.y, mss.reader().readShort(), mss.reader().readShort());
                                     screen.GameScr.itemRoiVector.addElement(drop);
@@ -496,11 +496,11 @@ namespace network
                             }
                             if (critical)
                             {
-                                screen.GameScr.AddLabel("-" + damage, boss.x, boss.y - boss.h_Renamed_Field, 0, -2, 3);
+                                screen.GameScr.AddLabel("-" + damage, boss.x, boss.y - boss.spriteHeight, 0, -2, 3);
                             }
                             else
                             {
-                                screen.GameScr.AddLabel("-" + damage, boss.x, boss.y - boss.h_Renamed_Field, 0, -2, 5);
+                                screen.GameScr.AddLabel("-" + damage, boss.x, boss.y - boss.spriteHeight, 0, -2, 5);
                             }
                             break;
                         }
@@ -1663,7 +1663,7 @@ namespace network
                             if (boss != null)
                             {
                                 boss.hp = mss.reader().readInt();
-                                screen.GameScr.AddLabel("", boss.x, boss.y - boss.h_Renamed_Field, 0, -2, 4);
+                                screen.GameScr.AddLabel("", boss.x, boss.y - boss.spriteHeight, 0, -2, 4);
                             }
                             break;
                         }
@@ -2852,7 +2852,7 @@ namespace network
                                 int tileX = mss.reader().readUnsignedByte();
                                 int tileY = mss.reader().readUnsignedByte();
                                 Auth.MapTile tile = new Auth.MapTile(tileX, tileY);
-                                tile.a_Renamed_Field = tileType;
+                                tile.TileImageId = tileType;
                                 screen.GameScr.PendingTasksB.addElement(tile);
                             }
                             tileCount = mss.reader().readUnsignedByte();
@@ -2862,7 +2862,7 @@ namespace network
                                 int tileX = mss.reader().readUnsignedByte();
                                 int tileY = mss.reader().readUnsignedByte();
                                 Auth.MapTile tile = new Auth.MapTile(tileX, tileY);
-                                tile.a_Renamed_Field = tileType;
+                                tile.TileImageId = tileType;
                                 screen.GameScr.PendingTasksC.addElement(tile);
                             }
                             tileCount = mss.reader().readUnsignedByte();
@@ -2872,7 +2872,7 @@ namespace network
                                 int tileX = mss.reader().readUnsignedByte();
                                 int tileY = mss.reader().readUnsignedByte();
                                 Auth.MapTile tile = new Auth.MapTile(tileX, tileY);
-                                tile.a_Renamed_Field = tileType;
+                                tile.TileImageId = tileType;
                                 screen.GameScr.PendingTasksA.addElement(tile);
                             }
                         }

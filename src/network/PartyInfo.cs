@@ -2,14 +2,14 @@ using model;
 
 /// <summary>
 /// The clan (gia toc) of the local character, kept in Char.af and filled by MessageHandler.3:
-/// a_Renamed_Field is the clan name, j the leader, n the member count and d the level (room for
+/// ScrollOffsetX is the clan name, j the leader, n the member count and d the level (room for
 /// d * 5 + 45 members); b, c, f, g, h, i, k, m and o are the other values of the info tab, e the
 /// number of unlocked avatar slots, l the notes (one line per notice received) and p the clan's
 /// stored items.
 /// </summary>
 public class PartyInfo
 {
-	public string a_Renamed_Field;
+	public string ClanName;
 
 	public int b;
 

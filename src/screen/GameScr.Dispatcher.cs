@@ -484,10 +484,10 @@ namespace screen {
 				ViewPlayerInfo(((ChatLog) p).Name);
 				break;
 			case 120061:
-				MenuController.c_Renamed_Field = !MenuController.c_Renamed_Field;
+				MenuController.IsWorldChatOff = !MenuController.IsWorldChatOff;
 				break;
 			case 120062:
-				MenuController.d_Renamed_Field = !MenuController.d_Renamed_Field;
+				MenuController.IsPrivateChatOff = !MenuController.IsPrivateChatOff;
 				break;
 			case 120071:
 			case 120072:

@@ -525,8 +525,8 @@ namespace screen {
         private static void ShowToggleMenu() {
             ElementVector<Command> vt = new ElementVector<Command>();
             // Each label gets M or N appended, depending on its flag.
-            vt.addElement(new Command(CString.gG + (MenuController.c_Renamed_Field ? CString.M : CString.N), 120061));
-            vt.addElement(new Command(CString.gH + (MenuController.d_Renamed_Field ? CString.M : CString.N), 120062));
+            vt.addElement(new Command(CString.gG + (MenuController.IsWorldChatOff ? CString.M : CString.N), 120061));
+            vt.addElement(new Command(CString.gH + (MenuController.IsPrivateChatOff ? CString.M : CString.N), 120062));
             CCanvas.MenuScreen.Open(vt);
         }
 

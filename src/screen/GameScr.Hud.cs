@@ -294,7 +294,7 @@ namespace screen
                 // must be on the same clock and unit.
                 int now = (int)((DateTime.Now.Ticks - 621355968000000000L) / 10000L / 1000L);
                 int y = 5;
-                // The default top is 5. With pointer events and h_Renamed_Field, the top moves
+                // The default top is 5. With pointer events and spriteHeight, the top moves
                 // below the message bar.
                 if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen)
                 {
@@ -453,7 +453,7 @@ namespace screen
                     // Starts at -7, so the first line's +12 puts it at y 5.
                     int y = -7;
                     int x = 3;
-                    // Equal to: SkillBarVisible and (no pointer events, or h_Renamed_Field
+                    // Equal to: SkillBarVisible and (no pointer events, or spriteHeight
                     // unset). In that case the text moves 30 px right.
                     if ((!CCanvas.HasPointerEvents || (CCanvas.HasPointerEvents && !CCanvas.IsLargeScreen)) && SkillBarVisible)
                     {

@@ -243,7 +243,7 @@ namespace screen
 								}
 							}
 							// The skill bar needs at least two skills. It is a horizontal strip of
-							// 30 px slots, or, when h_Renamed_Field is false, also a vertical
+							// 30 px slots, or, when spriteHeight is false, also a vertical
 							// column of 25 px slots.
 							if (player.Char.myChar().mySkills.size() >= 2 && (Game3.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], SkillList.Length * 30, 30) || (!Game3.CCanvas.IsLargeScreen && Game3.CCanvas.IsPointerInRectStrict(slotBaseX + SlotOffsetsX[0], SlotOffsetsY[0], 30, SkillList.Length * 25))))
 							{
@@ -301,7 +301,7 @@ namespace screen
 									// from y. For example, a boss at x 200 with width 40 and
 									// height 60 is hit between x 180 and 220, and between y-60 and
 									// y.
-									if (boss.IsOnScreen() && Game3.CCanvas.IsPointerInRect(boss.x - boss.width / 2, boss.y - boss.h_Renamed_Field, boss.width, boss.h_Renamed_Field) && Game3.CCanvas.isPointerJustRelease)
+									if (boss.IsOnScreen() && Game3.CCanvas.IsPointerInRect(boss.x - boss.width / 2, boss.y - boss.spriteHeight, boss.width, boss.spriteHeight) && Game3.CCanvas.isPointerJustRelease)
 									{
 										player.Char.myChar().actBossTD = boss;
 										player.Char.myChar().q2();

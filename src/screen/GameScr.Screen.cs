@@ -22,9 +22,9 @@ namespace screen
 				DrawButtonLabel(g, CString.fC[TabIndex], true);
 				if (TabIndex == 0)
 				{
-					// Without profile data or with an empty a_Renamed_Field, the tab shows only
+					// Without profile data or with an empty ScrollOffsetX, the tab shows only
 					// the gi message and reports a single row.
-					if (player.Char.af != null && player.Char.af.a_Renamed_Field != null && !player.Char.af.a_Renamed_Field.Equals(""))
+					if (player.Char.af != null && player.Char.af.ClanName != null && !player.Char.af.ClanName.Equals(""))
 					{
 						int[] avt = { 1692, 1693, 1694, 1695, 1696 };
 						for (int j = 0; j < avt.Length; j++)
@@ -78,7 +78,7 @@ namespace screen
 						ScrollItemCount = 12;
 						Scroller.a(ScrollItemCount, 12, PopupX, PopupY + 62, PopupWidth, PopupHeight - 72, true, 1);
 						Scroller.a(g);
-						mFont.Tahoma7BYellow.drawString(g, CString.fD[0] + player.Char.af.a_Renamed_Field, ContentX, ContentY, 0);
+						mFont.Tahoma7BYellow.drawString(g, CString.fD[0] + player.Char.af.ClanName, ContentX, ContentY, 0);
 						mFont.Tahoma7Blue1.drawString(g, CString.fD[1] + player.Char.af.j, ContentX, ContentY += 12, 0);
 						// The second number is d * 5 + 45, so d = 10 shows "/95".
 						mFont.Tahoma7White.drawString(g, CString.fD[2]
@@ -373,7 +373,7 @@ namespace screen
 				{
 					// The notes tab also requires l to be non-empty, and otherwise shows the same
 					// gi message as the first tab.
-					if (player.Char.af != null && player.Char.af.a_Renamed_Field != null && !player.Char.af.a_Renamed_Field.Equals("") && !player.Char.af.l.Equals(""))
+					if (player.Char.af != null && player.Char.af.ClanName != null && !player.Char.af.ClanName.Equals("") && !player.Char.af.l.Equals(""))
 					{
 						ScrollItemCount = 1;
 						ContentX = PopupX + 17;

@@ -330,7 +330,7 @@ namespace screen
                 // Reads boss 0 and charVector element 0, so both must exist while ad2 has entries.
                 Maps.Boss obj = Maps.Boss.getBoss(0);
                 g.b2 = obj.x;
-                g.c2 = obj.y - obj.h_Renamed_Field / 2;
+                g.c2 = obj.y - obj.spriteHeight / 2;
                 g.d2 = charVector.elementAt(0).x;
                 g.e2 = charVector.elementAt(0).y - player.Char.myChar().bodyHalfHeight;
 

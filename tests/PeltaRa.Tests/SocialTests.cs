@@ -323,7 +323,7 @@ namespace PeltaRa.Tests
 				Harness.Until(() => GameScr.GetCharById(id).giaToc == clan, 10, "the member's clan on the map");
 				// the clan screen and its tabs
 				Harness.Run(() => G.b(1100033, null));
-				Harness.Until(() => Char.af != null && Char.af.a_Renamed_Field == clan && Char.af.n == 2, 10, "the clan info (-28/-113)");
+				Harness.Until(() => Char.af != null && Char.af.ClanName == clan && Char.af.n == 2, 10, "the clan info (-28/-113)");
 				Harness.Key(-4);
 				Harness.Until(() => GameScr.FriendList.size() == 2, 10, "the members tab (-28/-112)");
 				Harness.Key(-4);
