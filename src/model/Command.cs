@@ -87,7 +87,7 @@ namespace model
 					this.Listener.perform(this.ActionId, this.Data);
 					return;
 				}
-				GameScr.gI().b(this.ActionId, this.Data);
+				GameScr.gI().DispatchCommand(this.ActionId, this.Data);
 			}
 		}
 

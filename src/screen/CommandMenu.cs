@@ -132,7 +132,7 @@ namespace screen
                                 {
                                     if ((object)cmdLoad.Listener == (object)GameScr.gI())
                                     {
-                                        GameScr.gI().b(cmdLoad.ActionId, cmdLoad.Data);
+                                        GameScr.gI().DispatchCommand(cmdLoad.ActionId, cmdLoad.Data);
                                     }
                                     else
                                     {

@@ -441,7 +441,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                             FocusDepth = 1;
                             // A touch pick in the grid runs action 1509 at once, the same action
                             // the tab 2 center command carries.
-                            this.b(1509, null);
+                            this.DispatchCommand(1509, null);
                         }
 
                         break;

@@ -15,7 +15,7 @@ namespace screen {
 		/// Runs the action of a command built without a listener (Command.Perform). Each id calls
 		/// the helper that carries it out; ids the screen does not know do nothing.
 		/// </summary>
-		public void  b(int idAction, Object p)
+		public void  DispatchCommand(int idAction, Object p)
 		{
 			switch (idAction)
 			{

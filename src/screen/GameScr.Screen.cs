@@ -680,7 +680,7 @@ namespace screen
 									{
 										if (center != null)
 										{
-											this.b(center.ActionId, center.Data);
+											this.DispatchCommand(center.ActionId, center.Data);
 										}
 									}
 								}
@@ -702,7 +702,7 @@ namespace screen
 										// instead.
 										if (CurrentPlayer.mountItems[select] != null)
 										{
-											this.b(center.ActionId, center.Data);
+											this.DispatchCommand(center.ActionId, center.Data);
 										}
 										else
 										{

@@ -845,7 +845,7 @@ namespace screen
                         {
                             // On high resolution the view action runs at once instead of being
                             // bound to a center key.
-                            b(1505, null);
+                            DispatchCommand(1505, null);
                             return;
                         }
                         center = new Command(CCanvas.HasPointerEvents ? CString.ViewText : string.Empty, 1505);

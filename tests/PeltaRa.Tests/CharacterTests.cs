@@ -228,7 +228,7 @@ namespace PeltaRa.Tests
 			int book = -1;
 			Harness.Until(() => (book = Array.FindIndex(Char.myChar().bagItems, it => it != null && it.info.index == 16)) >= 0, 10, "the skill book");
 			MainMenu(110001, 1100011);
-			Harness.Run(() => { GameScr.select = book; GameScr.FocusDepth = 1; GameScr.gI().b(11022, null); });
+			Harness.Run(() => { GameScr.select = book; GameScr.FocusDepth = 1; GameScr.gI().DispatchCommand(11022, null); });
 			Harness.PickMenu(11026);
 			Harness.Until(() => Char.myChar().mySkills.size() == 3 && Char.myChar().bagItems[book] == null, 10, "the skill learnt from the book");
 			Close();

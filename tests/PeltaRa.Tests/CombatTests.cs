@@ -174,7 +174,7 @@ namespace PeltaRa.Tests
 				Harness.Key(-7);
 				Assert.Equal(1, Harness.Run(() => Me.actBossTD.index));
 				// the talk row of a boss (151301 -> 119) goes to the focused monster
-				Harness.Run(() => GameScr.gI().b(151301, null));
+				Harness.Run(() => GameScr.gI().DispatchCommand(151301, null));
 				Harness.Until(() => Harness.DialogText().Contains("khong co gi de noi"), 10, "the answer to 119");
 				Harness.Run(() => { CCanvas.ActiveDialog = null; });
 
@@ -305,7 +305,7 @@ namespace PeltaRa.Tests
 			// the skill tab's centre key (11081) puts the skill on the screen's skill bar (110812),
 			// which is saved at the server (-30/-67) and comes back at the next login
 			Assert.Null(Harness.Run(() => GameScr.SkillList[0]));
-			Harness.Run(() => GameScr.gI().b(1100012, null));
+			Harness.Run(() => GameScr.gI().DispatchCommand(1100012, null));
 			Harness.Run(() => { GameScr.FocusDepth = 1; GameScr.select = 0; GameScr.gI().UpdateSoftKeys(); });
 			Assert.Equal(11081, Harness.Run(() => CCanvas.curScr.center.ActionId));
 			Harness.Run(() => CCanvas.curScr.center.Perform());
@@ -368,7 +368,7 @@ namespace PeltaRa.Tests
 				Assert.Contains("cuu sat", Said());
 				Assert.Equal(-9999, Harness.Run(() => Me.foeId));
 				// the fight mode menu (1100065): mode 3 goes out as -30/-93 and comes back as -30/-92
-				Harness.Run(() => GameScr.gI().b(1100065, null));
+				Harness.Run(() => GameScr.gI().DispatchCommand(1100065, null));
 				Harness.PickMenu(11000653);
 				Harness.Until(() => Me.fightMode == 3, 5, "fight mode 3 (-30/-92)");
 				OpenPlayerMenu();
@@ -464,7 +464,7 @@ namespace PeltaRa.Tests
 				Harness.Until(() => Me.mInfo.clazzId == 2, 5, "the second class (-30/115)");
 				// the skill tab puts the revive skill on the first free number key (110811)
 				int row = Harness.Run(() => { for (int k = 0; k < Me.mInfo.skills.Length; k++) if (Me.mInfo.skills[k].useType == 4) return k; return -1; });
-				Harness.Run(() => GameScr.gI().b(1100012, null));
+				Harness.Run(() => GameScr.gI().DispatchCommand(1100012, null));
 				Harness.Run(() => { GameScr.FocusDepth = 1; GameScr.select = row; GameScr.gI().UpdateSoftKeys(); });
 				Harness.Run(() => CCanvas.curScr.center.Perform());
 				Harness.PickMenu(110811);
@@ -473,7 +473,7 @@ namespace PeltaRa.Tests
 
 				// the client kills the other (fight mode 3, "Cừu sát")
 				WalkTo(220);
-				Harness.Run(() => GameScr.gI().b(1100065, null));
+				Harness.Run(() => GameScr.gI().DispatchCommand(1100065, null));
 				Harness.PickMenu(11000653);
 				Harness.Until(() => Me.fightMode == 3, 5, "fight mode 3");
 				TapAt(other.x, other.y);

@@ -41,7 +41,7 @@ namespace PeltaRa.Tests
 		{
 			Harness.Run(() =>
 			{
-				if (GameScr.TabIndex != tab || !GameScr.IsCharPanelOpen) GameScr.gI().b(1100011 + tab, null);
+				if (GameScr.TabIndex != tab || !GameScr.IsCharPanelOpen) GameScr.gI().DispatchCommand(1100011 + tab, null);
 				GameScr.select = cell;
 				GameScr.FocusDepth = 1;
 			});
@@ -51,14 +51,14 @@ namespace PeltaRa.Tests
 		static void BagAction(int cell, int id)
 		{
 			Focus(0, cell);
-			Harness.Run(() => GameScr.gI().b(11022, null));
+			Harness.Run(() => GameScr.gI().DispatchCommand(11022, null));
 			Harness.PickMenu(id);
 		}
 
 		/// <summary>Closes the own panel with its right key (11086) and the menu that follows.</summary>
 		static void Close()
 		{
-			Harness.Run(() => { GameScr.gI().b(11086, null); CCanvas.MenuScreen.IsActive = false; });
+			Harness.Run(() => { GameScr.gI().DispatchCommand(11086, null); CCanvas.MenuScreen.IsActive = false; });
 			Harness.Frames(5);
 		}
 
@@ -291,14 +291,14 @@ namespace PeltaRa.Tests
 			{
 				// own bag item: op 42 fills expiry, price and options
 				Focus(0, 2);
-				Harness.Run(() => GameScr.gI().b(11023, null));
+				Harness.Run(() => GameScr.gI().DispatchCommand(11023, null));
 				var it = Shown("Kiem go", x => x.ExpireMillis == -1 && x.Options != null);
 				Assert.Equal(new[] { 0, 37, 5 }, Harness.Run(() => new[] { it.level, it.SellYen, it.Options.elementAt(0).Hits }));
 				// without a pointer the details keep only their own key, Close (11025), which closes them
 				Assert.True(Harness.Run(() =>
 				{
 					CCanvas.HasPointerEvents = false;
-					try { GameScr.gI().b(11023, null); var key = GameScr.gI().center; key.Perform(); return key == GameScr.gz && !GameScr.ShowItemInfo; }
+					try { GameScr.gI().DispatchCommand(11023, null); var key = GameScr.gI().center; key.Perform(); return key == GameScr.gz && !GameScr.ShowItemInfo; }
 					finally { CCanvas.HasPointerEvents = true; }
 				}));
 				// the worn coat on the gear tab (op 42, where 5)
@@ -319,7 +319,7 @@ namespace PeltaRa.Tests
 				two.WaitFor(11);
 				Harness.Run(() => GameService.GetInstance().SendStringAndByteOp93(two.Name, 0));
 				Harness.Until(() => GameScr.CurrentPlayer.name == two.Name && GameScr.CurrentPlayer.itemBodys[2] != null, 10, "the other player's equipment");
-				Harness.Run(() => { GameScr.TabIndex = 4; GameScr.select = 2; GameScr.gI().b(11083, null); });
+				Harness.Run(() => { GameScr.TabIndex = 4; GameScr.select = 2; GameScr.gI().DispatchCommand(11083, null); });
 				it = Shown("Ao vai", x => x.Options != null);
 				Assert.True(Harness.Run(() => it == GameScr.CurrentPlayer.itemBodys[2] && it.SellYen == 30));
 				// a stall's item: the second player puts its other sword up (op 102), the list comes with 103, the focus asks 104
@@ -349,21 +349,21 @@ namespace PeltaRa.Tests
 			Harness.Run(() => GameScr.gI().PerformCommand(4));
 			Harness.Until(() => Me.boxItems != null, 10, "the chest contents");
 			// the sword into the chest (11113 -> op 17) and back (111101 -> op 16)
-			Harness.Run(() => { GameScr.TabIndex = 1; GameScr.select = 2; GameScr.gI().b(11113, null); });
+			Harness.Run(() => { GameScr.TabIndex = 1; GameScr.select = 2; GameScr.gI().DispatchCommand(11113, null); });
 			Harness.Until(() => Me.bagItems[2] == null && Me.boxItems[0] != null && Me.boxItems[0].info.index == 18, 10, "the sword in the chest");
-			Harness.Run(() => { GameScr.TabIndex = 0; GameScr.select = 0; GameScr.gI().b(111101, null); });
+			Harness.Run(() => { GameScr.TabIndex = 0; GameScr.select = 0; GameScr.gI().DispatchCommand(111101, null); });
 			Harness.Until(() => Me.boxItems[0] == null && Me.bagItems[2] != null && Me.bagItems[2].info.index == 18, 10, "the sword back in the bag");
 			// 300 xu in from the bag tab's menu (11116 -> 11050 -> 11042, -30/-105), 100 out from the chest tab's (11115 -> 11049 -> 11043, -30/-104)
-			Harness.Run(() => GameScr.gI().b(11116, null));
+			Harness.Run(() => GameScr.gI().DispatchCommand(11116, null));
 			Harness.PickMenu(11050);
-			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "300"; GameScr.gI().b(11042, null); });
+			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "300"; GameScr.gI().DispatchCommand(11042, null); });
 			Harness.Until(() => Me.xu == 700 && Me.xuGui == 300, 10, "the deposit");
-			Harness.Run(() => GameScr.gI().b(11115, null));
+			Harness.Run(() => GameScr.gI().DispatchCommand(11115, null));
 			Harness.PickMenu(11049);
-			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "100"; GameScr.gI().b(11043, null); });
+			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "100"; GameScr.gI().DispatchCommand(11043, null); });
 			Harness.Until(() => Me.xu == 800 && Me.xuGui == 200, 10, "the withdrawal");
 			// more than the chest holds is refused by the client
-			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "500"; GameScr.gI().b(11043, null); });
+			Harness.Run(() => { CCanvas.InputDialog.Field.Text = "500"; GameScr.gI().DispatchCommand(11043, null); });
 			Assert.Contains(CString.eM, Harness.DialogText());
 			End();
 		}

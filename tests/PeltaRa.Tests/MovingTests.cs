@@ -304,7 +304,7 @@ namespace PeltaRa.Tests
 			// from the bag: the cell's action menu, "use", then the go-to menu of item 35
 			Harness.Run(() =>
 			{
-				GameScr.gI().b(1100011, null);
+				GameScr.gI().DispatchCommand(1100011, null);
 				GameScr.select = paper;
 				GameScr.FocusDepth = 1;
 			});

@@ -18,7 +18,7 @@ namespace PeltaRa.Tests
 	[Collection("Game")]
 	public class SafetyTests
 	{
-		static void Do(int id, object p = null) { Harness.Run(() => GameScr.gI().b(id, p)); Harness.Frames(2); }
+		static void Do(int id, object p = null) { Harness.Run(() => GameScr.gI().DispatchCommand(id, p)); Harness.Frames(2); }
 		static void Center() { Harness.Run(() => CCanvas.ActiveDialog.CenterCommand.Perform()); Harness.Frames(2); }
 		static void WaitSay(string text) { Harness.Until(() => Harness.DialogText().Contains(text), 10, "the message " + text); Harness.Run(() => { CCanvas.ActiveDialog = null; }); }
 		static int Role() { return Harness.Run(() => GameScr.TradeRole); }
@@ -349,13 +349,13 @@ namespace PeltaRa.Tests
 				{
 					GameScr.TradeRole = 1;
 					GameScr.CursorRow = 0;
-					GameScr.gI().b(1510, null);
+					GameScr.gI().DispatchCommand(1510, null);
 					Assert.False(Char.tuDungHP);
 					GameScr.CursorRow = 5;
-					GameScr.gI().b(1510, null);
+					GameScr.gI().DispatchCommand(1510, null);
 					Assert.True(Char.nhatYen);
 					GameScr.CursorRow = 11;
-					GameScr.gI().b(1510, null);
+					GameScr.gI().DispatchCommand(1510, null);
 					Assert.True(Char.koNhat);
 					Assert.False(Char.nhatYen);
 				}

@@ -68,9 +68,9 @@ namespace PeltaRa.Tests
 				Harness.Until(() => ((string[]) lines.GetValue(GameScr.GetCharById(id).chatBubble))[0].StartsWith("abc"), 10, "the long word's bubble");
 				Assert.Equal(word, Harness.Run(() => string.Concat((string[]) lines.GetValue(GameScr.GetCharById(id).chatBubble))));
 				// and in the Map tab (Menu > Messages, row 0)
-				Harness.Run(() => G.b(12001, 0));
+				Harness.Run(() => G.DispatchCommand(12001, 0));
 				Assert.Contains("chao ban", Shown());
-				Harness.Run(() => G.b(11066, null));
+				Harness.Run(() => G.DispatchCommand(11066, null));
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace PeltaRa.Tests
 			using (var two = Second())
 			{
 				// the Party tab (Menu > Messages, row 1) and its Chat key: without a party the notice fA shows in the tab
-				Harness.Run(() => G.b(12001, 1));
+				Harness.Run(() => G.DispatchCommand(12001, 1));
 				Harness.TapCommand(() => G.left);
 				foreach (char ch in "to party") Harness.Key(ch);
 				Harness.TapCommand(() => ChatScreen.GetInstance().SendCommand);
@@ -107,7 +107,7 @@ namespace PeltaRa.Tests
 				Assert.Equal("to world", Text(w));
 				Assert.Contains(CString.fF, Shown());
 				// in a party the party channel reaches the other member
-				Harness.Run(() => G.b(110791, two.Name));
+				Harness.Run(() => G.DispatchCommand(110791, two.Name));
 				int inviter = two.WaitFor(79).reader().readInt();
 				two.Send(80, o => o.writeInt(inviter));
 				Harness.Until(() => GameScr.BagItems.size() == 2, 10, "the party of two");
@@ -119,7 +119,7 @@ namespace PeltaRa.Tests
 				two.Send(-20, o => o.writeUTF("from two"));
 				Harness.Until(() => ShownRun().Contains("from two"), 10, "the party line in the Party tab");
 				Assert.False(Harness.Run(() => MenuController.IsNarrowLayout));
-				Harness.Run(() => { G.b(11066, null); G.b(11071, null); });
+				Harness.Run(() => { G.DispatchCommand(11066, null); G.DispatchCommand(11071, null); });
 				Harness.Until(() => GameScr.BagItems.size() == 0, 10, "leaving the party");
 			}
 		}
@@ -139,9 +139,9 @@ namespace PeltaRa.Tests
 				two.Send(-22, o => { o.writeUTF(me); o.writeUTF("answer"); });
 				Harness.Until(() => MenuController.GetInstance().HasLabel(two.Name), 10, "the label of the new private message");
 				// the tab list (110018) and a tab's view (12001)
-				int tab = Harness.Run(() => { G.b(110018, null); return MenuController.GetInstance().MenuItems.indexOf(MenuController.GetInstance().FindEntry(two.Name)); });
+				int tab = Harness.Run(() => { G.DispatchCommand(110018, null); return MenuController.GetInstance().MenuItems.indexOf(MenuController.GetInstance().FindEntry(two.Name)); });
 				Assert.True(tab >= 4);
-				Harness.Run(() => { CCanvas.MenuScreen.IsActive = false; G.b(12001, tab); });
+				Harness.Run(() => { CCanvas.MenuScreen.IsActive = false; G.DispatchCommand(12001, tab); });
 				Assert.Contains("answer", Shown());
 				Assert.False(Harness.Run(() => MenuController.GetInstance().HasLabel(two.Name)));
 				// a line to the open tab shows there without a label; its View key shows the other's info
@@ -165,7 +165,7 @@ namespace PeltaRa.Tests
 			string me = Harness.NewPlayer();
 			using (var two = Second())
 			{
-				Harness.Run(() => G.b(110803, two.Name));
+				Harness.Run(() => G.DispatchCommand(110803, two.Name));
 				Assert.Equal(me, Text(two.WaitFor(59)));
 				Harness.Until(() => GameScr.PendingInvites.size() == 1 && GameScr.PendingInvites.elementAt(0).Code == 0, 10, "the one-way friend");
 				// the answer: the second player adds back; the list shows a mutual friend online
@@ -173,14 +173,14 @@ namespace PeltaRa.Tests
 				var a = two.WaitFor(84);
 				Assert.Equal(me, Text(a));
 				Assert.Equal(1, a.reader().readByte());
-				Harness.Run(() => G.b(1100063, null));
+				Harness.Run(() => G.DispatchCommand(1100063, null));
 				Harness.Until(() => GameScr.PendingInvites.size() == 1 && GameScr.PendingInvites.elementAt(0).Code == 1, 10, "the friend list (-30/-85)");
 				// delete: the confirm's command sends -30/-83 and the answer removes the name
-				Harness.Run(() => G.b(1107921, two.Name));
+				Harness.Run(() => G.DispatchCommand(1107921, two.Name));
 				Harness.Until(() => GameScr.PendingInvites.size() == 0, 10, "the deleted friend");
 				Harness.Run(() => G.ClearState());
 			}
-			Harness.Run(() => G.b(110803, "Nobody" + Harness.Port));
+			Harness.Run(() => G.DispatchCommand(110803, "Nobody" + Harness.Port));
 			Harness.Until(() => Harness.DialogText().Contains("Khong tim thay"), 10, "the answer for an unknown name");
 			Harness.Run(() => { CCanvas.ActiveDialog = null; });
 		}
@@ -194,11 +194,11 @@ namespace PeltaRa.Tests
 				two.Send(59, o => o.writeUTF(me));
 				Harness.Until(() => GameScr.PendingRequests.size() > 0 && GameScr.PendingRequests.lastElement().Name == two.Name, 10, "the request (59)");
 				// the list (-30/-85) holds the request once
-				Harness.Run(() => G.b(1100063, null));
+				Harness.Run(() => G.DispatchCommand(1100063, null));
 				Harness.Until(() => Listed(two.Name) > 0, 10, "the friend list (-30/-85)");
 				Harness.Frames(2);
 				Assert.Equal(1, Harness.Run(() => Listed(two.Name)));
-				Harness.Run(() => G.b(1107931, two.Name));
+				Harness.Run(() => G.DispatchCommand(1107931, two.Name));
 				Harness.Until(() => GameScr.PendingInvites.size() > 0 && GameScr.PendingInvites.elementAt(0).Code == 3, 10, "the mutual friend (84)");
 				Harness.Run(() => G.ClearState());
 			}
@@ -220,13 +220,13 @@ namespace PeltaRa.Tests
 					two.Send(61, o => o.writeInt(id));
 					Harness.Frames(3);
 				}
-				Harness.Run(() => G.b(1100064, null));
+				Harness.Run(() => G.DispatchCommand(1100064, null));
 				Harness.Until(() => GameScr.Records.size() == 1 && GameScr.Records.elementAt(0).Name == two.Name && GameScr.Records.elementAt(0).Code == 1, 10, "the enemy list (-30/-84)");
 				// the row's menu: invite to the party (79), then delete, confirmed (-30/-82)
-				Harness.Run(() => { GameScr.CursorRow = 0; G.b(11078, null); });
+				Harness.Run(() => { GameScr.CursorRow = 0; G.DispatchCommand(11078, null); });
 				Harness.PickMenu(11076);
 				Assert.Equal(MyId(), two.WaitFor(79).reader().readInt());
-				Harness.Run(() => G.b(11078, null));
+				Harness.Run(() => G.DispatchCommand(11078, null));
 				Harness.PickMenu(11077);
 				Harness.Until(() => CCanvas.ActiveDialog == CCanvas.DialogBox, 5, "the delete confirm");
 				Harness.Run(() => CCanvas.DialogBox.LeftCommand.Perform());
@@ -244,32 +244,32 @@ namespace PeltaRa.Tests
 			using (var two = Second())
 			{
 				// a player without a party creates one (-30/-88) from the party screen
-				Harness.Run(() => { G.b(1100062, null); G.b(110471, null); });
+				Harness.Run(() => { G.DispatchCommand(1100062, null); G.DispatchCommand(110471, null); });
 				Harness.Until(() => GameScr.BagItems.size() == 1 && GameScr.BagItems.elementAt(0).Name == me, 10, "the new party (82)");
 				// invite (79): a refusal (81) comes back as the server's message, then an accept (80)
-				Harness.Run(() => G.b(110791, two.Name));
+				Harness.Run(() => G.DispatchCommand(110791, two.Name));
 				int inviter = two.WaitFor(79).reader().readInt();
 				two.Send(81, o => o.writeInt(inviter));
 				Harness.Until(() => Harness.DialogText().Contains("tu choi"), 10, "the refusal");
-				Harness.Run(() => { CCanvas.ActiveDialog = null; G.b(110791, two.Name); });
+				Harness.Run(() => { CCanvas.ActiveDialog = null; G.DispatchCommand(110791, two.Name); });
 				two.WaitFor(79);
 				two.Send(80, o => o.writeInt(inviter));
 				Harness.Until(() => GameScr.BagItems.size() == 2, 10, "the party of two");
 				// the nearby party list (-30/-77) shows this party's leader
-				Harness.Run(() => G.b(1100061, null));
+				Harness.Run(() => G.DispatchCommand(1100061, null));
 				Harness.Until(() => GameScr.NearbyPlayers.size() > 0 && GameScr.NearbyPlayers.elementAt(0).Name == me, 10, "the party list");
 				// lock (-30/-76): the flag comes back on the leader's entry and keeps joiners out
-				Harness.Run(() => G.b(110702, null));
+				Harness.Run(() => G.DispatchCommand(110702, null));
 				Harness.Until(() => GameScr.BagItems.elementAt(0).IsNew, 10, "the lock");
 				using (var three = new RawPlayer().Join())
 				{
 					three.Send(23, o => o.writeUTF(me));
 					Assert.Contains("khoa", Text(three.WaitFor(-26)));
 				}
-				Harness.Run(() => G.b(110703, null));
+				Harness.Run(() => G.DispatchCommand(110703, null));
 				Harness.Until(() => !GameScr.BagItems.elementAt(0).IsNew, 10, "the unlock");
 				// kick the member under the cursor (-30/-86)
-				Harness.Run(() => { G.b(1100062, null); GameScr.CursorRow = 1; G.b(110801, null); });
+				Harness.Run(() => { G.DispatchCommand(1100062, null); GameScr.CursorRow = 1; G.DispatchCommand(110801, null); });
 				two.WaitFor(-30, -86);
 				Harness.Until(() => GameScr.BagItems.size() == 0, 10, "the party ended (83)");
 				Harness.Run(() => G.ClearState());
@@ -289,7 +289,7 @@ namespace PeltaRa.Tests
 				// the leader passes the lead to this player (-30/-87)
 				two.Send(-30, o => o.writeByte(1), -87);
 				Harness.Until(() => GameScr.BagItems.elementAt(0).Name == me, 10, "the new leader");
-				Harness.Run(() => G.b(110701, null));
+				Harness.Run(() => G.DispatchCommand(110701, null));
 				Harness.Until(() => GameScr.BagItems.size() == 0, 10, "leaving (83)");
 				two.WaitFor(83);
 			}
@@ -305,42 +305,42 @@ namespace PeltaRa.Tests
 			using (var two = Second())
 			{
 				// the clan screen of a player without a clan asks for a new clan's name
-				Harness.Run(() => G.b(1100033, null));
+				Harness.Run(() => G.DispatchCommand(1100033, null));
 				Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 10, "the name prompt (-28/-97)");
 				Harness.Run(() => { CCanvas.InputDialog.Field.Text = "x"; CCanvas.InputDialog.CenterCommand.Perform(); });
 				Harness.Until(() => Harness.DialogText().Contains("Ten gia toc"), 10, "the rule for the clan name");
-				Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); G.b(1100033, null); });
+				Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); G.DispatchCommand(1100033, null); });
 				Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 10, "the name prompt again");
 				Harness.Run(() => { CCanvas.InputDialog.Field.Text = clan; CCanvas.InputDialog.CenterCommand.Perform(); });
 				Harness.Until(() => Char.myChar().giaToc == clan && Char.myChar().ae == 4, 10, "the founded clan (-28/-96)");
 				// invite the other player (RunCharacterAction 8 -> -30/-63), who accepts (-30/-62)
 				int id = IdOf(two);
-				Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); Char.myChar().actChar = GameScr.GetCharById(id); G.b(110398, null); });
+				Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); Char.myChar().actChar = GameScr.GetCharById(id); G.DispatchCommand(110398, null); });
 				var inv = two.WaitFor(-30, -63).reader();
 				int from = inv.readInt();
 				Assert.Equal(clan, inv.readUTF());
 				two.Send(-30, o => o.writeInt(from), -62);
 				Harness.Until(() => GameScr.GetCharById(id).giaToc == clan, 10, "the member's clan on the map");
 				// the clan screen and its tabs
-				Harness.Run(() => G.b(1100033, null));
+				Harness.Run(() => G.DispatchCommand(1100033, null));
 				Harness.Until(() => Char.af != null && Char.af.ClanName == clan && Char.af.n == 2, 10, "the clan info (-28/-113)");
 				Harness.Key(-4);
 				Harness.Until(() => GameScr.FriendList.size() == 2, 10, "the members tab (-28/-112)");
 				Harness.Key(-4);
 				// the store tab (-28/-111) lists what the clan holds; its view key (1509) shows an item's details (42, where 39)
 				Harness.Until(() => Char.af.p != null && Char.af.p[0] != null && Char.af.p[0].numb == 10, 10, "the clan store (-28/-111)");
-				Harness.Run(() => { GameScr.select = 0; G.b(1509, null); });
+				Harness.Run(() => { GameScr.select = 0; G.DispatchCommand(1509, null); });
 				Harness.Until(() => GameScr.ShowItemInfo && G.SelectedItem == Char.af.p[0] && Char.af.p[0].SellYen == 5, 10, "the store item's details (42)");
 				Harness.Key(-4);
 				Harness.Until(() => Char.af.l.Contains(two.Name), 10, "the log tab (-28/-114)");
 				// the next icon slot (140044 -> -28/-62)
-				Harness.Run(() => G.b(140044, null));
+				Harness.Run(() => G.DispatchCommand(140044, null));
 				Harness.Until(() => Char.af.e == 1, 10, "the first icon slot");
 				// the panel's own Close, with the store loaded, closes it
 				Harness.TapCommand(() => G.right);
 				Harness.Until(() => !GameScr.IsStepActive && !CCanvas.MenuScreen.IsActive, 5, "the clan panel closed");
 				// notice (140041 -> 88832 -> -28/-95) and the clan channel (-19)
-				Harness.Run(() => { G.ClearState(); G.b(140041, null); CCanvas.InputDialog.Field.Text = "hop luc"; CCanvas.InputDialog.CenterCommand.Perform(); });
+				Harness.Run(() => { G.ClearState(); G.DispatchCommand(140041, null); CCanvas.InputDialog.Field.Text = "hop luc"; CCanvas.InputDialog.CenterCommand.Perform(); });
 				Harness.Until(() => Char.af.m == "hop luc", 10, "the notice");
 				Assert.Equal("hop luc", Text(two.WaitFor(-28, -95)));
 				Harness.Run(() => G.Login("toc ta", CString.gF[0]));
@@ -348,13 +348,13 @@ namespace PeltaRa.Tests
 				Assert.Equal(me, Text(c));
 				Assert.Equal("toc ta", Text(c));
 				// the other member's line shows in the open Clan tab (row 3), which raises no alert for it
-				Harness.Run(() => G.b(12001, 3));
+				Harness.Run(() => G.DispatchCommand(12001, 3));
 				two.Send(-19, o => o.writeUTF("toc ban"));
 				Harness.Until(() => ShownRun().Contains("toc ban"), 10, "the clan line in the Clan tab");
 				Assert.False(Harness.Run(() => MenuController.IsWideLayout));
-				Harness.Run(() => G.b(11066, null));
+				Harness.Run(() => G.DispatchCommand(11066, null));
 				// expel (140094 -> -28/-93)
-				Harness.Run(() => G.b(140094, two.Name));
+				Harness.Run(() => G.DispatchCommand(140094, two.Name));
 				Harness.Until(() => GameScr.GetCharById(id).giaToc == "", 10, "the expelled member");
 			}
 		}
@@ -366,7 +366,7 @@ namespace PeltaRa.Tests
 			using (var two = Second())
 			{
 				int id = IdOf(two);
-				Harness.Run(() => { Char.myChar().actChar = GameScr.GetCharById(id); G.b(110399, null); });
+				Harness.Run(() => { Char.myChar().actChar = GameScr.GetCharById(id); G.DispatchCommand(110399, null); });
 				Harness.Until(() => Harness.DialogText().Contains("chua co gia toc"), 10, "the refusal of a request to a player without a clan");
 				Harness.Run(() => { CCanvas.ActiveDialog = null; Char.myChar().actChar = null; });
 			}
@@ -376,12 +376,12 @@ namespace PeltaRa.Tests
 		static int ClanWith(RawPlayer two)
 		{
 			string clan = Harness.NewName("Toc");
-			Harness.Run(() => G.b(1100033, null));
+			Harness.Run(() => G.DispatchCommand(1100033, null));
 			Harness.Until(() => CCanvas.ActiveDialog == CCanvas.InputDialog, 10, "the name prompt (-28/-97)");
 			Harness.Run(() => { CCanvas.InputDialog.Field.Text = clan; CCanvas.InputDialog.CenterCommand.Perform(); });
 			Harness.Until(() => Char.myChar().giaToc == clan, 10, "the founded clan (-28/-96)");
 			int id = IdOf(two);
-			Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); Char.myChar().actChar = GameScr.GetCharById(id); G.b(110398, null); });
+			Harness.Run(() => { CCanvas.ActiveDialog = null; G.ClearState(); Char.myChar().actChar = GameScr.GetCharById(id); G.DispatchCommand(110398, null); });
 			two.Send(-30, o => o.writeInt(two.WaitFor(-30, -63).reader().readInt()), -62);
 			Harness.Until(() => GameScr.GetCharById(id).giaToc == clan, 10, "the member's clan on the map");
 			return id;
@@ -397,11 +397,11 @@ namespace PeltaRa.Tests
 			{
 				int id = ClanWith(two);
 				// Make deputy > first row (140091 -> -28/-94 rank 3): the member's ae (-30/-62) and the member list (-28/-112)
-				Harness.Run(() => G.b(140091, two.Name));
+				Harness.Run(() => G.DispatchCommand(140091, two.Name));
 				two.WaitFor(-30, -62, x => x.reader().readInt() == id && Text(x) != null && x.reader().readByte() == 3);
 				Harness.Until(() => GameScr.GetCharById(id).ae == 3 && ListedRankRun(two.Name) == 3, 10, "the deputy");
 				// Remove rank (140093 -> -28/-94 rank 0)
-				Harness.Run(() => G.b(140093, two.Name));
+				Harness.Run(() => G.DispatchCommand(140093, two.Name));
 				Harness.Until(() => GameScr.GetCharById(id).ae == 0 && ListedRankRun(two.Name) == 0, 10, "the rank removed");
 			}
 		}
@@ -414,7 +414,7 @@ namespace PeltaRa.Tests
 			{
 				int id = ClanWith(two);
 				// Disband (140043 -> -28/-91): -28/-93 for every member
-				Harness.Run(() => G.b(140043, null));
+				Harness.Run(() => G.DispatchCommand(140043, null));
 				Harness.Until(() => Char.myChar().giaToc == "" && Char.myChar().ae == -1 && GameScr.GetCharById(id).giaToc == "", 10, "the disbanded clan");
 				// Leave clan (14008 -> -28/-92) from the clan the second player founds and invites to
 				string clan = Harness.NewName("Toc");
@@ -426,7 +426,7 @@ namespace PeltaRa.Tests
 				Harness.Until(() => Harness.DialogText().Contains(clan), 10, "the invitation (-30/-63)");
 				Harness.Run(() => CCanvas.ActiveDialog.LeftCommand.Perform());
 				Harness.Until(() => Char.myChar().giaToc == clan, 10, "the joined clan");
-				Harness.Run(() => G.b(14008, null));
+				Harness.Run(() => G.DispatchCommand(14008, null));
 				Harness.Until(() => Char.myChar().giaToc == "" && Char.myChar().ae == -1, 10, "the clan left (-28/-93)");
 			}
 		}
@@ -439,7 +439,7 @@ namespace PeltaRa.Tests
 			{
 				ClanWith(two);
 				// Invite to war (140095 -> -28/-70): the dialog reaches the member, its accept (-28/-68) is answered
-				Harness.Run(() => G.b(140095, two.Name));
+				Harness.Run(() => G.DispatchCommand(140095, two.Name));
 				Assert.Equal(me, Text(two.WaitFor(-28, -70)));
 				two.Send(-28, null, -68);
 				Assert.Contains("98", Text(two.WaitFor(-26)));

@@ -166,11 +166,11 @@ namespace PeltaRa.Tests
 			Assert.Equal(tmp, Harness.Run(() => Rms.loadRMSString("acc")));
 			Harness.EnterGame(Harness.CreateChar());
 
-			Harness.Run(() => GameScr.gI().b(11000, null));
+			Harness.Run(() => GameScr.gI().DispatchCommand(11000, null));
 			Assert.False(Harness.Run(() => { var rows = Harness.MenuRows(); for (int i = 0; i < rows.size(); i++) if (rows.elementAt(i).ActionId == 1100181) return true; return false; }), "no verification below level 3");
 			// 300 experience (the stand-in's level 3, reached by the two main quests) read through the
 			// downloaded table as the exp message (5) reads it; the row asks for level 3
-			Harness.Run(() => { CCanvas.MenuScreen.IsActive = false; GameScr.a(300, true); GameScr.gI().b(11000, null); });
+			Harness.Run(() => { CCanvas.MenuScreen.IsActive = false; GameScr.a(300, true); GameScr.gI().DispatchCommand(11000, null); });
 			Harness.PickMenu(1100181);
 			Assert.True(Harness.Run(() => CCanvas.curScr is SecondaryScreen));
 			string user = Harness.NewName("ver");

@@ -125,14 +125,14 @@ namespace PeltaRa.Tests
 		public void DispatcherRunsTheMenuIdsHelperAndIgnoresUnknownIds()
 		{
 			Harness.NewPlayer();
-			Harness.Run(() => GameScr.gI().b(424242, null));
+			Harness.Run(() => GameScr.gI().DispatchCommand(424242, null));
 			Assert.True(Harness.Run(() => CCanvas.curScr is GameScr && CCanvas.ActiveDialog == null && Session_ME.GetInstance().Connected));
 
-			Harness.Run(() => { Maps.TileMap.SignedDirection = 0; GameScr.gI().b(110002, null); });
+			Harness.Run(() => { Maps.TileMap.SignedDirection = 0; GameScr.gI().DispatchCommand(110002, null); });
 			Assert.True(Harness.Run(() => CCanvas.curScr is MapScr));
 
 			Harness.Run(() => GameScr.gI().show());
-			Harness.Run(() => GameScr.gI().b(1100041, null));
+			Harness.Run(() => GameScr.gI().DispatchCommand(1100041, null));
 			Assert.False(Harness.Run(() => Session_ME.GetInstance().Connected));
 			Harness.Until(() => CCanvas.curScr is AccountData, 5, "the forced logout to reach the login screen");
 		}
