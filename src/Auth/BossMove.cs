@@ -1,15 +1,15 @@
 namespace Auth
 {
 	/// <summary>
-	/// One animation frame of a big boss, as parallel arrays with one entry per drawn part: a is the
-	/// x offset, b the y offset and c the index into BossInfo.Parts.
+	/// One animation frame of a big boss, as parallel arrays with one entry per drawn part: partX is the
+	/// x offset, partY the y offset and partIndex the index into BossInfo.Parts.
 	/// </summary>
 	public class BossMove
 	{
-		public short[] a;
+		public short[] partX;
 
-		public short[] b;
+		public short[] partY;
 
-		public sbyte[] c;
+		public sbyte[] partIndex;
 	}
 }

@@ -1,17 +1,17 @@
 namespace Auth
 {
 	/// <summary>
-	/// One part of a big boss image: a, b, c, d are the x, y, width and height of the region in
+	/// One part of a big boss image: x, y, width and height give the region in
 	/// BossInfo.Images[0] that drawRegion copies.
 	/// </summary>
 	public class BossPart
 	{
-		public int a;
+		public int x;
 
-		public int b;
+		public int y;
 
-		public int c;
+		public int width;
 
-		public int d;
+		public int height;
 	}
 }

@@ -1,15 +1,15 @@
 namespace Auth
 {
 	/// <summary>
-	/// One row of the request list that MessageHandler.2 puts into GameScr.Entries: b is the
-	/// sender's name, a the number shown beside it and c the text. The strings start null.
+	/// One row of the request list that MessageHandler.2 puts into GameScr.Entries: name is the
+	/// sender's name, number the number shown beside it and text the text. The strings start null.
 	/// </summary>
 	public class ChatLine
 	{
-		public int a;
+		public int number;
 
-		public string b;
+		public string name;
 
-		public string c;
+		public string text;
 	}
 }

@@ -1684,18 +1684,18 @@ namespace Maps
 						if (Info.Moves != null)
 						{
 							BossMove move;
-							for (int d3 = 0, d4 = (move = Info.Moves[frame]).a.Length; d3 < d4; d3++)
+							for (int d3 = 0, d4 = (move = Info.Moves[frame]).partX.Length; d3 < d4; d3++)
 							{
 								BossInfo bossInfo = Info;
-								sbyte partIndex = move.c[d3];
+								sbyte partIndex = move.partIndex[d3];
 								BossPart part = bossInfo.Parts[partIndex];
 								if (facing > 0)
 								{
-									g.drawRegion(Info.Images[0], part.a, part.b, part.c, part.d, 0, x + move.a[d3], d + move.b[d3] - 1, 20);
+									g.drawRegion(Info.Images[0], part.x, part.y, part.width, part.height, 0, x + move.partX[d3], d + move.partY[d3] - 1, 20);
 								}
 								else
 								{
-									g.drawRegion(Info.Images[0], part.a, part.b, part.c, part.d, 2, x - move.a[d3], d + move.b[d3] - 1, 24);
+									g.drawRegion(Info.Images[0], part.x, part.y, part.width, part.height, 2, x - move.partX[d3], d + move.partY[d3] - 1, 24);
 								}
 							}
 						}

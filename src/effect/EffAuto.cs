@@ -131,24 +131,24 @@ namespace effect
 			{
 				parts[i] = new BossPart();
 				dis.readByte();
-				parts[i].a = dis.readUnsignedByte();
-				parts[i].b = dis.readUnsignedByte();
-				parts[i].c = dis.readUnsignedByte();
-				parts[i].d = dis.readUnsignedByte();
+				parts[i].x = dis.readUnsignedByte();
+				parts[i].y = dis.readUnsignedByte();
+				parts[i].width = dis.readUnsignedByte();
+				parts[i].height = dis.readUnsignedByte();
 			}
 			BossMove[] frames = new BossMove[dis.readShort()];
 			for (int i = 0; i < frames.Length; i++)
 			{
 				frames[i] = new BossMove();
 				int steps = dis.readByte();
-				frames[i].a = new short[steps];
-				frames[i].b = new short[steps];
-				frames[i].c = new sbyte[steps];
+				frames[i].partX = new short[steps];
+				frames[i].partY = new short[steps];
+				frames[i].partIndex = new sbyte[steps];
 				for (int k = 0; k < steps; k++)
 				{
-					frames[i].a[k] = dis.readShort();
-					frames[i].b[k] = dis.readShort();
-					frames[i].c[k] = dis.readByte();
+					frames[i].partX[k] = dis.readShort();
+					frames[i].partY[k] = dis.readShort();
+					frames[i].partIndex[k] = dis.readByte();
 				}
 			}
 			short[] sequence = new short[dis.readShort()];
@@ -247,16 +247,16 @@ namespace effect
 			}
 			int frameIndex = this.template.Sequence.Length > 0 ? this.template.Sequence[this.step] : this.step;
 			BossMove frame = this.template.Frames[frameIndex];
-			for (int k = 0; k < frame.a.Length; k++)
+			for (int k = 0; k < frame.partX.Length; k++)
 			{
-				BossPart part = this.template.Parts[frame.c[k]];
+				BossPart part = this.template.Parts[frame.partIndex[k]];
 				if (this.direction >= 0)
 				{
-					g.drawRegion(this.template.Image, part.a, part.b, part.c, part.d, 0, this.x + frame.a[k], this.y + frame.b[k], 20);
+					g.drawRegion(this.template.Image, part.x, part.y, part.width, part.height, 0, this.x + frame.partX[k], this.y + frame.partY[k], 20);
 				}
 				else
 				{
-					g.drawRegion(this.template.Image, part.a, part.b, part.c, part.d, 2, this.x - frame.a[k], this.y + frame.b[k], 24);
+					g.drawRegion(this.template.Image, part.x, part.y, part.width, part.height, 2, this.x - frame.partX[k], this.y + frame.partY[k], 24);
 				}
 			}
 		}

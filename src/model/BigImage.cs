@@ -11,7 +11,7 @@ namespace model
 {
 	public sealed class BigImage
 	{
-		private static KeyedTable<int, au> Cache = new KeyedTable<int, au>();
+		private static KeyedTable<int, ImageCacheEntry> Cache = new KeyedTable<int, ImageCacheEntry>();
 
 		public static int[][] FrameData;
 
@@ -39,7 +39,7 @@ namespace model
                 while (keys.MoveNext()) {
                     int key = keys.Current.Key;
                     var entry = Cache.get(key);
-                    if (NowMillis() - entry.c > 180000L) {
+                    if (NowMillis() - entry.drawnAt > 180000L) {
                         expired.Add(key);
                     }
                 }
@@ -111,13 +111,13 @@ namespace model
 		/// </summary>
 		public static void StoreImage(int id, byte[] data)
 		{
-			au entry;
+			ImageCacheEntry entry;
 			if ((entry = Cache.get(id)) == null)
 			{
-				entry = new au();
+				entry = new ImageCacheEntry();
 				Cache.put(id, entry);
 			}
-			entry.a = MessageHandler.createImage(data);
+			entry.image = MessageHandler.createImage(data);
 			if (GameMidlet.Mode != 1)
 			{
 				Rms.saveRMS(Convert.ToString(id), data);
@@ -139,10 +139,10 @@ namespace model
 			return FrameData[id][1] < width && FrameData[id][3] < width && FrameData[id][2] < height && FrameData[id][4] < height;
 		}
 
-		private static void RequestImage(au entry, int id)
+		private static void RequestImage(ImageCacheEntry entry, int id)
 		{
 			// The request time lets RetryIfStale wait 60000 ms before asking again.
-			entry.b = NowMillis();
+			entry.requestedAt = NowMillis();
 			GameService.GetInstance().SendIntOpMinus115(id);
 		}
 
@@ -150,16 +150,16 @@ namespace model
 		/// A new entry is cached even without an image, so storage is read only once per id. The
 		/// server is asked only when the stored record gives no image.
 		/// </summary>
-		private static au GetOrLoad(int id, out bool created)
+		private static ImageCacheEntry GetOrLoad(int id, out bool created)
 		{
-			au entry = Cache.get(id);
+			ImageCacheEntry entry = Cache.get(id);
 			created = entry == null;
 			if (created)
 			{
-				entry = new au();
+				entry = new ImageCacheEntry();
 				Cache.put(id, entry);
-				entry.a = MessageHandler.createImage(Rms.loadRMS(Convert.ToString(id)));
-				if (entry.a == null)
+				entry.image = MessageHandler.createImage(Rms.loadRMS(Convert.ToString(id)));
+				if (entry.image == null)
 				{
 					RequestImage(entry, id);
 				}
@@ -167,9 +167,9 @@ namespace model
 			return entry;
 		}
 
-		private static bool RetryIfStale(au entry, int id)
+		private static bool RetryIfStale(ImageCacheEntry entry, int id)
 		{
-			if (entry.a == null && NowMillis() - entry.b > 60000L)
+			if (entry.image == null && NowMillis() - entry.requestedAt > 60000L)
 			{
 				RequestImage(entry, id);
 				return true;
@@ -187,13 +187,13 @@ namespace model
 				return true;
 			}
 			bool created;
-			au entry = GetOrLoad(id, out created);
-			entry.c = NowMillis();
+			ImageCacheEntry entry = GetOrLoad(id, out created);
+			entry.drawnAt = NowMillis();
 			if (created)
 			{
 				return false;
 			}
-			if (entry.a != null)
+			if (entry.image != null)
 			{
 				return true;
 			}
@@ -214,18 +214,18 @@ namespace model
 				return;
 			}
 			bool created;
-			au entry = GetOrLoad(id, out created);
+			ImageCacheEntry entry = GetOrLoad(id, out created);
 			if (!created)
 			{
 				RetryIfStale(entry, id);
 			}
-			if (entry.a != null)
+			if (entry.image != null)
 			{
-				g.drawRegion(entry.a, 0, 0, mGraphics.getWidth(entry.a), mGraphics.getHeight(entry.a), transform, x, y, anchor);
+				g.drawRegion(entry.image, 0, 0, mGraphics.getWidth(entry.image), mGraphics.getHeight(entry.image), transform, x, y, anchor);
 			}
 			// Stamped on every cached draw, even while the image is still missing. PruneExpired
 			// keys off this time. Sheet-region draws return early and never touch the cache.
-			entry.c = NowMillis();
+			entry.drawnAt = NowMillis();
 		}
 	}
 }

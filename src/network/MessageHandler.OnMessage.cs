@@ -2946,9 +2946,9 @@ namespace network
                                 try
                                 {
                                     Auth.ChatLine line = new Auth.ChatLine();
-                                    line.b = mss.reader().readUTF();
-                                    line.a = mss.reader().readInt();
-                                    line.c = mss.reader().readUTF();
+                                    line.name = mss.reader().readUTF();
+                                    line.number = mss.reader().readInt();
+                                    line.text = mss.reader().readUTF();
                                     screen.GameScr.Entries.addElement(line);
                                 }
                                 catch (Exception)

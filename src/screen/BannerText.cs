@@ -3,16 +3,16 @@ using Library;
 namespace screen
 {
 	/// <summary>
-	/// One queued message of MessageBar and ScrollBanner: a is the text, b the font it is drawn
-	/// with and c the number of ticks it is held before scrolling out.
+	/// One queued message of MessageBar and ScrollBanner: text is drawn with font and held for
+	/// holdTicks ticks before scrolling out.
 	/// </summary>
 	public class BannerText
 	{
-		public string a;
+		public string text;
 
-		public mFont b;
+		public mFont font;
 
-		public int c;
+		public int holdTicks;
 
 		/// <summary>
 		/// A plain notice: yellow text held for 20 ticks, as the banners' other pickup notices are.
@@ -23,9 +23,9 @@ namespace screen
 
 		public BannerText(string text, mFont font, int duration)
 		{
-			this.a = text;
-			this.b = font;
-			this.c = duration;
+			this.text = text;
+			this.font = font;
+			this.holdTicks = duration;
 		}
 	}
 }

@@ -321,7 +321,7 @@ namespace screen {
                     ChatLine line;
                     string text;
                     if ((line = (ChatLine) Entries.elementAt(CursorRow)) != null) {
-                        text = line.b;
+                        text = line.name;
                     } else {
                         text = "raned=null";
                     }

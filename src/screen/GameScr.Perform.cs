@@ -278,10 +278,10 @@ namespace screen {
                                 g.setColor(13932896);
                                 g.drawRect(ContentX + 2, ContentY + i * CellSize + 2, PopupWidth - 15, CellSize - 4);
                             }
-                            mFont.Tahoma7Yellow.drawString(g, ob.b, ContentX + (PopupWidth - 10) / 2 - PopupWidth / 4, ContentY + i * CellSize + CellSize / 2 - 10, 2);
+                            mFont.Tahoma7Yellow.drawString(g, ob.name, ContentX + (PopupWidth - 10) / 2 - PopupWidth / 4, ContentY + i * CellSize + CellSize / 2 - 10, 2);
                             mFont.Tahoma7Yellow.drawString(g, "-", ContentX + (PopupWidth - 10) / 2, ContentY + i * CellSize + CellSize / 2 - 10, 2);
-                            mFont.Tahoma7Yellow.drawString(g, CString.g + ": " + ob.a, ContentX + (PopupWidth - 10) / 2 + PopupWidth / 4, ContentY + i * CellSize + CellSize / 2 - 10, 2);
-                            mFont.Tahoma7White.drawString(g, ob.c, ContentX + PopupWidth / 2, ContentY + i * CellSize + CellSize / 2 + 5, 2);
+                            mFont.Tahoma7Yellow.drawString(g, CString.g + ": " + ob.number, ContentX + (PopupWidth - 10) / 2 + PopupWidth / 4, ContentY + i * CellSize + CellSize / 2 - 10, 2);
+                            mFont.Tahoma7White.drawString(g, ob.text, ContentX + PopupWidth / 2, ContentY + i * CellSize + CellSize / 2 + 5, 2);
                         }
                     }
                 }

@@ -319,20 +319,20 @@ namespace screen
             }
             for (i = 0; i < ad2.size(); i++)
             {
-                g2 g;
-                (g = ad2.elementAt(i)).a2++;
+                BossLink g;
+                (g = ad2.elementAt(i)).ticks++;
                 // An entry is removed on its fifth tick but still receives positions this frame.
-                if (g.a2 == 5)
+                if (g.ticks == 5)
                 {
-                    g.a2 = 0;
+                    g.ticks = 0;
                     ad2.removeElement(g);
                 }
                 // Reads boss 0 and charVector element 0, so both must exist while ad2 has entries.
                 Maps.Boss obj = Maps.Boss.getBoss(0);
-                g.b2 = obj.x;
-                g.c2 = obj.y - obj.spriteHeight / 2;
-                g.d2 = charVector.elementAt(0).x;
-                g.e2 = charVector.elementAt(0).y - player.Char.myChar().bodyHalfHeight;
+                g.startX = obj.x;
+                g.startY = obj.y - obj.spriteHeight / 2;
+                g.endX = charVector.elementAt(0).x;
+                g.endY = charVector.elementAt(0).y - player.Char.myChar().bodyHalfHeight;
 
             }
             if (TileMap.width * TileMap.MiniScale >= TileMap.MiniMapWidth || TileMap.height * TileMap.MiniScale >= TileMap.MiniMapHeight)

@@ -165,7 +165,7 @@ namespace screen
         public static int TwoThirdsHeight;
         public static int W_Renamed_Field;
         public static int width;
-        public ElementVector<g2> ad2 = new ElementVector<g2>();
+        public ElementVector<BossLink> ad2 = new ElementVector<BossLink>();
         public int FlipTicketCount;
         public int AreaHeight;
         public string TradePartnerName;

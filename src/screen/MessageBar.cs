@@ -44,7 +44,7 @@ namespace screen
 					g.fillRect(0, num, num2, MessageBar.BarHeight);
 				}
 				g.setClip(0, num, num2, MessageBar.BarHeight + 5);
-				MessageBar.current.b.drawString(g, MessageBar.current.a, MessageBar.offsetX, num + 5, 0);
+				MessageBar.current.font.drawString(g, MessageBar.current.text, MessageBar.offsetX, num + 5, 0);
 			}
 		}
 
@@ -68,8 +68,8 @@ namespace screen
 			}
 			else if (MessageBar.state == 2)
 			{
-				// Holds for current.c ticks.
-				if (++MessageBar.counter > MessageBar.current.c)
+				// Holds for current.holdTicks ticks.
+				if (++MessageBar.counter > MessageBar.current.holdTicks)
 				{
 					MessageBar.state = 3;
 					MessageBar.counter = 0;
@@ -112,12 +112,12 @@ namespace screen
 					MessageBar.queue.removeElementAt(0);
 					// Repeats of the current text are dropped. State stays 5, so the next tick
 					// takes the following entry.
-					if (MessageBar.current != null && next.a.Equals(MessageBar.current.a))
+					if (MessageBar.current != null && next.text.Equals(MessageBar.current.text))
 					{
 						return;
 					}
 					MessageBar.current = next;
-					MessageBar.textWidth = next.b.getWidth(MessageBar.current.a);
+					MessageBar.textWidth = next.font.getWidth(MessageBar.current.text);
 					MessageBar.counter = 0;
 					MessageBar.state = 0;
 					MessageBar.offsetX = CCanvas.ScreenWidth;
@@ -145,11 +145,11 @@ namespace screen
 		{
 			string text = message;
 			bool flag;
-			if (MessageBar.current != null && MessageBar.current.a != null && message.Equals(MessageBar.current.a))
+			if (MessageBar.current != null && MessageBar.current.text != null && message.Equals(MessageBar.current.text))
 			{
 				flag = true;
 			}
-			else if (MessageBar.queue.size() > 0 && message.Equals(MessageBar.queue.lastElement().a))
+			else if (MessageBar.queue.size() > 0 && message.Equals(MessageBar.queue.lastElement().text))
 			{
 				flag = true;
 			}
@@ -160,10 +160,10 @@ namespace screen
 				{
 					// Merging into the current text happens only before scroll-out. It restarts
 					// the hold so the longer text is shown for the full time again.
-					if (MessageBar.current != null && MessageBar.current.a != null && MessageBar.state < 3 && MessageBar.current.a.Length >= 8)
+					if (MessageBar.current != null && MessageBar.current.text != null && MessageBar.state < 3 && MessageBar.current.text.Length >= 8)
 					{
 						string text2 = message.Substring(0, 8);
-						string text3 = MessageBar.current.a.Substring(0, 8);
+						string text3 = MessageBar.current.text.Substring(0, 8);
 						if (text2.Equals(text3))
 						{
 							int i;
@@ -171,14 +171,14 @@ namespace screen
 							// character is appended.
 							for (i = 7; i < text.Length; i++)
 							{
-								if (i >= MessageBar.current.a.Length || text[i] != MessageBar.current.a[i])
+								if (i >= MessageBar.current.text.Length || text[i] != MessageBar.current.text[i])
 								{
 									break;
 								}
 							}
 							text3 = text.Substring(i, text.Length - i);
-							MessageBar.current.a = MessageBar.current.a + ", " + text3;
-							MessageBar.textWidth = MessageBar.current.b.getWidth(MessageBar.current.a);
+							MessageBar.current.text = MessageBar.current.text + ", " + text3;
+							MessageBar.textWidth = MessageBar.current.font.getWidth(MessageBar.current.text);
 							MessageBar.state = 2;
 							MessageBar.counter = 0;
 							flag = true;
@@ -187,7 +187,7 @@ namespace screen
 					if (!flag && MessageBar.queue.size() > 0)
 					{
 						string text4;
-						if ((text4 = MessageBar.queue.lastElement().a).Length >= 8)
+						if ((text4 = MessageBar.queue.lastElement().text).Length >= 8)
 						{
 							string text2 = message.Substring(0, 8);
 							string text5 = text4.Substring(0, 8);
@@ -202,7 +202,7 @@ namespace screen
 									}
 								}
 								text = text.Substring(i, text.Length - i);
-								MessageBar.queue.lastElement().a = text4 + ", " + text;
+								MessageBar.queue.lastElement().text = text4 + ", " + text;
 								flag = true;
 							}
 						}

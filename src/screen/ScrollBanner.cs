@@ -59,7 +59,7 @@ namespace screen
 					}
 					// Hides text that is scrolling outside the bar.
 					graphics.setClip(left, top, width, barHeight);
-					current.b.drawString(graphics, current.a, textX, top + 3, 0);
+					current.font.drawString(graphics, current.text, textX, top + 3, 0);
 				}
 			}
 		}
@@ -81,7 +81,7 @@ namespace screen
 			else if (state == 2)
 			{
 				ticks++;
-				if (ticks > current.c)
+				if (ticks > current.holdTicks)
 				{
 					state = 3;
 					ticks = 0;
@@ -122,12 +122,12 @@ namespace screen
 					queue.removeElementAt(0);
 					// A repeat of the current text is dropped; the next tick takes the following
 					// entry.
-					if (current != null && next.a.Equals(current.a))
+					if (current != null && next.text.Equals(current.text))
 					{
 						return;
 					}
 					current = next;
-					textWidth = next.b.getWidth(current.a);
+					textWidth = next.font.getWidth(current.text);
 					ticks = 0;
 					state = 0;
 					textX = CCanvas.ScreenWidth;
@@ -158,11 +158,11 @@ namespace screen
 
 		private static bool TryMerge(string text)
 		{
-			if (current != null && current.a != null && text.Equals(current.a))
+			if (current != null && current.text != null && text.Equals(current.text))
 			{
 				return true;
 			}
-			if (queue.size() > 0 && text.Equals((queue.lastElement() as BannerText).a))
+			if (queue.size() > 0 && text.Equals((queue.lastElement() as BannerText).text))
 			{
 				return true;
 			}
@@ -172,22 +172,22 @@ namespace screen
 				return false;
 			}
 			// Merges only while the current text is sliding in or pausing, and restarts its pause.
-			if (current != null && current.a != null && state < 3 && current.a.Length >= 8)
+			if (current != null && current.text != null && state < 3 && current.text.Length >= 8)
 			{
 				string prefix = text.Substring(0, 8);
-				string suffix = current.a.Substring(0, 8);
+				string suffix = current.text.Substring(0, 8);
 				if (prefix.Equals(suffix))
 				{
 					// "Received 5 gold" plus "Received 3 gems" stops at the digit and gives
 					// "Received 5 gold, 3 gems".
 					int index = 7;
-					while (index < text.Length && index < current.a.Length && (text[index] < '0' || text[index] > '9') && text[index] == current.a[index])
+					while (index < text.Length && index < current.text.Length && (text[index] < '0' || text[index] > '9') && text[index] == current.text[index])
 					{
 						index++;
 					}
 					suffix = text.Substring(index, text.Length - index);
-					current.a = current.a + ", " + suffix;
-					textWidth = current.b.getWidth(current.a);
+					current.text = current.text + ", " + suffix;
+					textWidth = current.font.getWidth(current.text);
 					state = 2;
 					ticks = 0;
 					return true;
@@ -196,7 +196,7 @@ namespace screen
 			if (queue.size() > 0)
 			{
 				BannerText last = queue.lastElement() as BannerText;
-				string lastText = last.a;
+				string lastText = last.text;
 				if (lastText.Length >= 8)
 				{
 					string prefix = text.Substring(0, 8);
@@ -209,7 +209,7 @@ namespace screen
 							index++;
 						}
 						text = text.Substring(index, text.Length - index);
-						last.a = new System.Text.StringBuilder(Convert.ToString(lastText)).Append(", ").Append(text).ToString();
+						last.text = new System.Text.StringBuilder(Convert.ToString(lastText)).Append(", ").Append(text).ToString();
 						return true;
 					}
 				}

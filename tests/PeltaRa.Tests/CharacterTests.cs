@@ -436,7 +436,7 @@ namespace PeltaRa.Tests
 			Pick("Xep hang");
 			Harness.Until(() => GameScr.IsTransitioning && GameScr.Entries.size() > 0, 10, "the ranking");
 			// the ten with the most experience, shown with their level
-			int[] levels = Harness.Run(() => Enumerable.Range(0, GameScr.Entries.size()).Select(i => ((Auth.ChatLine) GameScr.Entries.elementAt(i)).a).ToArray());
+			int[] levels = Harness.Run(() => Enumerable.Range(0, GameScr.Entries.size()).Select(i => ((Auth.ChatLine) GameScr.Entries.elementAt(i)).number).ToArray());
 			Assert.InRange(levels.Length, 1, 10);
 			Assert.All(levels, l => Assert.True(l >= 1));
 			Close();

@@ -65,8 +65,8 @@ namespace PeltaRa.Tests
 				var t = typeof(ScrollBanner);
 				var cur = (BannerText) t.GetField("current", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 				var q = (ElementVector<BannerText>) t.GetField("queue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-				string s = cur == null ? "" : cur.a;
-				for (int i = 0; i < q.size(); i++) s += "|" + q.elementAt(i).a;
+				string s = cur == null ? "" : cur.text;
+				for (int i = 0; i < q.size(); i++) s += "|" + q.elementAt(i).text;
 				return s;
 			});
 		}
