@@ -54,11 +54,11 @@ namespace network
 			private Session_ME enclosingInstance;
 			private string host;
 			private int port;
-			internal NetworkInit(Session_ME enclosingInstance, string var2, int var3)
+			internal NetworkInit(Session_ME enclosingInstance, string host, int port)
 			{
 				this.enclosingInstance = enclosingInstance;
-				this.host = var2;
-				this.port = var3;
+				this.host = host;
+				this.port = port;
 			}
 			public void Run()
 			{
@@ -97,9 +97,9 @@ namespace network
 				}
 				public void Run()
 				{
-					long var2 = (System.DateTime.Now.Ticks - 621355968000000000L) / 10000L;
+					long startTime = (System.DateTime.Now.Ticks - 621355968000000000L) / 10000L;
 					Session_ME.doWaitConn(20000L);
-					if ((System.DateTime.Now.Ticks - 621355968000000000L) / 10000L - var2 >= 20000L)
+					if ((System.DateTime.Now.Ticks - 621355968000000000L) / 10000L - startTime >= 20000L)
 					{
 						if (this.enclosingInstance.connecting)
 						{
@@ -139,83 +139,83 @@ namespace network
 						if (this.enclosingInstance.Connected)
 						{
 							MyDataInputStream @is = this.enclosingInstance.socket.InputStream;
-							sbyte var3 = @is.readByte();
+							sbyte command = @is.readByte();
 							if (this.enclosingInstance.getKeyComplete)
 							{
-								var3 = (sbyte)this.enclosingInstance.readKey((byte)var3);
+								command = (sbyte)this.enclosingInstance.readKey((byte)command);
 							}
-							int var4;
-							byte var5;
-							byte var6;
-							byte var7;
-							byte var8;
-							if ((int) var3 == -32)
+							int size;
+							byte byte1;
+							byte byte2;
+							byte byte3;
+							byte byte4;
+							if (command == -32)
 							{
-								var3 = @is.readByte();
+								command = @is.readByte();
 								if (this.enclosingInstance.getKeyComplete)
 								{
-									var3 = (sbyte)this.enclosingInstance.readKey((byte)var3);
+									command = (sbyte)this.enclosingInstance.readKey((byte)command);
 								}
-								var5 = this.enclosingInstance.readKey((byte)@is.readByte());
-								var6 = this.enclosingInstance.readKey((byte)@is.readByte());
-								var7 = this.enclosingInstance.readKey((byte)@is.readByte());
-								var8 = this.enclosingInstance.readKey((byte)@is.readByte());
-								var4 = ((var5 & 255) << 24) + ((var6 & 255) << 16) + ((var7 & 255) << 8) + (var8 & 255);
+								byte1 = this.enclosingInstance.readKey((byte)@is.readByte());
+								byte2 = this.enclosingInstance.readKey((byte)@is.readByte());
+								byte3 = this.enclosingInstance.readKey((byte)@is.readByte());
+								byte4 = this.enclosingInstance.readKey((byte)@is.readByte());
+								size = ((byte1 & 255) << 24) + ((byte2 & 255) << 16) + ((byte3 & 255) << 8) + (byte4 & 255);
 							}
 							else if (this.enclosingInstance.getKeyComplete)
 							{
-								var5 = (byte)@is.readByte();
-								var6 = (byte)@is.readByte();
-								var4 = ((this.enclosingInstance.readKey((byte) var5) & 255) << 8) + (this.enclosingInstance.readKey((byte) var6) & 255);
+								byte1 = (byte)@is.readByte();
+								byte2 = (byte)@is.readByte();
+								size = ((this.enclosingInstance.readKey(byte1) & 255) << 8) + (this.enclosingInstance.readKey(byte2) & 255);
 							}
 							else
 							{
-								var4 = @is.readUnsignedShort();
+								size = @is.readUnsignedShort();
 							}
-							byte[] var9 = new byte[var4];
-							int var11 = 0;
-							int var12 = 0;
-							while (var12 != -1 && var11 < var4)
+							byte[] data = new byte[size];
+							int received = 0;
+							int count = 0;
+							while (count != -1 && received < size)
 							{
-								if ((var12 = @is.read(var9, var11, var4 - var11)) > 0)
+								if ((count = @is.read(data, received, size - received)) > 0)
 								{
-									var11 += var12;
-									this.enclosingInstance.recvByteCount = this.enclosingInstance.recvByteCount + var11 + 5;
-									int var10 = this.enclosingInstance.recvByteCount + this.enclosingInstance.sendByteCount;
-									this.enclosingInstance.strRecvByteCount = (var10/1024) + "." + (var10 % 1024 / 102) + "Kb";
+									received += count;
+									this.enclosingInstance.recvByteCount = this.enclosingInstance.recvByteCount + received + 5;
+									int totalBytes = this.enclosingInstance.recvByteCount + this.enclosingInstance.sendByteCount;
+									this.enclosingInstance.strRecvByteCount = (totalBytes/1024) + "." + (totalBytes % 1024 / 102) + "Kb";
 								}
 							}
 							if (this.enclosingInstance.getKeyComplete)
 							{
-								var4 = 0;
-								while (var4 < var9.Length)
+								size = 0;
+								while (size < data.Length)
 								{
-									var9[var4] = this.enclosingInstance.readKey(var9[var4]);
-									var4++;
+									data[size] = this.enclosingInstance.readKey(data[size]);
+									size++;
 								}
 							}
-							Message var14 = new Message(var3, var9);
+							Message message = new Message(command, data);
 							try
 							{
-								if ((int) var14.command == -27)
+								if (message.command == -27)
 								{
-									this.getKey(var14);
+									this.getKey(message);
 								}
 								else
 								{
-									this.enclosingInstance.messageHandler.onMessage(var14);
+									this.enclosingInstance.messageHandler.onMessage(message);
 								}
 							}
-							catch (System.Exception var15)
+							catch (System.Exception e)
 							{
-								SupportClass.WriteStackTrace(var15);
+								SupportClass.WriteStackTrace(e);
 							}
 							continue;
 						}
 					}
-					catch (System.Exception var16)
+					catch (System.Exception ex)
 					{
-						SupportClass.WriteStackTrace(var16);
+						SupportClass.WriteStackTrace(ex);
 					}
 					break;
 				}
@@ -238,21 +238,21 @@ namespace network
 					}
 				}
 			}
-			private void getKey(Message var1)
+			private void getKey(Message message)
 			{
-				byte var2 = (byte) var1.reader().readByte();
-				this.enclosingInstance.key = new byte[var2];
-				int var3 = 0;
-				while (var3 < var2)
+				byte keyLength = (byte) message.reader().readByte();
+				this.enclosingInstance.key = new byte[keyLength];
+				int i = 0;
+				while (i < keyLength)
 				{
-					this.enclosingInstance.key[var3] = (byte) var1.reader().readByte();
-					var3++;
+					this.enclosingInstance.key[i] = (byte) message.reader().readByte();
+					i++;
 				}
-				var3 = 0;
-				while (var3 < this.enclosingInstance.key.Length - 1)
+				i = 0;
+				while (i < this.enclosingInstance.key.Length - 1)
 				{
-					this.enclosingInstance.key[var3 + 1] ^= this.enclosingInstance.key[var3];
-					var3++;
+					this.enclosingInstance.key[i + 1] ^= this.enclosingInstance.key[i];
+					i++;
 				}
 				this.enclosingInstance.getKeyComplete = true;
 			}
@@ -266,9 +266,9 @@ namespace network
 				this.enclosingInstance = enclosingInstance;
 				sendingMessage = new ElementVector<Message>();
 			}
-			public void AddMessage(Message var1)
+			public void AddMessage(Message message)
 			{
-				sendingMessage.addElement(var1);
+				sendingMessage.addElement(message);
 			}
 			public void Run()
 			{
@@ -347,73 +347,71 @@ namespace network
 			}
 		}
 		
-		public void sendMessage(Message var1)
+		public void sendMessage(Message message)
 		{
-			sender.AddMessage(var1);
+			sender.AddMessage(message);
 		}
 		private void doSendMessage(Message mss)
 		{
 			lock (this)
 			{
-				byte[] var2 = mss.Data;
+				byte[] data = mss.Data;
 				try
 				{
-					MyDataOutputStream var3 = this.socket.OutputStream;
+					MyDataOutputStream output = this.socket.OutputStream;
 					if (this.getKeyComplete)
 					{
-						var3.writeByte(this.writeKey((byte)mss.command));
+						output.writeByte(this.writeKey((byte)mss.command));
 					}
 					else
 					{
-						var3.writeByte(mss.command);
+						output.writeByte(mss.command);
 					}
-					if (var2 != null)
+					if (data != null)
 					{
-						int var4 = var2.Length;
-						if ((int) mss.command != -31 && this.getKeyComplete)
+						int length = data.Length;
+						if (mss.command != -31 && this.getKeyComplete)
 						{
-							var3.writeByte(this.writeKey((byte)(var4 >> 8)));
-							var3.writeByte(this.writeKey((byte)var4));
+							output.writeByte(this.writeKey((byte)(length >> 8)));
+							output.writeByte(this.writeKey((byte)length));
 						}
 						else
 						{
-							var3.writeShort(var4);
+							output.writeShort(length);
 						}
 						if (this.getKeyComplete)
 						{
-							for (int var5 = 0; var5 < var2.Length; var5++)
+							for (int i = 0; i < data.Length; i++)
 							{
-								var2[var5] = this.writeKey(var2[var5]);
+								data[i] = this.writeKey(data[i]);
 							}
 						}
-						var3.write(var2);
-						this.sendByteCount += 5 + var2.Length;
+						output.write(data);
+						this.sendByteCount += 5 + data.Length;
 					}
 					else
 					{
-						var3.writeShort(0);
+						output.writeShort(0);
 						this.sendByteCount += 5;
 					}
-					var3.flush();
+					output.flush();
 				}
-				catch (System.Exception var6)
+				catch (System.Exception e)
 				{
-					SupportClass.WriteStackTrace(var6);
+					SupportClass.WriteStackTrace(e);
 				}
 			}
 		}
-		private byte writeKey(byte var1)
+		private byte writeKey(byte b)
 		{
-			byte[] var2 = this.key;
-			Session_ME var3 = this;
-			byte var4 = curW;
-			this.curW = (byte)(var3.curW + 1);
-			var1 = (byte)(var2[(int)var4] & 255 ^ var1 & 255);
+			byte index = curW;
+			this.curW = (byte)(this.curW + 1);
+			b = (byte)(this.key[index] & 255 ^ b & 255);
 			if (this.curW >= this.key.Length)
 			{
 				this.curW = (byte)(this.curW % this.key.Length);
 			}
-			return var1;
+			return b;
 		}
 		public void close()
 		{
@@ -437,25 +435,23 @@ namespace network
 				this.collectorThread = null;
 				System.GC.Collect();
 			}
-			catch (System.Exception var1)
+			catch (System.Exception e)
 			{
-				SupportClass.WriteStackTrace(var1);
+				SupportClass.WriteStackTrace(e);
 			}
 		}
 		
 
-		private byte readKey(byte var1)
+		private byte readKey(byte b)
 		{
-			byte[] var2 = this.key;
-			Session_ME var3 = this;
-			byte var4 = curR;
-			this.curR = (byte)(var3.curR + 1);
-			var1 = (byte)(var2[(int)var4] & 255 ^ var1 & 255);
+			byte index = curR;
+			this.curR = (byte)(this.curR + 1);
+			b = (byte)(this.key[index] & 255 ^ b & 255);
 			if (this.curR >= this.key.Length)
 			{
 				this.curR = (byte)(this.curR % this.key.Length);
 			}
-			return var1;
+			return b;
 		}
 		public void doReconnect(int second)
 		{
