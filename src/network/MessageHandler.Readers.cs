@@ -118,95 +118,95 @@ public sealed partial class MessageHandler : IMessageHandler {
 	{
 	}
 
-	  private static void requestItemInfo(Message var0)
+	  private static void requestItemInfo(Message message)
 	  {
 		try
 		{
-		  sbyte f = var0.reader().readByte();
-		  int h = var0.reader().readUnsignedByte();
-		  Item i = null;
-		  switch (f)
+		  sbyte listType = message.reader().readByte();
+		  int index = message.reader().readUnsignedByte();
+		  Item item = null;
+		  switch (listType)
 		  {
   
 		  case 2:
-			  i = GameScr.PetItems2[h];
+			  item = GameScr.PetItems2[index];
 			  break;
 		  case 3:
-			  if ((i = Char.myChar().bagItems[h]) == null)
+			  if ((item = Char.myChar().bagItems[index]) == null)
 			  {
-				  if (GameScr.aI_Renamed_Field != null && GameScr.aI_Renamed_Field.index == h)
+				  if (GameScr.aI_Renamed_Field != null && GameScr.aI_Renamed_Field.index == index)
 				  {
-					  i = GameScr.aI_Renamed_Field;
+					  item = GameScr.aI_Renamed_Field;
 				  }
-				  if (GameScr.UpgradeItem != null && GameScr.UpgradeItem.index == h)
+				  if (GameScr.UpgradeItem != null && GameScr.UpgradeItem.index == index)
 				  {
-					  i = GameScr.UpgradeItem;
+					  item = GameScr.UpgradeItem;
 				  }
-				  if (GameScr.CraftItem != null && GameScr.CraftItem.index == h)
+				  if (GameScr.CraftItem != null && GameScr.CraftItem.index == index)
 				  {
-					  i = GameScr.CraftItem;
+					  item = GameScr.CraftItem;
 				  }
 				  int j;
-				  if (i == null && GameScr.UpgradeMaterials != null)
+				  if (item == null && GameScr.UpgradeMaterials != null)
 				  {
 					  j = 0;
 					  while (j < GameScr.UpgradeMaterials.Length)
 					  {
-						  if (GameScr.UpgradeMaterials[j] != null && GameScr.UpgradeMaterials[j].index == h)
+						  if (GameScr.UpgradeMaterials[j] != null && GameScr.UpgradeMaterials[j].index == index)
 						  {
-							  i = GameScr.UpgradeMaterials[j];
+							  item = GameScr.UpgradeMaterials[j];
 							  break;
 						  }
 						  j++;
 					  }
 				  }
-				  if (i == null && GameScr.CraftIngredients != null)
+				  if (item == null && GameScr.CraftIngredients != null)
 				  {
 					  j = 0;
 					  while (j < GameScr.CraftIngredients.Length)
 					  {
-						  if (GameScr.CraftIngredients[j] != null && GameScr.CraftIngredients[j].index == h)
+						  if (GameScr.CraftIngredients[j] != null && GameScr.CraftIngredients[j].index == index)
 						  {
-							  i = GameScr.CraftIngredients[j];
+							  item = GameScr.CraftIngredients[j];
 							  break;
 						  }
 						  j++;
 					  }
 				  }
-				  if (i == null && GameScr.CombineItems != null)
+				  if (item == null && GameScr.CombineItems != null)
 				  {
 					  j = 0;
 					  while (j < GameScr.CombineItems.Length)
 					  {
-						  if (GameScr.CombineItems[j] != null && GameScr.CombineItems[j].index == h)
+						  if (GameScr.CombineItems[j] != null && GameScr.CombineItems[j].index == index)
 						  {
-							  i = GameScr.CombineItems[j];
+							  item = GameScr.CombineItems[j];
 							  break;
 						  }
 						  j++;
 					  }
 				  }
-				  if (i == null && GameScr.OwnTradeItems != null)
+				  if (item == null && GameScr.OwnTradeItems != null)
 				  {
 					  j = 0;
 					  while (j < GameScr.OwnTradeItems.Length)
 					  {
-						  if (GameScr.OwnTradeItems[j] != null && GameScr.OwnTradeItems[j].index == h)
+						  if (GameScr.OwnTradeItems[j] != null && GameScr.OwnTradeItems[j].index == index)
 						  {
-							  i = GameScr.OwnTradeItems[j];
+							  item = GameScr.OwnTradeItems[j];
 							  break;
 						  }
 						  j++;
 					  }
 				  }
-				  if (i == null && GameScr.aA_Renamed_Field != null)
+				  if (item == null && GameScr.aA_Renamed_Field != null)
 				  {
 					  j = 0;
 					  while (j < GameScr.aA_Renamed_Field.Length)
 					  {
-						  if (GameScr.aA_Renamed_Field[j] != null && GameScr.aA_Renamed_Field[j].index == h)
+						  if (GameScr.aA_Renamed_Field[j] != null && GameScr.aA_Renamed_Field[j].index == index)
 						  {
-							  i = GameScr.aA_Renamed_Field[j];
+							  item = GameScr.aA_Renamed_Field[j];
 							  break;
 						  }
 						  j++;
@@ -215,131 +215,131 @@ public sealed partial class MessageHandler : IMessageHandler {
 			  }
 			  break;
 		  case 4:
-			  i = Char.myChar().boxItems[h];
+			  item = Char.myChar().boxItems[index];
 			  break;
 		  case 5:
-			  i = Char.myChar().itemBodys[h];
+			  item = Char.myChar().itemBodys[index];
 			  break;
 		  case 6:
-			  i = GameScr.MountItems2[h];
+			  item = GameScr.MountItems2[index];
 			  break;
 		  case 7:
-			  i = GameScr.EventItems[h];
+			  item = GameScr.EventItems[index];
 			  break;
 		  case 8:
-			  i = GameScr.M2_Renamed_Field[h];
+			  item = GameScr.M2_Renamed_Field[index];
 			  break;
 		  case 9:
-			  i = GameScr.CraftItems[h];
+			  item = GameScr.CraftItems[index];
 			  break;
 		  case 14:
-			  i = GameScr.BagTabOneItems[h];
+			  item = GameScr.BagTabOneItems[index];
 			  break;
 		  case 15:
-			  i = GameScr.EquipmentShopItems[h];
+			  item = GameScr.EquipmentShopItems[index];
 			  break;
 		  case 16:
-			  i = GameScr.MountItems[h];
+			  item = GameScr.MountItems[index];
 			  break;
 		  case 17:
-			  i = GameScr.TitleItems[h];
+			  item = GameScr.TitleItems[index];
 			  break;
 		  case 18:
-			  i = GameScr.FashionItems[h];
+			  item = GameScr.FashionItems[index];
 			  break;
 		  case 19:
-			  i = GameScr.EffectItems[h];
+			  item = GameScr.EffectItems[index];
 			  break;
 		  case 20:
-			  i = GameScr.ArmorItems[h];
+			  item = GameScr.ArmorItems[index];
 			  break;
 		  case 21:
-			  i = GameScr.Inventory[h];
+			  item = GameScr.Inventory[index];
 			  break;
 		  case 22:
-			  i = GameScr.x2_Renamed_Field[h];
+			  item = GameScr.x2_Renamed_Field[index];
 			  break;
 		  case 23:
-			  i = GameScr.ArmorItems2[h];
+			  item = GameScr.ArmorItems2[index];
 			  break;
 		  case 24:
-			  i = GameScr.BootItems[h];
+			  item = GameScr.BootItems[index];
 			  break;
 		  case 25:
-			  i = GameScr.A2_Renamed_Field[h];
+			  item = GameScr.A2_Renamed_Field[index];
 			  break;
 		  case 26:
-			  i = GameScr.MaterialItems[h];
+			  item = GameScr.MaterialItems[index];
 			  break;
 		  case 27:
-			  i = GameScr.BeltItems[h];
+			  item = GameScr.BeltItems[index];
 			  break;
 		  case 28:
-			  i = GameScr.CapeItems[h];
+			  item = GameScr.CapeItems[index];
 			  break;
 		  case 29:
-			  i = GameScr.PetItems[h];
+			  item = GameScr.PetItems[index];
 			  break;
 		  case 30:
-			  i = GameScr.PartnerTradeItems[h];
+			  item = GameScr.PartnerTradeItems[index];
 			  break;
 		  case 32:
-			  i = GameScr.JewelShopItems[h];
+			  item = GameScr.JewelShopItems[index];
 			  break;
 		  case 34:
-			  i = GameScr.TradeItems[h];
+			  item = GameScr.TradeItems[index];
 			  break;
 		  case 35:
-			  i = GameScr.BagTabTwoItems[h];
+			  item = GameScr.BagTabTwoItems[index];
 			  break;
 		  case 39:
-			  i = Char.af.p[GameScr.select];
+			  item = Char.af.p[GameScr.select];
 			  break;
 		  }
-		  i.ExpireMillis = var0.reader().readLong();
-		  if (i.IsConsumableType())
+		  item.ExpireMillis = message.reader().readLong();
+		  if (item.IsConsumableType())
 		  {
-			  i.SellYen = var0.reader().readInt();
+			  item.SellYen = message.reader().readInt();
 		  }
-		  else if (i.IsBuffKind() || i.IsCraftKind() || i.IsCardKind() || i.IsBadgeKind() || i.IsMaskKind() || i.IsFragmentKind())
+		  else if (item.IsBuffKind() || item.IsCraftKind() || item.IsCardKind() || item.IsBadgeKind() || item.IsMaskKind() || item.IsFragmentKind())
 		  {
-			  i.BuyCoin = var0.reader().readInt();
-			  i.BuyYen = var0.reader().readInt();
-			  i.muaLuong = var0.reader().readInt();
+			  item.BuyCoin = message.reader().readInt();
+			  item.BuyYen = message.reader().readInt();
+			  item.muaLuong = message.reader().readInt();
 		  }
-		  if (!i.Eqiup && !i.IsSpecialGroup())
+		  if (!item.Eqiup && !item.IsSpecialGroup())
 		  {
-			  if (i.info.index == 233)
+			  if (item.info.index == 233)
 			  {
   
-				  i.img = createImage(Library.NinjaUtil.ReadMessageBody(var0));
+				  item.img = createImage(Library.NinjaUtil.ReadMessageBody(message));
 			  }
-			  else if (i.info.index == 234)
+			  else if (item.info.index == 234)
 			  {
   
-				  i.img = createImage(Library.NinjaUtil.ReadMessageBody(var0));
+				  item.img = createImage(Library.NinjaUtil.ReadMessageBody(message));
 			  }
-			  else if (i.info.index == 235)
+			  else if (item.info.index == 235)
 			  {
-				  i.img = createImage(Library.NinjaUtil.ReadMessageBody(var0));
+				  item.img = createImage(Library.NinjaUtil.ReadMessageBody(message));
 			  }
 		  }
 		  else
 		  {
-			  i.property = var0.reader().readByte();
-			  i.Options = new ElementVector<HitLabel>();
+			  item.property = message.reader().readByte();
+			  item.Options = new ElementVector<HitLabel>();
 			  try
 			  {
 				  for (;;)
 				  {
-					  i.Options.addElement(new HitLabel(var0.reader().readByte(), var0.reader().readShort()));
+					  item.Options.addElement(new HitLabel(message.reader().readByte(), message.reader().readShort()));
 				  }
 			  }
 			  catch (Exception)
 			  {
 			  }
 		  }
-		  if (f == 5)
+		  if (listType == 5)
 		  {
 			  Char.myChar().w();
 		  }
@@ -351,103 +351,103 @@ public sealed partial class MessageHandler : IMessageHandler {
 		}
 	  }
 
-	  private static void addMob(Message var0)
+	  private static void addMob(Message message)
 	  {
 		try
 		{
-		  sbyte f = var0.reader().readByte();
-		  for (int h = 0; h < f; h++)
+		  sbyte count = message.reader().readByte();
+		  for (int index = 0; index < count; index++)
 		  {
-			  short z = (short)var0.reader().readUnsignedByte();
-			  bool i = var0.reader().readBoolean();
-			  bool j = var0.reader().readBoolean();
-			  bool k = var0.reader().readBoolean();
-			  bool l = var0.reader().readBoolean();
-			  bool m = var0.reader().readBoolean();
-			  int n = var0.reader().readUnsignedByte();
-			  sbyte o = var0.reader().readByte();
-			  int p = var0.reader().readInt();
-			  int q = var0.reader().readUnsignedByte();
-			  int r = var0.reader().readInt();
-			  short s = (short)var0.reader().readShort();
-			  short t = (short)var0.reader().readShort();
-			  sbyte u = var0.reader().readByte();
-			  sbyte v = var0.reader().readByte();
-			  bool w = var0.reader().readBoolean();
-			  Boss x = new Boss(z, i, j, k, l, m, n, o, p, q, r, s, t, u, v, w, true);
-			  BossInfo y = Boss.infos[x.id];
-			  if (y.Tier != 0)
+			  short bossIndex = (short)message.reader().readUnsignedByte();
+			  bool marker = message.reader().readBoolean();
+			  bool wings = message.reader().readBoolean();
+			  bool aura = message.reader().readBoolean();
+			  bool frozen = message.reader().readBoolean();
+			  bool stunned = message.reader().readBoolean();
+			  int bossId = message.reader().readUnsignedByte();
+			  sbyte hpFrame = message.reader().readByte();
+			  int hp = message.reader().readInt();
+			  int level = message.reader().readUnsignedByte();
+			  int hpMax = message.reader().readInt();
+			  short posX = message.reader().readShort();
+			  short posY = message.reader().readShort();
+			  sbyte startState = message.reader().readByte();
+			  sbyte bossType = message.reader().readByte();
+			  bool big = message.reader().readBoolean();
+			  Boss boss = new Boss(bossIndex, marker, wings, aura, frozen, stunned, bossId, hpFrame, hp, level, hpMax, posX, posY, startState, bossType, big, true);
+			  BossInfo info = Boss.infos[boss.id];
+			  if (info.Tier != 0)
 			  {
-				if (h % 3 == 0)
-					x.facing = -1;
+				if (index % 3 == 0)
+					boss.facing = -1;
 				else
-					x.facing = 1;
-				x.x += 10 - (h % 20);
+					boss.facing = 1;
+				boss.x += 10 - (index % 20);
 			  }
-			  GameScr.bosses.addElement(x);
-			  if (!x.isBig && !GameScr.bossInfos.contains(y))
+			  GameScr.bosses.addElement(boss);
+			  if (!boss.isBig && !GameScr.bossInfos.contains(info))
 			  {
-				  GameScr.bossInfos.addElement(y);
+				  GameScr.bossInfos.addElement(info);
 			  }
 		  }
 		}
-		catch (Exception aa)
+		catch (Exception e)
 		{
-		  SupportClass.WriteStackTrace(aa);
+		  SupportClass.WriteStackTrace(e);
 		  SupportClass.WriteLine("err addMob");
 		}
 	  }
 
-	  private static void addEffAuto(Message var0)
+	  private static void addEffAuto(Message message)
 	  {
 		try
 		{
-		  short k = (short)var0.reader().readUnsignedByte();
-		  short f = (short)var0.reader().readShort();
-		  short h = (short)var0.reader().readShort();
-		  sbyte i = var0.reader().readByte();
-		  short j = (short)var0.reader().readShort();
-		  EffAuto.add(k, (int)f, (int)h, i, j, 1);
+		  short id = (short)message.reader().readUnsignedByte();
+		  short x = message.reader().readShort();
+		  short y = message.reader().readShort();
+		  sbyte loop = message.reader().readByte();
+		  short seconds = message.reader().readShort();
+		  EffAuto.add(id, x, y, loop, seconds, 1);
 		}
-		catch (Exception l)
+		catch (Exception e)
 		{
-		  SupportClass.WriteStackTrace(l);
+		  SupportClass.WriteStackTrace(e);
 		  SupportClass.WriteLine("err add effAuto");
 		}
 	  }
 
-	  private static void addEffAuto2(Message var0)
+	  private static void addEffAuto2(Message message)
 	  {
 		try
 		{
-		  short i = (short)var0.reader().readUnsignedByte();
-		  short f = (short)var0.reader().readShort();
-		  byte[] h = null;
-		  if (f > 0)
+		  short id = (short)message.reader().readUnsignedByte();
+		  short length = message.reader().readShort();
+		  byte[] data = null;
+		  if (length > 0)
 		  {
-			h = new byte[f];
-			var0.reader().read(h, 0, h.Length);
+			data = new byte[length];
+			message.reader().read(data, 0, data.Length);
 		  }
-		  EffAuto.add(i, h);
+		  EffAuto.add(id, data);
 		}
-		catch (Exception j)
+		catch (Exception e)
 		{
-		  SupportClass.WriteStackTrace(j);
+		  SupportClass.WriteStackTrace(e);
 		  SupportClass.WriteLine("err add effAuto");
 		}
 	  }
 
-	  private static void getImgEffAuto(Message var0)
+	  private static void getImgEffAuto(Message message)
 	  {
 		try
 		{
-		  sbyte h = (sbyte)var0.reader().readUnsignedByte();
-		  byte[] f = Library.NinjaUtil.ReadMessagePayload(var0);
-		  EffAuto.a(h, f);
+		  sbyte id = (sbyte)message.reader().readUnsignedByte();
+		  byte[] data = Library.NinjaUtil.ReadMessagePayload(message);
+		  EffAuto.a(id, data);
 		}
-		catch (Exception i)
+		catch (Exception e)
 		{
-		  SupportClass.WriteStackTrace(i);
+		  SupportClass.WriteStackTrace(e);
 		  SupportClass.WriteLine("err getImgEffAuto");
 		}
 	  }
