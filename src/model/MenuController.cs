@@ -24,14 +24,14 @@ public sealed class MenuController
     }
   }
 
-  public void SelectIndex(int var1)
+  public void SelectIndex(int index)
   {
-    this.SelectedIndex = var1;
+    this.SelectedIndex = index;
   }
 
-  public void SelectEntry(ChatLog var1)
+  public void SelectEntry(ChatLog entry)
   {
-    this.SelectedIndex = this.MenuItems.indexOf(var1);
+    this.SelectedIndex = this.MenuItems.indexOf(entry);
   }
 
   public void SelectLast()
@@ -54,36 +54,36 @@ public sealed class MenuController
     this.MenuItems.addElement(new ChatLog(CString.gD[0], 1));
     this.MenuItems.addElement(new ChatLog(CString.gE[0], 3));
     this.MenuItems.addElement(new ChatLog(CString.gF[0], 4));
-    ChatLog var1 = this.FindEntry(CString.gE[0]);
-    var1.AddWrappedText("c8" + CString.gE[1]);
-    var1.AddWrappedText("c8" + CString.gE[2]);
-    var1.AddWrappedText("c8" + CString.gE[3]);
+    ChatLog entry = this.FindEntry(CString.gE[0]);
+    entry.AddWrappedText("c8" + CString.gE[1]);
+    entry.AddWrappedText("c8" + CString.gE[2]);
+    entry.AddWrappedText("c8" + CString.gE[3]);
     this.FindEntry(CString.gD[0]).AddWrappedText("c8" + CString.gD[1]);
     this.FindEntry(CString.gF[0]).AddWrappedText("c8" + CString.gF[1]);
     this.FindEntry(CString.gC[0]).AddWrappedText("c8" + CString.gC[1]);
   }
 
-  public ChatLog FindEntry(string var1)
+  public ChatLog FindEntry(string name)
   {
-    for (int var2 = 0; var2 < this.MenuItems.size(); var2++)
+    for (int i = 0; i < this.MenuItems.size(); i++)
     {
-      ChatLog var3;
-      if ((var3 = this.MenuItems.elementAt(var2)).Name.Equals(var1))
+      ChatLog entry;
+      if ((entry = this.MenuItems.elementAt(i)).Name.Equals(name))
       {
-        return var3;
+        return entry;
       }
     }
     return null;
   }
 
-  public void SetEntryValue(string var1, string var2, string var3)
+  public void SetEntryValue(string name, string sender, string text)
   {
-    ChatLog var4;
-    if ((var4 = this.FindEntry(var1)) == null)
+    ChatLog entry;
+    if ((entry = this.FindEntry(name)) == null)
     {
-      var4 = this.AddEntry(var1);
+      entry = this.AddEntry(name);
     }
-    var4.AddMessage(var2, var3);
+    entry.AddMessage(sender, text);
   }
 
   public ChatLog GetSelected()
@@ -91,34 +91,34 @@ public sealed class MenuController
     return this.MenuItems.elementAt(this.SelectedIndex);
   }
 
-  public ChatLog AddEntry(string var1)
+  public ChatLog AddEntry(string name)
   {
-	ChatLog var2 = new ChatLog(var1, 2);
+	ChatLog entry = new ChatLog(name, 2);
     if (!CCanvas.HasPointerEvents)
     {
-      var2.AddWrappedText("c2" + CString.gB);
+      entry.AddWrappedText("c2" + CString.gB);
     }
-    this.MenuItems.addElement(var2);
-    return var2;
+    this.MenuItems.addElement(entry);
+    return entry;
   }
 
-  public void AddLabel(string var1)
+  public void AddLabel(string label)
   {
-    for (int var2 = 0; var2 < this.Labels.size(); var2++)
+    for (int i = 0; i < this.Labels.size(); i++)
     {
-      if (this.Labels.elementAt(var2).Equals(var1))
+      if (this.Labels.elementAt(i).Equals(label))
       {
         return;
       }
     }
-    this.Labels.addElement(var1);
+    this.Labels.addElement(label);
   }
 
-  public bool HasLabel(string var1)
+  public bool HasLabel(string label)
   {
-    for (int var2 = 0; var2 < this.Labels.size(); var2++)
+    for (int i = 0; i < this.Labels.size(); i++)
     {
-      if (this.Labels.elementAt(var2).Equals(var1))
+      if (this.Labels.elementAt(i).Equals(label))
       {
         return true;
       }
@@ -126,13 +126,13 @@ public sealed class MenuController
     return false;
   }
 
-  public void RemoveLabel(string var1)
+  public void RemoveLabel(string label)
   {
-    for (int var2 = 0; var2 < this.Labels.size(); var2++)
+    for (int i = 0; i < this.Labels.size(); i++)
     {
-      if (this.Labels.elementAt(var2).Equals(var1))
+      if (this.Labels.elementAt(i).Equals(label))
       {
-        this.Labels.removeElementAt(var2);
+        this.Labels.removeElementAt(i);
         return;
       }
     }

@@ -20,22 +20,22 @@ public sealed class TextDialog : Dialog
     CCanvas.ActiveDialog = this;
   }
 
-  public void SetContent(string var1, Command var2, Command var3, Command var4)
+  public void SetContent(string text, Command left, Command center, Command right)
   {
-    this.lines = mFont.Tahoma8BBold.WrapToArray(var1, CCanvas.ScreenWidth - ((this.margin << 1) + 40));
-    this.LeftCommand = var2;
-    this.CenterCommand = var3;
-    this.RightCommand = var4;
-    if (var3 != null)
+    this.lines = mFont.Tahoma8BBold.WrapToArray(text, CCanvas.ScreenWidth - ((this.margin << 1) + 40));
+    this.LeftCommand = left;
+    this.CenterCommand = center;
+    this.RightCommand = right;
+    if (center != null)
     {
       this.CenterCommand.X = CCanvas.ScreenWidth / 2 - 35;
       this.CenterCommand.Y = CCanvas.ScreenHeight - 26;
-      if (var2 != null)
+      if (left != null)
       {
         this.LeftCommand.X = CCanvas.ScreenWidth / 2 - 115;
         this.LeftCommand.Y = CCanvas.ScreenHeight - 26;
       }
-      if (var4 != null)
+      if (right != null)
       {
         this.RightCommand.X = CCanvas.ScreenWidth / 2 + 45;
         this.RightCommand.Y = CCanvas.ScreenHeight - 26;
@@ -43,12 +43,12 @@ public sealed class TextDialog : Dialog
     }
     else
     {
-      if (var2 != null)
+      if (left != null)
       {
         this.LeftCommand.X = CCanvas.ScreenWidth / 2 - 80;
         this.LeftCommand.Y = CCanvas.ScreenHeight - 26;
       }
-      if (var4 != null)
+      if (right != null)
       {
         this.RightCommand.X = CCanvas.ScreenWidth / 2 + 10;
         this.RightCommand.Y = CCanvas.ScreenHeight - 26;
@@ -62,24 +62,24 @@ public sealed class TextDialog : Dialog
     }
   }
 
-  public override void Paint(mGraphics var1)
+  public override void Paint(mGraphics g)
   {
-    int var2 = CCanvas.ScreenHeight - this.height - 38;
-    Auth.UiPainter.DrawFrame(this.margin, var2, CCanvas.ScreenWidth - (this.margin << 1), this.height, var1);
-    var2 += (this.height - this.lines.Length * mFont.Tahoma8BBold.Height) / 2 - 2;
+    int y = CCanvas.ScreenHeight - this.height - 38;
+    Auth.UiPainter.DrawFrame(this.margin, y, CCanvas.ScreenWidth - (this.margin << 1), this.height, g);
+    y += (this.height - this.lines.Length * mFont.Tahoma8BBold.Height) / 2 - 2;
     if (this.ShowLoadingIcon)
     {
-      var2 += 8;
-      CCanvas.DrawLoadingIcon(CCanvas.HalfWidth, var2 - 12, var1, false);
+      y += 8;
+      CCanvas.DrawLoadingIcon(CCanvas.HalfWidth, y - 12, g, false);
     }
-    int var3 = 0;
-    while (var3 < this.lines.Length)
+    int i = 0;
+    while (i < this.lines.Length)
     {
-      mFont.Tahoma8BBold.drawString(var1, this.lines[var3], CCanvas.HalfWidth, var2, 2);
-      var3++;
-      var2 += mFont.Tahoma8BBold.Height;
+      mFont.Tahoma8BBold.drawString(g, this.lines[i], CCanvas.HalfWidth, y, 2);
+      i++;
+      y += mFont.Tahoma8BBold.Height;
     }
-    base.Paint(var1);
+    base.Paint(g);
   }
 
   public override void Update()

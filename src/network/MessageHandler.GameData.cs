@@ -170,7 +170,7 @@ namespace network
             Library.Rms.saveRMS("nj_skill", Library.NinjaUtil.ReadStreamPayload(dis));
 
             // The main-quest tables (GameScr.GetNextStepCodeSafe / GetNextStepCode): per quest s,
-            // per step, the NPC (bn3) and the map (bo) to go to. They share the outer length, and
+            // per step, the NPC (bn3) and the map (QuestStepMaps) to go to. They share the outer length, and
             // each inner pair is read interleaved, one byte to each per step.
             screen.GameScr.QuestStepMaps = new sbyte[(screen.GameScr.bn3 = new sbyte[dis.readByte()][]).Length][];
             for (int i = 0; i < screen.GameScr.bn3.Length; i++)

@@ -40,7 +40,7 @@ namespace screen
 			return ChatScreen.instance != null ? ChatScreen.instance : (ChatScreen.instance = new ChatScreen());
 		}
 
-		public void StartInput(int keyCode, Auth.IAccountClient callback, string title)
+		public void StartInput(int keyCode, Auth.IChatListener callback, string title)
 		{
 			this.BackCommand.Caption = CString.D;
 			this.Title = title;
@@ -92,7 +92,7 @@ namespace screen
 					if ((num = (DateTime.Now.Ticks - 621355968000000000L) / 10000L) - this.lastSendTime >= 1000L)
 					{
 						this.lastSendTime = num;
-						this.Callback.Login(this.ChatField.Text, this.Title);
+						this.Callback.SendChat(this.ChatField.Text, this.Title);
 						this.ChatField.Text = "";
 						this.BackCommand.Caption = CString.D;
 						return;
@@ -101,7 +101,7 @@ namespace screen
 				break;
 
 			case 8001:
-				// The overlay closes, and Logout is called, only once clear leaves the field
+				// The overlay closes, and CancelChat is called, only once clear leaves the field
 				// empty. Otherwise Back just edits the text.
 				this.ChatField.clear();
 				if (this.ChatField.Text.Equals(""))
@@ -109,7 +109,7 @@ namespace screen
 					this.IsOpen = false;
 					if (this.Callback != null)
 					{
-						this.Callback.Logout();
+						this.Callback.CancelChat();
 					}
 					return;
 				}
@@ -123,7 +123,7 @@ namespace screen
 		private static ChatScreen instance;
 		public TField ChatField;
 		public bool IsOpen;
-		internal Auth.IAccountClient Callback;
+		internal Auth.IChatListener Callback;
 		private long lastSendTime;
 		public Command SendCommand;
 		public Command BackCommand;

@@ -11,10 +11,10 @@ using Char = player.Char;
 
 namespace screen;
 
-public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+public sealed partial class GameScr : CScreen, IActionListener, IChatListener
 {
     /// <summary>
-    /// Handles keys and touch for the tabbed panel. cG is the focus depth: 0 is the tab header and
+    /// Handles keys and touch for the tabbed panel. FocusDepth: 0 is the tab header and
     /// higher values are inside the tab. Keys 2 and 8 move up and down, 4 and 6 move left and
     /// right.
     /// </summary>
@@ -203,7 +203,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                         }
                         else if (Game3.CCanvas.keyHold[2])
                         {
-                            // Up from the first grid row hands focus back to the tab header (cG 0)
+                            // Up from the first grid row hands focus back to the tab header (FocusDepth 0)
                             // instead of wrapping.
                             if (select >= 0 && select < Columns)
                             {
@@ -224,7 +224,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                     break;
                 }
 
-                // Tab 0 with cG other than 1 falls through to the default row handling.
+                // Tab 0 with FocusDepth other than 1 falls through to the default row handling.
                 case 0 when FocusDepth is 1:
                 {
                     if (Game3.CCanvas.keyHold[8])
@@ -336,7 +336,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                     {
                         // The back and forward arrows are 60x40 boxes at ButtonBaseX - 90 and
                         // ButtonBaseX + 20. A tap elsewhere in the strip still resets ShowItemInfo and the
-                        // scrollers and sets cG to 1 without changing tab.
+                        // scrollers and sets FocusDepth to 1 without changing tab.
                         if (Game3.CCanvas.IsPointerInRectStrict(ButtonBaseX - 90,PopupY + 5,60,40))
                         {
                             select = 0;
@@ -547,7 +547,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                 left = new Command(CString.gn[2], 14004);
             }
 
-            // A center command appears only when giaToc is set. With cG 1 it is action 140101,
+            // A center command appears only when giaToc is set. With FocusDepth 1 it is action 140101,
             // otherwise 14010.
             if (!Char.myChar().giaToc.Equals(""))
             {
@@ -584,7 +584,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                             left = new Command(CString.gn[4], 14005);
                         }
 
-                        // There is no command on this character's own entry. While cM is set it
+                        // There is no command on this character's own entry. While ShowOnlineOnly is set it
                         // appears only on pages other than 0.
                         if (!friend.Text.Equals(Char.myChar().name) && (!ShowOnlineOnly || PageIndex is not 0))
                         {
@@ -908,7 +908,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
     /// <summary>
     /// Touch is blocked without pointer events. It is also blocked while waiting on the network,
     /// while chat or a dialog is open, or while any panel is active. On high resolution it is
-    /// blocked when ci is the center command.
+    /// blocked when ReviveCommand is the center command.
     /// </summary>
     private bool IsInteractionBlocked() => !Game3.CCanvas.HasPointerEvents || Char.isLoadingMap || IsAwaitingReply || IsNetworkBusy
                          || ChatScreen.GetInstance().IsOpen
@@ -918,7 +918,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                                                             || HasActivePanel()));
 
     /// <summary>
-    /// The same flags as HasBlockingOverlay without ShowItemInfo and aQ.
+    /// The same flags as HasBlockingOverlay without ShowItemInfo and IsCharPanelOpen.
     /// </summary>
     public static bool HasBlockingDialog() => IsNetworkBusy || cW_Renamed_Field || IsFetchingFirst || cX_Renamed_Field || HasSkillData || cY_Renamed_Field || cZ_Renamed_Field || da_Renamed_Field || db_Renamed_Field || dc_Renamed_Field || dd_Renamed_Field || de_Renamed_Field
                                || df_Renamed_Field || dg_Renamed_Field || HasPetData || HasMountData || HasTitleData || HasFashionData || HasEffectData || HasQuestData || HasEventData || HasRecipeData || HasFoodData
@@ -931,7 +931,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
                                 IsAlertOpen || HasBoxData || IsCommandOpen || IsTradeWindowOpen;
 
     /// <summary>
-    /// aQ locks only tabs 1 to 4. IsStepActive locks every tab but 2.
+    /// IsCharPanelOpen locks only tabs 1 to 4. IsStepActive locks every tab but 2.
     /// </summary>
     private static bool IsMenuLocked() => IsTransitioning || (IsCharPanelOpen && TabIndex is > 0 and < 5) || IsNetworkBusy || IsAwaitingReply ||
                                 (IsStepActive && TabIndex is 0 or 1 or 3 or 4) || HasTarget || IsPartyListOpen || IsNearbyListOpen || IsFriendListOpen || IsDuelListOpen || IsEnemyListOpen

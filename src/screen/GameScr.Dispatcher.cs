@@ -10,7 +10,7 @@ using network;
 using screen;
 using Char = player.Char;
 namespace screen {
-	public sealed partial class GameScr:CScreen, IActionListener, IAccountClient {
+	public sealed partial class GameScr:CScreen, IActionListener, IChatListener {
 		/// <summary>
 		/// Runs the action of a command built without a listener (Command.Perform). Each id calls
 		/// the helper that carries it out; ids the screen does not know do nothing.

@@ -8,7 +8,7 @@ using Library;
 using Maps;
 
 namespace screen {
-    public sealed partial class GameScr : CScreen, IActionListener, IAccountClient {
+    public sealed partial class GameScr : CScreen, IActionListener, IChatListener {
         /// <summary>
         /// Moves the selected bag item into the refine area. Equipment with lvRequire &gt;= 10 and
         /// info.id &lt; 10 becomes UpgradeItem. Items with info.id 26 or 28 go to UpgradeMaterials.

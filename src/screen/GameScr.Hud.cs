@@ -9,7 +9,7 @@ using Char = player.Char;
 
 namespace screen
 {
-    public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+    public sealed partial class GameScr : CScreen, IActionListener, IChatListener
     {
         /// <summary>
         /// Draws the option panel only while IsNetworkBusy is set. It has 22 checkbox rows, 30 px
@@ -353,7 +353,7 @@ namespace screen
                         mFont.Tahoma7White.drawString(g, Convert.ToString(nTTV), CCanvas.ScreenWidth - 13 - (slot * 13 << 1), y + 15, 2, mFont.Tahoma7Grey);
                         slot++;
                     }
-                    // remaining is reused here for the bF/bG countdown, which is drawn only while
+                    // remaining is reused here for the TimeLeftSeconds/TimeLeftStart countdown, which is drawn only while
                     // it is above zero.
                     remaining = TimeLeftSeconds - (now - TimeLeftStart);
                     if (Char.myChar().statusEffects.size() > 0)

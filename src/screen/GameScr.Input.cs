@@ -2,7 +2,7 @@ namespace screen
 {
 	using System;
 
-	public sealed partial class GameScr : CScreen, model.IActionListener, Auth.IAccountClient
+	public sealed partial class GameScr : CScreen, model.IActionListener, Auth.IChatListener
 	{
 		public override void input()
 		{
@@ -594,7 +594,7 @@ namespace screen
 					}
 				}
 				// Only one list panel is driven per frame. IsFetchingSecond is handled first, then
-				// cR, cS, aO, cU, HasTarget, cT and IsTransitioning, in that order. When the cR
+				// IsPartyListOpen, IsNearbyListOpen, IsFriendListOpen, IsEnemyListOpen, HasTarget, IsDuelListOpen and IsTransitioning, in that order. When the IsPartyListOpen
 				// list is empty, navigation and key clearing are skipped.
 				if (IsTransitioning || IsPartyListOpen || IsNearbyListOpen || IsFriendListOpen || IsEnemyListOpen || HasTarget || IsDuelListOpen || IsFetchingSecond)
 				{
@@ -625,7 +625,7 @@ namespace screen
 						if (IsPartyListOpen)
 						{
 							// The bag, nearby-player, character and entry lists stop at their
-							// ends. The aO and cU lists (length cH_Renamed_Field) wrap around.
+							// ends. The IsFriendListOpen and IsEnemyListOpen lists (length cH_Renamed_Field) wrap around.
 							if (Game3.CCanvas.keyHold[8])
 							{
 								if (++CursorRow >= BagItems.size())

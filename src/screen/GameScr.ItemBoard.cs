@@ -6,7 +6,7 @@ using Auth;
 
 namespace screen
 {
-	public sealed partial class GameScr : CScreen, model.IActionListener, Auth.IAccountClient
+	public sealed partial class GameScr : CScreen, model.IActionListener, Auth.IChatListener
     {
 		private void PaintItemBoard(mGraphics g)
         {
@@ -673,7 +673,7 @@ namespace screen
             }
             int j;
             // Scans the thresholds from the top down for the highest j whose value the sum
-            // exceeds; j ends at -1 when the sum exceeds none. For example, with aW =
+            // exceeds; j ends at -1 when the sum exceeds none. For example, with StoneValues =
             // {0,10,20,40}: a sum of 25 gives j = 2, a sum of 0 gives j = -1, and a sum of 50
             // gives j = 3.
             for (j = screen.GameScr.StoneValues.Length - 1; j >= 0; j--)
@@ -684,7 +684,7 @@ namespace screen
                 }
             }
             // Clamps j to Length - 2 so that j + 1 never passes the last threshold index. A sum of
-            // 50 in the example above therefore prices at ba[3], the same as a sum of 25.
+            // 50 in the example above therefore prices at StoneCombineCosts[3], the same as a sum of 25.
             if (j >= screen.GameScr.StoneValues.Length - 1)
             {
                 j = screen.GameScr.StoneValues.Length - 2;
@@ -897,7 +897,7 @@ namespace screen
             bool flag = false;
             bool flag2 = false;
             int num2 = 0;
-            // Only one of q, r and s picks the price and requirement tables for aH's level. If
+            // Only one of q, r and s picks the price and requirement tables for UpgradeItem's level. If
             // none holds, flag stays false and num2 stays 0, so the request goes straight to
             // sending.
             if (screen.GameScr.UpgradeItem.IsArmorSlot())

@@ -15,7 +15,7 @@ using Char = player.Char;
 
 namespace screen
 {
-    public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+    public sealed partial class GameScr : CScreen, IActionListener, IChatListener
     {
         public static int ScreenWidth;
         public static int ScreenHeight;

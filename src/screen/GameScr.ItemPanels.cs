@@ -4,7 +4,7 @@ namespace screen
     using Auth;
     using System;
 
-    public sealed partial class GameScr : CScreen, IAccountClient, model.IActionListener
+    public sealed partial class GameScr : CScreen, IChatListener, model.IActionListener
     {
         private void DrawSkillDetail(Library.mGraphics g)
         {
@@ -719,15 +719,15 @@ namespace screen
                         {
                             anyFlagged = true;
                         }
-                        // Each item adds the aW entry at its info.index; the same array holds the
+                        // Each item adds the StoneValues entry at its info.index; the same array holds the
                         // tier thresholds used below.
                         total += StoneValues[CombineItems[i].info.index];
                         count++;
                     }
                     if (total > 0)
                     {
-                        // Walks down from the top tier while total is at most aW[tier]. It stops
-                        // at the highest tier whose threshold total exceeds, or at -1. If aW were
+                        // Walks down from the top tier while total is at most StoneValues[tier]. It stops
+                        // at the highest tier whose threshold total exceeds, or at -1. If StoneValues were
                         // {10, 40, 100} and total were 50, tier would end at 1.
                         tier = StoneValues.Length - 1;
                         while ((tier >= 0) && (total <= StoneValues[tier]))
@@ -735,7 +735,7 @@ namespace screen
                             tier--;
                         }
                     }
-                    // Clamped to Length - 2 so tier + 1 stays a valid index into aW and ba. When
+                    // Clamped to Length - 2 so tier + 1 stays a valid index into StoneValues and StoneCombineCosts. When
                     // total is 0, tier stays 0.
                     if (tier >= (StoneValues.Length - 1))
                     {
@@ -757,7 +757,7 @@ namespace screen
                                 mFont.Tahoma7Yellow.drawString(g, model.CString.getString(model.CString.cS, NinjaUtil.FormatThousands(Convert.ToString(StoneCombineCosts[tier + 1]))), ContentX + 3, (ContentY + (Rows * CellSize)) + 0x15, 0);
                             }
                             // Progress toward the next threshold. In the example above this is 50
-                            // * 100 / aW[2] = 50%. A total above the top threshold yields more
+                            // * 100 / StoneValues[2] = 50%. A total above the top threshold yields more
                             // than 100%.
                             mFont.Tahoma7Yellow.drawString(g, model.CString.cT + ": " + ((total * 100) / StoneValues[tier + 1]) + "%", ContentX + 3, (ContentY + (Rows * CellSize)) + 0x21, 0);
                         }

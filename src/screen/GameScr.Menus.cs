@@ -8,7 +8,7 @@ using Auth;
 using Char = player.Char;
 namespace screen
 {
-	public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+	public sealed partial class GameScr : CScreen, IActionListener, IChatListener
 	{
 		private void TryStoreBagItem()
 		{

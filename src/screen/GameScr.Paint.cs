@@ -16,7 +16,7 @@ using Char = player.Char;
 #endregion
 
 namespace screen {
-    public sealed partial class GameScr : CScreen , model.IActionListener , Auth.IAccountClient {
+    public sealed partial class GameScr : CScreen , model.IActionListener , Auth.IChatListener {
         public override void paint(mGraphics g) {
         // In this state only the black screen, the text and CCanvas.a are drawn, and the rest of
         // the frame is skipped.

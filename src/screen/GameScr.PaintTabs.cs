@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace screen
 {
-	public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+	public sealed partial class GameScr : CScreen, IActionListener, IChatListener
 	{
 		/// <summary>
 		/// Draws the nine-slot draw board. It draws nothing until IsFetchingFirst is true, and it
@@ -90,13 +90,13 @@ namespace screen
 					{
 						BigImage.Draw(g, ItemManager.GetBigImageId(242), GameScr.ContentX + col * 40 + 17 - 3, GameScr.ContentY + 7 + row * 40 + 17, 0, 3);
 					}
-					// Painting also writes state. Whenever bK is positive, the bM entry for slot W
-					// is replaced by bK's text on every frame.
+					// Painting also writes state. Whenever LastYenGain is positive, the CardAmounts entry for slot W
+					// is replaced by LastYenGain's text on every frame.
 					if (GameScr.W_Renamed_Field == i && this.LastYenGain > 0)
 					{
 						this.CardAmounts[i] = System.Convert.ToString(this.LastYenGain);
 					}
-					// Cell borders are drawn only when cG is 1; otherwise continue skips the
+					// Cell borders are drawn only when FocusDepth is 1; otherwise continue skips the
 					// drawRect at the end of the loop.
 					if (GameScr.FocusDepth != 1)
 					{
@@ -253,7 +253,7 @@ namespace screen
 						mGraphics.setColor(12281361);
 						mGraphics.drawRect(rightX, slotY, GameScr.CellSize, GameScr.CellSize);
 					}
-					// cG of 1 highlights one of the two top slots. cG of 2 highlights a grid cell
+					// FocusDepth of 1 highlights one of the two top slots. FocusDepth of 2 highlights a grid cell
 					// further down.
 					if (GameScr.FocusDepth == 1)
 					{
@@ -283,7 +283,7 @@ namespace screen
 						}
 						else
 						{
-							// Only items whose info.id is 26 count. Each adds aW indexed by its
+							// Only items whose info.id is 26 count. Each adds StoneValues indexed by its
 							// info.index; an empty grid gives 0 and therefore 0%.
 							int stoneTotal = 0;
 							for (int j = 0; j < GameScr.UpgradeMaterials.Length; j++)
@@ -294,8 +294,8 @@ namespace screen
 								}
 							}
 							int extraCost = 0;
-							// q(), r() and s() choose the divisor table (aX, aY, aZ) and the coin
-							// table (bb, bc, bd). If none of them is true, no cost or chance lines
+							// q(), r() and s() choose the divisor table (ArmorUpgradePoints, AccessoryUpgradePoints, HelmetUpgradePoints) and the coin
+							// table (ArmorUpgradeCosts, AccessoryUpgradeCosts, HelmetUpgradeCosts). If none of them is true, no cost or chance lines
 							// are drawn.
 							if (GameScr.UpgradeItem.IsArmorSlot())
 							{

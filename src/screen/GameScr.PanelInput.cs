@@ -8,7 +8,7 @@ using System;
 using System.Runtime.CompilerServices;
 namespace screen
 {
-	public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+	public sealed partial class GameScr : CScreen, IActionListener, IChatListener
 	{
 		/// <summary>
 		/// This runs once per frame. Keypad input comes first: soft keys and tab switching at

@@ -10,7 +10,7 @@ using network;
 using screen;
 using Char = player.Char;
 namespace screen {
-	public sealed partial class GameScr:CScreen, IActionListener, IAccountClient {
+	public sealed partial class GameScr:CScreen, IActionListener, IChatListener {
 		/// <summary>
 		/// Every action routed here returns to character selection, whatever idAction and p are.
 		/// </summary>

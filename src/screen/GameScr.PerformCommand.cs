@@ -5,17 +5,17 @@ using screen;
 
 namespace screen
 {
-	public sealed partial class GameScr : CScreen, model.IActionListener, Auth.IAccountClient
+	public sealed partial class GameScr : CScreen, model.IActionListener, Auth.IChatListener
 	{
 		/// <summary>
-		/// Resets cG and the right soft key before the switch, so every command starts from the
+		/// Resets FocusDepth and the right soft key before the switch, so every command starts from the
 		/// same state. An unknown id only gets these resets and the popup bounds at the end.
 		/// </summary>
-		public void PerformCommand(int var1)
+		public void PerformCommand(int commandId)
 		{
 			GameScr.FocusDepth = 0;
 			this.right = this.ReturnCommand;
-			switch (var1)
+			switch (commandId)
 			{
 			// Each list case sets its flag, then asks the server only when its cached list is
 			// still null. Once a reply fills the list, reopening the panel sends nothing.
@@ -308,55 +308,55 @@ namespace screen
 		/// <summary>
 		/// Scans in order and returns the first char whose playerId matches, or null if none does.
 		/// </summary>
-		public static player.Char GetCharById(int var0)
+		public static player.Char GetCharById(int id)
 		{
-			for (int ab = 0; ab < GameScr.charVector.size(); ab++)
+			for (int i = 0; i < GameScr.charVector.size(); i++)
 			{
-				player.Char ac;
-				if ((ac = GameScr.charVector.elementAt(ab)).playerId == var0)
+				player.Char character;
+				if ((character = GameScr.charVector.elementAt(i)).playerId == id)
 				{
-					return ac;
+					return character;
 				}
 			}
 			return null;
 		}
 
 		/// <summary>
-		/// var0 is used as a position in Parties, not matched against an id. Null is returned only
+		/// index is used as a position in Parties, not matched against an id. Null is returned only
 		/// when the list is empty.
 		/// </summary>
-		public static player.NamedRange GetPartyById(int var0)
+		public static player.NamedRange GetPartyById(int index)
 		{
 			if (GameScr.Parties.size() <= 0)
 			{
 				return null;
 			}
-			return GameScr.Parties.elementAt(var0);
+			return GameScr.Parties.elementAt(index);
 		}
 
 		/// <summary>
-		/// var1 is the typed text and var2 the chosen channel. Empty text sends nothing.
+		/// text is the typed text and channel the chosen channel. Empty text sends nothing.
 		/// </summary>
-		public void Login(string var1, string var2)
+		public void SendChat(string text, string channel)
 		{
 			if (!GameScr.IsDialogOpen || Game3.CCanvas.HasPointerEvents)
 			{
 				ChatScreen.GetInstance().IsOpen = false;
 			}
-			if (!var1.Equals(""))
+			if (!text.Equals(""))
 			{
-				if (var2.Equals(model.CString.gC[0]))
+				if (channel.Equals(model.CString.gC[0]))
 				{
 					// When parseLChat accepts the text, it is handled locally and not sent.
-					if (!player.AutoMNG.Instance.parseLChat(var1))
+					if (!player.AutoMNG.Instance.parseLChat(text))
 					{
-						network.GameService.GetInstance().SendStringOpMinus23(var1);
+						network.GameService.GetInstance().SendStringOpMinus23(text);
 						return;
 					}
 				}
 				else
 				{
-					if (var2.Equals(model.CString.gD[0]))
+					if (channel.Equals(model.CString.gD[0]))
 					{
 						// This channel needs at least one entry in BagItems. Otherwise fA is shown
 						// instead.
@@ -365,15 +365,15 @@ namespace screen
 							model.MenuController.GetInstance().GetSelected().AddWrappedText(model.CString.fA);
 							return;
 						}
-						network.GameService.GetInstance().SendStringOpMinus20(var1);
+						network.GameService.GetInstance().SendStringOpMinus20(text);
 						return;
 					}
-					else if (var2.Equals(model.CString.gE[0]))
+					else if (channel.Equals(model.CString.gE[0]))
 					{
-						network.GameService.GetInstance().SendStringOpMinus21(var1);
+						network.GameService.GetInstance().SendStringOpMinus21(text);
 						return;
 					}
-					else if (var2.Equals(model.CString.gF[0]))
+					else if (channel.Equals(model.CString.gF[0]))
 					{
 						// An empty giaToc blocks this channel and shows fF instead.
 						if (player.Char.myChar().giaToc.Equals(""))
@@ -381,15 +381,15 @@ namespace screen
 							model.MenuController.GetInstance().GetSelected().AddWrappedText(model.CString.fF);
 							return;
 						}
-						network.GameService.GetInstance().SendStringOpMinus19(var1);
+						network.GameService.GetInstance().SendStringOpMinus19(text);
 						return;
 					}
 					else
 					{
-						// Any other var2 is passed as its own string with the text. The own name
-						// and text are recorded against var2 before sending.
-						model.MenuController.GetInstance().SetEntryValue(var2, player.Char.myChar().name, var1);
-						network.GameService.GetInstance().SendTwoStringsOpMinus22(var2, var1);
+						// Any other channel is passed as its own string with the text. The own name
+						// and text are recorded against that channel before sending.
+						model.MenuController.GetInstance().SetEntryValue(channel, player.Char.myChar().name, text);
+						network.GameService.GetInstance().SendTwoStringsOpMinus22(channel, text);
 					}
 				}
 			}
@@ -398,7 +398,7 @@ namespace screen
 		/// <summary>
 		/// Only acts while IsDialogOpen is set and clears it, so repeated calls do nothing.
 		/// </summary>
-		public void Logout()
+		public void CancelChat()
 		{
 			if (GameScr.IsDialogOpen)
 			{
@@ -409,34 +409,34 @@ namespace screen
 		}
 
 		/// <summary>
-		/// var3 and var4 are the grid size in cells, and var5 is stored in cG while the pointer is
+		/// columns and rows are the grid size in cells, and focusDepth is stored in FocusDepth while the pointer is
 		/// inside.
 		/// </summary>
-		private void HandlePointerSelect(int var1, int var2, int var3, int var4, int var5)
+		private void HandlePointerSelect(int x, int y, int columns, int rows, int focusDepth)
 		{
 			if (GameScr.IsListOpen || GameScr.IsAlertOpen || GameScr.IsMenuOpen || GameScr.IsPanelOpen || GameScr.IsBagOpen || GameScr.IsTradeWindowOpen || GameScr.IsAddingItems || GameScr.IsFilterOpen || GameScr.IsStallFormOpen)
 			{
-				int ab = var3 * GameScr.CellSize;
-				var4 *= GameScr.CellSize;
+				int width = columns * GameScr.CellSize;
+				rows *= GameScr.CellSize;
 				GameScr.Scroller.a();
-				if (Game3.CCanvas.IsPointerInRectStrict(var1, var2, ab, var4))
+				if (Game3.CCanvas.IsPointerInRectStrict(x, y, width, rows))
 				{
-					GameScr.FocusDepth = var5;
+					GameScr.FocusDepth = focusDepth;
 					if (Game3.CCanvas.IsPointerClick)
 					{
-						// The cell index is column + row × var3. Example: with CellSize 20, var3 6
+						// The cell index is column + row × columns. Example: with CellSize 20, columns 6
 						// and the press 45,70 past the origin, 2 + 3×6 = 20. An index whose row
-						// reaches Rows leaves select unchanged. var1 holds the index from here on.
-						if ((var1 = (Game3.CCanvas.PressX - var1) / GameScr.CellSize + (Game3.CCanvas.PressY - var2) / GameScr.CellSize * var3) / GameScr.Columns < GameScr.Rows)
+						// reaches Rows leaves select unchanged. x holds the index from here on.
+						if ((x = (Game3.CCanvas.PressX - x) / GameScr.CellSize + (Game3.CCanvas.PressY - y) / GameScr.CellSize * columns) / GameScr.Columns < GameScr.Rows)
 						{
-							GameScr.select = var1;
+							GameScr.select = x;
 						}
 						// Left and center are cleared so BuildSoftKeys rebuilds them for the new
 						// selection.
 						this.left = (this.center = null);
 						if (GameScr.IsTradeWindowOpen)
 						{
-							// With aR set, select is kept at or below 11, and a negative value
+							// With IsTradeWindowOpen set, select is kept at or below 11, and a negative value
 							// also becomes 11.
 							if (GameScr.select < 0)
 							{

@@ -9,7 +9,7 @@ using player;
 
 namespace screen
 {
-	public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+	public sealed partial class GameScr : CScreen, IActionListener, IChatListener
 	{
 		private void PaintScreen(mGraphics g)
 		{

@@ -9,7 +9,7 @@ namespace screen
     using player;
     using javax.microedition.lcdui;
 
-    public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+    public sealed partial class GameScr : CScreen, IActionListener, IChatListener
     {
         private void PaintSkillBar(mGraphics g)
         {

@@ -9,7 +9,7 @@ using Library;
 using Auth;
 namespace screen
 {
-    public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+    public sealed partial class GameScr : CScreen, IActionListener, IChatListener
     {
         private void ResetTarget()
         {
@@ -636,7 +636,7 @@ namespace screen
                 for (int j = i + 1; j < GameScr.FriendList.size(); j++)
                 {
                     model.FriendEntry other = (model.FriendEntry)GameScr.FriendList.elementAt(j);
-                    // With cM set and cN clear, entries with e come first. Among them the order is
+                    // With ShowOnlineOnly set and cN clear, entries with e come first. Among them the order is
                     // c, f, g, b, then d. Two entries without e are never swapped with each other.
                     if (GameScr.ShowOnlineOnly && !GameScr.cN_Renamed_Field)
                     {
@@ -789,7 +789,7 @@ namespace screen
                             }
                             else
                             {
-                                // With cN set and cM clear, there is no e grouping: g, f, c, then
+                                // With cN set and ShowOnlineOnly clear, there is no e grouping: g, f, c, then
                                 // d when b is equal.
                                 if (other.Extra > current.Extra)
                                 {

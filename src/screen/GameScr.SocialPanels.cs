@@ -10,7 +10,7 @@ using Maps;
 
 namespace screen
 {
-	public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+	public sealed partial class GameScr : CScreen, IActionListener, IChatListener
 	{
 		public void ScrollChatToBottom()
 		{

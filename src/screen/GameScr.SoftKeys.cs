@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace screen
 {
-    public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+    public sealed partial class GameScr : CScreen, IActionListener, IChatListener
     {
         /// <summary>
         /// Builds the left and center soft keys for the selected entry. The first matching state

@@ -6,7 +6,7 @@ using player;
 
 namespace screen
 {
-	public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+	public sealed partial class GameScr : CScreen, IActionListener, IChatListener
 	{
 		private static int GetItemSlotCount()
 		{

@@ -8,7 +8,7 @@ using Auth;
 
 namespace screen
 {
-    public sealed partial class GameScr : CScreen, model.IActionListener, IAccountClient
+    public sealed partial class GameScr : CScreen, model.IActionListener, IChatListener
     {
         public override void update()
         {
@@ -114,7 +114,7 @@ namespace screen
                 if (gi.ChatField.j)
                 {
                     gi.ChatField.j = false;
-                    gi.Callback.Login(gi.ChatField.Text, gi.Title);
+                    gi.Callback.SendChat(gi.ChatField.Text, gi.Title);
                     gi.ChatField.Text = "";
                     gi.BackCommand.Caption = CString.D;
                 }

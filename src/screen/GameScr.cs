@@ -15,7 +15,7 @@ using Math = System.Math;
 
 namespace screen
 {
-    public sealed partial class GameScr : CScreen, IActionListener, IAccountClient
+    public sealed partial class GameScr : CScreen, IActionListener, IChatListener
     {
         public string[] XuAmounts = new[]
                                         {
@@ -436,7 +436,7 @@ namespace screen
 
         public GameScr()
         {
-            // ci is the center key shown after a reset while the player is dead or in state 14 or
+            // ReviveCommand is the center key shown after a reset while the player is dead or in state 14 or
             // 5, as set in ClearState.
             ReviveCommand = new Command(CString.fY[0], 11038);
             AreaHeight = 30;
@@ -508,7 +508,7 @@ namespace screen
             new Command("360", 1103911);
             new Command("Toàn Map", 110401);
             // On touch layouts with h set, the left key becomes an icon near the top-right corner,
-            // or bottom-centre when i is set, and cB is placed at the screen's far corner.
+            // or bottom-centre when i is set, and FocusCommand is placed at the screen's far corner.
             if (CCanvas.HasPointerEvents && CCanvas.IsLargeScreen)
             {
                 LeftCommand.X = ScreenWidth - 135;
@@ -554,7 +554,7 @@ namespace screen
 
         private void ShowAttackCommand()
         {
-            // The attack prompt appears for cG values 1 to 4, or always on touch screens. The
+            // The attack prompt appears for FocusDepth values 1 to 4, or always on touch screens. The
             // defend prompt below needs 1 to 4 on every device.
             if ((FocusDepth > 0 && FocusDepth <= 4) || CCanvas.HasPointerEvents)
             {
@@ -770,7 +770,7 @@ namespace screen
         }
 
         /// <summary>
-        /// This runs only while the screen opened by ShowTradeScreen (cS) is up. The center key is
+        /// This runs only while the screen opened by ShowTradeScreen (IsNearbyListOpen) is up. The center key is
         /// offered only when the cursor is on a valid row whose member name differs from the local
         /// player's.
         /// </summary>
@@ -796,7 +796,7 @@ namespace screen
         }
 
         /// <summary>
-        /// This runs only under cR. It always resets the cursor to row 0. An empty list gets
+        /// This runs only under IsPartyListOpen. It always resets the cursor to row 0. An empty list gets
         /// command 11047, and otherwise the first entry's a2, compared against the local playerId, picks
         /// between the two left commands.
         /// </summary>
@@ -870,7 +870,7 @@ namespace screen
         {
             try
             {
-                // ClearState must run before aR is set. This way the old session's items are
+                // ClearState must run before IsTradeWindowOpen is set. This way the old session's items are
                 // returned first, and the next ClearState returns this session's twelve-slot
                 // offers and sends op57.
                 ClearState();
@@ -1275,8 +1275,8 @@ namespace screen
                     }
                 }
 
-                // Only a positive bi amount is credited back to xu. aB items return to their
-                // slots, while aC entries are only cleared and never written into the bag.
+                // Only a positive OwnTradeXu amount is credited back to xu. OwnTradeItems items return to their
+                // slots, while PartnerTradeItems entries are only cleared and never written into the bag.
                 if (IsTradeWindowOpen)
                 {
                     Notice.Reset();
@@ -1307,7 +1307,7 @@ namespace screen
                 }
             }
 
-            // This reads aR before it is cleared further down, so op57 goes out once for each
+            // This reads IsTradeWindowOpen before it is cleared further down, so op57 goes out once for each
             // close of a screen opened by ResetScreen. Moving the reset above this check would
             // stop the message.
             if (IsTradeWindowOpen)
@@ -1396,7 +1396,7 @@ namespace screen
             right = FocusCommand;
             buttonXs = buttonYs = null;
             center = null;
-            // A dead player, or one in state 14 or 5, always gets ci as the center key after a
+            // A dead player, or one in state 14 or 5, always gets ReviveCommand as the center key after a
             // reset, so every panel close leaves that command in place.
             if (Char.myChar().hp <= 0 || Char.myChar().state == 14 || Char.myChar().state == 5)
             {

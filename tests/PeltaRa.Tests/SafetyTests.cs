@@ -310,7 +310,7 @@ namespace PeltaRa.Tests
 				Assert.Equal(1, Harness.Run(() => GameScr.CursorRow));
 				Harness.TapCommand(() => GameScr.gI().left);
 				Assert.False(Harness.Run(() => Char.tuDungMP));
-				Harness.Run(() => { GameScr.gI().ClearState(); GameScr.gI().Login("auto", CString.gC[0]); });
+				Harness.Run(() => { GameScr.gI().ClearState(); GameScr.gI().SendChat("auto", CString.gC[0]); });
 				Harness.Until(() => Char.myChar().hp > 1 && Char.myChar().bagItems[0].numb == 4, 10, "the HP potion drunk");
 				Harness.Run(() => { AutoMNG.Instance.end(); GameScr.gI().ClearState(); });
 				// the pick-up list: its tab arrows and cells by tap, the keys they give

@@ -80,7 +80,7 @@ namespace PeltaRa.Tests
 			Harness.NewPlayer();
 			using (var two = Second())
 			{
-				Harness.Run(() => { G.Login("", CString.gC[0]); G.Login("second", CString.gC[0]); });
+				Harness.Run(() => { G.SendChat("", CString.gC[0]); G.SendChat("second", CString.gC[0]); });
 				Assert.Equal("second", Text(SkipId(two.WaitFor(-23))));
 			}
 		}
@@ -101,7 +101,7 @@ namespace PeltaRa.Tests
 				foreach (char ch in "to party") Harness.Key(ch);
 				Harness.TapCommand(() => ChatScreen.GetInstance().SendCommand);
 				Assert.Contains(CString.fA, Shown());
-				Harness.Run(() => { G.Login("to clan", CString.gF[0]); G.Login("to world", CString.gE[0]); });
+				Harness.Run(() => { G.SendChat("to clan", CString.gF[0]); G.SendChat("to world", CString.gE[0]); });
 				var w = two.WaitFor(-21);
 				Assert.Equal(me, Text(w));
 				Assert.Equal("to world", Text(w));
@@ -111,7 +111,7 @@ namespace PeltaRa.Tests
 				int inviter = two.WaitFor(79).reader().readInt();
 				two.Send(80, o => o.writeInt(inviter));
 				Harness.Until(() => GameScr.BagItems.size() == 2, 10, "the party of two");
-				Harness.Run(() => G.Login("to party", CString.gD[0]));
+				Harness.Run(() => G.SendChat("to party", CString.gD[0]));
 				var p = two.WaitFor(-20);
 				Assert.Equal(me, Text(p));
 				Assert.Equal("to party", Text(p));
@@ -132,7 +132,7 @@ namespace PeltaRa.Tests
 			string me = Harness.NewPlayer();
 			using (var two = Second())
 			{
-				Harness.Run(() => G.Login("psst", two.Name));
+				Harness.Run(() => G.SendChat("psst", two.Name));
 				var m = two.WaitFor(-22);
 				Assert.Equal(me, Text(m));
 				Assert.Equal("psst", Text(m));
@@ -152,7 +152,7 @@ namespace PeltaRa.Tests
 				Harness.Until(() => GameScr.IsCharPanelOpen && GameScr.CurrentPlayer.name == two.Name, 10, "the info of " + two.Name);
 				Harness.Run(() => G.ClearState());
 			}
-			Harness.Run(() => G.Login("anyone there", "Nobody" + Harness.Port));
+			Harness.Run(() => G.SendChat("anyone there", "Nobody" + Harness.Port));
 			Harness.Until(() => Harness.DialogText().Contains("khong truc tuyen"), 10, "the server's message for a name not online");
 			Harness.Run(() => { CCanvas.ActiveDialog = null; });
 		}
@@ -343,7 +343,7 @@ namespace PeltaRa.Tests
 				Harness.Run(() => { G.ClearState(); G.DispatchCommand(140041, null); CCanvas.InputDialog.Field.Text = "hop luc"; CCanvas.InputDialog.CenterCommand.Perform(); });
 				Harness.Until(() => Char.af.m == "hop luc", 10, "the notice");
 				Assert.Equal("hop luc", Text(two.WaitFor(-28, -95)));
-				Harness.Run(() => G.Login("toc ta", CString.gF[0]));
+				Harness.Run(() => G.SendChat("toc ta", CString.gF[0]));
 				var c = two.WaitFor(-19);
 				Assert.Equal(me, Text(c));
 				Assert.Equal("toc ta", Text(c));
