@@ -5,17 +5,17 @@ namespace Auth
 {
 	/// <summary>
 	/// A scrolling list or grid inside a window of the screen. The window is set every frame by
-	/// a(count, rowHeight, x, y, width, height, vertical, perLine); a(g) then clips to it and
+	/// SetWindow(count, rowHeight, x, y, width, height, vertical, perLine); ApplyClip(g) then clips to it and
 	/// shifts the drawing by the scroll offsets (ScrollOffsetX across, ScrollOffset down), so
-	/// rows are drawn at their unscrolled positions. Keys move it with a(offset), the pointer with
-	/// b(), and mc() eases the offset toward its target once per frame.
+	/// rows are drawn at their unscrolled positions. Keys move it with ScrollTo(position), the pointer with
+	/// TrackPointer(), and UpdateScroll() eases the offset toward its target once per frame.
 	/// </summary>
 	public class PanelDrawer
 	{
 		/// <summary>
 		/// Shared instance read by WeatherEffect.
 		/// </summary>
-		public static PanelDrawer g;
+		public static PanelDrawer Shared;
 
 		/// <summary>
 		/// Horizontal scroll offset in pixels.
@@ -30,14 +30,14 @@ namespace Auth
 		/// <summary>
 		/// Width and height of the window.
 		/// </summary>
-		public int e;
+		public int Width;
 
-		public int f;
+		public int Height;
 
 		/// <summary>
 		/// Row height, and for horizontal lists and grids the cell width too.
 		/// </summary>
-		public int h;
+		public int RowHeight;
 
 		private int x;
 
@@ -54,14 +54,14 @@ namespace Auth
 		private bool vertical = true;
 
 		/// <summary>
-		/// The offset mc() moves toward, and the largest offset the content allows.
+		/// The offset UpdateScroll() moves toward, and the largest offset the content allows.
 		/// </summary>
 		private int target;
 
 		private int limit;
 
 		/// <summary>
-		/// The press being followed by b(), and the offset when it began.
+		/// The press being followed by TrackPointer(), and the offset when it began.
 		/// </summary>
 		private bool tracking;
 
@@ -73,17 +73,17 @@ namespace Auth
 
 		/// <summary>
 		/// Sets the window and the content size. It keeps the offsets, so it can run every frame,
-		/// even several times with different counts; mc() pulls the offset back inside the last
+		/// even several times with different counts; UpdateScroll() pulls the offset back inside the last
 		/// content size set.
 		/// </summary>
-		public void a(int count, int rowHeight, int x, int y, int width, int height, bool vertical, int perLine)
+		public void SetWindow(int count, int rowHeight, int x, int y, int width, int height, bool vertical, int perLine)
 		{
 			this.count = count;
-			this.h = rowHeight;
+			this.RowHeight = rowHeight;
 			this.x = x;
 			this.y = y;
-			this.e = width;
-			this.f = height;
+			this.Width = width;
+			this.Height = height;
 			this.vertical = vertical;
 			this.perLine = perLine;
 			this.limit = count * rowHeight - (vertical ? height : width);
@@ -96,7 +96,7 @@ namespace Auth
 		/// <summary>
 		/// Scrolls back to the start and forgets any press.
 		/// </summary>
-		public void a()
+		public void Reset()
 		{
 			this.ScrollOffsetX = 0;
 			this.ScrollOffset = 0;
@@ -106,27 +106,27 @@ namespace Auth
 
 		/// <summary>
 		/// Brings the row at pixel offset position into view, as near the middle of the window as
-		/// the content allows. mc() then scrolls there.
+		/// the content allows. UpdateScroll() then scrolls there.
 		/// </summary>
-		public void a(int position)
+		public void ScrollTo(int position)
 		{
-			int size = this.vertical ? this.f : this.e;
-			this.target = this.Clamp(position - size / 2 + this.h / 2);
+			int size = this.vertical ? this.Height : this.Width;
+			this.target = this.Clamp(position - size / 2 + this.RowHeight / 2);
 		}
 
 		/// <summary>
-		/// Clips to the window set by the last a(count, ...) and shifts by the offsets.
+		/// Clips to the window set by the last SetWindow(count, ...) and shifts by the offsets.
 		/// </summary>
-		public void a(mGraphics g)
+		public void ApplyClip(mGraphics g)
 		{
-			this.a(g, this.x, this.y, this.e, this.f);
+			this.ApplyClip(g, this.x, this.y, this.Width, this.Height);
 		}
 
 		/// <summary>
 		/// Clips to the given screen rectangle and shifts by the offsets. Callers undo both with
 		/// GameScr.ApplyCameraClip when the list is drawn.
 		/// </summary>
-		public void a(mGraphics g, int x, int y, int width, int height)
+		public void ApplyClip(mGraphics g, int x, int y, int width, int height)
 		{
 			g.translate(-g.TranslateX, -g.TranslateY);
 			g.setClip(x, y, width, height);
@@ -140,7 +140,7 @@ namespace Auth
 		/// counts rows from the top of the content (for a grid row * perLine + column) and may lie
 		/// past the last entry; callers check it. Anything else gives an empty Selection.
 		/// </summary>
-		public Selection b()
+		public Selection TrackPointer()
 		{
 			Selection result = new Selection();
 			if (!this.Contains(CCanvas.PressX, CCanvas.PressY))
@@ -184,7 +184,7 @@ namespace Auth
 		/// <summary>
 		/// Once per frame: closes half the distance to the target, and snaps when within 2 px.
 		/// </summary>
-		public void mc()
+		public void UpdateScroll()
 		{
 			this.target = this.Clamp(this.target);
 			int current = this.vertical ? this.ScrollOffset : this.ScrollOffsetX;
@@ -227,21 +227,21 @@ namespace Auth
 
 		private bool Contains(int px, int py)
 		{
-			return px >= this.x && px < this.x + this.e && py >= this.y && py < this.y + this.f;
+			return px >= this.x && px < this.x + this.Width && py >= this.y && py < this.y + this.Height;
 		}
 
 		private int IndexAt(int px, int py)
 		{
 			if (!this.vertical)
 			{
-				return (px - this.x + this.ScrollOffsetX) / this.h;
+				return (px - this.x + this.ScrollOffsetX) / this.RowHeight;
 			}
-			int row = (py - this.y + this.ScrollOffset) / this.h;
+			int row = (py - this.y + this.ScrollOffset) / this.RowHeight;
 			if (this.perLine <= 1)
 			{
 				return row;
 			}
-			int column = (px - this.x) / this.h;
+			int column = (px - this.x) / this.RowHeight;
 			if (column >= this.perLine)
 			{
 				column = this.perLine - 1;

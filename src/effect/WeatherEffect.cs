@@ -102,12 +102,12 @@ public sealed class WeatherEffect : Effect
 					if ((point = this.particles.elementAt(index)).Layer > 0)
 					{
 						GameScr.gI();
-						if (PanelDrawer.g == null)
+						if (PanelDrawer.Shared == null)
 						{
-							PanelDrawer.g = new PanelDrawer();
+							PanelDrawer.Shared = new PanelDrawer();
 						}
 						// Layer 2 gets no parallax shift; lower layers shift more.
-						int offsetX = PanelDrawer.g.ScrollOffsetX * (2 - point.Layer) * 20 / 120 - GameScr.CameraX;
+						int offsetX = PanelDrawer.Shared.ScrollOffsetX * (2 - point.Layer) * 20 / 120 - GameScr.CameraX;
 						snowSprites.a(point.Layer, offsetX + point.X / 10, point.Y / 10 - GameScr.CameraY, 2, 0, g);
 					}
 				}

@@ -880,7 +880,7 @@ namespace network
                             GameScr.gI();
                             GameScr.SortCandidates(0);
                             GameScr.CursorRow = (sbyte)0;
-                            GameScr.Scroller.a();
+                            GameScr.Scroller.Reset();
                         }
                         break;
                     case -82:

@@ -1754,7 +1754,7 @@ namespace network
                                     screen.GameScr.gI();
                                     screen.GameScr.SortCandidates(0);
                                     screen.GameScr.CursorRow = 0;
-                                    screen.GameScr.Scroller.a();
+                                    screen.GameScr.Scroller.Reset();
                                 }
                             }
                             break;
@@ -2371,7 +2371,7 @@ namespace network
                                 screen.GameScr.gI();
                                 screen.GameScr.SortCandidates(0);
                                 screen.GameScr.CursorRow = 0;
-                                screen.GameScr.Scroller.a();
+                                screen.GameScr.Scroller.Reset();
                             }
                             break;
                         }

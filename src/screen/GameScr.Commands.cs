@@ -47,8 +47,8 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                     select = Char.af.e;
                 }
 
-                Scroller.a();
-                SkillPanel.a();
+                Scroller.Reset();
+                SkillPanel.Reset();
             }
 
             if (Game3.CCanvas.keyHold[4])
@@ -56,8 +56,8 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                 select = 0;
                 CursorRow = -1;
                 TabIndex--;
-                Scroller.a();
-                SkillPanel.a();
+                Scroller.Reset();
+                SkillPanel.Reset();
                 // The tab index wraps across CString.fC. Example: with 5 tabs, moving back from 0
                 // lands on 4.
                 if (TabIndex < 0)
@@ -102,8 +102,8 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                 select = 0;
                 CursorRow = -1;
                 TabIndex++;
-                Scroller.a();
-                SkillPanel.a();
+                Scroller.Reset();
+                SkillPanel.Reset();
                 if (TabIndex < 0)
                 {
                     TabIndex = CString.fC.Length - 1;
@@ -145,13 +145,13 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
             if (Game3.CCanvas.keyHold[2])
             {
                 // Up from row 0 wraps to the last row. Example: cH 6 goes from 0 to 5 and scrolls
-                // to 5 * SkillPanel.h.
+                // to 5 * SkillPanel.RowHeight.
                 if (--CursorRow < 0)
                 {
                     CursorRow = ScrollItemCount - 1;
                 }
 
-                SkillPanel.a(CursorRow * SkillPanel.h);
+                SkillPanel.ScrollTo(CursorRow * SkillPanel.RowHeight);
             }
             else if (Game3.CCanvas.keyHold[8])
             {
@@ -160,7 +160,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                     CursorRow = 0;
                 }
 
-                SkillPanel.a(CursorRow * SkillPanel.h);
+                SkillPanel.ScrollTo(CursorRow * SkillPanel.RowHeight);
             }
         }
         else
@@ -217,8 +217,8 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                         }
 
                         // Scrolls to the grid row of the selection. Example: select 7 with Columns
-                        // 4 is row 1, so the offset is 1 * Scroller.h.
-                        Scroller.a(select / Columns * Scroller.h);
+                        // 4 is row 1, so the offset is 1 * Scroller.RowHeight.
+                        Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
                     }
 
                     break;
@@ -254,7 +254,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                             CursorRow--;
                         }
 
-                        Scroller.a(CursorRow * Scroller.h);
+                        Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
                     }
                     else if (Game3.CCanvas.keyHold[8])
                     {
@@ -263,7 +263,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                             CursorRow = 0;
                         }
 
-                        Scroller.a(CursorRow * Scroller.h);
+                        Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
                     }
                     else if (Game3.CCanvas.keyHold[4])
                     {
@@ -299,7 +299,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                             CursorRow--;
                         }
 
-                        Scroller.a(CursorRow * Scroller.h);
+                        Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
                         // On tab 1, moving up also sends the pending request while IsBusy.
                         if (TabIndex is 1 && IsBusy)
                         {
@@ -314,7 +314,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                             CursorRow = 0;
                         }
 
-                        Scroller.a(CursorRow * Scroller.h);
+                        Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
                     }
 
                     break;
@@ -352,8 +352,8 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                         }
 
                         ShowItemInfo = false;
-                        Scroller.a();
-                        SkillPanel.a();
+                        Scroller.Reset();
+                        SkillPanel.Reset();
                         if (TabIndex < 0)
                         {
                             TabIndex = CString.fC.Length - 1;
@@ -419,7 +419,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
             Selection selection;
             if (ShowItemInfo)
             {
-                selection = SkillPanel.b();
+                selection = SkillPanel.TrackPointer();
                 if (selection.IsEnabled || selection.IsVisible)
                 {
                     CursorRow = selection.SelectedIndex;
@@ -434,7 +434,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                 {
                     case 2:
                     {
-                        selection = Scroller.b();
+                        selection = Scroller.TrackPointer();
                         if (selection.IsEnabled || selection.IsVisible)
                         {
                             select = selection.SelectedIndex;
@@ -469,7 +469,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                             {
                                 if (!ShowItemInfo)
                                 {
-                                    selection = Scroller.b();
+                                    selection = Scroller.TrackPointer();
                                     if (selection.IsEnabled || selection.IsVisible)
                                     {
                                         CursorRow = selection.SelectedIndex;
@@ -478,7 +478,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                                         FocusDepth = TabIndex is 0 ? 2 : 1;
                                         if (selection.IsVisible)
                                         {
-                                            Scroller.a(CursorRow * Scroller.h);
+                                            Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
                                         }
                                     }
                                 }
@@ -487,7 +487,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
                             }
                             case 1 when FriendList.size() is not 0:
                             {
-                                selection = Scroller.b();
+                                selection = Scroller.TrackPointer();
                                 if (selection.IsEnabled || selection.IsVisible)
                                 {
                                     CursorRow = selection.SelectedIndex;
@@ -648,7 +648,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
 
             if (flag)
             {
-                Scroller.a(CursorRow * Scroller.h);
+                Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
                 Game3.CCanvas.ClearKeyPressed();
                 Game3.CCanvas.ClearKeyHold();
             }
@@ -656,7 +656,7 @@ public sealed partial class GameScr : CScreen, IActionListener, IChatListener
             if (Game3.CCanvas.HasPointerEvents)
             {
                 Selection selection;
-                if ((selection = Scroller.b()).IsEnabled || selection.IsVisible)
+                if ((selection = Scroller.TrackPointer()).IsEnabled || selection.IsVisible)
                 {
                     CursorRow = selection.SelectedIndex;
                     flag = true;

@@ -204,7 +204,7 @@ namespace screen {
 
         private static void ToggleSelectionMode() {
             CursorRow = 0;
-            Scroller.a();
+            Scroller.Reset();
             // Flips ActionCode between 0 and 1; any value other than 0 becomes 0. The cursor row
             // is reset first so the list starts at the top.
             if (ActionCode == 0) {

@@ -40,8 +40,8 @@ namespace screen
                 ContentX = PopupX + 17;
                 ContentY = PopupY + 45;
                 ScrollItemCount = 21;
-                Scroller.a(ScrollItemCount + 1, 30, PopupX, PopupY + 39, PopupWidth, PopupHeight - 63, true, 1);
-                Scroller.a(g);
+                Scroller.SetWindow(ScrollItemCount + 1, 30, PopupX, PopupY + 39, PopupWidth, PopupHeight - 63, true, 1);
+                Scroller.ApplyClip(g);
                 // Rows 0 to ScrollItemCount start at ContentY and step 30 px. The scroller above
                 // and the cursor marker below use the same 30 px step, so all three must change
                 // together.
@@ -155,8 +155,8 @@ namespace screen
                 // px.
                 g.fillRect(ContentX - 2, ContentY - 2, PopupWidth - 6, CellSize * 5 + 8);
                 ApplyCameraClip(g);
-                Scroller.a(Entries.size(), CellSize, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 4, true, 1);
-                Scroller.a(g, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 6);
+                Scroller.SetWindow(Entries.size(), CellSize, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 4, true, 1);
+                Scroller.ApplyClip(g, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 6);
                 // The scroller and cH_Renamed_Field both take the full entry count, not just the
                 // five visible rows.
                 ScrollItemCount = Entries.size();
@@ -223,8 +223,8 @@ namespace screen
                 g.setColor(-16770791);
                 g.fillRect(ContentX - 2, ContentY - 2, PopupWidth - 6, CellSize * 5 + 8);
                 ApplyCameraClip(g);
-                Scroller.a(charVector.size(), CellSize, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 4, true, 1);
-                Scroller.a(g, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 6);
+                Scroller.SetWindow(charVector.size(), CellSize, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 4, true, 1);
+                Scroller.ApplyClip(g, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 6);
                 ScrollItemCount = charVector.size();
                 for (int i = 0; i < charVector.size(); i++)
                 {

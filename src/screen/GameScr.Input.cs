@@ -576,13 +576,13 @@ namespace screen
 					}
 					if (moved)
 					{
-						Scroller.a(select / Columns * Scroller.h);
+						Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
 						Game3.CCanvas.ClearKeyPressed();
 						Game3.CCanvas.ClearKeyHold();
 					}
 					if (Game3.CCanvas.HasPointerEvents)
 					{
-						Auth.Selection selection = Scroller.b();
+						Auth.Selection selection = Scroller.TrackPointer();
 						if (selection.IsEnabled || selection.IsVisible)
 						{
 							select = selection.SelectedIndex;
@@ -602,7 +602,7 @@ namespace screen
 					{
 						if (IsFetchingSecond)
 						{
-							Auth.Selection selection = Scroller.b();
+							Auth.Selection selection = Scroller.TrackPointer();
 							if (selection.IsEnabled || selection.IsVisible)
 							{
 								select = selection.SelectedIndex;
@@ -632,7 +632,7 @@ namespace screen
 								{
 									CursorRow = BagItems.size() - 1;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							else if (Game3.CCanvas.keyHold[2])
 							{
@@ -640,7 +640,7 @@ namespace screen
 								{
 									CursorRow = 0;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							RefreshMemberCommand();
 						}
@@ -652,7 +652,7 @@ namespace screen
 								{
 									CursorRow = NearbyPlayers.size() - 1;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							else if (Game3.CCanvas.keyHold[2])
 							{
@@ -660,7 +660,7 @@ namespace screen
 								{
 									CursorRow = 0;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							RefreshPartyCommands();
 						}
@@ -672,7 +672,7 @@ namespace screen
 								{
 									CursorRow = 0;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							else if (Game3.CCanvas.keyHold[2])
 							{
@@ -680,7 +680,7 @@ namespace screen
 								{
 									CursorRow = ScrollItemCount - 1;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							RefreshStockCommand();
 						}
@@ -692,7 +692,7 @@ namespace screen
 								{
 									CursorRow = 0;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							else if (Game3.CCanvas.keyHold[2])
 							{
@@ -700,7 +700,7 @@ namespace screen
 								{
 									CursorRow = ScrollItemCount - 1;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							RefreshLotCommand();
 						}
@@ -712,7 +712,7 @@ namespace screen
 								{
 									CursorRow = charVector.size() - 1;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							else if (Game3.CCanvas.keyHold[2])
 							{
@@ -720,11 +720,11 @@ namespace screen
 								{
 									CursorRow = 0;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							if (ActiveCharIndex > 0 && !Game3.CCanvas.HasPointerEvents)
 							{
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							RefreshCharCommands();
 						}
@@ -736,7 +736,7 @@ namespace screen
 								{
 									CursorRow = Entries.size() - 1;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							else if (Game3.CCanvas.keyHold[2])
 							{
@@ -744,7 +744,7 @@ namespace screen
 								{
 									CursorRow = 0;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							RefreshSellCommand();
 						}
@@ -756,7 +756,7 @@ namespace screen
 								{
 									CursorRow = Entries.size() - 1;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							else if (Game3.CCanvas.keyHold[2])
 							{
@@ -764,7 +764,7 @@ namespace screen
 								{
 									CursorRow = 0;
 								}
-								Scroller.a(CursorRow * Scroller.h);
+								Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 							}
 							RefreshItemCommands();
 						}
@@ -799,7 +799,7 @@ namespace screen
 							{
 								itemCount = Entries.size();
 							}
-							Auth.Selection selection = Scroller.b();
+							Auth.Selection selection = Scroller.TrackPointer();
 							if (selection.IsEnabled || selection.IsVisible)
 							{
 								CursorRow = selection.SelectedIndex;
@@ -866,16 +866,16 @@ namespace screen
 							FocusDepth = 1;
 							select = 0;
 							CursorRow = 0;
-							Scroller.a();
-							SkillPanel.a();
+							Scroller.Reset();
+							SkillPanel.Reset();
 						}
 						if (Game3.CCanvas.keyHold[4])
 						{
 							select = 0;
 							CursorRow = -1;
 							TabIndex--;
-							Scroller.a();
-							SkillPanel.a();
+							Scroller.Reset();
+							SkillPanel.Reset();
 							if (CurrentPlayer.playerId != player.Char.myChar().playerId)
 							{
 								if (TabIndex < 3)
@@ -897,8 +897,8 @@ namespace screen
 							select = 0;
 							CursorRow = -1;
 							TabIndex++;
-							Scroller.a();
-							SkillPanel.a();
+							Scroller.Reset();
+							SkillPanel.Reset();
 							if (CurrentPlayer.playerId != player.Char.myChar().playerId)
 							{
 								if (TabIndex > 5)
@@ -925,7 +925,7 @@ namespace screen
 							{
 								CursorRow = ScrollItemCount - 1;
 							}
-							SkillPanel.a(CursorRow * SkillPanel.h);
+							SkillPanel.ScrollTo(CursorRow * SkillPanel.RowHeight);
 						}
 						else if (Game3.CCanvas.keyHold[8])
 						{
@@ -933,7 +933,7 @@ namespace screen
 							{
 								CursorRow = 0;
 							}
-							SkillPanel.a(CursorRow * SkillPanel.h);
+							SkillPanel.ScrollTo(CursorRow * SkillPanel.RowHeight);
 						}
 					}
 					else if (TabIndex == 0)
@@ -951,7 +951,7 @@ namespace screen
 							(gameScr = this).center = null;
 							gameScr.left = null;
 							UpdateSoftKeys();
-							Scroller.a(select / Columns * Scroller.h);
+							Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
 						}
 						else if (Game3.CCanvas.keyHold[6])
 						{
@@ -963,7 +963,7 @@ namespace screen
 							(gameScr = this).center = null;
 							gameScr.left = null;
 							UpdateSoftKeys();
-							Scroller.a(select / Columns * Scroller.h);
+							Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
 						}
 						else if (Game3.CCanvas.keyHold[8])
 						{
@@ -975,7 +975,7 @@ namespace screen
 							(gameScr = this).center = null;
 							gameScr.left = null;
 							UpdateSoftKeys();
-							Scroller.a(select / Columns * Scroller.h);
+							Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
 						}
 						else if (Game3.CCanvas.keyHold[2])
 						{
@@ -992,7 +992,7 @@ namespace screen
 							(gameScr = this).center = null;
 							gameScr.left = null;
 							UpdateSoftKeys();
-							Scroller.a(select / Columns * Scroller.h);
+							Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
 						}
 					}
 					else if (TabIndex == 1)
@@ -1010,7 +1010,7 @@ namespace screen
 							{
 								CursorRow--;
 							}
-							SkillPanel.a(CursorRow * SkillPanel.h);
+							SkillPanel.ScrollTo(CursorRow * SkillPanel.RowHeight);
 						}
 						else if (!Game3.CCanvas.keyHold[8])
 						{
@@ -1025,8 +1025,8 @@ namespace screen
 								(gameScr = this).center = null;
 								gameScr.left = null;
 								UpdateSoftKeys();
-								Scroller.a(select * Scroller.h);
-								SkillPanel.a();
+								Scroller.ScrollTo(select * Scroller.RowHeight);
+								SkillPanel.Reset();
 								CursorRow = 0;
 							}
 							else if (Game3.CCanvas.keyHold[6])
@@ -1040,8 +1040,8 @@ namespace screen
 								(gameScr = this).center = null;
 								gameScr.left = null;
 								UpdateSoftKeys();
-								Scroller.a(select * Scroller.h);
-								SkillPanel.a();
+								Scroller.ScrollTo(select * Scroller.RowHeight);
+								SkillPanel.Reset();
 								CursorRow = 0;
 							}
 						}
@@ -1057,7 +1057,7 @@ namespace screen
 								{
 									CursorRow = 0;
 								}
-								SkillPanel.a(CursorRow * SkillPanel.h);
+								SkillPanel.ScrollTo(CursorRow * SkillPanel.RowHeight);
 							}
 							GameScr gameScr;
 							(gameScr = this).center = null;
@@ -1102,7 +1102,7 @@ namespace screen
 							{
 								CursorRow--;
 							}
-							Scroller.a(CursorRow * Scroller.h);
+							Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 						}
 						else if (Game3.CCanvas.keyHold[8])
 						{
@@ -1110,7 +1110,7 @@ namespace screen
 							{
 								CursorRow = 0;
 							}
-							Scroller.a(CursorRow * Scroller.h);
+							Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 						}
 					}
 					else if (TabIndex == 4)
@@ -1294,8 +1294,8 @@ namespace screen
 						{
 							FocusDepth = 1;
 							CursorRow = -1;
-							Scroller.a();
-							SkillPanel.a();
+							Scroller.Reset();
+							SkillPanel.Reset();
 						}
 					}
 					else
@@ -1315,7 +1315,7 @@ namespace screen
 							{
 								CursorRow--;
 							}
-							Scroller.a(CursorRow * Scroller.h);
+							Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 						}
 						else if (Game3.CCanvas.keyHold[8])
 						{
@@ -1323,12 +1323,12 @@ namespace screen
 							{
 								CursorRow = 0;
 							}
-							Scroller.a(CursorRow * Scroller.h);
+							Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
 						}
 					}
 					if (Game3.CCanvas.HasPointerEvents)
 					{
-						Auth.Selection selection = Scroller.b();
+						Auth.Selection selection = Scroller.TrackPointer();
 						if (selection.IsEnabled || selection.IsVisible)
 						{
 							CursorRow = selection.SelectedIndex;

@@ -591,8 +591,8 @@ namespace screen
                 {
                     screen.GameScr.Rows = 5;
                 }
-                screen.GameScr.Scroller.a(screen.GameScr.Rows, screen.GameScr.CellSize, screen.GameScr.ContentX, screen.GameScr.ContentY, screen.GameScr.Columns * screen.GameScr.CellSize + 2, 5 * screen.GameScr.CellSize + 2, true, 6);
-                screen.GameScr.Scroller.a(g);
+                screen.GameScr.Scroller.SetWindow(screen.GameScr.Rows, screen.GameScr.CellSize, screen.GameScr.ContentX, screen.GameScr.ContentY, screen.GameScr.Columns * screen.GameScr.CellSize + 2, 5 * screen.GameScr.CellSize + 2, true, 6);
+                screen.GameScr.Scroller.ApplyClip(g);
                 int num3 = 0;
                 for (int i = 0; i < screen.GameScr.Rows; i++)
                 {
@@ -1054,7 +1054,7 @@ namespace screen
 					screen.GameScr.PanelHeight += 18;
 				}
 				ShowItemInfo = true;
-				SkillPanel.a();
+				SkillPanel.Reset();
 				CursorRow = 0;
 				// Details are requested from the server only when ExpireMillis is 0.
 				if (item.ExpireMillis == 0L)

@@ -21,7 +21,7 @@ namespace screen
         public static int ScreenHeight;
         public static ClazzInfo[] clazzInfos;
         /// <summary>
-        /// Row count of the item panel, passed to SkillPanel.a after the last row. Each row drawn
+        /// Row count of the item panel, passed to SkillPanel.SetWindow after the last row. Each row drawn
         /// must bump it once, and wrapped lines are added inside DrawWrappedText.
         /// </summary>
         private static int LineCount;
@@ -67,11 +67,11 @@ namespace screen
                     font.drawString(g, lines[i], x, y, anchor);
                 } else {
                     // Continuation lines are drawn only inside the scrolled window, with 12 px of
-                    // slack above it and 44 px held back below it. For example, with Scroller.h
+                    // slack above it and 44 px held back below it. For example, with Scroller.RowHeight
                     // 12, startY 40 and ScrollOffset 0, line 2 is tested at 64. y still moves 12
                     // for hidden lines so later lines keep their place. CenterOffset moves only
                     // for lines actually drawn.
-                    if (i * Scroller.h + startY >= Scroller.ScrollOffset - 12 && i * Scroller.h < Scroller.ScrollOffset + PopupHeight - 44) {
+                    if (i * Scroller.RowHeight + startY >= Scroller.ScrollOffset - 12 && i * Scroller.RowHeight < Scroller.ScrollOffset + PopupHeight - 44) {
                         var line = lines[i];
                         y += 12;
                         font.drawString(g, line, x, y, anchor);
@@ -103,7 +103,7 @@ namespace screen
                 }
                 else
                 {
-                    if (i * Scroller.h + startY >= Scroller.ScrollOffset - 12 && i * Scroller.h < Scroller.ScrollOffset + PopupHeight - 44)
+                    if (i * Scroller.RowHeight + startY >= Scroller.ScrollOffset - 12 && i * Scroller.RowHeight < Scroller.ScrollOffset + PopupHeight - 44)
                     {
                         String line = lines[i];
                         y += 12;
@@ -208,8 +208,8 @@ namespace screen
                         // at PanelY + 3 and the second at PanelY + 15.
                         CenterOffset = PanelY - 9;
                         LineCount = 2;
-                        GameScr.SkillPanel.a(g, PanelX, PanelY + 2, ItemTextWidth, PanelHeight - 2);
-                        // This width is set after the background and SkillPanel.a have already
+                        GameScr.SkillPanel.ApplyClip(g, PanelX, PanelY + 2, ItemTextWidth, PanelHeight - 2);
+                        // This width is set after the background and SkillPanel.SetWindow have already
                         // used ItemTextWidth for this frame, so it takes effect on the next frame.
                         ItemTextWidth = mFont.Tahoma7White.getWidth(CString.hS[Char.af.e][1]) + 10;
                         var i = 0;
@@ -225,13 +225,13 @@ namespace screen
                                 BigImage.Draw(g, 942, PanelX + 1, PanelY + 5 + CursorRow * 12, 0, AnchorFlags.b);
                             }
                         }
-                        GameScr.SkillPanel.a(LineCount, 12, GameScr.PanelX, GameScr.PanelY + 2, GameScr.ItemTextWidth, GameScr.PanelHeight - 4, true, 1);
+                        GameScr.SkillPanel.SetWindow(LineCount, 12, GameScr.PanelX, GameScr.PanelY + 2, GameScr.ItemTextWidth, GameScr.PanelHeight - 4, true, 1);
                         return;
                     }
                 }
                 else
                 {
-                    GameScr.SkillPanel.a(g, GameScr.PanelX, GameScr.PanelY + 2, GameScr.ItemTextWidth, GameScr.PanelHeight - 2);
+                    GameScr.SkillPanel.ApplyClip(g, GameScr.PanelX, GameScr.PanelY + 2, GameScr.ItemTextWidth, GameScr.PanelHeight - 2);
                     LineCount = 3;
                     CenterOffset = PanelY + 3;
                     mFont nameFont = mFont.Tahoma7BWhite;
@@ -881,7 +881,7 @@ namespace screen
                         }
                     }
                     // Called last so that LineCount includes every row above.
-                    GameScr.SkillPanel.a(GameScr.LineCount, 12, GameScr.PanelX, GameScr.PanelY + 2, GameScr.ItemTextWidth, GameScr.PanelHeight - 4, true, 1);
+                    GameScr.SkillPanel.SetWindow(GameScr.LineCount, 12, GameScr.PanelX, GameScr.PanelY + 2, GameScr.ItemTextWidth, GameScr.PanelHeight - 4, true, 1);
                 }
             }
         }

@@ -28,8 +28,8 @@ namespace screen
                 int skillInSet = player.Char.myChar().mInfo.skills.Length;
                 ContentX = PopupX + 5;
                 ContentY = PopupY + 0x2d;
-                Scroller.a(skillInSet, CellSize + 2, ContentX + 1, ContentY, (PopupWidth - 12), CellSize + 2, false, 1);
-                Scroller.a(g);
+                Scroller.SetWindow(skillInSet, CellSize + 2, ContentX + 1, ContentY, (PopupWidth - 12), CellSize + 2, false, 1);
+                Scroller.ApplyClip(g);
                 for (int i = 0; i < skillInSet; i++)
                 {
                     // Skills sit in one row, each cell CellSize + 2 pixels after the previous one,
@@ -52,7 +52,7 @@ namespace screen
                     player.SkillInfo info = player.Char.myChar().mInfo.skills[select];
                     // Counts the text lines drawn below at 12 pixels each: name, the detail lines,
                     // use type, max level and the level line, so 4 + detail.Length. It is bumped
-                    // once more when the next level is shown, then passed to SkillPanel.a together
+                    // once more when the next level is shown, then passed to SkillPanel.SetWindow together
                     // with the 12-pixel line height.
                     ScrollItemCount = 4 + info.detail.Length;
                     player.Skill skill = player.Char.myChar().a(info);
@@ -60,7 +60,7 @@ namespace screen
                     int y = (ContentY + CellSize) + 2;
                     int w = PopupWidth - 6;
                     int h = ((PopupHeight - 70) - CellSize);
-                    SkillPanel.a(g, x, y, w, h);
+                    SkillPanel.ApplyClip(g, x, y, w, h);
                     // Text starts 18 pixels below the list origin and every line adds 12 before
                     // drawing, so the first line lands at ContentY + 30.
                     CenterOffset = ContentY + 18;
@@ -122,7 +122,7 @@ namespace screen
                             this.DrawSkillProperties(g, info.skillCaps[index]);
                         }
                     }
-                    SkillPanel.a(ScrollItemCount, 12, x, y, w, h, true, 1);
+                    SkillPanel.SetWindow(ScrollItemCount, 12, x, y, w, h, true, 1);
                     if (CursorRow >= 0)
                     {
                         // The cursor marker steps 12 pixels per row, the same step as the text
@@ -155,8 +155,8 @@ namespace screen
             // Integer division: a trailing partial row gets no cell backgrounds, though its items
             // are still drawn at their item.index cell.
             Rows = items.Length / Columns;
-            Scroller.a(Rows, CellSize, ContentX, ContentY, Columns * CellSize, 5 * CellSize, true, 6);
-            Scroller.a(g, ContentX, ContentY, Scroller.e + 2, Scroller.f + 2);
+            Scroller.SetWindow(Rows, CellSize, ContentX, ContentY, Columns * CellSize, 5 * CellSize, true, 6);
+            Scroller.ApplyClip(g, ContentX, ContentY, Scroller.Width + 2, Scroller.Height + 2);
             for (int i = 0; i < Rows; i++)
             {
                 for (int j = 0; j < Columns; j++)
@@ -195,8 +195,8 @@ namespace screen
         private void DrawItemIdGrid(Library.mGraphics g, short[] itemIds)
         {
             Rows = itemIds.Length / Columns;
-            Scroller.a(Rows, CellSize, ContentX, ContentY, Columns * CellSize, 5 * CellSize, true, 6);
-            Scroller.a(g, ContentX, ContentY, Scroller.e + 2, Scroller.f + 2);
+            Scroller.SetWindow(Rows, CellSize, ContentX, ContentY, Columns * CellSize, 5 * CellSize, true, 6);
+            Scroller.ApplyClip(g, ContentX, ContentY, Scroller.Width + 2, Scroller.Height + 2);
             for (int i = 0; i < Rows; i++)
             {
                 for (int j = 0; j < Columns; j++)
@@ -319,8 +319,8 @@ namespace screen
                     {
                         Rows = (items.Length / Columns) + 1;
                     }
-                    Scroller.a(Rows, CellSize, ContentX, ContentY, Columns * CellSize, 5 * CellSize, true, 6);
-                    Scroller.a(g, ContentX, ContentY, Scroller.e + 2, Scroller.f + 2);
+                    Scroller.SetWindow(Rows, CellSize, ContentX, ContentY, Columns * CellSize, 5 * CellSize, true, 6);
+                    Scroller.ApplyClip(g, ContentX, ContentY, Scroller.Width + 2, Scroller.Height + 2);
                     for (int i = 0; i < Rows; i++)
                     {
                         for (int j = 0; j < Columns; j++)
@@ -406,7 +406,7 @@ namespace screen
             ContentY = PopupY + 0x20;
             g.setColor(0x1919);
             // Backs a grid area 5 rows high, matching the 5 * CellSize height the grid methods
-            // pass to Scroller.a.
+            // pass to Scroller.SetWindow.
             g.fillRect(ContentX - 1, ContentY - 1, (Columns * CellSize) + 3, (5 * CellSize) + 3);
         }
 

@@ -518,11 +518,11 @@ namespace screen {
 				DrawButtonLabel(g, CString.ck[TabIndex], true);
 				ContentX = (int) (PopupX + 17);
 				ContentY = (int) (PopupY + 34);
-				// Scroller.a runs before cH_Renamed_Field is set below, so a change in row count
+				// Scroller.SetWindow runs before cH_Renamed_Field is set below, so a change in row count
 				// between pages reaches the scroller one frame later. Rows are 12 px apart,
 				// matching the lineY += 12 steps.
-				Scroller.a(ScrollItemCount, 12, (int) PopupX, (int) (PopupY + 35), (int) PopupWidth, (int) (PopupHeight - 44), true, 1);
-				Scroller.a(g);
+				Scroller.SetWindow(ScrollItemCount, 12, (int) PopupX, (int) (PopupY + 35), (int) PopupWidth, (int) (PopupHeight - 44), true, 1);
+				Scroller.ApplyClip(g);
 				if (ActionCode == 0){
 					// Row count for this page: the name plus 18 stat lines makes 19.
 					ScrollItemCount = 19;

@@ -191,8 +191,8 @@ namespace screen
                                 FocusDepth = 1;
                                 select = 0;
                                 CursorRow = -1;
-                                Scroller.a();
-                                SkillPanel.a();
+                                Scroller.Reset();
+                                SkillPanel.Reset();
                                 self.BuildSoftKeys();
                             }
                             if (Game3.CCanvas.keyHold[4])
@@ -202,8 +202,8 @@ namespace screen
                                 select = 0;
                                 CursorRow = -1;
                                 TabIndex--;
-                                Scroller.a();
-                                SkillPanel.a();
+                                Scroller.Reset();
+                                SkillPanel.Reset();
                                 if (IsFetchingSecond)
                                 {
                                     if (TabIndex < 0)
@@ -258,8 +258,8 @@ namespace screen
                                 select = 0;
                                 CursorRow = -1;
                                 TabIndex++;
-                                Scroller.a();
-                                SkillPanel.a();
+                                Scroller.Reset();
+                                SkillPanel.Reset();
                                 if (IsFetchingSecond)
                                 {
                                     if (TabIndex > model.CString.hH.Length - 1)
@@ -310,10 +310,10 @@ namespace screen
                                 if ((CursorRow = CursorRow - 1) < 0)
                                 {
                                     // Skill rows wrap over 0..ScrollItemCount-1. The scroll offset is the
-                                    // row times the row height SkillPanel.h.
+                                    // row times the row height SkillPanel.RowHeight.
                                     CursorRow = ScrollItemCount - 1;
                                 }
-                                SkillPanel.a(CursorRow * SkillPanel.h);
+                                SkillPanel.ScrollTo(CursorRow * SkillPanel.RowHeight);
                             }
                             else if (Game3.CCanvas.keyHold[8])
                             {
@@ -321,7 +321,7 @@ namespace screen
                                 {
                                     CursorRow = 0;
                                 }
-                                SkillPanel.a(CursorRow * SkillPanel.h);
+                                SkillPanel.ScrollTo(CursorRow * SkillPanel.RowHeight);
                             }
                         }
                         else
@@ -337,7 +337,7 @@ namespace screen
                                         // through ScrollItemCount, one more than the skill panel rows above.
                                         CursorRow = ScrollItemCount;
                                     }
-                                    Scroller.a(CursorRow * Scroller.h);
+                                    Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
                                 }
                                 else if (Game3.CCanvas.keyHold[8])
                                 {
@@ -345,7 +345,7 @@ namespace screen
                                     {
                                         CursorRow = 0;
                                     }
-                                    Scroller.a(CursorRow * Scroller.h);
+                                    Scroller.ScrollTo(CursorRow * Scroller.RowHeight);
                                 }
                                 // On keypad-only devices the keys are consumed here, so the grid
                                 // navigation below does not move the selection again for the same
@@ -579,7 +579,7 @@ namespace screen
                                         {
                                             select = StallListings.Length - 1;
                                         }
-                                        Scroller.a(select * Scroller.h);
+                                        Scroller.ScrollTo(select * Scroller.RowHeight);
                                         BuildSoftKeys();
                                     }
                                 }
@@ -591,7 +591,7 @@ namespace screen
                                         {
                                             select = 0;
                                         }
-                                        Scroller.a(select * Scroller.h);
+                                        Scroller.ScrollTo(select * Scroller.RowHeight);
                                         BuildSoftKeys();
                                     }
                                 }
@@ -603,7 +603,7 @@ namespace screen
                                         {
                                             select = 0;
                                         }
-                                        Scroller.a(select * Scroller.h);
+                                        Scroller.ScrollTo(select * Scroller.RowHeight);
                                         BuildSoftKeys();
                                     }
                                 }
@@ -615,7 +615,7 @@ namespace screen
                                         // header.
                                         FocusDepth = 0;
                                     }
-                                    Scroller.a(select * Scroller.h);
+                                    Scroller.ScrollTo(select * Scroller.RowHeight);
                                     BuildSoftKeys();
                                 }
                                 // Keys are always consumed here, whether or not pointer events
@@ -694,7 +694,7 @@ namespace screen
                                 Game3.CCanvas.ClearKeyHold();
                             }
                             // This is the generic item grid: slotCount cells, Columns per row, row
-                            // = select / Columns. The scroll offset is row * Scroller.h; with
+                            // = select / Columns. The scroll offset is row * Scroller.RowHeight; with
                             // Columns 6 and select 13 that is row 2, so 2 * h. Columns must be
                             // non-zero or the division throws.
                             int slotCount = GetItemSlotCount();
@@ -709,7 +709,7 @@ namespace screen
                                 left = null;
                                 center = null;
                                 BuildSoftKeys();
-                                Scroller.a(select / Columns * Scroller.h);
+                                Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
                             }
                             else if (Game3.CCanvas.keyHold[6])
                             {
@@ -720,7 +720,7 @@ namespace screen
                                 left = null;
                                 center = null;
                                 BuildSoftKeys();
-                                Scroller.a(select / Columns * Scroller.h);
+                                Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
                             }
                             else if (Game3.CCanvas.keyHold[8])
                             {
@@ -733,7 +733,7 @@ namespace screen
                                 left = null;
                                 center = null;
                                 BuildSoftKeys();
-                                Scroller.a(select / Columns * Scroller.h);
+                                Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
                             }
                             else if (Game3.CCanvas.keyHold[2])
                             {
@@ -755,7 +755,7 @@ namespace screen
                                 left = null;
                                 center = null;
                                 BuildSoftKeys();
-                                Scroller.a(select / Columns * Scroller.h);
+                                Scroller.ScrollTo(select / Columns * Scroller.RowHeight);
                             }
                         }
                     }
@@ -853,7 +853,7 @@ namespace screen
                                         }
                                     }
                                     IsSkillPanelOpen = false;
-                                    Scroller.a();
+                                    Scroller.Reset();
                                 }
                             }
                         }
@@ -861,7 +861,7 @@ namespace screen
                         {
                             // A tap or scroll in the skill panel moves the cursor row there and
                             // gives the content focus.
-                            Auth.Selection skillSelection = SkillPanel.b();
+                            Auth.Selection skillSelection = SkillPanel.TrackPointer();
                             if (skillSelection.IsEnabled || skillSelection.IsVisible)
                             {
                                 CursorRow = skillSelection.SelectedIndex;
@@ -874,7 +874,7 @@ namespace screen
                         {
                             if (IsNetworkBusy)
                             {
-                                Auth.Selection selection = Scroller.b();
+                                Auth.Selection selection = Scroller.TrackPointer();
                                 if (selection.IsVisible || selection.IsEnabled)
                                 {
                                     if (CursorRow != selection.SelectedIndex)
@@ -899,7 +899,7 @@ namespace screen
                                     }
                                     else if (TabIndex == 1)
                                     {
-                                        Auth.Selection selection = Scroller.b();
+                                        Auth.Selection selection = Scroller.TrackPointer();
                                         if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                         {
                                             FocusDepth = 1;
@@ -935,7 +935,7 @@ namespace screen
                                                 }
                                                 else if (TabIndex == 1)
                                                 {
-                                                    Auth.Selection selection = Scroller.b();
+                                                    Auth.Selection selection = Scroller.TrackPointer();
                                                     if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                                     {
                                                         FocusDepth = 1;
@@ -1004,7 +1004,7 @@ namespace screen
                                         }
                                         else if (TabIndex == 1)
                                         {
-                                            Auth.Selection selection = Scroller.b();
+                                            Auth.Selection selection = Scroller.TrackPointer();
                                             if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                             {
                                                 FocusDepth = 1;
@@ -1027,7 +1027,7 @@ namespace screen
                                     }
                                     else if (TabIndex == 1)
                                     {
-                                        Auth.Selection selection = Scroller.b();
+                                        Auth.Selection selection = Scroller.TrackPointer();
                                         if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                         {
                                             FocusDepth = 1;
@@ -1042,7 +1042,7 @@ namespace screen
                                 }
                                 else if (TabIndex == 1)
                                 {
-                                    Auth.Selection selection = Scroller.b();
+                                    Auth.Selection selection = Scroller.TrackPointer();
                                     if ((selection.IsVisible || selection.IsEnabled) && select != selection.SelectedIndex)
                                     {
                                         FocusDepth = 1;
@@ -1056,7 +1056,7 @@ namespace screen
                                 // For panels that have data or list flags, tapping a list row
                                 // selects it, clears the soft keys and closes the skill panel; the
                                 // row already selected is taken again while the focus is on the tabs.
-                                Auth.Selection selection = Scroller.b();
+                                Auth.Selection selection = Scroller.TrackPointer();
                                 if (selection.IsVisible || selection.IsEnabled)
                                 {
                                     if (select != selection.SelectedIndex || FocusDepth == 0)

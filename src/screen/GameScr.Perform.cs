@@ -246,8 +246,8 @@ namespace screen {
                     g.setColor(-16770791);
                     g.fillRect(ContentX - 2, ContentY - 2, PopupWidth - 6, CellSize * 3 + 8);
                     ApplyCameraClip(g);
-                    Scroller.a(Entries.size(), CellSize, ContentX, ContentY, PopupWidth - 3, (CellSize * 3) + 4, true, 1);
-                    Scroller.a(g, ContentX, ContentY, PopupWidth - 3, (CellSize * 3) + 6);
+                    Scroller.SetWindow(Entries.size(), CellSize, ContentX, ContentY, PopupWidth - 3, (CellSize * 3) + 4, true, 1);
+                    Scroller.ApplyClip(g, ContentX, ContentY, PopupWidth - 3, (CellSize * 3) + 6);
                     ScrollItemCount = Entries.size();
                     for (int i = 0; i < Entries.size(); i++)
                     {
@@ -476,8 +476,8 @@ namespace screen {
                 ApplyCameraClip(g);
                 mFont.Tahoma7Yellow.drawString(g, percentText, PopupX + PopupWidth / 2, barY, 2);
                 ScrollItemCount = ChatLines.size();
-                Scroller.a(ScrollItemCount, 12, PopupX, ContentY + 48, PopupWidth, PopupHeight - 42 - (Subtitle != null ? 10 : 0), true, 1);
-                Scroller.a(g);
+                Scroller.SetWindow(ScrollItemCount, 12, PopupX, ContentY + 48, PopupWidth, PopupHeight - 42 - (Subtitle != null ? 10 : 0), true, 1);
+                Scroller.ApplyClip(g);
                 CenterOffset = ContentY + 48;
                 mFont font = mFont.Tahoma7White;
                 // A "c0" to "c9" prefix is removed and picks the font. The font carries over to

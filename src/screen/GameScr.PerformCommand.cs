@@ -418,7 +418,7 @@ namespace screen
 			{
 				int width = columns * GameScr.CellSize;
 				rows *= GameScr.CellSize;
-				GameScr.Scroller.a();
+				GameScr.Scroller.Reset();
 				if (Game3.CCanvas.IsPointerInRectStrict(x, y, width, rows))
 				{
 					GameScr.FocusDepth = focusDepth;

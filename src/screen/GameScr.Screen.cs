@@ -76,8 +76,8 @@ namespace screen
 						ContentY = PopupY + 62;
 						// The detail box scrolls over 12 rows of 12 px each.
 						ScrollItemCount = 12;
-						Scroller.a(ScrollItemCount, 12, PopupX, PopupY + 62, PopupWidth, PopupHeight - 72, true, 1);
-						Scroller.a(g);
+						Scroller.SetWindow(ScrollItemCount, 12, PopupX, PopupY + 62, PopupWidth, PopupHeight - 72, true, 1);
+						Scroller.ApplyClip(g);
 						mFont.Tahoma7BYellow.drawString(g, CString.fD[0] + player.Char.af.ClanName, ContentX, ContentY, 0);
 						mFont.Tahoma7Blue1.drawString(g, CString.fD[1] + player.Char.af.j, ContentX, ContentY += 12, 0);
 						// The second number is d * 5 + 45, so d = 10 shows "/95".
@@ -126,7 +126,7 @@ namespace screen
 							// not from ContentY, which has already moved down by this point.
 							BigImage.Draw(g, 942, ContentX - 8, PopupY + 62 + 2 + CursorRow * 12, 0, AnchorFlags.b);
 						}
-						Scroller.a(ScrollItemCount, 12, PopupX, PopupY + 62, PopupWidth, PopupHeight - 72, true, 1);
+						Scroller.SetWindow(ScrollItemCount, 12, PopupX, PopupY + 62, PopupWidth, PopupHeight - 72, true, 1);
 					}
 					else
 					{
@@ -150,7 +150,7 @@ namespace screen
 					g.setColor(0x1919);
 					g.fillRect(ContentX - 2, ContentY - 2, PopupWidth - 6, CellSize * 5 + 8);
 					ApplyCameraClip(g);
-					Scroller.a(g, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 6);
+					Scroller.ApplyClip(g, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 6);
 					// PageIndex is reused here as the running count of shown rows and must start
 					// at 0 on every paint.
 					PageIndex = 0;
@@ -365,7 +365,7 @@ namespace screen
 					}
 					// The scroller's row count comes from the rows counted above, so it must be
 					// set after the loop.
-					Scroller.a(PageIndex, CellSize + CellSize / 2, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 4, true, 1);
+					Scroller.SetWindow(PageIndex, CellSize + CellSize / 2, ContentX, ContentY, PopupWidth - 3, CellSize * 5 + 4, true, 1);
 					ScrollItemCount = PageIndex;
 					DrawPageCounter(g);
 				}
@@ -379,7 +379,7 @@ namespace screen
 						ContentX = PopupX + 17;
 						ContentY = PopupY + 34;
 						ItemTextWidth = PopupWidth - 30;
-						Scroller.a(g);
+						Scroller.ApplyClip(g);
 						if (PromptOptions == null)
 						{
 							PromptOptions = WrapToPanelWidth(mFont.Tahoma7White, player.Char.af.l);
@@ -389,7 +389,7 @@ namespace screen
 						{
 							BigImage.Draw(g, 942, ContentX - 8, PopupY + 34 + 2 + CursorRow * 12, 0, AnchorFlags.b);
 						}
-						Scroller.a(ScrollItemCount, 12, PopupX, PopupY + 35, PopupWidth, PopupHeight - 44, true, 1);
+						Scroller.SetWindow(ScrollItemCount, 12, PopupX, PopupY + 35, PopupWidth, PopupHeight - 44, true, 1);
 					}
 					else
 					{
@@ -473,8 +473,8 @@ namespace screen
 							Library.Music.play(1, 10f);
 						}
 						ShowItemInfo = false;
-						Scroller.a();
-						SkillPanel.a();
+						Scroller.Reset();
+						SkillPanel.Reset();
 						// When the viewed player is not the local character, tabs cycle only
 						// through 3 to ck.Length - 1. With ck.Length 6 that gives 3, 4 and 5, and
 						// moving below 3 wraps to the last tab. The local character cycles through
@@ -511,7 +511,7 @@ namespace screen
 				Selection p;
 				if (ShowItemInfo)
 				{
-					p = SkillPanel.b();
+					p = SkillPanel.TrackPointer();
 					if (p.IsEnabled || p.IsVisible)
 					{
 						CursorRow = p.SelectedIndex;
@@ -526,7 +526,7 @@ namespace screen
 				}
 				if (TabIndex == 0)
 				{
-					p = Scroller.b();
+					p = Scroller.TrackPointer();
 					if (p.IsEnabled || p.IsVisible)
 					{
 						// Reacts only when the scroller's selection changes. Repeated events on
@@ -556,7 +556,7 @@ namespace screen
 				}
 				else if (TabIndex == 1)
 				{
-					p = Scroller.b();
+					p = Scroller.TrackPointer();
 					if (p.IsEnabled || p.IsVisible)
 					{
 						if (select != p.SelectedIndex)
@@ -570,7 +570,7 @@ namespace screen
 							}
 							left = center = null;
 							UpdateSoftKeys();
-							SkillPanel.a();
+							SkillPanel.Reset();
 							CursorRow = 0;
 							if (select >= 0)
 							{
@@ -580,7 +580,7 @@ namespace screen
 						FocusDepth = 1;
 						return;
 					}
-					p = SkillPanel.b();
+					p = SkillPanel.TrackPointer();
 					if ((p.IsEnabled || p.IsVisible) && CursorRow != p.SelectedIndex)
 					{
 						CursorRow = p.SelectedIndex;
@@ -613,7 +613,7 @@ namespace screen
 				}
 				else if (TabIndex == 3)
 				{
-					p = Scroller.b();
+					p = Scroller.TrackPointer();
 					if (p.IsEnabled || p.IsVisible)
 					{
 						CursorRow = p.SelectedIndex;

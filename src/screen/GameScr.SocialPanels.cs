@@ -14,17 +14,17 @@ namespace screen
 	{
 		public void ScrollChatToBottom()
 		{
-			// These Scroller.a arguments must stay the same as the ones in DrawChatPanel, or the
+			// These Scroller.SetWindow arguments must stay the same as the ones in DrawChatPanel, or the
 			// scroll range will differ between the two. ContentY is whatever the last panel draw
 			// left in it, so this call should come after the chat panel has been drawn at least
 			// once.
 			GameScr.ScrollItemCount = this.ChatLines.size();
-			GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.ContentY + 12, GameScr.PopupWidth, GameScr.PopupHeight - 42 - ((this.Subtitle != null) ? 10 : 0), true, 1);
+			GameScr.Scroller.SetWindow(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.ContentY + 12, GameScr.PopupWidth, GameScr.PopupHeight - 42 - ((this.Subtitle != null) ? 10 : 0), true, 1);
 			// With an empty list, CursorRow becomes -1. DrawChatPanel then skips the cursor arrow.
 			GameScr.CursorRow = this.ChatLines.size() - 1;
 			// The offset is one row height per line. For example, with CursorRow 19 and h 12, the
 			// offset is 228.
-			GameScr.Scroller.a(GameScr.CursorRow * GameScr.Scroller.h);
+			GameScr.Scroller.ScrollTo(GameScr.CursorRow * GameScr.Scroller.RowHeight);
 		}
 
 		private void DrawChatPanel(mGraphics g)
@@ -49,8 +49,8 @@ namespace screen
 					GameScr.ContentY += 10;
 				}
 				GameScr.ScrollItemCount = this.ChatLines.size();
-				GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.ContentY + 12, GameScr.PopupWidth, GameScr.PopupHeight - 42 - ((this.Subtitle != null) ? 10 : 0), true, 1);
-				GameScr.Scroller.a(g);
+				GameScr.Scroller.SetWindow(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.ContentY + 12, GameScr.PopupWidth, GameScr.PopupHeight - 42 - ((this.Subtitle != null) ? 10 : 0), true, 1);
+				GameScr.Scroller.ApplyClip(g);
 				this.CenterOffset = GameScr.ContentY;
 				bool flag4 = this.ChatLines != null;
 				if (flag4)
@@ -203,8 +203,8 @@ namespace screen
 					ApplyCameraClip(g);
 					// The scroll viewport is five cells tall plus 4 px. The backdrop above adds 8
 					// px so it frames the viewport.
-					GameScr.Scroller.a(GameScr.NearbyPlayers.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
-					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 6);
+					GameScr.Scroller.SetWindow(GameScr.NearbyPlayers.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
+					GameScr.Scroller.ApplyClip(g, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 6);
 					GameScr.ScrollItemCount = GameScr.NearbyPlayers.size();
 					for (int i = 0; i < GameScr.NearbyPlayers.size(); i++)
 					{
@@ -256,8 +256,8 @@ namespace screen
 					g.setColor(6425);
 					g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, GameScr.PopupWidth - 6, GameScr.CellSize * 5 + 8);
 					ApplyCameraClip(g);
-					GameScr.Scroller.a(GameScr.BagItems.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
-					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 6);
+					GameScr.Scroller.SetWindow(GameScr.BagItems.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
+					GameScr.Scroller.ApplyClip(g, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 6);
 					GameScr.ScrollItemCount = GameScr.BagItems.size();
 					for (int i = 0; i < GameScr.BagItems.size(); i++)
 					{
@@ -338,8 +338,8 @@ namespace screen
 				{
 					GameScr.ScrollItemCount = array.Length;
 					ApplyCameraClip(g);
-					GameScr.Scroller.a(GameScr.ScrollItemCount, GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, i - 3, GameScr.CellSize * 5, true, 1);
-					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, i - 3, GameScr.CellSize * 5 + 2);
+					GameScr.Scroller.SetWindow(GameScr.ScrollItemCount, GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, i - 3, GameScr.CellSize * 5, true, 1);
+					GameScr.Scroller.ApplyClip(g, GameScr.ContentX, GameScr.ContentY, i - 3, GameScr.CellSize * 5 + 2);
 					for (int j = 0; j < array.Length; j++)
 					{
 						ItemStand itemStand = array[j];
@@ -452,8 +452,8 @@ namespace screen
 					g.setColor(6425);
 					g.fillRect(GameScr.ContentX - 2, GameScr.ContentY - 2, GameScr.PopupWidth - 6, GameScr.CellSize * 5 + 8);
 					ApplyCameraClip(g);
-					GameScr.Scroller.a(entries.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
-					GameScr.Scroller.a(g, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 6);
+					GameScr.Scroller.SetWindow(entries.size(), GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
+					GameScr.Scroller.ApplyClip(g, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 6);
 					GameScr.ScrollItemCount = entries.size();
 					int num = 0;
 					for (int i = 0; i < entries.size(); i++)
@@ -535,7 +535,7 @@ namespace screen
 					// The scroller was first sized with the full list. It is resized here with
 					// only the counted entries, so the filter shapes the scroll range.
 					GameScr.ScrollItemCount = num;
-					GameScr.Scroller.a(num, GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
+					GameScr.Scroller.SetWindow(num, GameScr.CellSize, GameScr.ContentX, GameScr.ContentY, GameScr.PopupWidth - 3, GameScr.CellSize * 5 + 4, true, 1);
 				}
 				else
 				{
@@ -550,7 +550,7 @@ namespace screen
 			bool cQ = GameScr.IsQuestPanelOpen;
 			if (cQ)
 			{
-				// The count starts at 0 each frame, and the first Scroller.a call below sees that
+				// The count starts at 0 each frame, and the first Scroller.SetWindow call below sees that
 				// 0. The real line count is only applied by the call at the end, so a change in
 				// length takes effect on the next frame.
 				GameScr.ScrollItemCount = 0;
@@ -563,8 +563,8 @@ namespace screen
 				if (flag)
 				{
 					bool result = false;
-					GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 40, true, 1);
-					GameScr.Scroller.a(g);
+					GameScr.Scroller.SetWindow(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 40, true, 1);
+					GameScr.Scroller.ApplyClip(g);
 					bool flag2 = player.Char.myChar().mainNV != null;
 					if (flag2)
 					{
@@ -735,7 +735,7 @@ namespace screen
 					{
 						BigImage.Draw(g, 942, GameScr.ContentX - 8, GameScr.ContentY + 2 + GameScr.CursorRow * 12, 0, AnchorFlags.b);
 					}
-					GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 44, true, 1);
+					GameScr.Scroller.SetWindow(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 44, true, 1);
 				}
 				else
 				{
@@ -743,8 +743,8 @@ namespace screen
 					if (flag19)
 					{
 						this.CenterOffset = GameScr.ContentY - 12;
-						GameScr.Scroller.a(player.Char.myChar().nvPhus.size(), 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 44, true, 1);
-						GameScr.Scroller.a(g);
+						GameScr.Scroller.SetWindow(player.Char.myChar().nvPhus.size(), 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 44, true, 1);
+						GameScr.Scroller.ApplyClip(g);
 						GameScr.ScrollItemCount = 0;
 						for (int m = 0; m < player.Char.myChar().nvPhus.size(); m++)
 						{
@@ -870,7 +870,7 @@ namespace screen
 						// This adds one extra row to the scroll range after all quests have been
 						// counted.
 						GameScr.ScrollItemCount++;
-						GameScr.Scroller.a(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 44, true, 1);
+						GameScr.Scroller.SetWindow(GameScr.ScrollItemCount, 12, GameScr.PopupX, GameScr.PopupY + 32, GameScr.PopupWidth, GameScr.PopupHeight - 44, true, 1);
 					}
 				}
 			}
@@ -930,10 +930,10 @@ namespace screen
 				}
 				else
 				{
-					// The test uses Scroller.h as the row height, while y always moves 12 px.
+					// The test uses Scroller.RowHeight as the row height, while y always moves 12 px.
 					// Lines outside the window still advance y so that later lines keep their
 					// positions.
-					bool flag6 = i * GameScr.Scroller.h + startY >= GameScr.Scroller.ScrollOffset - 12 && i * GameScr.Scroller.h < GameScr.Scroller.ScrollOffset + GameScr.PopupHeight - 44;
+					bool flag6 = i * GameScr.Scroller.RowHeight + startY >= GameScr.Scroller.ScrollOffset - 12 && i * GameScr.Scroller.RowHeight < GameScr.Scroller.ScrollOffset + GameScr.PopupHeight - 44;
 					if (flag6)
 					{
 						y += 12;

@@ -104,8 +104,8 @@ namespace screen
                 TileMap.ViewOffsetY = TileMap.height;
                 TileMap.ViewOffsetX = TileMap.height - TileMap.ScrollLimitY;
             }
-            Scroller.mc();
-            SkillPanel.mc();
+            Scroller.UpdateScroll();
+            SkillPanel.UpdateScroll();
             ChatScreen gi;
             if ((gi = ChatScreen.GetInstance()).IsOpen)
             {

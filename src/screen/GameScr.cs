@@ -616,8 +616,8 @@ namespace screen
 
         private void doBanThan()
         {
-            Scroller.a();
-            SkillPanel.a();
+            Scroller.Reset();
+            SkillPanel.Reset();
             cL_Renamed_Field = false;
             BagTabCommand = new Command(CString.ck[0], 1100011);
             SkillsTabCommand = new Command(CString.ck[1], 1100012);
@@ -1408,7 +1408,7 @@ namespace screen
                 center = ReviveCommand;
             }
 
-            Scroller.a();
+            Scroller.Reset();
         }
 
         public override void keyPressed(int keyCode)
@@ -1523,8 +1523,8 @@ namespace screen
         /// </summary>
         public void K()
         {
-            Scroller.a();
-            SkillPanel.a();
+            Scroller.Reset();
+            SkillPanel.Reset();
             TabIndex = 3;
             FocusDepth = 0;
             StartBattle();
@@ -1537,8 +1537,8 @@ namespace screen
         private void OpenOwnPanel(int tab)
         {
             CurrentPlayer = Char.myChar();
-            Scroller.a();
-            SkillPanel.a();
+            Scroller.Reset();
+            SkillPanel.Reset();
             TabIndex = tab;
             FocusDepth = 0;
             StartBattle();
