@@ -642,10 +642,9 @@ namespace javax.microedition.lcdui
 			if (argb != null) {
 				Texture2D temp = new Texture2D (graphics, w, h, false, SurfaceFormat.Color);
 				// off and lent select the part of argb that fills the w-by-h texture.
-				Color[] pixels = new Color[lent];
+				int[] pixels = new int[lent];
 				for (int i = 0; i < lent; i++) {
-					int c = argb [off + i];
-					pixels [i] = new Color ((c >> 16) & 0xFF, (c >> 8) & 0xFF, c & 0xFF, (c >> 24) & 0xFF);
+					pixels [i] = Image.SwapRedBlue (argb [off + i]);
 				}
 				temp.SetData (pixels, 0, lent);
 				Rectangle rect = new Rectangle (x + transX, y + transY, w, h);

@@ -67,8 +67,7 @@ namespace javax.microedition.lcdui
 			// alpha is not read.
 			int[] abgr = new int[argb.Length];
 			for (int i = 0; i < argb.Length; i++) {
-				int c = argb [i];
-				abgr [i] = (c & unchecked((int)0xFF00FF00)) | ((c >> 16) & 0xFF) | ((c & 0xFF) << 16);
+				abgr [i] = SwapRedBlue (argb [i]);
 			}
 			rimg.image.SetData (abgr);
 			return rimg;
@@ -85,10 +84,17 @@ namespace javax.microedition.lcdui
 			this.Texture.GetData (data);
 			for (int n = x; n < (x + w); n++) {
 				for (int m = y; m < (y + h); m++) {
-					int c = data [n + (m * this.Texture.Width)];
-					argbs [offset + (n - x) + ((m - y) * stride)] = (c & unchecked((int)0xFF00FF00)) | ((c >> 16) & 0xFF) | ((c & 0xFF) << 16);
+					argbs [offset + (n - x) + ((m - y) * stride)] = SwapRedBlue (data [n + (m * this.Texture.Width)]);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Turns an ARGB int into the ABGR int a Color texture holds, and back: red and blue trade
+		/// places.
+		/// </summary>
+		internal static int SwapRedBlue(int c){
+			return (c & unchecked((int)0xFF00FF00)) | ((c >> 16) & 0xFF) | ((c & 0xFF) << 16);
 		}
 
 		public virtual mGraphics Graphics {
