@@ -445,9 +445,9 @@ public class SupportClass
                 case CalendarClass.HOUR:
                     {
                         value = this.time.Hour;
-                        // Uses 12 as the cut: hours 0–12 come back unchanged and 13–23 drop by 12,
-                        // so 15 gives 3.
-                        return value <= MINUTE ? value : value - MINUTE;
+                        // Uses 12 as the cut: hours 0–11 come back unchanged and 12–23 drop by 12,
+                        // so 15 gives 3 and noon gives 0.
+                        return value < MINUTE ? value : value - MINUTE;
                     }
                 case CalendarClass.MILLISECOND: return this.time.Millisecond;
                 case CalendarClass.MINUTE: return this.time.Minute;
@@ -461,8 +461,8 @@ public class SupportClass
                 case CalendarClass.AM_PM:
                     {
                         value = this.time.Hour;
-                        // Hours up to 12 return AM (0); hours 13–23 return PM (1).
-                        return value <= MINUTE ? 0 : 1;
+                        // Hours 0–11 return AM (0); hours 12–23 return PM (1).
+                        return value < MINUTE ? 0 : 1;
                     }
                 // Unknown field ids read as 0.
                 default: return 0;

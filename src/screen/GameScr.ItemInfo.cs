@@ -145,8 +145,7 @@ namespace screen
                 }
                 // When both craft slots hold the same id and slot 1 needs at least slot 0's level,
                 // a level-0 equipment piece is previewed at slot 0's upgrade level.
-                // CraftIngredients[1] is read without its own null check.
-                if (GameScr.IsFilterOpen && TabIndex == 0 && GameScr.FocusDepth == 1 && item.Eqiup && item.level == 0 && GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[0].info.Kind == GameScr.CraftIngredients[1].info.Kind && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
+                if (GameScr.IsFilterOpen && TabIndex == 0 && GameScr.FocusDepth == 1 && item.Eqiup && item.level == 0 && GameScr.CraftIngredients[0] != null && GameScr.CraftIngredients[1] != null && GameScr.CraftIngredients[0].info.Kind == GameScr.CraftIngredients[1].info.Kind && GameScr.CraftIngredients[1].info.lvRequire >= GameScr.CraftIngredients[0].info.lvRequire)
                 {
                     item = SelectedItem.Upgrade(GameScr.CraftIngredients[0].level);
                 }

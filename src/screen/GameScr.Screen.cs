@@ -163,10 +163,10 @@ namespace screen
 						if ((!ShowOnlineOnly || mess.IsActive))
 						{
 							// Each row is CellSize + CellSize / 2 tall. With CellSize 24 that is
-							// 36, and a row is drawn only if its offset lies in [scroll - 36,
+							// 36, and a row is drawn only if its shown offset lies in [scroll - 36,
 							// scroll + 128). Rows outside that range are skipped but still
 							// counted.
-							if (i * ((CellSize + CellSize / 2)) >= Scroller.ScrollOffset - (CellSize + CellSize / 2) && i * ((CellSize + CellSize / 2)) < Scroller.ScrollOffset + CellSize * 5 + 8)
+							if (PageIndex * ((CellSize + CellSize / 2)) >= Scroller.ScrollOffset - (CellSize + CellSize / 2) && PageIndex * ((CellSize + CellSize / 2)) < Scroller.ScrollOffset + CellSize * 5 + 8)
 							{
 								// CursorRow is compared with the index among shown rows, not with
 								// the list index i.

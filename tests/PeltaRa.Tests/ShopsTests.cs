@@ -449,7 +449,13 @@ namespace PeltaRa.Tests
 
 			Form(4, 3);
 			Harness.Until(() => GameScr.IsFilterOpen, 10, "the three-slot form");
-			Put(Slot(95, 1)); Put(Slot(95, 0)); Put(Slot(271));
+			Put(Slot(95, 1));
+			// the level-0 coat looked at in the bag stays shown on the form's empty second slot
+			Select(1, 1, Slot(95, 0));
+			Harness.Until(() => Me.bagItems[Slot(95, 0)].Options != null, 10, "the coat's details");
+			Select(1, 0, 1);
+			ItemsTests.Paint();
+			Put(Slot(95, 0)); Put(Slot(271));
 			Select(1, 0, 0);
 			Harness.TapCommand(() => G.left);
 			Pick(1);
